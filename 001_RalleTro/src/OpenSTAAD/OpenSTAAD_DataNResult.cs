@@ -1,0 +1,6 @@
+using System.Xml.Serialization;
+using RalleTro.Tools;
+
+namespace RalleTro.OpenSTAAD
+{
+}

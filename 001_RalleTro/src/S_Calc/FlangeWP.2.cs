@@ -1,0 +1,5 @@
+namespace RalleTro.S_Calc {
+    public partial class FlangeWP {
+
+    }
+}

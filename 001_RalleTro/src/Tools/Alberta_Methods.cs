@@ -1,0 +1,14 @@
+using RalleTro;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using HelixToolkit.Wpf;
+using System.Drawing;
+using System.Windows.Controls;
+using Xbim.Common.Geometry;
+using Color = System.Drawing.Color;
+using GridLength = System.Windows.GridLength;
+
+namespace RalleTro.Tools
+{
+}

@@ -1,0 +1,50 @@
+using RalleTro.Extensions;
+using System;
+using System.Linq;
+
+namespace RalleTro.Tools
+{
+    public class OUTPUT_GLOBAL_ELEMENT_FORCES_TBL
+    {
+        public string JOBNAME;
+
+        public DateTime UPDATE_TIME;
+
+        public string CATE;
+
+        public string CASE;
+        public string CASEKEY => CASE.Split2("(*)").First().Split2(")").Last();
+
+        public int FROM_NODE = 0;
+        public int TO_NODE = 0;
+        public int LCASE_NUM = 0;
+
+        public double FXT = 0;
+        public double FYT = 0;
+        public double FZT = 0;
+
+        public double MXT = 0;
+        public double MYT = 0;
+        public double MZT = 0;
+
+        public double Bending_MomentT = 0;
+        public double Torsion_MomentT = 0;
+        public double AXIAL_FORCET = 0;
+
+        public double FXF = 0;
+        public double FYF = 0;
+        public double FZF = 0;
+
+        public double MXF = 0;
+        public double MYF = 0;
+        public double MZF = 0;
+
+        public double Bending_MomentF = 0;
+        public double Torsion_MomentF = 0;
+        public double AXIAL_FORCEF = 0;
+
+        public int TMP_VAL = 0;
+
+        public OUTPUT_GLOBAL_ELEMENT_FORCES_TBL() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalleTro.Tools
+{
+    public static partial class Report_Support_Loads
+    {
+
+    }
+}

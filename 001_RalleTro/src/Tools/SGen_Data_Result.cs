@@ -1,0 +1,6 @@
+using System.Xml.Serialization;
+using Xbim.Ifc4;
+
+namespace RalleTro.Tools
+{
+}

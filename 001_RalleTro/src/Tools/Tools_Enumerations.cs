@@ -1,0 +1,322 @@
+namespace RalleTro.Tools
+{
+    /// <summary>
+    /// Each numeric suffix equals the member's underlying value, because members take 0, 1, 2 and
+    /// so on in order. Inserting or reordering members breaks that match.
+    /// </summary>
+    public enum AreaUnits
+    {
+        sq_inch_0,
+        sq_mm_1,
+        sq_cm_2,
+        sq_m_3,
+        sq_ft_4,
+    }
+
+    /// <summary>
+    /// NONE sits in the middle, so it is neither the default nor the highest value; an unset field
+    /// reads as STD.
+    /// </summary>
+    public enum Companies
+    {
+        STD,
+        SK,
+        DORDALIN,
+        GARNEMEX,
+        NONE,
+        SELTATOR,
+        CYDENIX,
+        SGC,
+        PRIVALOR,
+    }
+
+    public enum Connection_Types
+    {
+        PointToPoint,
+        PointToLine,
+    }
+
+    /// <summary>
+    /// Suffixes follow the same 0 to 4 order as AreaUnits and LengthUnits.
+    /// </summary>
+    public enum DensityUnits
+    {
+        cu_inch_0,
+        cu_mm_1,
+        cu_cm_2,
+        cu_m_3,
+        cu_ft_4,
+    }
+
+    /// <summary>
+    /// TBD is not last; IDF_PCF follows it with underlying value 8.
+    /// </summary>
+    public enum FileTypes
+    {
+        OUT,
+        IDF,
+        PCF,
+        SPDF,
+        CII,
+        PDF,
+        TBD,
+        SRPT,
+        IDF_PCF,
+    }
+
+    /// <summary>
+    /// The suffix equals the underlying value, for example kN_3 is 3.
+    /// </summary>
+    public enum ForceUnits
+    {
+        lbf_0,
+        N_1,
+        kgf_2,
+        kN_3,
+        kip_4,
+    }
+
+    public enum GSTDs
+    {
+        ANSI,
+        JIS,
+    }
+
+    public enum LengthUnits
+    {
+        inch_0,
+        mm_1,
+        cm_2,
+        m_3,
+        ft_4,
+    }
+
+    public enum LicenseStatuses
+    {
+        Valid,
+        Expired,
+        Forged,
+        NotLicenseFile,
+    }
+
+    public enum ModelSelectionModes
+    {
+        ISOSourcevsInputEcho,
+        SplittedSReportvsInputEcho,
+    }
+
+    /// <summary>
+    /// This list has six members, 0 to 5, unlike the five-member unit lists, so lbf_in_4 and N_mm_5
+    /// have no same-numbered partner there.
+    /// </summary>
+    public enum MomentUnits
+    {
+        lbf_ft_0,
+        N_m_1,
+        kgf_m_2,
+        kN_m_3,
+        lbf_in_4,
+        N_mm_5,
+    }
+
+    public enum MyCellFormat
+    {
+        String_Left_NoBorder,
+        String_Center_NoBorder,
+        String_Right_NoBorder,
+        String_Left_YesBorder,
+        String_Center_YesBorder,
+        String_Right_YesBorder,
+        String_Left_YesBorder_Grey,
+        String_Left_YesBorder_Yellow,
+        String_Center_YesBorder_Grey,
+        String_Right_YesBorder_Grey,
+        Number_0Decimal_NoBorder,
+        Number_0Decimal_YesBorder,
+        Number_1Decimal_YesBorder,
+        Number_2Decimal_YesBorder,
+        Number_3Decimal_YesBorder,
+        Number_4Decimal_YesBorder,
+        Number_5Decimal_YesBorder,
+        Number_0Decimal_YesBorder_YesComma,
+        Number_1Decimal_YesBorder_YesComma,
+        String_Left_YesBorder_Link,
+        String_Center_YesBorder_Link,
+        Number_0Decimal_YesBorder_Grey,
+        Number_1Decimal_YesBorder_Grey,
+    }
+
+    public enum MyPrograms
+    {
+        SGen,
+        SReport,
+        sPDFViewer,
+        HGen,
+        SLink,
+    }
+
+    public enum OptionsforsPDFSelection
+    {
+        ForC2ISOs,
+        ForSmartISOs,
+    }
+
+    /// <summary>
+    /// TBD comes first, so an unset PaperSizes value is TBD.
+    /// </summary>
+    public enum PaperSizes
+    {
+        TBD,
+        AnsiA_Letter,
+        AnsiB_11x17,
+        AnsiC_17x22,
+        AnsiD_22x34,
+        AnsiE_34x44,
+        Legal,
+        A4,
+        A3,
+        A2,
+        A1,
+        A0,
+        Custom,
+    }
+
+    /// <summary>
+    /// These names match StressUnits, but the two are separate types and need an explicit
+    /// conversion between them.
+    /// </summary>
+    public enum PressureUnits
+    {
+        psi_0,
+        kPa_1,
+        KG_2,
+        bar_3,
+        MPa_4,
+    }
+
+    public enum SGenRunModes
+    {
+        New,
+        Rev,
+        Rep,
+    }
+
+    public enum SGenStatuses
+    {
+        Initial,
+        Preconverion_ing,
+        Preconverion_done,
+        file_Creation_ing,
+        file_Creation_done,
+    }
+
+    public enum SReportRunModes
+    {
+        UpgradeWithC2Report,
+        AdjustWithoutC2Report,
+        VisualCheck,
+    }
+
+    /// <summary>
+    /// There are four members, 0 to 3; N_Per_cm_3 is the highest.
+    /// </summary>
+    public enum SpringUnits
+    {
+        lbf_Per_in_0,
+        N_Per_mm_1,
+        kgf_Per_mm_2,
+        N_Per_cm_3,
+    }
+
+    public enum StressPrograms
+    {
+        CAESARII,
+        AutoPIPE,
+    }
+
+    /// <summary>
+    /// The members mirror PressureUnits one-to-one by name and underlying value.
+    /// </summary>
+    public enum StressUnits
+    {
+        psi_0,
+        kPa_1,
+        KG_2,
+        bar_3,
+        MPa_4,
+    }
+
+    public enum TARGET_VERs
+    {
+        CII_8_0,
+        CII_12_0,
+        CII_13_0,
+        CII_14_0,
+        CII_15_0,
+        NTL_9_0,
+    }
+
+    public enum TEE_TYPES
+    {
+        Reinforced,
+        Unreinforced,
+        Welding,
+        Sweeplolet,
+        Weldolet,
+        Extruded,
+        Socket,
+    }
+
+    public enum TemperatureUnits
+    {
+        F_0,
+        C_1,
+    }
+
+    public enum Text_3D_Types
+    {
+        NODE_3D,
+        SLOADS_3D,
+        DISPL_3D,
+        COOR_3D,
+        DIM_3D,
+        RESTNOTE_3D,
+        EL_NOTE_3D,
+        CONTINUE_3D,
+    }
+
+    public enum Unit_Ds
+    {
+        kg_cu_m,
+        lb_cu_inch,
+    }
+
+    /// <summary>
+    /// These members carry no numeric suffix, and their order differs from LengthUnits, where mm_1
+    /// is 1 and mm here is 0.
+    /// </summary>
+    public enum Unit_Ls
+    {
+        mm,
+        m,
+        inch,
+        ft,
+        TBD,
+    }
+
+    public enum sPDFReviewModes
+    {
+        StressSystem,
+        StructuralZone,
+    }
+
+    public enum sPDFViewModes
+    {
+        DesignVSStress,
+        DesignVSDesign,
+        StressVSStress,
+        StressVSIFC,
+        StressVSNEW,
+        DesignVSNEW,
+    }
+}

@@ -1,0 +1,5 @@
+using Xbim.Common.Geometry;
+
+namespace RalleTro.Tools
+{
+}

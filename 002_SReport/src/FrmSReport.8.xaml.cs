@@ -1,0 +1,408 @@
+using System;
+using System.Linq;
+using System.Data;
+using System.Windows;
+using System.Windows.Media;
+using System.Drawing.Printing;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+using RalleTro;
+using RalleTro.Tools;
+using RalleTro.Extensions;
+
+using UglyToad.PdfPig;
+using UglyToad.PdfPig.Content;
+
+using PdfSharp.Charting;
+using RalleTro.Classes;
+
+namespace S_Report
+{
+    /// <summary>
+    /// Interaction logic for FrmSReport.xaml
+    /// </summary>
+    public partial class FrmSReport : Window
+    {
+        private void cmdUpdateDesignData_Click(object sender, RoutedEventArgs e)
+        {
+            SPDF lstGenM = (SPDF)this.lstsPDFs.SelectedItem;
+            if (lstGenM == null) return;
+
+            string _StrAlert = "Do you want to update line number for [" + lstGenM.Name_sPDF2 + "] per your entry?";
+
+            bool isSPERDBOK = false;
+            bool isDesignDataUpdated = false;
+            if (config_SReport.ISPRJSPECDB.ToBool())
+            {
+                prjSpecDB_SReport = new PrjSpecDB_SReport(config_SReport.PRJSPEC_MDB_PATH);
+                if (prjSpecDB_SReport.IsSPECDBAvailable)
+                {
+                    isSPERDBOK = true;
+
+                    // Every "?" is dropped so the design-data request that follows joins the first
+                    // question and the message ends with a single "?".
+                    _StrAlert = _StrAlert.Replace("?", "");
+                    _StrAlert += "\r\n\r\nAnd want to update Design Data per Prj Spec DB, " + prjSpecDB_SReport.PRJSPEC_MDB_PATH + "'?";
+                }
+            }
+
+            MessageBoxResult rslt = MessageBox.Show(_StrAlert, "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            if (rslt == MessageBoxResult.OK)
+            {
+                lstGenM.LINE_NO5 = SPDF.GetLINENO5(this.txtsPDF_FULL_LINE_NO.Text.Trim().ToUpper(), this.config_SReport.CHKAREAUSED.ToBool(), this.config_SReport.CHKPIPESPECUSED.ToBool());
+                lstGenM.IsTobeUpdated = true;
+
+                // The stored parts are rebuilt into display text with repeated entries removed, so
+                // if GetFullLineNos returns "A,A,B" the box shows "A,B".
+                string stmpsPDFLINENO = string.Join(",", SPDF.GetFullLineNos(lstGenM.LINE_NO, lstGenM.LINE_AREA, lstGenM.LINE_CLASS, config_SReport.CHKAREAUSED.ToBool(), config_SReport.CHKPIPESPECUSED.ToBool()).Split(',').Distinct());
+
+                // Writing the text raises TextChanged. It now matches the stored value, so the
+                // handler leaves the text black and the button disabled, as the next lines also
+                // set.
+                txtsPDF_FULL_LINE_NO.Text = stmpsPDFLINENO;
+                txtsPDF_FULL_LINE_NO.ToolTip = txtsPDF_FULL_LINE_NO.Text.Replace(",", "\r\n");
+                txtsPDF_FULL_LINE_NO.Foreground = Brushes.Black;
+                cmdUpdateDesignData.IsEnabled = false;
+
+                bool isELCountUpdated = false;
+                // With one line number, area, number and pipe spec are all copied. With several,
+                // only area and number are copied, and only when
+                // IsUpdateElementswithMulitpleLineNos is set.
+                if (lstGenM.LINE_NOs.Count <= 1)
+                {
+                    // Load rows are matched by name (Name_sPDF2), while element rows below are
+                    // matched by FILE_ID.
+                    foreach (LOADS_TBL loadsTBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == lstGenM.Name_sPDF2))
+                    {
+                        loadsTBL.LINEAREA = lstGenM.LINE_AREA;
+                        loadsTBL.LINENO = lstGenM.LINE_NO;
+                        loadsTBL.LINEPIPESPEC = lstGenM.LINE_CLASS;
+                    }
+                    grdLoads.Items.Refresh();
+
+                    foreach (CII_EL_TBL cII_EL_TBL in sReport.CII_EL_TBLs.Where(r => r.EL_REF_FID == lstGenM.FILE_ID))
+                    {
+                        cII_EL_TBL.EL_REF_AREA = lstGenM.LINE_AREA;
+                        cII_EL_TBL.EL_REF_LINENO = lstGenM.LINE_NO;
+                        cII_EL_TBL.EL_REF_PIPESPEC = lstGenM.LINE_CLASS;
+                    }
+
+                    // Clearing ItemsSource first forces the list to rebind even though the same
+                    // collection is assigned again.
+                    this.lstEL.ItemsSource = null;
+                    this.lstEL.ItemsSource = sReport.EL_3DMs;
+                    isELCountUpdated = true;
+
+                    if (isSPERDBOK)
+                    {
+                        // The spec tables must be filled before PRJ_NAME is read and before
+                        // UpdateDesignData uses them.
+                        prjSpecDB_SReport.Fill_All_PRJ_SPEC_TBLs();
+                        sReport.PRJ_NAME = this.prjSpecDB_SReport.PRJ_NAME;
+                        lstGenM.PRJ_NAME = sReport.PRJ_NAME;
+                        isDesignDataUpdated = lstGenM.UpdateDesignData(
+                            prjSpecDB_SReport.S_LINE_SPEC_TBLs,
+                            prjSpecDB_SReport.S_PIPE_SPEC_TBLs,
+                            prjSpecDB_SReport.S_INSUL_SPEC_TBLs,
+                            LIB_MATL_TBL.DB_MATL_TBLs, prjSpecDB_SReport.UNIT_P, prjSpecDB_SReport.UNIT_T, prjSpecDB_SReport.UNIT_D,
+                            this.config_SReport.CHKAREAUSED.ToBool(),
+                            this.config_SReport.CHKPIPESPECUSED.ToBool(),
+                            false);
+                    }
+                }
+                else if (lstGenM.LINE_NOs.Count > 1)
+                {
+                    if (IsUpdateElementswithMulitpleLineNos)
+                    {
+                        foreach (LOADS_TBL isoboreTBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == lstGenM.Name_sPDF2))
+                        {
+                            isoboreTBL.LINEAREA = lstGenM.LINE_AREA;
+                            isoboreTBL.LINENO = lstGenM.LINE_NO;
+                        }
+                        grdLoads.Items.Refresh();
+
+                        foreach (CII_EL_TBL cII_EL_TBL in sReport.CII_EL_TBLs.Where(r => r.EL_REF_FID == lstGenM.FILE_ID))
+                        {
+                            cII_EL_TBL.EL_REF_AREA = lstGenM.LINE_AREA;
+                            cII_EL_TBL.EL_REF_LINENO = lstGenM.LINE_NO;
+                        }
+
+                        this.lstEL.ItemsSource = null;
+                        this.lstEL.ItemsSource = sReport.EL_3DMs;
+                        isELCountUpdated = true;
+                    }
+
+                    if (isSPERDBOK)
+                    {
+                        prjSpecDB_SReport.Fill_All_PRJ_SPEC_TBLs();
+                        sReport.PRJ_NAME = this.prjSpecDB_SReport.PRJ_NAME;
+                        lstGenM.PRJ_NAME = sReport.PRJ_NAME;
+                        isDesignDataUpdated = lstGenM.UpdateDesignData(
+                            prjSpecDB_SReport.S_LINE_SPEC_TBLs,
+                            prjSpecDB_SReport.S_PIPE_SPEC_TBLs,
+                            prjSpecDB_SReport.S_INSUL_SPEC_TBLs,
+                            LIB_MATL_TBL.DB_MATL_TBLs, prjSpecDB_SReport.UNIT_P, prjSpecDB_SReport.UNIT_T, prjSpecDB_SReport.UNIT_D,
+                            this.config_SReport.CHKAREAUSED.ToBool(),
+                            this.config_SReport.CHKPIPESPECUSED.ToBool(),
+                            false);
+                    }
+                }
+
+                _StrAlert = "Line number, [" + lstGenM.SHOW_LINE_NO + "] has been applied to [" + lstGenM.Name_sPDF2 + "]";
+                if (isELCountUpdated) _StrAlert += " and its elements.";
+                // The design-data note appears only when the DB was usable and UpdateDesignData
+                // returned true.
+                if (isSPERDBOK & isDesignDataUpdated)
+                {
+                    _StrAlert += "\r\nDesign data have been updated per Prj Sepc DB.";
+                }
+                MessageBox.Show(_StrAlert, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                this.lstsPDFs.Items.Refresh();
+
+                if (frmSReportPlotView != null) frmSReportPlotView.lstsPDFs.Items.Refresh();
+
+                // Passing nulls re-runs the selection handler so the detail fields show the new
+                // values.
+                LstsPDFs_SelectionChanged(null, null);
+                // The report is rebuilt last, after all rows have been updated.
+                MnuShowReport_Click(sender, null);
+            }
+        }
+
+        private void txtsPDF_FULL_LINE_ID_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // TextChanged can fire during XAML initialization, before these named controls are
+            // assigned.
+            if (this.txtsPDF_FULL_LINE_NO == null || this.cmdUpdateDesignData == null) return;
+
+            SPDF selLstGenMs = (SPDF)this.lstsPDFs.SelectedItem;
+            if (selLstGenMs == null)
+            {
+                this.txtsPDF_FULL_LINE_NO.Foreground = Brushes.Black;
+                this.cmdUpdateDesignData.IsEnabled = false;
+            }
+            else
+            {
+                string stmpsPDFLINENO = string.Join(",", SPDF.GetFullLineNos(selLstGenMs.LINE_NO, selLstGenMs.LINE_AREA, selLstGenMs.LINE_CLASS, config_SReport.CHKAREAUSED.ToBool(), config_SReport.CHKPIPESPECUSED.ToBool()).Split(',').Distinct());
+
+                // The typed text is trimmed and upper-cased before the comparison, as it is when
+                // applied. Retyping the same value in lower case therefore keeps the button
+                // disabled.
+                if (this.txtsPDF_FULL_LINE_NO.Text.Trim().ToUpper() == stmpsPDFLINENO)
+                {
+                    this.txtsPDF_FULL_LINE_NO.Foreground = Brushes.Black;
+                    this.cmdUpdateDesignData.IsEnabled = false;
+                    return;
+                }
+                this.txtsPDF_FULL_LINE_NO.Foreground = Brushes.Blue;
+                this.cmdUpdateDesignData.IsEnabled = true;
+            }
+        }
+
+        public void cmforlstsPDFs_Shift_StressModel_Click(object sender, RoutedEventArgs e)
+        {
+            SPDF sPDF = (SPDF)this.lstsPDFs.SelectedItem;
+            if (sPDF == null) return;
+
+            // The coordinate shift needs at least one elbow as a reference point, so sPDFs without
+            // bend rows are refused.
+            if (sPDF.sGenM == null || sPDF.sGenM.CII_BEND_TBLs.Count == 0)
+            {
+                MessageBox.Show("There is no elbow in this sPDF to refer.\r\nSelect other sPDF", "Information", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            // The plot view is zoomed to this sPDF before the modal dialog opens.
+            this.frmSReportPlotView.ZoomSelectedsPDF(true);
+            this.frmSReportPlotView.Focus();
+
+            FrmCoordShiftPersPDF frmCoordShiftPersPDF = new FrmCoordShiftPersPDF(frmSReportPlotView, sReport, sPDF);
+            frmCoordShiftPersPDF.ShowDialog();
+            // Plot follow-up runs only when the dialog reports a change.
+            if (frmCoordShiftPersPDF.IsDataChanged) 
+            {
+                this.frmSReportPlotView.FollowUpforShiftedCoordinates(sPDF);
+            }
+            frmCoordShiftPersPDF = null;
+        }
+
+        private void cmdTabularEditLineNos_Click(object sender, RoutedEventArgs e)
+        {
+            List<SPDFvsLINENo> spdfVSLINENos = new List<SPDFvsLINENo>();
+            foreach (SPDF sPDF in sPDFs)
+            {
+                string stmpsPDFLINENO = SPDF.GetFullLineNos(sPDF.LINE_NO, sPDF.LINE_AREA, sPDF.LINE_CLASS, config_SReport.CHKAREAUSED.ToBool(), config_SReport.CHKPIPESPECUSED.ToBool());
+
+                spdfVSLINENos.Add(new SPDFvsLINENo
+                {
+                    FILE_ID = sPDF.FILE_ID,
+                    NAME_sPDF = sPDF.Name_sPDF,
+                    FULL_LINE_NO = stmpsPDFLINENO
+                });
+            }
+
+            // The dialog gets the list through a static field. The same entry objects are read
+            // back afterwards, so edits must be made in them.
+            FrmLINEIDTabularEdit.sPDFvsLINENos = spdfVSLINENos;
+
+            FrmLINEIDTabularEdit frmLINEIDTabularEdit = new FrmLINEIDTabularEdit(config_SReport.CHKAREAUSED.ToBool(), config_SReport.CHKPIPESPECUSED.ToBool());
+
+            frmLINEIDTabularEdit.ShowDialog();
+
+            if (frmLINEIDTabularEdit.Result)
+            {
+                List<int> file_ids = new List<int>();
+                foreach (SPDFvsLINENo spdfVSLINENo in spdfVSLINENos)
+                {
+                    // Every entry was built from sPDFs above, so a match is expected. First throws
+                    // InvalidOperationException if none exists.
+                    SPDF sPDF = sPDFs.Where(r => r.FILE_ID == spdfVSLINENo.FILE_ID).First();
+                    string _LINENO5 = SPDF.GetLINENO5(spdfVSLINENo.FULL_LINE_NO, config_SReport.CHKAREAUSED.ToBool(), config_SReport.CHKPIPESPECUSED.ToBool());
+                    // Only entries whose parsed line number differs are marked for update.
+                    if (sPDF.LINE_NO5 != _LINENO5) 
+                    {
+                        sPDF.LINE_NO5 = _LINENO5;
+                        sPDF.IsTobeUpdated = true;
+                        file_ids.Add(sPDF.FILE_ID);
+                    }
+                    else
+                    {
+                        // An unchanged sPDF with several line numbers is still queued when it owns
+                        // element rows, so its loads and elements are rewritten.
+                        if (sPDF.LINE_NOs.Count > 1 && IsUpdateElementswithMulitpleLineNos)
+                        {
+                            if (sReport.CII_EL_TBLs.Where(c => c.EL_REF_FID == sPDF.FILE_ID).Count() > 0)
+                            {
+                                sPDF.IsTobeUpdated = true;
+                                file_ids.Add(sPDF.FILE_ID);
+                            }
+                        }
+                    }
+
+                    // This adds an sPDF with IsSystemsPDF only while no id has been collected yet.
+                    // Once the list holds any id, it adds nothing.
+                    if (file_ids.Count() == 0 && sPDF.IsSystemsPDF) file_ids.Add(sPDF.FILE_ID);
+                }
+                // Each FILE_ID is kept once, so later loops visit each sPDF once.
+                file_ids = file_ids.Distinct().ToList();
+
+                // The spec DB is opened only when something is queued and the option is on.
+                if (file_ids.Count() > 0 && config_SReport.ISPRJSPECDB.ToBool())
+                {
+                    prjSpecDB_SReport = new PrjSpecDB_SReport(config_SReport.PRJSPEC_MDB_PATH);
+                    if (prjSpecDB_SReport.IsSPECDBAvailable)
+                    {
+                        string _StrAlert = "Do you want to update Design Data of all sPDFs per Prj Spec DB, " + prjSpecDB_SReport.PRJSPEC_MDB_PATH + "'?";
+
+                        MessageBoxResult rslt = MessageBox.Show(_StrAlert, "Design Data Update", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                        // Answering No skips design data, but load and element rows are still
+                        // rewritten below.
+                        if (rslt == MessageBoxResult.Yes)
+                        {
+                            prjSpecDB_SReport.Fill_All_PRJ_SPEC_TBLs();
+                            sReport.PRJ_NAME = this.prjSpecDB_SReport.PRJ_NAME;
+
+                            foreach (SPDF sPDF in sPDFs.Where(r => file_ids.Contains(r.FILE_ID)))
+                            {
+                                sPDF.PRJ_NAME = sReport.PRJ_NAME;
+                                sPDF.UpdateDesignData(
+                                    prjSpecDB_SReport.S_LINE_SPEC_TBLs,
+                                    prjSpecDB_SReport.S_PIPE_SPEC_TBLs,
+                                    prjSpecDB_SReport.S_INSUL_SPEC_TBLs,
+                                    LIB_MATL_TBL.DB_MATL_TBLs, prjSpecDB_SReport.UNIT_P, prjSpecDB_SReport.UNIT_T, prjSpecDB_SReport.UNIT_D,
+                                    config_SReport.CHKAREAUSED.ToBool(),
+                                    config_SReport.CHKPIPESPECUSED.ToBool(),
+                                    false);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        string _StrAlert = "";
+                        if (config_SReport.PRJSPEC_MDB_PATH == "")
+                        {
+                            _StrAlert = "Project Spec DB is to be selected through option.";
+                            _StrAlert += "\r\n(Main Menu >> Tools >> Options).";
+                            _StrAlert += "\r\nOr disable Prject Spec DB if you don't want to use it.";
+                            MessageBox.Show(_StrAlert, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        }
+                        else
+                        {
+                            _StrAlert = "Selected Project Spec DB is NOT valid.";
+                            _StrAlert += "Project Spec DB is to be selected through option.";
+                            _StrAlert += "\r\n(Main Menu >> Tools >> Options).";
+                            _StrAlert += "\r\nOr disable Prject Spec DB if you don't want to use it.";
+                            MessageBox.Show(_StrAlert, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        }
+                        // With no usable DB, values are reset and the method returns before load
+                        // and element rows are rewritten and before the report refresh.
+                        this.ResetsPDFValues();
+                        return;
+                    }
+                }
+
+                foreach (SPDF sPDF in sPDFs.Where(r => file_ids.Contains(r.FILE_ID)))
+                {
+                    if (sPDF.LINE_NOs.Count <= 1)
+                    {
+                        // Loads are matched here on txt_ISONAME, not on Name_sPDF2.
+                        foreach (LOADS_TBL loads_TBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == sPDF.txt_ISONAME))
+                        {
+                            // "N/A" in area and pipe spec is stored as "_", for example "N/A"
+                            // becomes "_". The line number is copied unchanged.
+                            loads_TBL.LINEAREA = sPDF.LINE_AREA.Replace("N/A", "_");
+                            loads_TBL.LINEPIPESPEC = sPDF.LINE_CLASS.Replace("N/A", "_");
+                            loads_TBL.LINENO = sPDF.LINE_NO;
+                        }
+
+                        foreach (CII_EL_TBL isoElTBL in sReport.CII_EL_TBLs.Where(r => r.EL_REF_FID == sPDF.FILE_ID))
+                        {
+                            isoElTBL.EL_REF_AREA = sPDF.LINE_AREA.Replace("N/A", "_");
+                            isoElTBL.EL_REF_PIPESPEC = sPDF.LINE_CLASS.Replace("N/A", "_");
+                            isoElTBL.EL_REF_LINENO = sPDF.LINE_NO;
+                        }
+                    }
+                    else if (sPDF.LINE_NOs.Count > 1)
+                    {
+                        // With several line numbers, rows are rewritten only when
+                        // IsUpdateElementswithMulitpleLineNos is set. Unlike the single-selection
+                        // path, pipe spec is written here as well.
+                        if (IsUpdateElementswithMulitpleLineNos)
+                        {
+                            foreach (LOADS_TBL loads_TBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == sPDF.txt_ISONAME))
+                            {
+                                loads_TBL.LINEAREA = sPDF.LINE_AREA.Replace("N/A", "_");
+                                loads_TBL.LINEPIPESPEC = sPDF.LINE_CLASS.Replace("N/A", "_");
+                                loads_TBL.LINENO = sPDF.LINE_NO;
+                            }
+
+                            foreach (CII_EL_TBL isoElTBL in sReport.CII_EL_TBLs.Where(r => r.EL_REF_FID == sPDF.FILE_ID))
+                            {
+                                isoElTBL.EL_REF_AREA = sPDF.LINE_AREA.Replace("N/A", "_");
+                                isoElTBL.EL_REF_PIPESPEC = sPDF.LINE_CLASS.Replace("N/A", "_");
+                                isoElTBL.EL_REF_LINENO = sPDF.LINE_NO;
+                            }
+                        }
+                    }
+                }
+
+                // The report is regenerated before the element and sPDF lists are rebound.
+                MnuShowReport_Click(sender, null);
+
+                this.lstEL.ItemsSource = null;
+                this.lstEL.ItemsSource = sReport.EL_3DMs;
+
+                this.lstsPDFs.Items.Refresh();
+
+                if (frmSReportPlotView != null) frmSReportPlotView.lstsPDFs.Items.Refresh();
+
+                LstsPDFs_SelectionChanged(null, null);
+            }
+
+            frmLINEIDTabularEdit = null;
+
+        }
+    }
+}

@@ -1,0 +1,348 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using HelixToolkit.Wpf;
+
+namespace S_Report
+{
+    public partial class FrmSReportPlotView : Window
+    {
+        /// <summary>
+        /// The main menu's view options mirror the viewport context menu's items further down
+        /// (ViewCoordinates, SmartDisplay, Smart_*). Any option added to one list needs a matching
+        /// entry in the other to keep both menus equal.
+        /// </summary>
+        internal MenuItem mnuReview = new MenuItem();
+        internal MenuItem mnuFindElement = new MenuItem();
+        internal MenuItem mnuViewOption_ViewCoordinates = new MenuItem();
+        internal MenuItem mnuViewOption_SmartDisplay = new MenuItem();
+        internal MenuItem mnuViewOption_Smart_Node = new MenuItem();
+        internal MenuItem mnuViewOption_Smart_Load = new MenuItem();
+        internal MenuItem mnuViewOption_Smart_Displ = new MenuItem();
+        internal MenuItem mnuViewOption_Smart_NozzleSPad = new MenuItem();
+        internal MenuItem mnuViewOption_Smart_Column = new MenuItem();
+        internal MenuItem mnuViewOption_Smart_Dim = new MenuItem();
+        internal MenuItem mnuViewOption_Smart_HotDeformed = new MenuItem();
+
+        internal Grid grdDivide1 = new Grid();
+        internal ColumnDefinition colWidth_List2 = new ColumnDefinition();
+        internal CheckBox chkSortperNode = new CheckBox();
+        internal CheckBox chkElementpersPDF = new CheckBox();
+        internal CheckBox chkAutoZoom = new CheckBox();
+        internal Button cmdSPDFSave = new Button();
+        internal ListView lstsPDFs = new ListView();
+
+        internal MenuItem cmforlstsPDFs_Layout_Changed = new MenuItem();
+        internal MenuItem cmforlstsPDFs_Support_Changed = new MenuItem();
+        internal MenuItem cmforlstsPDFs_RemoveC2ISO = new MenuItem();
+        internal MenuItem cmforlstsPDFs_Clear_Reference = new MenuItem();
+        internal MenuItem cmforlstsPDFs_Shift_StressModel = new MenuItem();
+        internal MenuItem cmforlstsPDFs_Save = new MenuItem();
+        internal MenuItem cmforlstsPDFs_RemovefromList = new MenuItem();
+        internal MenuItem cmforlstsPDFs_Append = new MenuItem();
+        internal MenuItem cmforlstsPDFs_CreateC2ISO = new MenuItem();
+        internal MenuItem cmforlstsPDFs_CreateSmartISO = new MenuItem();
+        internal MenuItem cmforlstsPDFs_EditC2ISO = new MenuItem();
+        internal MenuItem cmforlstsPDFs_EditsPDF = new MenuItem();
+        internal GridView gvsPDF = new GridView();
+
+        internal Grid grdMainViewPort = new Grid();
+        internal ContextMenu cmforMainViewPort = new ContextMenu();
+        internal MenuItem cmforMainViewPort_Camera = new MenuItem();
+        internal MenuItem cmforMainViewPort_SetRotationCenter = new MenuItem();
+        internal MenuItem cmforMainViewPort_CameraReset = new MenuItem();
+        internal MenuItem cmforMainViewPort_ReCenter = new MenuItem();
+        internal Separator cmforMainViewPort_Separator1 = new Separator();
+        internal MenuItem cmforMainViewPort_Shift = new MenuItem();
+        internal MenuItem cmforMainViewPort_BendsShift = new MenuItem();
+        internal Separator cmforMainViewPort_Separator2 = new Separator();
+        internal MenuItem cmforMainViewPort_AssignsPDF = new MenuItem();
+        /// <summary>
+        /// This combo sits inside the viewport context menu and shares its SelectionChanged handler
+        /// with cmbsPDF in the line group. That handler has to work whichever of the two combos
+        /// raised it.
+        /// </summary>
+        internal ComboBox cmbsPDF2 = new ComboBox();
+        internal MenuItem cmforMainViewPort_ConvertToReference = new MenuItem();
+        internal Separator cmforMainViewPort_Separator3 = new Separator();
+        internal MenuItem cmforMainViewPort_ViewCoordinates = new MenuItem();
+        internal MenuItem cmforMainViewPort_SmartDisplay = new MenuItem();
+        internal MenuItem cmforMainViewPort_Smart_Node = new MenuItem();
+        internal MenuItem cmforMainViewPort_Smart_Load = new MenuItem();
+        internal MenuItem cmforMainViewPort_Smart_Displ = new MenuItem();
+        internal MenuItem cmforMainViewPort_Smart_NozzleSPad = new MenuItem();
+        internal MenuItem cmforMainViewPort_Smart_Column = new MenuItem();
+        internal MenuItem cmforMainViewPort_Smart_Dim = new MenuItem();
+        internal MenuItem cmforMainViewPort_Smart_HotDeformed = new MenuItem();
+        internal Separator cmforMainViewPort_Separator4 = new Separator();
+        internal MenuItem cmforMainViewPort_SlectElements = new MenuItem();
+        internal MenuItem cmforMainViewPort_Selection_Segment_Smart = new MenuItem();
+        internal MenuItem cmforMainViewPort_Selection_Segment_Regular = new MenuItem();
+        internal MenuItem cmforMainViewPort_Selection_LineNO = new MenuItem();
+        internal Separator cmforMainViewPort_Separator5 = new Separator();
+        internal MenuItem cmforMainViewPort_CreateSmartISOBatchperSelected = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextIsVisible = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDir = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusX = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusX_PlusY = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusX_MinusZ = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusX = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusX_PlusY = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusX_MinusZ = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusY = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusY_MinusX = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusY_PlusZ = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusY = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusY_MinusX = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusY_PlusZ = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusZ = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusZ_MinusX = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirPlusZ_PlusY = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusZ = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusZ_MinusX = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirMinusZ_PlusY = new MenuItem();
+        internal MenuItem cmforMainViewPort_TextDirDefault = new MenuItem();
+
+        /// <summary>
+        /// These controls are created here with new rather than in markup. They appear on screen
+        /// only once something places them in the visual tree.
+        /// </summary>
+        internal HelixViewport3D MainViewPort = new HelixViewport3D();
+        /// <summary>
+        /// A SortingVisual3D orders its children by depth, which makes transparent parts blend
+        /// correctly. Models meant to be sorted go under it rather than straight into MainViewPort.
+        /// </summary>
+        internal SortingVisual3D SortViewPort = new SortingVisual3D();
+        internal CheckBox chkViewCoord = new CheckBox();
+        internal CheckBox chkViewSDisplay = new CheckBox();
+        internal Slider sldText = new Slider();
+        internal Slider sldSupp = new Slider();
+        internal Slider sldTransparency = new Slider();
+
+        internal GroupBox grForJS = new GroupBox();
+        internal TextBox txtFile_IDs = new TextBox();
+        internal Button cmdSelectElsperFile_IDs = new Button();
+
+        internal GroupBox grpLine = new GroupBox();
+        internal ComboBox cmbsPDF = new ComboBox();
+        internal TextBlock txtsPDF_FULL_LINE_NO = new TextBlock();
+        internal TextBlock txtsPDF_LINE_CLASS = new TextBlock();
+        internal TextBlock txtsPDF_DGN_TEMP = new TextBlock();
+        internal TextBlock txtsPDF_DGN_PRESS = new TextBlock();
+        internal TextBlock txtsPDF_LINE_PID = new TextBlock();
+
+        internal Grid grpElements = new Grid();
+        internal TextBox txtAssignLineNoToElement = new TextBox();
+        internal TextBlock lblEL_NPS = new TextBlock();
+        internal TextBlock txtEL_NPS = new TextBlock();
+        internal TextBlock lblEL_FROM = new TextBlock();
+        internal TextBlock txtEL_FROM = new TextBlock();
+        internal TextBlock lblEL_TO = new TextBlock();
+        internal TextBlock txtEL_TO = new TextBlock();
+        internal TextBlock txtEL_DX = new TextBlock();
+        internal TextBlock txtEL_DY = new TextBlock();
+        internal TextBlock txtEL_DZ = new TextBlock();
+        internal TextBlock txtEL_Temp = new TextBlock();
+        internal TextBlock txtEL_Press = new TextBlock();
+        internal Button cmdShiftfromFromNode = new Button();
+        internal Button cmdShiftfromToNode = new Button();
+        internal CheckBox chkShowAxialnLateral = new CheckBox();
+
+        internal GroupBox grpDisplacements = new GroupBox();
+        internal DataGrid grdDisplacements = new DataGrid();
+        internal GroupBox grpDisplacementsEachCase = new GroupBox();
+        internal TextBlock txtDisplacementsEachCase = new TextBlock();
+        internal DataGrid grdDisplacementsEachCase = new DataGrid();
+
+        internal GroupBox grpSupports = new GroupBox();
+        internal TextBlock txtSupport = new TextBlock();
+        internal DataGrid grdLoads = new DataGrid();
+
+        internal GroupBox grpCoordinates = new GroupBox();
+        internal DataGrid grdCoordinates = new DataGrid();
+
+        internal GroupBox grpRigidSupportAnnotations = new GroupBox();
+        internal TextBox txtRigidSupportAnnotationAuto = new TextBox();
+        internal TextBox txtRigidSupportAnnotationfromC2 = new TextBox();
+        internal CheckBox chkC2RigidTagValid = new CheckBox();
+        internal TextBox txtRigidSupportAnnotationManual = new TextBox();
+
+        internal GroupBox grpSpringSupportAnnotations = new GroupBox();
+        internal TextBox txtSpringSupportAnnotationfromC2 = new TextBox();
+        internal CheckBox chkC2SpringTagValid = new CheckBox();
+        internal TextBox txtSpringSupportAnnotationManual = new TextBox();
+
+        internal Button cmdTabularLoadsEditor = new Button();
+
+        // Wires the window, command bindings and controls to their handlers
+        private void InitializeLayout()
+        {
+            // Closing can still be cancelled inside its handler, so cleanup that must happen only
+            // on a real close belongs after any cancel check.
+            Closing += Window_Closing;
+            KeyDown += Window_KeyDown;
+            // ContentRendered is raised once, after the first frame is drawn. Work that needs
+            // laid-out sizes, such as the viewport's actual size, fits here better than in the
+            // constructor.
+            ContentRendered += Window_ContentRendered;
+
+            // Each pair is attached to a new CommandBinding and added to the window's
+            // CommandBindings. The order of the calls sets the order of the bindings in that
+            // collection.
+            AddCommandBinding(FindElementCommand_CanExecute, FindElementCommand_Executed);
+            AddCommandBinding(ShowCoordinatesCommand_CanExecute, ShowCoordinatesCommand_Executed);
+            AddCommandBinding(ShowNodesCommand_CanExecute, ShowNodesCommand_Executed);
+            AddCommandBinding(ShowLoadsCommand_CanExecute, ShowLoadsCommand_Executed);
+            AddCommandBinding(ShowDisplacementsCommand_CanExecute, ShowDisplacementsCommand_Executed);
+            AddCommandBinding(ShowNozzleSPadsCommand_CanExecute, ShowNozzleSPadsCommand_Executed);
+            AddCommandBinding(ShowColumnsCommand_CanExecute, ShowColumnsCommand_Executed);
+            AddCommandBinding(ShowDimsforChangesCommand_CanExecute, ShowDimsforChangesCommand_Executed);
+            AddCommandBinding(ShowHotDeformedCommand_CanExecute, ShowHotDeformedCommand_Executed);
+            AddCommandBinding(IncreaseTextSizeCommand_CanExecute, IncreaseTextSizeCommand_Executed);
+            AddCommandBinding(DecreaseTextSizeCommand_CanExecute, DecreaseTextSizeCommand_Executed);
+            AddCommandBinding(IncreaseSuppSizeCommand_CanExecute, IncreaseSuppSizeCommand_Executed);
+            AddCommandBinding(DecreaseSuppSizeCommand_CanExecute, DecreaseSuppSizeCommand_Executed);
+            AddCommandBinding(IncreaseTransparencyCommand_CanExecute, IncreaseTransparencyCommand_Executed);
+            AddCommandBinding(DecreaseTransparencyCommand_CanExecute, DecreaseTransparencyCommand_Executed);
+
+            mnuReview.Click += mnuReview_Click;
+
+            // Click on these check boxes is raised by user action, with IsChecked already toggled.
+            // Setting IsChecked from code does not raise Click, so code that changes these boxes
+            // must apply the effect itself.
+            chkSortperNode.Click += chkSortperNode_Click;
+            chkElementpersPDF.Click += ChkElementpersPDF_Click;
+            chkAutoZoom.Click += ChkAutoZoom_Click;
+            cmdSPDFSave.Click += CmdSPDFSave_Click;
+
+            // SelectionChanged also fires when the list's items or selection are changed from
+            // code, such as on clear, append or remove. The handler must therefore cope with an
+            // empty selection.
+            lstsPDFs.SelectionChanged += LstsPDFs_SelectionChanged;
+            lstsPDFs.ContextMenuOpening += LstsPDFs_ContextMenuOpening;
+            // Keys reach this handler only while the list has focus. The window-level KeyDown
+            // above sees keys after this handler, unless a handler here marks them handled.
+            lstsPDFs.KeyDown += lstsPDFs_KeyDown;
+
+            cmforlstsPDFs_Layout_Changed.Click += CmforlstsPDFs_Layout_Changed_Click;
+            cmforlstsPDFs_Support_Changed.Click += CmforlstsPDFs_Support_Changed_Click;
+            cmforlstsPDFs_RemoveC2ISO.Click += CmforlstsPDFs_RemoveC2ISO_Click;
+            cmforlstsPDFs_Clear_Reference.Click += CmforlstsPDFs_Clear_Reference_Click;
+            cmforlstsPDFs_Shift_StressModel.Click += cmforlstsPDFs_Shift_StressModel_Click;
+            cmforlstsPDFs_Save.Click += CmforlstsPDFs_Save_Click;
+            cmforlstsPDFs_RemovefromList.Click += CmforlstsPDFs_RemovefromList_Click;
+            cmforlstsPDFs_Append.Click += CmforlstsPDFs_Append_Click;
+            cmforlstsPDFs_CreateC2ISO.Click += cmforlstsPDFs_CreateC2ISO_Click;
+            cmforlstsPDFs_CreateSmartISO.Click += cmforlstsPDFs_CreateSmartISO_Click;
+            cmforlstsPDFs_EditC2ISO.Click += CmforlstsPDFs_EditC2ISO_Click;
+            cmforlstsPDFs_EditsPDF.Click += CmforlstsPDFs_EditsPDF_Click;
+
+            grdMainViewPort.MouseMove += grdMainViewPort_MouseMove;
+            grdMainViewPort.MouseDown += grdMainViewPort_MouseDown;
+            // Opening and closing of the viewport's context menu are both handled on the grid. Any
+            // state set on opening can then be undone on closing, even when no item is picked.
+            grdMainViewPort.ContextMenuOpening += cmforMainViewPort_ContextMenuOpening;
+            grdMainViewPort.ContextMenuClosing += cmforMainViewPort_ContextMenuClosing;
+            // A right button release on the grid raises both MouseDown, earlier, and this event.
+            // The two handlers run for the same click, in separate phases.
+            grdMainViewPort.MouseRightButtonUp += grdMainViewPort_MouseRightButtonUp;
+
+            cmforMainViewPort_SetRotationCenter.Click += cmforMainViewPort_SetRotationCenter_Click;
+            cmforMainViewPort_CameraReset.Click += cmforMainViewPort_CameraReset_Click;
+            cmforMainViewPort_ReCenter.Click += cmforMainViewPort_ReCenter_Click;
+            cmforMainViewPort_Shift.Click += cmforMainViewPort_Shift_Click;
+            cmforMainViewPort_BendsShift.Click += cmforMainViewPort_BendsShift_Click;
+            // This shares its handler with cmbsPDF at the line group. See the note on the cmbsPDF2
+            // field.
+            cmbsPDF2.SelectionChanged += CmbsPDF_SelectionChanged;
+            cmforMainViewPort_ConvertToReference.Click += cmforMainViewPort_ConvertToReference_Click;
+            // The Smart and Regular segment items share one handler, which has to use the sender
+            // to tell which kind of segment selection was asked for.
+            cmforMainViewPort_Selection_Segment_Smart.Click += cmforMainViewPort_Selection_Segment_Click;
+            cmforMainViewPort_Selection_Segment_Regular.Click += cmforMainViewPort_Selection_Segment_Click;
+            cmforMainViewPort_Selection_LineNO.Click += cmforMainViewPort_Selection_LineNO_Click;
+            cmforMainViewPort_CreateSmartISOBatchperSelected.Click += cmforMainViewPort_CreateSmartISOBatchperSelected_Click;
+            cmforMainViewPort_TextIsVisible.Click += cmforMainViewPort_TextIsVisible_Click;
+
+            // All the text direction items and the Default item route to one handler. It must map
+            // the sender back to a direction, so a new direction item needs both a line here and a
+            // case in that handler.
+            cmforMainViewPort_TextDirPlusX_PlusY.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirPlusX_MinusZ.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusX.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusX_PlusY.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusX_MinusZ.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirPlusY_MinusX.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirPlusY_PlusZ.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusY.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusY_MinusX.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusY_PlusZ.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirPlusZ_MinusX.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirPlusZ_PlusY.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusZ.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusZ_MinusX.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirMinusZ_PlusY.Click += cmforMainViewPort_TextDir_Click;
+            cmforMainViewPort_TextDirDefault.Click += cmforMainViewPort_TextDir_Click;
+
+            // The 3D viewport also handles mouse input for camera control. Left button and move
+            // handlers here run alongside that behaviour unless they mark the event handled.
+            MainViewPort.MouseLeftButtonDown += MainViewPort_MouseLeftButtonDown;
+            MainViewPort.MouseDoubleClick += MainViewPort_MouseDoubleClick;
+            MainViewPort.MouseMove += MainViewPort_MouseMove;
+            MainViewPort.MouseLeftButtonUp += MainViewPort_MouseLeftButtonUp;
+            // Loaded can be raised more than once if the viewport is removed from and re-added to
+            // the tree. One-time setup in its handler needs a guard against repeats.
+            MainViewPort.Loaded += MainViewPort_Loaded;
+
+            chkViewCoord.Click += ChkViewCoord_Click;
+            chkViewSDisplay.Click += chkViewSDisplay_Click;
+            // ValueChanged fires for every change of Value, including ones made from code, and
+            // also for keyboard steps. Setting a slider's Value while restoring options therefore
+            // runs these handlers too.
+            sldText.ValueChanged += sldText_ValueChanged;
+            sldSupp.ValueChanged += sldSupp_ValueChanged;
+            sldTransparency.ValueChanged += sldTransparency_ValueChanged;
+
+            cmdSelectElsperFile_IDs.Click += CmdSelectElsperFile_IDs_Click;
+            cmbsPDF.SelectionChanged += CmbsPDF_SelectionChanged;
+
+            txtAssignLineNoToElement.KeyDown += txtAssignLineNoToElement_KeyDown;
+            // TextChanged fires on each keystroke and also when code assigns Text while showing a
+            // picked element. The KeyDown handler sees keys before the text changes, which suits
+            // key-driven commits.
+            txtAssignLineNoToElement.TextChanged += txtAssignLineNoToElement_TextChanged;
+
+            cmdShiftfromFromNode.Click += CmdShiftfromFromNode_Click;
+            cmdShiftfromToNode.Click += CmdShiftfromToNode_Click;
+            chkShowAxialnLateral.Click += chkShowAxialnLateral_Click;
+
+            chkC2RigidTagValid.Click += chkC2RigidTagValid_Click;
+            txtRigidSupportAnnotationManual.KeyDown += txtRigidSupportAnnotationManual_KeyDown;
+            // As with the line number box, filling this box from code for a new element raises
+            // TextChanged as well.
+            txtRigidSupportAnnotationManual.TextChanged += txtRigidSupportAnnotationManual_TextChanged;
+
+            chkC2SpringTagValid.Click += chkC2SpringTagValid_Click;
+            txtSpringSupportAnnotationManual.KeyDown += txtSpringSupportAnnotationManual_KeyDown;
+            // This follows the same KeyDown and TextChanged pattern as the rigid support box
+            // above.
+            txtSpringSupportAnnotationManual.TextChanged += txtSpringSupportAnnotationManual_TextChanged;
+
+            cmdTabularLoadsEditor.Click += cmdTabularLoadsEditor_Click;
+        }
+
+        /// <summary>
+        /// A single binding carries both handlers. CanExecute is queried often, such as on focus
+        /// and input changes, so its handler should stay cheap.
+        /// </summary>
+        private void AddCommandBinding(CanExecuteRoutedEventHandler canExecute, ExecutedRoutedEventHandler executed)
+        {
+            // The binding is built with only these two handlers and no Command property set. Which
+            // command it answers to is left to how CommandBinding matches a routed command.
+            CommandBinding binding = new CommandBinding();
+            binding.CanExecute += canExecute;
+            binding.Executed += executed;
+            CommandBindings.Add(binding);
+        }
+    }
+}

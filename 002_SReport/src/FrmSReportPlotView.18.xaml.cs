@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace S_Report
+{
+    public partial class FrmSReportPlotView : Window
+    {
+    }
+}

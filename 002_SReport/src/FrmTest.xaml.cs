@@ -1,0 +1,22 @@
+using RalleTro;
+using RalleTro.Tools;
+using RalleTro.Tools.COLL_TBL;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace S_Report
+{
+    /// <summary>
+    /// Interaction logic for FrmTest.xaml
+    /// </summary>
+    public partial class frmTest : Window
+    {
+        /// <summary>
+        /// Window with an empty layout grid. The constructor only loads the XAML.
+        /// </summary>
+        public frmTest()
+        {
+            InitializeComponent();
+        }
+    }
+}

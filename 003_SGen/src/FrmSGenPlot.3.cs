@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using RalleTro;
+using RalleTro.Tools;
+using System.Data.SQLite;
+using HelixToolkit.Wpf;
+using Dsafa.WpfColorPicker;
+using System.IO.Compression;
+using PdfSharp.Pdf;
+using PdfSharp.Drawing;
+using System.Windows.Forms;
+using System.Windows.Media.Media3D;
+using RalleTro.Views;
+using S_Gen.Properties;
+using System.Management.Instrumentation;
+
+namespace S_Gen
+{
+    public partial class FrmSGenPlot : Window
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace S_Gen
+{
+    public static partial class Grid_SGen
+    {
+    }
+}

@@ -1,0 +1,425 @@
+using RalleTro.Extensions;
+using RalleTro.Tools;
+using HelixToolkit.Wpf;
+using S_Gen;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using Color = System.Windows.Media.Color;
+using Point3D = System.Windows.Media.Media3D.Point3D;
+using Vector3D = System.Windows.Media.Media3D.Vector3D;
+namespace S_Gen
+{
+    public partial class SGen
+    {
+
+        /// <summary>
+        /// Rebuilds EL_3Ds for the given segments. An empty id list leaves it empty.
+        /// </summary>
+        public void Create_Elements3D_For_Piping(List<int> sEGM_IDs, SGenRunModes sGenRunMode)
+        {
+
+            // Library DIA3 and FThk are multiplied by this value. For inch models it divides by
+            // 25.4, so 254 becomes 10.
+            double conv_to_mm = EL_PRITERO.UNIT_L == Unit_Ls.IN ? 1 / 25.4 : 1;
+
+
+
+            double MESH_TRANSPANCY = 75;
+            // Outside STRESS mode every diameter is drawn 20% larger: OD 100 with GPS 1 gives 120.
+            double increasedDia = sGenRunMode == SGenRunModes.STRESS ? 1 : 1.2;
+
+            #region Reset and Init
+            EL_3Ds.Clear();
+
+            //Get Ref Avails
+            foreach (var REF_SEGM_TBL in REF_SEGM_TBLs.Where(x => sEGM_IDs.Contains(x.SEGM_ID)))
+            {
+                // This must run before the query loop, because the coloring and the filters of the
+                // last three loops read EL_REF_AVAIL.
+                foreach (var CII_EL_TBL in CII_EL_TBLs.Where(x => x.SEGM_ID == REF_SEGM_TBL.SEGM_ID))
+                {
+                    CII_EL_TBL.EL_REF_AVAIL = REF_SEGM_TBL.SEGM_REF_AVAIL;
+                }
+            }
+
+            #endregion
+            Dictionary<int, Vector3D> DirectionVectorOrgPipeBends = new Dictionary<int, Vector3D>();
+            // Elements without a coordinate row or a segment row produce no rows. Bend and rigid
+            // are left joins and are null when absent.
+            var q = from el in CII_EL_TBLs.Where(x => sEGM_IDs.Contains(x.SEGM_ID))
+                    join cor in CII_COOR_TBLs on el.EL_ID equals cor.EL_ID
+                    join cor2 in CII_COOR_TBLs on el.EL_ID equals cor2.EL_ID
+                    join bend in CII_BEND_TBLs
+                    .Where(x => sEGM_IDs.Contains(x.SEGM_ID))//To have only the one that are available
+                    on el.EL_ID equals bend.EL_ID into bendgroup
+                    from bend in bendgroup.DefaultIfEmpty()
+                    join rg in CII_RIGID_TBLs
+                    .Where(x => sEGM_IDs.Contains(x.SEGM_ID))//To have only the one that are available
+                    on el.EL_ID equals rg.EL_ID into rgroup
+                    from rg in rgroup.DefaultIfEmpty()
+                    join ss in REF_SEGM_TBLs
+                    on el.SEGM_ID equals ss.SEGM_ID
+                    orderby el.EL_ID
+                    select new { CII_EL_TBL = el, CII_COOR_TBL = cor, CII_BEND_TBL = bend, CII_RIGID_TBL = rg, REF_SEGM_TBL = ss };
+            foreach (var row in q)
+            {
+                EL_3D pipe3 = new EL_3D(this, row.CII_EL_TBL);
+                pipe3.FILE_ID = row.REF_SEGM_TBL.EL_REF_FID;
+                // With area "A1", line "100" and spec "B2", this yields "A1-100-B2". An area of
+                // "_" gives "100-B2".
+                pipe3.LINE_NO_FULL = row.REF_SEGM_TBL.EL_REF_LINENO + "-" + row.REF_SEGM_TBL.EL_REF_PIPESPEC;
+                if (row.REF_SEGM_TBL.EL_REF_AREA != "_")
+                {
+                    pipe3.LINE_NO_FULL = row.REF_SEGM_TBL.EL_REF_AREA + "-" + pipe3.LINE_NO_FULL;
+                }
+
+                // Unavailable elements are gray whatever their type or mode. Outside STRESS mode,
+                // every available element is translucent green.
+                if (pipe3.EL_TBL.EL_REF_AVAIL == false)
+                {
+                    pipe3.DColor = Brushes.Gray.ApplyTranspancy(MESH_TRANSPANCY);
+
+                }
+                else
+                {
+                    // Branch order decides the color when flags overlap: expansion joint takes
+                    // precedence over rigid, and rigid over equipment.
+                    if (pipe3.IsExpJont)
+                    {
+                        if (sGenRunMode == SGenRunModes.STRESS)
+                            pipe3.DColor = Brushes.Orange;
+                        else
+                            pipe3.DColor = Brushes.Green.ApplyTranspancy(MESH_TRANSPANCY);
+
+                    }
+                    else if (pipe3.IsRB)
+                    {
+                        if (sGenRunMode == SGenRunModes.STRESS)
+                        {
+                            if (pipe3.EL_TBL.EL_ISJACKET)
+                                pipe3.DColor = Brushes.Aqua.ApplyTranspancy(MESH_TRANSPANCY);
+                            else
+                                pipe3.DColor = Brushes.Green;
+                        }
+                        else
+                        {
+                            pipe3.DColor = Brushes.Green.ApplyTranspancy(MESH_TRANSPANCY);
+                        }
+                    }
+                    else if (pipe3.IsEquipment)
+                    {
+                        if (sGenRunMode == SGenRunModes.STRESS)
+                            pipe3.DColor = Brushes.Purple;
+                        else
+                            pipe3.DColor = Brushes.Green.ApplyTranspancy(MESH_TRANSPANCY);
+
+                    }
+                    else
+                    {
+                        if (sGenRunMode == SGenRunModes.STRESS)
+                            pipe3.DColor = Brushes.Blue;
+                        else
+                            pipe3.DColor = Brushes.Green.ApplyTranspancy(MESH_TRANSPANCY);
+                    }
+                }
+
+
+
+
+
+
+
+
+                if (pipe3.IsElbow)
+                {
+                    MeshElbow3D element3 = new MeshElbow3D();
+                    element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
+                    element3.PointB = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
+                    // Bend rows are matched by coordinates rounded to whole units. Math.Round
+                    // rounds halves to even, so 1.5 and 2.5 both give 2. With no match, bendtbl is
+                    // null and the tangent calculation below throws NullReferenceException.
+                    var bendtbl = CII_BEND_TBLs.Where(x => x.SEGM_ID == pipe3.SEGM_ID).Where(x => Math.Round(x.BEND_RE, 0) == Math.Round(pipe3.PT_FROM.X, 0) && Math.Round(x.BEND_RN, 0) == Math.Round(pipe3.PT_FROM.Y, 0) && Math.Round(x.BEND_RU, 0) == Math.Round(pipe3.PT_FROM.Z, 0)).FirstOrDefault();
+                    CII_EL_TBL cII_EL_TBL = CII_EL_TBLs.Where(x => x.SEGM_ID == row.CII_EL_TBL.SEGM_ID).First();
+                    // This is the tangent length from the bend point to the arc end, R * tan(angle
+                    // / 2), with degrees converted to radians. A 90 degree bend with R 150 gives
+                    // 150 * GPS.
+                    double Tangensial = bendtbl.BEND_R * Math.Tan(0.5 * row.CII_EL_TBL.BEND_DEG * Math.PI / 180) * EL_PRITERO.GPS;
+                    // PointA steps back from the bend point along this element's direction. Point2
+                    // steps forward by the same length along the direction of the element used as
+                    // the dictionary key.
+                    element3.PointA = Point3D.Add(element3.PointB, -Tangensial * new Vector3D(pipe3.EL_TBL.EL_REF_VX, pipe3.EL_TBL.EL_REF_VY, pipe3.EL_TBL.EL_REF_VZ));
+                    double dX = 0, dY = 0, dZ = 0;
+                    dX = Tangensial * cII_EL_TBL.EL_REF_VX;
+                    dY = Tangensial * cII_EL_TBL.EL_REF_VY;
+                    dZ = Tangensial * cII_EL_TBL.EL_REF_VZ;
+                    // The key is the first element of the elbow's segment, not the elbow itself. A
+                    // second elbow in the same segment produces the same key, and Add throws
+                    // ArgumentException.
+                    DirectionVectorOrgPipeBends.Add(cII_EL_TBL.EL_ID, new Vector3D(dX, dY, dZ));
+                    element3.Point2 = Point3D.Add(element3.PointB, new Vector3D(dX, dY, dZ));
+                    element3.PointC = MyFunctions.Get_Bend_Centre_PT(element3.PointA, element3.Point2, element3.PointB);
+                    element3.Diameter = row.CII_EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
+                    element3.Fill = pipe3.DColor;
+                    element3.Create();
+                    pipe3.V3D = element3;
+
+                }//Flanges
+                else if (pipe3.IsRB)
+                {
+                    if (row.CII_RIGID_TBL.RTAG == "FLG")
+                    {
+                        // With no library flange for this type and standard the result is null,
+                        // and the element is drawn as a valve instead.
+                        var tt = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID)
+                        .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RIGI_REF_RTYPE == "FLG"),
+                        x => new { x.RIGI_REF_RTYPE, x.RIGI_REF_STAND },
+                        y => new { y.RIGI_REF_RTYPE, y.RIGI_REF_STAND },
+                        (x, y) => new
+                        {
+                            y.RIGI_REF_CONN,
+                            x.RIGI_REF_NODE,
+                            DIA3 = y.DIA3 * conv_to_mm,
+                            FThk = y.FThk * conv_to_mm,
+                        })
+                        .FirstOrDefault();
+                        if (tt != null)
+                        {
+                            MeshFlange3D element3 = new MeshFlange3D();
+
+                            double R_1_to_2 = pipe3.PT_FROM.DistanceTo(pipe3.PT_TO);
+
+
+                            // Point2 ends on TO when TO is the flange's reference node, otherwise
+                            // on FROM. The flange thickness is then measured from that end.
+                            if (pipe3.EL_TO == tt.RIGI_REF_NODE)
+                            {
+                                element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
+                                element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
+                            }
+                            else
+                            {
+
+                                element3.Point1 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
+                                element3.Point2 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
+                            }
+                            // PointC lies FThk*GPS from Point2 toward Point1. With a length of 100
+                            // and a thickness of 20, it is 20 from Point2 and 80 from Point1. The
+                            // else branch also keeps a zero length out of the division.
+                            if (R_1_to_2 > tt.FThk * EL_PRITERO.GPS)
+                                element3.PointC = Point3DExtensions.Multiply(Point3D.Add(Point3DExtensions.Multiply(element3.Point1, tt.FThk * EL_PRITERO.GPS), Point3DExtensions.ToVector3D(Point3DExtensions.Multiply(element3.Point2, R_1_to_2 - tt.FThk * EL_PRITERO.GPS))), 1 / R_1_to_2);
+                            else
+                                element3.PointC = element3.Point2;
+                            element3.Diameter1 = pipe3.EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
+                            // The middle diameter sits one third of the way from OD to DIA3: OD
+                            // 100 and DIA3 250 give 150.
+                            element3.Diameter2 = (((2 * pipe3.EL_TBL.EL_OD) + tt.DIA3) / 3) * EL_PRITERO.GPS * increasedDia;
+                            element3.Diameter3 = tt.DIA3 * EL_PRITERO.GPS * increasedDia;
+                            element3.Conn = tt.RIGI_REF_CONN;
+                            element3.Fill = pipe3.DColor;
+                            element3.Create();
+                            pipe3.V3D = element3;
+                        }
+                        else //Undefined Element OR Valve
+                        {
+                            MeshValve3D element3 = new MeshValve3D();
+                            element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
+                            element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
+
+                            var tt2 = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID)
+                            .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RIGI_REF_RTYPE == "VAL"),
+                            x => new { x.RIGI_REF_RTYPE, x.RIGI_REF_STAND },
+                            y => new { y.RIGI_REF_RTYPE, y.RIGI_REF_STAND },
+                            (x, y) => new
+                            {
+                                DIA3 = y.DIA3 * conv_to_mm
+                            })
+                            .FirstOrDefault();
+                            if (tt2 != null)
+                            {
+                                element3.Diameter = tt2.DIA3 * EL_PRITERO.GPS * increasedDia;
+                            }
+                            else
+                            {
+                                // Without a valve library entry, the valve is drawn at twice the
+                                // pipe OD.
+                                element3.Diameter = pipe3.EL_TBL.EL_OD * 2 * EL_PRITERO.GPS * increasedDia;
+
+                            }
+                            element3.Fill = pipe3.DColor;
+                            element3.Create();
+                            pipe3.V3D = element3;
+
+
+                            // This writes into the shared rigid table, so the changed tag persists
+                            // after the method returns and is seen by later calls. An existing
+                            // "FLG" tag is left unchanged.
+                            CII_RIGID_TBL row_rb_old = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID).FirstOrDefault();
+                            if (row_rb_old != null)
+                            {
+                                if (row_rb_old.RIGI_REF_TAG != "FLG")
+                                    row_rb_old.RIGI_REF_TAG = "VLV";
+                            }
+                        }
+
+
+                    }
+                    else //Default is Valve
+                    {
+                        MeshValve3D element3 = new MeshValve3D();
+                        element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
+                        element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
+
+                        var tt2 = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID)
+                        .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RIGI_REF_RTYPE == "VAL"),
+                        x => new { x.RIGI_REF_RTYPE, x.RIGI_REF_STAND },
+                        y => new { y.RIGI_REF_RTYPE, y.RIGI_REF_STAND },
+                        (x, y) => new
+                        {
+                            DIA3 = y.DIA3 * conv_to_mm
+                        })
+                        .FirstOrDefault();
+                        if (tt2 != null)
+                        {
+                            element3.Diameter = tt2.DIA3 * EL_PRITERO.GPS * increasedDia;
+                        }
+                        else
+                        {
+                            element3.Diameter = pipe3.EL_TBL.EL_OD * 2 * EL_PRITERO.GPS * increasedDia;
+                        }
+                        element3.Fill = pipe3.DColor;
+                        element3.Create();
+                        pipe3.V3D = element3;
+
+                    }
+                }//Reducer
+                else if (pipe3.IsReducer)
+                {
+                    MeshReducer3D element3 = new MeshReducer3D();
+                    element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
+                    element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
+
+                    CII_EL_TBL Prev = CII_EL_TBLs.Where(x => x.EL_ID == row.CII_EL_TBL.EL_PREVEL).FirstOrDefault();
+                    element3.Diameter1 = pipe3.EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
+                    CII_EL_TBL Next = CII_EL_TBLs.Where(x => x.EL_ID == row.CII_EL_TBL.EL_NEXTEL).FirstOrDefault();
+                    // A negative EL_REDAUX on Next falls through to the last branch, which uses
+                    // this element's own OD.
+                    if (Next != null && Next.EL_REDAUX == 0)
+                        element3.Diameter2 = Next.EL_OD * EL_PRITERO.GPS * increasedDia;
+                    else if (Next != null && Next.EL_REDAUX > 0 || Next == null)
+                    {
+                        // First throws InvalidOperationException when the next element has no
+                        // coordinate row with CII_CONN "-2".
+                        var doul = CII_COOR_TBLs.Where(x => x.EL_ID == pipe3.EL_TBL.EL_NEXTEL).Where(x => x.CII_CONN == "-2").Select(x => x.CII_DI).First();
+                        element3.Diameter2 = (doul.ToString("0.0000").OD(EL_PRITERO.UNIT_L)).ToDouble() * EL_PRITERO.GPS * increasedDia;
+                    }
+                    else
+                        element3.Diameter2 = pipe3.EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
+                    element3.Fill = pipe3.DColor;
+                    // Orientation comes from the previous element when it is not a reducer
+                    // (EL_REDAUX 0), otherwise from such a next element, otherwise from this
+                    // element itself.
+                    if (Prev != null && Prev.EL_REDAUX == 0)
+                    {
+                        element3.NVector = new Vector3D(Prev.EL_REF_VX, Prev.EL_REF_VY, Prev.EL_REF_VZ);
+                        // A dot product below -0.5 means the neighbor runs against this element.
+                        // For unit vectors, that is an angle above 120 degrees.
+                        if (pipe3.EL_TBL.EL_REF_VX * element3.NVector.X + pipe3.EL_TBL.EL_REF_VY * element3.NVector.Y + pipe3.EL_TBL.EL_REF_VZ * element3.NVector.Z < -0.5)
+                        {
+                            element3.NVector.Negate();
+                        }
+                    }
+                    else if (Next != null && Next.EL_REDAUX == 0)
+                    {
+                        element3.NVector = new Vector3D(Next.EL_REF_VX, Next.EL_REF_VY, Next.EL_REF_VZ);
+                        if (pipe3.EL_TBL.EL_REF_VX * element3.NVector.X + pipe3.EL_TBL.EL_REF_VY * element3.NVector.Y + pipe3.EL_TBL.EL_REF_VZ * element3.NVector.Z < -0.5)
+                        {
+                            element3.NVector.Negate();
+                        }
+                    }
+                    else
+                        element3.NVector = new Vector3D(pipe3.EL_TBL.EL_REF_VX, pipe3.EL_TBL.EL_REF_VY, pipe3.EL_TBL.EL_REF_VZ);
+                    element3.Create();
+                    pipe3.V3D = element3;
+                }//else pipes
+                else
+                {
+                    MeshPipe3D element3 = new MeshPipe3D();
+                    element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
+                    element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
+                    element3.Fill = pipe3.DColor;
+                    element3.Diameter = pipe3.EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
+                    element3.Create();
+                    pipe3.V3D = element3;
+                }
+                EL_3Ds.Add(pipe3);
+            }
+
+            //Correct Pipe Positions for Pipes after Elbow
+
+
+            foreach (KeyValuePair<int, Vector3D> preLength in DirectionVectorOrgPipeBends)
+            {
+
+                // This loop runs only after every mesh exists, because the keyed element may come
+                // later in EL_ID order than its elbow. First throws if that element produced no
+                // EL_3D.
+                var item = EL_3Ds.First(x => x.EL_ID == preLength.Key);
+                // The comparison is by exact type, so flanges, valves, reducers and subclasses of
+                // these meshes are never shifted.
+                if (item.V3D.GetType() == typeof(MeshPipe3D))
+                {
+                    MeshPipe3D asTo = (MeshPipe3D)item.V3D;
+                    asTo.Point1 = new Point3D(asTo.Point1.X + preLength.Value.X, asTo.Point1.Y + preLength.Value.Y, asTo.Point1.Z + preLength.Value.Z);
+
+                    asTo.Create();
+
+                }//Update the Elbows
+                else if (item.V3D.GetType() == typeof(MeshElbow3D))
+                {
+                    MeshElbow3D asTo = (MeshElbow3D)item.V3D;
+                    asTo.Point1 = new Point3D(asTo.Point1.X + preLength.Value.X, asTo.Point1.Y + preLength.Value.Y, asTo.Point1.Z + preLength.Value.Z);
+
+                    asTo.Create();
+
+                }
+            }//end of updating the pipe elements
+
+            //Assign File ID for Valves and other Elements that are not available
+
+            foreach (EL_3D EL_3Di in EL_3Ds.Where(x => x.EL_TBL.EL_REF_AVAIL == false))
+            {
+                int FILE_ID = -1;
+                // The FILE_ID taken from the segment row stays unless the lookup returns true.
+                if (ReturnFILEIDforDummyandOthers(EL_3Di.SEGM_ID, EL_3Di.EL_ID, ref FILE_ID))
+                    EL_3Di.FILE_ID = FILE_ID;
+            }
+
+            //Line Number for Valves and Dummy Pipes
+            foreach (EL_3D EL_3Di in EL_3Ds.Where(x => x.EL_TBL.EL_REF_AVAIL == false && (x.EL_TBL.EL_ISVALVE == true || x.IsDummy == true || x.IsEquipment == true)))
+            {
+                string SEGM_LINENO = "";
+                if (ReturnLINENOforDummy(EL_3Di.SEGM_ID, ref SEGM_LINENO))
+                    EL_3Di.LINE_NO_FULL = SEGM_LINENO;
+            }
+
+            //File Name Assign to Valves and others
+            foreach (REF_FILES_TBL r1 in REF_FILES_TBLs)
+            {
+                // This must follow the FILE_ID reassignment above. If REF_FILES_TBLs repeats a
+                // FILE_ID, the last entry's name wins.
+                foreach (EL_3D EL_3Di in EL_3Ds.Where(x => x.EL_TBL.EL_REF_AVAIL == false && x.FILE_ID == r1.FILE_ID))
+                {
+                    EL_3Di.FILE_NAME = r1.FILE_NAME;
+                }
+            }
+
+        }
+
+    }//end of class
+
+}//end of namespace

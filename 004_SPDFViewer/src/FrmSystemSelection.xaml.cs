@@ -1,0 +1,91 @@
+using RalleTro;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+
+namespace SPDFViewer
+{
+    /// <summary>
+    /// Interaction logic for FrmSystemSelection.xaml
+    /// </summary>
+    public partial class FrmSystemSelection : Window
+    {
+        List<string> StressFiles = new List<string>();
+        public string UserInput { get; set; } = "";
+        public bool IsNewAllowed { get; set; } = false;
+        public bool IsOK { get; set; } = false;
+        string confirmMessage { get; set; } = "";
+
+        private string UserMessage { get; set; } = "";
+
+        public FrmSystemSelection(List<string> stressFiles, bool isNewAllowed,string title,string userMessage, string userInput, string confirmMessage)
+        {
+            InitializeComponent();
+            this.StressFiles = stressFiles;
+            this.IsNewAllowed = isNewAllowed;
+            this.Title = title;
+            this.UserMessage = userMessage;
+            this.UserInput = userInput;
+            this.confirmMessage = confirmMessage;
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            cmbStressFiles.Items.Clear();
+            foreach (string s in StressFiles)
+            { cmbStressFiles.Items.Add(s); }
+            cmbStressFiles.Text = UserInput;
+            txtMessage.Text = UserMessage;
+        }
+
+        private void cmdOK_Click(object sender, RoutedEventArgs e)
+        {
+            // An empty confirmMessage skips the prompt. Choosing Cancel in the prompt leaves this
+            // window open with IsOK unchanged.
+            if (confirmMessage != "")
+            {
+                string message = confirmMessage + "\r\n" + cmbStressFiles.Text;
+                MessageBoxResult result = MessageBox.Show(message, "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                if (result == MessageBoxResult.OK)
+                {
+                    // Callers always get the chosen name upper-cased, whichever path closes the
+                    // window.
+                    UserInput = cmbStressFiles.Text.ToUpper();
+                    IsOK = true;
+                    this.Close();
+                }
+            }
+            else
+            {
+                UserInput = cmbStressFiles.Text.ToUpper();
+                IsOK = true;
+                this.Close();
+            }
+        }
+
+        private void cmdCancel_Click(object sender, RoutedEventArgs e)
+        {
+            // IsOK is only set true by OK, so closing from the title bar also reads as cancelled.
+            IsOK = false;
+            this.Close();
+        }
+
+        private void cmbStressFiles_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (IsNewAllowed == false)
+            {
+                // Only the typed text is upper-cased, so a list entry with lowercase letters never
+                // matches and OK stays disabled.
+                if (StressFiles.Where(r => r == cmbStressFiles.Text.ToUpper()).Count() > 0)
+                    cmdOK.IsEnabled = true;
+                else
+                    cmdOK.IsEnabled = false;
+            }
+            else
+                cmdOK.IsEnabled = true;
+        }
+    }
+}
