@@ -9,9 +9,8 @@ using RalleTro.Tools;
 
 namespace S_Gen
 {
-    public class SGen
+    public partial class SGen
 {
-		public List<CII_EL_TBL> CII_EL_TBLs;
 
 		/// <summary>
 		/// Counts used load cases as one less than the index of the first pressure/temperature pair

@@ -6,10 +6,6 @@ using System.IO;
 using System.Data.SqlClient;
 
 using RalleTro.Tools;
-using DataConverter;
-using RalleTro.StressProcessor;
-using PropertyControl;
-using PropertyControl.xWin;
 
 namespace S_Gen
 {

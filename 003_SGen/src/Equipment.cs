@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using RalleTro.Tools;
 using Dsafa.WpfColorPicker;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using SD = System.Diagnostics;
 using System.Windows.Media.Media3D;
 using SWF = System.Windows.Forms;

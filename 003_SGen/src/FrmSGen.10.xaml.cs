@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml.Linq;
 using RalleTro;
-using RalleTro.Properties;
 using RalleTro.Extensions;
 using RalleTro.Tools;
 

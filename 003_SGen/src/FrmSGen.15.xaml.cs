@@ -7,7 +7,6 @@ using HelixToolkit.Wpf;
 using ADODB;
 using Microsoft.Win32;
 using Shell = System.Windows;
-using Microsoft.WindowsAPICodePack.Shell;
 using System.Xaml;
 using RalleTro;
 using RalleTro.Tools;

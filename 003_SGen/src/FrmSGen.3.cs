@@ -30,10 +30,7 @@ using System.IO.Compression;
 using Microsoft.Win32;
 
 using HelixToolkit.Wpf;
-using RalleTro.GridControl;
-using Excel = Microsoft.Office.Interop.Excel;
 
-using S_Gen.LngResources;
 
 using System.Text.RegularExpressions;
 using System.Windows.Media.Media3D;
@@ -42,17 +39,13 @@ using System.Windows.Media.Effects;
 using Color = System.Windows.Media.Color;
 using Colors = System.Windows.Media.Colors;
 using System.Security.RightsManagement;
-using CommonProgress.cControl;
 using System.Windows.Forms.Design;
-using Color_Themes;
 
 using PdfSharp;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
-using Excel_Company;
 using Microsoft.Win32.SafeHandles;
 using RalleTro.Extensions;
-using S_Gen.Forms;
 using Path = System.IO.Path;
 using Cursors = System.Windows.Input.Cursors;
 using Window = System.Windows.Window;

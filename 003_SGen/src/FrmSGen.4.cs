@@ -1,7 +1,6 @@
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using System;

@@ -13,7 +13,6 @@ using HelixToolkit.Wpf;
 using ADODB;
 using System.Windows.Data;
 using System.ComponentModel;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Dsafa.WpfColorPicker;
 using MouseButtonState = System.Windows.Input.MouseButtonState;
 

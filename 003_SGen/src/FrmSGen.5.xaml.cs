@@ -1,5 +1,5 @@
-using Microsoft.Win32; using RalleTro; using RalleTro.Extensions; using RalleTro.Geometry.HelixToolkit;
-using RalleTro.Tools; using RalleTro.UserControls; using S_Gen._2D.EQUIP; using HelixToolkit.Wpf;
+using Microsoft.Win32; using RalleTro; using RalleTro.Extensions;
+using RalleTro.Tools; using HelixToolkit.Wpf;
 using System; using System.Collections.Generic; using System.Globalization; using System.IO; using System.Linq;
 using System.Threading; using System.Windows; using System.Windows.Controls; using System.Windows.Media.Media3D;
 using System.Xml.Linq; using System.Windows.Input; using System.Windows.Markup; using System.Windows.Data;

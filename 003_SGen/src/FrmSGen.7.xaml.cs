@@ -1,11 +1,9 @@
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using DWGServices;
 using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using Dsafa.WpfColorPicker;
-using S_Gen.PostProcessing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

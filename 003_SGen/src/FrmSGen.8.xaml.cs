@@ -1,7 +1,6 @@
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.WindowCommands;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using PdfSharp;

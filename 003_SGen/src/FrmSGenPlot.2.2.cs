@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using RalleTro;
 using RalleTro.Tools;
-using System.Data.SQLite;
 using System.IO;
 using HelixToolkit.Wpf;
 using Dsafa.WpfColorPicker;
@@ -12,7 +11,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 using System.Windows.Forms;
 using System.Windows.Media.Media3D;
-using RalleTro.Views;
 using S_Gen.Properties;
 using System.Management.Instrumentation;
 

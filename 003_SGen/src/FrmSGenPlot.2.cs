@@ -14,7 +14,6 @@ using System. Linq;
 using RalleTro;
 using RalleTro. Extensions;
 using RalleTro. Tools;
-using RalleTro. Global_Configs;
 using System;
 using System. IO;
 using System. Collections. ObjectModel;
@@ -27,24 +26,6 @@ namespace S_Gen
   {
   public partial class FrmSGenPlot : Window
     {
-    #region Global Variables
-    public SGen sGen_3D;
-
-    public SGen sGen_CII; // Download from iS2 DB resultant model
-
-    public FrmSGen frmSGen;
-
-    public List<EL_3D> EL_3Ds {  get { return sGen_3D. EL_3Ds; } }
-
-    public List<SUPP_3D> SUPP_3Ds { get {return sGen_3D. SUPP_3Ds; } }
-
-    public List<EL_PRITERO> EL_3DMs { get { return sGen_CII. EL_3DMs; } }
-
-    public List<SUPP_PRITERO> SUPP_3DMs { get { return sGen_CII. SUPP_3DMs; } }
-
-    public List<RESTNOTE_3D> SUPPTAG_3Ds = new List<RESTNOTE_3D>();
-
-    #endregion
 
     #region Functions
 

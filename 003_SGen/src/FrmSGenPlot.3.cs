@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using RalleTro;
 using RalleTro.Tools;
-using System.Data.SQLite;
 using HelixToolkit.Wpf;
 using Dsafa.WpfColorPicker;
 using System.IO.Compression;
@@ -10,7 +9,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 using System.Windows.Forms;
 using System.Windows.Media.Media3D;
-using RalleTro.Views;
 using S_Gen.Properties;
 using System.Management.Instrumentation;
 

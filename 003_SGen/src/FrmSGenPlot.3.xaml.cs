@@ -14,7 +14,6 @@ namespace S_Gen
     using RalleTro;
     using RalleTro.Extensions;
     using RalleTro.Tools;
-    using RalleTro.UserControls;
     using HelixToolkit.Wpf;
     using System.Collections.Generic;
     using System.Linq;

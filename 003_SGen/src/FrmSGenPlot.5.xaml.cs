@@ -8,7 +8,6 @@ using System.Windows.Shapes;
 using RalleTro.Extensions;
 using HelixToolkit.Wpf;
 using RalleTro;
-using RalleTro.Components;
 using RalleTro.Tools;
 using System.Windows.Media.Media3D;
 using System.Windows.Input;

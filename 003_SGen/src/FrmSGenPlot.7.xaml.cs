@@ -1,5 +1,4 @@
 using RalleTro;
-using RalleTro.Supports;
 using RalleTro.Tools;
 using Dsafa.WpfColorPicker;
 using HelixToolkit.Wpf;

@@ -1,6 +1,5 @@
 using RalleTro;
 using RalleTro.Tools;
-using RalleTro.HelperClass;
 using System;
 using System.Collections.Generic;
 using System.Linq;

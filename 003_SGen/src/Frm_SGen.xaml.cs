@@ -12,7 +12,6 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using RalleTro.Extensions;
 using RalleTro.Tools;
 using static RalleTro.Tools.MyFunctions;
-using static RalleTro.Tools.Globals;
 
 namespace S_Gen
 {

@@ -8,13 +8,8 @@ using System.Linq;
 
 namespace S_Gen
 {
-    public static class Grid_SGen
+    public static partial class Grid_SGen
     {
-        public static SGen sGen = null;
-        public static List<GRD_PIPE> gRD_PIPE_NOW = null;
-        public static List<GRD_PIPE> gRD_PIPE_USER = null;
-        public static List<GRD_RB> gRD_RB_NOW = null;
-        public static List<GRD_RB> gRD_RB_USER = null;
 
         public static void InCoOption_PIPE()
         {

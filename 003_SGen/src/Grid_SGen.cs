@@ -14,8 +14,6 @@ namespace S_Gen
     public static partial class Grid_SGen
     {
         public static SGen sGen;
-        public static List<GRD_SUPP> gRD_SUPP_NOW;
-        public static List<GRD_SUPP> gRD_SUPP_BACKUP;
 
         public static bool IsDummyChanged(DataGrid grdLine)
         {

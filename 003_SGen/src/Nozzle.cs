@@ -1,4 +1,3 @@
-using RalleTro.Dialogs;
 using RalleTro.Extensions;
 using RalleTro.Tools;
 using System;

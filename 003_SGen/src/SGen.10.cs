@@ -1,7 +1,5 @@
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using S_Gen.Data;
-using S_Gen.Pages;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

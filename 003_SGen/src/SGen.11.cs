@@ -7,7 +7,6 @@ using System.Media;
 using System.Windows.Input;
 using System.Linq;
 using RalleTro.Tools;
-using RalleTro.Calculations;
 using RalleTro.Extensions;
 using ADODB;
 namespace S_Gen

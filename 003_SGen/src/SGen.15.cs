@@ -5,7 +5,6 @@ using RalleTro.Tools;
 using static RalleTro.Extensions.StringExtensions;
 using System.Windows;
 using RalleTro;
-using RalleTro.Oceans2016;
 using Property = System.Collections.Generic.KeyValuePair<string, object>;
 using Point = System.Windows.Point;
 using HelixToolkit.Wpf;
@@ -14,7 +13,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Data;
-using S_Gen.Resources;
 
 namespace S_Gen
 {

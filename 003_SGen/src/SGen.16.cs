@@ -14,12 +14,7 @@ using HelixToolkit.Wpf;
 using ADODB;
 using System.Data;
 using System.Windows.Resources;
-using _SG.Model;
-using S_Gen.Model;
 using S_Gen;
-using _SG;
-using _SG.Model.Flange;
-using _SG.Dat; 
 
 
 namespace S_Gen

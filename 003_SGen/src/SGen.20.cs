@@ -4,13 +4,7 @@ using System.Linq;
 using RalleTro.Tools;
 using RalleTro.Extensions;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using static RalleTro.Languages;
-using static RalleTro.MainWindow;
-using static RalleTro.UIElementExtensions;
-using static RalleTro.Tools.Declarations;
 using static RalleTro.Tools.SGen_Functions;
-using static RalleTro.Tools.StringFunction;
-using static RalleTro.Tools.Extern_Functions;
 
 namespace S_Gen
 {
@@ -18,17 +12,6 @@ namespace S_Gen
     public partial class SGen
     {
         #region Table_Definition
-        public List<CII_EL_TBL> CII_EL_TBLs = new List<CII_EL_TBL>();
-        public List<REF_NODENAME_TBL> REF_NODENAME_TBLs = new List<REF_NODENAME_TBL>();
-        public List<CII_BEND_TBL> CII_BEND_TBLs = new List<CII_BEND_TBL>();
-        public List<CII_RIGID_TBL> CII_RIGID_TBLs = new List<CII_RIGID_TBL>();
-        public List<CII_EXPJT_TBL> CII_EXPJT_TBLs = new List<CII_EXPJT_TBL>();
-        public List<CII_REST_TBL> CII_REST_TBLs = new List<CII_REST_TBL>();
-        public List<CII_HGRD_TBL> CII_HGRD_TBLs = new List<CII_HGRD_TBL>();
-        public List<CII_COOR_TBL> CII_COOR_TBLs = new List<CII_COOR_TBL>();
-        public List<SOURCE_TBL> SOURCE_TBLs = new List<SOURCE_TBL>();
-        public List<REF_NODEMAPP_TBL> REF_NODEMAPP_TBLs = new List<REF_NODEMAPP_TBL>();
-        public List<REF_REST_TBL> REF_REST_TBLs = new List<REF_REST_TBL>();
        
         #endregion
 

@@ -6,14 +6,8 @@ using RalleTro.Extensions;
 
 namespace S_Gen
 {
-  public class SGen
+  public partial class SGen
   {
-    public Config_SGen config_SGen;
-    public List<CII_EL_TBL> CII_EL_TBLs;
-    public List<CII_ALLO_TBL> CII_ALLO_TBLs;
-    public List<CII_REDU_TBL> CII_REDU_TBLs;
-    public List<CII_COOR_TBL> CII_COOR_TBLs;
-    public List<OPT_PIPE_TBL> OPT_PIPE_TBLs;
     public void TableFill_CII_ALLOWBLS(string sOURCE_VER)
     {
       double c2_TARGET_VER = 15.0;

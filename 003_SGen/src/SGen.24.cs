@@ -6,11 +6,8 @@ using System.Linq;
 
 namespace S_Gen
 {
-    public class SGen
+    public partial class SGen
     {
-        public List<CII_EL_TBL> CII_EL_TBLs;
-        public List<CII_BEND_TBL> CII_BEND_TBLs;
-        public List<CII_COOR_TBL> CII_COOR_TBLs;
         public void TableUpdate_to_Split_Element(string uNITS_CO_ORDS , string sPLITEL)
         {
             // All lengths are converted into coordinate units. With INCH coordinates, "3M" becomes

@@ -7,32 +7,16 @@ using System.Linq;
 
 
 
-using RalleTro.App;
 using RalleTro.Tools;
-using RalleTro.Security;
-using RalleTro.MSWindows;
-using RalleTro.DataSource;
 using RalleTro.Extensions;
-using SGen.err;
 using System.Windows.Media.Media3D;
 using System.Windows;
 using System.Windows.Documents;
 
 namespace S_Gen {
-    public class SGen {
-        public Config_SGen config_SGen;
-        public double DEFAULT_MU {
-            get {
-                return this.config_SGen.DEFAULT_MU is null ? 0.3d : StringExtensions.ToDouble(this.config_SGen.DEFAULT_MU);
-            }
-        }
+    public partial class SGen {
 
         #region CESAR_S_File_Tables
-        public List<CII_EL_TBL> CII_EL_TBLs;
-        public List<CII_BEND_TBL> CII_BEND_TBLs;
-        public List<CII_COOR_TBL> CII_COOR_TBLs;
-        public List<REF_SEGM_TBL> REF_SEGM_TBLs;
-        public List<REF_REST_TBL> REF_REST_TBLs;
         #endregion //> CESAR_S_File_Tables
         #region Split_El_nAddSupport_ByGap_Step
         /// <summary>

@@ -11,13 +11,8 @@ using System.Windows.Media;
 
 using Forms = System.Windows.Forms;
 using Drawing = System.Drawing;
-using RalleTro.Class;
 using RalleTro.Tools;
-using RalleTro.Common;
 using RalleTro.Steel;
-using RalleTro.Component;
-using RalleTro.Analysis;
-using RalleTro.Enums;
 using RalleTro.Extensions;
 
 

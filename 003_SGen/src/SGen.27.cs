@@ -1,11 +1,6 @@
 using RalleTro;
-using RalleTro.Commands;
-using RalleTro.Controls;
-using RalleTro.Drawing;
 using RalleTro.Extensions;
-using RalleTro.SETTING;
 using RalleTro.Tools;
-using RalleTro.Windows;
 using Dsafa.WpfColorPicker;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
@@ -22,11 +17,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Media3D;
 
-using static RalleTro.MainWindow;
-using static RalleTro.Tools.CL001;
 using static RalleTro.Tools.EL_PRITERO;
-using static RalleTro.Tools.GlobalVar;
-using static RalleTro.Tools.LO1;
 using static RalleTro.Tools.MyFunctions;
 
 namespace S_Gen

@@ -6,10 +6,6 @@ using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using static RalleTro.Tools.Enums;
-using static RalleTro.Tools.GeneralFunctions;
-using static RalleTro.Tools.SharedData;
-using static RalleTro.Tools.Tools;
 
 
 namespace S_Gen

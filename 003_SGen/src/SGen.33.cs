@@ -9,26 +9,9 @@ using RalleTro;
 using System.Windows.Controls;
 namespace S_Gen
 {
-    public class SGen
+    public partial class SGen
     {
-        public List<RalleTro.Tools.CII_EL_TBL> CII_EL_TBLs;
-        public List<RalleTro.Tools.CII_BEND_TBL> CII_BEND_TBLs;
-        public List<RalleTro.Tools.CII_REST_TBL> CII_REST_TBLs;
-        public List<RalleTro.Tools.CII_HGRD_TBL> CII_HGRD_TBLs;
-        public List<RalleTro.Tools.CII_COOR_TBL> CII_COOR_TBLs;
-        public List<RalleTro.Tools.REF_SEGM_TBL> REF_SEGM_TBLs;
 
-        public System.Collections.Generic.List<Segment>Segments;
-        public List<int> BendNodes
-        {
-            get
-            {
-                // Union removes duplicates, so each bend node appears once.
-                return CII_BEND_TBLs.Select(r => r.BEND_NODE1).ToList().Union(CII_BEND_TBLs.Select(r => r.BEND_NODE2).ToList()).ToList()
-                    .Union(CII_BEND_TBLs.Select(r => r.BEND_NODE3).ToList()).ToList();
-            }
-        }
-        public List<SUPP_3D> SUPP_3Ds;
         public void Create_Supports3D(SGenRunModes sGenRunMode)
         {
             SUPP_3D sUPP_3D;

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using RALVAZA_CAESAR_CLI;
 using System.Reflection.Emit;
 using System.Data;
 using System.Windows;
-using RalleTro.Windows;
 using HelixToolkit.Wpf;
 using System.Runtime.CompilerServices;
-using System.Windows.Xps;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using static System.Net.WebRequestMethods;
 using System.Windows.Controls;
@@ -17,19 +14,11 @@ using System.Security.Policy;
 using System.Runtime.Remoting.Contexts;
 using System.Runtime.ConstrainedExecution;
 using Dsafa.WpfColorPicker;
-using RALVAZA_XtraStrString.CaesarII;
-using RALVAZA_AblertaStress.Extensions;
 using RalleTro.Tools;
-using RalleTro.WPF.Dialog;
-using Dataconverter;
-using WinFormsApp1;
 using System.Windows.Forms;
 using RalleTro;
-using RalleTro.Enums;
-using WinFormsApp;
 using RalleTro.Extensions;
 using PdfSharp.Pdf.Content.Objects;
-using WpfApp1;
 
 namespace S_Gen
 {

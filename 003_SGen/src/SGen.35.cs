@@ -10,8 +10,6 @@ using System.Windows.Controls.Primitives;
 using PdfSharp.Pdf.IO;
 using PdfSharp.Pdf;
 using PdfSharp.Drawing;
-using VisualSEED.ViewModels;
-using VisualSEED.UserControls;
 
 
 namespace S_Gen

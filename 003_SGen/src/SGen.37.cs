@@ -1,7 +1,5 @@
 using RalleTro;
-using RalleTro.CII;
 using RalleTro.Extensions;
-using RalleTro.FileTypes;
 using RalleTro.Tools;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;

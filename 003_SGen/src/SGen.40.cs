@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using RalleTro.Tools;
-using P3DModeler;
 using System.Windows;
-using XML_Model;
 
 namespace S_Gen 
 {

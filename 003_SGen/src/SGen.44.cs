@@ -7,13 +7,10 @@ using System.Windows;
 using System.IO;
 using RalleTro.Tools;
 using RalleTro;
-using RalleTro.CII;
 using System.Data;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using RalleTro.Extensions;
-using Microsoft.WindowsAPICodePack.Shell;
 using System.Windows.Media.Media3D;
 
 namespace S_Gen

@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace S_Gen
 {
-    public class SGen
+    public partial class SGen
     {
         /// <summary>
         /// This needs exactly three space-separated values. It returns 1 with the outputs set, or 0

@@ -8,11 +8,9 @@ using System.Linq;
 using RalleTro.Tools;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using RalleTro.MVVM.Model;
 
 using SearchOption = System.IO.SearchOption;
 using Control = System.Windows.Controls.Control;
-using static RalleTro.Tools.SGen_Exec;
 using System.Windows.Media;
 using Color = System.Windows.Media.Color;
 using System.Windows.Controls;

@@ -8,13 +8,11 @@ using System.Windows.Media.Media3D;
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using static RalleTro.Tools.Functions;
 
 namespace S_Gen
 {
-    public class SGen
+    public partial class SGen
     {
-        public List<SOURCE_TBL> SOURCE_TBLs;
         public static string TrimPoint_PCF(string st1,ref string sOUR_PCF_CONN)
         {
             string st1_gg = "";

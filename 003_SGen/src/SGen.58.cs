@@ -5,8 +5,6 @@ using RalleTro.Tools;
 using RalleTro.Extensions;
 using System.Data.SqlClient;
 using System.Data;
-using ApplicationServices;
-using RalleTro.AdjustDat.Classes;
 
 
 namespace S_Gen

@@ -15,18 +15,12 @@ namespace S_Gen
     // S-Gen Data from CII all arrays
     //--------------------------------------------
 
-    public class SGen
+    public partial class SGen
     {
         /// <summary>
         /// These tables must exist before any fill method runs. The methods add to them or clear
         /// them, but never create them.
         /// </summary>
-        public List<CII_EL_TBL> CII_EL_TBLs;
-        public List<CII_NODENAME_TBL> CII_NODENAME_TBLs;
-        public List<REF_NODENAME_TBL> REF_NODENAME_TBLs;
-        public List<CII_BEND_TBL> CII_BEND_TBLs;
-        public List<CII_REST_TBL> CII_REST_TBLs;
-        public List<SOURCE_TBL> SOURCE_TBLs;
 
         //------------------------------------------
         // Diagrammatic ref data of one model 

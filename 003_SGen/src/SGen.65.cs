@@ -7,9 +7,7 @@ using System.Diagnostics.Eventing.Reader;
 using System.Linq;
 using RalleTro.Tools;
 using RalleTro;
-using RalleTro.Windows;
 using RalleTro.Extensions;
-using RalleTro.UILib;
 using System.Windows;
 
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using RalleTro;
-using RalleTro.Base;
 using RalleTro.Tools;
 
 namespace S_Gen
@@ -12,7 +11,7 @@ namespace S_Gen
     /// Builds flat element tables by joining the element, coordinate, bend, rigid and segment
     /// tables. Fitting data from DB_RB_TBL is copied onto each row.
     /// </summary>
-    public class SGen
+    public partial class SGen
     {
         /// <summary>
         /// Создает таблицу элементов для создание файла PCF. 

@@ -15,29 +15,13 @@ using PW = System.Windows;
 using static RalleTro.Tools.CII_SIFS_TBL;
 
 using RalleTro.Extensions;
-using RalleTro.Graphics;
 using RalleTro.Tools;
 using static RalleTro.Extensions.StringExtensions;
-using static RalleTro.Extensions.OtherExtensions;
 using static RalleTro.Extensions.DoubleExtensions;
-using static RalleTro.Extensions.VectorExtensions;
-using static RalleTro.Extensions.ModelVisual3dExtension;
-using static RalleTro.Extensions.ListExtensions;
-using static RalleTro.Extensions.PointExtensions;
-using static RalleTro.Extensions.DrawingDrawingExtends;
-using static RalleTro.Extensions.TreeViewExtension;
 using static RalleTro.Extensions.DateTimeExtensions;
 
-using static RalleTro.Tools.AsExcel;
-using static RalleTro.Tools.Description;
 using static RalleTro.Tools.EL_PRITERO;
 using static RalleTro.Tools.MyFunctions;
-using static RalleTro.Tools.Ref_TBL_GenPar;
-using static RalleTro.Tools.RIG;
-using static RalleTro.Tools.TestCodes;
-using static RalleTro.Tools.TestCodesGraph;
-using static RalleTro.Tools.AlbertaConversions;
-using ACI = RalleTro.Tools.CII_SUPP_TBL.SUPP_EXTRAS.ACI;
 using S_Gen.Properties;
 
 namespace S_Gen

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Linq;
 using RalleTro.Tools;
-using WpfApp1;
 namespace S_Gen
 {
     public partial class SGen

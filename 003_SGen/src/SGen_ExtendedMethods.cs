@@ -1,5 +1,4 @@
 using RalleTro.Tools;
-using RalleTro.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,10 +1,8 @@
 using RalleTro.Extensions;
-using RalleTro.Strings;
 using RalleTro.Tools;
 using System;
 using System.Linq;
 using static RalleTro.Tools.EL_PRITERO;
-using static RalleTro.Tools.QRY_OPT;
 using static RalleTro.Tools.SGen_Functions;
 
 namespace S_Gen

@@ -1,7 +1,6 @@
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.Translate;
 using System;
 using System.Collections.Generic;
 using System.Linq;

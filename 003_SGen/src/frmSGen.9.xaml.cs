@@ -10,12 +10,9 @@ using System.Windows.Media.Imaging;
 using Microsoft.Win32;
 using System.Windows.Shell;
 using RalleTro.Extensions;
-using RalleTro.Models;
 using System.Xml.Linq;
 using System.Windows.Threading;
 using RalleTro.Tools;
-using RalleTro.Restriants;
-using RalleTro.PipeElements;
 using Dsafa.WpfColorPicker;
 
 namespace S_Gen

@@ -5,16 +5,12 @@ using System.Windows.Media;
 using System.Windows.Controls;
 
 using RalleTro.IFC;
-using RalleTro.PCF;
-using RalleTro.IDF;
 using RalleTro.Tools;
 using RalleTro.Extensions;
-using RalleTro.Databases;
 
 using Debug = System.Diagnostics.Debug;
 using Process = System.Diagnostics.Process;
 using static RalleTro.IFC.Options_IFC;
-using static S_Gen.FMsgCls;
 using System.Windows.Forms;
 
 

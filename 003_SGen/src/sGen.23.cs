@@ -12,20 +12,10 @@ namespace S_Gen
     /// <summary>
     /// Holds the model tables. Methods here change them in place and report problems as text.
     /// </summary>
-    public class SGen
+    public partial class SGen
     {
 
-        public Config_SGen config_SGen;
 
-        public List<CII_EL_TBL> CII_EL_TBLs;
-        public List<CII_BEND_TBL> CII_BEND_TBLs;
-        public List<CII_RIGID_TBL> CII_RIGID_TBLs;
-        public List<CII_REST_TBL> CII_REST_TBLs;
-        public List<CII_SIFS_TBL> CII_SIFS_TBLs;
-        public List<CII_COOR_TBL> CII_COOR_TBLs;
-        public List<REF_SEGM_TBL> REF_SEGM_TBLs;
-        public List<REF_NODEMAPP_TBL> REF_NODEMAPP_TBLs;
-        public List<REF_SEGM_TBL> PCF_SEGM_TBLs;
 
 
         public void _TableUpdate_forCIICreatationPerTagetVersion(string sOURCE_VER, double c2_TARGET_VER, string pGM_VER)
