@@ -9,10 +9,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using RalleTro;
 using RalleTro.Tools;
-using RalleTro.Analysis;
 using RalleTro.Extensions;
-using RalleTro.Defaults;
-using RalleTro.DXF;
 using System.ComponentModel;
 using System.Data;
 

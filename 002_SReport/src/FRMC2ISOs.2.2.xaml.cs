@@ -376,172 +376,6 @@ namespace S_Report
             }
             return false;
         }
-
-        private void watch(string path)
-        {
-            watcher = new FileSystemWatcher();
-            watcher.Path = path;
-            // Only last-write changes raise Changed. Created is raised for new files regardless of
-            // this filter.
-            watcher.NotifyFilter = NotifyFilters.LastWrite;
-            watcher.Filter = "*.*";
-            watcher.Changed += OnChanged;
-            watcher.Created += OnChanged;
-            watcher.EnableRaisingEvents = true;
-        }
-        /// <summary>
-        /// Runs on a watcher thread, not the UI thread. UI calls such as Activate must go through
-        /// the Dispatcher, as below.
-        /// </summary>
-        private void OnChanged(object source, FileSystemEventArgs e)
-        {
-            // PCF files are collected only before drawings start. A file counts only if its name
-            // contains JOBNAME2, compared upper-cased.
-            if (isogenStatus == IsogenStatus.C2PCF_CreationInProgress || isogenStatus == IsogenStatus.None)
-            {
-                if (Path.GetExtension(e.Name).ToUpper() == ".PCF" && Path.GetFileNameWithoutExtension(e.Name).ToUpper().Contains(sReport.JOBNAME2))
-                {
-                    if (C2PCFs.Count == 0)
-                    {
-                        isogenStatus = IsogenStatus.C2PCF_CreationInProgress;
-                        C2PCFs.Add(new C2PCF(e.FullPath));
-                        pcf_start = DateTime.Now;
-                    }
-                    else
-                    {
-                        // Changed and Created can both fire for one file, and Changed can fire
-                        // repeatedly while it is written. So a path is added only once.
-                        if (C2PCFs.Where(r => r.Path_PCF == e.FullPath).Count() == 0)
-                        {
-                            // If the previously added PCF no longer exists on disk, its entry is
-                            // dropped before the new one is added. This keeps the list to files
-                            // that are still present.
-                            if (!System.IO.File.Exists(C2PCFs.Last().Path_PCF))
-                            {
-                                C2PCFs.Remove(C2PCFs.Last());
-                            }
-                            C2PCFs.Add(new C2PCF(e.FullPath));
-                            // Average milliseconds per PCF since the first one appeared. For
-                            // example, 12000 ms elapsed over 4 files gives 3000.
-                            pcf_millisecond = ((DateTime.Now - pcf_start).TotalMilliseconds).ToInt32() / C2PCFs.Count;
-                        }
-                    }
-                }
-            }
-            else if (isogenStatus == IsogenStatus.C2ISO_CreationInProgress || isogenStatus == IsogenStatus.C2PCF_Upgraded)
-            {
-                if (Path.GetExtension(e.Name).ToUpper() == ".DXF")
-                {
-                    string folderName = "";
-                    // When this returns true, a prepared PDF is copied next to the DXF instead of
-                    // recording the DXF. Copy failures are ignored, so a missing prepared file
-                    // leaves nothing behind.
-                    if (isImSiforPDFfromC2(ref folderName, e.Name.ToUpper()))
-                    {
-                        if (sPDFs.Count > 0 && sReport.IsControlled_C2ISOBreak == false)
-                        {
-                            folderName += @"\AUTOBREAK";
-                        }
-                        else if (sPDFs.Count == 0)
-                        {
-                            folderName += @"\AUTOBREAK2";
-                        }
-                        string? pdfName = Path.GetFileNameWithoutExtension(e.Name) + ".PDF";
-
-                        if(pdfName.StartsWith("_WHS-G1001"))
-                        {
-                            if (pdfName == "_WHS-G1001_01_PASS_1.PDF") pdfName = "_WHS-G1001_01.PDF";
-                            else if (pdfName == "_WHS-G1001_01_PASS_2.PDF") pdfName = "_WHS-G1001_01A.PDF";
-                            else if (pdfName == "_WHS-G1001_01_PASS_3.PDF") pdfName = "_WHS-G1001_01B.PDF";
-                        }
-
-                        try
-                        {
-                            File.Copy(Path.Combine(folderName, pdfName), Path.Combine(Path.GetDirectoryName(e.FullPath), pdfName), true);
-                        }
-                        catch
-                        {
-
-                        }
-                    }
-                    else
-                    {
-                        if (C2ISOs.Count == 0)
-                        {
-                            isogenStatus = IsogenStatus.C2ISO_CreationInProgress;
-                            C2ISOs.Add(new() { Path_ISO_Source = e.FullPath, C2ISO_ID = C2ISOs.Count });
-                            iso_start = DateTime.Now;
-                            this.Dispatcher.Invoke(() =>
-                            {
-                                this.Activate();
-                            });
-
-                        }
-                        else
-                        {
-                            // Same de-duplication as for PCFs. C2ISO_ID is the list count at
-                            // insertion, so IDs run 0, 1, 2… in arrival order.
-                            if (C2ISOs.Where(r => r.Path_ISO_Source == e.FullPath).Count() == 0)
-                            {
-                                C2ISOs.Add(new() { Path_ISO_Source = e.FullPath, C2ISO_ID = C2ISOs.Count });
-                                // iso_millisecond keeps the longest gap seen between two
-                                // consecutive drawings. iso_start is reset on every new file, so
-                                // each gap is measured from the previous drawing, not from the
-                                // first.
-                                if ((DateTime.Now - iso_start).TotalMilliseconds > iso_millisecond)
-                                {
-                                    iso_millisecond = ((DateTime.Now - iso_start).TotalMilliseconds).ToInt32();
-                                }
-                                iso_start = DateTime.Now;
-                            }
-                        }
-                        // The last drawing type seen decides isPDFfromC2. It is false after a DXF
-                        // and true after a PDF, and it drives the deletion wording and the PDF
-                        // merge offer.
-                        isPDFfromC2 = false;
-                    }
-                }
-                else if (Path.GetExtension(e.Name).ToUpper() == ".PDF")
-                {
-                    if (C2ISOs.Count == 0)
-                    {
-                        isogenStatus = IsogenStatus.C2ISO_CreationInProgress;
-                        C2ISOs.Add(new() { Path_ISO_Source = e.FullPath, C2ISO_ID = C2ISOs.Count });
-                        iso_start = DateTime.Now;
-                        this.Dispatcher.Invoke(() =>
-                        {
-                            this.Activate();
-                        });
-                    }
-                    else
-                    {
-                        if (C2ISOs.Where(r => r.Path_ISO_Source == e.FullPath).Count() == 0)
-                        {
-                            C2ISOs.Add(new() { Path_ISO_Source = e.FullPath, C2ISO_ID = C2ISOs.Count });
-                            if ((DateTime.Now - iso_start).TotalMilliseconds > iso_millisecond)
-                            {
-                                iso_millisecond = ((DateTime.Now - iso_start).TotalMilliseconds).ToInt32();
-                            }
-                            iso_start = DateTime.Now;
-                        }
-                    }
-                    isPDFfromC2 = true;
-                }
-                else if (Path.GetExtension(e.Name).ToUpper() == ".DWG")
-                {
-                    // The DWG flag is raised two seconds after the event, on a background
-                    // continuation, not at once.
-                    Task.Delay(2000).ContinueWith(_ => isDWGCreated = true);
-                }
-            }
-
-        }
-        public void Dispose()
-        {
-            watcher.Changed -= OnChanged;
-            watcher.Created -= OnChanged;
-            watcher.Dispose();
-        }
         private void CmdStopC2ISOs_Click(object sender, RoutedEventArgs e)
         {
 
@@ -603,6 +437,12 @@ namespace S_Report
             lStrings_dummy.Add("UNITS-BOLT-LENGTH  MM");
             lStrings_dummy.Add("PIPELINE-REFERENCE    " + file_name);
         }
+
+        private TextBlock lblStatus;
+        private TextBox grC2PCFs, txtC2PCFs, grC2ISOs, txtC2ISOs;
+        private ListBox lstC2PCFs, lstC2ISOs;
+        private ProgressBar pbC2PCFs, pbC2ISOs;
+        private Button cmdUpgradeC2PCFs, cmdUpgradeC2ISOs, cmdCancel;
 
         public void InitializeComponent()
         {

@@ -16,8 +16,6 @@ using System.Timers;
 using System.Windows.Shapes;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
-using UglyToad.PdfPig;
-using UglyToad.PdfPig.Content;
 using Label = System.Windows.Controls.Label;
 
 using Path = System.IO.Path;

@@ -8,8 +8,6 @@ using System.Windows.Threading;
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using UglyToad.PdfPig;
-using UglyToad.PdfPig.Content;
 
 namespace S_Report
 {

@@ -18,47 +18,9 @@ namespace S_Report
     {
         #region Private Fields
 
-        private static string initialDir = "";
         #endregion Private Fields
 
         #region Private Methods
-        private void LstC2PCFs_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            // AddedItems is empty when the selection is only cleared, so scroll only when an item
-            // was added.
-            if (e.AddedItems.Count > 0)
-            {
-                ((ListBox)sender).ScrollIntoView(e.AddedItems[0]);
-            }
-        }
-
-        private void LstC2ISOs_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            try
-            {
-                ((ListBox)sender).ScrollIntoView(e.AddedItems[0]);
-            }
-            catch
-            {
-            }
-        }
-
-        /// <summary>
-        /// Replaces the list contents with the header lines; the pipeline reference is the given
-        /// file name.
-        /// </summary>
-        private void Return_PCF_For_Dummy_File_For_C2_2016(ref List<string> lStrings_dummy, string file_name)
-        {
-            lStrings_dummy.Clear();
-            lStrings_dummy.Add("ISOGEN-FILES ISOGEN.FLS");
-            lStrings_dummy.Add("UNITS-BORE  MM");
-            lStrings_dummy.Add("UNITS-CO-ORDS  MM");
-            lStrings_dummy.Add("UNITS-WEIGHT  KGS");
-            lStrings_dummy.Add("UNITS-BOLT-DIA  MM");
-            lStrings_dummy.Add("UNITS-BOLT-LENGTH  MM");
-            lStrings_dummy.Add("PIPELINE-REFERENCE    " + file_name);
-        }
-
         private MessageBoxResult ShowMessage(string msg, string caption,
     MessageBoxButton button = MessageBoxButton.OK,
     MessageBoxImage icon = MessageBoxImage.Information)

@@ -5,7 +5,6 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using PdfSharp.Pdf.IO;
 using System;
 using System.Collections.Concurrent;

@@ -1,6 +1,5 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Resource;
 using RalleTro.Tools;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using RalleTro.Extensions;
 
 namespace S_Report
 {
-	public partial class FrmC2ISOs : System.Windows.Window, System.Windows.Markup.IComponentConnector
+	public partial class FrmC2ISOs : System.Windows.Window
 	{
 		/// <summary>
 		/// Fills placeholders in each drawing of C2ISOs and reports progress once per drawing.

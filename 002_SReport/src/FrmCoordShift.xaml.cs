@@ -9,8 +9,6 @@ using RalleTro;
 using RalleTro.Tools;
 using static RalleTro.Extensions.StringExtensions;
 using static RalleTro.Extensions.DoubleExtensions;
-using static RalleTro.Extensions.ObjectExtensions;
-using static RalleTro.Tools.Styles;
 
 namespace S_Report
 {

@@ -9,24 +9,17 @@ using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
 using System.Windows.Shell;
 using Dsafa.WpfColorPicker;
-using UglyToad.PdfPig;
-using UglyToad.PdfPig.Content;
 using Window = System.Windows.Window;
-using UglyToad.PdfPig.Geometry;
 using Microsoft.Win32;
-using UglyToad.PdfPig.Fonts;
 using DocumentFormat.OpenXml.Presentation;
 using System.Runtime.Remoting.Messaging;
 using DocumentFormat.OpenXml.Bibliography;
 using System.ComponentModel.Design.Serialization;
-using RalleTro.P_IDs;
 using DocumentFormat.OpenXml.Wordprocessing;
 using DocumentFormat.OpenXml.Office2016.Drawing.Command;
-using Line = RalleTro.Line;
 using DocumentFormat.OpenXml.Office2016.Presentation.Command;
 using static System.Net.Mime.MediaTypeNames;
 using System.Windows.Forms;
-using S_Report.Classes;
 using DocumentFormat.OpenXml;
 
 namespace S_Report

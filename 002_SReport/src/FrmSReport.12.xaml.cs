@@ -15,7 +15,6 @@ using RalleTro;
 using System.Threading.Tasks;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
-using RalleTro.Tools.COLL_TBL;
 
 namespace S_Report
 {

@@ -1,13 +1,11 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.themes;
 using RalleTro.Tools;
 using Dsafa.WpfColorPicker;
 using DocumentFormat.OpenXml.Packaging;
 using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using S_Report.Properties;
 using System;
 using System.Collections.Generic;
@@ -21,7 +19,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using DocumentFormat.OpenXml.Presentation;
 using System.Runtime.CompilerServices;
-using UglyToad.PdfPig.Content;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 

@@ -1,5 +1,4 @@
 using RalleTro;
-using RalleTro.Enum;
 using RalleTro.Extensions;
 using RalleTro.Tools;
 using DocumentFormat.OpenXml.Spreadsheet;

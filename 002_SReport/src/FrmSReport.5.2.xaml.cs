@@ -1,18 +1,9 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.SpecialForms;
 using RalleTro.Tools;
-using RalleTro.UC.JSON;
 using Dsafa.WpfColorPicker;
 using HelixToolkit.Wpf;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using PdfSharp.Pdf;
-using S_Report.Forms;
-using S_Report.Module;
-using S_Report.Source;
-using S_Report.Tools;
-using S_Report.UC;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -22,8 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
-using UglyToad.PdfPig.Content;
-using static RalleTro.Tools.ENUMHelper;
 
 namespace S_Report
 {

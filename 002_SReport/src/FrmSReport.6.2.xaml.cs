@@ -9,7 +9,6 @@ using MessageBox = System.Windows.MessageBox;
 using Microsoft.Win32;
 using RalleTro;
 using RalleTro.Tools;
-using MyEdit = RalleTro.Tools.MyEdit;
 using RalleTro.S_GenM;
 using System.Windows.Threading;
 using System.Security.Cryptography;

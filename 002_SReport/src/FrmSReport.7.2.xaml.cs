@@ -1,10 +1,6 @@
 using RalleTro;
-using RalleTro.Plot2D;
-using RalleTro.Plot3D;
 using RalleTro.S_GenM;
-using RalleTro.S_PCF;
 using RalleTro.Steel;
-using RalleTro.Struc;
 using RalleTro.Tools;
 using System;
 using System.Collections.Generic;

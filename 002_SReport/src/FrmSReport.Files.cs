@@ -11,8 +11,6 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Plot3D;
-using RalleTro.S_Gen;
 using RalleTro.S_GenM;
 using RalleTro.Tools;
 

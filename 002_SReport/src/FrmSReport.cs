@@ -5,8 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using System.Collections.Generic;
 using RalleTro.Extensions;
-using S_Report.Tools;
-using RalleTro.ViewModels;
 namespace S_Report;
 
 public partial class FrmSReport : Window

@@ -1,5 +1,4 @@
 using RalleTro;
-using RalleTro.Excels;
 using RalleTro.Extensions;
 using RalleTro.Steel;
 using RalleTro.Tools;

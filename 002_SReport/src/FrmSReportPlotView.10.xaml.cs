@@ -19,8 +19,6 @@ namespace S_Report
     //*********************************************************************************
     public partial class FrmSReportPlotView : Window
     {
-        public SReport sReport;
-        public FrmSReport frmSReport;
 
         //*****************************************************************************
         public void Show_Rest_Notes_Plot()

@@ -3,15 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using UglyToad.PdfPig;
-using UglyToad.PdfPig.Content;
-using Ap = RalleTro.myProps;
-using Cs = RalleTro.COLORS_Clrs;
-using Cu = RalleTro.COLORS_Used;
 using Ex = RalleTro.Extensions;
 using St = RalleTro.Steel;
 using To = RalleTro.Tools;
-using Vi = RalleTro.Visual;
 
 namespace S_Report
 {

@@ -18,10 +18,8 @@ using RalleTro.Tools;
 using RalleTro.Steel;
 using RalleTro.Extensions;
 using DocumentFormat.OpenXml.Presentation;
-using UglyToad.PdfPig.Tokens;
 using static RalleTro.Tools.EL_PRITERO;
 using System.Reflection;
-using UglyToad.PdfPig.Parser.Parts;
 using System.Windows.Media.Animation;
 
 using S3D = System.Windows.Media.Media3D;

@@ -1,7 +1,6 @@
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.Wrappers;
 
 using HelixToolkit.Wpf;
 

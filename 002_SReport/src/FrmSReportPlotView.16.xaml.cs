@@ -1,8 +1,5 @@
 using RalleTro;
-using RalleTro.Sections;
 using RalleTro.Tools;
-using RalleTro.Geometries;
-using RalleTro.Outputs;
 using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.Win32;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Media3D;
-using static S_Report.MainWindow;
 using Microsoft.Win32;
 using System.Windows.Media.Effects;
 using System.Windows.Shapes;
@@ -14,8 +13,6 @@ using HelixToolkit.Wpf;
 using System.Windows.Controls.Primitives;
 using RalleTro.Tools;
 using RalleTro.Extensions;
-using static RalleTro.Tools.AgDB;
-using static RalleTro.Tools.GLWindowHelper;
 
 namespace S_Report
 {

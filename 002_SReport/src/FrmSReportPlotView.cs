@@ -1,10 +1,7 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.PCF;
 using RalleTro.Tools;
-using RalleTro.ViewModels;
 using HelixToolkit.Wpf;
-using S_Report.MAccess;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -13,8 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using LCASES_TBL = RalleTro.Tools.LCASES_TBL;
-using static RalleTro.Picture;
-using static RalleTro.Tools.Tools;
 using System.Windows.Media;
 
 namespace S_Report {

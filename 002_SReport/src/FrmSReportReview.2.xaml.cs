@@ -8,8 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using UglyToad.PdfPig;
-using UglyToad.PdfPig.Core;
 using System.Windows.Data;
 using RalleTro.Extensions;
 

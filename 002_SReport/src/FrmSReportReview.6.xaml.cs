@@ -1,6 +1,5 @@
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.oPenXml;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,10 +14,8 @@ using System.Runtime.InteropServices;
 using S_Report;
 using System.Linq;
 using Microsoft.Win32;
-using RalleTro.Helict;
 using DocumentFormat.OpenXml.Spreadsheet;
 using DocumentFormat.OpenXml.Packaging;
-using S_Report.UserControls.Trunnion;
 using DocumentFormat.OpenXml;
 
 namespace S_Report

@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using static RalleTro.PlotTools;
-using static RalleTro.Tools.FrmColorPicker;
 
 namespace S_Report
 {

@@ -2,8 +2,6 @@ using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using S_Report.Assets;
-using S_Report.Lib.Excel;
 using System.Data.Common;
 using System.Reflection.Emit;
 using System.Windows;

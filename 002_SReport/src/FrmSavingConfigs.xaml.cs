@@ -10,7 +10,6 @@ using Dsafa.WpfColorPicker;
 using System.Windows.Threading;
 using System.IO.Packaging;
 using System.Security.AccessControl;
-using RalleTro.Controller;
 using System.ComponentModel;
 
 namespace S_Report

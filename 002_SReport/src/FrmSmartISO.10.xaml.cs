@@ -13,7 +13,6 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using PdfSharp;
-using UglyToad.PdfPig;
 using System.Windows.Threading;
 using System.Windows.Markup;
 using PdfSharp.Fonts;
@@ -27,7 +26,6 @@ using Point = System.Windows.Point;
 using Path = System.IO.Path;
 using Brushes = System.Windows.Media.Brushes;
 using Color = System.Windows.Media.Color;
-using ErrorWindow = RalleTro.ErrorWindow;
 using DocumentFormat.OpenXml.Vml.Spreadsheet;
 
 

@@ -8,12 +8,10 @@ using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Load.PipeLoad;
 using RalleTro.Steel;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using Microsoft.Win32;
-using UglyToad.PdfPig.Writer;
 
 namespace S_Report
 {

@@ -1,7 +1,6 @@
 using Dsafa.WpfColorPicker;
 using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,9 +15,6 @@ using System.Windows.Media.TextFormatting;
 using System.Data;
 using RalleTro;
 using RalleTro.Tools;
-using S_Report.CompCollapser;
-using S_Report.BookCabinetComp;
-using RalleTro.Reports;
 using RalleTro.Extensions;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;

@@ -1,10 +1,5 @@
 using RalleTro;
-using RalleTro.C3D;
 using RalleTro.Extensions;
-using RalleTro.PIPINGCODES;
-using RalleTro.PIPINGELEMENTS;
-using RalleTro.TABLES.PCFTABLE;
-using RalleTro.TABLES.SMIHTABLE;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;

@@ -1,7 +1,6 @@
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Steel;
-using RalleTro.Supp;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using Microsoft.Win32;
@@ -14,9 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using static RalleTro.Tools.ASC;
 using static RalleTro.Tools.EL_PRITERO;
-using static RalleTro.Tools.FrmSmartISO;
 using static RalleTro.Tools.MyFunctions;
 using Application = System.Windows.Application;
 using Button = System.Windows.Controls.Button;

@@ -15,7 +15,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Shapes;
 using System.Windows.Media.Animation;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using Window = System.Windows.Window;
 using MessageBox = System.Windows.MessageBox;
 using Path = System.IO.Path;

@@ -1,6 +1,5 @@
 using RalleTro;
 using RalleTro.Tools;
-using RalleTro.Tools.COLL_TBL;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,10 +1,8 @@
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.UserControls;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using S_Report.Properties;
 using System;
-using RalleTro.Models;
 using System.IO;
 using DocumentFormat.OpenXml;
 using WinForm = System.Windows.Forms;
@@ -12,10 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Linq;
-using RalleTro.UI.Tools;
-using RalleTro.UI.Tools.Foundation;
 using System.Xml.Linq;
-using RalleTro.Tools.Foundation;
 
 namespace S_Report
 {

@@ -1,6 +1,5 @@
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Windows.Shapes;
 using Dsafa.WpfColorPicker;
 using System.Windows.Markup;
-using UglyToad.PdfPig;
 using Path = System.IO.Path;
 
 namespace S_Report
