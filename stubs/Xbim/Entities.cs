@@ -36,7 +36,8 @@ namespace Xbim.Ifc4.Kernel
     public abstract class IfcRoot : StepEntity
     {
         [A] public IfcGloballyUniqueId GlobalId { get; set; } = IfcGloballyUniqueId.New();
-        [A] public IfcOwnerHistory OwnerHistory { get; set; }
+        /// <summary>Not kept by the stand-in: written as $ (optional in IFC4).</summary>
+        [A] public IPersistEntity OwnerHistory => null;
         [A] public IfcLabel? Name { get; set; }
         [A] public IfcText? Description { get; set; }
     }
@@ -171,12 +172,6 @@ namespace Xbim.Ifc4.SharedBldgElements
     public class IfcWallStandardCase : IfcWall { }
 }
 
-namespace Xbim.Ifc4.UtilityResource
-{
-    /// <summary>Named by IfcRoot; the stand-in leaves it unset ($), which IFC4 allows.</summary>
-    public class IfcOwnerHistory : StepEntity { }
-}
-
 namespace Xbim.Ifc4.GeometryResource
 {
     public interface IfcAxis2Placement { }
@@ -187,18 +182,12 @@ namespace Xbim.Ifc4.GeometryResource
     public class IfcCartesianPoint : IfcPoint, IfcTrimmingSelect
     {
         [A] public ItemSet<IfcLengthMeasure> Coordinates { get; } = new ItemSet<IfcLengthMeasure>();
-        public double X => Coordinates.Count > 0 ? Coordinates[0] : double.NaN;
-        public double Y => Coordinates.Count > 1 ? Coordinates[1] : double.NaN;
-        public double Z => Coordinates.Count > 2 ? Coordinates[2] : double.NaN;
         public void SetXYZ(double x, double y, double z) { Coordinates.Clear(); Coordinates.AddRange(new IfcLengthMeasure[] { x, y, z }); }
         public void SetXY(double x, double y) { Coordinates.Clear(); Coordinates.AddRange(new IfcLengthMeasure[] { x, y }); }
     }
     public class IfcDirection : IfcGeometricRepresentationItem
     {
         [A] public ItemSet<IfcReal> DirectionRatios { get; } = new ItemSet<IfcReal>();
-        public double X => DirectionRatios.Count > 0 ? DirectionRatios[0] : double.NaN;
-        public double Y => DirectionRatios.Count > 1 ? DirectionRatios[1] : double.NaN;
-        public double Z => DirectionRatios.Count > 2 ? DirectionRatios[2] : double.NaN;
         public void SetXYZ(double x, double y, double z) { DirectionRatios.Clear(); DirectionRatios.AddRange(new IfcReal[] { x, y, z }); }
         public void SetXY(double x, double y) { DirectionRatios.Clear(); DirectionRatios.AddRange(new IfcReal[] { x, y }); }
     }

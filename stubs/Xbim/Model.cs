@@ -9,7 +9,7 @@ namespace Xbim.Common
 {
     public interface IPersistEntity { int EntityLabel { get; } IModel Model { get; } }
     public interface IModel { IEntityCollection Instances { get; } ITransaction BeginTransaction(string name = null); }
-    public interface ITransaction : IDisposable { void Commit(); void RollBack(); }
+    public interface ITransaction : IDisposable { void Commit(); }
     public enum ProjectUnits { SIUnitsUK }
 
     public interface IEntityCollection : IEnumerable<IPersistEntity>
@@ -48,22 +48,20 @@ namespace Xbim.Common
         private readonly EntityCollection instances;
         private readonly int start;
         private bool done;
-        public string Name { get; }
-        public Transaction(EntityCollection instances, string name) { this.instances = instances; start = instances.Count; Name = name; }
+        public Transaction(EntityCollection instances) { this.instances = instances; start = instances.Count; }
         public void Commit() => done = true;
-        public void RollBack() { if (!done) instances.RemoveFrom(start); done = true; }
-        public void Dispose() => RollBack();
+        public void Dispose() { if (!done) instances.RemoveFrom(start); done = true; }
     }
 }
 
 namespace Xbim.Common.Step21
 {
-    public enum XbimSchemaVersion { Ifc2X3, Ifc4, Ifc4x1, Unsupported }
+    public enum XbimSchemaVersion { Ifc2X3, Ifc4 }
 }
 
 namespace Xbim.IO
 {
-    public enum XbimStoreType { InMemoryModel, EsentDatabase }
+    public enum XbimStoreType { InMemoryModel }
     public enum StorageType { Ifc, IfcXml, IfcZip }
 }
 
@@ -87,19 +85,18 @@ namespace Xbim.Ifc
     public class IfcStore : IModel, IDisposable
     {
         private readonly EntityCollection instances;
-        public XbimEditorCredentials EditorDetails { get; }
-        public XbimSchemaVersion SchemaVersion { get; }
+        private readonly XbimEditorCredentials editor;
         public IEntityCollection Instances => instances;
-        private IfcStore(XbimEditorCredentials editor, XbimSchemaVersion schema) { instances = new EntityCollection(this); EditorDetails = editor; SchemaVersion = schema; }
+        private IfcStore(XbimEditorCredentials editor) { instances = new EntityCollection(this); this.editor = editor; }
         public static IfcStore Create(XbimEditorCredentials editorDetails, XbimSchemaVersion schema, XbimStoreType storageType)
         {
             if (schema != XbimSchemaVersion.Ifc4) throw new NotSupportedException("Only IFC4 models can be created.");
-            return new IfcStore(editorDetails, schema);
+            return new IfcStore(editorDetails);
         }
-        public ITransaction BeginTransaction(string name = null) => new Transaction(instances, name);
+        public ITransaction BeginTransaction(string name = null) => new Transaction(instances);
         /// <summary>Writes all instances to the file as IFC-SPF, whatever the extension.</summary>
         public void SaveAs(string fileName, StorageType? format = null, Action<int, object> progress = null) =>
-            System.IO.File.WriteAllText(fileName, StepWriter.Write(instances.Items, fileName, EditorDetails), new System.Text.UTF8Encoding(false));
+            System.IO.File.WriteAllText(fileName, StepWriter.Write(instances.Items, fileName, editor), new System.Text.UTF8Encoding(false));
         public void Dispose() { }
     }
 }

@@ -128,13 +128,15 @@ namespace Xbim.Ifc4.ExternalReferenceResource
     public class IfcDocumentReference : IfcExternalReference
     {
         [A] public IfcText? Description { get; set; }
-        [A] public IfcDocumentInformation ReferencedDocument { get; set; }
+        /// <summary>Not kept by the stand-in: written as $ (optional in IFC4).</summary>
+        [A] public IPersistEntity ReferencedDocument => null;
     }
-    public class IfcDocumentInformation : StepEntity
+    /// <summary>Only named by the callers (a parameter whose Description they read); not an entity of this stand-in's model.</summary>
+    public class IfcDocumentInformation
     {
-        [A] public IfcIdentifier Identification { get; set; }
-        [A] public IfcLabel Name { get; set; }
-        [A] public IfcText? Description { get; set; }
+        public IfcIdentifier Identification { get; set; }
+        public IfcLabel Name { get; set; }
+        public IfcText? Description { get; set; }
     }
 }
 

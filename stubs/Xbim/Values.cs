@@ -15,7 +15,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcLabel(string v) { this.v = v; }
         public object Value => v;
         public override string ToString() => v;
-        public static implicit operator IfcLabel(string v) => new IfcLabel(v); public static implicit operator string(IfcLabel x) => x.v;
+        public static implicit operator IfcLabel(string v) => new IfcLabel(v);
+        public static implicit operator string(IfcLabel x) => x.v;
     }
     public readonly struct IfcText : IfcValue, IStepValue
     {
@@ -23,7 +24,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcText(string v) { this.v = v; }
         public object Value => v;
         public override string ToString() => v;
-        public static implicit operator IfcText(string v) => new IfcText(v); public static implicit operator string(IfcText x) => x.v;
+        public static implicit operator IfcText(string v) => new IfcText(v);
+        public static implicit operator string(IfcText x) => x.v;
     }
     public readonly struct IfcIdentifier : IfcValue, IStepValue
     {
@@ -31,7 +33,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcIdentifier(string v) { this.v = v; }
         public object Value => v;
         public override string ToString() => v;
-        public static implicit operator IfcIdentifier(string v) => new IfcIdentifier(v); public static implicit operator string(IfcIdentifier x) => x.v;
+        public static implicit operator IfcIdentifier(string v) => new IfcIdentifier(v);
+        public static implicit operator string(IfcIdentifier x) => x.v;
     }
     public readonly struct IfcURIReference : IfcValue, IStepValue
     {
@@ -39,7 +42,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcURIReference(string v) { this.v = v; }
         public object Value => v;
         public override string ToString() => v;
-        public static implicit operator IfcURIReference(string v) => new IfcURIReference(v); public static implicit operator string(IfcURIReference x) => x.v;
+        public static implicit operator IfcURIReference(string v) => new IfcURIReference(v);
+        public static implicit operator string(IfcURIReference x) => x.v;
     }
     public readonly struct IfcReal : IfcValue, IStepValue
     {
@@ -47,7 +51,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcReal(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcReal(double v) => new IfcReal(v); public static implicit operator double(IfcReal x) => x.v;
+        public static implicit operator IfcReal(double v) => new IfcReal(v);
+        public static implicit operator double(IfcReal x) => x.v;
     }
     public readonly struct IfcInteger : IfcValue, IStepValue
     {
@@ -55,7 +60,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcInteger(long v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcInteger(long v) => new IfcInteger(v); public static implicit operator long(IfcInteger x) => x.v;
+        public static implicit operator IfcInteger(long v) => new IfcInteger(v);
+        public static implicit operator long(IfcInteger x) => x.v;
     }
     public readonly struct IfcBoolean : IfcValue, IStepValue
     {
@@ -63,7 +69,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcBoolean(bool v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcBoolean(bool v) => new IfcBoolean(v); public static implicit operator bool(IfcBoolean x) => x.v;
+        public static implicit operator IfcBoolean(bool v) => new IfcBoolean(v);
+        public static implicit operator bool(IfcBoolean x) => x.v;
     }
     public readonly struct IfcMassMeasure : IfcValue, IStepValue
     {
@@ -71,7 +78,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcMassMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcMassMeasure(double v) => new IfcMassMeasure(v); public static implicit operator double(IfcMassMeasure x) => x.v;
+        public static implicit operator IfcMassMeasure(double v) => new IfcMassMeasure(v);
+        public static implicit operator double(IfcMassMeasure x) => x.v;
     }
     public readonly struct IfcTimeMeasure : IfcValue, IStepValue
     {
@@ -79,7 +87,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcTimeMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcTimeMeasure(double v) => new IfcTimeMeasure(v); public static implicit operator double(IfcTimeMeasure x) => x.v;
+        public static implicit operator IfcTimeMeasure(double v) => new IfcTimeMeasure(v);
+        public static implicit operator double(IfcTimeMeasure x) => x.v;
     }
     public readonly struct IfcNormalisedRatioMeasure : IfcValue, Xbim.Ifc4.PresentationAppearanceResource.IfcColourOrFactor, IStepValue
     {
@@ -87,7 +96,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcNormalisedRatioMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcNormalisedRatioMeasure(double v) => new IfcNormalisedRatioMeasure(v); public static implicit operator double(IfcNormalisedRatioMeasure x) => x.v;
+        public static implicit operator IfcNormalisedRatioMeasure(double v) => new IfcNormalisedRatioMeasure(v);
+        public static implicit operator double(IfcNormalisedRatioMeasure x) => x.v;
     }
     public readonly struct IfcPositiveLengthMeasure : IfcValue, IStepValue
     {
@@ -95,7 +105,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcPositiveLengthMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcPositiveLengthMeasure(double v) => new IfcPositiveLengthMeasure(v); public static implicit operator double(IfcPositiveLengthMeasure x) => x.v;
+        public static implicit operator IfcPositiveLengthMeasure(double v) => new IfcPositiveLengthMeasure(v);
+        public static implicit operator double(IfcPositiveLengthMeasure x) => x.v;
     }
     public readonly struct IfcLengthMeasure : IfcValue, IStepValue
     {
@@ -103,7 +114,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcLengthMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcLengthMeasure(double v) => new IfcLengthMeasure(v); public static implicit operator double(IfcLengthMeasure x) => x.v;
+        public static implicit operator IfcLengthMeasure(double v) => new IfcLengthMeasure(v);
+        public static implicit operator double(IfcLengthMeasure x) => x.v;
     }
     public readonly struct IfcParameterValue : IfcValue, Xbim.Ifc4.GeometryResource.IfcTrimmingSelect, IStepValue
     {
@@ -111,7 +123,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcParameterValue(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcParameterValue(double v) => new IfcParameterValue(v); public static implicit operator double(IfcParameterValue x) => x.v;
+        public static implicit operator IfcParameterValue(double v) => new IfcParameterValue(v);
+        public static implicit operator double(IfcParameterValue x) => x.v;
     }
     public readonly struct IfcPlaneAngleMeasure : IfcValue, IStepValue
     {
@@ -119,15 +132,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcPlaneAngleMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcPlaneAngleMeasure(double v) => new IfcPlaneAngleMeasure(v); public static implicit operator double(IfcPlaneAngleMeasure x) => x.v;
-    }
-    public readonly struct IfcPositivePlaneAngleMeasure : IfcValue, IStepValue
-    {
-        private readonly double v;
-        public IfcPositivePlaneAngleMeasure(double v) { this.v = v; }
-        public object Value => v;
-        public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcPositivePlaneAngleMeasure(double v) => new IfcPositivePlaneAngleMeasure(v); public static implicit operator double(IfcPositivePlaneAngleMeasure x) => x.v;
+        public static implicit operator IfcPlaneAngleMeasure(double v) => new IfcPlaneAngleMeasure(v);
+        public static implicit operator double(IfcPlaneAngleMeasure x) => x.v;
     }
     public readonly struct IfcCountMeasure : IfcValue, IStepValue
     {
@@ -135,7 +141,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcCountMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcCountMeasure(double v) => new IfcCountMeasure(v); public static implicit operator double(IfcCountMeasure x) => x.v;
+        public static implicit operator IfcCountMeasure(double v) => new IfcCountMeasure(v);
+        public static implicit operator double(IfcCountMeasure x) => x.v;
     }
     public readonly struct IfcDimensionCount : IfcValue, IStepValue
     {
@@ -143,7 +150,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcDimensionCount(long v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcDimensionCount(long v) => new IfcDimensionCount(v); public static implicit operator long(IfcDimensionCount x) => x.v;
+        public static implicit operator IfcDimensionCount(long v) => new IfcDimensionCount(v);
+        public static implicit operator long(IfcDimensionCount x) => x.v;
     }
     public readonly struct IfcNonNegativeLengthMeasure : IfcValue, IStepValue
     {
@@ -151,7 +159,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcNonNegativeLengthMeasure(double v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcNonNegativeLengthMeasure(double v) => new IfcNonNegativeLengthMeasure(v); public static implicit operator double(IfcNonNegativeLengthMeasure x) => x.v;
+        public static implicit operator IfcNonNegativeLengthMeasure(double v) => new IfcNonNegativeLengthMeasure(v);
+        public static implicit operator double(IfcNonNegativeLengthMeasure x) => x.v;
     }
     public readonly struct IfcLogical : IfcValue, IStepValue
     {
@@ -159,7 +168,8 @@ namespace Xbim.Ifc4.MeasureResource
         public IfcLogical(bool v) { this.v = v; }
         public object Value => v;
         public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcLogical(bool v) => new IfcLogical(v); public static implicit operator bool(IfcLogical x) => x.v;
+        public static implicit operator IfcLogical(bool v) => new IfcLogical(v);
+        public static implicit operator bool(IfcLogical x) => x.v;
     }
 }
 
@@ -171,7 +181,8 @@ namespace Xbim.Ifc4.DateTimeResource
         public IfcDateTime(string v) { this.v = v; }
         public object Value => v;
         public override string ToString() => v;
-        public static implicit operator IfcDateTime(string v) => new IfcDateTime(v); public static implicit operator string(IfcDateTime x) => x.v;
+        public static implicit operator IfcDateTime(string v) => new IfcDateTime(v);
+        public static implicit operator string(IfcDateTime x) => x.v;
     }
 }
 
@@ -183,7 +194,8 @@ namespace Xbim.Ifc4.UtilityResource
         public IfcGloballyUniqueId(string v) { this.v = v; }
         public object Value => v;
         public override string ToString() => v;
-        public static implicit operator IfcGloballyUniqueId(string v) => new IfcGloballyUniqueId(v); public static implicit operator string(IfcGloballyUniqueId x) => x.v;
+        public static implicit operator IfcGloballyUniqueId(string v) => new IfcGloballyUniqueId(v);
+        public static implicit operator string(IfcGloballyUniqueId x) => x.v;
 
         private const string Digits = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz_$";
         /// <summary>A new GUID in the 22-character IFC form: 2 bits, then 21 groups of 6 bits, most significant first.</summary>
@@ -210,20 +222,20 @@ namespace Xbim.Ifc4.Interfaces
     public enum IfcSurfaceSide { POSITIVE, NEGATIVE, BOTH }
     public enum IfcLayerSetDirectionEnum { AXIS1, AXIS2, AXIS3 }
     public enum IfcDirectionSenseEnum { POSITIVE, NEGATIVE }
-    public enum IfcUnitEnum { LENGTHUNIT, AREAUNIT, VOLUMEUNIT, PLANEANGLEUNIT, SOLIDANGLEUNIT, MASSUNIT, TIMEUNIT, FREQUENCYUNIT, THERMODYNAMICTEMPERATUREUNIT, USERDEFINED }
+    public enum IfcUnitEnum { LENGTHUNIT, AREAUNIT, VOLUMEUNIT, PLANEANGLEUNIT, MASSUNIT, TIMEUNIT, FREQUENCYUNIT, THERMODYNAMICTEMPERATUREUNIT, USERDEFINED }
     public enum IfcElementCompositionEnum { COMPLEX, ELEMENT, PARTIAL }
-    public enum IfcPipeFittingTypeEnum { BEND, CONNECTOR, ENTRY, EXIT, JUNCTION, OBSTRUCTION, TRANSITION, USERDEFINED, NOTDEFINED }
-    public enum IfcPipeSegmentTypeEnum { CULVERT, FLEXIBLESEGMENT, RIGIDSEGMENT, GUTTER, SPOOL, USERDEFINED, NOTDEFINED }
-    public enum IfcValveTypeEnum { AIRRELEASE, ANTIVACUUM, CHANGEOVER, CHECK, COMMISSIONING, DIVERTING, DRAWOFFCOCK, DOUBLECHECK, DOUBLEREGULATING, FAUCET, FLUSHING, GASCOCK, GASTAP, ISOLATING, MIXING, PRESSUREREDUCING, PRESSURERELIEF, REGULATING, SAFETYCUTOFF, STEAMTRAP, STOPCOCK, USERDEFINED, NOTDEFINED }
-    public enum IfcWallTypeEnum { MOVABLE, PARAPET, PARTITIONING, PLUMBINGWALL, SHEAR, SOLIDWALL, STANDARD, POLYGONAL, ELEMENTEDWALL, USERDEFINED, NOTDEFINED }
-    public enum IfcTimeSeriesDataTypeEnum { CONTINUOUS, DISCRETE, DISCRETEBINARY, PIECEWISEBINARY, PIECEWISECONSTANT, PIECEWISECONTINUOUS, NOTDEFINED }
+    public enum IfcPipeFittingTypeEnum { BEND, TRANSITION, USERDEFINED, NOTDEFINED }
+    public enum IfcPipeSegmentTypeEnum { RIGIDSEGMENT, USERDEFINED, NOTDEFINED }
+    public enum IfcValveTypeEnum { USERDEFINED, NOTDEFINED }
+    public enum IfcWallTypeEnum { STANDARD, USERDEFINED, NOTDEFINED }
+    public enum IfcTimeSeriesDataTypeEnum { CONTINUOUS, DISCRETE, NOTDEFINED }
     public enum IfcDataOriginEnum { MEASURED, PREDICTED, SIMULATED, USERDEFINED, NOTDEFINED }
     public enum IfcTrimmingPreference { CARTESIAN, PARAMETER, UNSPECIFIED }
-    public enum IfcSIUnitName { AMPERE, BECQUEREL, CANDELA, COULOMB, CUBIC_METRE, DEGREE_CELSIUS, FARAD, GRAM, GRAY, HENRY, HERTZ, JOULE, KELVIN, LUMEN, LUX, METRE, MOLE, NEWTON, OHM, PASCAL, RADIAN, SECOND, SIEMENS, SIEVERT, SQUARE_METRE, STERADIAN, TESLA, VOLT, WATT, WEBER }
-    public enum IfcSIPrefix { EXA, PETA, TERA, GIGA, MEGA, KILO, HECTO, DECA, DECI, CENTI, MILLI, MICRO, NANO, PICO, FEMTO, ATTO }
-    public enum IfcReflectanceMethodEnum { BLINN, FLAT, GLASS, MATT, METAL, MIRROR, PHONG, PLASTIC, STRAUSS, NOTDEFINED }
-    public enum IfcElementAssemblyTypeEnum { ACCESSORY_ASSEMBLY, ARCH, BEAM_GRID, BRACED_FRAME, GIRDER, REINFORCEMENT_UNIT, RIGID_FRAME, SLAB_FIELD, TRUSS, USERDEFINED, NOTDEFINED }
+    public enum IfcSIUnitName { CUBIC_METRE, DEGREE_CELSIUS, GRAM, METRE, RADIAN, SECOND, SQUARE_METRE }
+    public enum IfcSIPrefix { KILO, MILLI }
+    public enum IfcReflectanceMethodEnum { PLASTIC, NOTDEFINED }
+    public enum IfcElementAssemblyTypeEnum { USERDEFINED, NOTDEFINED }
     public enum IfcAssemblyPlaceEnum { SITE, FACTORY, NOTDEFINED }
-    public enum IfcCurveInterpolationEnum { LINEAR, LOG_LINEAR, LOG_LOG, NOTDEFINED }
-    public enum IfcAddressTypeEnum { OFFICE, SITE, HOME, DISTRIBUTIONPOINT, USERDEFINED }
+    public enum IfcCurveInterpolationEnum { LINEAR, NOTDEFINED }
+    public enum IfcAddressTypeEnum { OFFICE, HOME, USERDEFINED }
 }
