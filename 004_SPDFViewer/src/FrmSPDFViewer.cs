@@ -24,6 +24,7 @@ namespace SPDFViewer
         public FrmSPDFViewer()
         {
             this.InitializeComponent();
+            this.InitializeLayout();
 
             this.Title = "sPDFViewer (" + SPDF.ThisVer + ")";
             SPDF.MyProgram = MyPrograms.SPDFViewer;
