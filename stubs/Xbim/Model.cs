@@ -14,7 +14,6 @@ namespace Xbim.Common
 
     public interface IEntityCollection : IEnumerable<IPersistEntity>
     {
-        int Count { get; }
         T New<T>() where T : IPersistEntity, new();
         T New<T>(Action<T> init) where T : IPersistEntity, new();
         IEnumerable<T> OfType<T>();
@@ -37,7 +36,8 @@ namespace Xbim.Common
             return entity;
         }
         public IEnumerable<T> OfType<T>() => Items.OfType<T>();
-        internal void RemoveFrom(int count) { Items.RemoveRange(count, Items.Count - count); lastLabel = Items.Count == 0 ? 0 : Items[Items.Count - 1].EntityLabel; }
+        /// <summary>Drops the instances created after the first count; labels are not reused.</summary>
+        internal void RemoveFrom(int count) => Items.RemoveRange(count, Items.Count - count);
         public IEnumerator<IPersistEntity> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

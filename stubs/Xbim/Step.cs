@@ -51,7 +51,7 @@ namespace Xbim.Common.Step21
         {
             editor = editor ?? new XbimEditorCredentials();
             var sb = new StringBuilder();
-            sb.Append("ISO-10303-21;\nHEADER;\nFILE_DESCRIPTION(('ViewDefinition [CoordinationView]'),'2;1');\n");
+            sb.Append("ISO-10303-21;\nHEADER;\nFILE_DESCRIPTION((''),'2;1');\n");
             sb.Append("FILE_NAME(").Append(Str(System.IO.Path.GetFileName(fileName))).Append(',')
               .Append(Str(DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture))).Append(",(")
               .Append(Str(((editor.EditorsGivenName ?? "") + " " + (editor.EditorsFamilyName ?? "")).Trim())).Append("),(")
