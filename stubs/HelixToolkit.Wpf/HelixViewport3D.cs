@@ -36,7 +36,7 @@ namespace HelixToolkit.Wpf
         public Viewport3D Viewport { get; }
         public Visual3DCollection Children => Viewport.Children;
         public CameraController CameraController { get; }
-        public ProjectionCamera Camera { get => Viewport.Camera as ProjectionCamera; set => Viewport.Camera = value; }
+        public ProjectionCamera Camera { get => Viewport.Camera as ProjectionCamera; private set => Viewport.Camera = value; }
         public bool ShowCoordinateSystem { get => (bool)GetValue(ShowCoordinateSystemProperty); set => SetValue(ShowCoordinateSystemProperty, value); }
         public bool Orthographic { get => (bool)GetValue(OrthographicProperty); set => SetValue(OrthographicProperty, value); }
         public Vector3D ModelUpDirection { get; set; } = new Vector3D(0, 0, 1);

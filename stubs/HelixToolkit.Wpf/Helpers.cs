@@ -10,8 +10,6 @@ namespace HelixToolkit.Wpf
     /// <summary>A plane through Position with the given Normal.</summary>
     public class Plane3D
     {
-        public Plane3D() { }
-        public Plane3D(Point3D position, Vector3D normal) { Position = position; Normal = normal; }
         public Point3D Position { get; set; }
         public Vector3D Normal { get; set; }
     }
@@ -19,7 +17,6 @@ namespace HelixToolkit.Wpf
     /// <summary>A ray (line) through Origin along Direction.</summary>
     public class Ray3D
     {
-        public Ray3D() { }
         public Ray3D(Point3D origin, Vector3D direction) { Origin = origin; Direction = direction; }
         public Point3D Origin { get; set; }
         public Vector3D Direction { get; set; }
@@ -29,7 +26,7 @@ namespace HelixToolkit.Wpf
         {
             double d = Vector3D.DotProduct(normal, Direction);
             intersection = default;
-            if (Math.Abs(d) < 1e-12 * normal.Length * Direction.Length || d == 0) return false;
+            if (Math.Abs(d) <= 1e-12 * normal.Length * Direction.Length) return false;
             intersection = Origin + Direction * (Vector3D.DotProduct(position - Origin, normal) / d);
             return true;
         }
@@ -91,7 +88,7 @@ namespace HelixToolkit.Wpf
 
     public static class MaterialHelper
     {
-        public static Material CreateMaterial(Brush brush) => new DiffuseMaterial(brush);
+        internal static Material CreateMaterial(Brush brush) => new DiffuseMaterial(brush);
 
         /// <summary>A diffuse material of the colour (ambient grey level as its ambient colour) with a white specular highlight.</summary>
         public static Material CreateMaterial(Color color, double specularPower = 100, byte ambient = 255, bool freeze = true)

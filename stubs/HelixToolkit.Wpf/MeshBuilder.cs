@@ -17,9 +17,9 @@ namespace HelixToolkit.Wpf
     {
         private readonly bool generateNormals, generateTextureCoordinates;
 
-        public Point3DCollection Positions { get; } = new Point3DCollection();
-        public Int32Collection TriangleIndices { get; } = new Int32Collection();
-        public PointCollection TextureCoordinates { get; } = new PointCollection();
+        private Point3DCollection Positions { get; } = new Point3DCollection();
+        private Int32Collection TriangleIndices { get; } = new Int32Collection();
+        private PointCollection TextureCoordinates { get; } = new PointCollection();
 
         public MeshBuilder() : this(true, true) { }
         public MeshBuilder(bool generateNormals, bool generateTextureCoordinates, bool tangents = false)

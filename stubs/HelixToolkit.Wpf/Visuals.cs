@@ -108,12 +108,12 @@ namespace HelixToolkit.Wpf
         public static readonly DependencyProperty UpDirectionProperty = Register(nameof(UpDirection), typeof(Vector3D), new Vector3D(0, 0, 1));
         public static readonly DependencyProperty HeightProperty = Register(nameof(Height), typeof(double), 11.0);
         public static readonly DependencyProperty HorizontalAlignmentProperty = Register(nameof(HorizontalAlignment), typeof(HorizontalAlignment), HorizontalAlignment.Center);
-        public static readonly DependencyProperty VerticalAlignmentProperty = Register(nameof(VerticalAlignment), typeof(VerticalAlignment), VerticalAlignment.Center);
         public static readonly DependencyProperty ForegroundProperty = Register(nameof(Foreground), typeof(Brush), Brushes.Black);
         public static readonly DependencyProperty BackgroundProperty = Register(nameof(Background), typeof(Brush), null);
+        public static readonly DependencyProperty BorderBrushProperty = Register(nameof(BorderBrush), typeof(Brush), null);
+        public static readonly DependencyProperty BorderThicknessProperty = Register(nameof(BorderThickness), typeof(Thickness), new Thickness(0));
         public static readonly DependencyProperty PaddingProperty = Register(nameof(Padding), typeof(Thickness), new Thickness(0));
         public static readonly DependencyProperty FontWeightProperty = Register(nameof(FontWeight), typeof(FontWeight), FontWeights.Normal);
-        public static readonly DependencyProperty FontFamilyProperty = Register(nameof(FontFamily), typeof(FontFamily), null);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Point3D Position { get => (Point3D)GetValue(PositionProperty); set => SetValue(PositionProperty, value); }
@@ -121,12 +121,12 @@ namespace HelixToolkit.Wpf
         public Vector3D UpDirection { get => (Vector3D)GetValue(UpDirectionProperty); set => SetValue(UpDirectionProperty, value); }
         public double Height { get => (double)GetValue(HeightProperty); set => SetValue(HeightProperty, value); }
         public HorizontalAlignment HorizontalAlignment { get => (HorizontalAlignment)GetValue(HorizontalAlignmentProperty); set => SetValue(HorizontalAlignmentProperty, value); }
-        public VerticalAlignment VerticalAlignment { get => (VerticalAlignment)GetValue(VerticalAlignmentProperty); set => SetValue(VerticalAlignmentProperty, value); }
         public Brush Foreground { get => (Brush)GetValue(ForegroundProperty); set => SetValue(ForegroundProperty, value); }
         public Brush Background { get => (Brush)GetValue(BackgroundProperty); set => SetValue(BackgroundProperty, value); }
+        public Brush BorderBrush { get => (Brush)GetValue(BorderBrushProperty); set => SetValue(BorderBrushProperty, value); }
+        public Thickness BorderThickness { get => (Thickness)GetValue(BorderThicknessProperty); set => SetValue(BorderThicknessProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public FontWeight FontWeight { get => (FontWeight)GetValue(FontWeightProperty); set => SetValue(FontWeightProperty, value); }
-        public FontFamily FontFamily { get => (FontFamily)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
 
         private static DependencyProperty Register(string name, Type type, object value) =>
             DependencyProperty.Register(name, type, typeof(TextVisual3D), new UIPropertyMetadata(value, (d, e) => ((TextVisual3D)d).Update()));
@@ -136,8 +136,7 @@ namespace HelixToolkit.Wpf
         {
             if (string.IsNullOrEmpty(Text)) { Content = null; return; }
             var tb = new TextBlock { Text = Text, Foreground = Foreground, FontWeight = FontWeight };
-            if (FontFamily != null) tb.FontFamily = FontFamily;
-            var border = new Border { Background = Background ?? Brushes.Transparent, Padding = Padding, Child = tb };
+            var border = new Border { Background = Background ?? Brushes.Transparent, BorderBrush = BorderBrush, BorderThickness = BorderThickness, Padding = Padding, Child = tb };
             border.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             var size = border.DesiredSize;
             border.Arrange(new Rect(size));
@@ -148,7 +147,7 @@ namespace HelixToolkit.Wpf
             y -= x * Vector3D.DotProduct(x, y);
             y.Normalize();
             double x0 = HorizontalAlignment == HorizontalAlignment.Left ? 0 : HorizontalAlignment == HorizontalAlignment.Right ? -w : -w / 2;
-            double y0 = VerticalAlignment == VerticalAlignment.Bottom ? 0 : VerticalAlignment == VerticalAlignment.Top ? -h : -h / 2;
+            double y0 = -h / 2;
             var p = Position + x * x0 + y * y0;
             var mb = new MeshBuilder(false, true);
             mb.AddQuad(p, p + x * w, p + x * w + y * h, p + y * h);
