@@ -29,7 +29,7 @@ namespace HelixToolkit.Wpf
             host.Children.Add(Viewport);
             AddVisualChild(host);
             CameraController = new CameraController(this);
-            Loaded += (s, e) => CompositionTarget.Rendering += OnRendering;
+            Loaded += (s, e) => { CompositionTarget.Rendering -= OnRendering; CompositionTarget.Rendering += OnRendering; };
             Unloaded += (s, e) => CompositionTarget.Rendering -= OnRendering;
         }
 
