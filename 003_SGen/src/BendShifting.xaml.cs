@@ -4,7 +4,7 @@ using RalleTro.Extensions;
 
 namespace S_Gen
 {
-	public partial class FrmSGenPlot : System.Windows.Window, System.Windows.Markup.IComponentConnector
+	public partial class FrmSGenPlot : System.Windows.Window
 	{
 		/// <summary>
 		/// Left-click handler for the 3D view. A pending bend shift takes the click; otherwise the

@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace S_Gen;
 
-public partial class FrmSGenPlot:Window,System.Windows.Markup.IComponentConnector {
+public partial class FrmSGenPlot:Window {
 
 	public void ZoomSelected() {
 		if(!IsSGen_3D_EL_Selected && !IsSGen_CII_EL_Selected) {
