@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Media.Media3D;
 using Xbim.Ifc;
 using Xbim.Common.Geometry;
-using static RalleTro.Tools;
+using RalleTro.Tools;
 using Xbim.Ifc4.Interfaces;
 using System.Diagnostics.Eventing.Reader;
 

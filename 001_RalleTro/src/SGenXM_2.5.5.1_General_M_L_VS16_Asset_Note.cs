@@ -16,7 +16,6 @@ namespace RalleTro
             private List<int> bendNodes;
             private List<int> reducerNodes;
 
-            public List<REF_REST_TBL> REF_REST_TBLs;
             public void Apply_Support_Mapping_Table_M(string dUM_UNIT_L)
             {
                 // These working values are declared once for the whole method and are not cleared

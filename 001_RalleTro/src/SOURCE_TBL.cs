@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Media.Media3D;
 using RalleTro.Extensions;
 
-namespace RalleTro
+namespace RalleTro.Tools
 {
   public class SOURCE_TBL
   {

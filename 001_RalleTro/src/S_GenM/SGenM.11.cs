@@ -6,11 +6,8 @@ using RalleTro.Tools;
 
 namespace RalleTro.S_GenM
 {
-    public class SGenM
+    public partial class SGenM
     {
-        public List<CII_EL_TBL> CII_EL_TBLs = new List<CII_EL_TBL>();
-        public List<CII_COOR_TBL> CII_COOR_TBLs = new List<CII_COOR_TBL>();
-        public List<REF_SEGM_TBL> REF_SEGM_TBLs = new List<REF_SEGM_TBL>();
 
         /// <summary>
         /// Turns a segment around in place. The segment record swaps its start and end nodes, types

@@ -1,4 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -8,8 +7,6 @@ using System.Windows.Media.Media3D;
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using Material_ASTM;
-using nsASTME1912;
 
 namespace RalleTro.S_GenM
 {

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using RalleTro.Tools;
-using RalleTro.Tools.Registry;
 using RalleTro.Extensions;
 using Microsoft.Win32;
 using System.Xaml;

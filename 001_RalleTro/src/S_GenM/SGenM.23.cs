@@ -9,7 +9,7 @@ using System.Windows.Controls;
 
 namespace RalleTro.S_GenM
 {
-    public class SGenM
+    public partial class SGenM
     {
         /// <summary>
         /// Maps one imported component class code to the model class name, short tag (rB_TAG) and

@@ -8,20 +8,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using static RalleTro.GenFunc;
-using static RalleTro.Language.Symbols;
 using File = System.IO.File;
 
 namespace RalleTro.S_GenM
 {
     using System.Windows.Documents;
     using System.Windows.Input;
-    using static RalleTro.GlobalVariables_Preview_Tools;
-    using static RalleTro.PreviewSkia_SkiaSharpNew;
-    using static RalleTro.Themes;
-    using static RalleTro.Winform;
-    using static RalleTro.Tools.Loadings;
-    public class SGenM
+    public partial class SGenM
     {
         #region SaveTextFileToDB_PCF_M
         /// <summary>

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.IO.Compression;
-using RalleTro.Com_SLI;
 using RalleTro.Extensions;
-using RalleTro.Get_SLI;
 using RalleTro.Tools;
 
 

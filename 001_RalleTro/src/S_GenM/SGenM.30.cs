@@ -10,17 +10,9 @@ namespace RalleTro.S_GenM
     /// Splits pipe and tee elements at the rest nodes that lie on them. The element lists are
     /// changed in place.
     /// </summary>
-    public class SGenM
+    public partial class SGenM
     {
-        public List<CII_EL_TBL> CII_EL_TBLs;
-        public List<CII_BEND_TBL> CII_BEND_TBLs;
-        public List<CII_COOR_TBL> CII_COOR_TBLs;
-        public List<REF_REST_TBL> REF_REST_TBLs;
 
-        /// <summary>
-        /// Set only when at least one split element was added.
-        /// </summary>
-        public bool FLAG_PIPE_SPLITTED_BY_SUPPORT_OR_OLET;
         /// <summary>
         /// mAXELID must come in as the highest element ID in use. New elements take the IDs after
         /// it, and the advanced value is passed back to the caller.

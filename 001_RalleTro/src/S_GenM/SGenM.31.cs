@@ -1,4 +1,3 @@
-using RalleTro.Common;
 using RalleTro.Extensions;
 using RalleTro.Tools;
 using DocumentFormat.OpenXml;

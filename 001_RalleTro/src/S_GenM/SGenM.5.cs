@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Forms_L;
 using RalleTro.Tools;
 using System;
 using System.Collections.Generic;

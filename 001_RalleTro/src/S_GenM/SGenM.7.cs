@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RalleTro.Controls;
 using RalleTro.Extensions;
-using RalleTro.Forms;
 using RalleTro.Tools;
 using static RalleTro.Tools.MyFunctions;
-using static RalleTro.Tools.Variables_Ls;
 
 namespace RalleTro.S_GenM
 {

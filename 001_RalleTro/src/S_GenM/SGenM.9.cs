@@ -9,24 +9,8 @@ namespace RalleTro.S_GenM
     /// <summary>
     /// 3.1.2  配管要素の要素情報、節点情報、構造の抽出をする。配管応力解析プログラムの歴史も参照
     /// </summary>
-    public class SGenM
+    public partial class SGenM
     {
-        /// <summary>
-        /// CII_EL_TBl
-        /// </summary>
-        public List<CII_EL_TBL> CII_EL_TBLs;
-        /// <summary>
-        /// CII_SIFS_TBL
-        /// </summary>
-        public List<CII_SIFS_TBL> CII_SIFS_TBLs;
-        /// <summary>
-        /// CII_COOR_TBL
-        /// </summary>
-        public List<CII_COOR_TBL> CII_COOR_TBLs;
-        /// <summary>
-        /// REF_SEGM_TBL
-        /// </summary>
-        public List<REF_SEGM_TBL> REF_SEGM_TBLs;
 
 
 

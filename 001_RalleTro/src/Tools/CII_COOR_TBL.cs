@@ -3,7 +3,6 @@ using System.Windows.Media.Media3D;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using CadMapToolsNs;
 using RalleTro.Extensions;
 
 

@@ -1,8 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Lib.Model;
-using RalleTro.Lib.Model.Elements;
-using RalleTro.Lib.Model.Files;
-using PresentationControls;
 
 namespace RalleTro.Tools
 {

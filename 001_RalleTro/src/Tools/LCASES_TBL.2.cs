@@ -2,7 +2,6 @@ using RalleTro.Tools;
 using DocumentFormat.OpenXml.Drawing;
 using DocumentFormat.OpenXml.Math;
 using HelixToolkit.Wpf;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using System;
 
 namespace RalleTro.Tools

@@ -1,4 +1,3 @@
-using RalleTro.Common;
 using HelixToolkit.Wpf;
 using System;
 using System.Collections.Generic;
@@ -6,7 +5,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using static RalleTro.Common.Tool;
 
 namespace RalleTro.Tools
 {

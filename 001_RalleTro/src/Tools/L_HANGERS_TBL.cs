@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using Microsoft.WindowsAPICodePack.Dialogs.Controls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

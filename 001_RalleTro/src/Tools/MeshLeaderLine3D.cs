@@ -1,9 +1,7 @@
-using RalleTro.Common;
 using HelixToolkit.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
-using static RalleTro.Common.Tool;
 
 namespace RalleTro.Tools
 {

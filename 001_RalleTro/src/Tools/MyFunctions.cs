@@ -12,8 +12,6 @@ using static Xbim.Common.Metadata.ExpressMetaData;
 namespace RalleTro.Tools
 {
 
-    using __PipeConstant;
-    using __PipeLibrary;
     using RalleTro.Extensions;
     using Microsoft.Win32;
     using System.Reflection;
@@ -2686,7 +2684,7 @@ namespace RalleTro.Tools
 
             return sRet;
         }
-        public static int GetTEECode(__PipeConstant.TEE_TYPES tEE_TYPE)
+        public static int GetTEECode(TEE_TYPES tEE_TYPE)
         {
             int tCode = 2;
             switch(tEE_TYPE)

@@ -1,6 +1,5 @@
 using System;
 
-using static RalleTro.EL_PRITERO;
 
 namespace RalleTro.Tools
 {

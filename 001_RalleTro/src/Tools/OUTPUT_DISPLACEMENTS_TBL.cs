@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Units;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.PortableDocumentFormat.ScreenHandling;
 
 namespace RalleTro.Tools
 {

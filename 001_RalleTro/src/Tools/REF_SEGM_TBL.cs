@@ -13,11 +13,9 @@ using Xbim.Ifc4.SharedBldgElements;
 using Xbim.Ifc4.MeasureResource;
 using Xbim.Ifc4.Kernel;
 using TubeInfo = System.Tuple<double, double, double, double, double, double>;
-using static RalleTro.Tools.vector_maths;
 using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.IO;
 using Xbim.Common;
-using static RalleTro.Windows.MainWindow;
 
 using Xbim.IO.Memory;
 using Xbim.Ifc4.Interfaces;

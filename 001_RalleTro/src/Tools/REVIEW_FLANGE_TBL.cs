@@ -1,4 +1,3 @@
-using RalleTro.Extensions.ECE1357_14;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;

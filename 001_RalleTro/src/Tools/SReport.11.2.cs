@@ -1,7 +1,6 @@
 using System;
 using Xbim.Ifc;
 using Xbim.Common;
-using RalleTro.Models;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -21,8 +20,6 @@ using DocumentFormat.OpenXml.Bibliography;
 using Xbim.Ifc4.Interfaces;
 using System.Windows.Media.Animation;
 using System.CodeDom;
-using RalleTro.ASHeader;
-using RalleTro.UserControles;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.WindowsRuntime;

@@ -9,10 +9,8 @@ using SkiaSharp;
 using PDFtoImage;
 
 
-using RalleTro.Controls;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
-using Windows.ApplicationModel.Core;
 
 namespace RalleTro.Tools
 {

@@ -1,4 +1,3 @@
-using RalleTro.Element;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System;

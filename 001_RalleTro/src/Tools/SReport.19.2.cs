@@ -1,6 +1,5 @@
 using RalleTro;
 using DocumentFormat.OpenXml.Wordprocessing;
-using Microsoft.WindowsAPICodePack.Shell;
 using System;
 using System.Collections.Generic;
 using System.Linq;

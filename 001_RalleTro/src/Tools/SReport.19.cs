@@ -6,12 +6,8 @@ using System.Linq;
 
 namespace RalleTro.Tools
 {
-    public class SReport
+    public partial class SReport
     {
-        public List<CII_COOR_TBL>      CII_COOR_TBLs;
-        public List<CII_EL_TBL>        CII_EL_TBLs;
-        public List<LOADS_TBL>         LOADS_TBLs;
-        public List<REST_NOTE_TBL>     REST_NOTE_TBLs;
 
 
 
@@ -78,58 +74,6 @@ namespace RalleTro.Tools
 
                 }
             }
-        }
-
-        public void TableUpgrade_REST_NOTE_TBL_withUserNotes(List<REST_NOTE_BU_TBL> rEST_NOTE_BU_TBLs)
-        {
-            // Only backed-up notes for nodes in the loads table are merged. Distinct keeps a node
-            // with several loads from yielding the same backup row more than once.
-            var lists = rEST_NOTE_BU_TBLs.Join(
-                    LOADS_TBLs.Select(r => r.NODE).Distinct(), r1 => r1.REST_NODE,r2 =>r2,(r1,r2) => r1); 
-
-
-
-            foreach (var r1 in lists)
-            {
-                var ress = REST_NOTE_TBLs.FirstOrDefault(r => r.REST_NODE == r1.REST_NODE);
-
-                // A loaded node with no note row gets a new row, and Last() returns that row.
-                if (ress == null)
-                {
-                    REST_NOTE_TBLs.Add(new REST_NOTE_TBL { REST_NODE = r1.REST_NODE });
-                    ress = REST_NOTE_TBLs.Last();
-                }
-
-                if (r1.REST_RIGID_USERNOTE != "")
-                {
-                    // Trimmed user entries are appended in order and exact duplicates are skipped.
-                    // For example, "A,B" merged with "B, C" gives "A,B,C".
-                    var r1r = ress.REST_RIGID_USERNOTE.Split2(",").Select(r => r.Trim()).ToList();
-
-                    foreach (var rr in r1.REST_RIGID_USERNOTE.Split(',').Select(r => r.Trim()).ToList())
-                    {
-                        if (!r1r.Contains(rr)) r1r.Add(rr);
-                    }
-
-                    if (r1r.Count() > 0) ress.REST_RIGID_USERNOTE = string.Join(",", r1r);
-                }
-
-                if (r1.REST_SPRING_USERNOTE != "")
-                {
-                    var r1r = ress.REST_SPRING_USERNOTE.Split2(",").Select(r => r.Trim()).ToList();
-
-                    foreach (var rr in r1.REST_SPRING_USERNOTE.Split(',').Select(r => r.Trim()).ToList())
-                    {
-                        if (!r1r.Contains(rr)) r1r.Add(rr);
-                    }
-
-                    if (r1r.Count() > 0) ress.REST_SPRING_USERNOTE = string.Join(",", r1r);
-                }
-            }
-
-
-
-
         }
 
 

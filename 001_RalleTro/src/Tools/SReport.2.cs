@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Services;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using Image = DocumentFormat.OpenXml.Wordprocessing.Image;
 
 namespace RalleTro.Tools
 {

@@ -8,66 +8,6 @@ namespace RalleTro.Tools
 {
     public partial class SReport
     {
-        /// <summary>
-        /// Writes the file header. jj is zero-based and is written one-based with two digits, so jj
-        /// = 0 gives "_KEY_01" and jj = 99 gives "_KEY_100".
-        /// </summary>
-        public void PCF_Write_Header(string SFILE_KEY, int jj, string fILE_IDs_Str, ref List<string> lStrings)
-        {
-            lStrings.Add("ISOGEN-FILES ISOGEN.FLS");
-
-            // Any unit other than inch falls through to the metric header.
-            switch (this.COOR_UNIT_L)
-            {
-                case Unit_Ls.inch:
-                    lStrings.Add("UNITS-BORE  INCH");
-                    lStrings.Add("UNITS-CO-ORDS  INCH");
-                    lStrings.Add("UNITS-WEIGHT  LBS");
-                    lStrings.Add("UNITS-BOLT-DIA  INCH");
-                    lStrings.Add("UNITS-BOLT-LENGTH  INCH");
-                    break;
-                default:
-                    lStrings.Add("UNITS-BORE  MM");
-                    lStrings.Add("UNITS-CO-ORDS  MM");
-                    lStrings.Add("UNITS-WEIGHT  KGS");
-                    lStrings.Add("UNITS-BOLT-DIA  MM");
-                    lStrings.Add("UNITS-BOLT-LENGTH  MM");
-                    break;
-            }
-
-            lStrings.Add("PIPELINE-REFERENCE" + new string(' ', 4) + "_" + SFILE_KEY + "_" + (jj + 1).ToString("00"));
-            lStrings.Add(new string(' ', 4) + "ATTRIBUTE38 FILE_IDS:  " + fILE_IDs_Str);
-        }
-
-        private string PCF_COOR(double x, double y, double z)
-        {
-            // With north "-X" the output order is -z, -x, y. Otherwise it is x, -z, y. Fields are
-            // separated by four spaces.
-            switch (NorthDir)
-            {
-                case "-X":
-                    // In mm the values become whole numbers before formatting, so every metric
-                    // field ends in ".0000".
-                    var xc = this.COOR_UNIT_L == Unit_Ls.mm ? ((-z).ToLong().ToString("0.0000") + new string(' ', 4) + ((-x).ToLong().ToString("0.0000") + new string(' ', 4) + y.ToLong().ToString("0.0000"))) : ((-z).ToString("0.0000") + new string(' ', 4) + ((-x).ToString("0.0000") + new string(' ', 4) + y.ToString("0.0000")));
-                    return xc;
-                default:
-                    var x2c = this.COOR_UNIT_L == Unit_Ls.mm ? (x.ToLong().ToString("0.0000") + new string(' ', 4) + ((-z).ToLong().ToString("0.0000") + new string(' ', 4) + y.ToInt32().ToString("0.0000"))) : (x.ToString("0.0000") + new string(' ', 4) + ((-z).ToString("0.0000") + new string(' ', 4) + y.ToString("0.0000")));
-                    return x2c;
-            }
-        }
-
-        private static string PCF_COOR2(double x, double y, double z, string northDir, Unit_Ls cOOR_UNIT_L)
-        {
-            switch (northDir)
-            {
-                case "-X":
-                    var s1 = cOOR_UNIT_L == Unit_Ls.mm ? ((-z).ToInt32().ToString("0.0000") + new string(' ', 4) + ((-x).ToInt32().ToString("0.0000") + new string(' ', 4) + y.ToInt32().ToString("0.0000"))) : ((-z).ToString("0.0000") + new string(' ', 4) + ((-x).ToString("0.0000") + new string(' ', 4) + y.ToString("0.0000")));
-                    return s1;
-                default:
-                    var s2 = cOOR_UNIT_L == Unit_Ls.mm ? (x.ToInt32().ToString("0.0000") + new string(' ', 4) + ((-z).ToInt32().ToString("0.0000") + new string(' ', 4) + y.ToInt32().ToString("0.0000"))) : (x.ToString("0.0000") + new string(' ', 4) + ((-z).ToString("0.0000") + new string(' ', 4) + y.ToString("0.0000")));
-                    return s2;
-            }
-        }
 
         public bool PreparePCF_Subpart_for_FicticiousElementforConnection(int sOUR_COMP_NO, int smallestPartNum, List<int> endNodes)
         {

@@ -1,4 +1,3 @@
-using RalleTro.Spatialstructure;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +24,6 @@ using DocumentFormat.OpenXml.Presentation;
 using DocumentFormat.OpenXml.VariantTypes;
 using DocumentFormat.OpenXml.Wordprocessing;
 
-using Color = DocumentFormat.OpenXml.Drawing.Color;
 using Colors = System.Windows.Media.Colors;
 using Document = DocumentFormat.OpenXml.Wordprocessing.Document;
 using ParagraphProperties = DocumentFormat.OpenXml.Wordprocessing.ParagraphProperties;

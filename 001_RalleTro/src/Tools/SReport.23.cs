@@ -2,8 +2,6 @@ namespace RalleTro.Tools
 {
     using RalleTro;
     using RalleTro.Extensions;
-    using Microsoft.WindowsAPICodePack.Shell;
-    using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
-using RalleTro.Commons;
 using RalleTro.Extensions;
-using RalleTro.Models;
 
 namespace RalleTro.Tools
 {

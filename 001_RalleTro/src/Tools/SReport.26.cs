@@ -1,10 +1,6 @@
 using RalleTro.Extensions;
-using RalleTro.ViewModels;
 using System.Windows.Media.Media3D;
 using System.Xml.Linq;
-using static RalleTro.IV.Rigid;
-using static RalleTro.IV.Structures;
-using static RalleTro.ProcessSResults;
 // ReSharper disable InconsistentNaming
 
 namespace RalleTro.Tools

@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.General;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;

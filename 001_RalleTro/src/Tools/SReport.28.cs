@@ -1,8 +1,5 @@
 using RalleTro;
 using RalleTro.Extensions;
-using ElisInterop;
-using ElisInterop.DBTypes;
-using RalteMexLicense;
 using System;
 using System.Collections.Generic;
 using System.Linq;

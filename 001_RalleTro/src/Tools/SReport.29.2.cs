@@ -1,12 +1,9 @@
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using RalleTro.Extensions;
 using Xbim.Ifc;
-using ReferenceData;
-using static RalleTro.Tools.SpecialityComponentsReporting;
 
 
 

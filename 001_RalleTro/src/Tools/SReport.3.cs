@@ -6,7 +6,6 @@ using Xbim.Ifc;
 using Xbim.Ifc4.Interfaces;
 using Xbim.IO;
 using System;
-using RalleTro.Part5;
 using SkiaSharp;
 using System.Xml.Linq;
 using DocumentFormat.OpenXml.Math;
@@ -16,7 +15,7 @@ using System.Runtime.Remoting.Messaging;
 
 namespace RalleTro.Tools
 {
-    public class SReport
+    public partial class SReport
     {
         /// <summary>
         /// Rewrites OUTPUT_RESTRAINTS_TBLs in place into report rows. On either early return,

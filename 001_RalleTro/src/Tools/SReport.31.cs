@@ -7,7 +7,6 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using HelixToolkit.Wpf;
-using Config = RalleTro.Properties.Settings;
 using RalleTro.Extensions;
 using System.ComponentModel;
 using System.Windows.Forms;

@@ -1,5 +1,3 @@
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using System;
 using System.Linq;
 using System.Security.Policy;
@@ -8,13 +6,9 @@ using System.Windows.Media.Media3D;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.Win32;
 using DocumentFormat.OpenXml.Packaging;
-using static RalleTro.Tools.UnicodeConverter;
 using static RalleTro.Tools.SReport;
-using static RalleTro.Tools.PcfEnums;
 using DocumentFormat.OpenXml.Math;
 using System.Runtime.Remoting.Contexts;
-using IfcConstraintRelationship = RalleTro.Tools.EntityModels.IfcConstraintRelationship;
-using Orientation = RalleTro.Tools.EntityModels.Orientation;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
 
 namespace RalleTro.Tools
@@ -743,46 +737,6 @@ namespace RalleTro.Tools
             });
         }
 
-
-        public void TableFill_SOURCE_TBL_for_C2PCF_ISO_NO(ref int rowN,
-            string line_area,
-            string line_no,
-            string line_class,
-            int fitting_fid,
-            string isono)
-        {
-            rowN++;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = new String(' ', 4) + "MESSAGE",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-            rowN++;
-            // isono is concatenated as given. A null isono yields "ISO NO#: ?".
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = new String(' ', 4) + "TEXT ISO NO#: " + isono + "?",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-            rowN++;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = new String(' ', 4) + "UNDIMENSIONED",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-        }
 
         public void TableFill_SOURCE_TBL_for_C2PCF_WTEE(ref int rowN,
             string line_area,

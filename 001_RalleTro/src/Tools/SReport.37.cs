@@ -1,14 +1,9 @@
 using System.Windows;
 using RalleTro.Extensions;
-using RalleTro.Lib.Model;
-using RalleTro.Lib.Model.Files;
 using DocumentFormat.OpenXml.Drawing.Diagrams;
 using DocumentFormat.OpenXml.Drawing;
 using DocumentFormat.OpenXml;
 using HelixToolkit.Wpf;
-using PresentationControls;
-using RalleTro.Lib.Model.SourceElements;
-using PresentationControls.Tools;
 using System.Windows.Documents.DocumentStructures;
 using PdfSharp.Drawing;
 

@@ -11,10 +11,8 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Xml.XPath;
 
-using Quarara.QuararaFlexSC;
 using System.Windows.Shapes;
 using System.Drawing;
-using Quarara.QuararaPipe;
 using System.Xml.Linq;
 
 using SkiaSharp;
@@ -24,7 +22,6 @@ using Xbim.Common.Geometry;
 using sPoint = System.Windows.Point;
 using WColors = System.Windows.Media.Colors;
 using BColors = System.Drawing.Color;
-using RalleTro.Tools_;
 using Xbim.Ifc4.Interfaces;
 using RalleTro.Extensions;
 using Xbim.Ifc4.GeoModelResource;

@@ -7,7 +7,7 @@ using RalleTro.Extensions;
 
 namespace RalleTro.Tools
 {
-  public class SReport
+  public partial class SReport
   { 
     public List<CII_COOR_TBL> CII_COOR_TBLs;
     public List<CII_EL_TBL> CII_EL_TBLs;

@@ -1,7 +1,5 @@
 using RalleTro.S_GenM;
-using RalleTro.Stress_Consultant_Software;
 using RalleTro.Tools;
-using RalleTro.ViewModel;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;

@@ -1,7 +1,3 @@
-using RalleTro.Structures;
-using RalleTro.General;
-using RalleTro.UI;
-using RalleTro.WPFobjets.Node;
 using RalleTro.Extensions;
 using System;
 using System.Collections.Generic;
@@ -13,18 +9,12 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using RalleTro.General.PrivateReplaceDictionary;
 using System.Security.Cryptography;
-using RalleTro.PropertyClass;
 
 namespace RalleTro.Tools
 {
-    public class SReport
+    public partial class SReport
     {
-        public List<CII_COOR_TBL> CII_COOR_TBLs;
-        public List<CII_EL_TBL> CII_EL_TBLs;
-        public List<CII_REST_TBL> CII_REST_TBLs;
-        public List<CII_NOZZ_TBL> CII_NOZZ_TBLs;
 
         public void TableUpgrade_INPUT_RESTRAINTS_CAESARII(bool isforSGen)
         {

@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Tools.Reports;
-using RalleTro.Tools.Reports.CAESARII;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;

@@ -1,6 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Tools.NewList;
-using FenriNo;
 using DocumentFormat.OpenXml;
 using SkiaSharp;
 using System;

@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using FenriNo;
 using System.Windows.Media.Media3D;
 
 namespace RalleTro.Tools
@@ -107,96 +106,5 @@ namespace RalleTro.Tools
         }
         #endregion
 
-        /// <summary>
-        /// Writes a three-row line-number message whose text comes from ShowLineNoAndArea and
-        /// depends on IsAreaUsedAsKey. These rows set no SOUR_COMP_NO or SOUR_NODE, unlike PIPE and
-        /// SUPPORT rows.
-        /// </summary>
-        public void TableFill_SOURCE_TBL_for_C2PCF_LINE_NO(ref int rowN, string line_area, string line_no, string line_class, int fitting_fid)
-        {
-            string line_No_Str = ShowLineNoAndArea(line_no, line_area, IsAreaUsedAsKey);
-
-            //MESSAGE
-            //    TEXT LINE NO#: 80-PW-1120-B1A1 - 5?
-            //UNDIMENSIONED
-
-            rowN = rowN + 1;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = $"{new string(' ', 4)}MESSAGE",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-
-            rowN = rowN + 1;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = $"{new string(' ', 4)}TEXT LINE NO#: {line_No_Str}?",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-
-            rowN = rowN + 1;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = $"{new string(' ', 4)}UNDIMENSIONED",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-        }
-
-        /// <summary>
-        /// Same three-row shape as the line-number note, but pointed. eL_NOTE is written verbatim
-        /// after TEXT, and the rows carry no component number or node.
-        /// </summary>
-        public void TableFill_SOURCE_TBL_for_C2PCF_EL_NOTE(ref int rowN, string eL_NOTE,
-                                                          string line_area, string line_no, string line_class, int fitting_fid)
-        {
-            //MESSAGE - POINTED
-            //TEXT EL_NOTE...
-            //UNDIMENSIONED
-
-            rowN = rowN + 1;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = $"{new string(' ', 4)}MESSAGE-POINTED",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-
-            rowN = rowN + 1;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = $"{new string(' ', 4)}TEXT {eL_NOTE}",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-
-            rowN = rowN + 1;
-            SOURCE_TBLs.Add(new SOURCE_TBL
-            {
-                SOUR_CONTENTS = $"{new string(' ', 4)}UNDIMENSIONED",
-                SOUR_LN = rowN,
-                SOUR_AREA = line_area,
-                SOUR_LINENO = line_no,
-                SOUR_PIPESPEC = line_class,
-                SOUR_FID = fitting_fid
-            });
-        }
     }
 }

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using RalleTro.Extensions;
-using RalleTro.Library;
-using RalleTro_review;
 
 namespace RalleTro.Tools
 {
