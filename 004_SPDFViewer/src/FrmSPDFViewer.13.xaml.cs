@@ -469,9 +469,9 @@ namespace SPDFViewer
                         timer.Stop();
                         foreach (var r in selPDFs)
                         {
-                            // Each deleted document is removed from both lstsPDFs22 and the
+                            // Each deleted document is removed from both sPDFs and the
                             // visible list, matching by path in the backing list.
-                            lstsPDFs22.Remove(lstsPDFs22.Where(r1 => r1.Path_sPDF == r.Path_sPDF).FirstOrDefault());
+                            sPDFs.Remove(sPDFs.Where(r1 => r1.Path_sPDF == r.Path_sPDF).FirstOrDefault());
                             lstsPDFs_NEW.Items.Remove(r);
                             File.Delete(r.Path_sPDF);
                         }

@@ -78,9 +78,6 @@ namespace SPDFViewer
 
         private RalleTro.S_GenM.SGenM sGenM;
 
-        public List<RalleTro.SPDF> sPDFs;
-
-        private List<RalleTro.SPDF> sPDFs_IFC;
         /// <summary>
         /// Rebuilt from sPDFs on every read, so each access filters the whole list again and
         /// returns a new list; hold the result in a local when it is used more than once.
