@@ -8,7 +8,6 @@ using System.Data;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using ADODB;
-using Xbim.Common.Geometry;
 using System.Windows.Forms;
 
 public static class Extend

@@ -4,7 +4,6 @@ namespace RalleTro
     #region Using Directives
 
     using RalleTro.Tools;
-    using RalleTro.Tools.Validators;
     using DocumentFormat.OpenXml.Drawing.Charts;
     using HelixToolkit.Wpf;
     using System.Collections.Generic;
@@ -17,7 +16,6 @@ namespace RalleTro
     using System.Windows.Controls;
     using System.Windows.Media.Media3D;
     using System.Windows.Shapes;
-    using Xbim.Common.Geometry;
     using Brushes = System.Windows.Media.Brushes;
     using Button = System.Windows.Controls.Button;
     using CheckBox = System.Windows.Controls.CheckBox;

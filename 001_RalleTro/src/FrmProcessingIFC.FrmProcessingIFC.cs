@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using RalleTro.Extensions;
 using RalleTro.IFC;
-using RalleTro.IFC.Npoi.Mapper.Attributes;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using Xbim.Common;

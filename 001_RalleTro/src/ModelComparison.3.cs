@@ -1,6 +1,5 @@
 using RalleTro.S_GenM;
 using RalleTro.Tools;
-using RalleTroProxy;
 using System;
 using System.Collections.Generic;
 using System.Linq;

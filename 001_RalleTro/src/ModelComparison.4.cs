@@ -7,7 +7,7 @@ using System.Windows.Media.Media3D;
 
 namespace RalleTro
 {
-    public static class ModelComparison
+    public static partial class ModelComparison
     {
         public static List<int> GetSupportsifNOTDummy(Vector3D vHeaderH, REF_SEGM_TBL sEGM_TBL, List<CII_EL_TBL> cII_EL_TBLs, ORI_REST_TBL oRI_REST_TBL, out string tags)
         {

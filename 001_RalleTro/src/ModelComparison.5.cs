@@ -1,8 +1,5 @@
 using RalleTro.Extensions;
-using RalleTro.Forms.DataGrids;
 using RalleTro.Tools;
-using RalleTro.Windows;
-using RalleTro.Windows.Main;
 using HelixToolkit.Wpf;
 using System;
 using System.Collections.Generic;

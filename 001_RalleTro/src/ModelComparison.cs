@@ -18,7 +18,7 @@ using System.Windows.Media.Media3D;
 
 namespace RalleTro
 {
-    public static class ModelComparison
+    public static partial class ModelComparison
     {
         /// <summary>
         /// This applies the same direction rules as the conversion loops to a single converted

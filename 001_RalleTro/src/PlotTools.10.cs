@@ -1,4 +1,3 @@
-using RalleTro.Material;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using System;

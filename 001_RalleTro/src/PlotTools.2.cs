@@ -7,7 +7,7 @@ using HelixToolkit.Wpf;
 
 namespace RalleTro
 {
-	public static class PlotTools
+	public static partial class PlotTools
 	{
 		public static void Create_Elements3D_sGenM(object sPDF, bool isLatest, bool isStressed, int showCase, Unit_Ls unitL, List<REF_FILES_TBL> _rEF_FILES_TBL, VBOX vBOX = null)
 		{

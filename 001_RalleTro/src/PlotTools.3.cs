@@ -1,7 +1,6 @@
 using System.Linq;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.wpf;
 using HelixToolkit.Wpf;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;

@@ -15,7 +15,7 @@ using System.Windows.Media.Media3D;
 
 namespace RalleTro
 {
-    public static class PlotTools
+    public static partial class PlotTools
     {
         
 

@@ -14,7 +14,7 @@ namespace RalleTro
     /// Builds support meshes for piping stress nodes from the element, bend, rigid, restraint,
     /// hanger and coordinate tables; the output list is refilled on every call.
     /// </summary>
-    public static class PlotTools
+    public static partial class PlotTools
     {
         public static void Create_Supports3D_sGen_CII(List<CII_EL_TBL> cII_EL_TBLs, List<CII_BEND_TBL> cII_BEND_TBLs, List<CII_RIGID_TBL> cII_RIGID_TBLs, List<CII_REST_TBL> cII_REST_TBLs, List<CII_HGRD_TBL> cII_HGRD_TBLs, List<CII_COOR_TBL> cII_COOR_TBLs, List<REF_SEGM_TBL> pCF_SEGM_TBLs, List<SUPP_PRITERO> sUPP_3DMs, bool isJacketPiping, bool isforSGen, bool isforSGenMultiColor, bool isforSGenSolidColor)
         {

@@ -7,9 +7,8 @@ using RalleTro.Tools;
 
 namespace RalleTro
 {
-    public static class PlotTools
+    public static partial class PlotTools
     {
-        public static string NorthDir { get; }
 
         public static void ZoomAll_sReports(double x1, double y1, double z1, double x2, double y2, double z2, double zoomFactor, HelixToolkit.Wpf.HelixViewport3D mainViewPort)
         {

@@ -9,7 +9,7 @@ using System.Windows.Media.Media3D;
 namespace RalleTro
 {
 
-    public static class PlotTools
+    public static partial class PlotTools
     {
 
         public static void Create_Elements3D_sGenM_SolidElbows(object sPDF, Unit_Ls unitL, List<REF_FILES_TBL> _rEF_FILES_TBL, List<EL_PRITERO> eL_3DMs)

@@ -1,12 +1,10 @@
 using RalleTro.Extensions;
-using RalleTro.Piping;
 using RalleTro.Steel;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static RalleTro.Generics.Generic;
 
 namespace RalleTro
 {

@@ -1,11 +1,7 @@
 using RalleTro;
-using RalleTro.UserControls;
-using RalleTro.Views;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Xbim.Ifc4.StructuralAnalysisDomain;
-using static RalleTro.DBColumn;
 
 namespace RalleTro
 {

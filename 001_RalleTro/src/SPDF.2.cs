@@ -15,9 +15,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Windows.Data.Pdf;
-using Windows.Storage;
-using Windows.Storage.Streams;
 
 namespace RalleTro
 {
@@ -206,9 +203,9 @@ namespace RalleTro
             // Records whose line number is "_DUM-DUM" are left out. The rest are grouped by area,
             // line number and spec, and the most frequent group comes first. OrderByDescending is
             // stable, so groups with equal counts keep their first-seen order.
-            var results = cII_EL_TBLs.Where(r => r.EL_REF_LINENO != "_DUM-DUM").GroupBy(r => new dc<string, string, string>(r.EL_REF_AREA, r.EL_REF_LINENO, r.EL_REF_PIPESPEC))
+            var results = cII_EL_TBLs.Where(r => r.EL_REF_LINENO != "_DUM-DUM").GroupBy(r => new { r.EL_REF_AREA, r.EL_REF_LINENO, r.EL_REF_PIPESPEC })
                 .OrderByDescending(gr => gr.Count())
-                .Select(g => new dc<string, string, string>(g.Key.EL_REF_AREA, g.Key.EL_REF_LINENO, g.Key.EL_REF_PIPESPEC));
+                .Select(g => new { g.Key.EL_REF_AREA, g.Key.EL_REF_LINENO, g.Key.EL_REF_PIPESPEC });
             var cnt = 0;
             foreach (var r in results)
             {

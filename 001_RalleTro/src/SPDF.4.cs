@@ -284,6 +284,18 @@ namespace RalleTro
         }
 
         /// <summary>
+        /// True when the page (width the long side, height the short side, in inches) is the paper
+        /// shortSide x longSide within a quarter inch; the page size is then set to the exact paper size.
+        /// </summary>
+        private static bool hll(double shortSide, double longSide, ref double width, ref double height)
+        {
+            if (Math.Abs(height - shortSide) > 0.25 || Math.Abs(width - longSide) > 0.25) return false;
+            width = longSide;
+            height = shortSide;
+            return true;
+        }
+
+        /// <summary>
         /// PDF file should be saved and successfully reloaded. It is easy to fix once and for all the problem.
         /// </summary>
         public void MergePDFPageintosPDF(bool isToSecondPage, bool isC2ISO, string path_pdf)

@@ -8,8 +8,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using static RalleTro.Extensions.StringExtensions;
-using static RalleTro.S2020.SUtilities_PDF;
-using static RalleTro.Tools.SUtilities;
 
 namespace RalleTro
 {
@@ -88,9 +86,9 @@ namespace RalleTro
                 var name = Name_PDF2;
                 // Strips a three-digit prefix followed by "_"; example "012_ABC" becomes "ABC".
                 // Names of four characters or fewer are left as they are.
-                if (name.Length > 4 && Left(name, 3).IsNumeric() && Mid(name, 4, 1) == "_")
+                if (name.Length > 4 && name.Left(3).IsNumeric() && name.Mid(4, 1) == "_")
                 {
-                    return Right(name, name.Length-4);
+                    return name.Right(name.Length-4);
                 }
                 else
                 {
@@ -636,8 +634,8 @@ namespace RalleTro
 
         public bool? IsNozzle
         {
-            get => hlh;
-            set => hlh = value;
+            get => cachedFlag1;
+            set => cachedFlag1 = value;
         }
         public bool IsLatest
         {
@@ -1139,9 +1137,9 @@ namespace RalleTro
 
         #endregion
 
-        public bool? IsIncludeWNCLoads { get => hli; set => hli = value; }
-        public bool? IsIncludeSUSLoads { get => hlj; set => hlj = value; }
-        public bool? IsIncludeOCCOnlyLoads { get => hlk; set => hlk = value; }
+        public bool? IsIncludeWNCLoads { get => cachedFlag2; set => cachedFlag2 = value; }
+        public bool? IsIncludeSUSLoads { get => cachedFlag3; set => cachedFlag3 = value; }
+        public bool? IsIncludeOCCOnlyLoads { get => cachedFlag4; set => cachedFlag4 = value; }
 
 
         public Tools.PaperSizes PaperSize

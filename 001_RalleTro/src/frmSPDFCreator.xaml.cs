@@ -19,7 +19,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Interop;
 using RalleTro.Tools;
 using RalleTro.Extensions;
-using RalleTro.Dialog_Windows;
 
 namespace RalleTro 
 {

@@ -1,6 +1,5 @@
 using Xbim.Common;
 using Xbim.Ifc;
-using Xbim.Ifc4.Common;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.GeometricModelResource;
 using Xbim.Ifc4.GeometryResource;

@@ -1,7 +1,5 @@
 using RalleTro.Tools;
 using DocumentFormat.OpenXml.Office.CustomUI;
-using Microsoft.WindowsAPICodePack.Shell;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using SkiaSharp;
@@ -11,12 +9,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using System.Xml.Linq;
-using Windows.Data.Json;
 using Xbim.Common;
-using Xbim.Common.XbimExtensions;
 using Xbim.Ifc;
 using Xbim.Ifc4.ActorResource;
-using Xbim.Ifc4.ApprovalResource;
 using Xbim.Ifc4.DateTimeResource;
 using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.Ifc4.GeometricConstraintResource;
@@ -33,7 +28,6 @@ using Xbim.Ifc4.PropertyResource;
 using Xbim.Ifc4.QuantityResource;
 using Xbim.Ifc4.RepresentationResource;
 using Xbim.IO;
-using Xbim.IO.Xml.BsConf;
 
 namespace RalleTro.IFC
 {

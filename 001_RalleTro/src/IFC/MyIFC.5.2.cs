@@ -9,11 +9,9 @@ using Xbim.Common;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.PresentationAppearanceResource;
-using Xbim.Ifc4.PresentationDefinitionResource;
 using Xbim.Ifc4.ProfileResource;
 using Xbim.Ifc4.RepresentationResource;
 using Xbim.Ifc4.SharedBldgElements;
-using Xbim.Ifc4.SharedBldgServiceElements;
 using Xbim.Ifc4.GeometricConstraintResource;
 using Xbim.Ifc4.GeometricModelResource;
 using Xbim.Ifc4.GeometryResource;
@@ -23,7 +21,6 @@ using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.Ifc4.DateTimeResource;
 using Xbim.Ifc4.ActorResource;
 using Xbim.Ifc4.UtilityResource;
-using Xbim.Ifc4.TimeSeriesResource;
 using Xbim.Ifc4.PropertyResource;
 using System.Windows.Media.Media3D;
 
@@ -32,54 +29,11 @@ namespace RalleTro.IFC
     public static partial class MyIFC
     {
 
-        public static List<IfcCircleProfileDef> PipeProfiles = new List<IfcCircleProfileDef>() { };
-        public static Unit_Ls Unit_L = Unit_Ls.mm;
 
 
         #region Geometry
 
 
-        // create 2D polygon profile
-        private static IfcProfileDef CreatePolygonProfile(IfcStore model, int sides, double acrossFlats)
-        {
-            var collection = model.Instances;
-            double theta = 2 * Math.PI / sides; //exterior angle
-            double apothem = 0.5 * acrossFlats;
-            // Radius to the vertices from the across-flats width: for a hexagon (6 sides) with
-            // acrossFlats 100, apothem is 50 and radius is 50 / cos(30°) ≈ 57.74.
-            double radius = apothem / Math.Cos(Math.PI / sides);
-
-            // Odd polygons are turned by a half turn and all polygons by half the exterior angle,
-            // so the first vertex sits off the x axis; for 6 sides the start angle is 30° and the
-            // points fall at 30°, 90°, 150° and so on.
-            double rotation = sides % 2 == 0 ? 0 : Math.PI;
-            rotation += Math.PI / sides; // half theta
-
-            var polyline = collection.New<IfcPolyline>();
-            IfcCartesianPoint start = null;
-            for (int i = 0; i < sides; i++)
-            {
-
-                double angle = rotation + i * theta;
-                double x = radius * Math.Cos(angle);
-                double y = radius * Math.Sin(angle);
-
-                var point = collection.New<IfcCartesianPoint>(p => p.SetXY(x, y));
-                if (i == 0)
-                    start = point;
-                polyline.Points.Add(point);
-
-            }
-            // The first point is added again at the end, so the polyline holds sides + 1 points
-            // and its first and last points are the same instance.
-            polyline.Points.Add(start); //close the polyline
-            // Only the outer curve is set, so the profile is a solid area with no hole.
-            return collection.New<IfcArbitraryClosedProfileDef>(d =>
-            {
-                d.ProfileType = IfcProfileTypeEnum.AREA;
-                d.OuterCurve = polyline;
-            });
-        }
 
 
         //vertical body

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using Xbim.Common;
-using Xbim.Common.Geometry;
 using Xbim.Ifc;
 using Xbim.Ifc4.ActorResource;
 using Xbim.Ifc4.DateTimeResource;

@@ -24,7 +24,6 @@ using System.ComponentModel;
 using System.IO;
 using HelixToolkit.Wpf;
 using Xbim.Ifc4.ProfileResource;
-using static RalleTro.IFC_Excel.CommonClass;
 
 namespace RalleTro.IFC
 {

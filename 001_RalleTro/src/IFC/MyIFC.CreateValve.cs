@@ -9,9 +9,7 @@ using RalleTro.Extensions;
 
 using Xbim.Ifc;
 using Xbim.Ifc4.ActorResource;
-using Xbim.Ifc4.Common;
 using Xbim.Ifc4.DateTimeResource;
-using Xbim.Ifc4.DimensionalTolerancePatternResource;
 using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.Ifc4.GeometricConstraintResource;
 using Xbim.Ifc4.GeometricModelResource;

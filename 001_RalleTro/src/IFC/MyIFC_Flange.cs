@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 
 using Xbim.Common;
-using Xbim.Common.Geometry;
 using Xbim.Ifc;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.GeometricConstraintResource;

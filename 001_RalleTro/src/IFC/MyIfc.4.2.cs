@@ -1,6 +1,5 @@
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,7 +7,6 @@ using System.Linq;
 using System.Windows.Media.Media3D;
 using Xbim.Common.Step21;
 using Xbim.Ifc;
-using Xbim.IO.Memory;
 
 namespace RalleTro.IFC
 {

@@ -7,16 +7,13 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Data.OleDb;
 using RalleTro.Tools;
-using RalleTro.Database;
 using RalleTro.Extensions;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
-using static RalleTro.Tools.Sections_PRITERO;
 using System.Text.RegularExpressions;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
 using RalleTro.Steel;
-using static RalleTro.OpenSTAAD.StaadCommSteel;
 
 namespace RalleTro.OpenSTAAD
 {

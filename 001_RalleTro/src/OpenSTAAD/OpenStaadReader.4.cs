@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.CSharp.RuntimeBinder;
 using Binder=Microsoft.CSharp.RuntimeBinder.Binder;
-using RalleTro.Core;
 
 namespace RalleTro.OpenSTAAD
 {

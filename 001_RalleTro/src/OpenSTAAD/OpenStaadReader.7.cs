@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using RalleTro.Ifc;
 
 namespace RalleTro.OpenSTAAD
 {

@@ -1,5 +1,4 @@
 using RalleTro.Extensions;
-using RalleTro.Model;
 using RalleTro.Steel;
 using RalleTro.Tools;
 using System;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using static RalleTro_WPF_PROJECT.RalleTro.MainWindow;
 
 namespace RalleTro.OpenSTAAD
 {

@@ -11,11 +11,9 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using RalleTro.Steel.Load;
 using HelixToolkit.Wpf;
 using System.Windows.Media.Media3D;
 using Xbim.Ifc4.PresentationAppearanceResource;
-using Microsoft.WindowsAPICodePack.Shell;
 using PdfSharp.Pdf.IO;
 
 

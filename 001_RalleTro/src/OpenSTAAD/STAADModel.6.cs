@@ -10,9 +10,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using static RalleTro.STAADWindow;
 using static RalleTro.Steel.SteelMember3D;
-using static RalleTro.Tools.ST_Tools;
 using static System.Windows.Point;
 namespace RalleTro.OpenSTAAD
 {

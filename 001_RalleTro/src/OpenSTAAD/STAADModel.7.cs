@@ -8,7 +8,6 @@ using System.Windows.Media.Media3D;
 using System.Windows;
 using HelixToolkit.Wpf;
 using Xbim.Ifc;
-using Xbim.Common.Geometry;
 
 namespace RalleTro.OpenSTAAD
 {

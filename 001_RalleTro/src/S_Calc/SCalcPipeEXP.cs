@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using RalleTro_Main.MyToolLibrary;
 using RalleTro.Extensions;
-using RalleTro.S_Calc.Extensions;
 using RalleTro.Tools;
 
 namespace RalleTro.S_Calc;
 public class SCalcPipeEXP : IValidatableObject
 {
+    /// <summary>Unit sets of this class, by the codes SCalc_Units.GetUnitN gives: 0 US (in, ft, lb, F), 1 metric SI, 2 metric MKS.</summary>
+    private enum Units { SI = 0, Metric_SI = 1, Metric_MKS = 2 }
     public IEnumerable<ValidationResult> Validate(ValidationContext validationContext)
     {
         // PSize returns "-1" for a size it cannot resolve.

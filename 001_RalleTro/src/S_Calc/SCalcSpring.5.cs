@@ -1,7 +1,6 @@
 using System.Data.OleDb;
 using System.Windows;
 using System.Windows.Controls;
-using RalleTro.S_Spring;
 
 
 namespace RalleTro.S_Calc

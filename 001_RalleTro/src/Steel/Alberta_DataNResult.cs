@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using HelixToolkit.Wpf;
-using Xbim.Common.Geometry;
 using RalleTro.Tools;
 
 namespace RalleTro.Steel

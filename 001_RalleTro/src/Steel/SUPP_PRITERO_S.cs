@@ -5,13 +5,10 @@ using System;
 using System.Linq;
 using System.Windows.Media;
 using static RalleTro.Tools.EL_PRITERO;
-using static RalleTro.Tools.Main_Sub;
-using static RalleTro.Tools.Sections_PRITERO;
 using System.Windows.Media.Media3D;
 using System.Windows;
 using System.Data.Common;
 using RalleTro.Steel;
-using static RalleTro.Database.MdbLinq;
 
 namespace RalleTro.Steel
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using RalleTro.Tools;
-using RalleTro.BeamSystemFolder;
 
 namespace RalleTro.Steel
 {

@@ -1,10 +1,8 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Models;
 using RalleTro.Tools;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using HeliXEngine.Add_on.Xbim5.ExtentionSPDF;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -14,7 +12,7 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 
 
-namespace SPDFViewer
+namespace RalleTro.Steel
 {
     /// <summary>
     /// A straight steel member given by two end points in plant east/north/elevation, with its

@@ -1,4 +1,5 @@
 using RalleTro.Extensions;
+using RalleTro.Steel;
 using RalleTro.Tools;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -8,7 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 
-namespace SPDFViewer
+namespace RalleTro
 {
     /// <summary>
     /// A structural module as a plan box (East/North) and an elevation range, mapped into model X/Z

@@ -1,0 +1,262 @@
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace RalleTro.Tools
+{
+    /// <summary>
+    /// Writes .xlsx workbooks sheet by sheet from cell arrays with a MyCellFormat per cell, and reads
+    /// a worksheet back into a string array (OpenXml SDK).
+    /// </summary>
+    public class MyExcel
+    {
+        private SpreadsheetDocument document;
+        private uint nextSheetId = 1;
+
+        public bool IsExcelCreated { get; private set; }
+
+        /// <summary>
+        /// Creates a new workbook at path. When the file exists and another program holds it open,
+        /// the workbook goes to the first free "name (n).xlsx" beside it, and path is set to that.
+        /// </summary>
+        public MyExcel(ref string path)
+        {
+            try
+            {
+                string dir = Path.GetDirectoryName(Path.GetFullPath(path));
+                if (!Directory.Exists(dir)) Directory.CreateDirectory(dir);
+                string target = path;
+                for (int n = 1; File.Exists(target) && IsLocked(target); n++)
+                    target = Path.Combine(dir, Path.GetFileNameWithoutExtension(path) + " (" + n + ")" + Path.GetExtension(path));
+                document = SpreadsheetDocument.Create(target, SpreadsheetDocumentType.Workbook);
+                WorkbookPart workbookPart = document.AddWorkbookPart();
+                workbookPart.Workbook = new Workbook(new Sheets());
+                WorkbookStylesPart stylesPart = workbookPart.AddNewPart<WorkbookStylesPart>();
+                stylesPart.Stylesheet = CreateStylesheet();
+                stylesPart.Stylesheet.Save();
+                path = target;
+                IsExcelCreated = true;
+            }
+            catch (Exception)
+            {
+                document?.Dispose();
+                document = null;
+                IsExcelCreated = false;
+            }
+        }
+
+        private static bool IsLocked(string file)
+        {
+            try
+            {
+                using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+                return false;
+            }
+            catch (IOException)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Adds a sheet holding cellData ([row, column], null cells left empty), each cell styled by
+        /// cellFormats. Widths of 0 keep the default width. A non-empty hyperData cell becomes a link
+        /// to that address.
+        /// </summary>
+        public void AddWorkSheet(string sheetName, string[,] cellData, MyCellFormat[,] cellFormats, double[] widths, string[,] hyperData = null)
+        {
+            WorkbookPart workbookPart = document.WorkbookPart;
+            WorksheetPart worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
+            Worksheet worksheet = new Worksheet();
+            if (widths != null && widths.Any(w => w > 0))
+            {
+                Columns columns = new Columns();
+                for (int c = 0; c < widths.Length; c++)
+                    if (widths[c] > 0)
+                        columns.Append(new Column { Min = (uint)(c + 1), Max = (uint)(c + 1), Width = widths[c], CustomWidth = true });
+                worksheet.Append(columns);
+            }
+            SheetData sheetData = new SheetData();
+            Hyperlinks hyperlinks = new Hyperlinks();
+            for (int r = 0; r < cellData.GetLength(0); r++)
+            {
+                Row row = new Row { RowIndex = (uint)(r + 1) };
+                for (int c = 0; c < cellData.GetLength(1); c++)
+                {
+                    string value = cellData[r, c];
+                    bool hasFormat = cellFormats != null && r < cellFormats.GetLength(0) && c < cellFormats.GetLength(1);
+                    if (value == null && !hasFormat) continue;
+                    MyCellFormat format = hasFormat ? cellFormats[r, c] : MyCellFormat.String_Left_NoBorder;
+                    string reference = ColumnName(c) + (r + 1);
+                    Cell cell = new Cell { CellReference = reference, StyleIndex = (uint)format + 1 };
+                    if (value != null)
+                    {
+                        if (format.ToString().StartsWith("Number") && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double number))
+                        {
+                            cell.CellValue = new CellValue(number.ToString(CultureInfo.InvariantCulture));
+                            cell.DataType = CellValues.Number;
+                        }
+                        else
+                        {
+                            cell.InlineString = new InlineString(new Text(value) { Space = SpaceProcessingModeValues.Preserve });
+                            cell.DataType = CellValues.InlineString;
+                        }
+                    }
+                    row.Append(cell);
+                    string link = hyperData != null && r < hyperData.GetLength(0) && c < hyperData.GetLength(1) ? hyperData[r, c] : null;
+                    if (!string.IsNullOrEmpty(link))
+                    {
+                        HyperlinkRelationship rel = worksheetPart.AddHyperlinkRelationship(new Uri(link, UriKind.RelativeOrAbsolute), true);
+                        hyperlinks.Append(new Hyperlink { Reference = reference, Id = rel.Id });
+                    }
+                }
+                sheetData.Append(row);
+            }
+            worksheet.Append(sheetData);
+            if (hyperlinks.HasChildren) worksheet.Append(hyperlinks);
+            worksheetPart.Worksheet = worksheet;
+            worksheetPart.Worksheet.Save();
+            workbookPart.Workbook.Sheets.Append(new Sheet { Id = workbookPart.GetIdOfPart(worksheetPart), SheetId = nextSheetId++, Name = sheetName });
+        }
+
+        /// <summary>Saves and closes the workbook.</summary>
+        public void Close()
+        {
+            if (document == null) return;
+            document.WorkbookPart.Workbook.Save();
+            document.Close();
+            document = null;
+        }
+
+        /// <summary>
+        /// Reads the used range of a worksheet into values[row, column] (from A1; missing cells give
+        /// ""), resolving shared strings and inline strings. False when the sheet has no rows.
+        /// </summary>
+        public static bool ReturnCellValues(WorkbookPart workbookPart, Worksheet sheet, out string[,] values)
+        {
+            values = null;
+            List<Row> rows = sheet.Descendants<Row>().ToList();
+            if (rows.Count == 0) return false;
+            var cells = new List<(int Row, int Col, string Value)>();
+            int rowIdx = -1;
+            foreach (Row row in rows)
+            {
+                rowIdx = row.RowIndex != null ? (int)row.RowIndex.Value - 1 : rowIdx + 1;
+                int colIdx = -1;
+                foreach (Cell cell in row.Elements<Cell>())
+                {
+                    colIdx = cell.CellReference != null ? ColumnIndex(cell.CellReference.Value) : colIdx + 1;
+                    cells.Add((rowIdx, colIdx, ReadCell(workbookPart, cell)));
+                }
+            }
+            int nRow = cells.Count == 0 ? rowIdx + 1 : Math.Max(rowIdx + 1, cells.Max(c => c.Row) + 1);
+            int nCol = cells.Count == 0 ? 0 : cells.Max(c => c.Col) + 1;
+            values = new string[nRow, nCol];
+            for (int r = 0; r < nRow; r++)
+                for (int c = 0; c < nCol; c++)
+                    values[r, c] = "";
+            foreach (var c in cells) values[c.Row, c.Col] = c.Value;
+            return true;
+        }
+
+        /// <summary>Value of the cell at address (e.g. "B3") of a sheet of the document; null when it is not there.</summary>
+        public static string GetCellValue(SpreadsheetDocument document, Sheet sheet, string address)
+        {
+            WorkbookPart workbookPart = document.WorkbookPart;
+            if (!(workbookPart.GetPartById(sheet.Id) is WorksheetPart worksheetPart)) return null;
+            Cell cell = worksheetPart.Worksheet.Descendants<Cell>().FirstOrDefault(c => c.CellReference == address);
+            return cell == null ? null : ReadCell(workbookPart, cell);
+        }
+
+        private static string ReadCell(WorkbookPart workbookPart, Cell cell)
+        {
+            if (cell.DataType != null && cell.DataType.Value == CellValues.InlineString)
+                return cell.InlineString?.InnerText ?? "";
+            if (cell.CellValue == null) return "";
+            string text = cell.CellValue.Text;
+            if (cell.DataType == null) return text;
+            if (cell.DataType.Value == CellValues.SharedString)
+            {
+                SharedStringTablePart sst = workbookPart.GetPartsOfType<SharedStringTablePart>().FirstOrDefault();
+                return sst == null ? "" : sst.SharedStringTable.ElementAt(int.Parse(text)).InnerText;
+            }
+            if (cell.DataType.Value == CellValues.Boolean) return text == "0" ? "FALSE" : "TRUE";
+            return text;
+        }
+
+        private static string ColumnName(int index)
+        {
+            string name = "";
+            for (int n = index + 1; n > 0; n = (n - 1) / 26)
+                name = (char)('A' + (n - 1) % 26) + name;
+            return name;
+        }
+
+        private static int ColumnIndex(string reference)
+        {
+            int n = 0;
+            foreach (char ch in reference.TakeWhile(char.IsLetter))
+                n = n * 26 + (char.ToUpperInvariant(ch) - 'A' + 1);
+            return n - 1;
+        }
+
+        /// <summary>One cell format per MyCellFormat member, at index (int)member + 1.</summary>
+        private static Stylesheet CreateStylesheet()
+        {
+            var numberingFormats = new NumberingFormats(
+                new NumberingFormat { NumberFormatId = 164, FormatCode = "0.0" },
+                new NumberingFormat { NumberFormatId = 165, FormatCode = "0.000" },
+                new NumberingFormat { NumberFormatId = 166, FormatCode = "0.0000" },
+                new NumberingFormat { NumberFormatId = 167, FormatCode = "0.00000" },
+                new NumberingFormat { NumberFormatId = 168, FormatCode = "#,##0.0" });
+            var fonts = new Fonts(
+                new Font(new FontSize { Val = 11 }, new FontName { Val = "Calibri" }),
+                new Font(new Underline(), new Color { Rgb = "FF0000FF" }, new FontSize { Val = 11 }, new FontName { Val = "Calibri" }));
+            var fills = new Fills(
+                new Fill(new PatternFill { PatternType = PatternValues.None }),
+                new Fill(new PatternFill { PatternType = PatternValues.Gray125 }),
+                new Fill(new PatternFill(new ForegroundColor { Rgb = "FFD9D9D9" }) { PatternType = PatternValues.Solid }),
+                new Fill(new PatternFill(new ForegroundColor { Rgb = "FFFFFF00" }) { PatternType = PatternValues.Solid }));
+            var borders = new Borders(
+                new Border(new LeftBorder(), new RightBorder(), new TopBorder(), new BottomBorder(), new DiagonalBorder()),
+                new Border(new LeftBorder { Style = BorderStyleValues.Thin }, new RightBorder { Style = BorderStyleValues.Thin },
+                    new TopBorder { Style = BorderStyleValues.Thin }, new BottomBorder { Style = BorderStyleValues.Thin }, new DiagonalBorder()));
+            var cellFormats = new CellFormats(new CellFormat());
+            foreach (MyCellFormat format in Enum.GetValues(typeof(MyCellFormat)).Cast<MyCellFormat>().OrderBy(f => (int)f))
+            {
+                string name = format.ToString();
+                uint numberFormatId = 0;
+                if (name.StartsWith("Number"))
+                {
+                    bool comma = name.Contains("YesComma");
+                    if (name.Contains("_0Decimal")) numberFormatId = comma ? 3u : 1u;
+                    else if (name.Contains("_1Decimal")) numberFormatId = comma ? 168u : 164u;
+                    else if (name.Contains("_2Decimal")) numberFormatId = 2;
+                    else if (name.Contains("_3Decimal")) numberFormatId = 165;
+                    else if (name.Contains("_4Decimal")) numberFormatId = 166;
+                    else if (name.Contains("_5Decimal")) numberFormatId = 167;
+                }
+                HorizontalAlignmentValues align = name.Contains("_Center") ? HorizontalAlignmentValues.Center
+                    : name.Contains("_Left") ? HorizontalAlignmentValues.Left : HorizontalAlignmentValues.Right;
+                cellFormats.Append(new CellFormat(new Alignment { Horizontal = align, Vertical = VerticalAlignmentValues.Center })
+                {
+                    NumberFormatId = numberFormatId,
+                    FontId = name.EndsWith("_Link") ? 1u : 0u,
+                    FillId = name.EndsWith("_Grey") ? 2u : name.EndsWith("_Yellow") ? 3u : 0u,
+                    BorderId = name.Contains("YesBorder") ? 1u : 0u,
+                    ApplyNumberFormat = numberFormatId != 0,
+                    ApplyFont = true,
+                    ApplyFill = true,
+                    ApplyBorder = true,
+                    ApplyAlignment = true
+                });
+            }
+            return new Stylesheet(numberingFormats, fonts, fills, borders, cellFormats);
+        }
+    }
+}
