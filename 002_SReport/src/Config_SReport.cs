@@ -222,6 +222,7 @@ namespace S_Report
         public string FOLDER_PDF_CREATOR { get; set; } = "";
         public string ISFOLDER_PDF_CREATOR { get; set; } = "TRUE";
         public string FOLDER_SPDF_CREATOR { get; set; } = "";
+        public string ISUSEVIRTUALC2 { get; set; } = "FALSE";
         #endregion
 
         public Config_SReport(FrmSReport _frmSReport)

@@ -250,7 +250,7 @@ namespace S_Report
                             config_SReport.LINE_ID_LENGTH2 = frmLINEID.LINE_ID_LENGTH2;
                             config_SReport.CMBLINE_ID_ORDER = frmLINEID.CMBLINE_ID_ORDER;
 
-                        config_SReport.Save();
+                        config_SReport.ConfigsSave(config_SReport.CUSTOMCONFIG);
 
                         // A cancelled rule dialog ends the whole open here, after the sPDFs and
                         // sReport have already been replaced.

@@ -130,7 +130,7 @@ namespace S_Report
             string path_licensefile = config_SReport.LICENSE_PATH;
             // The path is passed by ref so that the checked licence file location can be stored
             // back, but only when the status is Normal.
-            if (License_SReport.CheckPGMStatus_Alberta1393694(Tools.SReport.ThisVer, ref path_licensefile) == LicenseStatuses.Normal)
+            if (License_SReport.CheckPGMStatus_Velvania1393694(Tools.SReport.ThisVer, ref path_licensefile) == LicenseStatuses.Valid)
             {
                 config_SReport.LICENSE_PATH = path_licensefile;
 

@@ -51,9 +51,9 @@ namespace S_Report
             string FileName = config_SReport.LICENSE_PATH;
             // FileName goes in by ref and is saved to the config only on the default, accepted
             // status. Every refused status shows the licence form and returns false.
-            switch (License_SReport.CheckPGMStatus_Alberta1393694(RalleTro.Tools.SReport.ThisVer, ref FileName))
+            switch (License_SReport.CheckPGMStatus_Velvania1393694(RalleTro.Tools.SReport.ThisVer, ref FileName))
             {
-                case LicenseStatuses.Exceeded:
+                case LicenseStatuses.Forged:
                     System.Windows.MessageBox.Show("Sorry, The license file was expired before. Not vaild any more.\r\nTry different license file.",
                         "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                     frmLicense_SReport.ShowLicenseInformOnForm();
@@ -65,7 +65,7 @@ namespace S_Report
                     frmLicense_SReport.ShowLicenseInformOnForm();
                     frmLicense_SReport.ShowDialog();
                     return false;
-                case LicenseStatuses.NoDirF:
+                case LicenseStatuses.NotLicenseFile:
                     System.Windows.MessageBox.Show("Please designate license file location.",
                         "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                     frmLicense_SReport.ShowLicenseInformOnForm();

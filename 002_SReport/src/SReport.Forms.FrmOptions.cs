@@ -725,7 +725,7 @@ public partial class FrmOptions
             {
                 config_SReport.ConfigsRead(OldCustomConfig);
                 strLicensePath = config_SReport.LICENSE_PATH;
-                if (License_SReport.CheckPGMStatus_Alberta1393694(SReport.ThisVer, ref strLicensePath) == LicenseStatuses.Good)
+                if (License_SReport.CheckPGMStatus_Velvania1393694(SReport.ThisVer, ref strLicensePath) == LicenseStatuses.Valid)
                 { 
                     config_SReport.LICENSE_PATH = strLicensePath;
                  }
@@ -1276,8 +1276,8 @@ public partial class FrmOptions
             // Each set carries its own license path, which is kept only if the license check
             // reports Good.
             var strLicensePath = config_SReport.LICENSE_PATH;
-            if (License_SReport.CheckPGMStatus_Alberta1393694(SReport.ThisVer, ref strLicensePath) ==
-                LicenseStatuses.Good)
+            if (License_SReport.CheckPGMStatus_Velvania1393694(SReport.ThisVer, ref strLicensePath) ==
+                LicenseStatuses.Valid)
             {
                 config_SReport.LICENSE_PATH = strLicensePath;
             }
