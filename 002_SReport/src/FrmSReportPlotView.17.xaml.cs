@@ -174,6 +174,211 @@ namespace S_Report
 
         internal Button cmdTabularLoadsEditor = new Button();
 
+        // Builds the window's content from the controls above, then wires them (InitializeLayout)
+        private void InitializeComponent()
+        {
+            Title = "S-Report Plot View";
+            Width = 1400; Height = 900;
+
+            mnuReview.Header = "_Review";
+            mnuFindElement.Header = "_Find Element";
+            mnuViewOption_ViewCoordinates.Header = "View _Coordinates";
+            mnuViewOption_SmartDisplay.Header = "_Smart Display";
+            mnuViewOption_Smart_Node.Header = "Show _Nodes";
+            mnuViewOption_Smart_Load.Header = "Show _Loads";
+            mnuViewOption_Smart_Displ.Header = "Show _Displacements";
+            mnuViewOption_Smart_NozzleSPad.Header = "Show Nozzles/S-Pads";
+            mnuViewOption_Smart_Column.Header = "Show Columns";
+            mnuViewOption_Smart_Dim.Header = "Show Dims for Changes";
+            mnuViewOption_Smart_HotDeformed.Header = "Show Hot Deformed";
+            MenuItem mnuViewOptions = new MenuItem { Header = "_View Options" };
+            foreach (MenuItem m in new[] { mnuViewOption_ViewCoordinates, mnuViewOption_SmartDisplay, mnuViewOption_Smart_Node, mnuViewOption_Smart_Load, mnuViewOption_Smart_Displ,
+                                           mnuViewOption_Smart_NozzleSPad, mnuViewOption_Smart_Column, mnuViewOption_Smart_Dim, mnuViewOption_Smart_HotDeformed })
+                mnuViewOptions.Items.Add(m);
+            Menu mnuMain = new Menu();
+            mnuMain.Items.Add(mnuReview);
+            mnuMain.Items.Add(mnuFindElement);
+            mnuMain.Items.Add(mnuViewOptions);
+
+            // sPDF list with its context menu
+            chkSortperNode.Content = "Sort per Node";
+            chkElementpersPDF.Content = "Elements per sPDF";
+            chkAutoZoom.Content = "Auto Zoom";
+            cmdSPDFSave.Content = "Save";
+            cmforlstsPDFs_Layout_Changed.Header = "Layout Changed";
+            cmforlstsPDFs_Support_Changed.Header = "Support Changed";
+            cmforlstsPDFs_RemoveC2ISO.Header = "Remove C2 ISO";
+            cmforlstsPDFs_Clear_Reference.Header = "Clear Reference";
+            cmforlstsPDFs_Shift_StressModel.Header = "Shift Stress Model...";
+            cmforlstsPDFs_Save.Header = "Save";
+            cmforlstsPDFs_RemovefromList.Header = "Remove from List";
+            cmforlstsPDFs_Append.Header = "Append sPDFs...";
+            cmforlstsPDFs_CreateC2ISO.Header = "Create C2 ISOs...";
+            cmforlstsPDFs_CreateSmartISO.Header = "Create Smart ISOs...";
+            cmforlstsPDFs_EditC2ISO.Header = "Edit C2 ISO";
+            cmforlstsPDFs_EditsPDF.Header = "Edit sPDF";
+            ContextMenu cmforlstsPDFs = new ContextMenu();
+            foreach (MenuItem m in new[] { cmforlstsPDFs_Layout_Changed, cmforlstsPDFs_Support_Changed, cmforlstsPDFs_RemoveC2ISO, cmforlstsPDFs_Clear_Reference, cmforlstsPDFs_Shift_StressModel,
+                                           cmforlstsPDFs_Save, cmforlstsPDFs_RemovefromList, cmforlstsPDFs_Append, cmforlstsPDFs_CreateC2ISO, cmforlstsPDFs_CreateSmartISO, cmforlstsPDFs_EditC2ISO, cmforlstsPDFs_EditsPDF })
+                cmforlstsPDFs.Items.Add(m);
+            lstsPDFs.ContextMenu = cmforlstsPDFs;
+            gvsPDF.Columns.Add(new GridViewColumn { Header = "ID", DisplayMemberBinding = new System.Windows.Data.Binding("FILE_ID") });
+            gvsPDF.Columns.Add(new GridViewColumn { Header = "sPDF", DisplayMemberBinding = new System.Windows.Data.Binding("Name_sPDF2") });
+            lstsPDFs.View = gvsPDF;
+            StackPanel pnlListOptions = new StackPanel { Orientation = Orientation.Horizontal };
+            foreach (UIElement u in new UIElement[] { chkSortperNode, chkElementpersPDF, chkAutoZoom, cmdSPDFSave }) pnlListOptions.Children.Add(u);
+            DockPanel pnlList = new DockPanel();
+            DockPanel.SetDock(pnlListOptions, Dock.Top);
+            pnlList.Children.Add(pnlListOptions);
+            pnlList.Children.Add(lstsPDFs);
+
+            // line, element, displacement, support and coordinate groups
+            grpLine.Header = "Line";
+            StackPanel pnlLine = new StackPanel();
+            foreach (UIElement u in new UIElement[] { cmbsPDF, txtsPDF_FULL_LINE_NO, txtsPDF_LINE_CLASS, txtsPDF_DGN_TEMP, txtsPDF_DGN_PRESS, txtsPDF_LINE_PID }) pnlLine.Children.Add(u);
+            grpLine.Content = pnlLine;
+
+            lblEL_NPS.Text = "NPS"; lblEL_FROM.Text = "From"; lblEL_TO.Text = "To";
+            cmdShiftfromFromNode.Content = "Shift from From-Node";
+            cmdShiftfromToNode.Content = "Shift from To-Node";
+            chkShowAxialnLateral.Content = "Axial/Lateral";
+            StackPanel pnlElements = new StackPanel();
+            foreach (UIElement u in new UIElement[] { txtAssignLineNoToElement, lblEL_NPS, txtEL_NPS, lblEL_FROM, txtEL_FROM, lblEL_TO, txtEL_TO, txtEL_DX, txtEL_DY, txtEL_DZ,
+                                                      txtEL_Temp, txtEL_Press, cmdShiftfromFromNode, cmdShiftfromToNode, chkShowAxialnLateral }) pnlElements.Children.Add(u);
+            grpElements.Children.Add(pnlElements);
+
+            grpDisplacements.Header = "Displacements";
+            grpDisplacements.Content = grdDisplacements;
+            grpDisplacementsEachCase.Header = "Displacements per Case";
+            StackPanel pnlDisplEach = new StackPanel();
+            pnlDisplEach.Children.Add(txtDisplacementsEachCase);
+            pnlDisplEach.Children.Add(grdDisplacementsEachCase);
+            grpDisplacementsEachCase.Content = pnlDisplEach;
+            grpSupports.Header = "Supports";
+            StackPanel pnlSupports = new StackPanel();
+            pnlSupports.Children.Add(txtSupport);
+            pnlSupports.Children.Add(grdLoads);
+            grpSupports.Content = pnlSupports;
+            grpCoordinates.Header = "Coordinates";
+            grpCoordinates.Content = grdCoordinates;
+
+            grpRigidSupportAnnotations.Header = "Rigid Support Annotation";
+            chkC2RigidTagValid.Content = "C2 Tag Valid";
+            StackPanel pnlRigid = new StackPanel();
+            foreach (UIElement u in new UIElement[] { txtRigidSupportAnnotationAuto, txtRigidSupportAnnotationfromC2, chkC2RigidTagValid, txtRigidSupportAnnotationManual }) pnlRigid.Children.Add(u);
+            grpRigidSupportAnnotations.Content = pnlRigid;
+            grpSpringSupportAnnotations.Header = "Spring Support Annotation";
+            chkC2SpringTagValid.Content = "C2 Tag Valid";
+            StackPanel pnlSpring = new StackPanel();
+            foreach (UIElement u in new UIElement[] { txtSpringSupportAnnotationfromC2, chkC2SpringTagValid, txtSpringSupportAnnotationManual }) pnlSpring.Children.Add(u);
+            grpSpringSupportAnnotations.Content = pnlSpring;
+            cmdTabularLoadsEditor.Content = "Tabular Loads Editor...";
+
+            grForJS.Header = "Select Elements per File IDs";
+            cmdSelectElsperFile_IDs.Content = "Select";
+            StackPanel pnlJS = new StackPanel();
+            pnlJS.Children.Add(txtFile_IDs);
+            pnlJS.Children.Add(cmdSelectElsperFile_IDs);
+            grForJS.Content = pnlJS;
+
+            StackPanel pnlGroups = new StackPanel();
+            foreach (UIElement u in new UIElement[] { grpLine, grpElements, grpDisplacements, grpDisplacementsEachCase, grpSupports, grpCoordinates,
+                                                      grpRigidSupportAnnotations, grpSpringSupportAnnotations, cmdTabularLoadsEditor, grForJS }) pnlGroups.Children.Add(u);
+
+            grdDivide1.RowDefinitions.Add(new RowDefinition());
+            grdDivide1.RowDefinitions.Add(new RowDefinition());
+            Grid.SetRow(pnlList, 0);
+            ScrollViewer svGroups = new ScrollViewer { Content = pnlGroups };
+            Grid.SetRow(svGroups, 1);
+            grdDivide1.Children.Add(pnlList);
+            grdDivide1.Children.Add(svGroups);
+
+            // viewport with its context menu
+            cmforMainViewPort_Camera.Header = "Camera";
+            cmforMainViewPort_SetRotationCenter.Header = "Set Rotation Center";
+            cmforMainViewPort_CameraReset.Header = "Camera Reset";
+            cmforMainViewPort_ReCenter.Header = "Re-center";
+            cmforMainViewPort_Camera.Items.Add(cmforMainViewPort_SetRotationCenter);
+            cmforMainViewPort_Camera.Items.Add(cmforMainViewPort_CameraReset);
+            cmforMainViewPort_Camera.Items.Add(cmforMainViewPort_ReCenter);
+            cmforMainViewPort_Shift.Header = "Shift...";
+            cmforMainViewPort_BendsShift.Header = "Bends Shift...";
+            cmforMainViewPort_AssignsPDF.Header = "Assign sPDF";
+            cmforMainViewPort_AssignsPDF.Items.Add(cmbsPDF2);
+            cmforMainViewPort_ConvertToReference.Header = "Convert to Reference";
+            cmforMainViewPort_ViewCoordinates.Header = "View Coordinates";
+            cmforMainViewPort_SmartDisplay.Header = "Smart Display";
+            cmforMainViewPort_Smart_Node.Header = "Show Nodes";
+            cmforMainViewPort_Smart_Load.Header = "Show Loads";
+            cmforMainViewPort_Smart_Displ.Header = "Show Displacements";
+            cmforMainViewPort_Smart_NozzleSPad.Header = "Show Nozzles/S-Pads";
+            cmforMainViewPort_Smart_Column.Header = "Show Columns";
+            cmforMainViewPort_Smart_Dim.Header = "Show Dims for Changes";
+            cmforMainViewPort_Smart_HotDeformed.Header = "Show Hot Deformed";
+            cmforMainViewPort_SlectElements.Header = "Select Elements";
+            cmforMainViewPort_Selection_Segment_Smart.Header = "Segment (Smart)";
+            cmforMainViewPort_Selection_Segment_Regular.Header = "Segment (Regular)";
+            cmforMainViewPort_Selection_LineNO.Header = "Line No.";
+            cmforMainViewPort_SlectElements.Items.Add(cmforMainViewPort_Selection_Segment_Smart);
+            cmforMainViewPort_SlectElements.Items.Add(cmforMainViewPort_Selection_Segment_Regular);
+            cmforMainViewPort_SlectElements.Items.Add(cmforMainViewPort_Selection_LineNO);
+            cmforMainViewPort_CreateSmartISOBatchperSelected.Header = "Create Smart ISOs for Selected";
+            cmforMainViewPort_TextIsVisible.Header = "Text Visible";
+            cmforMainViewPort_TextIsVisible.IsCheckable = true;
+            cmforMainViewPort_TextDir.Header = "Text Direction";
+            foreach (MenuItem m in new[] { cmforMainViewPort_TextDirPlusX, cmforMainViewPort_TextDirPlusX_PlusY, cmforMainViewPort_TextDirPlusX_MinusZ, cmforMainViewPort_TextDirMinusX,
+                                           cmforMainViewPort_TextDirMinusX_PlusY, cmforMainViewPort_TextDirMinusX_MinusZ, cmforMainViewPort_TextDirPlusY, cmforMainViewPort_TextDirPlusY_MinusX,
+                                           cmforMainViewPort_TextDirPlusY_PlusZ, cmforMainViewPort_TextDirMinusY, cmforMainViewPort_TextDirMinusY_MinusX, cmforMainViewPort_TextDirMinusY_PlusZ,
+                                           cmforMainViewPort_TextDirPlusZ, cmforMainViewPort_TextDirPlusZ_MinusX, cmforMainViewPort_TextDirPlusZ_PlusY, cmforMainViewPort_TextDirMinusZ,
+                                           cmforMainViewPort_TextDirMinusZ_MinusX, cmforMainViewPort_TextDirMinusZ_PlusY, cmforMainViewPort_TextDirDefault })
+            {
+                m.Header = m.Name.Replace("cmforMainViewPort_TextDir", "").Replace("Plus", "+").Replace("Minus", "-").Replace("_", " / ");
+                m.IsCheckable = true;
+                cmforMainViewPort_TextDir.Items.Add(m);
+            }
+            foreach (Control c in new Control[] { cmforMainViewPort_Camera, cmforMainViewPort_Separator1, cmforMainViewPort_Shift, cmforMainViewPort_BendsShift, cmforMainViewPort_Separator2,
+                                                  cmforMainViewPort_AssignsPDF, cmforMainViewPort_ConvertToReference, cmforMainViewPort_Separator3, cmforMainViewPort_ViewCoordinates,
+                                                  cmforMainViewPort_SmartDisplay, cmforMainViewPort_Smart_Node, cmforMainViewPort_Smart_Load, cmforMainViewPort_Smart_Displ,
+                                                  cmforMainViewPort_Smart_NozzleSPad, cmforMainViewPort_Smart_Column, cmforMainViewPort_Smart_Dim, cmforMainViewPort_Smart_HotDeformed,
+                                                  cmforMainViewPort_Separator4, cmforMainViewPort_SlectElements, cmforMainViewPort_Separator5, cmforMainViewPort_CreateSmartISOBatchperSelected,
+                                                  cmforMainViewPort_TextIsVisible, cmforMainViewPort_TextDir })
+                cmforMainViewPort.Items.Add(c);
+            grdMainViewPort.ContextMenu = cmforMainViewPort;
+            grdMainViewPort.Background = System.Windows.Media.Brushes.White;
+            MainViewPort.Children.Add(SortViewPort);
+            grdMainViewPort.Children.Add(MainViewPort);
+
+            chkViewCoord.Content = "View Coordinates";
+            chkViewSDisplay.Content = "Smart Display";
+            sldText.Minimum = 0.1; sldText.Maximum = 3; sldText.Value = 1; sldText.Width = 120;
+            sldSupp.Minimum = 0.1; sldSupp.Maximum = 3; sldSupp.Value = 1; sldSupp.Width = 120;
+            sldTransparency.Minimum = 0; sldTransparency.Maximum = 100; sldTransparency.Value = 0; sldTransparency.Width = 120;
+            StackPanel pnlViewOptions = new StackPanel { Orientation = Orientation.Horizontal };
+            foreach (UIElement u in new UIElement[] { chkViewCoord, chkViewSDisplay, new TextBlock { Text = "Text" }, sldText, new TextBlock { Text = "Support" }, sldSupp,
+                                                      new TextBlock { Text = "Transparency" }, sldTransparency }) pnlViewOptions.Children.Add(u);
+            DockPanel pnlView = new DockPanel();
+            DockPanel.SetDock(pnlViewOptions, Dock.Bottom);
+            pnlView.Children.Add(pnlViewOptions);
+            pnlView.Children.Add(grdMainViewPort);
+
+            Grid grdRoot = new Grid();
+            colWidth_List2.Width = new GridLength(360);
+            grdRoot.ColumnDefinitions.Add(colWidth_List2);
+            grdRoot.ColumnDefinitions.Add(new ColumnDefinition());
+            Grid.SetColumn(grdDivide1, 0);
+            Grid.SetColumn(pnlView, 1);
+            grdRoot.Children.Add(grdDivide1);
+            grdRoot.Children.Add(pnlView);
+
+            DockPanel pnlRoot = new DockPanel();
+            DockPanel.SetDock(mnuMain, Dock.Top);
+            pnlRoot.Children.Add(mnuMain);
+            pnlRoot.Children.Add(grdRoot);
+            Content = pnlRoot;
+
+            InitializeLayout();
+        }
+
         // Wires the window, command bindings and controls to their handlers
         private void InitializeLayout()
         {

@@ -196,18 +196,18 @@ namespace S_Report
                         if (sReport.EL_3DMs.Where(r => r.IsSelected == true).Count() == 1)
                         {
                             clickedElement.IsSelected = false;
-                            LstEL.SelectedItems.Remove(clickedElement);
+                            frmSReport.lstEL.SelectedItems.Remove(clickedElement);
                         } else
                         {
                             if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
                             {
                                 clickedElement.IsSelected = false;
-                                LstEL.SelectedItems.Add(clickedElement);
+                                frmSReport.lstEL.SelectedItems.Add(clickedElement);
                             }
                             else
                             {
-                                LstEL.SelectedItems.Clear();
-                                LstEL.SelectedItems.Add(clickedElement);
+                                frmSReport.lstEL.SelectedItems.Clear();
+                                frmSReport.lstEL.SelectedItems.Add(clickedElement);
                             }
                             foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                                 da.IsSelected = false;
@@ -224,7 +224,7 @@ namespace S_Report
                         {
                             da.IsSelected = false;
                             if (frmSReport.tbElements.IsSelected)
-                                LstEL.SelectedItems.Remove(da);
+                                frmSReport.lstEL.SelectedItems.Remove(da);
                         }
                         foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                             da.IsSelected = false;
@@ -234,7 +234,7 @@ namespace S_Report
                         {
                             da.IsSelected = true;
                             if (frmSReport.tbElements.IsSelected)
-                                LstEL.SelectedItems.Add(da);
+                                frmSReport.lstEL.SelectedItems.Add(da);
                         }
 
                         var to = this.sReport.EL_3DMs.Where(r => r.IsSelected == true);
@@ -266,7 +266,7 @@ namespace S_Report
                     else if (((Keyboard.IsKeyDown(Key.LeftShift)) || (Keyboard.IsKeyDown(Key.RightShift))))
                     {
                         clickedElement.IsSelected = true;
-                        LstEL.SelectedItems.Add(clickedElement);
+                        frmSReport.lstEL.SelectedItems.Add(clickedElement);
                         // A Shift-click fills a range only when every selected element with a
                         // positive SEGM_ID lies in one segment. Elements with SEGM_ID 0 or less
                         // are ignored here.
@@ -296,7 +296,7 @@ namespace S_Report
                                     foreach (EL_PRITERO da in sReport.EL_3DMs.Where(r => r.IsSelected == false && ELIDs.Contains(r.EL_ID)))
                                     {
                                         da.IsSelected = true;
-                                        LstEL.SelectedItems.Add(da);
+                                        frmSReport.lstEL.SelectedItems.Add(da);
                                     }
                                 }
                             }
@@ -309,22 +309,22 @@ namespace S_Report
                         foreach (EL_PRITERO da in sReport.EL_3DMs.Where(r => r.IsSelected == true))
                         {
                             da.IsSelected = false;
-                            LstEL.SelectedItems.Remove(da);
+                            frmSReport.lstEL.SelectedItems.Remove(da);
                         }
                         foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                             da.IsSelected = false;
                         clickedElement.IsSelected = true;
                         frmSReport.lstEL.SelectionChanged += frmSReport.LstEL_SelectionChanged;
-                        LstEL.SelectedItems.Add(clickedElement);
+                        frmSReport.lstEL.SelectedItems.Add(clickedElement);
                     }
 
-                    LstEL.ScrollIntoView(clickedElement);
+                    frmSReport.lstEL.ScrollIntoView(clickedElement);
                 }
                 else if ((clickedbody != null) && (clickedbody.EL_TBL != null))
                 {
                     foreach (EL_PRITERO da in sReport.EL_3DMs.Where(r => r.IsSelected == true))
                         da.IsSelected = false;
-                    LstEL.SelectedItems.Clear();
+                    frmSReport.lstEL.SelectedItems.Clear();
                     foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                         da.IsSelected = false;
 
@@ -415,7 +415,7 @@ namespace S_Report
                         }
                         clickedMeshSupport.IsSelected = true;
                     }
-                    LstEL.SelectedItems.Clear();
+                    frmSReport.lstEL.SelectedItems.Clear();
                 }
                 // Selection is spread to every support on a selected node, so all supports at one
                 // node select together.
