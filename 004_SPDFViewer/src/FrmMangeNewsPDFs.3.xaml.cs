@@ -15,7 +15,6 @@ using Microsoft.Win32;
 using PdfSharp.Pdf;
 using HelixToolkit.Wpf;
 using RalleTro.Extensions;
-using static RalleTro.Tools.DEFAULT_SELs;
 using PdfSharp.Drawing;
 using System.Windows.Threading;
 

@@ -13,18 +13,13 @@ using System.Windows.Media;
 using Microsoft.Win32;
 using OxyPlot.Series;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using OpenXmlPowerTools;
 using System.ComponentModel;
-using OpenDataFormat;
 using HelixToolkit.Wpf;
 using HelixToolkit;
-using RalleTro.GroupedBars;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.Odbc;
 using System.Data.SQLite;
-using Microsoft.Win32.TaskScheduler;
-using Microsoft.Data.ConnectionUI;
 using Task = System.Threading.Tasks.Task;
 
 

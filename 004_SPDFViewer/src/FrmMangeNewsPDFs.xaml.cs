@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using RalleTro;
 using System.Data;
 using System.Data.OleDb;
-using SPDFViewer.SPDF3DView;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
 using RalleTro.Extensions;
@@ -19,7 +18,6 @@ using OxyPlot;
 using OxyPlot.Series;
 using static System.Net.Mime.MediaTypeNames;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using RalleTro.Fittings.Boxes;
 
 namespace SPDFViewer
 {

@@ -15,7 +15,6 @@ namespace SPDFViewer
     /// </summary>
     public partial class FrmMangeTower : Window
     {
-        public List<SPDF> sPDFs = null;
         /// <summary>
         /// Returns reports anchored to the tower: a support or free end inside the box whose pipe
         /// leads into the footprint circle, plus reports linked to them by shared continuation

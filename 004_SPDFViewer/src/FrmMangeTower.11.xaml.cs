@@ -15,7 +15,6 @@ namespace SPDFViewer
     /// </summary>
     public partial class FrmMangeTower : Window
     {
-        SReport sReport_Tower { get; set; }
         private void ProceedModel_Tower(TowerDefineTable _towerDefineTable)
         {
             // The report stays flagged as not ready until every table below is built; IsDataReady

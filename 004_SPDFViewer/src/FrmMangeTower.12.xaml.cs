@@ -12,14 +12,9 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 
 using RalleTro;
 using RalleTro.Tools;
-using RalleTro.Visual.WPF;
-using RalleTro.Visual.WPF.Resource;
 
 using Microsoft.Win32;
-using RalleTro.Visual.WPF.CommonControl.ProcessManager;
-using RalleTro.Neu;
 using System.Windows.Media.Media3D;
-using RalleTro.TEG;
 using OxyPlot;
 
 namespace SPDFViewer

@@ -17,25 +17,14 @@ using MessageBox = System.Windows.MessageBox;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using System.Windows.Threading;
-using WpfColorPicker;
 using System.Windows.Automation;
 using RalleTro;
-using RalleTro.SQL;
 using RalleTro.Tools;
 using System.Windows.Controls.Primitives;
-using static SPDFViewer.MainWindow;
 using OxyPlot.Wpf;
-using static RalleTro.Tools.CData;
 using static RalleTro.PlotTools;
-using static RalleTro.PlotConfig;
 using DocumentFormat.OpenXml.Office.CustomUI;
-using static RalleTro.CPackage;
 using System.Windows.Documents;
-using static SPDFViewer.Ribbon;
-using static RalleTro.PlotConfig.PlotMaster;
-using static SPDFViewer.CDisplayedSPDF;
-using static RalleTro.DCO_COOR_TBL;
-using RalleTro.Models;
 
 namespace SPDFViewer
 {

@@ -1,6 +1,4 @@
 using RalleTro;
-using RalleTro.Extras;
-using RalleTro.Plots;
 using RalleTro.S_GenM;
 using RalleTro.Tools;
 using DocumentFormat.OpenXml;

@@ -12,16 +12,11 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.Win32;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using HelixToolkit.Wpf;
-using Microsoft.WindowsAPICodePack.Dialogs.Controls;
 using OxyPlot;
 using System.Windows.Controls;
-using RalleTro.DoseModule;
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.Tools.Reports;
-using Microsoft.WindowsAPICodePack.Shell;
 using SPDFViewer;
 namespace SPDFViewer
 {

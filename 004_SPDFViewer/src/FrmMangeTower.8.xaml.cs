@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Classes;
 
 namespace SPDFViewer
 {

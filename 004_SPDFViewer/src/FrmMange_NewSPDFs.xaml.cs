@@ -1,8 +1,5 @@
 using RalleTro;
-using RalleTro.Properties;
-using RalleTro.SiteConf;
 using RalleTro.Tools;
-using RalleTro.WinUtil;
 using HelixToolkit.Wpf;
 using OxyPlot;
 using OxyPlot.Axes;

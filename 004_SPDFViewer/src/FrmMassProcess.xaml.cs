@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
-using RalleTro.S_Rev;
 
 namespace SPDFViewer
 {

@@ -1,8 +1,6 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.EnSkills;
 using RalleTro.S_GenM;
-using RalleTro.Models;
 using RalleTro.Tools;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
@@ -10,7 +8,6 @@ using SPDFViewer;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using RalleTro.S_Rev;
 
 namespace SPDFViewer
 {

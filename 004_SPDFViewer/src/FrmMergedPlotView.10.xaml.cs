@@ -1,9 +1,7 @@
 using RalleTro;
-using RalleTro.Camera3D;
 using RalleTro.Extensions;
 using RalleTro.IFC;
 using RalleTro.OpenSTAAD;
-using RalleTro.Pages;
 using RalleTro.Tools;
 using Microsoft.Win32;
 using PdfSharp.Drawing;

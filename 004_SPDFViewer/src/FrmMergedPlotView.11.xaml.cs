@@ -23,7 +23,6 @@ namespace SPDFViewer
         private List<RESTNOTE_3D> rESTNOTE_3Ds = new List<RESTNOTE_3D>();
         private List<ELNOTE_3D> eLNOTE_3Ds = new List<ELNOTE_3D>();
 
-        public sPDFReviewModes sPDFReviewMode { get; set; } = sPDFReviewModes.PIPESTRESS;
 
         public List<EL_PRITERO> EL_PRITEROHs = new List<EL_PRITERO>();
 

@@ -1,14 +1,10 @@
 using RalleTro;
-using RalleTro.DataController;
-using RalleTro.DataController.BeamSection.ConformalOffShoreHelperSection;
 using RalleTro.OpenSTAAD;
-using RalleTro.PersonalizeStress;
 using RalleTro.Steel;
 using DocumentFormat.OpenXml.VariantTypes;
 using DocumentFormat.OpenXml.Wordprocessing;
 using HelixToolkit.Wpf;
 using Microsoft.Win32;
-using OpenSTAADUI;
 using System;
 using System.Data.SQLite;
 using System.Windows;
@@ -24,14 +20,12 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using DataGrid = System.Windows.Controls.DataGrid;
 using Grid = System.Windows.Controls.Grid;
 using Image = System.Windows.Controls.Image;
-using Line = RalleTro.Conformal.Line;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Point = System.Windows.Point;
 using ProgressBar = System.Windows.Controls.ProgressBar;
 using RadioButton = System.Windows.Controls.RadioButton;
 using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 using Slider = System.Windows.Controls.Slider;
-using Vector = RalleTro.Conformal.Vector;
 
 namespace SPDFViewer
 {

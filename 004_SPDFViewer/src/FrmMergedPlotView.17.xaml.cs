@@ -12,12 +12,10 @@ using System.Windows.Media.Media3D;
 using RalleTro;
 using System.Collections.ObjectModel;
 using RalleTro.OpenSTAAD;
-using RalleTro.OpenSTAAD.STAADOutput;
 using RalleTro.Extensions;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
-using static RalleTro.StoredProcedures.cStoredProc;
 using static RalleTro.Tools.MyFunctions;
 
 namespace SPDFViewer

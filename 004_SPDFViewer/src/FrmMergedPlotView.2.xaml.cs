@@ -1,6 +1,5 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Models;
 using RalleTro.Steel;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
@@ -11,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
-using WPFDrawer;
 
 namespace SPDFViewer
 {

@@ -11,13 +11,10 @@ using DocumentFormat.OpenXml.Office.Word;
 using HelixToolkit.Wpf;
 using static System.Net.Mime.MediaTypeNames;
 using System.Windows.Media.Effects;
-using static RalleTro.Tools;
+using RalleTro.Tools;
 
-using static RalleTro.Pressure;
-using RalleTro.NewWindows;
 using System.Windows.Media.Media3D;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using static RalleTro.Tools.LinesMatter;
 using RalleTro;
 using System.Windows.Threading;
 using System.Reflection.Emit;

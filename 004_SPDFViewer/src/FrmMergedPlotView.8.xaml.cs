@@ -1,5 +1,4 @@
 using RalleTro;
-using RalleTro.Common_Util;
 using RalleTro.S_GenM;
 using RalleTro.Tools;
 using System;

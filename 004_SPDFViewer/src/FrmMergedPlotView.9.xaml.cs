@@ -1,13 +1,11 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Res;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using OxyPlot;
 using OxyPlot.Annotations;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using SPDFViewer.Analyzers;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +17,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using WpfHelps;
 using MenuStrip = System.Windows.Controls.Menu;
 
 using WIN = System.Windows;

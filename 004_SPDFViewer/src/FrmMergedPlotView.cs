@@ -16,22 +16,11 @@ namespace SPDFViewer
     {
         public System.Windows.Media.Media3D.Point3D cameraDefaultPosition = new System.Windows.Media.Media3D.Point3D();
 
-        public sPDFReviewModes sPDFReviewMode { get; set; } = sPDFReviewModes.None;
 
         /// <summary>
         /// PRITERO Coordinates
         /// </summary>
         public List<EL_PRITERO> EL_3DMs = new List<EL_PRITERO>();
-
-        /// <summary>
-        /// Coordinate Nodes
-        /// </summary>
-        private List<COOR_3D> cOOR_3Ds;
-
-        /// <summary>
-        /// 3D View Options
-        /// </summary>
-        private ViewOptions viewOptions;
 
         private void ChkViewCoord_Click(object sender, RoutedEventArgs e)
         {

@@ -15,7 +15,6 @@ using HelixToolkit.Wpf;
 using RalleTro;
 using RalleTro.Steel;
 using RalleTro.Tools;
-using RalleTro.Equipment;
 using RalleTro.OpenSTAAD;
 using System.IO.Packaging;
 using System.Windows.Threading;
@@ -29,7 +28,6 @@ namespace SPDFViewer
     {
         #region ViewPort Default
 
-        public Point3D cameraDefaultPosition = new Point3D();
         public Point3D cameraDefaultTarget = new Point3D();
         #endregion
 
@@ -296,8 +294,6 @@ namespace SPDFViewer
 
         #region Reference
 
-        public List<EL_PRITERO> EL_3DMs = new List<EL_PRITERO>();
-        public List<EL_PRITERO> EL_PRITEROHs = new List<EL_PRITERO>();
         public List<SUPP_PRITERO> SUPP_3DMs = new List<SUPP_PRITERO>();
 
         private List<SUPP_PRITERO> SUPP_3DMs_forSGenM = new List<SUPP_PRITERO>();
@@ -312,18 +308,10 @@ namespace SPDFViewer
         private List<Level> levels { get; set; } = new List<Level>();
         private List<VSection> vSections { get; set; } = new List<VSection>();
 
-        private List<SteelMember3D> SteelMember3Ds = new List<SteelMember3D>();
         private List<DIM_3D> tBEAMDIM_3Ds = new List<DIM_3D>();
         private List<LINENO_3D> lINENO_3Ds = new List<LINENO_3D>();
         private List<COOR_3D> cOOR_3Ds = new List<COOR_3D>();
-        private List<NODE_3D> nODE_3Ds = new List<NODE_3D>();
-        private List<DIM_3D> dIM_3Ds = new List<DIM_3D>();
-        private List<SLOADS_3D> sLOADS_3Ds = new List<SLOADS_3D>();
-        private List<DISPL_3D> dISPL_3Ds = new List<DISPL_3D>();
-        private List<RESTNOTE_3D> rESTNOTE_3Ds = new List<RESTNOTE_3D>();
-        private List<ELNOTE_3D> eLNOTE_3Ds = new List<ELNOTE_3D>();
 
-        private ViewOptions viewOptions = new ViewOptions();
 
         private RectangleVisual3D planeUp { get; set; } = new RectangleVisual3D();
         private RectangleVisual3D planeDown { get; set; } = new RectangleVisual3D();

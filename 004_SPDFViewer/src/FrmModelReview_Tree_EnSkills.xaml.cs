@@ -1,8 +1,6 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Models;
 using RalleTro.S_GenM;
-using RalleTro.EnSkills;
 using RalleTro.Tools;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using SPDFViewer;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 using HelixToolkit.Wpf;
 using Color = System.Windows.Media.Color;
-using Petzold.Media2D;
 using System.Drawing;
 using System.Windows.Media.Media3D;
 

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using RalleTro;
 using RalleTro.Tools;
-using RalleTro.Database;
 using RalleTro.Extensions;
 using System.Diagnostics;
 

@@ -25,7 +25,6 @@ using Colors = System.Windows.Media.Colors;
 using SPDFViewer;
 using MessageBox = System.Windows.MessageBox;
 using Microsoft.Win32;
-using RalleTro.Reports;
 using System.Security.AccessControl;
 using Application = System.Windows.Application;
 using Pen = System.Windows.Media.Pen;

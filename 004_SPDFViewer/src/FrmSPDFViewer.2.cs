@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Windows.Media.Animation;
 using RalleTro;
 using RalleTro.Extensions;

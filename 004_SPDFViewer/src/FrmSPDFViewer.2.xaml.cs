@@ -16,15 +16,12 @@ using PdfSharp.Snippets.Pdf;
 using RalleTro;
 using RalleTro.Tools;
 using RalleTro.Extensions;
-using D3M;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Windows.Threading;
 using RalleTro.Steel;
-using RalleTro.NozzleLdFlow;
 using System.Windows.Interop;
 using DocumentFormat.OpenXml.Packaging;
-using RalleTro.SPDFSearch;
 
 namespace SPDFViewer
 {

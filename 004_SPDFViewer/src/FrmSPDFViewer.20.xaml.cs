@@ -1,6 +1,5 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Properties;
 using RalleTro.S_GenM;
 using RalleTro.Tools;
 using DocumentFormat.OpenXml;
@@ -16,8 +15,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using SPDFViewer.Class;
-using Label = OxyPlot.Wpf.Label;
 
 namespace SPDFViewer
 {

@@ -1,10 +1,5 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Nastran;
-using RalleTro.Nastran.Cards;
-using RalleTro.Nastran.Cards.Base;
-using RalleTro.Nastran.Cards.Options.Load;
-using RalleTro.Nastran.Cards.Options.Static;
 using RalleTro.Steel;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
@@ -14,11 +9,7 @@ using OxyPlot;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Snippets.Drawing;
-using SPDFViewer.Nastran;
-using SPDFViewer.Nastran.IFC;
-using SPDFViewer.Nastran.IFC.Converters;
 using SPDFViewer.Properties;
-using SPDFViewer.Tools;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;
@@ -26,7 +17,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Windows.Media.TextFormatting;
-using Res = SPDFViewer.Properties.Resources;
 
 namespace SPDFViewer
 {

@@ -20,8 +20,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using RalleTro.Tools;
-using RalleTro.SIF;
-using static RalleTro.Tools.COMMON_PRO;
 using OxyPlot.Annotations;
 
 namespace SPDFViewer

@@ -1,10 +1,7 @@
 using RalleTro.Extensions;
 using RalleTro.Tools;
-using RalleTro.Views;
-using DotNetProjects.Input;
 using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +16,6 @@ using System.Windows.Media.Media3D;
 using MWind = System.Windows;
 using System.Windows.Interop;
 using RalleTro;
-using RalleTro.Properties;
 using System.Windows.Documents;
 using RalleTro.S_GenM;
 using Line = OxyPlot.Series.LineSeries;

@@ -11,9 +11,7 @@ using RalleTro.Tools;
 using RalleTro.Extensions;
 using Microsoft.Win32;
 using System.IO;
-using SPDFViewer.BuildRunPlate;
 using RalleTro.Steel;
-using RalleTro.Loads;
 
 namespace SPDFViewer
 {

@@ -1,5 +1,4 @@
 using RalleTro;
-using RalleTro.Dialogs;
 using RalleTro.Extensions;
 using RalleTro.Tools;
 using Microsoft.Win32;

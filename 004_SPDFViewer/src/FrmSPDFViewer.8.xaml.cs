@@ -13,9 +13,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.PSI;
-using RalleTro.STADFiles;
-using RalleTro.STOADFiles;
 using RalleTro.Tools;
 
 namespace SPDFViewer

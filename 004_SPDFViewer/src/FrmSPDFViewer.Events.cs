@@ -19,9 +19,6 @@ namespace SPDFViewer
     /// </summary>
     public partial class FrmSPDFViewer : Window
     {
-        /// <summary>The blinking marker of the selected comparison point (timerforNodePointer).</summary>
-        private MeshNodePointer3D meshNodePointer3D;
-
         private void Window_ContentRendered(object sender, EventArgs e)
         {
             // The list width saved at closing (SaveConfigAll) is restored once the window has its

@@ -7,8 +7,6 @@ using System.Windows.Media.Media3D;
 using RalleTro;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
-using SPDFViewer.Tools;
-using RalleTro.Forms;
 using System.Drawing;
 
 namespace SPDFViewer

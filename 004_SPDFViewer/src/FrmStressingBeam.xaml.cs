@@ -20,7 +20,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
 using SPDFViewer;
 using System.Resources;
-using RalleTro.Tools.Prompts;
 
 
 namespace SPDFViewer

@@ -1,6 +1,5 @@
 using RalleTro;
 using RalleTro.Extensions;
-using RalleTro.Inventor;
 using RalleTro.Tools;
 using DocumentFormat.OpenXml;
 using HelixToolkit.Wpf;

@@ -1,9 +1,7 @@
 using RalleTro;
-using RalleTro.CustomForms;
 using RalleTro.Extensions;
 using RalleTro.Steel;
 using RalleTro.Tools;
-using RalleTro.ViewCFGs;
 using DocumentFormat.OpenXml.Packaging;
 using Microsoft.Win32;
 using System;

@@ -1,14 +1,11 @@
 using RalleTro;
-using RalleTro.Analysis;
 using RalleTro.Extensions;
 using RalleTro.OpenSTAAD;
-using RalleTro.Paths3D;
 using RalleTro.S_GenM;
 using RalleTro.Steel;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Wpf;

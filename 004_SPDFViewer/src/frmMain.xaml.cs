@@ -8,7 +8,6 @@ using System;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using RalleTro.Tools;
 using System.Windows.Controls;
-using RalleTro.Graphic;
 using RalleTro.Extensions;
 using RalleTro;
 using HelixToolkit.Wpf;

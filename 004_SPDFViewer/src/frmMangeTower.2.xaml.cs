@@ -28,11 +28,7 @@ namespace SPDFViewer
     /// </summary>
     public partial class FrmMangeTower : Window
     {        
-        public SPDF sPDF { get; set; }
-        private TowerDefineTable towerDefineTable { get; set; }
-        public SReport sReport_TEXT_RELO;
 
-        private DIM_3D dIM_3D;
         private void Show_Dim()
         {
             // The previous dimension's visuals are removed first so that repeated calls never
@@ -393,9 +389,6 @@ namespace SPDFViewer
 
 
         #region Displacements
-        public List<RalleTro.Tools.LOADS_VG_TBL> LOADS_VG_TBLs;
-        public List<RalleTro.Tools.EL_PRITERO> EL_3DMs;
-        public List<RalleTro.Tools.SUPP_PRITERO> SUPP_3DMs;        
 
         private void Show_Displacements_Data()
         {

@@ -1,15 +1,11 @@
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.OpenSTAAD;
-using RalleTro.Piping;
 using RalleTro.Steel;
 using RalleTro.Tools;
-using RalleTro.User;
 using Microsoft.Win32;
 using HelixToolkit.Wpf;
 using SPDFViewer.Properties;
-using SPDFViewer.Scripts;
-using SPDFViewer.Scripts.PlotView;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -13,7 +13,6 @@ using System.Threading;
 using RalleTro.Extensions;
 using RalleTro;
 using RalleTro.Tools;
-using RalleTro.Settings;
 
 namespace SPDFViewer
 {
