@@ -162,6 +162,11 @@ namespace RalleTro
         public double X2 => NorthDir == "-X" ? -North1 : East2;
         public double Z1 => NorthDir == "-X" ? -East2 : -North2;
         public double Z2 => NorthDir == "-X" ? -East1 : -North1;
+        /// <summary>
+        /// Unit vector of MainDir in the model (X or Z axis), and RefVdir the other plan axis.
+        /// </summary>
+        public System.Windows.Media.Media3D.Vector3D MainVDir => MainDir == "X" ? new System.Windows.Media.Media3D.Vector3D(1, 0, 0) : new System.Windows.Media.Media3D.Vector3D(0, 0, 1);
+        public System.Windows.Media.Media3D.Vector3D RefVdir => MainDir == "X" ? new System.Windows.Media.Media3D.Vector3D(0, 0, 1) : new System.Windows.Media.Media3D.Vector3D(1, 0, 0);
         public ModuleOrigins ModuleOrgin { get; set; } = ModuleOrigins.TBD;
         public bool IsPerModuleNo { get; set; } = true;
         public string StartsWithKeyWord = "";
@@ -458,19 +463,19 @@ namespace RalleTro
             colWidths = new double[colCnt];
 
             load_data[0, 0] = "No";
-            cell_format[0, 0] = MyCellFormat.HeaderCenter11;
+            cell_format[0, 0] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 1] = "Name";
-            cell_format[0, 1] = MyCellFormat.HeaderLeft11;
+            cell_format[0, 1] = MyCellFormat.String_Left_YesBorder_Grey;
             load_data[0, 2] = "East1";
-            cell_format[0, 2] = MyCellFormat.HeaderCenterUnitInMm11;
+            cell_format[0, 2] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 3] = "East2";
-            cell_format[0, 3] = MyCellFormat.HeaderCenterUnitInMm11;
+            cell_format[0, 3] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 4] = "North1";
-            cell_format[0, 4] = MyCellFormat.HeaderCenterUnitInMm11;
+            cell_format[0, 4] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 5] = "North2";
-            cell_format[0, 5] = MyCellFormat.HeaderCenterUnitInMm11;
+            cell_format[0, 5] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 6] = "PlanCutEls";
-            cell_format[0, 6] = MyCellFormat.HeaderCenterUnitInMm11;
+            cell_format[0, 6] = MyCellFormat.String_Center_YesBorder_Grey;
 
             var cnt = -1;
             // Rows are sorted by Name and numbered from 1.
@@ -482,27 +487,27 @@ namespace RalleTro
                     var md = mdSorted.ElementAt(i);
                     cnt++;
                     load_data[cnt + 1, 0] = (cnt + 1).ToString(); //No
-                    cell_format[cnt + 1, 0] = MyCellFormat.DataCenter;
+                    cell_format[cnt + 1, 0] = MyCellFormat.String_Center_YesBorder;
 
                     load_data[cnt + 1, 1] = md.Name;    // Name
-                    cell_format[cnt + 1, 1] = MyCellFormat.DataLeftMd;
+                    cell_format[cnt + 1, 1] = MyCellFormat.String_Left_YesBorder;
                    
                    
                     load_data[cnt + 1, 2] = md.East1.ToString(); // East1
-                    cell_format[cnt + 1, 2] = MyCellFormat.DataDouble;
+                    cell_format[cnt + 1, 2] = MyCellFormat.Number_1Decimal_YesBorder;
 
                     load_data[cnt + 1, 3] = md.East2.ToString(); // East2
-                    cell_format[cnt + 1, 3] = MyCellFormat.DataDouble;
+                    cell_format[cnt + 1, 3] = MyCellFormat.Number_1Decimal_YesBorder;
 
                     load_data[cnt + 1, 4] = md.North1.ToString(); // North1
-                    cell_format[cnt + 1, 4] = MyCellFormat.DataDouble;
+                    cell_format[cnt + 1, 4] = MyCellFormat.Number_1Decimal_YesBorder;
 
                     load_data[cnt + 1, 5] = md.North2.ToString(); // North2
-                    cell_format[cnt + 1, 5] = MyCellFormat.DataDouble;
+                    cell_format[cnt + 1, 5] = MyCellFormat.Number_1Decimal_YesBorder;
 
                     // Elevations are joined with ';', the separator the reader splits on.
                     load_data[cnt + 1, 6] = string.Join(";",md.ELs); // Els
-                    cell_format[cnt + 1, 6] = MyCellFormat.DataCenter;
+                    cell_format[cnt + 1, 6] = MyCellFormat.String_Center_YesBorder;
 
 
 
@@ -513,20 +518,20 @@ namespace RalleTro
             else
             {
                 load_data[1, 0] = "-";
-                cell_format[1, 0] = MyCellFormat.DataCenter;
+                cell_format[1, 0] = MyCellFormat.String_Center_YesBorder;
                 load_data[1, 1] = "-";
-                cell_format[1, 1] = MyCellFormat.DataLeftMd;
+                cell_format[1, 1] = MyCellFormat.String_Left_YesBorder;
                 load_data[1, 2] = "-";
-                cell_format[1, 2] = MyCellFormat.DataCenter;
+                cell_format[1, 2] = MyCellFormat.String_Center_YesBorder;
 
                 load_data[1, 3] = "-";
-                cell_format[1, 3] = MyCellFormat.DataCenter;
+                cell_format[1, 3] = MyCellFormat.String_Center_YesBorder;
                 load_data[1, 4] = "-";
-                cell_format[1, 4] = MyCellFormat.DataCenter;
+                cell_format[1, 4] = MyCellFormat.String_Center_YesBorder;
                 load_data[1, 5] = "-";
-                cell_format[1, 5] = MyCellFormat.DataCenter;
+                cell_format[1, 5] = MyCellFormat.String_Center_YesBorder;
                 load_data[1, 6] = "-";
-                cell_format[1, 6] = MyCellFormat.DataCenter;
+                cell_format[1, 6] = MyCellFormat.String_Center_YesBorder;
 
             }
 
@@ -661,7 +666,7 @@ namespace RalleTro
         public static void ReadModuleDefineTablefromFolder(string fldName, List<ModuleDefineTable> moduleDefineTables, ref string errMsg)
         {
             var files = Directory.GetFiles(fldName, "*", SearchOption.TopDirectoryOnly);
-            var name_paths = files.Select(r => new dg<string, string>(Path.GetFileName(r).ToUpper(), r));
+            var name_paths = files.Select(r => new { FName = Path.GetFileName(r).ToUpper(), FPath = r });
             var name_path = name_paths.Where(r => Path.GetExtension(r.FName).ToUpper() == ".XLSX" && r.FName.StartsWith("_MODULES")).FirstOrDefault();
             if (name_path != null)
             {

@@ -52,7 +52,7 @@ namespace RalleTro
                 var cy = from r in sReport.LOADS_TBLs
                          where r.CASE == "MAX"
                          join r2 in sReport.CII_COOR_TBLs on r.NODE equals r2.COOR_NODE
-                         where mdTbl.WorkVBox.IsIncludes(new Point3D(r2.COOR_X, r2.COOR_Y, r2.COOR_Z))
+                         where mdTbl.VBox.IsIncludes(new Point3D(r2.COOR_X, r2.COOR_Y, r2.COOR_Z))
                          select new
                          {
                              r.CALCNAME,
@@ -180,7 +180,7 @@ namespace RalleTro
                 // direction lies along the section direction are kept.
                 var cy = from r in sReport.CII_EL_TBLs.Select(r => new { EL_FROM = r.EL_FROM, r.EL_OD, EL_NPS = r.EL_REF_PSIZE, r.EL_REF_LINENO }).Union(sReport.CII_EL_TBLs.Select(r => new { EL_FROM = r.EL_TO, r.EL_OD, EL_NPS = r.EL_REF_PSIZE, r.EL_REF_LINENO }))
                                           .Distinct()
-                         join r2 in sReport.CII_COOR_TBLs.Where(r => Vector3D.DotProduct(vSection.MainVDir, r.COOR_VH).Abs() > .99 && mdTbl.WorkVBox.IsIncludes(new Point3D(r.COOR_X, r.COOR_Y, r.COOR_Z))) on r.EL_FROM equals r2.COOR_NODE
+                         join r2 in sReport.CII_COOR_TBLs.Where(r => Vector3D.DotProduct(vSection.MainVDir, r.COOR_VH).Abs() > .99 && mdTbl.VBox.IsIncludes(new Point3D(r.COOR_X, r.COOR_Y, r.COOR_Z))) on r.EL_FROM equals r2.COOR_NODE
                          select new
                          {
                              r.EL_FROM,
@@ -226,10 +226,10 @@ namespace RalleTro
                 // c0 holds the nodes inside the work box. c1 holds the nodes outside it that lie
                 // past point B along the A→B section line.
                 var c0 = from r in sReport.CII_COOR_TBLs
-                         where mdTbl.WorkVBox.IsIncludes(new Point3D(r.COOR_X, r.COOR_Y, r.COOR_Z))
+                         where mdTbl.VBox.IsIncludes(new Point3D(r.COOR_X, r.COOR_Y, r.COOR_Z))
                          select r;
                 var c1 = from r in sReport.CII_COOR_TBLs
-                         where !mdTbl.WorkVBox.IsIncludes(new Point3D(r.COOR_X, r.COOR_Y, r.COOR_Z))
+                         where !mdTbl.VBox.IsIncludes(new Point3D(r.COOR_X, r.COOR_Y, r.COOR_Z))
                          select r;
                 Vector3D vDir = vSection.CoordPointB - vSection.CoordPointA;
                 double len = vDir.Length;

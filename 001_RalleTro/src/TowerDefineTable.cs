@@ -158,31 +158,31 @@ namespace SPDFViewer
             colWidths = new double[lvCount_Row];
 
             load_data[0, 0] = "No";
-            cell_format[0, 0] = MyCellFormat.String;
+            cell_format[0, 0] = MyCellFormat.String_Left_YesBorder;
 
             load_data[0, 1] = "Tower Name";
-            cell_format[0, 1] = MyCellFormat.StringHeader;
+            cell_format[0, 1] = MyCellFormat.String_Center_YesBorder_Grey;
 
             load_data[0, 2] = string.Format("East Coordinate [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 2] = MyCellFormat.Number;
+            cell_format[0, 2] = MyCellFormat.Number_0Decimal_YesBorder;
 
             load_data[0, 3] = string.Format("North Coordinate [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 3] = MyCellFormat.Number;
+            cell_format[0, 3] = MyCellFormat.Number_0Decimal_YesBorder;
 
             load_data[0, 4] = string.Format("Ground El. (Global) [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 4] = MyCellFormat.Number;
+            cell_format[0, 4] = MyCellFormat.Number_0Decimal_YesBorder;
 
             load_data[0, 5] = string.Format("Datum El. (Global) [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 5] = MyCellFormat.Number;
+            cell_format[0, 5] = MyCellFormat.Number_0Decimal_YesBorder;
 
             load_data[0, 6] = string.Format("Tower Height [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 6] = MyCellFormat.Number;
+            cell_format[0, 6] = MyCellFormat.Number_0Decimal_YesBorder;
 
             load_data[0, 7] = string.Format("Tower Diameter [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 7] = MyCellFormat.Number;
+            cell_format[0, 7] = MyCellFormat.Number_0Decimal_YesBorder;
 
             load_data[0, 8] = string.Format("Envelope Width [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 8] = MyCellFormat.Number;
+            cell_format[0, 8] = MyCellFormat.Number_0Decimal_YesBorder;
 
 
             int i = -1;
@@ -193,31 +193,31 @@ namespace SPDFViewer
                 i += 1;
 
                 load_data[i + 1, 0] = (i + 1).ToString();
-                cell_format[i + 1, 0] = MyCellFormat.NumberThousand;
+                cell_format[i + 1, 0] = MyCellFormat.Number_0Decimal_YesBorder_YesComma;
 
                 load_data[i + 1, 1] = oneTowerDefineTable.Name;
-                cell_format[i + 1, 1] = MyCellFormat.StringB;
+                cell_format[i + 1, 1] = MyCellFormat.String_Left_YesBorder;
 
                 load_data[i + 1, 2] = oneTowerDefineTable.East.ToString();
-                cell_format[i + 1, 2] = MyCellFormat.NumberDot3;
+                cell_format[i + 1, 2] = MyCellFormat.Number_3Decimal_YesBorder;
 
                 load_data[i + 1, 3] = oneTowerDefineTable.North.ToString();
-                cell_format[i + 1, 3] = MyCellFormat.NumberDot3;
+                cell_format[i + 1, 3] = MyCellFormat.Number_3Decimal_YesBorder;
 
                 load_data[i + 1, 4] = oneTowerDefineTable.EL_Ground.ToString();
-                cell_format[i + 1, 4] = MyCellFormat.NumberDot3;
+                cell_format[i + 1, 4] = MyCellFormat.Number_3Decimal_YesBorder;
 
                 load_data[i + 1, 5] = oneTowerDefineTable.EL_Datum.ToString();
-                cell_format[i + 1, 5] = MyCellFormat.NumberDot3;
+                cell_format[i + 1, 5] = MyCellFormat.Number_3Decimal_YesBorder;
 
                 load_data[i + 1, 6] = oneTowerDefineTable.Height.ToString();
-                cell_format[i + 1, 6] = MyCellFormat.NumberDot3;
+                cell_format[i + 1, 6] = MyCellFormat.Number_3Decimal_YesBorder;
 
                 load_data[i + 1, 7] = oneTowerDefineTable.Diameter.ToString();
-                cell_format[i + 1, 7] = MyCellFormat.NumberDot3;
+                cell_format[i + 1, 7] = MyCellFormat.Number_3Decimal_YesBorder;
 
                 load_data[i + 1, 8] = oneTowerDefineTable.EnvelopeWidth.ToString();
-                cell_format[i + 1, 8] = MyCellFormat.NumberDot3;
+                cell_format[i + 1, 8] = MyCellFormat.Number_3Decimal_YesBorder;
 
             }
 
@@ -258,16 +258,16 @@ namespace SPDFViewer
             colWidths = new double[lvCount_Row];
 
             load_data[0, 0] = "No";
-            cell_format[0, 0] = MyCellFormat.String;
+            cell_format[0, 0] = MyCellFormat.String_Left_YesBorder;
 
             load_data[0, 1] = "Tower Name";
-            cell_format[0, 1] = MyCellFormat.StringHeader;
+            cell_format[0, 1] = MyCellFormat.String_Center_YesBorder_Grey;
 
             load_data[0, 2] = string.Format("EL From Datum [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 2] = MyCellFormat.Number;
+            cell_format[0, 2] = MyCellFormat.Number_0Decimal_YesBorder;
 
             load_data[0, 3] = string.Format("Diameter [{0}]", EL_PRITERO.UNIT_L);
-            cell_format[0, 3] = MyCellFormat.Number;
+            cell_format[0, 3] = MyCellFormat.Number_0Decimal_YesBorder;
 
             int i = -1;
             foreach (var oneTowerDefineTable in towerDefineTables.Where(r => r.TOWER_DIA_TBLs.Count() > 0))
@@ -278,16 +278,16 @@ namespace SPDFViewer
                 {
                     i += 1;
                     load_data[i + 1, 0] = (i + 1).ToString();
-                    cell_format[i + 1, 0] = MyCellFormat.NumberThousand;
+                    cell_format[i + 1, 0] = MyCellFormat.Number_0Decimal_YesBorder_YesComma;
 
                     load_data[i + 1, 1] = oneTowerDefineTable.Name;
-                    cell_format[i + 1, 1] = MyCellFormat.StringB;
+                    cell_format[i + 1, 1] = MyCellFormat.String_Left_YesBorder;
 
                     load_data[i + 1, 2] = oneTOWER_DIA_TBL.EL.ToString();
-                    cell_format[i + 1, 2] = MyCellFormat.StringB;
+                    cell_format[i + 1, 2] = MyCellFormat.String_Left_YesBorder;
 
                     load_data[i + 1, 3] = oneTOWER_DIA_TBL.DIA.ToString();
-                    cell_format[i + 1, 3] = MyCellFormat.NumberDot3;
+                    cell_format[i + 1, 3] = MyCellFormat.Number_3Decimal_YesBorder;
                 }
             }
 

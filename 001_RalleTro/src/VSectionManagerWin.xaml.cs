@@ -98,6 +98,32 @@ namespace RalleTro
         public bool IsByUser { get; set; } = false;
         public bool IsSkewed { get; set; } = false;
 
+        /// <summary>
+        /// Model axis ("X" or "Z") across which a band section lies between LowerVal and UpperVal.
+        /// </summary>
+        public string MainDir { get; set; }
+        public double LowerVal { get; set; } = -1000000000;
+        public double UpperVal { get; set; } = 1000000000;
+        /// <summary>
+        /// The band bounds with the current CII_COOR_TBL shift of MainDir's axis.
+        /// </summary>
+        public double LowerVal9 => LowerVal + (MainDir == "X" ? CII_COOR_TBL.Shift_X : CII_COOR_TBL.Shift_Z);
+        public double UpperVal9 => UpperVal + (MainDir == "X" ? CII_COOR_TBL.Shift_X : CII_COOR_TBL.Shift_Z);
+
+        /// <summary>
+        /// Band section from lowerVal to upperVal along the model axis mainDir ("X", else Z): its
+        /// points lie on that axis at the two bounds, so Desc and MainVDir follow from them.
+        /// </summary>
+        public VSection(string name, string northDir, string mainDir, double lowerVal, double upperVal)
+            : this(name, northDir, upperVal - lowerVal,
+                  mainDir == "X" ? new Point3D(lowerVal, 0, 0) : new Point3D(0, 0, lowerVal),
+                  mainDir == "X" ? new Point3D(upperVal, 0, 0) : new Point3D(0, 0, upperVal))
+        {
+            MainDir = mainDir;
+            LowerVal = lowerVal;
+            UpperVal = upperVal;
+        }
+
         public VSection(string name, string northDir, double dist, Point3D coordPointA, Point3D coordPointB)
         {
             Name = name;

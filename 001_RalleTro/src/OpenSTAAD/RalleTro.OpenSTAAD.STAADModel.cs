@@ -32,12 +32,14 @@ namespace RalleTro.OpenSTAAD {
                         start_EL = Nodes.Min(r => r.CoordPoint.Y),
                         end_EL = Nodes.Max(r => r.CoordPoint.Y);
                 List<double> EL_PRITERO = new List<double> { start_EL, end_EL };
-                // Ends are passed before starts, so the table receives the maximum-side east and
-                // north values first.
-                moduleDefineTable = new ModuleDefineTable(
-                        name, RalleTro.Tools.EL_PRITERO.NorthDir, ModuleOrigins.PerSTAAD,
-                        false, true, end_Elev, start_Elev, end_North, start_North, 0.0,
-                        EL_PRITERO);
+                // The end values are the maximum-side east and north bounds (East2, North2), the
+                // start values the minimum side.
+                moduleDefineTable = new ModuleDefineTable(RalleTro.Tools.EL_PRITERO.NorthDir)
+                {
+                    Name = name, ModuleOrgin = ModuleOrigins.PerSTAAD, IsPerModuleNo = false,
+                    East2 = end_Elev, East1 = start_Elev, North2 = end_North, North1 = start_North,
+                    ELs = EL_PRITERO
+                };
 
                 // str_steel
                 foreach(var m in Members) {                                       

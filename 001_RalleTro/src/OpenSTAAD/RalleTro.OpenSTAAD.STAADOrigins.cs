@@ -22,9 +22,9 @@ namespace RalleTro.OpenSTAAD {
             var rotate = sTAAD.RotatedAngle;
             var node = sTAAD.RefNode.No;
 
-            // Coordinates are rounded to 0 decimals when the length unit is M and to 1 otherwise;
+            // Coordinates are rounded to 0 decimals when the length unit is mm and to 1 otherwise;
             // EL is stored unrounded.
-            int deciNum = RalleTro.Tools.EL_PRITERO.UNIT_L == ModUnitTypes.M ? 0 : 1;
+            int deciNum = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.mm ? 0 : 1;
             // With north along -X, E comes from -Z and N from -X; otherwise E is X and N is -Z. A
             // node at X=3, Z=5 gives E=-5, N=-3 under "-X" and E=3, N=-5 otherwise.
             var E = sTAAD.NorthDir == "-X"

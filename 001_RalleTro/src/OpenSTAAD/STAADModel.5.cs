@@ -274,7 +274,7 @@ namespace RalleTro.OpenSTAAD
                         model.Members.Add(new SteelMember3D(model.NorthDir, id, id.ToString(), "",
                             model.Nodes.First(r => r.No == n1),
                             model.Nodes.First(r => r.No == n2),
-                            BeamTypes.TBD, 0, false));
+                            BeamTypes.TBD, 0, false, true, false));
                     }
                     else
                     {

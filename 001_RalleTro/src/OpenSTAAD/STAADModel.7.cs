@@ -15,9 +15,9 @@ namespace RalleTro.OpenSTAAD
     {
         public static void ConvertFromStrSteels(List<SteelMember3D> steelMember3Ds, List<SteelLoad3D> steelLoad3Ds, List<SPDF> sPDFs, STAADModel sTAADModel)
         {
-            // Two points closer than lenlimit are treated as one node; the limit is 1 in metre
+            // Two points closer than lenlimit are treated as one node; the limit is 1 in mm
             // units and 0.03937007874015748 otherwise.
-            var lenlimit = EL_PRITERO.UNIT_L == enSIUnitType.m ? 1 : 0.03937007874015748;
+            var lenlimit = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748;
             // Members with ID 0 are skipped, and sorting by start point X, then Z, then Y fixes
             // the order in which nodes are created and matched.
             foreach (var item in steelMember3Ds.Where(r => r.ID != 0).OrderBy(r => r.SteelNode1.CoordPoint.X).ThenBy(r => r.SteelNode1.CoordPoint.Z).ThenBy(r => r.SteelNode1.CoordPoint.Y))
@@ -101,7 +101,7 @@ namespace RalleTro.OpenSTAAD
                 // TranslateOption -1 or 0 takes the smallest rotated Z as the reference, and any
                 // other value takes the largest.
                 double refZ = (sTAADModel.TranslateOption == -1 || sTAADModel.TranslateOption == 0) ? nodeNcoordinates1.Min(r => r.Loc.Z) : nodeNcoordinates1.Max(r => r.Loc.Z);
-                double tolV = EL_PRITERO.UNIT_L == enSIUnitType.m ? 25 : 1;
+                double tolV = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 25 : 1;
                 // Coordinates are bucketed by tolV (25 in metres, 1 otherwise) so columns within
                 // one bucket sort together and small offsets do not change the order; the first
                 // column after sorting becomes the reference node.

@@ -26,8 +26,8 @@ namespace RalleTro.OpenSTAAD
             #region 1. Get Rule, Column, Node
             var steelNode_Column = Members.Where(r => r.BeamType == BeamTypes.Column).Select(r => r.SteelNode1).Union(
                 Members.Where(r => r.BeamType == BeamTypes.Column).Select(r => r.SteelNode2));
-            var steelNode_Other = Members.Where(r => r.BeamType != BeamTypes.Horz).Select(r => r.SteelNode1).Union(
-                Members.Where(r => r.BeamType != BeamTypes.Horz).Select(r => r.SteelNode2));
+            var steelNode_Other = Members.Where(r => !r.IsHoriBeam).Select(r => r.SteelNode1).Union(
+                Members.Where(r => !r.IsHoriBeam).Select(r => r.SteelNode2));
             var steelMembers = Members;
 
 
@@ -96,7 +96,7 @@ namespace RalleTro.OpenSTAAD
             if (TranslateOption == -1 || TranslateOption == 0)
             {
                 foreach (var item in (from r in Members
-                                      where r.BeamType != BeamTypes.Horz && ((r.X1 > r.X2) || ((r.X1 == r.X2) && r.Z1 > r.Z2))
+                                      where !r.IsHoriBeam && ((r.X1 > r.X2) || ((r.X1 == r.X2) && r.Z1 > r.Z2))
                                       select r))
                 {
                     item.SwapDirection(SteelLoad3Ds);
@@ -105,7 +105,7 @@ namespace RalleTro.OpenSTAAD
             else
             {
                 foreach (var item in (from r in Members
-                                      where r.BeamType != BeamTypes.Horz && ((r.X1 > r.X2) || ((r.X1 == r.X2) && r.Z1 < r.Z2))
+                                      where !r.IsHoriBeam && ((r.X1 > r.X2) || ((r.X1 == r.X2) && r.Z1 < r.Z2))
                                       select r))
                 {
                     item.SwapDirection(SteelLoad3Ds);
@@ -208,7 +208,7 @@ namespace RalleTro.OpenSTAAD
                 item.SteelNode2.CoordPoint = new Point3D(item.SteelNode1.CoordPoint.X, item.SteelNode2.CoordPoint.Y, item.SteelNode1.CoordPoint.Z);
                 //233에서 abcd to hollorw column으로 변환될때, 253, BelaName은 안바뀌고, BeamType만 바뀌는 문제가 있어서
                 //베타각도과 관계 없이 무식하게 컬럼을 바꿔준다.
-                if (item.BeamType != BeamTypes.Horz) item.BeamType = BeamTypes.Column;
+                if (!item.IsHoriBeam) item.BeamType = BeamTypes.Column;
             }
 
         }
@@ -259,7 +259,7 @@ namespace RalleTro.OpenSTAAD
                 //LOAD_TBL_STAAD가 NULL인 경우는 복원 RETROTATE과정이다. 원래 원본 SLOAD3D위치에 LOAD_TBL_NEW를 재료로 ADD NEW해주기 때문에 무시하면 된다.
                 var refData = from r1 in SteelLoad3Ds
                               join r2 in Members on r1.BeamID equals r2.ID
-                              select new cp<SteelLoad3D, double>(r1, r2.SecHeight);
+                              select new { steelLoad3D = r1, r2.SecHeight };
                 // ToList takes a snapshot of the join before the loads are edited. A load whose
                 // BeamID matches no member is not moved by the rotation.
                 foreach (var item in refData.ToList())

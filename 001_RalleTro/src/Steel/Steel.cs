@@ -126,7 +126,7 @@ namespace RalleTro.Steel
             // Section data not in mm is taken as inches and converted to mm.
             double k0 = unit_Ls == Unit_Ls.mm ? 1 : 25.4;
             // Then converts to the model length unit, dividing by 25.4 when that unit is not mm.
-            k0 *= EL_PRITERO.UNIT_L == Units_L.mm ? 1 : 1 / 25.4;
+            k0 *= EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 1 / 25.4;
             k0 *= EL_PRITERO.GPS; //3Dへの倍率
             // Reference outlines on Normal beams are enlarged 10%. For a mm section in a mm model
             // with GPS 1, d=381 gives L=419.1 and Hh=209.55.

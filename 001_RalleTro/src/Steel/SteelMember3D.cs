@@ -145,8 +145,8 @@ namespace RalleTro.Steel
          public Tools.VBOX VBox { get { var P1 = new Point3D(this.X1, this.Y1, this.Z1); var P2 = new Point3D(this.X2, this.Y2, this.Z2);
                 // The box is padded by 100 in inch mode and by 4 otherwise, the same figure used
                 // as the overlap limit.
-                double offL1 = EL_PRITERO.UNIT_L == eUnitLength.Inch ? 100 : 4;
-                double offL2 = EL_PRITERO.UNIT_L == eUnitLength.Inch ? 100 : 4;
+                double offL1 = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 100 : 4;
+                double offL2 = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 100 : 4;
                 return new VBOX(EL_PRITERO.NorthDir, true, P1, P2, offL1, offL2);
             } }
         
@@ -210,7 +210,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.d * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
+                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -223,7 +223,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.d * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
+                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -236,7 +236,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.a * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
+                            beams.SecHeight = S.a * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -249,7 +249,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.H * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
+                            beams.SecHeight = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -283,7 +283,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.d * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * (isWT?0.5:1);
+                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * (isWT?0.5:1);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -296,7 +296,7 @@ namespace RalleTro.Steel
                         // Depth is the text between "PRIS" and "X". For "PRIS10X20" it is 10.
                         // Non-numeric text falls back to 200 in inch mode and 8 otherwise.
                         var strD = gr.SecName.EXTBETWEEN("PRIS", "X");
-                        if (strD.IsNumeric()) beams.SecHeight = strD.ToDouble(); else beams.SecHeight = EL_PRITERO.UNIT_L == eUnitLength.Inch ? 200 : 8;
+                        if (strD.IsNumeric()) beams.SecHeight = strD.ToDouble(); else beams.SecHeight = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 200 : 8;
                     }
                 }
             }
@@ -320,14 +320,14 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.d * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
+                    hight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
                     // This W branch halves depth from the IsWT property. The H branch derives
                     // tee-ness from the name instead.
                     if (this.IsWT)
                         hight *= 0.5;
                     // Here length is the larger of depth and flange width, in scene units (times
                     // GPS). It only sets how far the label sits from the member (0.6 * length).
-                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * RalleTro.Tools.EL_PRITERO.GPS;
+                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsWT, this.IsForRef, this.BeamStatus );
                     memberStandard = S.MemberStandard;
                 }
@@ -338,8 +338,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.d * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
-                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -350,8 +350,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.a * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
-                    length = Math.Max(S.a, S.b) * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.a * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                    length = Math.Max(S.a, S.b) * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -362,8 +362,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.H * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch);
-                    length = S.H * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                    length = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -391,8 +391,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.d * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * (isWT ? 0.5 : 1);
-                    length = S.bf * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * (isWT ? 0.5 : 1);
+                    length = S.bf * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, isWT, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -400,11 +400,11 @@ namespace RalleTro.Steel
             {
                 this.IsSecDB = true;
                 var strD = this.SecName.EXTBETWEEN("PRIS", "X");
-                if (strD.IsNumeric()) hight = strD.ToDouble(); else hight = (EL_PRITERO.UNIT_L == eUnitLength.Inch ? 200 : 8);
+                if (strD.IsNumeric()) hight = strD.ToDouble(); else hight = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 200 : 8);
                 // Width is the text after "X". For "PRIS10X20" it is 20, which also drives the
                 // label offset.
                 strD = this.SecName.EXTAFTER("X");
-                if (strD.IsNumeric()) length = strD.ToDouble(); else length = (EL_PRITERO.UNIT_L == eUnitLength.Inch ? 200 : 8);
+                if (strD.IsNumeric()) length = strD.ToDouble(); else length = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 200 : 8);
                 outline2D = SteelSectionHSS.ReturnPolyPris(this.BetaDeg, this.IsForRef, this.BeamStatus, hight, length);
 
             }
@@ -415,7 +415,7 @@ namespace RalleTro.Steel
             {
                 var S = SteelSectionHSS.Lookup("HSST152X152X6.4", out bool isInDB);
                 hight = S.H;
-                length = S.H * (S.unit_Ls == eUnitLength.Inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == eUnitLength.Inch ? 1 : RalleTro.Tools.EL_PRITERO.Consts.ConvMM2Inch) * RalleTro.Tools.EL_PRITERO.GPS;
+                length = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                 outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                 this.IsSecDB = false;
             }
@@ -445,7 +445,7 @@ namespace RalleTro.Steel
                 var TV3D = new TextVisual3D
                 {
                     // The 3D world height of the text (height of letters)
-                    Height = (EL_PRITERO.UNIT_L == eUnitLength.Inch ? 300 : 12) * EL_PRITERO.GPS,
+                    Height = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 300 : 12) * EL_PRITERO.GPS,
                     // The text
                     Text = name,
                     // the text color - try also setting the background of TextVisual3D to something other than Transparent
@@ -561,7 +561,7 @@ namespace RalleTro.Steel
         /// </summary>
         public bool IsOverwrappedSteelMembersWith(List<SteelMember3D> _steelMember3Ds)
         {
-            double lenLimit1 = (EL_PRITERO.UNIT_L == eUnitLength.Inch ? 100 : 4);
+            double lenLimit1 = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 100 : 4);
             var list1 = _steelMember3Ds.Where(r => (Vector3D.DotProduct(r.VDir, this.VDir)).Abs() > 0.95 && VBOX.DistancePointToSegment(this.VBox.CoordPointA, r.VBox.CoordPointA, r.VBox.CoordPointB) < lenLimit1);
             var list2 = _steelMember3Ds.Where(r => (Vector3D.DotProduct(r.VDir, this.VDir)).Abs() > 0.95 && VBOX.DistancePointToSegment(this.VBox.CoordPointB, r.VBox.CoordPointA, r.VBox.CoordPointB) < lenLimit1);
             var list3 = _steelMember3Ds.Where(r => (Vector3D.DotProduct(r.VDir, this.VDir)).Abs() > 0.95 && VBOX.DistancePointToSegment(this.VBox.CoordPointA + 0.5 * (this.VBox.CoordPointB - this.VBox.CoordPointA), r.VBox.CoordPointA, r.VBox.CoordPointB) < lenLimit1);
@@ -577,7 +577,7 @@ namespace RalleTro.Steel
         /// </summary>
         public bool IsOverwrappedWith(SteelMember3D _steelMember3D)
         {
-            double lenLimit = (EL_PRITERO.UNIT_L == eUnitLength.Inch ? 100 : 4);
+            double lenLimit = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 100 : 4);
             return (Vector3D.DotProduct(_steelMember3D.VDir, this.VDir)).Abs() > 0.95 && VBOX.DistancePointToSegment(this.VBox.CoordPointA, _steelMember3D.VBox.CoordPointA, _steelMember3D.VBox.CoordPointB) < lenLimit
                                                                                    && VBOX.DistancePointToSegment(this.VBox.CoordPointB, _steelMember3D.VBox.CoordPointA, _steelMember3D.VBox.CoordPointB) < lenLimit
                 && VBOX.DistancePointToSegment(this.VBox.CoordPointA + 0.5 * (this.VBox.CoordPointB - this.VBox.CoordPointA), _steelMember3D.VBox.CoordPointA, _steelMember3D.VBox.CoordPointB) < lenLimit;

@@ -152,10 +152,10 @@ namespace RalleTro.Steel
             double uT = unit_Ls == Unit_Ls.mm ? 1 : 25.4;
             // When the model works in feet this factor converts mm to inches (1/25.4), not to
             // feet, so the result is in inches. Example: d=300 mm becomes about 11.81.
-            uT *= EL_PRITERO.UNIT_L == Unit_mm_Ft.mm ? 1 : 0.03937007874015748;
+            uT *= EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748;
             // For a reference drawing of a planned beam the outline is drawn 10% larger. Example:
             // with GPS=1 in a mm model, d=300 gives a drawn depth of 330.
-            uT *= EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.Planned ? 1.1 : 1);
+            uT *= EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.Normal ? 1.1 : 1);
 
             var d1 = this.d * uT;
             var bf1 = this.bf * uT;

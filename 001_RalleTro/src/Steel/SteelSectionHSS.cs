@@ -183,14 +183,14 @@ namespace RalleTro.Steel
             // The scale factor is built in steps. First the catalogue unit: 1 when unit_Ls is m,
             // otherwise 25.4.
             var _continFac = this.unit_Ls == Tools.Unit_Ls.m ? 1 : 25.4; //unitLs- B
-            // Next the model length unit: 1 when UNIT_L is m, otherwise 1/25.4. When neither unit
-            // is m, the two steps cancel to 1.
-            _continFac *= Tools.EL_PRITERO.UNIT_L == Tools.Unit_L.m ? 1 : 0.03937007874015748; // Ls local to L unit- A
+            // Next the model length unit: 1 when UNIT_L is mm, otherwise 1/25.4. When neither unit
+            // is mm (section m, model inch), the two steps cancel to 1.
+            _continFac *= Tools.EL_PRITERO.UNIT_L == Tools.Unit_Ls.mm ? 1 : 0.03937007874015748; // Ls local to L unit- A
 
             // The GPS scale applies last. A reference outline of a preliminary beam is drawn 10%
             // larger than the real section. For example, H 101.6 with the other factors at 1 gives
             // a side of 111.76.
-            _continFac *= Tools.EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.Preliminary ? 1.1 : 1);
+            _continFac *= Tools.EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.Normal ? 1.1 : 1);
 
             var H = this.H * _continFac;
             // This is the half-side, so the corners sit at ±_H and the centroid stays at the
@@ -240,7 +240,7 @@ namespace RalleTro.Steel
         {
             // Same 10% enlargement rule as ReturnPoly: only a reference outline of a preliminary
             // beam is scaled by 1.1.
-            var _continFac = Tools.EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.Preliminary ? 1.1 : 1);
+            var _continFac = Tools.EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.Normal ? 1.1 : 1);
 
             var H = secHeight * _continFac;
             var W = secWidth * _continFac;

@@ -406,12 +406,12 @@ namespace RalleTro.Steel
             // Starting factor: 1 for inch data, 25.4 for everything else. Every catalogue entry is
             // mm, so catalogue sections start at 25.4.
             double unit_L = unit_Ls == Unit_Ls.inch ? 1.0 : 25.4; //STAAD Data
-            // Worked number: when the 3D model unit is not Meter, 25.4 × 0.03937007874015748 is
+            // Worked number: when the 3D model unit is not mm, 25.4 × 0.03937007874015748 is
             // 1.0, so a mm section keeps its mm values before the GPS scale.
-            unit_L *= EL_PRITERO.UNIT_L == UNIT_L.Meter ? 1 : 0.03937007874015748; //PRITERO Data
+            unit_L *= EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748; //PRITERO Data
             // Candidate beams drawn for reference are enlarged by 10%, so a 100 mm leg becomes 110
             // mm before the GPS scale.
-            unit_L *= EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.CandidateBeam ? 1.1 : 1.0);
+            unit_L *= EL_PRITERO.GPS * (isForRef && beamStatus == BeamStatuses.Normal ? 1.1 : 1.0);
             double _a = a * unit_L;
             double _b = b * unit_L;
             double _t = t * unit_L;

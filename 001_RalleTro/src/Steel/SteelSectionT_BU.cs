@@ -110,14 +110,14 @@ namespace RalleTro.Steel
         {
             // Starts the scale factor at 1 for mm sections and 25.4 for any other unit.
             double wApla_L_Unit = unit_Ls == Unit_Ls.mm ? 1 : 25.4;
-            // For an mm section in a model whose unit is not feet, this makes the factor 1/25.4
+            // For an mm section in a model whose unit is not mm, this makes the factor 1/25.4
             // before GPS is applied.
-            wApla_L_Unit *= EL_PRITERO.UNIT_L == EL_3D_Unit_Ls.feet ? 1 : 1.0 / 25.4;
+            wApla_L_Unit *= EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 1.0 / 25.4;
             wApla_L_Unit *= EL_PRITERO.GPS;
 
             // Reference outlines are drawn 10% larger, but only when isForRef is set and the beam
             // status is Ref.
-            wApla_L_Unit *= (isForRef && beamStatus == BeamStatuses.Ref) ? 1.1 : 1;
+            wApla_L_Unit *= (isForRef && beamStatus == BeamStatuses.Normal) ? 1.1 : 1;
             // d is taken as the full outline height. For T100X100X6X8 at a factor of 1, halfH is
             // 25, halfW is 50, the flange underside is at y = 17, and the stem spans x = -3 to 3.
             var height = d * wApla_L_Unit;

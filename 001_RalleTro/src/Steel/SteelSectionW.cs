@@ -533,13 +533,13 @@ namespace RalleTro.Steel
             // Converts the stored dimensions to millimetres: 1 for mm data, 25.4 for inch data.
             // Example: bf = 12 in becomes 304.8 mm.
             double unit = unit_Ls == Unit_Ls.mm ? 1 : 25.4;
-            // Then converts millimetres to the model length unit: unchanged for metres per the
+            // Then converts millimetres to the model length unit: unchanged for mm per the
             // existing check, otherwise divided by 25.4. The other branch divides, so the combined
             // factor for mm data in that unit is 1/25.4.
-            unit *= EL_PRITERO.UNIT_L == UNIT_L.m ? 1 : (1d / 25.4);//mm unit to EL_PRITERO.UNIT_L.
+            unit *= EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : (1d / 25.4);//mm unit to EL_PRITERO.UNIT_L.
             // EL_PRITERO.GPS scales every dimension; a reference outline for a beam in Deriving status
             // is enlarged by a further 10%, e.g. d = 911 becomes 1002.1 before GPS.
-            unit *= EL_PRITERO.GPS*(isForRef&&beamStatus==BeamStatuses.Deriving ? 1.1 : 1);//参考轮廓往大放
+            unit *= EL_PRITERO.GPS*(isForRef&&beamStatus==BeamStatuses.Normal ? 1.1 : 1);//参考轮廓往大放
             var d = this.d * unit;
             var bf = this.bf * unit;
             var tf = this.tf * unit;

@@ -33,6 +33,10 @@ namespace RalleTro.Steel
         private string mType = "W";
         public string MType { get { return mType; } }
         public string Module { get; set; } = "";
+        /// <summary>Member number of the source model (STAAD), 0 when the member comes from a table.</summary>
+        public int ID { get; set; } = 0;
+        /// <summary>Rotation of the section about the member axis (STAAD BETA angle), in degrees.</summary>
+        public double BetaDeg { get; set; } = 0;
         public double East1 { get; set; } = 0;
         public double East2 { get; set; } = 0;
         public double North1 { get; set; } = 0;
@@ -774,9 +778,9 @@ namespace RalleTro.Steel
             {
                 // Paired metric and imperial limits of about the same length: 13000 mm against 510
                 // in, 500 mm against 20 in, and 3500 mm against 140 in.
-                int lenLimit1 = EL_PRITERO.UNIT_L == Unit_Ls.M ? 13000 : 510;
-                int lenLimit2 = EL_PRITERO.UNIT_L == Unit_Ls.M ? 500 : 20;
-                int lenLimit3 = EL_PRITERO.UNIT_L == Unit_Ls.M ? 3500 : 140;
+                int lenLimit1 = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 13000 : 510;
+                int lenLimit2 = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 500 : 20;
+                int lenLimit3 = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 3500 : 140;
                 // The tables are rebuilt from the steel each time, so any modules passed in are
                 // discarded. Steel with an empty Module string forms its own module named "",
                 // which ReadSteelDefineTable removes afterwards.
@@ -907,25 +911,25 @@ namespace RalleTro.Steel
             cell_format = new MyCellFormat[iSteel_RowMax, iSteel_ColMax];
             colWidths = new double[iSteel_ColMax];
             load_data[0, 0] = "No";
-            cell_format[0, 0] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 0] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 1] = "Name";
-            cell_format[0, 1] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 1] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 2] = "Module";
-            cell_format[0, 2] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 2] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 3] = "East1";
-            cell_format[0, 3] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 3] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 4] = "North1";
-            cell_format[0, 4] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 4] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 5] = "Elev1";
-            cell_format[0, 5] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 5] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 6] = "East2";
-            cell_format[0, 6] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 6] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 7] = "North2";
-            cell_format[0, 7] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 7] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 8] = "Elev2";
-            cell_format[0, 8] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 8] = MyCellFormat.String_Center_YesBorder_Grey;
             load_data[0, 9] = "Size";
-            cell_format[0, 9] = MyCellFormat.SURF_HEAD_TRB;
+            cell_format[0, 9] = MyCellFormat.String_Center_YesBorder_Grey;
 
             int iSteel_Row = -1;
             var qSteels = strColumns.OrderBy(r => r.Name);
@@ -934,31 +938,31 @@ namespace RalleTro.Steel
                 foreach (StrSteel st in qSteels)
                 {
                     iSteel_Row++;
-                    load_data[iSteel_Row + 1, 0] = (iSteel_Row + 1).ToString(); cell_format[iSteel_Row + 1, 0] = MyCellFormat.SURF_TB;
-                    load_data[iSteel_Row + 1, 1] = st.Name; cell_format[iSteel_Row + 1, 1] = MyCellFormat.SURF_TEXT;
-                    load_data[iSteel_Row + 1, 2] = st.Module; cell_format[iSteel_Row + 1, 2] = MyCellFormat.SURF_TEXT;
-                    load_data[iSteel_Row + 1, 3] = st.East1.ToString(); cell_format[iSteel_Row + 1, 3] = MyCellFormat.DATETIME;
-                    load_data[iSteel_Row + 1, 4] = st.North1.ToString(); cell_format[iSteel_Row + 1, 4] = MyCellFormat.DATETIME;
-                    load_data[iSteel_Row + 1, 5] = st.Elev1.ToString(); cell_format[iSteel_Row + 1, 5] = MyCellFormat.DATETIME;
-                    load_data[iSteel_Row + 1, 6] = st.East2.ToString(); cell_format[iSteel_Row + 1, 6] = MyCellFormat.DATETIME;
-                    load_data[iSteel_Row + 1, 7] = st.North2.ToString(); cell_format[iSteel_Row + 1, 7] = MyCellFormat.DATETIME;
-                    load_data[iSteel_Row + 1, 8] = st.Elev2.ToString(); cell_format[iSteel_Row + 1, 8] = MyCellFormat.DATETIME;
-                    load_data[iSteel_Row + 1, 9] = st.Size; cell_format[iSteel_Row + 1, 9] = MyCellFormat.SURF_TEXT;
+                    load_data[iSteel_Row + 1, 0] = (iSteel_Row + 1).ToString(); cell_format[iSteel_Row + 1, 0] = MyCellFormat.String_Center_YesBorder;
+                    load_data[iSteel_Row + 1, 1] = st.Name; cell_format[iSteel_Row + 1, 1] = MyCellFormat.String_Left_YesBorder;
+                    load_data[iSteel_Row + 1, 2] = st.Module; cell_format[iSteel_Row + 1, 2] = MyCellFormat.String_Left_YesBorder;
+                    load_data[iSteel_Row + 1, 3] = st.East1.ToString(); cell_format[iSteel_Row + 1, 3] = MyCellFormat.Number_1Decimal_YesBorder;
+                    load_data[iSteel_Row + 1, 4] = st.North1.ToString(); cell_format[iSteel_Row + 1, 4] = MyCellFormat.Number_1Decimal_YesBorder;
+                    load_data[iSteel_Row + 1, 5] = st.Elev1.ToString(); cell_format[iSteel_Row + 1, 5] = MyCellFormat.Number_1Decimal_YesBorder;
+                    load_data[iSteel_Row + 1, 6] = st.East2.ToString(); cell_format[iSteel_Row + 1, 6] = MyCellFormat.Number_1Decimal_YesBorder;
+                    load_data[iSteel_Row + 1, 7] = st.North2.ToString(); cell_format[iSteel_Row + 1, 7] = MyCellFormat.Number_1Decimal_YesBorder;
+                    load_data[iSteel_Row + 1, 8] = st.Elev2.ToString(); cell_format[iSteel_Row + 1, 8] = MyCellFormat.Number_1Decimal_YesBorder;
+                    load_data[iSteel_Row + 1, 9] = st.Size; cell_format[iSteel_Row + 1, 9] = MyCellFormat.String_Left_YesBorder;
                 }
             }
             else
             {
                 // An empty steel list writes a single row of "-" placeholders.
-                load_data[1, 0] = "-"; cell_format[1, 0] = MyCellFormat.SURF_TB;
-                load_data[1, 1] = "-"; cell_format[1, 1] = MyCellFormat.SURF_TEXT;
-                load_data[1, 2] = "-"; cell_format[1, 2] = MyCellFormat.SURF_TEXT;
-                load_data[1, 3] = "-"; cell_format[1, 3] = MyCellFormat.SURF_TB;
-                load_data[1, 4] = "-"; cell_format[1, 4] = MyCellFormat.SURF_TB;
-                load_data[1, 5] = "-"; cell_format[1, 5] = MyCellFormat.SURF_TB;
-                load_data[1, 6] = "-"; cell_format[1, 6] = MyCellFormat.SURF_TB;
-                load_data[1, 7] = "-"; cell_format[1, 7] = MyCellFormat.SURF_TB;
-                load_data[1, 8] = "-"; cell_format[1, 8] = MyCellFormat.SURF_TB;
-                load_data[1, 9] = "-"; cell_format[1, 9] = MyCellFormat.SURF_TB;
+                load_data[1, 0] = "-"; cell_format[1, 0] = MyCellFormat.String_Center_YesBorder;
+                load_data[1, 1] = "-"; cell_format[1, 1] = MyCellFormat.String_Left_YesBorder;
+                load_data[1, 2] = "-"; cell_format[1, 2] = MyCellFormat.String_Left_YesBorder;
+                load_data[1, 3] = "-"; cell_format[1, 3] = MyCellFormat.String_Center_YesBorder;
+                load_data[1, 4] = "-"; cell_format[1, 4] = MyCellFormat.String_Center_YesBorder;
+                load_data[1, 5] = "-"; cell_format[1, 5] = MyCellFormat.String_Center_YesBorder;
+                load_data[1, 6] = "-"; cell_format[1, 6] = MyCellFormat.String_Center_YesBorder;
+                load_data[1, 7] = "-"; cell_format[1, 7] = MyCellFormat.String_Center_YesBorder;
+                load_data[1, 8] = "-"; cell_format[1, 8] = MyCellFormat.String_Center_YesBorder;
+                load_data[1, 9] = "-"; cell_format[1, 9] = MyCellFormat.String_Center_YesBorder;
             }
             colWidths[0] = 8; colWidths[1] = 16; colWidths[2] = 16; colWidths[3] = 16; colWidths[4] = 16;
             colWidths[5] = 16; colWidths[6] = 16; colWidths[7] = 16; colWidths[8] = 16; colWidths[9] = 16;
@@ -1050,9 +1054,9 @@ namespace RalleTro.Steel
             // Paired metric and imperial limits: 100 mm against 4 in for reporting a secondary
             // offset, and 300 mm against 12 in as the beam search radius. Metric values round to
             // whole units and imperial to one decimal.
-            double lenLimit2 = EL_PRITERO.UNIT_L == Unit_Ls.M ? 100 : 4;
-            double lenLimit3 = EL_PRITERO.UNIT_L == Unit_Ls.M ? 300 : 12;
-            int iRoundDigit = EL_PRITERO.UNIT_L == Unit_Ls.M ? 0 : 1;
+            double lenLimit2 = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 100 : 4;
+            double lenLimit3 = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 300 : 12;
+            int iRoundDigit = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 0 : 1;
 
             // Only loads with no column assigned yet are processed, so loads tagged earlier are
             // kept. Each load gets its coordinates from the node with the same FID and node
@@ -1078,7 +1082,7 @@ namespace RalleTro.Steel
                         // nearest point on the beam. Example: a load at X=1250, Z=-40 against an
                         // end at (1000, 0) gives 253.2, written as "0253" in metric.
                         double dDis = MyFunctions.Dis(strBeam.X1, 0, strBeam.Z1, r1.COOR_X, 0, r1.COOR_Z);
-                        string strGap = "dist=" + ((EL_PRITERO.UNIT_L == Unit_Ls.M) ? dDis.ToString("0000") : dDis.ToString("000"));
+                        string strGap = "dist=" + ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? dDis.ToString("0000") : dDis.ToString("000"));
                         // The offset along the dominant plan axis is always written. The other
                         // axis is appended only when it exceeds lenLimit2 (100 mm or 4 in). Under
                         // "-Z", +Z is south and +X is east. Under the other mapping, +Z is west
@@ -1215,7 +1219,7 @@ namespace RalleTro.Steel
                     double dDis = MyFunctions.Dis(strColumn.X1, 0, strColumn.Z1, r1.COOR_X, 0, r1.COOR_Z);
 
                     r1.LOAD_TBL.COLNAME = strColumn.Name;
-                    string strGap = "dist=" + ((EL_PRITERO.UNIT_L == Unit_Ls.M) ? dDis.ToString("0000") : dDis.ToString("000"));
+                    string strGap = "dist=" + ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? dDis.ToString("0000") : dDis.ToString("000"));
                     // Same axis labelling and lenLimit2 threshold as the beam offset, measured
                     // from the column's end 1.
                     if (NorthDir == "-Z")
