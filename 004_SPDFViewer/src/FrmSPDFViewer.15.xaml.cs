@@ -105,12 +105,12 @@ namespace SPDFViewer
 			Companies companies = Companies.Default;
 			// The most frequent company picks the layout. A key that matches none of the listed
 			// values leaves Companies.Default, which falls through to the default layout.
-			IEnumerable<ci<string>> enumerable = (from gr in sPDFs.GroupBy((SPDF r) => r.Company)
+			var enumerable = (from gr in sPDFs.GroupBy((SPDF r) => r.Company)
 												  orderby gr.Count() descending
-												  select new ci<string>(gr.Key)).ToList();
+												  select new { Key = gr.Key }).ToList();
 			if (Enumerable.Count(enumerable) > 0)
 			{
-				ci<string> ci = enumerable.First();
+				var ci = enumerable.First();
 				if (ci.Key == Companies.HRSTG.ToString())
 				{
 					companies = Companies.HRSTG;
@@ -143,7 +143,7 @@ namespace SPDFViewer
 				// direction is near ±1 (|VY| > 0.99). They are joined to their type 2, 4 or 9
 				// restraint, to the next element (EL_ID + 1), and to the loads at the restraint
 				// node.
-				IEnumerable<cj<int, int, double, double, double, LOADS_TBL>> enumerable2 = from r1 in item3.sReport.CII_EL_TBLs.Where(delegate (CII_EL_TBL r)
+				var enumerable2 = from r1 in item3.sReport.CII_EL_TBLs.Where(delegate (CII_EL_TBL r)
 																													{
 																														if (r.EL_BENDAUX > 0 && r.EL_RESAUX > 0)
 																														{
@@ -154,12 +154,12 @@ namespace SPDFViewer
 																						 join r2 in from r in item3.sReport.CII_REST_TBLs
 																										where new int[3] { 2, 4, 9 }.Contains(r.REST_TYPE)
 																										select r on r1.EL_RESAUX equals r2.REST_ID
-																						 select new d<CII_EL_TBL, CII_REST_TBL>(r1, r2) into r1r2
+																						 select new { r1, r2 } into r1r2
 																						 join r3 in item3.sReport.CII_EL_TBLs on r1r2.r1.EL_ID equals r3.EL_ID - 1
-																						 select new g<d<CII_EL_TBL, CII_REST_TBL>, CII_EL_TBL>(r1r2, r3) into r1r2r3
-																						 join r4 in item3.sReport.LOADS_TBLs on r1r2r3.pt().r2.REST_NODE equals r4.NODE
-																						 select new cj<int, int, double, double, double, LOADS_TBL>(r1r2r3.pt().r2.REST_NODE, r1r2r3.pt().r2.REST_TYPE, r1r2r3.r3.EL_REF_VX, r1r2r3.r3.EL_REF_VY, r1r2r3.r3.EL_REF_VZ, r4);
-				foreach (cj<int, int, double, double, double, LOADS_TBL> item4 in enumerable2)
+																						 select new { r1r2, r3 } into r1r2r3
+																						 join r4 in item3.sReport.LOADS_TBLs on r1r2r3.r1r2.r2.REST_NODE equals r4.NODE
+																						 select new { r1r2r3.r1r2.r2.REST_NODE, r1r2r3.r1r2.r2.REST_TYPE, r1r2r3.r3.EL_REF_VX, r1r2r3.r3.EL_REF_VY, r1r2r3.r3.EL_REF_VZ, lOAD_TBL = r4 };
+				foreach (var item4 in enumerable2)
 				{
 					// A support gets flagged when the next element runs along X (type 2 or 9) or
 					// along Z (type 4 or 9) but the load in that direction is exactly zero. Only
@@ -198,7 +198,7 @@ namespace SPDFViewer
 				// Rows that share calc, node and load case with an earlier row are dropped, so
 				// only the lowest SORT survives. For example, with three copies numbered 4, 9 and
 				// 12, rows 9 and 12 are removed. ISONAME is not part of the key.
-				IEnumerable<int> enumerable3 = from hqv in list2.Join(list2, (LOADS_TBL r1) => new ck<string, int, int>(r1.CALCNAME, r1.NODE, r1.LCASE_NUM), (LOADS_TBL r2) => new ck<string, int, int>(r2.CALCNAME, r2.NODE, r2.LCASE_NUM), (LOADS_TBL r1, LOADS_TBL r2) => new d<LOADS_TBL, LOADS_TBL>(r1, r2))
+				IEnumerable<int> enumerable3 = from hqv in list2.Join(list2, (LOADS_TBL r1) => new { r1.CALCNAME, r1.NODE, r1.LCASE_NUM }, (LOADS_TBL r2) => new { r2.CALCNAME, r2.NODE, r2.LCASE_NUM }, (LOADS_TBL r1, LOADS_TBL r2) => new { r1, r2 })
 											   where hqv.r1.SORT < hqv.r2.SORT
 											   select hqv.r2.SORT;
 				if (enumerable3.Count() > 0)
@@ -223,28 +223,28 @@ namespace SPDFViewer
 				Dictionary<string, string> dictionary = new Dictionary<string, string>();
 				// Duplicate name/path pairs are removed first. The same name with two different
 				// paths would make Add throw.
-				foreach (br<string, string> item6 in (from r in sPDFs.Where((SPDF r) => r.IsStressed && r.IsLatest)
-													  select new br<string, string>(r.Name_sPDF2, r.Path_sPDF)).Distinct())
+				foreach (var item6 in (from r in sPDFs.Where((SPDF r) => r.IsStressed && r.IsLatest)
+													  select new { r.Name_sPDF2, r.Path_sPDF }).Distinct())
 				{
 					dictionary.Add(item6.Name_sPDF2, flag ? item6.Path_sPDF.Replace(text3, "") : item6.Path_sPDF);
 				}
 				// Both joins are identical: restraint notes paired with MAX load rows on file id
 				// and node. They are self-joined on calc and node to find notes repeated across
 				// files.
-				IEnumerable<cm<int, int, string>> enumerable4 = list3.Join(from r in list2
+				var enumerable4 = list3.Join(from r in list2
 																		   where r.CASE == "MAX"
-																		   select r, (REST_NOTE_TBL r1) => new cl<int, int>(r1.REST_FID, r1.REST_NODE), (LOADS_TBL r2) => new cl<int, int>(r2.ISO_FID, r2.NODE), (REST_NOTE_TBL r1, LOADS_TBL r2) => new cm<int, int, string>(r1.REST_NODE, r1.REST_FID, r2.CALCNAME));
-				IEnumerable<cm<int, int, string>> enumerable5 = list3.Join(from r in list2
+																		   select r, (REST_NOTE_TBL r1) => new { FID = r1.REST_FID, NODE = r1.REST_NODE }, (LOADS_TBL r2) => new { FID = r2.ISO_FID, r2.NODE }, (REST_NOTE_TBL r1, LOADS_TBL r2) => new { r1.REST_NODE, r1.REST_FID, r2.CALCNAME });
+				var enumerable5 = list3.Join(from r in list2
 																		   where r.CASE == "MAX"
-																		   select r, (REST_NOTE_TBL r1) => new cl<int, int>(r1.REST_FID, r1.REST_NODE), (LOADS_TBL r2) => new cl<int, int>(r2.ISO_FID, r2.NODE), (REST_NOTE_TBL r1, LOADS_TBL r2) => new cm<int, int, string>(r1.REST_NODE, r1.REST_FID, r2.CALCNAME));
+																		   select r, (REST_NOTE_TBL r1) => new { FID = r1.REST_FID, NODE = r1.REST_NODE }, (LOADS_TBL r2) => new { FID = r2.ISO_FID, r2.NODE }, (REST_NOTE_TBL r1, LOADS_TBL r2) => new { r1.REST_NODE, r1.REST_FID, r2.CALCNAME });
 				// For each calc and node, only the note from the lowest REST_FID is kept; notes
 				// from higher file ids are removed.
-				IEnumerable<co<int, int>> enumerable6 = from hra in enumerable4.Join(enumerable5, (cm<int, int, string> r1) => new cn<string, int>(r1.CALCNAME, r1.REST_NODE), (cm<int, int, string> r2) => new cn<string, int>(r2.CALCNAME, r2.REST_NODE), (cm<int, int, string> r1, cm<int, int, string> r2) => new d<cm<int, int, string>, cm<int, int, string>>(r1, r2))
+				var enumerable6 = from hra in enumerable4.Join(enumerable5, r1 => new { r1.CALCNAME, r1.REST_NODE }, r2 => new { r2.CALCNAME, r2.REST_NODE }, (r1, r2) => new { r1, r2 })
 														where hra.r1.REST_FID < hra.r2.REST_FID
-														select new co<int, int>(hra.r2.REST_FID, hra.r2.REST_NODE);
+														select new { hra.r2.REST_FID, hra.r2.REST_NODE };
 				if (Enumerable.Count(enumerable6) > 0)
 				{
-					foreach (co<int, int> item7 in enumerable6.ToList())
+					foreach (var item7 in enumerable6.ToList())
 					{
 						list3.RemoveAll((REST_NOTE_TBL r) => r.REST_FID == item7.REST_FID && r.REST_NODE == item7.REST_NODE);
 					}

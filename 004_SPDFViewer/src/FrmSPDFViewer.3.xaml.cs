@@ -42,7 +42,7 @@ namespace SPDFViewer
                 {
                     // Each new event restamps the notice time of the entry.
                     s.TimeChangeNoticed = DateTime.Now;
-                    s.ChangeType = ChangeTypes.CHANGE;
+                    s.ChangeType = ChangeTypes.AddedOrChanged;
                     s.Date_File = File.GetLastWriteTime(e.FullPath);
                 }
                 else
@@ -51,7 +51,7 @@ namespace SPDFViewer
                     {
                         Path_sPDF = e.FullPath,
                         TimeChangeNoticed = DateTime.Now,
-                        ChangeType = ChangeTypes.CHANGE,
+                        ChangeType = ChangeTypes.AddedOrChanged,
                         Date_File = File.GetLastWriteTime(e.FullPath)
                     });
                 }
@@ -153,7 +153,7 @@ namespace SPDFViewer
                 if (s != null)
                 {
                     s.TimeChangeNoticed = DateTime.Now;
-                    s.ChangeType = ChangeTypes.REMOVE;
+                    s.ChangeType = ChangeTypes.Deleted;
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace SPDFViewer
                     {
                         Path_sPDF = e.FullPath,
                         TimeChangeNoticed = DateTime.Now,
-                        ChangeType = ChangeTypes.REMOVE,
+                        ChangeType = ChangeTypes.Deleted,
                     });
                 }
                 timerforsPDFPendingCheck.Start();
@@ -231,7 +231,7 @@ namespace SPDFViewer
                 if (s != null)
                 {
                     s.TimeChangeNoticed = DateTime.Now;
-                    s.ChangeType = ChangeTypes.CHANGE;
+                    s.ChangeType = ChangeTypes.AddedOrChanged;
                     s.Date_File = File.GetLastWriteTime(e.FullPath);
                 }
                 else
@@ -240,7 +240,7 @@ namespace SPDFViewer
                     {
                         Path_sPDF = e.FullPath,
                         TimeChangeNoticed = DateTime.Now,
-                        ChangeType = ChangeTypes.CHANGE,
+                        ChangeType = ChangeTypes.AddedOrChanged,
                         Date_File = File.GetLastWriteTime(e.FullPath)
                     });
                 }
@@ -251,7 +251,7 @@ namespace SPDFViewer
                 if (s != null)
                 {
                     s.TimeChangeNoticed = DateTime.Now;
-                    s.ChangeType = ChangeTypes.REMOVE;
+                    s.ChangeType = ChangeTypes.Deleted;
                 }
                 else
                 {
@@ -259,7 +259,7 @@ namespace SPDFViewer
                     {
                         Path_sPDF = e.OldFullPath,
                         TimeChangeNoticed = DateTime.Now,
-                        ChangeType = ChangeTypes.REMOVE,
+                        ChangeType = ChangeTypes.Deleted,
                     });
                 }
                 timerforsPDFPendingCheck.Start();
@@ -403,7 +403,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.CHANGE;
+                s.ChangeType = ChangeTypes.AddedOrChanged;
                 s.Date_File = File.GetLastWriteTime(e.FullPath);
             }
             else
@@ -412,7 +412,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.FullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.CHANGE,
+                    ChangeType = ChangeTypes.AddedOrChanged,
                     Date_File = File.GetLastWriteTime(e.FullPath),
                     IsLatest = false
                 });
@@ -432,7 +432,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.CHANGE;
+                s.ChangeType = ChangeTypes.AddedOrChanged;
                 s.Date_File = File.GetLastWriteTime(e.FullPath);
             }
             else
@@ -441,7 +441,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.FullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.CHANGE,
+                    ChangeType = ChangeTypes.AddedOrChanged,
                     Date_File = File.GetLastWriteTime(e.FullPath),
                     IsStressed = false
                 });
@@ -459,7 +459,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.REMOVE;
+                s.ChangeType = ChangeTypes.Deleted;
             }
             else
             {
@@ -467,7 +467,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.FullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.REMOVE,
+                    ChangeType = ChangeTypes.Deleted,
                     IsLatest = false
                 });
             }
@@ -479,7 +479,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.REMOVE;
+                s.ChangeType = ChangeTypes.Deleted;
             }
             else
             {
@@ -487,7 +487,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.FullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.REMOVE,
+                    ChangeType = ChangeTypes.Deleted,
                     IsStressed = false
                 });
             }
@@ -503,7 +503,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.CHANGE;
+                s.ChangeType = ChangeTypes.AddedOrChanged;
                 s.Date_File = File.GetLastWriteTime(e.FullPath);
             }
             else
@@ -512,7 +512,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.FullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.CHANGE,
+                    ChangeType = ChangeTypes.AddedOrChanged,
                     Date_File = File.GetLastWriteTime(e.FullPath),
                     IsLatest = false
                 });
@@ -524,7 +524,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.REMOVE;
+                s.ChangeType = ChangeTypes.Deleted;
             }
             else
             {
@@ -532,7 +532,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.OldFullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.REMOVE,
+                    ChangeType = ChangeTypes.Deleted,
                     IsLatest = false
                 });
             }
@@ -548,7 +548,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.CHANGE;
+                s.ChangeType = ChangeTypes.AddedOrChanged;
                 s.Date_File = File.GetLastWriteTime(e.FullPath);
             }
             else
@@ -557,7 +557,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.FullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.CHANGE,
+                    ChangeType = ChangeTypes.AddedOrChanged,
                     Date_File = File.GetLastWriteTime(e.FullPath),
                     IsStressed = false,
                 });
@@ -568,7 +568,7 @@ namespace SPDFViewer
             if (s != null)
             {
                 s.TimeChangeNoticed = DateTime.Now;
-                s.ChangeType = ChangeTypes.REMOVE;
+                s.ChangeType = ChangeTypes.Deleted;
             }
             else
             {
@@ -576,7 +576,7 @@ namespace SPDFViewer
                 {
                     Path_sPDF = e.OldFullPath,
                     TimeChangeNoticed = DateTime.Now,
-                    ChangeType = ChangeTypes.REMOVE,
+                    ChangeType = ChangeTypes.Deleted,
                     IsStressed = false,
                 });
             }

@@ -311,9 +311,9 @@ namespace SPDFViewer
             _sPDFs_Pending.AddRange(this.sPDFs_Pending1);
             _sPDFs_Pending.AddRange(this.sPDFs_Pending2);
             _sPDFs_Pending.AddRange(this.sPDFs_Pending3);
-            // The flag is true only when no pending entry has a change type other than New. With
+            // The flag is true only when no pending entry has a change type other than Deleted. With
             // an empty pending list it is also true, since the count is zero.
-            if (_sPDFs_Pending.Where(r => r.ChangeType != ChangeTypes.New).Count() == 0)
+            if (_sPDFs_Pending.Where(r => r.ChangeType != ChangeTypes.Deleted).Count() == 0)
                 isForDeletionOnly = true;
             #endregion
             // The merged copy in _sPDFs_Pending is handed to the reading dialog, so the shared

@@ -441,7 +441,7 @@ namespace SPDFViewer
 
                 // When every pending change is an Add, the import is treated as a first load into
                 // an empty database.
-                if (sPDFs_Pendings.Where(r => r.ChangeType != ChangeTypes.Add).Count() == 0)
+                if (sPDFs_Pendings.Where(r => r.ChangeType != ChangeTypes.AddedOrChanged).Count() == 0)
                     isFirstDB = true; // No record in the Db
                 // The queues are cleared before the import runs, so files reported while the
                 // dialog is open start a new batch instead of being processed twice.

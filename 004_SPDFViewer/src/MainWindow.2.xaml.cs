@@ -1,17 +1,8 @@
 using RalleTro;
-using DocumentFormat.OpenXml.Drawing.Charts;
-using DocumentFormat.OpenXml.Office.CustomUI;
-using DocumentFormat.OpenXml.Spreadsheet;
 using HelixToolkit.Wpf;
-using PdfSharp;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
-using PdfSharp.Snippets.Font;
 using SPDFViewer.Properties;
 using System;
 using System.Collections.Concurrent;
-using System.Data.SQLite;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -34,8 +25,6 @@ using Brush = System.Windows.Media.Brush;
 using Brushes = System.Windows.Media.Brushes;
 using GroupBox = System.Windows.Controls.GroupBox;
 using TextBox = System.Windows.Controls.TextBox;
-using OxyPlot.Wpf;
-using OxyPlot.Series;
 
 namespace SPDFViewer
 {

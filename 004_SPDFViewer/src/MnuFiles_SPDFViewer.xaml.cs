@@ -161,7 +161,7 @@ namespace SPDFViewer
                     string suse = "";
                     // File names are upper-cased so that the prefix and extension checks ignore
                     // case; the query is lazy and runs again on each use below.
-                    var filelist = Directory.GetFiles(WFolder, "*", SearchOption.TopDirectoryOnly).Select(r => new cp<string, string>(Path.GetFileName(r).ToUpper(), r)).
+                    var filelist = Directory.GetFiles(WFolder, "*", SearchOption.TopDirectoryOnly).Select(r => new { FName = Path.GetFileName(r).ToUpper(), FPath = r }).
                         Where(r => Path.GetExtension(r.FName).ToUpper() == ".XLSX" && r.FName.StartsWith("_MODULES"));
                     if (filelist.Count() == 0)
                     {
@@ -319,7 +319,7 @@ namespace SPDFViewer
                     string suse = "";
                     // Same prefix match as for modules, here on "_STEELS", case-insensitive
                     // through ToUpper.
-                    var filelist = Directory.GetFiles(WFolder, "*", SearchOption.TopDirectoryOnly).Select(r => new cp<string, string>(Path.GetFileName(r).ToUpper(), r)).
+                    var filelist = Directory.GetFiles(WFolder, "*", SearchOption.TopDirectoryOnly).Select(r => new { FName = Path.GetFileName(r).ToUpper(), FPath = r }).
                         Where(r => Path.GetExtension(r.FName).ToUpper() == ".XLSX" && r.FName.StartsWith("_STEELS"));
                     if (filelist.Count() == 0)
                     {
@@ -489,10 +489,10 @@ namespace SPDFViewer
 
             // The most frequent company value is used; a value that matches none of the listed
             // names leaves the company as NONE.
-            var companyss = sPDFs.GroupBy(r => r.Company).OrderByDescending(gr => gr.Count()).Select(gr => new ci<string>(gr.Key));
+            var companyss = sPDFs.GroupBy(r => r.Company).OrderByDescending(gr => gr.Count()).Select(gr => new { gr.Key });
             if (companyss.Count() > 0)
             {
-                ci<string> ccc = companyss.First();
+                var ccc = companyss.First();
                 if (ccc.Key == Companies.DRADAZO.ToString()) company = Companies.DRADAZO;
                 else if (ccc.Key == Companies.PELTEDOR.ToString()) company = Companies.PELTEDOR;
                 else if (ccc.Key == Companies.TORVORIO.ToString()) company = Companies.TORVORIO;
@@ -504,7 +504,7 @@ namespace SPDFViewer
             // revisions only.
             List<ISO_TBL> iSOs_ = new List<ISO_TBL>();
 
-            var ISOss = sPDFs.GroupBy(r => r.Name_sPDFID).Select(gr => new cq<string, int>(gr.Key, gr.Count()));
+            var ISOss = sPDFs.GroupBy(r => r.Name_sPDFID).Select(gr => new { gr.Key, Count = gr.Count() });
             foreach (var iSO in ISOss)
             {
                 iSOs_.Add(new ISO_TBL());

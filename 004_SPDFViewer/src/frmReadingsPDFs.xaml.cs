@@ -440,6 +440,8 @@ namespace SPDFViewer
                     string tmpMinNodeNo = "0";
                     string tmpIsVisulCheck = "false";
                     string tmpOPER_PRESS = "";
+                    string tmpLINE_PHASE = "";
+                    string tmpLINE_SG = "";
 
 
                     try
@@ -452,7 +454,7 @@ namespace SPDFViewer
                                                ref tmpNorthDir, ref tmpUnit_L, ref tmpDGN_TEMP, ref tmpDGN_PRESS, ref tmpY2, ref tmpZ2,
                                                ref tmpIsSystemsPDF, ref tmpENG_TAGNOs, ref tmpLINE_NO5, ref tmpUnit_P, ref tmpUnit_T, ref tmpUnit_D,
                                                ref tmpPRJ_NAME, ref tmpOPER_TEMP, ref tmpINSUL_SPEC, ref tmpINSUL_THK,
-                                               ref tmpIsISOSourceforMultiple, ref tmpMinNodeNo, ref tmpIsVisulCheck, ref tmpOPER_PRESS);
+                                               ref tmpIsISOSourceforMultiple, ref tmpMinNodeNo, ref tmpIsVisulCheck, ref tmpOPER_PRESS, ref tmpLINE_PHASE, ref tmpLINE_SG);
                         // ii is advanced only after a successful parse. This keeps FILE_ID values
                         // consecutive from 0 among the readable files, and files that fail get no
                         // ID.
@@ -497,7 +499,9 @@ namespace SPDFViewer
                             IsISOSourceforMultiple = tmpIsISOSourceforMultiple.ToBool(),
                             MinNodeNo = tmpMinNodeNo.ToInt32(),
                             IsVisulCheck = tmpIsVisulCheck.ToBool(),
-                            OPER_PRESS = tmpOPER_PRESS
+                            OPER_PRESS = tmpOPER_PRESS,
+                            LINE_PHASE = tmpLINE_PHASE,
+                            LINE_SG = tmpLINE_SG
                         });
                     }
                     catch
