@@ -257,7 +257,7 @@ namespace S_Gen
 								// A candidate is dropped when it lies farther from the reference
 								// line than half its OD, or than 4 in inch units or 100 in other
 								// units, whichever is larger.
-								if (System.Windows.Media.Media3D.Point3D.Subtract(ptNode, ptProjected).Length > System.Math.Max(eL_TBL.EL_OD * 0.5, (RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.INCH) ? 4 : 100))
+								if (System.Windows.Media.Media3D.Point3D.Subtract(ptNode, ptProjected).Length > System.Math.Max(eL_TBL.EL_OD * 0.5, (RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch) ? 4 : 100))
 								{
 									eL_TBLs.Remove(eL_TBL);
 								}

@@ -158,7 +158,7 @@ namespace S_Gen
         /// "0" means not set. In that case it returns the unit-dependent default: 6000 for
         /// millimetres, 240 for feet, and "0" for any other unit.
         /// </summary>
-        public string OTHERLENGTHS { get => oTHERLENGTHS == "0" ? (EL_PRITERO.UNIT_L == Unit_Ls.MillMeters ? "6000" : EL_PRITERO.UNIT_L == Unit_Ls.Feets ? "240" : oTHERLENGTHS) : oTHERLENGTHS; set => oTHERLENGTHS = value; }
+        public string OTHERLENGTHS { get => oTHERLENGTHS == "0" ? (EL_PRITERO.UNIT_L == Unit_Ls.mm ? "6000" : EL_PRITERO.UNIT_L == Unit_Ls.ft ? "240" : oTHERLENGTHS) : oTHERLENGTHS; set => oTHERLENGTHS = value; }
 
         public string RB_WEIGHT_BASE = "C2";
         public string IECHO_PATH = "C2";

@@ -432,7 +432,7 @@ namespace S_Gen
         {
             get
             {
-                if (EL_PRITERO.UNIT_L == Unit_Ls.Ft_in) return EL_TBL.EL_DX.ToShowFtInch(1);
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) return EL_TBL.EL_DX.ToShowFtInch(1);
                 else return EL_TBL.EL_DX.ToString("0");
             }
         }
@@ -440,7 +440,7 @@ namespace S_Gen
         {
             get
             {
-                if (EL_PRITERO.UNIT_L == Unit_Ls.Ft_in) return EL_TBL.EL_DY.ToShowFtInch(1);
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) return EL_TBL.EL_DY.ToShowFtInch(1);
                 else return EL_TBL.EL_DY.ToString("0");
             }
         }
@@ -448,7 +448,7 @@ namespace S_Gen
         {
             get
             {
-                if (EL_PRITERO.UNIT_L == Unit_Ls.Ft_in) return EL_TBL.EL_DZ.ToShowFtInch(1);
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) return EL_TBL.EL_DZ.ToShowFtInch(1);
                 else return EL_TBL.EL_DZ.ToString("0");
             }
         }
@@ -706,7 +706,7 @@ namespace S_Gen
         }
         public double DIS
         {
-            get { int prec = EL_PRITERO.UNIT_L == Unit_Ls.Ft_in ? 2 : 0; 
+            get { int prec = EL_PRITERO.UNIT_L == Unit_Ls.ft ? 2 : 0; 
                 // The distance is converted to model units and kept to 2 places in feet-inch,
                 // otherwise whole units. Math.Round rounds halves to even, so 1234.5 becomes 1234.
                 return Math.Round(Point3DExtensions.DistanceTo(PT_FROM1, PT_TO1) / EL_PRITERO.GPS, prec); }

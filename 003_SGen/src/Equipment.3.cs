@@ -394,10 +394,10 @@ namespace S_Gen
                         cII_RIGIDs.RIGI_UNIT_WEIGHT = CII_RIGID_TBL.Get_RIGI_UNIT_WEIGHT(sGen.CII_RIGID_TBLs, sGen.config_SGen.UNITS_CII);
                         switch (EL_PRITERO.UNIT_L)
                         {
-                            case Unit_Ls.MM:
+                            case Unit_Ls.mm:
                                 cII_RIGIDs.RIGI_UNIT_L = "MM";
                                 break;
-                            case Unit_Ls.INCH:
+                            case Unit_Ls.inch:
                                 cII_RIGIDs.RIGI_UNIT_L = "INCH";
                                 break;
                             default:
@@ -411,12 +411,12 @@ namespace S_Gen
                     {
                         switch (EL_PRITERO.UNIT_L)
                         {
-                            case Unit_Ls.MM:
+                            case Unit_Ls.mm:
                                 // The bend radius is 1.5 × NPS, in millimetres when units are MM
                                 // or unknown. For NPS 4 in MM this gives 4 × 25.4 × 1.5 = 152.4.
                                 MIN_L = StringExtensions.PSize_NPS_INCH(nozzle.NOZ_TBL.EQ_NOZ_PSIZE) * 25.4 * 1.5;
                                 break;
-                            case Unit_Ls.INCH:
+                            case Unit_Ls.inch:
                                 MIN_L = StringExtensions.PSize_NPS_INCH(nozzle.NOZ_TBL.EQ_NOZ_PSIZE) * 1.5;
                                 break;
                             default:

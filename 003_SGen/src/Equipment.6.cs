@@ -195,7 +195,7 @@ namespace S_Gen
                         default:
                             rIGID.RIGI_UNIT_L = "MM";
                             break;
-                        case Unit_Ls.INCH:
+                        case Unit_Ls.inch:
                             rIGID.RIGI_UNIT_L = "INCH";
                             break;
                     }
@@ -314,7 +314,7 @@ namespace S_Gen
                             default:
                                 rIGID.RIGI_UNIT_L = "MM";
                                 break;
-                            case Unit_Ls.INCH:
+                            case Unit_Ls.inch:
                                 rIGID.RIGI_UNIT_L = "INCH";
                                 break;
                         }

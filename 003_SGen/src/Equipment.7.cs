@@ -286,7 +286,7 @@ namespace S_Gen
       // Math.Abs(...) < 0 never holds, so in feet every part gets its own band.
       switch (EL_PRITERO.UNIT_L)
       {
-        case Unit_Ls.FEET:
+        case Unit_Ls.ft:
           algn_dis = 0.0; //ft
           break;
         default:

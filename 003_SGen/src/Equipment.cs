@@ -314,7 +314,7 @@ namespace S_Gen
                         // in non-metre units, RB_L is 58; with L 150 it is 100.
                         if (noz.NOZ_TBL.EQ_NOZ_L <= noz.NOZ_TBL.EQ_NOZ_RB_L_BACKUP)
                         {
-                            if (EL_PRITERO.UNIT_L == Unit_Ls.M) noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L;
+                            if (EL_PRITERO.UNIT_L == Unit_Ls.m) noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L;
                             else noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L - 2;
                         }
                         else
@@ -416,7 +416,7 @@ namespace S_Gen
                                     }
                                     if (noz.NOZ_TBL.EQ_NOZ_L <= noz.NOZ_TBL.EQ_NOZ_RB_L_BACKUP)
                                     {
-                                        if (EL_PRITERO.UNIT_L == Unit_Ls.M) noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L;
+                                        if (EL_PRITERO.UNIT_L == Unit_Ls.m) noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L;
                                         else noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L - 2;
                                     }
                                     else
@@ -528,7 +528,7 @@ namespace S_Gen
                                     }
                                     if (noz.NOZ_TBL.EQ_NOZ_L <= noz.NOZ_TBL.EQ_NOZ_RB_L_BACKUP)
                                     {
-                                        if (EL_PRITERO.UNIT_L == Unit_Ls.M) noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L;
+                                        if (EL_PRITERO.UNIT_L == Unit_Ls.m) noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L;
                                         else noz.NOZ_TBL.EQ_NOZ_RB_L = noz.NOZ_TBL.EQ_NOZ_L - 2;
                                     }
                                     else

@@ -136,7 +136,7 @@ namespace S_Gen
             V1 = segment.SEGM_SVT;
             // Dividing by 25.4 (millimetres per inch) gives the imperial sizes: h ≈ 5.91 and d ≈
             // 1.97, both times EL_PRITERO.GPS.
-            if (EL_PRITERO.UNIT_L == Unit_Ls.Feet)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
             {
                 h = 150 / 25.4 * EL_PRITERO.GPS;
                 d = 50 / 25.4 * EL_PRITERO.GPS;
@@ -336,7 +336,7 @@ namespace S_Gen
         {
             // Connector thickness: 10 × EL_PRITERO.GPS metric, about 0.39 × EL_PRITERO.GPS in feet.
             double wide = 10 * EL_PRITERO.GPS;
-            if (EL_PRITERO.UNIT_L == Unit_Ls.Feet)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                 wide = 10 / 25.4 * EL_PRITERO.GPS;
 
             part1 = new SphereVisual3D { Center = PT1 , Radius = radius * 0.7, Fill = DColor };

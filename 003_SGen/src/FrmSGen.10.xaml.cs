@@ -36,7 +36,7 @@ namespace S_Gen
 
                             case "-X":
 
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     // With north along -X, this box drives Z rather than X.
                                     // Imperial input of 5 ft is stored as -60.
@@ -55,7 +55,7 @@ namespace S_Gen
                                 break;
 
                             case "-Z":
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     // With north along -Z, this box drives X. The sign flip
                                     // matches the -X case, so 5 ft gives -60 here as well.
@@ -86,7 +86,7 @@ namespace S_Gen
                         switch (eq3.EQ_Dir_XYZ)
                         {
                             case "X":
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     eq3.EQ_TBL.EQ_NOZ_Z0 = txtEQ_Geo1.Text.ToFt() * (-12);
                                 }
@@ -103,7 +103,7 @@ namespace S_Gen
 
                                 break;
                             case "Z":
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     eq3.EQ_TBL.EQ_NOZ_X0 = txtEQ_Geo1.Text.ToFt() * (-12);
                                 }
@@ -133,7 +133,7 @@ namespace S_Gen
                 // The text is reformatted from the text itself, not from the stored value. In
                 // metric mode, ToString("0") rounds the shown number, for example 12.6 is shown as
                 // 13, while the table keeps 12.6.
-                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG) { txtEQ_Geo1.Text = MyFunctions.ShowFtInch(txtEQ_Geo1.Text.ToFt() * 12, 2); }
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) { txtEQ_Geo1.Text = MyFunctions.ShowFtInch(txtEQ_Geo1.Text.ToFt() * 12, 2); }
                 else { txtEQ_Geo1.Text = txtEQ_Geo1.Text.ToDouble().ToString("0"); }
                 isbyUser = true;
                 Check_Equipment_Status_Update_Apply_Enabled(true, txtEQ_Geo1.Name);
@@ -187,7 +187,7 @@ namespace S_Gen
 
                             case "-X":
 
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     eq3.EQ_TBL.EQ_NOZ_X0 = txtEQ_Geo2.Text.ToFt() * (-12);
                                 }
@@ -198,7 +198,7 @@ namespace S_Gen
                                 break;
 
                             case "-Z":
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     eq3.EQ_TBL.EQ_NOZ_Z0 = txtEQ_Geo2.Text.ToFt() * (-12);
                                 }
@@ -216,7 +216,7 @@ namespace S_Gen
 
                     case EQ_TYPES.H_Vessel:
 
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             // Elevation is stored without a sign flip, so 3 ft becomes 36. For a
                             // horizontal vessel, the second Y entry follows the first.
@@ -236,7 +236,7 @@ namespace S_Gen
                 txtEQ_Geo2.ToolTip = "";
                 Update_EQ_ANCHOR_ASSUMED(eq3);
                 isbyUser = false;
-                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG) { txtEQ_Geo2.Text = MyFunctions.ShowFtInch(txtEQ_Geo2.Text.ToFt() * 12, 2); }
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) { txtEQ_Geo2.Text = MyFunctions.ShowFtInch(txtEQ_Geo2.Text.ToFt() * 12, 2); }
                 else { txtEQ_Geo2.Text = txtEQ_Geo2.Text.ToDouble().ToString("0"); }
                 isbyUser = true;
                 Check_Equipment_Status_Update_Apply_Enabled(true, txtEQ_Geo2.Name);
@@ -278,7 +278,7 @@ namespace S_Gen
 
                     case EQ_TYPES.V_Vessel:
                     case EQ_TYPES.Pump:
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             eq3.EQ_TBL.EQ_NOZ_Y0 = txtEQ_Geo3.Text.ToFt() * 12;
                         }
@@ -304,7 +304,7 @@ namespace S_Gen
 
                                     case "-X":
 
-                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                         {
                                             eq3.EQ_TBL.EQ_NOZ_Z0 = txtEQ_Geo3.Text.ToFt() * (-12);
                                         }
@@ -315,7 +315,7 @@ namespace S_Gen
                                         break;
 
                                     case "-Z":
-                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                         {
                                             eq3.EQ_TBL.EQ_NOZ_X0 = txtEQ_Geo3.Text.ToFt() * (-12);
                                         }
@@ -340,7 +340,7 @@ namespace S_Gen
 
                                     case "-X":
 
-                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                         {
                                             eq3.EQ_TBL.EQ_NOZ_X0 = txtEQ_Geo3.Text.ToFt() * (-12);
                                         }
@@ -351,7 +351,7 @@ namespace S_Gen
                                         break;
 
                                     case "-Z":
-                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                         {
                                             eq3.EQ_TBL.EQ_NOZ_Z0 = txtEQ_Geo3.Text.ToFt() * (-12);
                                         }
@@ -384,7 +384,7 @@ namespace S_Gen
                 txtEQ_Geo3.ToolTip = "";
                 Update_EQ_ANCHOR_ASSUMED(eq3);
                 isbyUser = false;
-                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG) { txtEQ_Geo3.Text = MyFunctions.ShowFtInch(txtEQ_Geo3.Text.ToFt() * 12, 2); }
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) { txtEQ_Geo3.Text = MyFunctions.ShowFtInch(txtEQ_Geo3.Text.ToFt() * 12, 2); }
                 else { txtEQ_Geo3.Text = txtEQ_Geo3.Text.ToDouble().ToString("0"); }
                 isbyUser = true;
                 Check_Equipment_Status_Update_Apply_Enabled(true, txtEQ_Geo3.Name);
@@ -414,7 +414,7 @@ namespace S_Gen
                 switch (eq3.EQ_Type)
                 {
                     case EQ_TYPES.H_Vessel:
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             // ToFt2 is used for H and L, while positions use ToFt times 12. The
                             // two parse paths are assumed to give compatible lengths, as the
@@ -462,7 +462,7 @@ namespace S_Gen
 
                             case "-X":
 
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     // For a pump this box holds a positive offset, with no
                                     // negation, unlike the Geo1 and Geo2 offsets.
@@ -475,7 +475,7 @@ namespace S_Gen
                                 break;
 
                             case "-Z":
-                                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                                 {
                                     eq3.EQ_TBL.EQ_NOZ_Z0 = txtEQ_Geo4.Text.ToFt() * 12;
                                 }
@@ -500,7 +500,7 @@ namespace S_Gen
 
 
                 isbyUser = false;
-                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG) 
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) 
                 {
 
                     switch (eq3.EQ_Type)
@@ -550,7 +550,7 @@ namespace S_Gen
                 {
 
                     case EQ_TYPES.H_Vessel:
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             if (txtEQ_Geo5.Text.ToFt2() > 0)
                             {
@@ -577,7 +577,7 @@ namespace S_Gen
                         break;
 
                     case EQ_TYPES.Pump:
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENG)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             eq3.EQ_TBL.EQ_NOZ_Y0 = txtEQ_Geo5.Text.ToFt() * 12;
                         }
@@ -592,7 +592,7 @@ namespace S_Gen
                 txtEQ_Geo5.Foreground = colorBlack;
                 txtEQ_Geo5.ToolTip = "";
                 isbyUser = false;
-                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG) 
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) 
                 {
 
                     switch (eq3.EQ_Type)
@@ -718,7 +718,7 @@ namespace S_Gen
                 Nozzle noz3 = lstNozzle.SelectedItem as Nozzle;
 
 
-                if (EL_PRITERO.UNIT_L == Unit_Ls.ENG) 
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft) 
                 {
                     noz3.NOZ_TBL.EQ_OD = txtEQ_OD2.Text.ToFt2();
                 }

@@ -353,7 +353,7 @@ namespace S_Gen
             String licesPath = Config_SGen.LICENSE_PATH;
             // The licence check may update the path by reference; it is saved back to the
             // configuration only when the status is Normal.
-            if (this.License_SGen.CheckPGMStatus_Alberta1393694(SGen.ThisVer, ref licesPath) == LicenseStatuses.Normal)
+            if (this.License_SGen.CheckPGMStatus_Velvania1393694(SGen.ThisVer, ref licesPath) == LicenseStatuses.Normal)
             {
                 Config_SGen.LICENSE_PATH = licesPath;
 

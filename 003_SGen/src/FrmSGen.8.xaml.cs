@@ -178,7 +178,7 @@ namespace S_Gen
                             txtEQ_Geo2.Text = Def_dY.ToString("0");
                             txtEQ_Geo3.Text = Y.ToString("0");
                             break;
-                        case Unit_Ls.Inch:
+                        case Unit_Ls.inch:
                             txtEQ_OD.Text = MyFunctions.ShowFtInch(Selected.EQ_TBL.EQ_OD, 2);
                             txtEQ_Geo1.Text = MyFunctions.ShowFtInch(Def_dX, 2);
                             txtEQ_Geo2.Text = MyFunctions.ShowFtInch(Def_dY, 2);
@@ -231,7 +231,7 @@ namespace S_Gen
                             txtEQ_Geo4.Text = Selected.EQ_TBL.EQ_H.ToString("0");
                             txtEQ_Geo5.Text = Selected.EQ_TBL.EQ_L.ToString("0");
                             break;
-                        case Unit_Ls.Inch:
+                        case Unit_Ls.inch:
                             switch (Selected.EQ_TBL.EQ_TYPE_NO)
                             {
                                 case 10:
@@ -280,7 +280,7 @@ namespace S_Gen
                             txtEQ_Geo2.Text = Def_dY.ToString("0");
                             txtEQ_Geo3.Text = Y.ToString("0");
                             break;
-                        case Unit_Ls.Inch:
+                        case Unit_Ls.inch:
                             txtEQ_Geo1.Text = MyFunctions.ShowFtInch(Def_dX, 2);
                             txtEQ_Geo2.Text = MyFunctions.ShowFtInch(Def_dY, 2);
                             txtEQ_Geo3.Text = MyFunctions.ShowFtInch(Y, 2);

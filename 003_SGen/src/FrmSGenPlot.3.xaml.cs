@@ -309,7 +309,7 @@ namespace S_Gen
             string x = "", y = "", z = "";
             if (dIM_3D != null)
             {
-                if (EL_PRITERO.UNIT_L == Unit_Ls.ftAndInch)
+                if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                 {
                     // Scene distances are divided by EL_PRITERO.GPS to get model lengths. With GPS 2,
                     // a scene gap of 1000 shows as 500. Each axis uses the absolute difference, so

@@ -61,7 +61,7 @@ namespace S_Gen
                     // Supported nodes get a fixed marker size of one inch, scaled by GPS: 1 in
                     // inch units, 25.4 in millimetre units, so the marker does not follow the pipe
                     // size.
-                    ps_elmt = EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 1 * EL_PRITERO.GPS : 25.4 * EL_PRITERO.GPS;
+                    ps_elmt = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 * EL_PRITERO.GPS : 25.4 * EL_PRITERO.GPS;
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace S_Gen
                         // The OD is divided by 25.4 for inch units and used as is otherwise, e.g.
                         // 168.3 becomes 6.63 before GPS scaling, so the OD here is taken to be in
                         // millimetres.
-                        ps_elmt = EL_PRITERO.UNIT_L == Unit_Ls.INCH
+                        ps_elmt = EL_PRITERO.UNIT_L == Unit_Ls.inch
                                         ? ODfromNPS.ToDouble() / 25.4 * EL_PRITERO.GPS
                                         : ODfromNPS.ToDouble() * EL_PRITERO.GPS;
                         // A blend element at the node whose EL_BKOD is below its EL_OD marks the

@@ -327,7 +327,7 @@ namespace S_Gen
                 // the length unit is metres, otherwise 20000 times 0.03937007874015748, the
                 // inch-per-millimetre factor, scaled by GPS. With GPS 1 and millimetre units the
                 // floor is about 787.4; a larger diagonal wins.
-                double model_Distance = Math.Max(km, 20000 * (EL_PRITERO.UNIT_L == Unit_Ls.M ? 1.0 : 0.03937007874015748) * EL_PRITERO.GPS);
+                double model_Distance = Math.Max(km, 20000 * (EL_PRITERO.UNIT_L == Unit_Ls.m ? 1.0 : 0.03937007874015748) * EL_PRITERO.GPS);
 
                 p.X = c.X - model_Distance * d.X;
                 p.Y = c.Y - model_Distance * d.Y;

@@ -104,7 +104,7 @@ namespace S_Gen
         /// </summary>
         private void Window_Activated(object sender, System.EventArgs e)
         {
-            if (EL_PRITERO.UNIT_L == Unit_Ls.MM)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.mm)
             {
                 grdViewColDisPoint.Header = "Distance (mm)";
                 grdViewColDisLine.Header = "Distance (mm)";
@@ -125,7 +125,7 @@ namespace S_Gen
             Point3D pT_E = new Point3D(segment.SEGM_EPT.X * EL_PRITERO.GPS, segment.SEGM_EPT.Y * EL_PRITERO.GPS, segment.SEGM_EPT.Z * EL_PRITERO.GPS);
             // Distance within which a tee point snaps to an existing element node. In inch units
             // this is zero, so no snapping happens in this branch.
-            double d_near = (EL_PRITERO.UNIT_L == Unit_Ls.MM) ? 3.2 : 0;
+            double d_near = (EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 3.2 : 0;
 
             // Clears the list before rebuilding it; the preview meshes from earlier entries are
             // removed only in Window_Closing.
@@ -156,7 +156,7 @@ namespace S_Gen
                     // A candidate is kept when it lies ahead along the start direction, or is
                     // close whatever its direction. Close means under max(3 x OD, 3000 mm or 120
                     // in), scaled by GPS.
-                    if (Vector3D.DotProduct(vector3d, vectorT) >= 0 || pnt.PNT.DistanceTo(pT_S) < Math.Max(3 * segment.SEGM_SOD, (EL_PRITERO.UNIT_L == Unit_Ls.MM) ? 3000 : 120) * EL_PRITERO.GPS)
+                    if (Vector3D.DotProduct(vector3d, vectorT) >= 0 || pnt.PNT.DistanceTo(pT_S) < Math.Max(3 * segment.SEGM_SOD, (EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 3000 : 120) * EL_PRITERO.GPS)
                     {
                         eL_3DTs.Add(new EL_3DT(sGen)
                         {
@@ -187,7 +187,7 @@ namespace S_Gen
                     Vector3D vector3d = segment.SEGM_EVT;
                     Vector3D vectorT = new Vector3D(pnt.PNT.X - pT_E.X, pnt.PNT.Y - pT_E.Y, pnt.PNT.Z - pT_E.Z);
                     vectorT.Normalize();
-                    if (Vector3D.DotProduct(vector3d, vectorT) >= 0 || pT_E.DistanceTo(pnt.PNT) < Math.Max(3 * segment.SEGM_EOD, (EL_PRITERO.UNIT_L == Unit_Ls.MM) ? 3000 : 120) * EL_PRITERO.GPS)
+                    if (Vector3D.DotProduct(vector3d, vectorT) >= 0 || pT_E.DistanceTo(pnt.PNT) < Math.Max(3 * segment.SEGM_EOD, (EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 3000 : 120) * EL_PRITERO.GPS)
                     {
                         eL_3DTs.Add(new EL_3DT(sGen)
                         {
@@ -326,7 +326,7 @@ namespace S_Gen
                             // Snap distance is 3 mm, converted to inches when the unit is INCH
                             // (3/25.4 ≈ 0.118 in). This differs from d_near used for the start
                             // end.
-                            double d_near1 = (EL_PRITERO.UNIT_L == Unit_Ls.INCH) ? 3.0 / 25.4 : 3;
+                            double d_near1 = (EL_PRITERO.UNIT_L == Unit_Ls.inch) ? 3.0 / 25.4 : 3;
                             d_near1 *= EL_PRITERO.GPS;
                             if (pT_Near.DistanceTo(el3d.PT_FROM) < d_near1) //near station 0
                             {
@@ -442,8 +442,8 @@ namespace S_Gen
             // A gap shorter than 3 mm, or 0.125 in, counts as zero. No connecting element is
             // created then; the end is rejoined directly to the node.
             double line_length = (eL_3D.PT_FROM1 - eL_3D.PT_TO1).Length / EL_PRITERO.GPS;
-            if (EL_PRITERO.UNIT_L == Unit_Ls.MM && line_length < 3) line_length = 0;
-            if (EL_PRITERO.UNIT_L == Unit_Ls.INCH && line_length < 0.125) line_length = 0;
+            if (EL_PRITERO.UNIT_L == Unit_Ls.mm && line_length < 3) line_length = 0;
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch && line_length < 0.125) line_length = 0;
 
             // New node number is the next multiple of ten above the largest coordinate node. For
             // example, a largest node of 1234 gives 1240, and 1240 gives 1250.

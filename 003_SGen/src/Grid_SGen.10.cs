@@ -159,7 +159,7 @@ namespace S_Gen
                                 gRD_SUPP_NOW[RowN].MU = "";
                                 // Rods get a fixed default gap. It is 1000 when the length unit is
                                 // UNIT_M and 39.4 for any other unit.
-                                gRD_SUPP_NOW[RowN].GAP = EL_PRITERO.UNIT_L == Unit_Ls.UNIT_M ? "1000" : "39.4";
+                                gRD_SUPP_NOW[RowN].GAP = EL_PRITERO.UNIT_L == Unit_Ls.m ? "1000" : "39.4";
                                 break;
                             case "+Y":
                             case "-Y":
@@ -183,7 +183,7 @@ namespace S_Gen
                             case "ZROD":        // -Z AXIS ROD 
                             case "+ZROD":        // Axial 
                                 gRD_SUPP_NOW[RowN].MU = "";
-                                gRD_SUPP_NOW[RowN].GAP = EL_PRITERO.UNIT_L == Unit_Ls.UNIT_M ? "1000" : "39.4";
+                                gRD_SUPP_NOW[RowN].GAP = EL_PRITERO.UNIT_L == Unit_Ls.m ? "1000" : "39.4";
                                 break;
                             case "+Z":
                             case "-Z":

@@ -44,7 +44,7 @@ namespace S_Gen
 		{
 			get
 			{
-				if (EL_PRITERO.UNIT_L == Unit_Ls.Meter)
+				if (EL_PRITERO.UNIT_L == Unit_Ls.m)
 				{
 					// Types 20 to 22 show no length and never raise the error code.
 					switch (eQ_TBL.EQ_TYPE_NO)
@@ -107,7 +107,7 @@ namespace S_Gen
         {
             get
             {
-				if (EL_PRITERO.UNIT_L == Unit_Ls.Meter)
+				if (EL_PRITERO.UNIT_L == Unit_Ls.m)
                 {
 					return NOZ_TBL.EQ_NOZ_OD.ToString("0.00");
 				}
@@ -122,7 +122,7 @@ namespace S_Gen
 		{
 			get
 			{
-				if (EL_PRITERO.UNIT_L == Unit_Ls.Meter)
+				if (EL_PRITERO.UNIT_L == Unit_Ls.m)
 				{
 					return NOZ_TBL.EQ_NOZ_THK.ToString("0.000");
 				} else
@@ -138,7 +138,7 @@ namespace S_Gen
 		{
 			get
 			{
-				if (EL_PRITERO.UNIT_L == Unit_Ls.Meter)
+				if (EL_PRITERO.UNIT_L == Unit_Ls.m)
 				{
 					// Types 20 to 22 show no equipment OD or thickness.
 					switch(eQ_TBL.EQ_TYPE_NO)
@@ -169,7 +169,7 @@ namespace S_Gen
 		{
 			get
 			{
-				if (EL_PRITERO.UNIT_L == Unit_Ls.Meter)
+				if (EL_PRITERO.UNIT_L == Unit_Ls.m)
 				{
 					switch (eQ_TBL.EQ_TYPE_NO)
 					{
@@ -207,9 +207,9 @@ namespace S_Gen
 					case 20:
 					case 21:
 					case 22:
-						return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Meter ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0, 2) : (eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0).ToString("0");
+						return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.m ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0, 2) : (eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0).ToString("0");
 				}
-				return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Meter ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0, 2) : (eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0).ToString("0");
+				return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.m ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0, 2) : (eQ_TBL.EQ_NOZ_X0 - NOZ_TBL.EQ_NOZ_X0).ToString("0");
 			}
         }
 
@@ -223,11 +223,11 @@ namespace S_Gen
 					case 20:
 					case 21:
 					case 22:
-						return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Meter ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0, 2) : (eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0).ToString("0");
+						return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.m ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0, 2) : (eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0).ToString("0");
 				}
 				// Only equipment types outside 0 and 20 to 22 subtract NOZ_DIM_H from the Y
 				// offset.
-				return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Meter ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0 - NOZ_DIM_H.ToFt2(), 2) : (eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0 - NOZ_DIM_H.ToDouble()).ToString("0");
+				return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.m ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0 - NOZ_DIM_H.ToFt2(), 2) : (eQ_TBL.EQ_NOZ_Y0 - NOZ_TBL.EQ_NOZ_Y0 - NOZ_DIM_H.ToDouble()).ToString("0");
 			}
 		}
 
@@ -241,9 +241,9 @@ namespace S_Gen
 					case 20:
 					case 21:
 					case 22:
-						return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Meter ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0, 2) : (eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0).ToString("0");
+						return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.m ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0, 2) : (eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0).ToString("0");
 				}
-				return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Meter ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0, 2) : (eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0).ToString("0");
+				return RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.m ? MyFunctions.ShowFtInch(eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0, 2) : (eQ_TBL.EQ_NOZ_Z0 - NOZ_TBL.EQ_NOZ_Z0).ToString("0");
 			}
 		}
 

@@ -25,7 +25,7 @@ namespace S_Gen
             UNITS_CII = config_SGen.UNITS_CII;
             // SI and MIXED-1 coordinates are taken as millimetres and all other unit sets as
             // inches. This picks a tolerance of 50.8 or 4.0.
-            if (UNITS_CII == "SI-KPA" || UNITS_CII == "SI-MPA" || UNITS_CII == "SI-BAR" || UNITS_CII == "SI-KG" || UNITS_CII == "MIXED-1") unit_L = Unit_Ls.MM; else unit_L = Unit_Ls.INCH;
+            if (UNITS_CII == "SI-KPA" || UNITS_CII == "SI-MPA" || UNITS_CII == "SI-BAR" || UNITS_CII == "SI-KG" || UNITS_CII == "MIXED-1") unit_L = Unit_Ls.mm; else unit_L = Unit_Ls.inch;
 
             do
             {
@@ -58,7 +58,7 @@ namespace S_Gen
                              join r2 in CII_COOR_TBLs on r1.NODE1 equals r2.COOR_NODE
                              join r3 in CII_COOR_TBLs on r1.NODE2 equals r3.COOR_NODE
                              where r2.COOR_REF_PSIZEN == r3.COOR_REF_PSIZEN
-                             && MyFunctions.Dis(r2.COOR_X, r2.COOR_Y, r2.COOR_Z, r3.COOR_X, r3.COOR_Y, r3.COOR_Z) < 1 * ((unit_L == Unit_Ls.MM) ? 50.8 : 4.0)
+                             && MyFunctions.Dis(r2.COOR_X, r2.COOR_Y, r2.COOR_Z, r3.COOR_X, r3.COOR_Y, r3.COOR_Z) < 1 * ((unit_L == Unit_Ls.mm) ? 50.8 : 4.0)
 
                              orderby MyFunctions.Dis(r2.COOR_X, r2.COOR_Y, r2.COOR_Z, r3.COOR_X, r3.COOR_Y, r3.COOR_Z), r1.DIR_FLAG1
                              select new

@@ -25,7 +25,7 @@ namespace S_Gen
 
             // Library DIA3 and FThk are multiplied by this value. For inch models it divides by
             // 25.4, so 254 becomes 10.
-            double conv_to_mm = EL_PRITERO.UNIT_L == Unit_Ls.IN ? 1 / 25.4 : 1;
+            double conv_to_mm = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 / 25.4 : 1;
 
 
 

@@ -31,7 +31,7 @@ namespace S_Gen
 
             // Factor applied to library flange and valve sizes: 0.0393700787 (1/25.4) when lengths
             // are in mm, else 1.
-            double conv_to_mm = EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.UL_mm ? 0.03937007874015748 : 1.000;
+            double conv_to_mm = EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.mm ? 0.03937007874015748 : 1.000;
             var scale = 1d;
             // Drops this equipment's previous elements first so a rebuild does not add duplicates.
             EL_3Ds.RemoveAll(xeg => xeg.equipment == equipment);
@@ -290,7 +290,7 @@ namespace S_Gen
                     }
                     else
                     {
-                        if (EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.UL_mm) OD = 1;
+                        if (EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.mm) OD = 1;
                         else OD = 25.40;
                     }
 

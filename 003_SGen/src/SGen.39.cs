@@ -213,7 +213,7 @@ namespace S_Gen
                 double factor = 0d;
                 switch (EL_PRITERO.UNIT_L)
                 {
-                    case Unit_Ls.Imperial_Inch: 
+                    case Unit_Ls.inch: 
                         factor = 0.99; 
                         break;
                     default: 
@@ -1231,7 +1231,7 @@ namespace S_Gen
                     ints.Clear();
                     switch (EL_PRITERO.UNIT_L)
                     {
-                        case Unit_Ls.Imperial_Inch:
+                        case Unit_Ls.inch:
                             if (MyFunctions.Len(scDea.EL_DX, scDea.EL_DY, scDea.EL_DZ) < 0.25)
                             {
                                 ints.Add(scDea.EL_ID);

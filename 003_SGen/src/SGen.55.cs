@@ -454,7 +454,7 @@ namespace S_Gen
 											 .SelectMany(a => CII_COOR_TBLs.Where(r => nODEs_Bends.Contains(r.COOR_NODE)), (a, r3) => new { a, r3 })
 											 .Where(a => a.a.r2.COOR_FID == a.r3.COOR_FID
 															&& MyFunctions.Dis(a.a.r2.COOR_X, a.a.r2.COOR_Y, a.a.r2.COOR_Z, a.r3.COOR_X, a.r3.COOR_Y, a.r3.COOR_Z) 
-															< a.r3.COOR_REF_PSIZEN * (EL_PRITERO.UNIT_L == Unit_Ls.MILLI ? 25.4 : 1))
+															< a.r3.COOR_REF_PSIZEN * (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 25.4 : 1))
 																	  .Select(a => new { REST_TBL = a.a.r1, COOR_NODE = a.r3.COOR_NODE });
 
 

@@ -383,11 +383,11 @@ namespace S_Gen
                     EL_LEN = red.RED_LEN;
                     // Table lengths are divided by 25.4 when UNIT_L is MM. For example, 152.4
                     // becomes 6.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.MM) EL_LEN = EL_LEN / 25.4;
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.mm) EL_LEN = EL_LEN / 25.4;
                 }
                 else
                 {
-                    EL_LEN = EL_PRITERO.UNIT_L == Unit_Ls.MM ? 1 : 25;
+                    EL_LEN = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 25;
                 }
 
                 // The absolute dot product of the reference directions must exceed 0.99, so
@@ -413,7 +413,7 @@ namespace S_Gen
                         // neighbour it would be cut from.
                         if (EL_LEN > adjLen)
                         {
-                            EL_LEN = EL_PRITERO.UNIT_L == Unit_Ls.MM ? 1 : 25;
+                            EL_LEN = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 25;
                         }
 
                         CII_EL_TBLs.Add(new CII_EL_TBL());
@@ -497,7 +497,7 @@ namespace S_Gen
                         adjLen = r3_2.EL_LEN;
                         if (EL_LEN > adjLen)
                         {
-                            EL_LEN = EL_PRITERO.UNIT_L == Unit_Ls.MM ? 1 : 25;
+                            EL_LEN = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 25;
                         }
 
                         CII_EL_TBLs.Add(new CII_EL_TBL());

@@ -340,7 +340,7 @@ namespace S_Gen
           // from the nominal OD of MAX_PSIZEN. In metric units the limit is 6.4 mm, which is about
           // 0.25 in. An element with exactly the nominal OD is never selected. A null SOUR_NODE
           // matches nothing.
-          result = atNode && DoubleExtensions.Abs(r.EL_OD - StringExtensions.ToDouble(StringExtensions.OD(this.r1_12.MAX_PSIZEN.ToString(), EL_PRITERO.UNIT_L))) > (EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 0.25 : 6.4);
+          result = atNode && DoubleExtensions.Abs(r.EL_OD - StringExtensions.ToDouble(StringExtensions.OD(this.r1_12.MAX_PSIZEN.ToString(), EL_PRITERO.UNIT_L))) > (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 0.25 : 6.4);
         }
         else
         {

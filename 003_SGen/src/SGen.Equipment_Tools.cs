@@ -23,7 +23,7 @@ namespace S_Gen
             Int32 suffixNode = 0, indexNOZ = 0;
             Double dis = 0;
             // This is the coincidence tolerance: 32/254 ≈ 0.126 in inch models, 3.2 otherwise.
-            if (EL_PRITERO.UNIT_L == Unit_Ls.INCH) dis = 32.0 / 254.0; else dis = 32.00 / 10.0;
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch) dis = 32.0 / 254.0; else dis = 32.00 / 10.0;
 
             foreach (Nozzle noz in sGen.Nozzles.Where(r => r.NOZ_EQ_NAME == this.EQ_NAME && Math.Abs(r.NOZ_TBL.EQ_NOZ_VY) > 0.99))
             {

@@ -23,7 +23,7 @@ namespace S_Gen {
 
             // Equals 1/25.4, so a millimetre library value is scaled to inches when the model
             // length unit is INCH. E.g. 50 becomes about 1.97.
-            double dISconv = EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 0.03937007874015748 : 1.0;
+            double dISconv = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 0.03937007874015748 : 1.0;
 
             int ratio = 150;
 

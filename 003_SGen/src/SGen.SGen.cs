@@ -36,7 +36,7 @@ namespace S_Gen
             // 0.03937… is 1/25.4. For inch models the library flange lengths and the 10-unit
             // fallback are scaled by it, so a library value of 64 becomes about 2.52 in. Other
             // unit systems use the value unchanged.
-            double n_Add = EL_PRITERO.UNIT_L == Unit_Ls.IN ? 0.03937007874015748 : 1;
+            double n_Add = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 0.03937007874015748 : 1;
             var Ds = (
                 from r1 in CII_EL_TBLs.Where(r => r.EL_REF_COMP_NO.HasValue && flanged_PIPE_CompNos.Contains(r.EL_REF_COMP_NO.Value))
                 join r1A in CII_COOR_TBLs on r1.EL_FROM equals r1A.COOR_NODE

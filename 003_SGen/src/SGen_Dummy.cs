@@ -62,7 +62,7 @@ namespace S_Gen
             // model unit other than INCH takes the ODfromNPS value.
             if (eL_UNIT_L.ToUpper() == "INCH")
             {
-                OD = RalleTro.Extensions.StringExtensions.OD(RalleTro.Extensions.StringExtensions.PSize_NPS(pPSize), Unit_Ls.INCH).ToDouble();
+                OD = RalleTro.Extensions.StringExtensions.OD(RalleTro.Extensions.StringExtensions.PSize_NPS(pPSize), Unit_Ls.inch).ToDouble();
             }
             else
             {

@@ -85,7 +85,7 @@ namespace S_Gen
 
             // Inch models go through ToInch2 so feet-inch text can be subtracted. Other units use
             // plain double parsing.
-            if (EL_PRITERO.UNIT_L == Unit_Ls.INCH)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
             {
                 if (txtNorth.Text.Trim() != "")
                 {
@@ -147,7 +147,7 @@ namespace S_Gen
 
             grpOrigin.Header = "Coord. of Origin (Please Copy & Paste This to CAESARII's Title Block)";
 
-            if (EL_PRITERO.UNIT_L == Unit_Ls.INCH)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
             {
                 // With north -X: east = -Z, north = -X. Otherwise: east = X, north = -Z. Elevation
                 // is always Y. For example, X=10, Z=-4 with "-X" gives E=4, N=-10.
@@ -196,7 +196,7 @@ namespace S_Gen
             {
                 txtOrigin.Text = "NORTH=-Z" + ";" + "NODE=" + nODE.ToString();
             }
-            if (EL_PRITERO.UNIT_L == Unit_Ls.INCH)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
             {
                 if (northDir == "-X")
                 {

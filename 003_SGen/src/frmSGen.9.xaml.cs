@@ -101,7 +101,7 @@ namespace S_Gen
                     //00
                     switch (EL_PRITERO.UNIT_L)
                     {
-                        case Unit_Ls.ft_in:
+                        case Unit_Ls.ft:
                             lblEQ_Geo1.Text = "East Coord. (ft-in)";
                             lblEQ_Geo2.Text = "North Coord. (ft-in)";
                             lblEQ_Geo3.Text = "El. Coord. (ft-in)";
@@ -161,7 +161,7 @@ namespace S_Gen
                     cmbEQ_DIR.Items.Add("South(Fixed)-North(Sliding)");
                     switch (EL_PRITERO.UNIT_L)
                     {
-                        case Unit_Ls.ft_in:
+                        case Unit_Ls.ft:
                             lblEQ_Geo4.Text = "Anchor-Center (H, ft-in)";
                             lblEQ_Geo5.Text = "Anchor-Sliding (L, ft-in)";
                             lblEQ_OD.Text = "Vessel OD (ft-in)";
@@ -214,7 +214,7 @@ namespace S_Gen
                     cmbEQ_DIR.Items.Add("In-Line (w/o Support)");
                     switch (EL_PRITERO.UNIT_L)
                     {
-                        case Unit_Ls.ft_in:
+                        case Unit_Ls.ft:
                             lblEQ_Geo1.Text = "East Coord. (ft-in)";
                             lblEQ_Geo2.Text = "North Coord. (ft-in)";
                             lblEQ_Geo3.Text = "El. Coord. (ft-in)";
@@ -289,7 +289,7 @@ namespace S_Gen
                 case int num when (num == 10 || num == 11 || num == 12 || num == 13):
                     switch (EL_PRITERO.UNIT_L)
                     {
-                        case Unit_Ls.ft_in:
+                        case Unit_Ls.ft:
                             switch (eQ_TYPE_NO)
                             {
                                 case 10:
@@ -406,7 +406,7 @@ namespace S_Gen
                         double dValue = 0;
                         // In ft-in mode the entry is read in feet and stored in inches, e.g. 2'-6"
                         // gives 2.5 x 12 = 30; the box is rewritten in ft-in form.
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft_in)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             dValue = txtEQ_OD.Text.ToFt() * 12;
                             txtEQ_OD.Text = (txtEQ_OD.Text.ToFt() * 12).ShowFtInch(2);

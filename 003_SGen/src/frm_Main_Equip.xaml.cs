@@ -52,7 +52,7 @@ namespace S_Gen
                 case EQ_TYPES.H_Vessel:
                     if (equipment.EQ_Type == EQ_TYPES.H_Vessel)
                     {
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.ENGLISH)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             // ToFt parses the ft-in text. Horizontal vessels need at least 1 ft
                             // here, or 25.4 mm in metric units.
@@ -182,7 +182,7 @@ namespace S_Gen
                         {
                             switch (EL_PRITERO.UNIT_L)
                             {
-                                case Unit_Ls.ENGLISH:
+                                case Unit_Ls.ft:
                                     // The English limit adds 0.0, so the anchor must be strictly
                                     // below the highest nozzle. The metric limit lets the anchor
                                     // reach up to 3.2 below MIN_NOZ_Y + 3.2. For example, with the
@@ -420,7 +420,7 @@ namespace S_Gen
             // stored strings.
             switch (EL_PRITERO.UNIT_L)
             {
-                case Unit_Ls.ENGLISH:
+                case Unit_Ls.ft:
                     if (selNoz.NOZ_ELBOW)
                     {
                         this.lblEQ_NOZ_L.Text = "Elbow Height (in)";
