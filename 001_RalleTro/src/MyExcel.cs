@@ -17,6 +17,7 @@ namespace RalleTro.Tools
     {
         private SpreadsheetDocument document;
         private uint nextSheetId = 1;
+        private readonly Dictionary<string, int> sharedStringIndex = new Dictionary<string, int>();
 
         public bool IsExcelCreated { get; private set; }
 
@@ -39,6 +40,7 @@ namespace RalleTro.Tools
                 WorkbookStylesPart stylesPart = workbookPart.AddNewPart<WorkbookStylesPart>();
                 stylesPart.Stylesheet = CreateStylesheet();
                 stylesPart.Stylesheet.Save();
+                workbookPart.AddNewPart<SharedStringTablePart>().SharedStringTable = new SharedStringTable();
                 path = target;
                 IsExcelCreated = true;
             }
@@ -103,8 +105,8 @@ namespace RalleTro.Tools
                         }
                         else
                         {
-                            cell.InlineString = new InlineString(new Text(value) { Space = SpaceProcessingModeValues.Preserve });
-                            cell.DataType = CellValues.InlineString;
+                            cell.CellValue = new CellValue(SharedStringIndex(value).ToString(CultureInfo.InvariantCulture));
+                            cell.DataType = CellValues.SharedString;
                         }
                     }
                     row.Append(cell);
@@ -124,10 +126,21 @@ namespace RalleTro.Tools
             workbookPart.Workbook.Sheets.Append(new Sheet { Id = workbookPart.GetIdOfPart(worksheetPart), SheetId = nextSheetId++, Name = sheetName });
         }
 
+        private int SharedStringIndex(string text)
+        {
+            if (sharedStringIndex.TryGetValue(text, out int index)) return index;
+            SharedStringTable table = document.WorkbookPart.SharedStringTablePart.SharedStringTable;
+            table.AppendChild(new SharedStringItem(new Text(text) { Space = SpaceProcessingModeValues.Preserve }));
+            index = sharedStringIndex.Count;
+            sharedStringIndex.Add(text, index);
+            return index;
+        }
+
         /// <summary>Saves and closes the workbook.</summary>
         public void Close()
         {
             if (document == null) return;
+            document.WorkbookPart.SharedStringTablePart.SharedStringTable.Save();
             document.WorkbookPart.Workbook.Save();
             document.Close();
             document = null;

@@ -14,7 +14,7 @@ namespace RalleTro.Extensions
         {
             if (unitL == Unit_Ls.inch && oD < 3.937007874015748) //0.1m
                 oD = 3.937007874015748;
-            else if (unitL == Unit_Ls.SI && oD < 100) //0.1m
+            else if (unitL == Unit_Ls.mm && oD < 100) //0.1m
                 oD = 100;
 
             return new VBOX(
