@@ -380,7 +380,7 @@ namespace S_Gen
             segment. IsValid = false;
 
             // A disabled vent/drain segment is flipped so its element type becomes O.
-            if (segment. SEGM_ETYPE != (int)SEGM_ETYPEs. O)
+            if (segment. SEGM_ETYPE != 0)
               {
               segment. Reverse();
               }
@@ -398,7 +398,7 @@ namespace S_Gen
         }
 
       // 에러-레스트레인트가 없는 LINE이 생겨났을 것을 대비해서 우선 업데이트 한다
-      Tools. CII_RIGID_TBL. UpdateAvailability(this. sGen_3D. CII_RIGID_TBLs, this. sGen_3D. CII_EL_TBLs);
+      RalleTro. Tools. CII_RIGID_TBL. UpdateAvailability(this. sGen_3D. CII_RIGID_TBLs, this. sGen_3D. CII_EL_TBLs);
 
       // 유효한 LINE명이나 PIPE 규격이 바뀌었을 수 있으므로 UI 목록을 업데이트
 

@@ -96,27 +96,27 @@ public partial class FrmSGenPlot:Window {
 		if(frmSGen.SGenRunMode==RalleTro.Tools.SGenRunModes.CII_3D_M) {
 			// Union removes duplicate points, such as a shared node between consecutive elements,
 			// assuming cs compares by value; this affects only the count, not the min and max.
-			System.Collections.Generic.IEnumerable<cs<double,double,double>> enumerable=System.Linq.Enumerable.Union(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(frmSGen.sGen_CII.EL_3DMs,(RalleTro.Tools.EL_PRITERO r) => sEGM_IDs.Contains(r.SEGM_ID)),(RalleTro.Tools.EL_PRITERO r) => new cs<double,double,double>(r.PT_FROM.X,r.PT_FROM.Y,r.PT_FROM.Z)),System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(frmSGen.sGen_CII.EL_3DMs,(RalleTro.Tools.EL_PRITERO r) => sEGM_IDs.Contains(r.SEGM_ID)),(RalleTro.Tools.EL_PRITERO r) => new cs<double,double,double>(r.PT_TO.X,r.PT_TO.Y,r.PT_TO.Z)));
+			System.Collections.Generic.IEnumerable<(double x, double y, double z)> enumerable=System.Linq.Enumerable.Union(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(frmSGen.sGen_CII.EL_3DMs,(RalleTro.Tools.EL_PRITERO r) => sEGM_IDs.Contains(r.SEGM_ID)),(RalleTro.Tools.EL_PRITERO r) => (r.PT_FROM.X,r.PT_FROM.Y,r.PT_FROM.Z)),System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(frmSGen.sGen_CII.EL_3DMs,(RalleTro.Tools.EL_PRITERO r) => sEGM_IDs.Contains(r.SEGM_ID)),(RalleTro.Tools.EL_PRITERO r) => (r.PT_TO.X,r.PT_TO.Y,r.PT_TO.Z)));
 			if(System.Linq.Enumerable.Count(enumerable)==0) {
 				return;
 			}
-			xMin=System.Linq.Enumerable.Min(enumerable,(cs<double,double,double> r) => r.x);
-			yMin=System.Linq.Enumerable.Min(enumerable,(cs<double,double,double> r) => r.y);
-			zMin=System.Linq.Enumerable.Min(enumerable,(cs<double,double,double> r) => r.z);
-			xMax=System.Linq.Enumerable.Max(enumerable,(cs<double,double,double> r) => r.x);
-			yMax=System.Linq.Enumerable.Max(enumerable,(cs<double,double,double> r) => r.y);
-			zMax=System.Linq.Enumerable.Max(enumerable,(cs<double,double,double> r) => r.z);
+			xMin=System.Linq.Enumerable.Min(enumerable,((double x, double y, double z) r) => r.x);
+			yMin=System.Linq.Enumerable.Min(enumerable,((double x, double y, double z) r) => r.y);
+			zMin=System.Linq.Enumerable.Min(enumerable,((double x, double y, double z) r) => r.z);
+			xMax=System.Linq.Enumerable.Max(enumerable,((double x, double y, double z) r) => r.x);
+			yMax=System.Linq.Enumerable.Max(enumerable,((double x, double y, double z) r) => r.y);
+			zMax=System.Linq.Enumerable.Max(enumerable,((double x, double y, double z) r) => r.z);
 		} else {
-			System.Collections.Generic.IEnumerable<cs<double,double,double>> enumerable2=System.Linq.Enumerable.Union(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => sEGM_IDs.Contains(r.SEGM_ID)),(EL_3D r) => new cs<double,double,double>(r.PT_FROM.X,r.PT_FROM.Y,r.PT_FROM.Z)),System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => sEGM_IDs.Contains(r.SEGM_ID)),(EL_3D r) => new cs<double,double,double>(r.PT_TO.X,r.PT_TO.Y,r.PT_TO.Z)));
+			System.Collections.Generic.IEnumerable<(double x, double y, double z)> enumerable2=System.Linq.Enumerable.Union(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => sEGM_IDs.Contains(r.SEGM_ID)),(EL_3D r) => (r.PT_FROM.X,r.PT_FROM.Y,r.PT_FROM.Z)),System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => sEGM_IDs.Contains(r.SEGM_ID)),(EL_3D r) => (r.PT_TO.X,r.PT_TO.Y,r.PT_TO.Z)));
 			if(System.Linq.Enumerable.Count(enumerable2)==0) {
 				return;
 			}
-			xMin=System.Linq.Enumerable.Min(enumerable2,(cs<double,double,double> r) => r.x);
-			yMin=System.Linq.Enumerable.Min(enumerable2,(cs<double,double,double> r) => r.y);
-			zMin=System.Linq.Enumerable.Min(enumerable2,(cs<double,double,double> r) => r.z);
-			xMax=System.Linq.Enumerable.Max(enumerable2,(cs<double,double,double> r) => r.x);
-			yMax=System.Linq.Enumerable.Max(enumerable2,(cs<double,double,double> r) => r.y);
-			zMax=System.Linq.Enumerable.Max(enumerable2,(cs<double,double,double> r) => r.z);
+			xMin=System.Linq.Enumerable.Min(enumerable2,((double x, double y, double z) r) => r.x);
+			yMin=System.Linq.Enumerable.Min(enumerable2,((double x, double y, double z) r) => r.y);
+			zMin=System.Linq.Enumerable.Min(enumerable2,((double x, double y, double z) r) => r.z);
+			xMax=System.Linq.Enumerable.Max(enumerable2,((double x, double y, double z) r) => r.x);
+			yMax=System.Linq.Enumerable.Max(enumerable2,((double x, double y, double z) r) => r.y);
+			zMax=System.Linq.Enumerable.Max(enumerable2,((double x, double y, double z) r) => r.z);
 		}
 		double xt=0.5*(xMin+xMax);
 		double yt=0.5*(yMin+yMax);
@@ -152,16 +152,16 @@ public partial class FrmSGenPlot:Window {
 	public void ZoomELs(System.Collections.Generic.List<int> eL_IDs,double zoomFactor) {
 		double xMin,yMin,zMin;
 		double xMax,yMax,zMax;
-		System.Collections.Generic.IEnumerable<cs<double,double,double>> enumerable=System.Linq.Enumerable.Union(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => eL_IDs.Contains(r.EL_ID)),(EL_3D r) => new cs<double,double,double>(r.PT_FROM.X,r.PT_FROM.Y,r.PT_FROM.Z)),System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => eL_IDs.Contains(r.EL_ID)),(EL_3D r) => new cs<double,double,double>(r.PT_TO.X,r.PT_TO.Y,r.PT_TO.Z)));
+		System.Collections.Generic.IEnumerable<(double x, double y, double z)> enumerable=System.Linq.Enumerable.Union(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => eL_IDs.Contains(r.EL_ID)),(EL_3D r) => (r.PT_FROM.X,r.PT_FROM.Y,r.PT_FROM.Z)),System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(sGen_3D.EL_3Ds,(EL_3D r) => eL_IDs.Contains(r.EL_ID)),(EL_3D r) => (r.PT_TO.X,r.PT_TO.Y,r.PT_TO.Z)));
 		if(System.Linq.Enumerable.Count(enumerable)==0) {
 			return;
 		}
-		xMin=System.Linq.Enumerable.Min(enumerable,(cs<double,double,double> r) => r.x);
-		yMin=System.Linq.Enumerable.Min(enumerable,(cs<double,double,double> r) => r.y);
-		zMin=System.Linq.Enumerable.Min(enumerable,(cs<double,double,double> r) => r.z);
-		xMax=System.Linq.Enumerable.Max(enumerable,(cs<double,double,double> r) => r.x);
-		yMax=System.Linq.Enumerable.Max(enumerable,(cs<double,double,double> r) => r.y);
-		zMax=System.Linq.Enumerable.Max(enumerable,(cs<double,double,double> r) => r.z);
+		xMin=System.Linq.Enumerable.Min(enumerable,((double x, double y, double z) r) => r.x);
+		yMin=System.Linq.Enumerable.Min(enumerable,((double x, double y, double z) r) => r.y);
+		zMin=System.Linq.Enumerable.Min(enumerable,((double x, double y, double z) r) => r.z);
+		xMax=System.Linq.Enumerable.Max(enumerable,((double x, double y, double z) r) => r.x);
+		yMax=System.Linq.Enumerable.Max(enumerable,((double x, double y, double z) r) => r.y);
+		zMax=System.Linq.Enumerable.Max(enumerable,((double x, double y, double z) r) => r.z);
 		double xt=0.5*(xMin+xMax);
 		double yt=0.5*(yMin+yMax);
 		double zt=0.5*(zMin+zMax);

@@ -351,7 +351,7 @@ namespace S_Gen
 
             //SEGMENT 표시
             LstSEGM.ItemsSource = null;
-            LstSEGM.ItemsSource = sGen.Segments.Where(r => r.IsValid && (r.SEGM_TYPE == SEGM_TYPEs.STR || r.SEGM_TYPE == SEGM_TYPEs.BRANCH || r.SEGM_TYPE == SEGM_TYPEs.CII)).OrderBy(r => r.SORT);  //SORT 2020-10-28
+            LstSEGM.ItemsSource = sGen.Segments.Where(r => r.IsValid && (r.SEGM_TYPE == 0 || r.SEGM_TYPE == 1 || r.SEGM_TYPE == 2)).OrderBy(r => r.SORT);  //SORT 2020-10-28
 
             //LINE 표시
             LstLINE.ItemsSource = null;

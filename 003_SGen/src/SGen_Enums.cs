@@ -28,4 +28,15 @@ namespace S_Gen
     {
         Reverse,
     }
+
+    /// <summary>
+    /// Which model a click in the plot picks from while shifting by bends: either, the working
+    /// (3D) model only, or the reference (CAESAR II) model only.
+    /// </summary>
+    public enum SGenClickModes
+    {
+        FromAny,
+        FromSGen3DOnly,
+        FromSGenCIIOnly,
+    }
 }
