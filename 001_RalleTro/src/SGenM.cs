@@ -6,7 +6,6 @@ using System.Runtime.Remoting.Messaging;
 using System.Windows.Documents;
 using System.Windows.Media.Media3D;
 using Xbim.Ifc;
-using Xbim.Common.Geometry;
 using RalleTro.Tools;
 using Xbim.Ifc4.Interfaces;
 using System.Diagnostics.Eventing.Reader;

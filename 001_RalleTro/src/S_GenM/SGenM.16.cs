@@ -13,7 +13,6 @@ namespace RalleTro.S_GenM
     using Xbim.Ifc4.Kernel;
     using Xbim.Ifc4.MeasureResource;
     using Xbim.Ifc4.SharedBldgElements;
-    using Xbim.Ifc4.SharedComponentElements;
     using Xbim.Ifc4.UtilityResource;
 
     using Point = System.Windows.Point;

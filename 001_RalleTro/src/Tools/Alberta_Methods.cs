@@ -5,7 +5,6 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using HelixToolkit.Wpf;
 using System.Drawing;
 using System.Windows.Controls;
-using Xbim.Common.Geometry;
 using Color = System.Drawing.Color;
 using GridLength = System.Windows.GridLength;
 

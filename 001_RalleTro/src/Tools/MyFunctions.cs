@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using static Xbim.Common.Metadata.ExpressMetaData;
 
 namespace RalleTro.Tools
 {

@@ -17,7 +17,6 @@ using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.IO;
 using Xbim.Common;
 
-using Xbim.IO.Memory;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.UtilityResource;
 using System.Security.Policy;

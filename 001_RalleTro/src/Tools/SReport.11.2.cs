@@ -7,7 +7,6 @@ using System.Windows.Media;
 using HelixToolkit.Wpf;
 using System.Windows.Controls;
 using Xbim.Ifc4.Kernel;
-using Xbim.Common.Geometry;
 using Xbim.Ifc4.ExternalReferenceResource;
 using System.Windows.Media.Media3D;
 using System.Xml.Linq;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using SkiaSharp;
-using Xbim.Common.Exceptions;
 using RalleTro.Extensions;
 
 namespace RalleTro.Tools

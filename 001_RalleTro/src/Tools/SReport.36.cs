@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using DocumentFormat.OpenXml.Drawing.Charts;
 using Xbim.Ifc;
-using Xbim.IO.Memory;
 using RalleTro.Tools;
 
 using HelixToolkit.Wpf;

@@ -28,6 +28,7 @@ namespace RalleTro.Tools
         CYDENIX,
         SGC,
         PRIVALOR,
+        HITECHENG,
     }
 
     public enum Connection_Types

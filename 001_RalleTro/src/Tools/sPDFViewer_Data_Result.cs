@@ -1,4 +1,3 @@
-using Xbim.Common.Geometry;
 
 namespace RalleTro.Tools
 {
