@@ -34,7 +34,7 @@ namespace S_Report
 
             if (sPDFs.Count == 0)
             {
-                MnuOpensPDFs_Click(sender, e);
+                btnOpensPDFs_Click(sender, e);
             }
             else
             {

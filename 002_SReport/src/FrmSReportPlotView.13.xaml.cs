@@ -489,7 +489,7 @@ namespace S_Report
             foreach (var r in sReport.EL_3DMs.Where(r => EL_IDs.Contains(r.EL_ID)))
             {
                 r.IsSelected = true;
-                frmSReport.lstEL.SelectedItems.Add(r);
+                LstEL.SelectedItems.Add(r);
             }
         }
     }

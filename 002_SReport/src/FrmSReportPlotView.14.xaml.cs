@@ -41,7 +41,7 @@ namespace S_Report
                 foreach (EL_PRITERO el_pritero in this.sReport.EL_3DMs.Where(r => r.LINE_NO == tmp.EL_REF_LINENO))
                 {
                     el_pritero.IsSelected = true;
-                    frmSReport.lstEL.SelectedItems.Add(el_pritero);
+                    LstEL.SelectedItems.Add(el_pritero);
                 }
             }
         }

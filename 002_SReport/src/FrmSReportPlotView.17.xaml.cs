@@ -31,6 +31,10 @@ namespace S_Report
         internal CheckBox chkAutoZoom = new CheckBox();
         internal Button cmdSPDFSave = new Button();
         internal ListView lstsPDFs = new ListView();
+        /// <summary>
+        /// The main window's element list, handed in by whoever creates this window.
+        /// </summary>
+        internal ListView LstEL;
 
         internal MenuItem cmforlstsPDFs_Layout_Changed = new MenuItem();
         internal MenuItem cmforlstsPDFs_Support_Changed = new MenuItem();
@@ -285,13 +289,15 @@ namespace S_Report
             foreach (UIElement u in new UIElement[] { grpLine, grpElements, grpDisplacements, grpDisplacementsEachCase, grpSupports, grpCoordinates,
                                                       grpRigidSupportAnnotations, grpSpringSupportAnnotations, cmdTabularLoadsEditor, grForJS }) pnlGroups.Children.Add(u);
 
-            grdDivide1.RowDefinitions.Add(new RowDefinition());
-            grdDivide1.RowDefinitions.Add(new RowDefinition());
+            // left column: the sPDF list over the data groups
+            Grid grdList = new Grid();
+            grdList.RowDefinitions.Add(new RowDefinition());
+            grdList.RowDefinitions.Add(new RowDefinition());
             Grid.SetRow(pnlList, 0);
             ScrollViewer svGroups = new ScrollViewer { Content = pnlGroups };
             Grid.SetRow(svGroups, 1);
-            grdDivide1.Children.Add(pnlList);
-            grdDivide1.Children.Add(svGroups);
+            grdList.Children.Add(pnlList);
+            grdList.Children.Add(svGroups);
 
             // viewport with its context menu
             cmforMainViewPort_Camera.Header = "Camera";
@@ -361,19 +367,23 @@ namespace S_Report
             pnlView.Children.Add(pnlViewOptions);
             pnlView.Children.Add(grdMainViewPort);
 
-            Grid grdRoot = new Grid();
+            // grdDivide1: list column, splitter column and view column
             colWidth_List2.Width = new GridLength(360);
-            grdRoot.ColumnDefinitions.Add(colWidth_List2);
-            grdRoot.ColumnDefinitions.Add(new ColumnDefinition());
-            Grid.SetColumn(grdDivide1, 0);
-            Grid.SetColumn(pnlView, 1);
-            grdRoot.Children.Add(grdDivide1);
-            grdRoot.Children.Add(pnlView);
+            grdDivide1.ColumnDefinitions.Add(colWidth_List2);
+            grdDivide1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(5) });
+            grdDivide1.ColumnDefinitions.Add(new ColumnDefinition());
+            GridSplitter splitter = new GridSplitter { HorizontalAlignment = HorizontalAlignment.Stretch };
+            Grid.SetColumn(grdList, 0);
+            Grid.SetColumn(splitter, 1);
+            Grid.SetColumn(pnlView, 2);
+            grdDivide1.Children.Add(grdList);
+            grdDivide1.Children.Add(splitter);
+            grdDivide1.Children.Add(pnlView);
 
             DockPanel pnlRoot = new DockPanel();
             DockPanel.SetDock(mnuMain, Dock.Top);
             pnlRoot.Children.Add(mnuMain);
-            pnlRoot.Children.Add(grdRoot);
+            pnlRoot.Children.Add(grdDivide1);
             Content = pnlRoot;
 
             InitializeLayout();

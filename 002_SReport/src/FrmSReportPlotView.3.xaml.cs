@@ -196,18 +196,18 @@ namespace S_Report
                         if (sReport.EL_3DMs.Where(r => r.IsSelected == true).Count() == 1)
                         {
                             clickedElement.IsSelected = false;
-                            frmSReport.lstEL.SelectedItems.Remove(clickedElement);
+                            LstEL.SelectedItems.Remove(clickedElement);
                         } else
                         {
                             if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
                             {
                                 clickedElement.IsSelected = false;
-                                frmSReport.lstEL.SelectedItems.Add(clickedElement);
+                                LstEL.SelectedItems.Add(clickedElement);
                             }
                             else
                             {
-                                frmSReport.lstEL.SelectedItems.Clear();
-                                frmSReport.lstEL.SelectedItems.Add(clickedElement);
+                                LstEL.SelectedItems.Clear();
+                                LstEL.SelectedItems.Add(clickedElement);
                             }
                             foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                                 da.IsSelected = false;
@@ -224,7 +224,7 @@ namespace S_Report
                         {
                             da.IsSelected = false;
                             if (frmSReport.tbElements.IsSelected)
-                                frmSReport.lstEL.SelectedItems.Remove(da);
+                                LstEL.SelectedItems.Remove(da);
                         }
                         foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                             da.IsSelected = false;
@@ -234,7 +234,7 @@ namespace S_Report
                         {
                             da.IsSelected = true;
                             if (frmSReport.tbElements.IsSelected)
-                                frmSReport.lstEL.SelectedItems.Add(da);
+                                LstEL.SelectedItems.Add(da);
                         }
 
                         var to = this.sReport.EL_3DMs.Where(r => r.IsSelected == true);
@@ -266,7 +266,7 @@ namespace S_Report
                     else if (((Keyboard.IsKeyDown(Key.LeftShift)) || (Keyboard.IsKeyDown(Key.RightShift))))
                     {
                         clickedElement.IsSelected = true;
-                        frmSReport.lstEL.SelectedItems.Add(clickedElement);
+                        LstEL.SelectedItems.Add(clickedElement);
                         // A Shift-click fills a range only when every selected element with a
                         // positive SEGM_ID lies in one segment. Elements with SEGM_ID 0 or less
                         // are ignored here.
@@ -296,7 +296,7 @@ namespace S_Report
                                     foreach (EL_PRITERO da in sReport.EL_3DMs.Where(r => r.IsSelected == false && ELIDs.Contains(r.EL_ID)))
                                     {
                                         da.IsSelected = true;
-                                        frmSReport.lstEL.SelectedItems.Add(da);
+                                        LstEL.SelectedItems.Add(da);
                                     }
                                 }
                             }
@@ -309,22 +309,22 @@ namespace S_Report
                         foreach (EL_PRITERO da in sReport.EL_3DMs.Where(r => r.IsSelected == true))
                         {
                             da.IsSelected = false;
-                            frmSReport.lstEL.SelectedItems.Remove(da);
+                            LstEL.SelectedItems.Remove(da);
                         }
                         foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                             da.IsSelected = false;
                         clickedElement.IsSelected = true;
                         frmSReport.lstEL.SelectionChanged += frmSReport.LstEL_SelectionChanged;
-                        frmSReport.lstEL.SelectedItems.Add(clickedElement);
+                        LstEL.SelectedItems.Add(clickedElement);
                     }
 
-                    frmSReport.lstEL.ScrollIntoView(clickedElement);
+                    LstEL.ScrollIntoView(clickedElement);
                 }
                 else if ((clickedbody != null) && (clickedbody.EL_TBL != null))
                 {
                     foreach (EL_PRITERO da in sReport.EL_3DMs.Where(r => r.IsSelected == true))
                         da.IsSelected = false;
-                    frmSReport.lstEL.SelectedItems.Clear();
+                    LstEL.SelectedItems.Clear();
                     foreach (SUPP_PRITERO da in sReport.SUPP_3DMs.Where(r => r.IsSelected == true))
                         da.IsSelected = false;
 
@@ -415,7 +415,7 @@ namespace S_Report
                         }
                         clickedMeshSupport.IsSelected = true;
                     }
-                    frmSReport.lstEL.SelectedItems.Clear();
+                    LstEL.SelectedItems.Clear();
                 }
                 // Selection is spread to every support on a selected node, so all supports at one
                 // node select together.

@@ -324,9 +324,9 @@ namespace S_Report
                     Show_Elements_Data();
 
 
-                    if (frmSReport.lstEL.SelectedItems.Count > 0)
+                    if (LstEL.SelectedItems.Count > 0)
                     {
-                        frmSReport.lstEL.ScrollIntoView(frmSReport.lstEL.SelectedItems[frmSReport.lstEL.SelectedItems.Count - 1]);
+                        LstEL.ScrollIntoView(LstEL.SelectedItems[LstEL.SelectedItems.Count - 1]);
                     }
                 }
                 

@@ -393,14 +393,14 @@ namespace S_Report
             if (this.txtFile_IDs.Text == "") return;
             // The field holds FILE_IDs separated by "-", for example "3-7" selects files 3 and 7.
             var file_ids = this.txtFile_IDs.Text.Split2("-").Select(r => r.ToInt32()).ToList();
-            frmSReport.lstEL.SelectedItems.Clear();
+            LstEL.SelectedItems.Clear();
             // In generation cases 5 and 6, elements carry their own FILE_ID. In other cases,
             // membership comes from EL_REF_FID in the PCF element table.
             if (sReport.C2ISOGenCase == 5 || sReport.C2ISOGenCase == 6)
             {
                 foreach (var row in sReport.EL_3DMs.Where(r => file_ids.Contains(r.FILE_ID)))
                 {
-                    frmSReport.lstEL.SelectedItems.Add(row);
+                    LstEL.SelectedItems.Add(row);
                 }
             }
             else
@@ -408,7 +408,7 @@ namespace S_Report
                 var eL_IDs = sReport.PCF_EL_TBLs.Where(r => file_ids.Contains(r.EL_REF_FID)).Select(r => r.EL_ID).ToList();
                 foreach (var row in sReport.EL_3DMs.Where(r => eL_IDs.Contains(r.EL_ID)))
                 {
-                    frmSReport.lstEL.SelectedItems.Add(row);
+                    LstEL.SelectedItems.Add(row);
                 }
             }
             
