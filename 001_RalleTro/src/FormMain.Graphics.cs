@@ -39,6 +39,28 @@ namespace RalleTro
         }
 
         /// <summary>
+        /// Builds the report's elements (all when eL_IDs is null) from its CII tables into the
+        /// report's EL_3DMs: latest reports as revised models, older ones and S-Gen references
+        /// as transparent reference models. Each element keeps the source files and the sPDF it
+        /// belongs to. The line/pipe spec tables and the area/spec key flags do not change the meshes.
+        /// </summary>
+        static public void Create_Elements3D_sReport(SReport _sReport, SPDF sPDF, bool isLastestsReport, List<REF_FILES_TBL> rEF_FILES_TBLs,
+            List<int> eL_IDs, List<S_LINE_SPEC_TBL> s_LINE_SPEC_TBLs, List<S_PIPE_SPEC_TBL> s_PIPE_SPEC_TBLs,
+            bool isForSGenReference = false, bool isAreaKey = false, bool isPipeSpecKey = false)
+        {
+            SReport sReport = _sReport ?? sPDF?.sReport;
+            if (sReport == null) return;
+            SGenRunModes mode = !isLastestsReport || isForSGenReference ? SGenRunModes.Rep : SGenRunModes.Rev;
+            Create_Elements3D_sGen_CII(sReport.CII_EL_TBLs, sReport.CII_BEND_TBLs, sReport.CII_RIGID_TBLs, sReport.CII_COOR_TBLs, sReport.EL_3DMs, mode);
+            if (eL_IDs != null) sReport.EL_3DMs.RemoveAll(r => !eL_IDs.Contains(r.EL_TBL.EL_ID));
+            foreach (EL_PRITERO eL_3D in sReport.EL_3DMs)
+            {
+                eL_3D.sPDF = sPDF;
+                if (rEF_FILES_TBLs != null) eL_3D.REF_FILES_TBLs = rEF_FILES_TBLs;
+            }
+        }
+
+        /// <summary>
         /// Builds only the elements whose IDs are passed, with the SGen reference flag always
         /// false.
         /// </summary>

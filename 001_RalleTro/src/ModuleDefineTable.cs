@@ -168,6 +168,21 @@ namespace RalleTro
         public System.Windows.Media.Media3D.Vector3D MainVDir => MainDir == "X" ? new System.Windows.Media.Media3D.Vector3D(1, 0, 0) : new System.Windows.Media.Media3D.Vector3D(0, 0, 1);
         public System.Windows.Media.Media3D.Vector3D RefVdir => MainDir == "X" ? new System.Windows.Media.Media3D.Vector3D(0, 0, 1) : new System.Windows.Media.Media3D.Vector3D(1, 0, 0);
         public ModuleOrigins ModuleOrgin { get; set; } = ModuleOrigins.TBD;
+        /// <summary>
+        /// True once plan-cut elevations are given (read from the table or set from the steel).
+        /// </summary>
+        public bool IsDefinedEls => ELs.Count > 0;
+        /// <summary>
+        /// The elevation range as model Y.
+        /// </summary>
+        public double Y1 => EL1;
+        public double Y2 => EL2;
+        /// <summary>
+        /// A module whose main axis runs neither along model X nor Z, with its width across that
+        /// axis. The plan bounds here stay axis-aligned, so VBox is the box around such a module.
+        /// </summary>
+        public bool IsSkewed { get; set; } = false;
+        public double Width { get; set; } = 0;
         public bool IsPerModuleNo { get; set; } = true;
         public string StartsWithKeyWord = "";
         string northDir = "-X";
@@ -179,11 +194,34 @@ namespace RalleTro
         double north2=0;
         public VBOX VBox { get; set; } = new VBOX("-X",0,0,0,0,0,0);
         /// <summary>
+        /// Default plan-cut elevations of a steel model: its lowest point, then the elevation of
+        /// every horizontal beam, rounded to whole units, without repeats, ascending. Empty for no
+        /// steel.
+        /// </summary>
+        public static List<double> GetDefaultELs(List<SteelMember3D> steelMember3Ds)
+        {
+            var els = new List<double>();
+            if (steelMember3Ds == null || steelMember3Ds.Count == 0) return els;
+            els.Add(steelMember3Ds.Min(r => Math.Min(r.Y1, r.Y2)));
+            els.AddRange(steelMember3Ds.Where(r => r.IsHoriBeam).Select(r => 0.5 * (r.Y1 + r.Y2)));
+            return els.Select(r => r.Round(0)).Distinct().OrderBy(r => r).ToList();
+        }
+
+        /// <summary>
         /// Setting NorthDir here rebuilds VBox from the zero defaults.
         /// </summary>
         public ModuleDefineTable(string _northDir)
         {
             NorthDir = _northDir;
+        }
+        /// <summary>
+        /// Keeps the skew settings and rebuilds VBox from the current bounds.
+        /// </summary>
+        public void Update_VBox(bool isSkewed, double width)
+        {
+            IsSkewed = isSkewed;
+            Width = width;
+            Update_VBox();
         }
         void Update_VBox()
         {

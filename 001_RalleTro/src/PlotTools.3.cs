@@ -31,9 +31,9 @@ namespace RalleTro
                 conv_to_mm = 1;
             }
 
-            if (sGenRunModes == SGenRunModes.Def)
+            if (sGenRunModes == SGenRunModes.New)
             {
-                // Def mode draws every diameter 20% larger.
+                // New mode draws every diameter 20% larger.
                 mul_pipe = 1.2;
             }
             else
@@ -50,11 +50,11 @@ namespace RalleTro
             {
                 // Looks the element up again by EL_ID. When IDs repeat, this takes the first row
                 // with that ID, not necessarily the row being looped over.
-                EL_PRITERO eL_PRITERO = new(cII_EL_TBLs.First(r => r.EL_ID == eL_TBL.EL_ID), cII_COOR_TBLs, cII_RIGID_TBLs);
+                EL_PRITERO eL_PRITERO = new(cII_EL_TBLs.First(r => r.EL_ID == eL_TBL.EL_ID), cII_COOR_TBLs, cII_RIGID_TBLs, null);
 
-                // Transparency is reset to 75 each pass in Def and Rep modes. In Rev mode it is
+                // Transparency is reset to 75 each pass in New and Rep modes. In Rev mode it is
                 // never applied to the fill, except for jacketed rigid bodies.
-                if (sGenRunModes == SGenRunModes.Def || sGenRunModes == SGenRunModes.Rep) transparency = 75;
+                if (sGenRunModes == SGenRunModes.New || sGenRunModes == SGenRunModes.Rep) transparency = 75;
 
 
                 if (eL_PRITERO.IsExpJont)

@@ -40,7 +40,7 @@ namespace RalleTro
             {
                 EL_PRITERO eL_PRITERO = new EL_PRITERO(
                     Elements.First(r => r.EL_ID == eL_TBL.EL_ID),
-                    Support_Coordinates.Select(r => r).ToList(), hGen.CII_RIGID_TBLs
+                    Support_Coordinates.Select(r => r).ToList(), hGen.CII_RIGID_TBLs, null
                     );
 
                 // Colour is chosen before the shape is built because every branch copies DColor
@@ -160,7 +160,7 @@ namespace RalleTro
                             // are not reconciled.
                             var rb = rigs.Join(dbs,
                                 r1 => new { r1.RIGI_REF_PSIZE, r1.RIGI_REF_RATI },
-                                r2 => new { r2.RB_PSIZE, r2.RB_RATI },
+                                r2 => new { RIGI_REF_PSIZE = r2.RB_PSIZE, RIGI_REF_RATI = r2.RB_RATI },
                                 (r1, r2) => new
                                 {
                                     r1.RIGI_REF_CONN,
@@ -234,7 +234,7 @@ namespace RalleTro
 
                                 var rbb = vlvRigs.Join(dbb,
                                     r1 => new { r1.RIGI_REF_PSIZE, r1.RIGI_REF_RATI },
-                                    r2 => new { r2.RB_PSIZE, r2.RB_RATI },
+                                    r2 => new { RIGI_REF_PSIZE = r2.RB_PSIZE, RIGI_REF_RATI = r2.RB_RATI },
                                     (r1, r2) => new
                                     {
                                         DIA3 = ((double)r2.RB_REF1) * conv_to_mm
@@ -295,7 +295,7 @@ namespace RalleTro
 
                                 var rbb = rigs.Join(dbb,
                                     r1 => new { r1.RIGI_REF_PSIZE, r1.RIGI_REF_RATI },
-                                    r2 => new { r2.RB_PSIZE, r2.RB_RATI },
+                                    r2 => new { RIGI_REF_PSIZE = r2.RB_PSIZE, RIGI_REF_RATI = r2.RB_RATI },
                                     (r1, r2) => new
                                     {
                                         DIA3 = ((double)r2.RB_REF1) * conv_to_mm,

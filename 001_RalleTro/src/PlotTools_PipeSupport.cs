@@ -145,7 +145,7 @@ namespace RalleTro
                 // A module table without set elevations takes its columns by plan position only,
                 // testing them at the mid height of the box. Their span then sets the module
                 // elevations.
-                if (mdTbl.ModuleOrigin == ModuleOrigins.PerModuleTable && !mdTbl.IsDefinedEls)
+                if (mdTbl.ModuleOrgin == ModuleOrigins.PerModuleTable && !mdTbl.IsDefinedEls)
                 {
                     columns = strSteels.Where(r => r.IsColumn && mdTbl.VBox.IsIncludes(new System.Windows.Media.Media3D.Point3D(r.X1, 0.5 * (mdTbl.VBox.Y1 + mdTbl.VBox.Y2), r.Z1))).ToList();
 
@@ -163,7 +163,7 @@ namespace RalleTro
                         mdTbl.Update_VBox(mdTbl.IsSkewed, mdTbl.Width);
                     }
                 }
-                else if (mdTbl.ModuleOrigin == ModuleOrigins.PerSTAAD && !isforRef)
+                else if (mdTbl.ModuleOrgin == ModuleOrigins.PerSTAAD && !isforRef)
                 {
                     // STAAD modules pick members by module name. Reference views fall through to
                     // the box test instead.
@@ -200,7 +200,7 @@ namespace RalleTro
                         strS.BetaDeg = -strS.BetaDeg;
                     }
                        
-                    bool isbyStaad = mdTbl.ModuleOrigin == ModuleOrigins.PerSTAAD;
+                    bool isbyStaad = mdTbl.ModuleOrgin == ModuleOrigins.PerSTAAD;
 
                     SteelMember3D steelMember3D = new SteelMember3D(mdTbl.NorthDir, strS.ID, strS.Name, strS.Size, ndFrm, ndTo, BeamTypes.Column, strS.BetaDeg, isforRef, isbyStaad, isTransparent);
                     steelMember3Ds.Add(steelMember3D);
@@ -222,9 +222,9 @@ namespace RalleTro
 
                 List<StrSteel> beams;
 
-                if (mdTbl.ModuleOrigin == ModuleOrigins.PerModuleTable && !mdTbl.IsDefinedEls)
+                if (mdTbl.ModuleOrgin == ModuleOrigins.PerModuleTable && !mdTbl.IsDefinedEls)
                     beams = strSteels.Where(r => !r.IsColumn && (mdTbl.VBox.IsIncludes(new System.Windows.Media.Media3D.Point3D(r.X1, 0.5 * (mdTbl.Y1 + mdTbl.Y2), r.Z1)) || mdTbl.VBox.IsIncludes(new System.Windows.Media.Media3D.Point3D(r.X2, 0.5 * (mdTbl.Y1 + mdTbl.Y2), r.Z2)))).ToList();
-                else if (mdTbl.ModuleOrigin == ModuleOrigins.PerSTAAD && !isforRef)
+                else if (mdTbl.ModuleOrgin == ModuleOrigins.PerSTAAD && !isforRef)
                     beams = strSteels.Where(r => !r.IsColumn && r.Module == mdTbl.Name).ToList();
                 else
                     beams = strSteels.Where(r => !r.IsColumn && (mdTbl.VBox.IsIncludes(new System.Windows.Media.Media3D.Point3D(r.X1, r.Y1, r.Z1)) || mdTbl.VBox.IsIncludes(new System.Windows.Media.Media3D.Point3D(r.X2, r.Y2, r.Z2)))).ToList();
@@ -263,7 +263,7 @@ namespace RalleTro
                     else bType = BeamTypes.Bracing;
 
 
-                    bool isbyStaad = mdTbl.ModuleOrigin == ModuleOrigins.PerSTAAD;
+                    bool isbyStaad = mdTbl.ModuleOrgin == ModuleOrigins.PerSTAAD;
                     SteelMember3D steelMember3D = new SteelMember3D(mdTbl.NorthDir, strS.ID, strS.Name, strS.Size, ndFrm, ndTo, bType, strS.BetaDeg, isforRef, isbyStaad, isTransparent);
                     steelMember3Ds.Add(steelMember3D);
                 }

@@ -126,6 +126,21 @@ namespace RalleTro
         private PaperSizes paperSize = PaperSizes.TBD;
 
         /// <summary>
+        /// Shows an sPDF in an Image control: its second page (the C2 stress ISO placed after the
+        /// design ISO) when the C2 ISO view is asked for and the sPDF holds both, else the first page.
+        /// </summary>
+        public static void Loadpdf(System.Windows.Controls.Image imgPDF, string path_sPDF, bool isViewC2ISO, bool isC2ISO, bool isWithDesignISO)
+        {
+            if (imgPDF == null) return;
+            if (string.IsNullOrEmpty(path_sPDF) || !File.Exists(path_sPDF))
+            {
+                imgPDF.Source = null;
+                return;
+            }
+            _ = PDFConversionPDFiumViewer.PdfToImageControlFile(imgPDF, isViewC2ISO && isC2ISO && isWithDesignISO, path_sPDF);
+        }
+
+        /// <summary>
         /// Loads each status image only while its static slot is still null, so calling this more
         /// than once is cheap and never replaces a bitmap already handed out.
         /// </summary>
