@@ -375,7 +375,7 @@ namespace SPDFViewer
                         // Displacement labels never flip, since their arrow end is set from the
                         // label position below.
                         if ((Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection , vec1) < 0) && 
-                            TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL
+                            TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D
                             )
                         {
                             TEXT_RELO_TBL.SelectedText.Position = Point3D.Add(new Point3D(xpoint.X, xpoint.Y, xpoint.Z), TEXT_RELO_TBL.SelectedText.Width *
@@ -412,7 +412,7 @@ namespace SPDFViewer
 
                     // 이동점 변경
                     TEXT_RELO_TBL.SelectedText.Position = xpoint;
-                    if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPL) // 텍스트가 변형이면,
+                    if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPL_3D) // 텍스트가 변형이면,
                     {
                         //변형 라벨을 이동하면, 해당 화살표도 이동 되어야 함.
                         // 라벨과 연결된 화살표를 찾는다.

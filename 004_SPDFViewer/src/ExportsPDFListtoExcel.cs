@@ -83,36 +83,36 @@ namespace SPDFViewer {
 
 
             z = 0; x = 0 - 1;
-            x++; strData[z, x] = "No"; cellForamt[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 5;
-            x++; strData[z, x] = "Tag No"; cellForamt[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 20;
-            if (isArea) { x++; strData[z, x] = "Area"; cellForamt[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 10; }
-            x++; strData[z, x] = "Line No"; cellForamt[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 20;
-            x++; strData[z, x] = "ISO Name"; cellForamt[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 30;
-            x++; strData[z, x] = "Stress File Name"; cellForamt[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 20;
-            x++; strData[z, x] = "Nodes (From / To)"; cellForamt[z, x] = MyCellFormat.ColumnHeader; Widths[x] = 15;
-            x++; strData[z, x] = "NPS"; cellForamt[z, x] = MyCellFormat.ColumnHeader; Widths[x] = 15;
-            x++; strData[z, x] = "Rating"; cellForamt[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 8;
-            x++; strData[z, x] = isCheckUnit ? string.Format("Length ({0})", _LengthUnit) : "Length"; cellForamt[z, x] = MyCellFormat.ColumnHeader; Widths[x] = 15;
-            x++; strData[z, x] = isCheckUnit ? $"Weight ({_WeightUnit})" : "Weight"; cellForamt[z, x] = MyCellFormat.ColumnHeader; Widths[x] = 15;
+            x++; strData[z, x] = "No"; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 5;
+            x++; strData[z, x] = "Tag No"; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 20;
+            if (isArea) { x++; strData[z, x] = "Area"; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 10; }
+            x++; strData[z, x] = "Line No"; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 20;
+            x++; strData[z, x] = "ISO Name"; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 30;
+            x++; strData[z, x] = "Stress File Name"; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 20;
+            x++; strData[z, x] = "Nodes (From / To)"; cellForamt[z, x] = MyCellFormat.String_Center_YesBorder_Grey; Widths[x] = 15;
+            x++; strData[z, x] = "NPS"; cellForamt[z, x] = MyCellFormat.String_Center_YesBorder_Grey; Widths[x] = 15;
+            x++; strData[z, x] = "Rating"; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 8;
+            x++; strData[z, x] = isCheckUnit ? string.Format("Length ({0})", _LengthUnit) : "Length"; cellForamt[z, x] = MyCellFormat.String_Center_YesBorder_Grey; Widths[x] = 15;
+            x++; strData[z, x] = isCheckUnit ? $"Weight ({_WeightUnit})" : "Weight"; cellForamt[z, x] = MyCellFormat.String_Center_YesBorder_Grey; Widths[x] = 15;
 
             // Rows are ordered by weight, then stress file, and the "No" column is the 1-based
             // position in that order.
             foreach (var r in engtags.OrderBy(r => r.TAG_WGT).ThenBy(r => r.TAG_SFILE)) {
                 z++; x = 0 - 1;
-                x++; strData[z, x] = z.ToString(); cellForamt[z, x] = MyCellFormat.ColumnContentTextRight;
-                x++; strData[z, x] = r.TAG_NAME; cellForamt[z, x] = MyCellFormat.ColumnContentText;
-                if (isArea) { x++; strData[z, x] = r.TAG_AREA; cellForamt[z, x] = MyCellFormat.ColumnContentText; }
-                x++; strData[z, x] = r.TAG_LINENO; cellForamt[z, x] = MyCellFormat.ColumnContentText;
+                x++; strData[z, x] = z.ToString(); cellForamt[z, x] = MyCellFormat.String_Right_YesBorder;
+                x++; strData[z, x] = r.TAG_NAME; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder;
+                if (isArea) { x++; strData[z, x] = r.TAG_AREA; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder; }
+                x++; strData[z, x] = r.TAG_LINENO; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder;
                 // The ISO name cell is the hyperlink; its target is stored at the same index in
                 // strLinkData.
-                x++; strData[z, x] = r.TAG_ISO; cellForamt[z, x] = MyCellFormat.ColumnContentLink;
+                x++; strData[z, x] = r.TAG_ISO; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder_Link;
                 strLinkData[z, x] = r.TAG_ISOPATH;
-                x++; strData[z, x] = r.TAG_SFILE; cellForamt[z, x] = MyCellFormat.ColumnContentText;
-                x++; strData[z, x] = r.TAG_NODES; cellForamt[z, x] = MyCellFormat.ColumnContentText;
-                x++; strData[z, x] = r.TAG_NPS + "\""; cellForamt[z, x] = MyCellFormat.ColumnContentTextCenter;
-                x++; strData[z, x] = r.TAG_RATI.ToString(); cellForamt[z, x] = MyCellFormat.ColumnContentTextRight;
-                x++; strData[z, x] = r.TAG_LEN.ToString(); cellForamt[z, x] = MyCellFormat.ColumnContentTextRight;
-                x++; strData[z, x] = r.TAG_WGT.ToString(); cellForamt[z, x] = MyCellFormat.ColumnContentTextRight;
+                x++; strData[z, x] = r.TAG_SFILE; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder;
+                x++; strData[z, x] = r.TAG_NODES; cellForamt[z, x] = MyCellFormat.String_Left_YesBorder;
+                x++; strData[z, x] = r.TAG_NPS + "\""; cellForamt[z, x] = MyCellFormat.String_Center_YesBorder;
+                x++; strData[z, x] = r.TAG_RATI.ToString(); cellForamt[z, x] = MyCellFormat.String_Right_YesBorder;
+                x++; strData[z, x] = r.TAG_LEN.ToString(); cellForamt[z, x] = MyCellFormat.String_Right_YesBorder;
+                x++; strData[z, x] = r.TAG_WGT.ToString(); cellForamt[z, x] = MyCellFormat.String_Right_YesBorder;
             }
             // xlsPath is passed by ref, so MyExcel may change it, and XlsFolderName and
             // XlsFileName report the final value.
@@ -151,12 +151,12 @@ namespace SPDFViewer {
             sPDFlistF2[z, x] = default(MyCellFormat);
             z = 1;
             x = 0 - 1;
-            x++; sPDFlistF1[z, x] = "No"; sPDFlistF2[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 5;
-            x++; sPDFlistF1[z, x] = "File Name"; sPDFlistF2[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 25;
-            x++; sPDFlistF1[z, x] = "Line No"; sPDFlistF2[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 20;
-            x++; sPDFlistF1[z, x] = "Date (Design)"; sPDFlistF2[z, x] = MyCellFormat.ColumnHeader; Widths[x] = 15;
-            x++; sPDFlistF1[z, x] = "Date (Stress)"; sPDFlistF2[z, x] = MyCellFormat.ColumnHeader; Widths[x] = 15;
-            x++; sPDFlistF1[z, x] = "Stress System"; sPDFlistF2[z, x] = MyCellFormat.ColumnHeaderTitle; Widths[x] = 25;
+            x++; sPDFlistF1[z, x] = "No"; sPDFlistF2[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 5;
+            x++; sPDFlistF1[z, x] = "File Name"; sPDFlistF2[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 25;
+            x++; sPDFlistF1[z, x] = "Line No"; sPDFlistF2[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 20;
+            x++; sPDFlistF1[z, x] = "Date (Design)"; sPDFlistF2[z, x] = MyCellFormat.String_Center_YesBorder_Grey; Widths[x] = 15;
+            x++; sPDFlistF1[z, x] = "Date (Stress)"; sPDFlistF2[z, x] = MyCellFormat.String_Center_YesBorder_Grey; Widths[x] = 15;
+            x++; sPDFlistF1[z, x] = "Stress System"; sPDFlistF2[z, x] = MyCellFormat.String_Left_YesBorder_Grey; Widths[x] = 25;
 
             foreach (var r in sPDFs.OrderBy(r => r.Name_sPDF2).ThenBy(r => r.Name_PDF2)) {
                 z++;
@@ -182,13 +182,13 @@ namespace SPDFViewer {
                 if (r.Date_Stress > new DateTime(1972, 6, 28) && r.Date_Stress >= r.Date_Design) compareDT = r.Date_Stress.ToString("yyyy-MM-dd");
 
                 // Data begins at row 2, so z - 1 numbers the files from 1.
-                x++; sPDFlistF1[z, x] = (z - 1).ToString(); sPDFlistF2[z, x] = MyCellFormat.ColumnContentTextRight;
-                x++; sPDFlistF1[z, x] = DBFileName; sPDFlistF2[z, x] = MyCellFormat.ColumnContentLink;
+                x++; sPDFlistF1[z, x] = (z - 1).ToString(); sPDFlistF2[z, x] = MyCellFormat.String_Right_YesBorder;
+                x++; sPDFlistF1[z, x] = DBFileName; sPDFlistF2[z, x] = MyCellFormat.String_Left_YesBorder_Link;
                 sPDFlistF1Link[z, x] = (targetFolderDuplicate == "") ? DBFileLink : DBFileLink.Replace(targetFolderDuplicate, "");
-                x++; sPDFlistF1[z, x] = r.LINE_NO; sPDFlistF2[z, x] = MyCellFormat.ColumnContentText;
-                x++; sPDFlistF1[z, x] = designDT; sPDFlistF2[z, x] = MyCellFormat.ColumnContentDate;
-                x++; sPDFlistF1[z, x] = compareDT; sPDFlistF2[z, x] = MyCellFormat.ColumnContentDate;
-                x++; sPDFlistF1[z, x] = stressSystem; sPDFlistF2[z, x] = MyCellFormat.ColumnContentText;
+                x++; sPDFlistF1[z, x] = r.LINE_NO; sPDFlistF2[z, x] = MyCellFormat.String_Left_YesBorder;
+                x++; sPDFlistF1[z, x] = designDT; sPDFlistF2[z, x] = MyCellFormat.String_Center_YesBorder;
+                x++; sPDFlistF1[z, x] = compareDT; sPDFlistF2[z, x] = MyCellFormat.String_Center_YesBorder;
+                x++; sPDFlistF1[z, x] = stressSystem; sPDFlistF2[z, x] = MyCellFormat.String_Left_YesBorder;
             }
 
             MyExcel excel = new MyExcel(ref xlsPath);

@@ -57,7 +57,7 @@ namespace SPDFViewer
             for (ii = 1; ii < moduleDefineTable.Ys.Count - 1; ii++)
             {
                 // Example: 1234.56 becomes 1235 in MM, and 12.34 becomes 12.3 otherwise.
-                if (UnitL == Unit_Ls.MM)
+                if (UnitL == Unit_Ls.mm)
                     elevations.Add(Math.Round(moduleDefineTable.Ys[ii], 0));
                 else
                     elevations.Add(Math.Round(moduleDefineTable.Ys[ii], 1));
@@ -77,14 +77,14 @@ namespace SPDFViewer
                     // offered in cmdSectionAdd_Click.
                     if (NorthDir == "-X")
                     {
-                        if (UnitL == Unit_Ls.MM)
+                        if (UnitL == Unit_Ls.mm)
                             sections.Add(Math.Round(-moduleDefineTable.Xs[ii], 0));
                         else
                             sections.Add(Math.Round(-moduleDefineTable.Xs[ii], 1));
                     }
                     else
                     {
-                        if (UnitL == Unit_Ls.MM)
+                        if (UnitL == Unit_Ls.mm)
                             sections.Add(Math.Round(moduleDefineTable.Xs[ii], 0));
                         else
                             sections.Add(Math.Round(moduleDefineTable.Xs[ii], 1));
@@ -97,7 +97,7 @@ namespace SPDFViewer
                 // cmdSectionAdd_Click.
                 for (ii = 1; ii < moduleDefineTable.Zs.Count; ii++)
                 {
-                    if (UnitL == Unit_Ls.MM)
+                    if (UnitL == Unit_Ls.mm)
                         sections.Add(Math.Round(-moduleDefineTable.Zs[ii], 0));
                     else
                         sections.Add(Math.Round(-moduleDefineTable.Zs[ii], 1));

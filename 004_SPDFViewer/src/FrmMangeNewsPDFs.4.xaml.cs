@@ -176,11 +176,11 @@ namespace SPDFViewer
             // Hiding comes after the optional save, so a save runs while the window is still
             // visible.
             this.Hide();
-            if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.isoIFC_COMPARISON)
+            if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 frmSPDFViewer.lstsPDFs_IFC_SelectionChanged(null, null);
             }
-            else if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.isoNEW_COMPARISON)
+            else if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 frmSPDFViewer.lstsPDFs_NEW_SelectionChanged(null, null);
             }

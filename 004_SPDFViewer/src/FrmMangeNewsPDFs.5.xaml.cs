@@ -31,7 +31,7 @@ namespace SPDFViewer
 			// old visuals stay removed and nothing new is drawn.
 			if (dIM_EL_PRITERO_From != null && dIM_EL_PRITERO_To != null && dIM_CII_COOR_TBLs.Count() > 1)
 			{
-				dIM_3D = new DIM_3D(dIM_EL_PRITERO_From.EL_TBL, dIM_EL_PRITERO_To.EL_TBL, dIM_CII_COOR_TBLs, MyPrograms.Strest, false, false);
+				dIM_3D = new DIM_3D(dIM_EL_PRITERO_From.EL_TBL, dIM_EL_PRITERO_To.EL_TBL, dIM_CII_COOR_TBLs, MyPrograms.sPDFViewer, false, false);
 				foreach (MeshElement3D elem in dIM_3D.V3Ds)
 					MainViewPort.Children.Add(elem);
 				foreach (TextVisual3D_JS elem in dIM_3D.T_V3Ds)

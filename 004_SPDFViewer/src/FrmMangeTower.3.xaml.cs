@@ -71,7 +71,7 @@ namespace SPDFViewer
 			// models.
 			sldTransparency_ValueChanged(null, null);
 
-			if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.LatestPDFs)
+			if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.DesignVSStress)
 			{
 				frmSPDFViewer.lblgrpsPDFsHeader.Text = "Latest sPDFs";
 				var TotalNum_sPDFs = sPDFs.Where(r => r.IsLatest && r.IsStressed).Count();

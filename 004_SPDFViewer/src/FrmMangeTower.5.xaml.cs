@@ -127,7 +127,7 @@ namespace SPDFViewer
 
                 // The main list is driven from here only in Forward mode, so in the other modes
                 // the selection shown here does not move the main list.
-                if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.Forward)
+                if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.DesignVSStress)
 
                     if (frmSPDFViewer.lstsPDFs.Items.Contains(sPDF))
                     {

@@ -136,11 +136,11 @@ namespace SPDFViewer
             Hide();
             // The owner's list handler for the current view mode is rerun with null arguments so
             // its view refreshes after this window goes away.
-            if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.sPDFsView_IFC_Forces)
+            if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 frmSPDFViewer.lstsPDFs_IFC_SelectionChanged(null, null);
             }
-            else if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.sPDFsView_NEW_Forces)
+            else if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 frmSPDFViewer.lstsPDFs_NEW_SelectionChanged(null, null);
             }

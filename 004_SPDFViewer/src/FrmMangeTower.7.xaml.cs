@@ -70,7 +70,7 @@ namespace SPDFViewer
                     string oddd = StringExtensions.ODfromNPS(r2.COOR_REF_PSIZEN.ToString());
                     if (oddd.IsNumeric())
                     {
-                        od = EL_PRITERO.UNIT_L == Unit_Ls.English ? oddd.ToDouble() / 25.4 : oddd.ToDouble();
+                        od = EL_PRITERO.UNIT_L == Unit_Ls.inch ? oddd.ToDouble() / 25.4 : oddd.ToDouble();
                     }
                     // Model coordinates are multiplied by EL_PRITERO.GPS to put them in scene scale.
                     // The raw COOR_X, COOR_Y and COOR_Z are also passed, separately from the
@@ -106,7 +106,7 @@ namespace SPDFViewer
                     // A bend is labelled only when its elevation differs from the previous row by
                     // more than 1 in English units or 25.4 otherwise. oldy is updated for every
                     // row, so a gradual climb in small steps can skip many labels.
-                    if (Math.Abs(r.COOR_Y9 - oldy) > (EL_PRITERO.UNIT_L == Unit_Ls.English ? 1 : 25.4))
+                    if (Math.Abs(r.COOR_Y9 - oldy) > (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 25.4))
                     {
                         Vector3D eelPipes;
 

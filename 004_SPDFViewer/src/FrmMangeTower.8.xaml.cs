@@ -29,7 +29,7 @@ namespace SPDFViewer
             // With no selected report the earlier labels are kept, since the clearing below is
             // skipped.
             if (SelsPDFs.Count() == 0) return;
-            var tt = EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 240 : 6000;
+            var tt = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 240 : 6000;
             var ss = tt * EL_PRITERO.GPS;
 
             foreach (var nd in nODE_3Ds)
@@ -71,7 +71,7 @@ namespace SPDFViewer
                         // The diameter is divided by 25.4 when lengths are in inches, so the
                         // figure from ODfromNPS is taken as millimetres; e.g. 168.3 becomes about
                         // 6.63.
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.INCH)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                             od = s.ToDouble() / 25.4;
                         else
                             od = s.ToDouble();
@@ -144,7 +144,7 @@ namespace SPDFViewer
             sLOADS_3Ds.Clear();
 
 
-            var ss = (EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 240 : 6000) * EL_PRITERO.GPS;
+            var ss = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 240 : 6000) * EL_PRITERO.GPS;
 
             foreach (var sr in SelsPDFs.Where(r => r.sReport != null).Select(r => r.sReport))
             {
@@ -161,7 +161,7 @@ namespace SPDFViewer
                     var s = StringExtensions.ODfromNPS(r.COOR_TBL.COOR_REF_PSIZEN.ToString());
                     if (s.IsNumeric())
                     {
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.INCH)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                             od = s.ToDouble()/25.4 * EL_PRITERO.GPS ;
                         else
                             od = s.ToDouble() * EL_PRITERO.GPS;

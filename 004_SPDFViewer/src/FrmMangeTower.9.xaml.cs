@@ -21,7 +21,7 @@ namespace SPDFViewer
             if (SelsPDFs.Where(r => r.CII_NEW != null).Count() == 0) return;
 
             // Scale factor handed to DIM_3D: 25.4 when EL_PRITERO.UNIT_L is METER, otherwise 1.
-            double unitConv = EL_PRITERO.UNIT_L == Unit_Ls.METER ? 25.4 : 1;
+            double unitConv = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 25.4 : 1;
 
             // Visuals must leave both viewports before their DIM_3D entries are dropped at the
             // RemoveAll below. Once an entry is gone, nothing refers to its visuals and they could

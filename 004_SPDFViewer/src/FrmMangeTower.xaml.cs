@@ -180,8 +180,8 @@ namespace SPDFViewer
             var sReport = sPDFs.Where(r => r.sReport != null).Select(r => r.sReport).FirstOrDefault();
             if (sReport == null) return;
 
-            // US units show one decimal place, and other unit systems show whole numbers.
-            var disformat = EL_PRITERO.UNIT_L == Unit_Ls.US ? "0.0" : "0";
+            // Inch units show one decimal place, and other unit systems show whole numbers.
+            var disformat = EL_PRITERO.UNIT_L == Unit_Ls.inch ? "0.0" : "0";
 
             grdDisplacements.Columns.Clear();
             var textColumn = new DataGridTextColumn() { Header = "Node", Binding = new System.Windows.Data.Binding("NODE_S") };

@@ -41,9 +41,9 @@ namespace SPDFViewer
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.Filter = "Industry Foundation Classes (*.ifc)|*.ifc";
             string s = "";
-            // The default file name comes from the selected plot group. In NEW mode that is a
+            // The default file name comes from the selected plot group. In StructuralZone mode that is a
             // ModuleDefineTable, otherwise a plain string.
-            if (sPDFReviewMode == sPDFReviewModes.NEW)
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 s = (cmbPlotGroup.SelectedItem as ModuleDefineTable).Name;
             else s = (cmbPlotGroup.SelectedItem as string);
             dlg.FileName = s + ".ifc";
@@ -200,9 +200,9 @@ namespace SPDFViewer
                     item.COOR_TBL.COOR_FID = sPDF.FILE_ID;
                 }
             }
-            // In NEW mode no group name is passed to the IFC writer. The name was used only for
+            // In StructuralZone mode no group name is passed to the IFC writer. The name was used only for
             // the default file name.
-            if (sPDFReviewMode == sPDFReviewModes.NEW) s = "";
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone) s = "";
             if (EL_3DMs.Where(r => !r.IsEquipment).Count() > 0)
             {
                 // Export runs in a modal progress window. Success is reported only when it sets
@@ -258,11 +258,11 @@ namespace SPDFViewer
             this.Hide();
             frmSPDFViewer.txtSearch.Text = "";
             frmSPDFViewer.cmdRetrieve_Click(null, null);
-            if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.IFC)
+            if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 frmSPDFViewer.lstsPDFs_IFC_SelectionChanged(null, null);
             }
-            else if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.NEW)
+            else if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 frmSPDFViewer.lstsPDFs_NEW_SelectionChanged(null, null);
             }
@@ -279,11 +279,11 @@ namespace SPDFViewer
 
         public void ZoomAll()
         {
-            if (sPDFReviewMode == sPDFReviewModes.NEW)
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
             {
                 MainViewPort.SetView(MainViewPort.Camera.Position, new Vector3D(-1, -1, -1), new Vector3D(0, 1, 0), 0);
                 // Bounds are model units scaled by GPS, the same scale the drawn geometry uses.
-                // NEW mode fits with a margin factor of 1.
+                // StructuralZone mode fits with a margin factor of 1.
                 PlotTools.ZoomAll_sReports(X9_1 * EL_PRITERO.GPS, Y9_1 * EL_PRITERO.GPS, Z9_1 * EL_PRITERO.GPS, X9_2 * EL_PRITERO.GPS, Y9_2 * EL_PRITERO.GPS, Z9_2 * EL_PRITERO.GPS, 1, MainViewPort);
                 return;
             }

@@ -112,7 +112,7 @@ namespace SPDFViewer
                 {
 
                     // Visuals may sit in either viewport, so each one is removed from both.
-                    foreach (var r in SteelMember3Ds.Where(r => r.BeamType == BeamTypes.COLUMN))
+                    foreach (var r in SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column))
                     {
                         MainViewPort.Children.Remove(r.V3D);
                         SortViewPort.Children.Remove(r.V3D);
@@ -339,7 +339,7 @@ namespace SPDFViewer
                     // The label offset comes from the pipe's outside diameter, looked up from the
                     // nominal size at that node.
                     var pc = gr.COOR_REF_PSIZEN.ToString().ODfromNPS();
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.cm) dp = pc.ToDouble() / 25.4;
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch) dp = pc.ToDouble() / 25.4;
                     else dp = pc.ToDouble();
 
                     // Comma-separated note items become separate lines in the label, e.g. "A,B"

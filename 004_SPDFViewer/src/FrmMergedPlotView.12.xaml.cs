@@ -41,7 +41,7 @@ namespace SPDFViewer
 
             // Base label length is 240 in imperial and 6000 in metric, then scaled by GPS like
             // every coordinate here; len1 is not used further in this method.
-            double len1 = EL_PRITERO.UNIT_L == Unit_Ls.imperial ? 240 : 6000;
+            double len1 = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 240 : 6000;
             len1 = len1 * EL_PRITERO.GPS;
 
             foreach (SReport sReport in SelsPDFs.Where(k => k.sReport != null).Select(l => l.sReport))
@@ -61,7 +61,7 @@ namespace SPDFViewer
                     {
                         // Metric OD text is divided by 25.4 for an imperial model, so 168.3 gives
                         // about 6.63 before the GPS scaling.
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.imperial) oDMx = (oDM.ToDouble() / 25.4) * EL_PRITERO.GPS;
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch) oDMx = (oDM.ToDouble() / 25.4) * EL_PRITERO.GPS;
                         else oDMx = (oDM.ToDouble()) * EL_PRITERO.GPS;
                     }
 
@@ -123,7 +123,7 @@ namespace SPDFViewer
         private void Show_Changed_Dims_forSystemView()
         {
             if (SelsPDFs.Count() == 0) return;
-            double fT = EL_PRITERO.UNIT_L == Unit_Ls.imperial ? 1 : 25.4;
+            double fT = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 25.4;
             // Only dimensions flagged restoreD are torn down and dropped. Dimensions without that
             // flag stay in dIM_3Ds across calls.
             foreach (var dIM_3D in dIM_3Ds.Where(k => k.restoreD))

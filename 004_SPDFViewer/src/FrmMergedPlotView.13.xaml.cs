@@ -24,7 +24,7 @@ namespace SPDFViewer
         {
             if (SelsPDFs.Count() == 0) return;
 
-            bool k = _sPDFReviewMode == sPDFReviewModes.TopPlotManView && optPlanView.IsChecked == true;   //スマート応力図で平面詳細図の場合
+            bool k = _sPDFReviewMode == sPDFReviewModes.StructuralZone && optPlanView.IsChecked == true;   //スマート応力図で平面詳細図の場合
 
 
             //要素クリア
@@ -70,7 +70,7 @@ namespace SPDFViewer
                 lst2.AddRange(lst2_1);
                 lst2.AddRange(sReport.LOADS_TBLs.Select(r => r.NODE).ToList());
 
-                if (_sPDFReviewMode == sPDFReviewModes.TopPlotManView)
+                if (_sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 {
                     //スマート応力図においてオーバーラップする範囲を作図する
                     List<int> lsTemp = sReport.CII_COOR_TBLs.Where(r => lst2.Contains(r.COOR_NODE) && r.COOR_X >= moduleDefineTable.X1 && r.COOR_X <= moduleDefineTable.X2 && r.COOR_Z >= moduleDefineTable.Z1 && r.COOR_Z <= moduleDefineTable.Z2).Select(r => r.COOR_NODE).ToList();
@@ -138,7 +138,7 @@ namespace SPDFViewer
 
                             DISPL_3D displ = new DISPL_3D(node_Start, lst2_1.Contains(node_Start), sReport.CII_EL_TBLs, sReport.CII_COOR_TBLs, true, a, l, y, 1, sReport, k);
 
-                            if (_sPDFReviewMode == sPDFReviewModes.TopPlotManView)
+                            if (_sPDFReviewMode == sPDFReviewModes.StructuralZone)
                             {
                                 //スマート応力図の場合の対処
                                 foreach (TextVisual3D_JS item in displ.T_V3Ds)
@@ -209,7 +209,7 @@ namespace SPDFViewer
                             // global X/Z labels instead of axial/lateral ones.
                             DISPL_3D displ = new DISPL_3D(node_Start, lst2_1.Contains(node_Start), sReport.CII_EL_TBLs, sReport.CII_COOR_TBLs, false, da, dl, dy, 1, sReport, k);
 
-                            if (_sPDFReviewMode == sPDFReviewModes.TopPlotManView)
+                            if (_sPDFReviewMode == sPDFReviewModes.StructuralZone)
                             {
                                 //スマート応力図の場合の対処
                                 foreach (TextVisual3D_JS item in displ.T_V3Ds)

@@ -34,7 +34,7 @@ namespace SPDFViewer
         {
             ViewOptions.Transparency = sldTransparency.Value;
 
-            if (sPDFReviewMode==sPDFReviewModes.SteelTakeOff)
+            if (sPDFReviewMode==sPDFReviewModes.StructuralZone)
             {
                 // In steel take-off mode the model is also pulled out of cutGroup, so after this
                 // it is no longer under the cutting planes.
@@ -124,7 +124,7 @@ namespace SPDFViewer
             // copy below.
             if (cmbPlotGroup.SelectedItem == null)
             {
-                MessageBox.Show(sPDFReviewMode==sPDFReviewModes.sPDFMerge? "Select stress system first.":"Select Structural Zone first.", "Waring", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(sPDFReviewMode==sPDFReviewModes.StressSystem? "Select stress system first.":"Select Structural Zone first.", "Waring", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
             
@@ -136,7 +136,7 @@ namespace SPDFViewer
             frmSPDFViewer.ConfigRead("FOLDER_PKG", ref path);
 
             CommonOpenFileDialog dlg = new CommonOpenFileDialog();
-            if (sPDFReviewMode == sPDFReviewModes.sPDFMerge)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
             {
                 dlg.Title = "Select a Folder to Save a Selected Package (" + StressSystem + ").";
             }
@@ -164,7 +164,7 @@ namespace SPDFViewer
                 int N = 0;
                 List<SPDF> sPDF_tobe_saveds=new List<SPDF> ();
 
-                if (sPDFReviewMode==sPDFReviewModes.sPDFMerge)
+                if (sPDFReviewMode==sPDFReviewModes.StressSystem)
                 {
                     // Merge mode copies only sPDFs that are latest and stressed. In the other mode
                     // the selected list is copied as it is.
@@ -210,7 +210,7 @@ namespace SPDFViewer
 
                 // N counts the files in all three sets. For example, 5 current, 2 old and 1 new
                 // gives "Total 8 files".
-                string Msg = string.Format("Total {0} files of [{1}] have been copied to [{2}] including New & Old sPDFs.", N, this.sPDFReviewMode == sPDFReviewModes.sPDFMerge? StressSystem:this.moduleDefineTable.Name, path);
+                string Msg = string.Format("Total {0} files of [{1}] have been copied to [{2}] including New & Old sPDFs.", N, this.sPDFReviewMode == sPDFReviewModes.StressSystem? StressSystem:this.moduleDefineTable.Name, path);
                 Msg += "Do you want to open File Explore to see them?";
                 
                 var result = MessageBox.Show(Msg, "Information", MessageBoxButton.OKCancel, MessageBoxImage.Asterisk);
@@ -227,7 +227,7 @@ namespace SPDFViewer
         /// </summary>
         private void MenuItem_SubmenuOpened(object sender, RoutedEventArgs e)
         {
-            if (this.sPDFReviewMode == sPDFReviewModes.sPDFMerge)
+            if (this.sPDFReviewMode == sPDFReviewModes.StressSystem)
             {
                 mnuCopyStressPkg.Header = "_Copy sPDFs of Selected Stress Package";
             }
@@ -281,7 +281,7 @@ namespace SPDFViewer
                     // When the label is dragged behind its reading direction, the direction is
                     // flipped and the text is shifted by its width, so the leader line meets the
                     // near end of the text. Displacement labels are never flipped.
-                    if (Vector3D.DotProduct(Tools.TEXT_RELO_TBL.SelectedText.TextDirection, v) < 0 && Tools.TEXT_RELO_TBL.SelectedText.Text_3D_Type!=Text_3D_Types.Displacement)
+                    if (Vector3D.DotProduct(Tools.TEXT_RELO_TBL.SelectedText.TextDirection, v) < 0 && Tools.TEXT_RELO_TBL.SelectedText.Text_3D_Type!=Text_3D_Types.DISPL_3D)
                     {
                         Tools.TEXT_RELO_TBL.SelectedText.Position = Point3D.Add(new Point3D(newpoint.X, newpoint.Y, newpoint.Z), Tools.TEXT_RELO_TBL.SelectedText.Width * Tools.TEXT_RELO_TBL.SelectedText.TextDirection);
                         Tools.TEXT_RELO_TBL.SelectedText.TextDirection = new Vector3D(-Tools.TEXT_RELO_TBL.SelectedText.TextDirection.X, -Tools.TEXT_RELO_TBL.SelectedText.TextDirection.Y, -Tools.TEXT_RELO_TBL.SelectedText.TextDirection.Z);
@@ -314,7 +314,7 @@ namespace SPDFViewer
 
                 // A displacement label moves its arrow with it. The arrow is found at the same
                 // index in V3Ds as the label has in T_V3Ds.
-                if (Tools.TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.Displacement)
+                if (Tools.TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPL_3D)
                 {
                     Tools.MeshArrow3D m = null;
                     foreach (var d in this.dISPL_3Ds)
@@ -412,14 +412,14 @@ namespace SPDFViewer
                 // Labels are set only on visible members that have an ID other than 0 and a text
                 // visual, and that are not grids or wall panels. Members hidden when the box is
                 // toggled keep their old text.
-                foreach (var p in SteelMember3Ds.Where(r => r.ID != 0 && r.T_V3D != null && r.V3D.Visible && r.BeamType != BeamTypes.Grid && r.BeamType != BeamTypes.Wall_Panel))
+                foreach (var p in SteelMember3Ds.Where(r => r.ID != 0 && r.T_V3D != null && r.V3D.Visible && r.BeamType != BeamTypes.TBD && r.BeamType != BeamTypes.Bracing))
                 {
                     p.T_V3D.Text = p.Name;
                 }
             }
             else
             {
-                foreach (var p in SteelMember3Ds.Where(r => r.ID != 0 && r.T_V3D != null && r.V3D.Visible && r.BeamType != BeamTypes.Grid && r.BeamType != BeamTypes.Wall_Panel))
+                foreach (var p in SteelMember3Ds.Where(r => r.ID != 0 && r.T_V3D != null && r.V3D.Visible && r.BeamType != BeamTypes.TBD && r.BeamType != BeamTypes.Bracing))
                 {
                     p.T_V3D.Text = "";
                 }

@@ -496,7 +496,7 @@ namespace SPDFViewer
 
                             // Where never gives null, so the null check below does not catch an
                             // empty result; FirstOrDefault does that.
-                            var beamStrSteels = this.frmStAAD.StrSteel_3DMs.Where(r => r.BeamType == BeamTypes.Beam && MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, r1_1.COOR_TBL.COOR_X9 * EL_PRITERO.GPS, 0, r1_1.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS) < len1);
+                            var beamStrSteels = this.frmStAAD.StrSteel_3DMs.Where(r => r.BeamType == BeamTypes.LongiBeam && MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, r1_1.COOR_TBL.COOR_X9 * EL_PRITERO.GPS, 0, r1_1.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS) < len1);
                             if (beamStrSteels is null) continue;
 
                             // The ordering distance uses unscaled coordinates, while the filter
@@ -705,7 +705,7 @@ namespace SPDFViewer
                             // branch, so it is not null here.
                             var list0 = steelMembers.Select(r => new { r.ID, N1 = r.N1, N2 = r.N2 }).OrderBy(r => r.ID);
                             var list = selStrSteel_3DMs.Select(r => new { r.ID, r.N1, r.N2 }).OrderBy(r => r.ID).ToList();
-                            var selSteelMem = steelMembers.Where(r => r.BeamType == BeamTypes.Beam);
+                            var selSteelMem = steelMembers.Where(r => r.BeamType == BeamTypes.LongiBeam);
 
                             foreach (PT2D item in sPDF.sReport.PT2Ds)
                             {

@@ -42,7 +42,7 @@ namespace SPDFViewer
             // Column size in model units. When the support has no OD, a default of 88.9 (metric)
             // or 3 (imperial) is used, then scaled by GPS; the dimension is offset by 0.6 of this
             // size.
-            double D = (sUPP_PRITERO.OD == 0 ? (EL_PRITERO.UNIT_L == Unit_Ls.Unit_M ? 88.9 : 3) : sUPP_PRITERO.OD) * EL_PRITERO.GPS;//column size
+            double D = (sUPP_PRITERO.OD == 0 ? (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 88.9 : 3) : sUPP_PRITERO.OD) * EL_PRITERO.GPS;//column size
             Point3D ptColTop = new Point3D(0, 0, 0);
             if (STAAD != null)
             {
@@ -65,14 +65,14 @@ namespace SPDFViewer
             // elevation within ±1000 or ±40.
             if (BEAMID == 0)
             {
-                double len = EL_PRITERO.UNIT_L == Unit_Ls.Unit_M ? 6000 : 240;
+                double len = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 6000 : 240;
                 // Report east/north are mapped into model X/Z. With North along -X, X = -north and
                 // Z = -east; otherwise X = east and Z = -north. The same mapping is used for the
                 // view box filter in cmdManageELs_Click.
                 double east = NorthDir == "-X" ? -pLOADS_TBL.C_NORTH : pLOADS_TBL.C_EAST;
                 double north = NorthDir == "-X" ? -pLOADS_TBL.C_EAST : -pLOADS_TBL.C_NORTH;
                 double elev = pLOADS_TBL.C_EL;
-                double lenTOL = EL_PRITERO.UNIT_L == Unit_Ls.Unit_M ? 1000 : 40;
+                double lenTOL = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1000 : 40;
                 List<SteelMember3D> members = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column && MyFunctions.Dis(east, 0, north, r.X1, 0, r.Z1) < len && Math.Max(r.Y1, r.Y2) > elev - lenTOL && Math.Min(r.Y1, r.Y2) < elev + lenTOL).ToList();
                 SteelMember3D member = members.OrderBy(r => MyFunctions.Dis(east, 0, north, r.X1, 0, r.Z1)).FirstOrDefault();
                 // No column in range means no dimension is drawn; colDIM_3D stays null.
@@ -85,7 +85,7 @@ namespace SPDFViewer
             // (PT0.Y + 0.6*D), so the vector is horizontal. If they coincide, the vector is
             // zero-length and Normalize yields NaN components.
             Vector3D dirDW = Point3D.Subtract(ptColEl, ptColTop); dirDW.Normalize();//pointing to bottom
-            bool IsFtIn = STAAD != null && STAAD.Unit_L == Unit_Ls.Unit_F_I;
+            bool IsFtIn = STAAD != null && STAAD.Unit_L == Unit_Ls.ft;
 
             Vector3D DIM_3XYZ = new Vector3D(pLOADS_TBL.COOR_TBL.COOR_VH.X, pLOADS_TBL.COOR_TBL.COOR_VH.Y, pLOADS_TBL.COOR_TBL.COOR_VH.Z);
             // A zero-length COOR_VH vector falls back to +X so DIM_3D always gets a usable
@@ -115,7 +115,7 @@ namespace SPDFViewer
             var mResult = MessageBox.Show("Do you want to copy Start Coordinates of the steel member [" + member3D.Name + "] to Clipboard", "Confrimation", MessageBoxButton.OKCancel, MessageBoxImage.Question);
             if (mResult != MessageBoxResult.OK) return;
 
-            var FMT = EL_PRITERO.UNIT_L == Unit_Ls.Unit_M ? "0" : "0.0";
+            var FMT = EL_PRITERO.UNIT_L == Unit_Ls.mm ? "0" : "0.0";
             string sText = $"EAST: {member3D.East1.ToString(FMT)}; NORTH: {member3D.North1.ToString(FMT)}; ELEVATION: {member3D.Elev1.ToString(FMT)}; UNIT_L: {EL_PRITERO.UNIT_L}";
             Clipboard.SetText(sText);
             // The clipboard text keeps the "; " separators; only the message shown splits them
@@ -131,7 +131,7 @@ namespace SPDFViewer
             var mResult = MessageBox.Show("Do you want to copy End Coordinates of the steel member [" + member3D.Name + "] to Clipboard", "Confrimation", MessageBoxButton.OKCancel, MessageBoxImage.Question);
             if (mResult != MessageBoxResult.OK) return;
 
-            var FMT = EL_PRITERO.UNIT_L == Unit_Ls.Unit_M ? "0" : "0.0";
+            var FMT = EL_PRITERO.UNIT_L == Unit_Ls.mm ? "0" : "0.0";
             string sText = $"EAST: {member3D.East2.ToString(FMT)}; NORTH: {member3D.North2.ToString(FMT)}; ELEVATION: {member3D.Elev2.ToString(FMT)}; UNIT_L: {EL_PRITERO.UNIT_L}";
             Clipboard.SetText(sText);
             sText = "Following Coordinates have been copied.\r\n" + sText.Replace("; ", "\r\n") + "\r\nPaste them to STAAD model translation.";

@@ -26,7 +26,7 @@ namespace SPDFViewer
             // inches when the model unit is inches, and every offset is then multiplied by
             // EL_PRITERO.GPS to reach scene units. Example: 300 becomes about 11.8 in an inch model
             // before GPS scaling.
-            double scaler = (EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.Inch) ? 25.4 : 1.0;
+            double scaler = (EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch) ? 25.4 : 1.0;
             if (optPlanView.IsChecked == true)
             {
                 // The returned list is kept in the field as well as drawn, so it replaces whatever
@@ -59,7 +59,7 @@ namespace SPDFViewer
 
                 // The column labels use level.UpperEL9 and level.LowerEL without a null check, so
                 // this block relies on level being set whenever columns exist.
-                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Colmun).Count() > 0)
+                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).Count() > 0)
                 {
                     TextVisual3D ttX = new TextVisual3D();
                     Point3D CoosX = new Point3D();
@@ -72,7 +72,7 @@ namespace SPDFViewer
                     bool ss1 = ((mdTbl.NorthDir == "-X" && mdTbl.MainVDir.Z.Abs() > 0.99) || (mdTbl.NorthDir == "-Z" && mdTbl.MainVDir.X.Abs() > 0.99));
                     // Picks the column nearest CoordPoint5 in plan, with Y ignored, so its grid
                     // coordinate can label one axis of the module.
-                    ssmX = (SteelMember3D)SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Colmun) //取得最近角的FC1
+                    ssmX = (SteelMember3D)SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column) //取得最近角的FC1
                         .OrderBy(r => new Point3D(mdTbl.CoordPoint5.X, 0, mdTbl.CoordPoint5.Z).DistanceTo(new Point3D(r.X1, 0, r.Z1)))
                         .First();
 
@@ -116,7 +116,7 @@ namespace SPDFViewer
                     TextVisual3D ttY = new TextVisual3D();
                     // The second axis label uses the column nearest CoordPoint6. In the ss and ss1
                     // cases it shows the coordinate that the first label does not.
-                    ssmX = (SteelMember3D)SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Colmun).OrderBy(r => new Point3D(mdTbl.CoordPoint6.X, 0, mdTbl.CoordPoint6.Z).DistanceTo(new Point3D(r.X1, 0, r.Z1))).First();
+                    ssmX = (SteelMember3D)SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).OrderBy(r => new Point3D(mdTbl.CoordPoint6.X, 0, mdTbl.CoordPoint6.Z).DistanceTo(new Point3D(r.X1, 0, r.Z1))).First();
                     if (ss)
                     {
                         if (ssmX.North1 > 0) { ttY.Text = "N: " + (ssmX.North1).ToDisplayCoord(EL_PRITERO.UNIT_L); } else { ttY.Text = "S: " + (-ssmX.North1).ToDisplayCoord(EL_PRITERO.UNIT_L); }
@@ -194,9 +194,9 @@ namespace SPDFViewer
 
                 // The check looks for Beam members, but the labels below are made only for
                 // Main_Beam members whose two end nodes both lie inside the work box.
-                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Beam).Count() > 0)
+                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.TransBeam).Count() > 0)
                 {
-                    var SelBs = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Main_Beam && mdTbl.WorkVBox.IsIncludes(r.SteelNode1.CoordPoint) && mdTbl.WorkVBox.IsIncludes(r.SteelNode2.CoordPoint)).ToList();
+                    var SelBs = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam && mdTbl.WorkVBox.IsIncludes(r.SteelNode1.CoordPoint) && mdTbl.WorkVBox.IsIncludes(r.SteelNode2.CoordPoint)).ToList();
 
                     foreach (var B in SelBs)
                     {
@@ -227,10 +227,10 @@ namespace SPDFViewer
                 // The title is anchored 3000 left of the leftmost member and 5000 above the
                 // highest one. Main beams are used if there are any, otherwise columns, and Z is
                 // the midpoint of the section's two end points.
-                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Main_Beam).Count() > 0)
-                    CoosT = new Point3D(SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Main_Beam).Select(r => r.PT1.X).Min() - 3000.0 / scaler * EL_PRITERO.GPS, SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Main_Beam).Select(r => r.PT1.Y).Max() + 5000.0 / scaler * EL_PRITERO.GPS, (vSection.CoordPointA9.Z + vSection.CoordPointB9.Z) * 0.5 * EL_PRITERO.GPS);
-                else if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Colmun).Count() > 0)
-                    CoosT = new Point3D(SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Colmun).Select(r => r.PT1.X).Min() - 3000.0 / scaler * EL_PRITERO.GPS, SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Colmun).Select(r => r.PT1.Y).Max() + 5000.0 / scaler * EL_PRITERO.GPS, (vSection.CoordPointA9.Z + vSection.CoordPointB9.Z) * 0.5 * EL_PRITERO.GPS);
+                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam).Count() > 0)
+                    CoosT = new Point3D(SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam).Select(r => r.PT1.X).Min() - 3000.0 / scaler * EL_PRITERO.GPS, SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam).Select(r => r.PT1.Y).Max() + 5000.0 / scaler * EL_PRITERO.GPS, (vSection.CoordPointA9.Z + vSection.CoordPointB9.Z) * 0.5 * EL_PRITERO.GPS);
+                else if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).Count() > 0)
+                    CoosT = new Point3D(SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).Select(r => r.PT1.X).Min() - 3000.0 / scaler * EL_PRITERO.GPS, SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).Select(r => r.PT1.Y).Max() + 5000.0 / scaler * EL_PRITERO.GPS, (vSection.CoordPointA9.Z + vSection.CoordPointB9.Z) * 0.5 * EL_PRITERO.GPS);
                 // A point that stays at the origin means neither member type was found, so the
                 // title is skipped.
                 if ((!(CoosT.X == 0 && CoosT.Y == 0) || CoosT.Z != 0))

@@ -65,7 +65,7 @@ namespace SPDFViewer {
 
 
 		private void Show_Columns_forSystemView() {
-			foreach (SteelMember3D _SteelMember3D in SteelMember3Ds.Where(r => r.BeamType == BeamTypes.COLUMN)) {
+			foreach (SteelMember3D _SteelMember3D in SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column)) {
 				// Old column visuals and labels are removed from both viewports before the list is
 				// cleared. After the clear they can no longer be found to remove.
 				MainViewPort.Children.Remove(_SteelMember3D.V3D);
@@ -78,7 +78,7 @@ namespace SPDFViewer {
 			if (viewOptions.IsShowColumn && SelsPDFs.Count > 0) {
 				PlotTools.Create_Column3Ds(SelsPDFs, strSteels, chkBeamTransparency.IsChecked.GetValueOrDefault(), SteelMember3Ds);
 				List<string> lbls = new List<string>();
-				foreach (SteelMember3D _SteelMember3D in SteelMember3Ds.Where(r => r.BeamType == BeamTypes.COLUMN)) {
+				foreach (SteelMember3D _SteelMember3D in SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column)) {
 					SortViewPort.Children.Add(_SteelMember3D.V3D);
 					// Only the first label with each text is added, so columns that share a name
 					// show a single label.
@@ -94,14 +94,14 @@ namespace SPDFViewer {
 		private void Show_TransBeam_Dims() {
 			if (cmbPlotLevel.SelectedItem == null) return;
 			Level level = cmbPlotLevel.SelectedItem as Level;
-			SteelMember3D transBEAM_3D = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.TRANSBEAM && r.IsSelected).FirstOrDefault();
+			SteelMember3D transBEAM_3D = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.TransBeam && r.IsSelected).FirstOrDefault();
 			if (transBEAM_3D == null) return;
 
 			// Nearest column is measured in plan only, with Y set to 0, so column height does not
 			// affect the choice.
-			SteelMember3D iCOLUMN_3D = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.COLUMN).OrderBy(r => MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, transBEAM_3D.PT1.X, 0, transBEAM_3D.PT1.Z)).FirstOrDefault();
+			SteelMember3D iCOLUMN_3D = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).OrderBy(r => MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, transBEAM_3D.PT1.X, 0, transBEAM_3D.PT1.Z)).FirstOrDefault();
 			if (iCOLUMN_3D == null) return;
-			SteelMember3D jCOLUMN_3D = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.COLUMN).OrderBy(r => MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, transBEAM_3D.PT2.X, 0, transBEAM_3D.PT2.Z)).FirstOrDefault();
+			SteelMember3D jCOLUMN_3D = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).OrderBy(r => MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, transBEAM_3D.PT2.X, 0, transBEAM_3D.PT2.Z)).FirstOrDefault();
 			if (jCOLUMN_3D == null) return;
 
 			string beamDir = "";
@@ -191,31 +191,31 @@ namespace SPDFViewer {
 			if (e.Key == Key.F) {
 				FindElementCommand_Executed(null, null);
 			}
-			else if (e.Key == Key.C && sPDFReviewMode == sPDFReviewModes.Normal) {
+			else if (e.Key == Key.C && sPDFReviewMode == sPDFReviewModes.StressSystem) {
 				ChkViewCoord_Click(MyCommands.ShowCoordinates, e);
 			}
-			else if (e.Key == Key.N && sPDFReviewMode == sPDFReviewModes.Normal) {
+			else if (e.Key == Key.N && sPDFReviewMode == sPDFReviewModes.StressSystem) {
 				SmartViewOption_Click(MyCommands.ShowNodes, e);
 			}
-			else if (e.Key == Key.L && sPDFReviewMode == sPDFReviewModes.Normal) {
+			else if (e.Key == Key.L && sPDFReviewMode == sPDFReviewModes.StressSystem) {
 				SmartViewOption_Click(MyCommands.ShowLoads, e);
 			}
 			else if (e.Key == Key.D) {
 				SmartViewOption_Click(MyCommands.ShowDisplacements, e);
 			}
-			else if (e.Key == Key.S && sPDFReviewMode == sPDFReviewModes.Normal) {
+			else if (e.Key == Key.S && sPDFReviewMode == sPDFReviewModes.StressSystem) {
 				SmartViewOption_Click(MyCommands.ShowNozzleSPads, e);
 			}
-			else if (e.Key == Key.O && sPDFReviewMode == sPDFReviewModes.Normal) {
+			else if (e.Key == Key.O && sPDFReviewMode == sPDFReviewModes.StressSystem) {
 				SmartViewOption_Click(MyCommands.ShowColumns, e);
 			}
-			else if (e.Key == Key.I && sPDFReviewMode == sPDFReviewModes.Normal) {
+			else if (e.Key == Key.I && sPDFReviewMode == sPDFReviewModes.StressSystem) {
 				SmartViewOption_Click(MyCommands.ShowDimsforChanges, e);
 			}
 			else if (e.Key == Key.H) {
 				SmartViewOption_Click(MyCommands.ShowHotDeformed, e);
 			}
-			else if (e.Key == Key.Add && sPDFReviewMode == sPDFReviewModes.Normal) {
+			else if (e.Key == Key.Add && sPDFReviewMode == sPDFReviewModes.StressSystem) {
 				IncreaseTextSizeCommand_Executed(null, null);
 			}
 			else if (e.Key == Key.Subtract) {

@@ -477,7 +477,7 @@ namespace SPDFViewer
                 }
                 // The new dimension is kept in dIM_3D so the next call can remove its arrows and
                 // labels.
-                dIM_3D = new DIM_3D(fromToSPDF.EL_TBL1, fromToSPDF.EL_TBL2, COOR_TBL, MyPrograms.AlbertaPlot);
+                dIM_3D = new DIM_3D(fromToSPDF.EL_TBL1, fromToSPDF.EL_TBL2, COOR_TBL, MyPrograms.sPDFViewer);
                 foreach (MeshElement3D arrow in dIM_3D.V3Ds)
                 {
                     MainViewPort.Children.Add(arrow);

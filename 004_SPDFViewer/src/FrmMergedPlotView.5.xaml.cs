@@ -75,7 +75,7 @@ namespace SPDFViewer
             else
                 view = "SECTION";
 
-            double UNIT_L_Mlt = (EL_PRITERO.UNIT_L == Unit_Ls.IMPERIAL) ? 25.4 : 1;
+            double UNIT_L_Mlt = (EL_PRITERO.UNIT_L == Unit_Ls.inch) ? 25.4 : 1;
 
             if (optISOView.Tag.ToString() != view)
             {

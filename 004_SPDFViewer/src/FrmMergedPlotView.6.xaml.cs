@@ -36,7 +36,7 @@ namespace SPDFViewer {
 
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.Filter = "Excel File (*.xlsx)|*.xlsx";
-            if (sPDFReviewMode == sPDFReviewModes.ByModule) saveFileDialog.FileName = $"Support Load Table ({(cmbPlotGroup.SelectedItem as ModuleDefineTable).Name}).xlsx";
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone) saveFileDialog.FileName = $"Support Load Table ({(cmbPlotGroup.SelectedItem as ModuleDefineTable).Name}).xlsx";
             else saveFileDialog.FileName = $"Support Load Table ({cmbPlotGroup.SelectedItem as string}).xlsx";
 
             if (saveFileDialog.ShowDialog() == true) path = saveFileDialog.FileNames[0];
@@ -54,7 +54,7 @@ namespace SPDFViewer {
             List<LOADS_TBL> loadsTbls = new List<LOADS_TBL>();
             List<REST_NOTE_TBL> restNoteTbls = new List<REST_NOTE_TBL>();
 
-            if (sPDFReviewMode == sPDFReviewModes.ByModule) {
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone) {
                 foreach (var sPDF in SelsPDFs.Where(r => r.sReport != null)) {
                     // A node is kept when its MAX-case support point lies inside the module box.
                     // Coordinates are mapped to the 3D scene axes according to the north
@@ -158,7 +158,7 @@ namespace SPDFViewer {
 
             // Steel data is written only when both columns and level beams of this module exist;
             // the update works on each report's own load rows.
-            if (moduleDefineTable != null && moduleDefineTable.ModuleOrigin == ModuleOrigins.Steel && strSteels.Count() > 0) {
+            if (moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable && strSteels.Count() > 0) {
                 List<StrSteel> strCols = null;
                 if (strSteels != null && strSteels.Where(r => r.IsColumn && r.Module == moduleDefineTable.Name).Count() > 0) {
                     strCols = strSteels.Where(r => r.IsColumn && r.Module == moduleDefineTable.Name).ToList();
@@ -201,19 +201,19 @@ namespace SPDFViewer {
             else if (comp == Companies.SNCML) {
                 // moduleDefineTable is dereferenced without a null test in this branch and the SGC
                 // one.
-                Report_Support_Loads.CreateLoadInformExcel_HWENC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.NorthDir, true, remove, moduleDefineTable.ModuleOrigin == ModuleOrigins.Steel);
+                Report_Support_Loads.CreateLoadInformExcel_HWENC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.NorthDir, true, remove, moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable);
             }
             else if (comp == Companies.SGC) {
-                Report_Support_Loads.CreateLoadInformExcel_SGC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, remove, NorthDir, moduleDefineTable.ModuleOrigin == ModuleOrigins.Steel, ModuleDefineTables);
+                Report_Support_Loads.CreateLoadInformExcel_SGC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, remove, NorthDir, moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable, ModuleDefineTables);
             }
             else if (comp == Companies.HTE) {
-                Report_Support_Loads.CreateLoadInformExcel_HTE(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.DisplayOpt, remove, moduleDefineTable != null && moduleDefineTable.ModuleOrigin == ModuleOrigins.Steel);
+                Report_Support_Loads.CreateLoadInformExcel_HTE(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.DisplayOpt, remove, moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable);
             }
             else if (comp == Companies.Annexure_1) {
                 Report_Support_Loads.CreateLoadInformExcel_Annexure_1(path, PRJ_NAME, NorthDir, loadsTbls, restNoteTbls, sPDFs, Unit_L, remove);
             }
             else {
-                Report_Support_Loads.CreateLoadInformExcel_Default(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.DisplayOpt, remove, moduleDefineTable != null && moduleDefineTable.ModuleOrigin == ModuleOrigins.Steel);
+                Report_Support_Loads.CreateLoadInformExcel_Default(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.DisplayOpt, remove, moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable);
             }
         }
 
@@ -222,7 +222,7 @@ namespace SPDFViewer {
             double lines = 3;
 
 
-            if (sPDFReviewMode == sPDFReviewModes.ByPlanNor) {
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem) {
                 name = $"{cmbPlotGroup.SelectedItem as string}.pdf";
             }
             else {

@@ -153,7 +153,7 @@ namespace SPDFViewer
                 var s = SUPP.OD.NPSFROMOD(EL_PRITERO.UNIT_L);
                 if (s == "")
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.MM) s = SUPP.OD.ToString("0") + " " + EL_PRITERO.UNIT_L.ToString();
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.mm) s = SUPP.OD.ToString("0") + " " + EL_PRITERO.UNIT_L.ToString();
                     else s = SUPP.OD.ToString("0.0") + " " + EL_PRITERO.UNIT_L.ToString();
                 }
                 txtSuppNPS.Text = s;
@@ -161,7 +161,7 @@ namespace SPDFViewer
                 // otherwise east is X and north is negated Z. Elevation is always Y.
                 if (NorthDir == "-X")
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.FTIN)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                     {
                         txtSuppEast.Text = COOR != null ? (COOR.COOR_Z * -1).ToShowFtInch(2) : "";
                         txtSuppNorth.Text = COOR != null ? (COOR.COOR_X * -1).ToShowFtInch(2) : "";
@@ -174,7 +174,7 @@ namespace SPDFViewer
                 }
                 else
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.FTIN)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                     {
                         txtSuppEast.Text = COOR != null ? (COOR.COOR_X).ToShowFtInch(2) : "";
                         txtSuppNorth.Text = COOR != null ? (COOR.COOR_Z * -1).ToShowFtInch(2) : "";
@@ -185,7 +185,7 @@ namespace SPDFViewer
                         txtSuppNorth.Text = COOR != null ? (COOR.COOR_Z * -1).ToString("0") : "";
                     }
                 }
-                if (EL_PRITERO.UNIT_L == Unit_Ls.FTIN)
+                if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                 {
                     txtSuppEL.Text = COOR != null ? COOR.COOR_Y.ToShowFtInch(2) : "";
                 }
@@ -208,7 +208,7 @@ namespace SPDFViewer
                     else
                     {
                         string s;
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.MM) s = SUPPs[0].OD.ToString("0") + " " + EL_PRITERO.UNIT_L.ToString();
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.mm) s = SUPPs[0].OD.ToString("0") + " " + EL_PRITERO.UNIT_L.ToString();
                         else s = SUPPs[0].OD.ToString("0.0") + " " + EL_PRITERO.UNIT_L.ToString();
                         txtSuppNPS.Text = s;
                     }

@@ -117,7 +117,7 @@ namespace SPDFViewer
                 }
                 chkFullScreen.IsEnabled = true;
 
-                if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.sPDFs)
+                if (frmSPDFViewer.sPDFViewMode == sPDFViewModes.DesignVSStress)
                 {
                     if (frmSPDFViewer.lstsPDFs.Items.Contains(sPDF))
                     {

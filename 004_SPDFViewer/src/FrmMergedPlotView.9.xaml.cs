@@ -94,7 +94,7 @@ namespace SPDFViewer
                         // A largest-box origin with fewer than three levels drops its levels and
                         // takes the elevation span from all documents. The local bounds are
                         // reloaded so the box below uses the new span.
-                        if (mdTbl.ModuleOrigin == ModuleOrigins.LargestBox && mdTbl.ELs.Count() < 3 && sPDFs.Count() > 0)
+                        if (mdTbl.ModuleOrgin == ModuleOrigins.PerModuleTable && mdTbl.ELs.Count() < 3 && sPDFs.Count() > 0)
                         {
                             mdTbl.ELs.Clear();
                             mdTbl.EL1 = sPDFs.Min(r => r.VBox.EL1).ToInt32() - 4 * extension;

@@ -66,7 +66,7 @@ namespace SPDFViewer
                     {
                         // For inch models the OD text is divided by 25.4, so an OD of 168.3
                         // becomes 6.63 before the GPS scale is applied.
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.Inch) size = StringExtensions.ToDouble(odText) / 25.4 * EL_PRITERO.GPS; else size = StringExtensions.ToDouble(odText) * EL_PRITERO.GPS;
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch) size = StringExtensions.ToDouble(odText) / 25.4 * EL_PRITERO.GPS; else size = StringExtensions.ToDouble(odText) * EL_PRITERO.GPS;
                     }
                     // The label sits at the element midpoint: with ends at X 0 and 1000 and GPS
                     // 0.001 it lands at X 0.5.
@@ -104,7 +104,7 @@ namespace SPDFViewer
                     string odText = StringExtensions.ODfromNPS(row.COOR_REF_PSIZEN.ToString());
                     if (StringExtensions.IsNumeric(odText))
                     {
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.Inch) size = StringExtensions.ToDouble(odText) / 25.4 * EL_PRITERO.GPS; else size = StringExtensions.ToDouble(odText) * EL_PRITERO.GPS;
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch) size = StringExtensions.ToDouble(odText) / 25.4 * EL_PRITERO.GPS; else size = StringExtensions.ToDouble(odText) * EL_PRITERO.GPS;
                     }
                     double midX = 0.5 * (row.X91 + row.X92) * EL_PRITERO.GPS;
                     double midY = 0.5 * (row.Y91 + row.Y92) * EL_PRITERO.GPS;
@@ -128,7 +128,7 @@ namespace SPDFViewer
 
             // Columns are searched within 240 in inch models or 6000 otherwise, both scaled by GPS
             // like the coordinates.
-            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.Inch ? 240 : 6000) * EL_PRITERO.GPS;
+            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 240 : 6000) * EL_PRITERO.GPS;
 
             foreach (NODE_3D x in nODE_3Ds)
             {
@@ -162,7 +162,7 @@ namespace SPDFViewer
                     {
                         // Unlike element notes, od is kept unscaled here and GPS is applied when
                         // the label is built.
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.Inch) od = StringExtensions.ToDouble(odText) / 25.4; else od = StringExtensions.ToDouble(odText);
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch) od = StringExtensions.ToDouble(odText) / 25.4; else od = StringExtensions.ToDouble(odText);
                     }
 
                     // Distance to a column is measured in plan only (Y set to 0), from the

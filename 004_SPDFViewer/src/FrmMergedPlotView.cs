@@ -109,7 +109,7 @@ namespace SPDFViewer
                     {
                         // With inch length units the diameter is divided by 25.4. For example, a
                         // value of 273.1 becomes about 10.75.
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.Inch)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                             od = (str.ToDouble()) / 25.4;
                         else
                             od = str.ToDouble();
@@ -146,7 +146,7 @@ namespace SPDFViewer
                     // (otherwise) of the previous row's elevation. This thins out stacked labels.
                     // Y is still updated for skipped rows, so a run of close elevations is
                     // compared pairwise and not against the last label drawn.
-                    if (Math.Abs(x10.COOR_Y9 - Y) > ((EL_PRITERO.UNIT_L == Unit_Ls.Inch) ? 1 : 25.4))
+                    if (Math.Abs(x10.COOR_Y9 - Y) > ((EL_PRITERO.UNIT_L == Unit_Ls.inch) ? 1 : 25.4))
                     {
                         Vector3D vv = new Vector3D(0, 0, 0);
                         // When the outgoing element is mostly vertical (|VY1| > 0.5), the label
@@ -240,9 +240,9 @@ namespace SPDFViewer
         // Show Coordinates command
         private void ShowCoordinatesCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            // Display toggles are disabled during any review mode other than None. The
+            // Display toggles are disabled during any review mode other than StressSystem. The
             // hot/deformed toggle, search and exit stay available.
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -256,7 +256,7 @@ namespace SPDFViewer
         // Show Nodes command
         private void ShowNodesCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -270,7 +270,7 @@ namespace SPDFViewer
         // Show Loads command
         private void ShowLoadsCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -284,7 +284,7 @@ namespace SPDFViewer
         // Show Displacements command
         private void ShowDisplacementsCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -298,7 +298,7 @@ namespace SPDFViewer
         // Show NozzleSPads command
         private void ShowNozzleSPadsCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -312,7 +312,7 @@ namespace SPDFViewer
         // Show Columns command
         private void ShowColumnsCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -326,7 +326,7 @@ namespace SPDFViewer
         // Show DimsforChanges command
         private void ShowDimsforChangesCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -352,7 +352,7 @@ namespace SPDFViewer
         // Increase Text Size command
         private void IncreaseTextSizeCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -371,7 +371,7 @@ namespace SPDFViewer
         // Increase Supp Size command
         private void IncreaseSuppSizeCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -387,7 +387,7 @@ namespace SPDFViewer
         // Decrease Text Size command
         private void DecreaseTextSizeCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;
@@ -405,7 +405,7 @@ namespace SPDFViewer
         // Decrease Supp Size command
         private void DecreaseSuppSizeCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (sPDFReviewMode == sPDFReviewModes.None)
+            if (sPDFReviewMode == sPDFReviewModes.StressSystem)
                 e.CanExecute = true;
             else
                 e.CanExecute = false;

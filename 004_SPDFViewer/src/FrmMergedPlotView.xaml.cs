@@ -65,7 +65,7 @@ namespace SPDFViewer
                 // In merged view the bounds come from the module table, so moduleDefineTable must
                 // be set before this is read. In other modes they are the union of the selected
                 // documents' boxes, and an empty SelsPDFs throws.
-                if (sPDFReviewMode == sPDFReviewModes.MergedView)
+                if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 {
                     return moduleDefineTable.X1;
                 }
@@ -80,7 +80,7 @@ namespace SPDFViewer
         {
             get
             {
-                if(sPDFReviewMode == sPDFReviewModes.MergedView)
+                if(sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 {
                     // When EL1 equals EL2, the module defines no elevation band, so the selected
                     // documents' own lowest Y is used. The same test in Y2 gives the highest Y. If
@@ -106,7 +106,7 @@ namespace SPDFViewer
         {
             get
             {
-                if (sPDFReviewMode == sPDFReviewModes.MergedView)
+                if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 {
                     return moduleDefineTable.Z1;
                 }
@@ -121,7 +121,7 @@ namespace SPDFViewer
         {
             get
             {
-                if (sPDFReviewMode == sPDFReviewModes.MergedView)
+                if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 {
                     return moduleDefineTable.X2;
                 }
@@ -137,7 +137,7 @@ namespace SPDFViewer
         {
             get
             {
-                if (sPDFReviewMode == sPDFReviewModes.MergedView)
+                if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 {
                     if (moduleDefineTable.EL1 == moduleDefineTable.EL2 && SelsPDFs.Count() > 0)
                     {
@@ -161,7 +161,7 @@ namespace SPDFViewer
         {
             get
             {
-                if (sPDFReviewMode == sPDFReviewModes.MergedView)
+                if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
                 {
                     return moduleDefineTable.Z2;
                 }

@@ -245,28 +245,28 @@ namespace SPDFViewer
             {
                 // The section is stored as the upper-case enum name. The load step compares
                 // against the same upper-case form, so both sides must keep matching.
-                result = MyIFC.IFCSections.CIRCULAR.ToString().ToUpper();
-                Options_IFC.IFCSection = MyIFC.IFCSections.CIRCULAR;
+                result = MyIFC.IFCSections.Circle.ToString().ToUpper();
+                Options_IFC.IFCSection = MyIFC.IFCSections.Circle;
             }
             else if (optPentagonal.IsChecked ?? false)
             {
-                result = MyIFC.IFCSections.PENTAGONAL.ToString().ToUpper();
-                Options_IFC.IFCSection = MyIFC.IFCSections.PENTAGONAL;
+                result = MyIFC.IFCSections.Pentagon.ToString().ToUpper();
+                Options_IFC.IFCSection = MyIFC.IFCSections.Pentagon;
             }
             else if (optHexagonal.IsChecked ?? false)
             {
-                result = MyIFC.IFCSections.HEXAGONAL.ToString().ToUpper();
-                Options_IFC.IFCSection = MyIFC.IFCSections.HEXAGONAL;
+                result = MyIFC.IFCSections.Hexagon.ToString().ToUpper();
+                Options_IFC.IFCSection = MyIFC.IFCSections.Hexagon;
             }
             else if (optOctagonal.IsChecked ?? false)
             {
-                result = MyIFC.IFCSections.OCTAGONAL.ToString().ToUpper();
-                Options_IFC.IFCSection = MyIFC.IFCSections.OCTAGONAL;
+                result = MyIFC.IFCSections.Octagon.ToString().ToUpper();
+                Options_IFC.IFCSection = MyIFC.IFCSections.Octagon;
             }
             else
             {
-                result = MyIFC.IFCSections.RECTANGLE.ToString().ToUpper();
-                Options_IFC.IFCSection = MyIFC.IFCSections.RECTANGLE;
+                result = MyIFC.IFCSections.Rectangle.ToString().ToUpper();
+                Options_IFC.IFCSection = MyIFC.IFCSections.Rectangle;
             }
             frmSPDFViewer.ConfigSave("IFC_SECTION", result);
 
@@ -292,7 +292,7 @@ namespace SPDFViewer
             frmSPDFViewer.ConfigSave("IFC_COLOR4", result);
 
             // IFC Shift
-            if (EL_PRITERO.UNIT_L == Unit_Ls.FT)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
             { // ft
                 Options_IFC.EastShift = txtEast.Text.Trim().ToFt() * 12; // save shift to inch
                 Options_IFC.NorthShift = txtNorth.Text.Trim().ToFt() * 12;
@@ -337,13 +337,13 @@ namespace SPDFViewer
             tmp = "RECTANGLE";
             frmSPDFViewer.ConfigRead("IFC_SECTION", ref tmp);
             // Any stored section value that is not recognised selects Rectangular.
-            if (tmp == MyIFC.IFCSections.CIRCULAR.ToString().ToUpper())
+            if (tmp == MyIFC.IFCSections.Circle.ToString().ToUpper())
                 optCircular.IsChecked = true;
-            else if (tmp == MyIFC.IFCSections.PENTAGONAL.ToString().ToUpper())
+            else if (tmp == MyIFC.IFCSections.Pentagon.ToString().ToUpper())
                 optPentagonal.IsChecked = true;
-            else if (tmp == MyIFC.IFCSections.HEXAGONAL.ToString().ToUpper())
+            else if (tmp == MyIFC.IFCSections.Hexagon.ToString().ToUpper())
                 optHexagonal.IsChecked = true;
-            else if (tmp == MyIFC.IFCSections.OCTAGONAL.ToString().ToUpper())
+            else if (tmp == MyIFC.IFCSections.Octagon.ToString().ToUpper())
                 optOctagonal.IsChecked = true;
             else
                 optRectangular.IsChecked = true;
@@ -396,7 +396,7 @@ namespace SPDFViewer
 
             // The unit labels follow the current length unit, which must agree with the conversion
             // done on Save.
-            if (EL_PRITERO.UNIT_L == Unit_Ls.FT)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
             {
                 lblEastUnit.Text = "feet";
                 lblNorthUnit.Text = "feet";

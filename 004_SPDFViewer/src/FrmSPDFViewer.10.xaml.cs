@@ -29,7 +29,7 @@ namespace SPDFViewer
     {
       if ( sReport == null ) return;
       int xx = sReport.REST_NOTE_TBLs.Count;
-			double driginal_Unit = RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Meter ? 1000.0 : 39.370078740157483;
+			double driginal_Unit = RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1000.0 : 39.370078740157483;
 
 			foreach ( RESTNOTE_3D restNote_3D in rESTNOTE_3Ds )
       {
@@ -81,7 +81,7 @@ namespace SPDFViewer
         // In a Feet model the OD from ODfromNPS is divided by 25.4 to match the inch length unit,
         // e.g. 168.3 / 25.4 = 6.63; otherwise it is used as is. GPS then scales it like the
         // coordinates.
-        if ( RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Feet ) x = str.ToDouble() / 25.4;
+        if ( RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ) x = str.ToDouble() / 25.4;
 				else x = str.ToDouble(); 
 
 				// Each comma-separated part of the merged note goes on its own line.
@@ -145,7 +145,7 @@ namespace SPDFViewer
 				// A pipe size with no numeric OD leaves od at 0 for the label size.
 				if ( odstr.IsNumeric() )
 				{
-					if ( RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Feet ) od = odstr.ToDouble() / 25.4 * EL_PRITERO.GPS;
+					if ( RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ) od = odstr.ToDouble() / 25.4 * EL_PRITERO.GPS;
 					else od = odstr.ToDouble() * EL_PRITERO.GPS;
 				}
 
@@ -176,7 +176,7 @@ namespace SPDFViewer
 				string odstr = r.COOR_REF_PSIZEN.ToString().ODfromNPS();
 				if ( odstr.IsNumeric() )
 				{
-					if ( RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.Feet ) od = odstr.ToDouble() / 25.4 * EL_PRITERO.GPS;
+					if ( RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ) od = odstr.ToDouble() / 25.4 * EL_PRITERO.GPS;
 					else od = odstr.ToDouble() * EL_PRITERO.GPS;
 				}
 

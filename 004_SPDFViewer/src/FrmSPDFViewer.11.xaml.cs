@@ -43,7 +43,7 @@ namespace SPDFViewer
             {
                 // Clears the stored keyword so later matching does not carry over an old search.
                 sPDFSearch.Sword = "";
-                if (sPDFViewMode == sPDFViewModes.IFC)
+                if (sPDFViewMode == sPDFViewModes.StressVSIFC)
                 {
                     // Nothing is filtered here, so both numbers in the header are the full IFC
                     // count.
@@ -58,18 +58,18 @@ namespace SPDFViewer
                     lstsPDFs_IFC_SelectionChanged(null, null);
                 }
                                 
-                else if(sPDFViewMode == sPDFViewModes.NEW_DESIGN|| sPDFViewMode == sPDFViewModes.NEW_STRESS_3D)
+                else if(sPDFViewMode == sPDFViewModes.StressVSNEW|| sPDFViewMode == sPDFViewModes.DesignVSNEW)
                 {
                     // The denominator counts every unstressed record in sPDFs, not the NEW subset.
                     // The two numbers can differ even when nothing is filtered.
                     lblgrpsPDFsHeader.Text = string.Format("NEW ISOs sPDF ({0}/{1})", sPDFs_NEW.Count(), sPDFs.Where(r => !r.IsStressed).Count());
                     chkgrpsPDFsHeaderperNodes.IsEnabled = false; chkgrpsPDFsHeaderperNodes.Visibility = Visibility.Hidden;
-                    if(sPDFViewMode == sPDFViewModes.NEW_DESIGN)
+                    if(sPDFViewMode == sPDFViewModes.StressVSNEW)
                     {
                         grpsPDFs_Old.Header = "Stress ISO sPDF (0/" + sPDFs.Where(r => r.IsLatest && r.IsStressed).Count().ToString() + ")";
                         lstsPDFs_Stress.ItemsSource = null;
                     }
-                    else if(sPDFViewMode == sPDFViewModes.NEW_STRESS_3D)
+                    else if(sPDFViewMode == sPDFViewModes.DesignVSNEW)
                     {
                         grpsPDFs_Old.Header = "3D CAD ISO sPDF (0/" + sPDFs.Where(r =>r.IsStressed).Count().ToString() + ")";
                         lstsPDFs_Design.ItemsSource= null;
@@ -130,7 +130,7 @@ namespace SPDFViewer
                     }
                 }
             }
-            else if (s.ToUpper().Replace(" ", "").Replace(".", "") == "ISLAYOUTCHANGED" && sPDFViewMode == sPDFViewModes.NEW_CHANGED)
+            else if (s.ToUpper().Replace(" ", "").Replace(".", "") == "ISLAYOUTCHANGED" && sPDFViewMode == sPDFViewModes.DesignVSDesign)
             {
                 // The Yes or No answer is passed to the compare form as a boolean.
                 MessageBoxResult dlg = MessageBox.Show("Do you want to include sPDFs with no old version of overwrapped volume?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -158,7 +158,7 @@ namespace SPDFViewer
                 // per-field criteria from it.
                 sPDFSearch.Sword = s.ToUpper();
 
-                if (sPDFViewMode == sPDFViewModes.IFC)
+                if (sPDFViewMode == sPDFViewModes.StressVSIFC)
                 {
                     List<SPDF> _sPDFs_IFC = new List<SPDF>();
                     #region Search
@@ -281,7 +281,7 @@ namespace SPDFViewer
                     grpsPDFs_Old.Header = "Stress ISO sPDF (0/" + sPDFs.Where(r => r.IsLatest && r.IsStressed).Count().ToString() + ")";
                     lstsPDFs_IFC_SelectionChanged(null, null);
                 }
-                else if(sPDFViewMode == sPDFViewModes.NEW_DESIGN|| sPDFViewMode == sPDFViewModes.NEW_STRESS_3D)
+                else if(sPDFViewMode == sPDFViewModes.StressVSNEW|| sPDFViewMode == sPDFViewModes.DesignVSNEW)
                 {
                     List<SPDF> _sPDFs = new List<SPDF>();
                     #region Search
@@ -381,12 +381,12 @@ namespace SPDFViewer
                     lstsPDFs_NEW.ItemsSource = sPDFs_NEW.Where(r => _sPDFs.Select(x => x.FILE_ID).Contains(r.FILE_ID)).OrderBy(r => r.Name_sPDFID);
                     lblgrpsPDFsHeader.Text = string.Format("NEW ISOs sPDF ({0}/{1})", lstsPDFs_NEW.Items.Count, sPDFs.Where(r=>!r.IsStressed).Count());
                     chkgrpsPDFsHeaderperNodes.Visibility = Visibility.Hidden;
-                    if (sPDFViewMode == sPDFViewModes.NEW_DESIGN)
+                    if (sPDFViewMode == sPDFViewModes.StressVSNEW)
                     {
                         grpsPDFs_Old.Header = "Stress ISO sPDF (0/" + sPDFs.Where(r => r.IsLatest && r.IsStressed).Count().ToString() + ")";
                         lstsPDFs_Stress.ItemsSource = null;
                     }
-                    else if (sPDFViewMode == sPDFViewModes.NEW_STRESS_3D)
+                    else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
                     {
                         grpsPDFs_Old.Header = "3D CAD ISO sPDF (0/" + sPDFs.Where(r => r.IsStressed).Count().ToString() + ")";
                         lstsPDFs_Stress.ItemsSource = null;
@@ -446,7 +446,7 @@ namespace SPDFViewer
                         if (sPDFSearch.IsTag) _sPDFs.RemoveAll(r => !r.ENG_TAGNOs.MatchString(sPDFSearch.WTag));
                         // In NEW_CHANGED mode, change flags come from the change-point table keyed
                         // by Name_sPDFID rather than from each record's own flags.
-                        if (sPDFViewMode == sPDFViewModes.NEW_CHANGED) 
+                        if (sPDFViewMode == sPDFViewModes.DesignVSDesign) 
                         {
                             // Each list holds distinct sPDF ids that have at least one
                             // layout-change point; line 375 does the same for support-change

@@ -41,7 +41,7 @@ namespace SPDFViewer
                 case "mnuExportsPDFList_All":
                 case "cmforlstsPDFs_ExportsPDFList_All":
                 case "cmforlstsPDFs_IFC_ExportsPDFList_All":
-                    if (sPDFViewMode == sPDFViewModes.SPDF_IFC)
+                    if (sPDFViewMode == sPDFViewModes.StressVSIFC)
                     {
                         sPDFs_.AddRange(sPDFs_IFC);
                     }
@@ -72,7 +72,7 @@ namespace SPDFViewer
                 case "cmforlstsPDFs_IFC_ExportsPDFList_Filetered":
                     // Only a filtered export adds the search text to the file name.
                     sPDFs_Selected = true;
-                    if (sPDFViewMode == sPDFViewModes.SPDF_IFC)
+                    if (sPDFViewMode == sPDFViewModes.StressVSIFC)
                     {
                         // Items holds what the list currently shows after filtering, not the full
                         // collection.
@@ -92,7 +92,7 @@ namespace SPDFViewer
                 case "mnuExportsPDFList_Selected":
                 case "cmforlstsPDFs_ExportsPDFList_Selected":
                 case "cmforlstsPDFs_IFC_ExportsPDFList_Selected":
-                    if (sPDFViewMode == sPDFViewModes.SPDF_IFC)
+                    if (sPDFViewMode == sPDFViewModes.StressVSIFC)
                     {
                         foreach (var item in lstsPDFs_IFC.SelectedItems)
                         {
@@ -111,7 +111,7 @@ namespace SPDFViewer
                 // any other mode the list stays empty and the "nothing to export" message is
                 // shown.
                 case "cmforlstsPDFs_NEW_ExportsPDFList_All":
-                    if (sPDFViewMode == sPDFViewModes.SPDF_NEW)
+                    if (sPDFViewMode == sPDFViewModes.StressVSNEW)
                     {
                         foreach (var item in lstsPDFs_NEW.Items)
                         {
@@ -127,12 +127,12 @@ namespace SPDFViewer
             {
                 string xlFileName = "";
                 bool type_IFC = false;
-                if (sPDFViewMode == sPDFViewModes.SPDF_IFC)
+                if (sPDFViewMode == sPDFViewModes.StressVSIFC)
                 {
                     type_IFC = true;
                     xlFileName = "IFC ISO List";
                 }
-                else if (sPDFViewMode == sPDFViewModes.SPDF_NEW)
+                else if (sPDFViewMode == sPDFViewModes.StressVSNEW)
                 {
                     xlFileName = "New sPDF List";
                 }
@@ -223,7 +223,7 @@ namespace SPDFViewer
         /// </summary>
         private void MenuItem_SubmenuOpened(object sender, RoutedEventArgs e)
         {
-            if (sPDFViewMode == sPDFViewModes.SPDF_IFC)
+            if (sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 mnuExportsPDFList_All.Header = "Export IFC ISO List to Excel (_All)";
                 mnuExportsPDFList_Filetered.Header = "Export IFC ISO List to Excel (_Filtered)";

@@ -509,7 +509,7 @@ namespace SPDFViewer
         {
             // Deleting is allowed only in the eNewE3D view mode with a selection. The Delete key
             // calls the handler directly, without this check.
-            if (sPDFViewMode == sPDFViewModes.eNewE3D && lstsPDFs_NEW.SelectedItems.Count > 0)
+            if (sPDFViewMode == sPDFViewModes.StressVSNEW && lstsPDFs_NEW.SelectedItems.Count > 0)
             {
                 e.CanExecute = true;
             }
@@ -568,8 +568,8 @@ namespace SPDFViewer
 
             // The view mode decides which document's elements are made transparent. Modes not
             // listed only update the stored option.
-            if (sPDFViewMode == sPDFViewModes.eNewE3D ||
-                sPDFViewMode == sPDFViewModes.GenmodelViewer)
+            if (sPDFViewMode == sPDFViewModes.StressVSNEW ||
+                sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 if (sPDF_Stress != null && sPDF_Stress.sReport != null)
                 {
@@ -582,8 +582,8 @@ namespace SPDFViewer
                     }
                 }
             }
-            else if (sPDFViewMode == sPDFViewModes.ObjectBrowser ||
-                sPDFViewMode == sPDFViewModes.Sketchup)
+            else if (sPDFViewMode == sPDFViewModes.DesignVSStress ||
+                sPDFViewMode == sPDFViewModes.StressVSStress)
             {
                 if (sPDF != null && sPDF.sReport != null)
                 {

@@ -165,13 +165,13 @@ namespace SPDFViewer
 
             // In the compare modes the click flips the shared check box and runs its handler, so
             // both drawings switch together.
-            if (sPDFViewMode == sPDFViewModes.sPDFCompareOnly || sPDFViewMode == sPDFViewModes.sPDFCompareWithDesignStr ||
-                sPDFViewMode == sPDFViewModes.sPDFCompareWithStressedDesignStr)
+            if (sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.DesignVSNEW ||
+                sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 chkViewC2ISO.IsChecked = !bIsC2ISO;
                 ChkViewC2ISO_Click(null, null);
             }
-            else if (sPDFViewMode == sPDFViewModes.sPDFWithStressedDesignStr || sPDFViewMode == sPDFViewModes.sPDFWithDesignStr)
+            else if (sPDFViewMode == sPDFViewModes.StressVSStress || sPDFViewMode == sPDFViewModes.DesignVSDesign)
             {
                 // The image Tag records which drawing variant is loaded; a click loads the other
                 // one. With no Tag, the check box state is used instead.
@@ -195,12 +195,12 @@ namespace SPDFViewer
             var bIsC2ISO = chkViewC2ISO.IsChecked.Value;
             // In the plain view mode only the check box is flipped; in the design modes only this
             // image is reloaded.
-            if (sPDFViewMode == sPDFViewModes.sPDFOnly)
+            if (sPDFViewMode == sPDFViewModes.DesignVSStress)
             {
                 chkViewC2ISO.IsChecked = !bIsC2ISO;
                 ChkViewC2ISO_Click(null, null);
             }
-            else if (sPDFViewMode == sPDFViewModes.sPDFWithDesignStr || sPDFViewMode == sPDFViewModes.sPDFWithStressedDesignStr)
+            else if (sPDFViewMode == sPDFViewModes.DesignVSDesign || sPDFViewMode == sPDFViewModes.StressVSStress)
             {
                 if (imgPDF.Tag != null) bIsC2ISO = !imgPDF.Tag.ToString().ToBool();
                 SPDF curSpdf = (SPDF)lstsPDFs.SelectedItem;

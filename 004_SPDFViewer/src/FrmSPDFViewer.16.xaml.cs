@@ -103,12 +103,12 @@ namespace SPDFViewer
 
             // These values depend only on the global UNIT_L setting. They are fallbacks and are
             // replaced further down when the hanger rows carry their own unit text.
-            string fUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.Engineering ? "lb." : "N.";
-            string sUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.Engineering ? "lb./inch." : "N./mm.";
+            string fUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch ? "lb." : "N.";
+            string sUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch ? "lb./inch." : "N./mm.";
 
-            string lengthUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.Engineering ? "inch." : "mm.";
-            string tUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.Engineering ? "F." : "C.";
-            string cUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.Engineering ? "psi." : "kPa";
+            string lengthUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch ? "inch." : "mm.";
+            string tUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch ? "F." : "C.";
+            string cUnit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch ? "psi." : "kPa";
 
             var ee = l_HANGERS_TBLs.Where(r => r.FUNITS != "");
             var ss = l_HANGERS_TBLs.Where(r => r.SRUNITS != "");

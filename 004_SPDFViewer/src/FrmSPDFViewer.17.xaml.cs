@@ -122,7 +122,7 @@ namespace SPDFViewer
         {
             // Delete only unlinks stress drawings in StressIso mode, matching the context menu
             // shown below.
-            if (sPDFViewMode == sPDFViewModes.StressIso && e.Key == Key.Delete && lstsPDFs_Stress.SelectedItems.Count > 0)
+            if (sPDFViewMode == sPDFViewModes.StressVSIFC && e.Key == Key.Delete && lstsPDFs_Stress.SelectedItems.Count > 0)
             {
                 cmforlstsPDFs_Stress_Remove_Click(null, null);// 20160509
             }
@@ -130,7 +130,7 @@ namespace SPDFViewer
 
         private void lstsPDFs_Stress_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            if (sPDFViewMode != sPDFViewModes.StressIso)
+            if (sPDFViewMode != sPDFViewModes.StressVSIFC)
                 cmforlstsPDFs_Stress.Visibility = Visibility.Collapsed;
             else cmforlstsPDFs_Stress.Visibility = Visibility.Visible;
         }
@@ -167,7 +167,7 @@ namespace SPDFViewer
                     // The comparison fills a fresh list by coordinates. Each non-null row is
                     // copied field by field into the issued drawing's table, so the two lists do
                     // not share entries.
-                    ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.Reports, _sPDF_IFC.Name_sPDF2, NorthDir, EL_PRITERO.UNIT_L, _sReports, _sPDF_IFC.sGenM, _CNG_POINT_TBLs, out _IsLayoutChanged, out _IsSupportChanged);
+                    ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.StressVSIFC, _sPDF_IFC.Name_sPDF2, NorthDir, EL_PRITERO.UNIT_L, _sReports, _sPDF_IFC.sGenM, _CNG_POINT_TBLs, out _IsLayoutChanged, out _IsSupportChanged);
                     foreach (CNG_POINT_TBL r in _CNG_POINT_TBLs.Where(r => r != null))
                     {
                         CNG_POINT_TBLs_IFC.Add(new CNG_POINT_TBL()
@@ -336,7 +336,7 @@ namespace SPDFViewer
                     // direction and flipped, so it reads away from the reference point instead of
                     // running back over the leader. Load arrows are excluded because their text
                     // must stay tied to the arrow geometry.
-                    if (Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, _Vec) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.SuppLoadArrow) // displ could be created
+                    if (Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, _Vec) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D) // displ could be created
                     {
                         TEXT_RELO_TBL.SelectedText.Position = Point3D.Add(new Point3D(_Point3D.X, _Point3D.Y, _Point3D.Z), TEXT_RELO_TBL.SelectedText.Width * TEXT_RELO_TBL.SelectedText.TextDirection);
                         TEXT_RELO_TBL.SelectedText.TextDirection = new Vector3D(-TEXT_RELO_TBL.SelectedText.TextDirection.X, -TEXT_RELO_TBL.SelectedText.TextDirection.Y, -TEXT_RELO_TBL.SelectedText.TextDirection.Z);
@@ -357,7 +357,7 @@ namespace SPDFViewer
                 // A model label with no leader snaps back to its original position. Every other
                 // text type follows the cursor, even when detached.
                 if (TEXT_RELO_TBL.SelectedText.LeaderLine == null &&
-                    TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.LMLabel)
+                    TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.EL_NOTE_3D)
                 {
                     TEXT_RELO_TBL.SelectedText.Position = new System.Windows.Media.Media3D.Point3D(TEXT_RELO_TBL.SelectedText.PositionOrg.X, TEXT_RELO_TBL.SelectedText.PositionOrg.Y, TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                 }
@@ -366,7 +366,7 @@ namespace SPDFViewer
                     TEXT_RELO_TBL.SelectedText.Position = _Point3D;
                 }
 
-                if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.SuppLoadArrow)// ArrowVisual3D
+                if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPL_3D)// ArrowVisual3D
                 {
                     MeshArrow3D _ArrowVisual3D = null;
                     foreach (DISPL_3D rr in dISPL_3Ds)

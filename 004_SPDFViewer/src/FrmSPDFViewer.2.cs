@@ -39,7 +39,7 @@ namespace SPDFViewer
 
             switch (sPDFViewMode)
             {
-                case sPDFViewModes.Compare_sPDFs:
+                case sPDFViewModes.StressVSIFC:
                     #region
                     if (IsViewSGenM && sPDF_IFC != null)
                     {
@@ -238,7 +238,7 @@ namespace SPDFViewer
 
                     #endregion
                     break;
-                case sPDFViewModes.Compare_EdPDFs:
+                case sPDFViewModes.StressVSNEW:
                     #region
                     if (IsViewSGenM && sPDF_NEW != null && sPDF_NEW.sGenM != null)
                     {
@@ -400,7 +400,7 @@ namespace SPDFViewer
                     #endregion
                     break;
 
-                case sPDFViewModes.Single:
+                case sPDFViewModes.DesignVSStress:
 
                     // In single mode the ISO model is drawn only when the file carries an ISO
                     // source. The report's view box is passed only when that source serves
@@ -469,7 +469,7 @@ namespace SPDFViewer
                 // Both is handled together with default. The previous revision is built with
                 // IsLatest false and keeps its own transparency, so the current and old models can
                 // be told apart.
-                case sPDFViewModes.Both:
+                case sPDFViewModes.StressVSStress:
                 default:
 
                     // Here sPDF is dereferenced without a null check, so these modes expect it to
@@ -499,7 +499,7 @@ namespace SPDFViewer
                     }
 
                     break;
-                case sPDFViewModes.Compare_Same_sPDFs:
+                case sPDFViewModes.DesignVSDesign:
 
                     // This draws two ISO-sourced models of the same kind, the current one and
                     // sPDF_Old, into one view. Each uses its own view box only when its source
@@ -547,7 +547,7 @@ namespace SPDFViewer
                     }
 
                     break;
-                case sPDFViewModes.Compare_Same_sGenMs:
+                case sPDFViewModes.DesignVSNEW:
                     // This draws the new and design generated models without passing a length unit
                     // or view box.
                     if (sPDF_NEW.IsWithISOSource)
@@ -590,7 +590,7 @@ namespace SPDFViewer
             Show_Supports();
 
             // ISO connectors are shown only in single or both mode and when LEVEL is above 2.
-            if (IsViewISOConnector && (sPDFViewMode == sPDFViewModes.Single || sPDFViewMode == sPDFViewModes.Both) &&
+            if (IsViewISOConnector && (sPDFViewMode == sPDFViewModes.DesignVSStress || sPDFViewMode == sPDFViewModes.StressVSStress) &&
                                        sPDF.LEVEL.ToInt32() > 2)
             {
                 Show_Connectors_sReport();
@@ -599,7 +599,7 @@ namespace SPDFViewer
             {
                 // In the two compare modes with a stress report, labels are limited to the overlap
                 // node set. Other modes label every node.
-                if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs) &&
+                if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW) &&
                                        sPDF_Stress != null && sPDF_Stress.sReport != null)
                 {
                     Show_Coordinates(nODEs_Overwrapped);
@@ -611,11 +611,11 @@ namespace SPDFViewer
             }
             // Compare_Same_sPDFs skips all overlays: columns, node numbers, dimensions, deformed
             // shape, loads, displacements and notes.
-            if (sPDFViewMode != sPDFViewModes.Compare_Same_sPDFs)
+            if (sPDFViewMode != sPDFViewModes.DesignVSDesign)
             {
                 if (viewOptions.IsShowColumn)
                 {
-                    if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs)
+                    if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
                                          && sPDF_Stress != null && sPDF_Stress.sReport != null)
                     {
                         Show_Columns(nODEs_Overwrapped);
@@ -629,7 +629,7 @@ namespace SPDFViewer
 
                 if (viewOptions.IsShowNode)
                 {
-                    if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs)
+                    if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
                                         && sPDF_Stress != null && sPDF_Stress.sReport != null)
                     {
                         Show_Node_Numbers(nODEs_Overwrapped);
@@ -641,7 +641,7 @@ namespace SPDFViewer
                 }
                 if (viewOptions.IsShowDim)
                 {
-                    if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs)
+                    if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
                                         && sPDF_Stress != null && sPDF_Stress.sReport != null)
                     {
                         Show_Changed_Dims(nODEs_Overwrapped);
@@ -655,19 +655,19 @@ namespace SPDFViewer
                 }
                 if (viewOptions.IsShowHotDeformed)
                 {
-                    if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs)
+                    if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
                                         && sPDF_Stress != null && sPDF_Stress.sReport != null)
                     {
                         // The hot deformed plot takes the whole report and is not limited to the
                         // overlap node set.
                         Show_HotDefromed_Plot(sPDF_Stress.sReport);
                     }
-                    else if ((sPDFViewMode == sPDFViewModes.Single || sPDFViewMode == sPDFViewModes.Both) && sPDF != null && sPDF.sReport != null)
+                    else if ((sPDFViewMode == sPDFViewModes.DesignVSStress || sPDFViewMode == sPDFViewModes.StressVSStress) && sPDF != null && sPDF.sReport != null)
                         Show_HotDefromed_Plot(sPDF.sReport);
                 }
                 if (viewOptions.IsShowLoad)
                 {
-                    if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs)
+                    if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
                                         && sPDF_Stress != null && sPDF_Stress.sReport != null)
                     {
                         Show_Loads_Plot(nODEs_Overwrapped);
@@ -679,7 +679,7 @@ namespace SPDFViewer
                 }
                 if (viewOptions.IsShowDispl)
                 {
-                    if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs)
+                    if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
                                         && sPDF_Stress != null && sPDF_Stress.sReport != null)
                     {
                         Show_Displ_Plot(nODEs_Overwrapped);
@@ -691,7 +691,7 @@ namespace SPDFViewer
                 }
                 if (viewOptions.IsShowAnnotation)
                 {
-                    if ((sPDFViewMode == sPDFViewModes.Compare_sPDFs || sPDFViewMode == sPDFViewModes.Compare_EdPDFs)
+                    if ((sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
                                         && sPDF_Stress != null && sPDF_Stress.sReport != null)
                     {
                         Show_Rest_Notes_Plot(nODEs_Overwrapped);
@@ -740,7 +740,7 @@ namespace SPDFViewer
                 // The camera stands back at least 20000 model units in millimetres. The factor
                 // 0.03937007874015748 is inches per millimetre, which converts that distance for
                 // imperial models, and the result is scaled by GPS.
-                var dis = Math.Max(diagonalDis_3D, (double)20000 * (EL_PRITERO.UNIT_L == Unit_Ls.MM ? 1 : 0.03937007874015748) * EL_PRITERO.GPS);
+                var dis = Math.Max(diagonalDis_3D, (double)20000 * (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * EL_PRITERO.GPS);
 
                 cameraPosition.X = llPoint.X - CameraLookDirectionN.X * dis;
                 cameraPosition.Y = llPoint.Y - CameraLookDirectionN.Y * dis;
@@ -854,7 +854,7 @@ namespace SPDFViewer
 
 
             //---coordinate
-            var unitText = EL_PRITERO.UNIT_L == Unit_Ls.MM ? "mm" : "ft-in";
+            var unitText = EL_PRITERO.UNIT_L == Unit_Ls.mm ? "mm" : "ft-in";
 
             // The coordinate headers show mm or ft-in from EL_PRITERO.UNIT_L. These columns set no
             // StringFormat, so the bound values show as they are.

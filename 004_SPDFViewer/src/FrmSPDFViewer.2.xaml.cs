@@ -134,9 +134,9 @@ namespace SPDFViewer
         {
             // In merged comparison mode the folder must pass the readiness check first. Otherwise
             // nothing is reset or read.
-            if(sPDFViewMode == sPDFViewModes.MergedComparison)
+            if(sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
-                if (!CheckIfIFCorNEWComparisonReady(fldName, sPDFViewModes.MergedComparison))
+                if (!CheckIfIFCorNEWComparisonReady(fldName, sPDFViewModes.StressVSNEW))
                     return;
             }
 
@@ -172,7 +172,7 @@ namespace SPDFViewer
             ff = null;
 
 
-            EL_PRITERO.GSTD = GSTDs.NONE;
+            EL_PRITERO.GSTD = GSTDs.ANSI;
 
             // Check DB Status
             sPDFListDB.RefreshDBStatus();
@@ -242,7 +242,7 @@ namespace SPDFViewer
 
             // In comparison modes the NEW list drives the selection. An empty list returns here
             // and skips the steel tables, module tables and show limits below.
-            if (sPDFViewMode == sPDFViewModes.MergedComparison || sPDFViewMode == sPDFViewModes.IFCComparison)
+            if (sPDFViewMode == sPDFViewModes.StressVSNEW || sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 if (sPDFs_NEW.Count == 0) return;
                 lstsPDFs_NEW.SelectedIndex = 0;
@@ -517,7 +517,7 @@ namespace SPDFViewer
             sPDFs_IFC.Clear();
             CNG_POINT_TBLs_IFC.Clear();
 
-            if(sPDFViewMode == sPDFViewModes.IFCComparison)
+            if(sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 #region Old Comparison Case
 

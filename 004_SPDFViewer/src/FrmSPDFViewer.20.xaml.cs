@@ -38,9 +38,9 @@ namespace SPDFViewer
             // before any processing.
             if (sPDF_NEW == null || !File.Exists(sPDF_NEW.Path_sPDF))
             {
-                if (sPDFViewMode == sPDFViewModes.NEWvsStress)
+                if (sPDFViewMode == sPDFViewModes.StressVSNEW)
                     lstsPDFs_Stress.ItemsSource = null;
-                else if (sPDFViewMode == sPDFViewModes.NEWvsDesign)
+                else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
                     lstsPDFs_Design.ItemsSource = null;
 
                 imgPDF.Source = null;
@@ -55,9 +55,9 @@ namespace SPDFViewer
             // every item has a model.
             if (sPDFs_NEW.Where(r => r.sGenM == null).ToList().Count() > 0)
             {
-                if (sPDFViewMode == sPDFViewModes.NEWvsStress)
+                if (sPDFViewMode == sPDFViewModes.StressVSNEW)
                     await ProcessforSelectedNEWISOsvsStress(sPDFs_NEW);
-                else if (sPDFViewMode == sPDFViewModes.NEWvsDesign)
+                else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
                     await ProcessforSelectedNEWISOsvsDesign(sPDFs_NEW);
 
                 lstsPDFs_NEW.Items.Refresh();
@@ -138,9 +138,9 @@ namespace SPDFViewer
             // comparison table are cleared and the hourglass hidden before returning.
             if (sPDF_NEW.sGenM == null)
             {
-                if (sPDFViewMode == sPDFViewModes.NEWvsStress)
+                if (sPDFViewMode == sPDFViewModes.StressVSNEW)
                     lstsPDFs_Stress.ItemsSource = null;
-                else if (sPDFViewMode == sPDFViewModes.NEWvsDesign)
+                else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
                     lstsPDFs_Design.ItemsSource = null;
 
                 imgPDF_Old.Source = null;
@@ -151,7 +151,7 @@ namespace SPDFViewer
                 return;
             }
 
-            if (sPDFViewMode == sPDFViewModes.NEWvsStress)
+            if (sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 // A source shared by several sPDFs gets no stress match, so the right pane stays
                 // empty and its list is left as it was.
@@ -274,7 +274,7 @@ namespace SPDFViewer
                     SPDFSearch.ShowFieldData(sPDFSearch, txtsPDF_COMPANY, sPDF_Stress.Company);
                 }
             }
-            else if (sPDFViewMode == sPDFViewModes.NEWvsDesign)
+            else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
             {
                 // Candidates are the latest stressed sPDFs with a source that overlap the NEW one,
                 // plus those sharing its sPDF ID even when they do not overlap.
@@ -397,7 +397,7 @@ namespace SPDFViewer
             ZoomAll();
 
             //Show lstComparison List
-            if (sPDFViewMode == sPDFViewModes.NEWvsStress)
+            if (sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 // Duplicate removal runs on the whole table, but only when this sPDF has at least
                 // one change row.
@@ -411,7 +411,7 @@ namespace SPDFViewer
                 // sort key.
                 lstComparison.ItemsSource = CNG_POINT_TBLs_NEWvsStress.Where(r => r != null && r.CNG_SPDF2 == sPDF_NEW.Name_sPDF2).OrderBy(r => r.CNG_NODE2);
             }
-            else if (sPDFViewMode == sPDFViewModes.NEWvsDesign)
+            else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
             {
                 if (CNG_POINT_TBLs_NEWvsDesign.Where(r => r != null && r.CNG_SPDF2 == sPDF_NEW.Name_sPDF2).Count() > 0)
                 {
@@ -436,7 +436,7 @@ namespace SPDFViewer
                 lstComparison.Visibility = Visibility.Hidden;
                 lblComparison.Visibility = System.Windows.Visibility.Visible;
 
-                if (sPDFViewMode == sPDFViewModes.NEWvsStress)
+                if (sPDFViewMode == sPDFViewModes.StressVSNEW)
                 {
                     // A found stress ISO with no changes means the two match.
                     if (sPDF_NEW.IsStressISOFound)
@@ -464,7 +464,7 @@ namespace SPDFViewer
                         }
                     }
                 }
-                else if (sPDFViewMode == sPDFViewModes.NEWvsDesign)
+                else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
                 {
                     if (sPDFs_Design.Count() > 0)
                         lblComparison.Text = "NEW ISO is same as OLD ISO.";

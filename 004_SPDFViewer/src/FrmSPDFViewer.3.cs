@@ -35,7 +35,7 @@ namespace SPDFViewer
             // In both stress modes the stress report's supports are redrawn first. Which general
             // model supplies the L3Ds supports then depends on the mode: sPDF_IFC for Stress_Old,
             // sPDF_NEW for Stress_New.
-            if (sPDFViewMode == sPDFViewModes.Stress_Old || sPDFViewMode == sPDFViewModes.Stress_New)
+            if (sPDFViewMode == sPDFViewModes.StressVSIFC || sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 if (sPDF_Stress != null)
                 {
@@ -62,7 +62,7 @@ namespace SPDFViewer
                     }
                 }
 
-                if (sPDFViewMode == sPDFViewModes.Stress_Old && sPDF_IFC != null)
+                if (sPDFViewMode == sPDFViewModes.StressVSIFC && sPDF_IFC != null)
                 {
                     foreach (SUPP_PRITERO item in sPDF_IFC.sGenM.SUPP_3DMs)
                     {
@@ -88,7 +88,7 @@ namespace SPDFViewer
                         }
                     }
                 }
-                else if (sPDFViewMode == sPDFViewModes.Stress_New && sPDF_NEW != null && sPDF_NEW.sGenM != null)
+                else if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_NEW != null && sPDF_NEW.sGenM != null)
                 {
                     foreach (SUPP_PRITERO item in sPDF_NEW.sGenM.SUPP_3DMs)
                     {
@@ -115,7 +115,7 @@ namespace SPDFViewer
             }
             else
             {
-                if (sPDFViewMode == sPDFViewModes.Ref)
+                if (sPDFViewMode == sPDFViewModes.DesignVSStress)
                 {
                     if (sPDF != null)
                     {
@@ -179,7 +179,7 @@ namespace SPDFViewer
                         }
                     }
                 }
-                else if (sPDFViewMode == sPDFViewModes.NEW && sPDF.sReport != null)
+                else if (sPDFViewMode == sPDFViewModes.StressVSStress && sPDF.sReport != null)
                 {
                     foreach (SUPP_PRITERO item in sPDF.sReport.SUPP_3DMs)
                     {
@@ -227,7 +227,7 @@ namespace SPDFViewer
                         }
                     }
                 }
-                else if (sPDFViewMode == sPDFViewModes.Old)
+                else if (sPDFViewMode == sPDFViewModes.DesignVSDesign)
                 {
                     // Old mode draws the current general model and then sPDF_Old's. The vBOX for
                     // the old model is taken from sPDF, not from sPDF_Old.
@@ -287,7 +287,7 @@ namespace SPDFViewer
                         }
                     }
                 }
-                else if (sPDFViewMode == sPDFViewModes.Design && sPDF_NEW.sGenM != null)
+                else if (sPDFViewMode == sPDFViewModes.DesignVSNEW && sPDF_NEW.sGenM != null)
                 {
                     foreach (SUPP_PRITERO item in sPDF_NEW.sGenM.SUPP_3DMs)
                     {
@@ -359,7 +359,7 @@ namespace SPDFViewer
             // Search radius for a nearby beam, 240 inches or 6000 millimetres (both about 20 ft),
             // scaled by GPS into scene units, so the radius is the same physical distance
             // whichever length unit the model uses.
-            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.IN ? 240 : 6000) * EL_PRITERO.GPS;
+            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 240 : 6000) * EL_PRITERO.GPS;
 
             // Old labels and their leader lines are removed from both viewports and the list is
             // cleared before rebuilding, so repeated calls never stack duplicate labels.
@@ -398,7 +398,7 @@ namespace SPDFViewer
                 {
                     // Converts millimetres to inches for inch models, e.g. an OD of 168.3 mm gives
                     // 6.626 in.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.IN)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         sDiaPipe = desc.ToDouble() / 25.4;
                     else
                         sDiaPipe = desc.ToDouble();

@@ -98,13 +98,13 @@ namespace SPDFViewer
 
                         switch (sPDFViewMode)
                         {
-                            case sPDFViewModes.sPDF_FLOW: //sPDF Flow 개별 서포트
+                            case sPDFViewModes.DesignVSStress: //sPDF Flow 개별 서포트
                                 // The selection handler is called with null arguments only to
                                 // rebuild the current view. It must run on the UI thread, so
                                 // Invoke blocks this watcher thread until it finishes.
                                 this.Dispatcher.Invoke(new Action(() => { LstsPDFs_SelectionChanged(null, null); }));
                                 break;
-                            case sPDFViewModes.IFC_COMPARISON: //IFC 비교 뷰 일괄 서포트
+                            case sPDFViewModes.StressVSIFC: //IFC 비교 뷰 일괄 서포트
                                 // Each IFC item's tables are rebuilt in parallel off the UI
                                 // thread. For each item, the restraint and hanger tables are
                                 // filled before the per-existing-tables step that follows them.
@@ -123,7 +123,7 @@ namespace SPDFViewer
                                 // iterations complete.
                                 this.Dispatcher.Invoke(new Action(() => { lstsPDFs_IFC_SelectionChanged(null, null); }));
                                 break;
-                            case sPDFViewModes.sPDF_COMPARISON: //S3D 비교 뷰 일괄 서포트
+                            case sPDFViewModes.StressVSNEW: //S3D 비교 뷰 일괄 서포트
                                 foreach (SPDF item in sPDFs_NEW)
                                 {
                                     // Every item drops its sGenM before the selection handler
@@ -194,10 +194,10 @@ namespace SPDFViewer
                         // is left as it is.
                         switch (sPDFViewMode)
                         {
-                            case sPDFViewModes.sPDF_FLOW: //sPDF Flow 개별 서포트
+                            case sPDFViewModes.DesignVSStress: //sPDF Flow 개별 서포트
                                 this.Dispatcher.Invoke(new Action(() => { LstsPDFs_SelectionChanged(null, null); }));
                                 break;
-                            case sPDFViewModes.IFC_COMPARISON: //IFC 비교 뷰 일괄 서포트
+                            case sPDFViewModes.StressVSIFC: //IFC 비교 뷰 일괄 서포트
                                 Parallel.ForEach(sPDFs_IFC, sPDF_IFC =>
                                 {
                                     sPDF_IFC.sGenM.TableFill_CII_RESTRANT_M(sPDF_IFC.sGenM.ISOTYPE);
@@ -290,10 +290,10 @@ namespace SPDFViewer
 
                         switch (sPDFViewMode)
                         {
-                            case sPDFViewModes.sPDF_FLOW: //sPDF Flow 개별 서포트
+                            case sPDFViewModes.DesignVSStress: //sPDF Flow 개별 서포트
                                 this.Dispatcher.Invoke(new Action(() => { LstsPDFs_SelectionChanged(null, null); }));
                                 break;
-                            case sPDFViewModes.IFC_COMPARISON: //IFC 비교 뷰 일괄 서포트
+                            case sPDFViewModes.StressVSIFC: //IFC 비교 뷰 일괄 서포트
                                 Parallel.ForEach(sPDFs_IFC, sPDF_IFC =>
                                 {
                                     sPDF_IFC.sGenM.TableFill_CII_RESTRANT_M(sPDF_IFC.sGenM.ISOTYPE);
@@ -304,7 +304,7 @@ namespace SPDFViewer
                                 });
                                 this.Dispatcher.Invoke(new Action(() => { lstsPDFs_IFC_SelectionChanged(null, null); }));
                                 break;
-                            case sPDFViewModes.sPDF_COMPARISON: //S3D 비교 뷰 일괄 서포트
+                            case sPDFViewModes.StressVSNEW: //S3D 비교 뷰 일괄 서포트
                                 foreach (SPDF item in sPDFs_NEW)
                                 {
                                     item.sGenM = null;

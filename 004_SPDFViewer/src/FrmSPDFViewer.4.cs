@@ -277,7 +277,7 @@ public partial class FrmSPDFViewer : Window {
       if (viewOptions.IsShowColumn) {
         // In New-vs-Old comparison with a loaded stress report, overlays are limited to the
         // overlapped nodes; otherwise the whole model is drawn.
-        if (sPDFViewMode == sPDFViewModes.Compare_NEW_to_OLD && sPDF_Stress != null && sPDF_Stress.sReport != null) {
+        if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_Stress != null && sPDF_Stress.sReport != null) {
           Show_Columns(nODEs_Overwrapped);
         }
         else {
@@ -316,7 +316,7 @@ public partial class FrmSPDFViewer : Window {
 
     if (sReport != null && (sender == null || sender == MyCommands.ShowDimsforChanges)) {
       if (viewOptions.IsShowDim) {
-        if (sPDFViewMode == sPDFViewModes.Compare_NEW_to_OLD && sPDF_Stress != null && sPDF_Stress.sReport != null) {
+        if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_Stress != null && sPDF_Stress.sReport != null) {
           Show_Changed_Dims(nODEs_Overwrapped);
         }
         else {
@@ -347,7 +347,7 @@ public partial class FrmSPDFViewer : Window {
 
     if (sReport != null && (sender == null || sender == MyCommands.ShowDisplacements)) {
       if (viewOptions.IsShowDispl) {
-        if (sPDFViewMode == sPDFViewModes.Compare_NEW_to_OLD && sPDF_Stress != null && sPDF_Stress.sReport != null) {
+        if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_Stress != null && sPDF_Stress.sReport != null) {
           Show_Displ_Plot(nODEs_Overwrapped);
         }
         else {
@@ -390,7 +390,7 @@ public partial class FrmSPDFViewer : Window {
 
     if (sReport != null && (sender == null || sender == MyCommands.ShowLoads)) {
       if (viewOptions.IsShowLoad) {
-        if (sPDFViewMode == sPDFViewModes.Compare_NEW_to_OLD && sPDF_Stress != null && sPDF_Stress.sReport != null) {
+        if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_Stress != null && sPDF_Stress.sReport != null) {
           Show_Loads_Plot(nODEs_Overwrapped);
         }
         else {
@@ -411,7 +411,7 @@ public partial class FrmSPDFViewer : Window {
 
     if (sReport != null && (sender == null || sender == MyCommands.ShowNodes)) {
       if (viewOptions.IsShowNode) {
-        if (sPDFViewMode == sPDFViewModes.Compare_NEW_to_OLD && sPDF_Stress != null && sPDF_Stress.sReport != null) {
+        if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_Stress != null && sPDF_Stress.sReport != null) {
           Show_Node_Numbers(nODEs_Overwrapped);
         }
         else {
@@ -432,7 +432,7 @@ public partial class FrmSPDFViewer : Window {
 
     if (sReport != null && (sender == null || sender == MyCommands.ShowNozzleSPads)) {
       if (viewOptions.IsShowAnnotation) {
-        if (sPDFViewMode == sPDFViewModes.Compare_NEW_to_OLD && sPDF_Stress != null && sPDF_Stress.sReport != null) {
+        if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_Stress != null && sPDF_Stress.sReport != null) {
           Show_Rest_Notes_Plot(nODEs_Overwrapped);
           Show_EL_Notes(nODEs_Overwrapped);
         }

@@ -23,8 +23,8 @@ namespace SPDFViewer
             {
                 string fldName = "";
                 ConfigRead("FOLDER_SPDF", ref fldName);
-                if (!CheckIfIFCorNEWComparisonReady(fldName,sPDFViewModes.NEW_COMPARE)) return;
-                if (sPDFViewMode==sPDFViewModes.NEW_COMPARE || sPDFViewMode == sPDFViewModes.STRESS_COMPARE)
+                if (!CheckIfIFCorNEWComparisonReady(fldName,sPDFViewModes.StressVSNEW)) return;
+                if (sPDFViewMode==sPDFViewModes.StressVSNEW || sPDFViewMode == sPDFViewModes.DesignVSNEW)
                 {
                     lstsPDFs_NEW.SelectedItem = null;
                 }

@@ -141,7 +141,7 @@ namespace SPDFViewer
             }
             if (eL_TBL1 != null&& IsViewDim)
             {
-                dIM_3D = new DIM_3D(eL_TBL1, eL_TBL2, sReport.CII_COOR_TBLs, MyPrograms.SPDFViewer, false, false);
+                dIM_3D = new DIM_3D(eL_TBL1, eL_TBL2, sReport.CII_COOR_TBLs, MyPrograms.sPDFViewer, false, false);
                 foreach (MeshElement3D visual3D in dIM_3D.V3Ds)
                 {
                     SortViewPort.Children.Add(visual3D);
@@ -178,7 +178,7 @@ namespace SPDFViewer
             if (sReport == null)
                 return;
             // Load label offset length: 240 in or 6000 mm, scaled by the global scale factor.
-            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.IN ? 240 : 6000) * EL_PRITERO.GPS;
+            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 240 : 6000) * EL_PRITERO.GPS;
             foreach (LOADS_TBL r1 in sReport.LOADS_TBLs.Where(r => nODEs.Contains(r.NODE)))
             {
                 double od1 = 0;
@@ -188,7 +188,7 @@ namespace SPDFViewer
                 string nOD1 = r1.COOR_TBL.COOR_REF_PSIZEN.ToString().ODfromNPS();
                 if (nOD1.IsNumeric())
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.IN)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         od1 = nOD1.ToDouble() / 25.4 * EL_PRITERO.GPS;
                     else
                         od1 = nOD1.ToDouble() * EL_PRITERO.GPS;

@@ -170,12 +170,12 @@ namespace SPDFViewer
                 bool isC2ISO = chkViewC2ISO.IsChecked.Value;
                 // In Design mode a double-click only toggles the C2ISO check box and reuses its
                 // click handler. In C2ISO or Unknown mode the image is reloaded directly.
-                if (this.sPDFViewMode == sPDFViewModes.Design)
+                if (this.sPDFViewMode == sPDFViewModes.DesignVSStress)
                 {
                     chkViewC2ISO.IsChecked = !isC2ISO;
                     ChkViewC2ISO_Click(null, null);
                 }
-                else if (this.sPDFViewMode == sPDFViewModes.C2ISO || this.sPDFViewMode == sPDFViewModes.Unknown)
+                else if (this.sPDFViewMode == sPDFViewModes.DesignVSDesign || this.sPDFViewMode == sPDFViewModes.StressVSStress)
                 {
                     // The image Tag holds the view currently shown, so the double-click flips it.
                     // When the Tag is empty, the check box state is used instead.

@@ -23,7 +23,7 @@ namespace SPDFViewer {
 			// replaces it. If no branch fills it, the extent check below stays false and the
 			// camera is left unchanged.
 			double minX = Math.Pow(10, 12), minY = Math.Pow(10, 12), minZ = Math.Pow(10, 12), maxX = -Math.Pow(10, 12), maxY = -Math.Pow(10, 12), maxZ = -Math.Pow(10, 12);
-			if (sPDFViewMode == sPDFViewModes.IFCViewOnly && sPDF_IFC != null) {
+			if (sPDFViewMode == sPDFViewModes.StressVSIFC && sPDF_IFC != null) {
 				minX = sPDF_IFC.sGenM.CII_COOR_TBLs.Min(r => r.COOR_X9) * EL_PRITERO.GPS;
 				minY = sPDF_IFC.sGenM.CII_COOR_TBLs.Min(r => r.COOR_Y9) * EL_PRITERO.GPS;
 				minZ = sPDF_IFC.sGenM.CII_COOR_TBLs.Min(r => r.COOR_Z9) * EL_PRITERO.GPS;
@@ -35,7 +35,7 @@ namespace SPDFViewer {
 				if (sPDF_Stress != null && sPDF_Stress.sReport != null && sPDF_Stress.sReport.CII_COOR_TBLs.Count > 0 && !sPDF_Stress.IsSystemsPDF) {
 					EL_PRITERO.ReturnBoundary(sPDF_Stress.sReport.EL_3DMs, ref minX, ref minY, ref minZ, ref maxX, ref maxY, ref maxZ);
 				}
-			} else if (sPDFViewMode == sPDFViewModes.STRESSViewOnly) {
+			} else if (sPDFViewMode == sPDFViewModes.DesignVSStress) {
 				if (sPDF.IsWithISOSource && sPDF.sGenM.CII_COOR_TBLs.Count() > 0 && !sPDF.IsISOSourceforMultiple) {
 					minX = sPDF.sGenM.CII_COOR_TBLs.Min(r => r.COOR_X9) * EL_PRITERO.GPS; minY = sPDF.sGenM.CII_COOR_TBLs.Min(r => r.COOR_Y9) * EL_PRITERO.GPS; minZ = sPDF.sGenM.CII_COOR_TBLs.Min(r => r.COOR_Z9) * EL_PRITERO.GPS;
 					maxX = sPDF.sGenM.CII_COOR_TBLs.Max(r => r.COOR_X9) * EL_PRITERO.GPS; maxY = sPDF.sGenM.CII_COOR_TBLs.Max(r => r.COOR_Y9) * EL_PRITERO.GPS; maxZ = sPDF.sGenM.CII_COOR_TBLs.Max(r => r.COOR_Z9) * EL_PRITERO.GPS;
@@ -49,7 +49,7 @@ namespace SPDFViewer {
 					var minZTemp = sPDF.sReport.CII_COOR_TBLs.Min(r => r.COOR_Z9) * EL_PRITERO.GPS; if (minZTemp < minZ) minZ = minZTemp;
 					var maxZTemp = sPDF.sReport.CII_COOR_TBLs.Max(r => r.COOR_Z9) * EL_PRITERO.GPS; if (maxZTemp > maxZ) maxZ = maxZTemp;
 				}
-			} else if (sPDFViewMode == sPDFViewModes.ISOViewOnly) {
+			} else if (sPDFViewMode == sPDFViewModes.DesignVSDesign) {
 				// Nothing is fitted unless the current or the old document has an isometric
 				// source.
 				if (!sPDF.IsWithISOSource && (sPDF_Old == null || !sPDF_Old.IsWithISOSource)) return;
@@ -71,7 +71,7 @@ namespace SPDFViewer {
 					minX = (sPDF.VBox.X1 + CII_COOR_TBL.Shift_X) * EL_PRITERO.GPS; minY = (sPDF.VBox.Y1 + CII_COOR_TBL.Shift_Y) * EL_PRITERO.GPS; minZ = (sPDF.VBox.Z1 + CII_COOR_TBL.Shift_Z) * EL_PRITERO.GPS;
 					maxX = (sPDF.VBox.X2 + CII_COOR_TBL.Shift_X) * EL_PRITERO.GPS; maxY = (sPDF.VBox.Y2 + CII_COOR_TBL.Shift_Y) * EL_PRITERO.GPS; maxZ = (sPDF.VBox.Z2 + CII_COOR_TBL.Shift_Z) * EL_PRITERO.GPS;
 				}
-			} else if (sPDFViewMode == sPDFViewModes.BASEViewOnly) {
+			} else if (sPDFViewMode == sPDFViewModes.StressVSStress) {
 				if (sPDF.sReport != null) {
 					minX = sPDF.sReport.CII_COOR_TBLs.Min(r => r.COOR_X9) * EL_PRITERO.GPS;
 					maxX = sPDF.sReport.CII_COOR_TBLs.Max(r => r.COOR_X9) * EL_PRITERO.GPS;
@@ -87,7 +87,7 @@ namespace SPDFViewer {
 					var minZTemp = sPDF_Old.sReport.CII_COOR_TBLs.Min(r => r.COOR_Z9) * EL_PRITERO.GPS; if (minZTemp < minZ) minZ = minZTemp;
 					var maxZTemp = sPDF_Old.sReport.CII_COOR_TBLs.Max(r => r.COOR_Z9) * EL_PRITERO.GPS; if (maxZTemp > maxZ) maxZ = maxZTemp;
 				}
-			} else if (sPDFViewMode == sPDFViewModes.ViewNSideBySide) {
+			} else if (sPDFViewMode == sPDFViewModes.StressVSNEW) {
 				if (IsViewSGenM && sPDF_NEW != null && sPDF_NEW.sGenM != null) {
 					EL_PRITERO.ReturnBoundary(sPDF_NEW.sGenM.EL_3DMs, ref minX, ref minY, ref minZ, ref maxX, ref maxY, ref maxZ);
 				} if (sPDF_Stress != null && sPDF_Stress.sReport != null) {

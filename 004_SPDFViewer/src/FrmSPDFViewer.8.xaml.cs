@@ -369,7 +369,7 @@ namespace SPDFViewer
                 sFolder_sPDF = "";
                 ConfigSave("FOLDER2_SPDF", sFolder_sPDF);
             }
-            RalleTro.FrmSPDFCreator frmPDFCreator = new RalleTro.FrmSPDFCreator(MyPrograms.SPDFViewer, null,
+            RalleTro.FrmSPDFCreator frmPDFCreator = new RalleTro.FrmSPDFCreator(MyPrograms.sPDFViewer, null,
                 MyLicense.Company, sFolder_PDF, _bool, sFolder_sPDF);
             frmPDFCreator.ShowDialog();
             // Whatever the creator form holds on close is saved, whether or not it completed.
@@ -438,7 +438,7 @@ namespace SPDFViewer
             {
                 // In compare mode only the overlapping nodes get labels, and only when the stress
                 // sheet has an sReport.
-                if (sPDFViewMode == sPDFViewModes.Compare && sPDF_Stress != null && sPDF_Stress.sReport != null)
+                if (sPDFViewMode == sPDFViewModes.StressVSNEW && sPDF_Stress != null && sPDF_Stress.sReport != null)
                 {
                     Show_Coordinates(nODEs_Overwrapped);
                 }

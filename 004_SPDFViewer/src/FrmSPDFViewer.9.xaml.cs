@@ -48,7 +48,7 @@ namespace SPDFViewer {
                 if (st.IsNumeric()) {
                     // Metric values are divided by 25.4, e.g. 273.1 becomes 10.75. Imperial values
                     // are used as given.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.metric) dim = st.ToDouble() / 25.4;
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch) dim = st.ToDouble() / 25.4;
                     else dim = st.ToDouble();
 
                 }
@@ -79,7 +79,7 @@ namespace SPDFViewer {
                 // A label is skipped when its Y9 is within 1 (metric) or 25.4 (imperial) of the
                 // previous row. last is updated even for skipped rows, so each row is compared
                 // with its predecessor in EL_ID order, not with the last drawn label.
-                if (Math.Abs(item.COOR_Y9 - last) > (EL_PRITERO.UNIT_L == Unit_Ls.metric ? 1 : 25.4)) {
+                if (Math.Abs(item.COOR_Y9 - last) > (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 25.4)) {
 
                     Vector3D v = new Vector3D();
                     // When the incoming element's reference direction is mostly vertical (|VY1| >
@@ -144,7 +144,7 @@ namespace SPDFViewer {
 
             // In IFC comparison mode, bends are compared against sPDF_IFC. With no comparison
             // source, nothing is drawn.
-            SPDF sPDF1 = sPDFViewMode == sPDFViewModes.IFC_Comparison ? sPDF_IFC : sPDF;
+            SPDF sPDF1 = sPDFViewMode == sPDFViewModes.StressVSIFC ? sPDF_IFC : sPDF;
             if (sPDF1 == null) return;
 
             var stC1 = SPDF.GetChangedBends(sReport.COOR_UNIT_L, stE1, sReport.CII_COOR_TBLs, sReport.CII_EL_TBLs, sPDF1);

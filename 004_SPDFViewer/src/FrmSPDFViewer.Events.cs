@@ -30,7 +30,7 @@ namespace SPDFViewer
                 colWidth_List1.Width = new GridLength(sVal.ToDouble());
                 colWidth_List2.Width = colWidth_List1.Width;
             }
-            this.sPDFViewMode = sPDFViewModes.Stress;
+            this.sPDFViewMode = sPDFViewModes.DesignVSStress;
         }
 
         private void ShowHourGlass()
@@ -316,7 +316,7 @@ namespace SPDFViewer
                 ("New Tags", nameof(CNG_POINT_TBL.CNG_NEW_TAGs)),
                 ("New Types", nameof(CNG_POINT_TBL.CNG_NEW_TYPEs)),
             };
-            if (sPDFViewMode != sPDFViewModes.NEWvsDesign)
+            if (sPDFViewMode != sPDFViewModes.DesignVSNEW)
             {
                 columns.Add(("Old Tags", nameof(CNG_POINT_TBL.CNG_OLD_TAGs)));
                 columns.Add(("Old Types", nameof(CNG_POINT_TBL.CNG_OLD_TYPEs)));
@@ -423,7 +423,7 @@ namespace SPDFViewer
                 HideHourGlass();
             }
             lstsPDFs_IFC.ItemsSource = sPDFs_IFC.OrderBy(r => r.Name_PDF2).ToList();
-            sPDFViewMode = sPDFViewModes.IFCvsStress;
+            sPDFViewMode = sPDFViewModes.StressVSIFC;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace SPDFViewer
             this.InitializeLayout();
 
             this.Title = "sPDFViewer (" + SPDF.ThisVer + ")";
-            SPDF.MyProgram = MyPrograms.SPDFViewer;
+            SPDF.MyProgram = MyPrograms.sPDFViewer;
 
             this.txtSearch.FilterMode = AutoCompleteFilterMode.Contains;
             this.txtSearch.ItemsSource = new string[] {
@@ -311,11 +311,11 @@ namespace SPDFViewer
             // Everything from here down runs even when the dialog is cancelled. The view mode,
             // comparison menus, search filter, watchers and pending queues are reset in both
             // cases.
-            EL_PRITERO.GSTD = GSTDs.AS;
+            EL_PRITERO.GSTD = GSTDs.ANSI;
             this.mnuDB.IsEnabled = false;
             this.mnuView_IncludeOld.IsChecked = false;
             this.IsIncludeOldnNew = false;
-            this.sPDFViewMode = sPDFViewModes.Stress;
+            this.sPDFViewMode = sPDFViewModes.DesignVSStress;
             this.mnuView_IncludeOld.IsEnabled = false;
 
             this.mnuView_DesignvsStress.IsEnabled = false;
@@ -395,11 +395,11 @@ namespace SPDFViewer
             this.Title = "sPDFViewer (" + SPDF.ThisVer + ")";
             // The captions are matched to modes exactly as written. Some captions do not match the
             // mode name, so check both when you edit one.
-            if (this.sPDFViewMode == sPDFViewModes.IFCvsStress) this.Title += "; Comparion Mode: IFC vs. Stress";
-            else if (this.sPDFViewMode == sPDFViewModes.IFCvsDesign) this.Title += "; Comparion Mode: 3D CAD vs. 3D CAD Model";
-            else if (this.sPDFViewMode == sPDFViewModes.DesignvsDesign) this.Title += "; Comparion Mode: Stress vs. Stress Model";
-            else if (this.sPDFViewMode == sPDFViewModes.NEWvs3DM) this.Title += "; Comparion Mode: Brand New sPDF vs. Stress";
-            else if (this.sPDFViewMode == sPDFViewModes.NEWvsIFC) this.Title += "; Comparion Mode: Brand New sPDF vs. 3D CAD";
+            if (this.sPDFViewMode == sPDFViewModes.StressVSIFC) this.Title += "; Comparion Mode: IFC vs. Stress";
+            else if (this.sPDFViewMode == sPDFViewModes.DesignVSDesign) this.Title += "; Comparion Mode: 3D CAD vs. 3D CAD Model";
+            else if (this.sPDFViewMode == sPDFViewModes.StressVSStress) this.Title += "; Comparion Mode: Stress vs. Stress Model";
+            else if (this.sPDFViewMode == sPDFViewModes.StressVSNEW) this.Title += "; Comparion Mode: Brand New sPDF vs. Stress";
+            else if (this.sPDFViewMode == sPDFViewModes.DesignVSNEW) this.Title += "; Comparion Mode: Brand New sPDF vs. 3D CAD";
             else this.Title += "; Comparion Mode: Stress vs. 3D Model";
 
             // The working folder is added to the title only in folder mode, when sPDFListDB has a

@@ -111,7 +111,7 @@ namespace SPDFViewer
                 // the saved key and a previously saved mode is no longer found under it.
                 ConfigSave(nameof(sPDFViewMode).ToUpper(), _sPDFViewMode.ToString());
 
-                if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.Stress_vs_IFC)
+                if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.StressVSIFC)
                 {
                     mnuCreateCheckPrint.IsEnabled = true;
                     // The header shows shown/total counts, so sPDFs_IFC must be non-null before
@@ -156,12 +156,12 @@ namespace SPDFViewer
                     cmdRetrieve_Click(null, null);
                     this.lstsPDFs_IFC_SelectionChanged(null, null);
                 }
-                else if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.Stress_vs_NEW | _sPDFViewMode == RalleTro.Tools.sPDFViewModes.Design_vs_NEW)
+                else if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.StressVSNEW | _sPDFViewMode == RalleTro.Tools.sPDFViewModes.DesignVSNEW)
                 {
                     mnuCreateCheckPrint.IsEnabled = false;
                     lblgrpsPDFsHeader.Text = string.Format("NEW ISOs: sPDF ({0}/{1})", lstsPDFs.Items.Count, sPDFs_NEW.Count);
                     
-                    if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.Stress_vs_NEW)
+                    if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.StressVSNEW)
                     {
                         grpsPDFs_Old.Header = "Stress ISO: sPDF";
                         grpsPDFs_Old.Header += string.Format(" ({0}/{1})", ((sPDF_Stress == null) ? "0" : "1"), (sPDFs.Where(r => r.IsLatest && r.IsStressed).Count()));
@@ -179,12 +179,12 @@ namespace SPDFViewer
                     lstsPDFs.Visibility = System.Windows.Visibility.Hidden;
                     // This reads the property getter, which returns the value just stored in the
                     // field, so it matches _sPDFViewMode.
-                    if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.Stress_vs_NEW)
+                    if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.StressVSNEW)
                     {
                         lstsPDFs_Stress.Visibility = System.Windows.Visibility.Visible;
                         lstsPDFs_Design.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    else if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.Design_vs_NEW)
+                    else if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.DesignVSNEW)
                     {
                         lstsPDFs_Design.Visibility = System.Windows.Visibility.Visible;
                         lstsPDFs_Stress.Visibility = System.Windows.Visibility.Hidden;
@@ -192,13 +192,13 @@ namespace SPDFViewer
                     lstsPDFs_Old.Visibility = System.Windows.Visibility.Hidden;
                     mnuSelectIFCISOs.IsEnabled = false;
                     mnuSelectaFolderforIFCISOs.IsEnabled = false;
-                    if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.Stress_vs_NEW)
+                    if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.StressVSNEW)
                     {
                         this.mnuView_StressvsNEW.IsChecked = true;
                         this.mnuView_DesignvsNEW.IsChecked = false;
                         chkViewOverwrappedElsOnly.Visibility = System.Windows.Visibility.Visible;
                     }
-                    else if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.Design_vs_NEW)
+                    else if (sPDFViewMode == RalleTro.Tools.sPDFViewModes.DesignVSNEW)
                     {
                         this.mnuView_DesignvsNEW.IsChecked = true;
                         this.mnuView_StressvsNEW.IsChecked = false;
@@ -240,7 +240,7 @@ namespace SPDFViewer
                     // Retrieve runs before the mode-specific branch so the latest list is filled
                     // before its selection handlers are called.
                     cmdRetrieve_Click(null, null);
-                    if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.Design_vs_Design || _sPDFViewMode == RalleTro.Tools.sPDFViewModes.Stress_vs_Stress)
+                    if (_sPDFViewMode == RalleTro.Tools.sPDFViewModes.DesignVSDesign || _sPDFViewMode == RalleTro.Tools.sPDFViewModes.StressVSStress)
                     {
                         // IncludeOld is unchecked and its click handler run before the menu is
                         // disabled, so the old-list filter is cleared rather than left in its
@@ -248,7 +248,7 @@ namespace SPDFViewer
                         lstsPDFs_Old.Visibility = System.Windows.Visibility.Visible; mnuView_IncludeOld.IsChecked = false; MnuView_IncludeOld_Click(null, null); mnuView_IncludeOld.IsEnabled = false;
                         rowHeight_ISO2.Height = rowHeight_ISO1.Height; grdSplit_List.Height = 4;
                         grpsPDFs_Old.Visibility = System.Windows.Visibility.Visible;
-                        if (value == RalleTro.Tools.sPDFViewModes.Design_vs_Design)
+                        if (value == RalleTro.Tools.sPDFViewModes.DesignVSDesign)
                         {
                             this.mnuView_DesignvsStress.IsChecked = false;
                             this.mnuView_DesignvsDesign.IsChecked = true;

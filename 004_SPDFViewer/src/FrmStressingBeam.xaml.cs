@@ -69,8 +69,8 @@ namespace SPDFViewer
 
             // Both lengths are scaled by 10 in either unit system. The inch values are 24 and 4
             // and the other values are 600 and 100, all before scaling.
-            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.INCH) ? 24.0 * 10 : 600.0 * 10;
-            double restPlateThickness = (EL_PRITERO.UNIT_L == Unit_Ls.INCH) ? 4.0 * 10 : 100.0 * 10;
+            double len1 = (EL_PRITERO.UNIT_L == Unit_Ls.inch) ? 24.0 * 10 : 600.0 * 10;
+            double restPlateThickness = (EL_PRITERO.UNIT_L == Unit_Ls.inch) ? 4.0 * 10 : 100.0 * 10;
 
             double shiftingX = 0.0;
             double shiftingY = 0.0;
@@ -119,7 +119,7 @@ namespace SPDFViewer
                 SteelNode beamNode2 = new SteelNode { No = no_column, CoordPoint = new Point3D(bSRs.X1, bSRs.COOR_Y + restPlateThickness, bSRs.Z1) };
 
                 SteelMember3D sM3D = new SteelMember3D(NorthDir, bSRs.ID, bSRs.Name, bSRs.Size
-                , beamNode1, beamNode2, BeamTypes.COLUMN, bSRs.BetaDeg, false, false, true);
+                , beamNode1, beamNode2, BeamTypes.Column, bSRs.BetaDeg, false, false, true);
 
 
                 colBEAM_3Ds.Add(sM3D);
@@ -144,9 +144,9 @@ namespace SPDFViewer
                 // degrees of the X or Z axis. Diagonal offsets get no dimension.
                 if (v0.X.Abs() > 0.99 || v0.Z.Abs() > 0.99)
                 {
-                    // Under Unit_Ls.IS the reference pipe size is multiplied by 25.4, which is the
+                    // Under Unit_Ls.mm the reference pipe size is multiplied by 25.4, which is the
                     // inch-to-millimetre factor.
-                    double beamSecWidth = (EL_PRITERO.UNIT_L == Unit_Ls.IS) ?
+                    double beamSecWidth = (EL_PRITERO.UNIT_L == Unit_Ls.mm) ?
                         bSRs.COOR_REF_PSIZEN * 25.4 * EL_PRITERO.GPS : bSRs.COOR_REF_PSIZEN * EL_PRITERO.GPS;
 
                     Vector3D c0Dir = new Vector3D(bSRs.COOR_VH.X, bSRs.COOR_VH.Y, bSRs.COOR_VH.Z);
@@ -188,7 +188,7 @@ namespace SPDFViewer
 
                 // Compare-box mode rebuilds the model from the ISO source. The other modes parse
                 // the report file into an SReport.
-                if (sPDFViewMode == sPDFViewModes.isoCOMPAREBOX)
+                if (sPDFViewMode == sPDFViewModes.DesignVSDesign)
                 {
                     if (sPDF_Old.IsWithISOSource)
                     {
@@ -332,7 +332,7 @@ namespace SPDFViewer
         private void timerforNodePointer_Tick(object sender, EventArgs e)
         {
 
-            if (sPDFViewMode == sPDFViewModes.isoSTRESSCHECK)
+            if (sPDFViewMode == sPDFViewModes.StressVSIFC)
             {
                 // Stress-check mode needs an IFC file, a stress file and a comparison row to be
                 // selected.
@@ -350,7 +350,7 @@ namespace SPDFViewer
                 }
                 else SortViewPort.Children.Add(meshNodePointer3D);
             }
-            else if (sPDFViewMode == sPDFViewModes.isoSPECCHECK)
+            else if (sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 // Spec-check mode needs the new file, the stress file and a comparison row to be
                 // selected.
@@ -369,7 +369,7 @@ namespace SPDFViewer
                 else SortViewPort.Children.Add(meshNodePointer3D);
 
             }
-            else if (sPDFViewMode == sPDFViewModes.sPDF_Self_Data)
+            else if (sPDFViewMode == sPDFViewModes.DesignVSStress)
             {
                 if (lstsPDFs.SelectedItem == null || lstComparison.SelectedItem == null)
                 {
@@ -386,7 +386,7 @@ namespace SPDFViewer
                 else SortViewPort.Children.Add(meshNodePointer3D);
 
             }
-            else if (sPDFViewMode == sPDFViewModes.isoCOMPAREBOX)
+            else if (sPDFViewMode == sPDFViewModes.DesignVSDesign)
             {
                 if (lstsPDFs.SelectedItem == null || lstComparison.SelectedItem == null)
                 {
@@ -403,7 +403,7 @@ namespace SPDFViewer
                 else SortViewPort.Children.Add(meshNodePointer3D);
 
             }
-            else if (sPDFViewMode == sPDFViewModes.sGEN_CompareBox)
+            else if (sPDFViewMode == sPDFViewModes.StressVSStress)
             {
                 if (lstsPDFs.SelectedItem == null || lstComparison.SelectedItem == null)
                 {

@@ -217,7 +217,7 @@ namespace SPDFViewer
                     string t1 = gr.NDIA.ToString().ODfromNPS();
                     // In ft_m units the outside diameter from ODfromNPS is divided by 25.4, so a
                     // 254 value becomes 10, to match the model's length unit before GPS scaling.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.ft_m) nd = t1.ToDouble() / 25.4; else nd = t1.ToDouble();
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch) nd = t1.ToDouble() / 25.4; else nd = t1.ToDouble();
                     // Commas in the merged note become line breaks, so "A,B" shows as two lines.
                     string note = gr.INF.Replace(",", "\r\n");
                     // An empty merged note makes no visual, so no empty label is drawn.
@@ -268,7 +268,7 @@ namespace SPDFViewer
                     string t1 = gr.Ndia.ToString().ODfromNPS();
                     // If the size text is not numeric, nd stays 0 and the note is still drawn.
                     if (t1.IsNumeric())
-                    { if (EL_PRITERO.UNIT_L == Unit_Ls.ft_m) nd = t1.ToDouble() / 25.4 * EL_PRITERO.GPS; else nd = t1.ToDouble() * EL_PRITERO.GPS; }
+                    { if (EL_PRITERO.UNIT_L == Unit_Ls.inch) nd = t1.ToDouble() / 25.4 * EL_PRITERO.GPS; else nd = t1.ToDouble() * EL_PRITERO.GPS; }
                     // The label sits at the element midpoint; from (0,0,0) to (10,0,4) it is
                     // placed at (5,0,2) before GPS scaling.
                     var x = (gr.X91 + gr.X92) * 0.5 * EL_PRITERO.GPS;
@@ -296,7 +296,7 @@ namespace SPDFViewer
                     double nd = 0;
                     string t1 = gr.Ndia.ToString().ODfromNPS();
                     if (t1.IsNumeric())
-                    { if (EL_PRITERO.UNIT_L == Unit_Ls.ft_m) nd = t1.ToDouble() / 25.4 * EL_PRITERO.GPS; else nd = t1.ToDouble() * EL_PRITERO.GPS; }
+                    { if (EL_PRITERO.UNIT_L == Unit_Ls.inch) nd = t1.ToDouble() / 25.4 * EL_PRITERO.GPS; else nd = t1.ToDouble() * EL_PRITERO.GPS; }
                     var x = (gr.X91 + gr.X92) * 0.5 * EL_PRITERO.GPS;
                     var y = (gr.Y91 + gr.Y92) * 0.5 * EL_PRITERO.GPS;
                     var z = (gr.Z91 + gr.Z92) * 0.5 * EL_PRITERO.GPS;

@@ -70,7 +70,7 @@ namespace SPDFViewer
             {
                 // The current mode is kept so a failed readiness check leaves the view unchanged.
                 var theBackupMode = sPDFViewMode;
-                if (!CheckIfIFCorNEWComparisonReady(sPDFListDB.DBFolderPath, sPDFViewModes.StressvsNEW))
+                if (!CheckIfIFCorNEWComparisonReady(sPDFListDB.DBFolderPath, sPDFViewModes.StressVSNEW))
                 {
                     sPDFViewMode = theBackupMode;
                     return;
@@ -81,7 +81,7 @@ namespace SPDFViewer
                     foreach (var r in sPDFs_NEW) r.sGenM = null;
 
                     
-                    sPDFViewMode = sPDFViewModes.StressvsNEW;
+                    sPDFViewMode = sPDFViewModes.StressVSNEW;
                     // The second list takes the first list's width so the two sides line up for
                     // comparison.
                     colWidth_List2.Width = colWidth_List1.Width;
@@ -105,8 +105,8 @@ namespace SPDFViewer
                 var theBackupMode = sPDFViewMode;
                 // Unlike the Stress vs NEW branch, the mode is set before the readiness check and
                 // restored if the check fails.
-                sPDFViewMode = sPDFViewModes.DesignvsNEW;
-                if (!CheckIfIFCorNEWComparisonReady(sPDFListDB.DBFolderPath, sPDFViewModes.DesignvsNEW))
+                sPDFViewMode = sPDFViewModes.DesignVSNEW;
+                if (!CheckIfIFCorNEWComparisonReady(sPDFListDB.DBFolderPath, sPDFViewModes.DesignVSNEW))
                 {
                     sPDFViewMode = theBackupMode;
                     return;
@@ -116,7 +116,7 @@ namespace SPDFViewer
                     // Force Loading latest sGenM for NEW sPDFs. MainWindow.cs #sGenM_NEW
                     foreach (var r in sPDFs_NEW) r.sGenM = null;
 
-                    sPDFViewMode = sPDFViewModes.DesignvsNEW;
+                    sPDFViewMode = sPDFViewModes.DesignVSNEW;
                     colWidth_List2.Width = colWidth_List1.Width;
 
                     if (lstsPDFs_NEW.Items.Count > 0)
@@ -132,7 +132,7 @@ namespace SPDFViewer
             }
             else if (((MenuItem)sender).Name == "mnuView_IFCvsStress" && mnuView_IFCvsStress.IsChecked)
             {
-                sPDFViewMode = sPDFViewModes.IFCvsStress;
+                sPDFViewMode = sPDFViewModes.StressVSIFC;
                 colWidth_List2.Width = colWidth_List1.Width;
             }
             else
@@ -143,11 +143,11 @@ namespace SPDFViewer
                 {
                     if (mnuView_DesignvsStress.IsChecked)
                     {
-                        sPDFViewMode = sPDFViewModes.NormalsPDF; // Restore
+                        sPDFViewMode = sPDFViewModes.DesignVSStress; // Restore
                     }
                     else
                     {
-                        sPDFViewMode = sPDFViewModes.DesignvsStress;
+                        sPDFViewMode = sPDFViewModes.DesignVSDesign;
                         colWidth_List2.Width = colWidth_List1.Width;
                     }
                 }
@@ -156,24 +156,24 @@ namespace SPDFViewer
                 {
                     if (mnuView_DesignvsDesign.IsChecked)
                     {
-                        sPDFViewMode = sPDFViewModes.DesignvsStress;
+                        sPDFViewMode = sPDFViewModes.DesignVSDesign;
                         colWidth_List2.Width = colWidth_List1.Width;
                     }
                     else
                     {
-                        sPDFViewMode = sPDFViewModes.NormalsPDF; // Restore
+                        sPDFViewMode = sPDFViewModes.DesignVSStress; // Restore
                     }
                 }
                 else
                 {
                     if (mnuView_StressvsStress.IsChecked)
                     {
-                        sPDFViewMode = sPDFViewModes.StressvsStress;
+                        sPDFViewMode = sPDFViewModes.StressVSStress;
                         colWidth_List2.Width = colWidth_List1.Width;
                     }
                     else
                     {
-                        sPDFViewMode = sPDFViewModes.NormalsPDF; // Restore
+                        sPDFViewMode = sPDFViewModes.DesignVSStress; // Restore
                     }
                 }
             }
@@ -270,14 +270,14 @@ namespace SPDFViewer
         {
             // In these modes the Stress report is shown in the second pane, so only that pane is
             // reloaded.
-            if (    sPDFViewMode == sPDFViewModes.IFCvsStress 
-                 || sPDFViewMode == sPDFViewModes.StressvsNEW)
+            if (    sPDFViewMode == sPDFViewModes.StressVSIFC 
+                 || sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 SPDF tpSPDFStress = (SPDF)lstsPDFs_Stress.SelectedItem;
                 if (tpSPDFStress == null) return;
                 SPDF.Loadpdf(imgPDF_Old, tpSPDFStress.Path_sPDF, chkViewC2ISO.IsChecked.Value, tpSPDFStress.IsC2ISO, tpSPDFStress.IsWithDesignISO);
             }
-            else if (sPDFViewMode == sPDFViewModes.DesignvsNEW)
+            else if (sPDFViewMode == sPDFViewModes.DesignVSNEW)
             {
                 SPDF tpSPDFDesign = (SPDF)lstsPDFs_Design.SelectedItem;
                 if (tpSPDFDesign == null) return;
@@ -291,7 +291,7 @@ namespace SPDFViewer
 
                 // Only comparison modes show an old report, so the second pane is reloaded only
                 // when a mode other than the single-report one is active.
-                if (sPDFViewMode != sPDFViewModes.NormalsPDF)
+                if (sPDFViewMode != sPDFViewModes.DesignVSStress)
                 {
                     SPDF tpSPDFOld = (SPDF)lstsPDFs_Old.SelectedItem;
                     if (tpSPDFOld == null) return;

@@ -140,7 +140,7 @@ namespace SPDFViewer
                 // handler is called again so the redraw keeps the slider setting.
                 if (frmMergedPlotView != null)
                 {
-                    if (frmMergedPlotView.sPDFReviewMode == sPDFReviewModes.EachZoneView)
+                    if (frmMergedPlotView.sPDFReviewMode == sPDFReviewModes.StructuralZone)
                     {
                         frmMergedPlotView.ShowPlot_forZoneView();
                     }
@@ -297,7 +297,7 @@ namespace SPDFViewer
 
                 if (frmMergedPlotView != null)
                 {
-                    if (frmMergedPlotView.sPDFReviewMode == sPDFReviewModes.EachZoneView)
+                    if (frmMergedPlotView.sPDFReviewMode == sPDFReviewModes.StructuralZone)
                     {
                         frmMergedPlotView.ShowPlot_forZoneView();
                     }

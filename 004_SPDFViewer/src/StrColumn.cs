@@ -523,9 +523,9 @@ namespace SPDFViewer
                 // Clearances depend on the length unit. In INCH, neighbours closer than 13000 are
                 // joined, the clearance across a module is 500 and the clearance along it is 3500.
                 // Otherwise these are 510, 20 and 140.
-                int len1 = EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 13000 : 510;
-                int dXY = EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 500 : 20;
-                int dZ = EL_PRITERO.UNIT_L == Unit_Ls.INCH ? 3500 : 140;
+                int len1 = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 13000 : 510;
+                int dXY = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 500 : 20;
+                int dZ = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 3500 : 140;
                 // Existing tables are discarded only when at least one member carries a module
                 // name. Otherwise the caller's list is left untouched.
                 moduleDefineTables.Clear();

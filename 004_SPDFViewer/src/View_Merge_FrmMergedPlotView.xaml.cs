@@ -38,7 +38,7 @@ namespace SPDFViewer
             
 
             //check whether mudule definition table has issues ~ missing or extra rows 
-            if (sPDFReviewMode == sPDFReviewModes.StructuralZoneReview && ModuleDefineTables.Count() == 0)
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone && ModuleDefineTables.Count() == 0)
             {
                 lblStatus.Text = "Some error in column definition table.";
                 cmbPlotGroup.ItemsSource = null;
@@ -56,15 +56,15 @@ namespace SPDFViewer
                 if (!EL_PRITERO.UNIT_L.Equals(r_sPDF.Unit_L))
                 {
                     var convF = 25.4;
-                    if (EL_PRITERO.UNIT_L.Equals(Unit_Ls.M) && r_sPDF.Unit_L.Equals(Unit_Ls.MM))
-                    { r_sPDF.VBox = new VBOX(r_sPDF.NorthDir, r_sPDF.VBox.EAST1 * convF, r_sPDF.VBox.EAST2 * convF, r_sPDF.VBox.NORTH1 * convF, r_sPDF.VBox.NORTH2 * convF, r_sPDF.VBox.EL1 * convF, r_sPDF.VBox.EL2 * convF); r_sPDF.Unit_L = Unit_Ls.M; }
-                    else if (EL_PRITERO.UNIT_L.Equals(Unit_Ls.MM) && r_sPDF.Unit_L.Equals(Unit_Ls.M))
-                    { r_sPDF.VBox = new VBOX(r_sPDF.NorthDir, r_sPDF.VBox.EAST1 / convF, r_sPDF.VBox.EAST2 / convF, r_sPDF.VBox.NORTH1 / convF, r_sPDF.VBox.NORTH2 / convF, r_sPDF.VBox.EL1 / convF, r_sPDF.VBox.EL2 / convF); r_sPDF.Unit_L = Unit_Ls.MM; }
+                    if (EL_PRITERO.UNIT_L.Equals(Unit_Ls.mm) && r_sPDF.Unit_L.Equals(Unit_Ls.inch))
+                    { r_sPDF.VBox = new VBOX(r_sPDF.NorthDir, r_sPDF.VBox.EAST1 * convF, r_sPDF.VBox.EAST2 * convF, r_sPDF.VBox.NORTH1 * convF, r_sPDF.VBox.NORTH2 * convF, r_sPDF.VBox.EL1 * convF, r_sPDF.VBox.EL2 * convF); r_sPDF.Unit_L = Unit_Ls.mm; }
+                    else if (EL_PRITERO.UNIT_L.Equals(Unit_Ls.inch) && r_sPDF.Unit_L.Equals(Unit_Ls.mm))
+                    { r_sPDF.VBox = new VBOX(r_sPDF.NorthDir, r_sPDF.VBox.EAST1 / convF, r_sPDF.VBox.EAST2 / convF, r_sPDF.VBox.NORTH1 / convF, r_sPDF.VBox.NORTH2 / convF, r_sPDF.VBox.EL1 / convF, r_sPDF.VBox.EL2 / convF); r_sPDF.Unit_L = Unit_Ls.inch; }
                 }
             }
 
             //set up for structuralZoneReview mode
-            if (sPDFReviewMode == sPDFReviewModes.StructuralZoneReview)
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
             {
                 ViewOptions.TxtGPS = 1;
                 ViewOptions.SupGPS = 1;
@@ -127,7 +127,7 @@ namespace SPDFViewer
             // The grid layout comes from the first record that has an sReport, and no columns are
             // built when none has one. Only the |Da| and |Dl| columns use this format: one decimal
             // in MM, whole numbers otherwise.
-            var disformat = EL_PRITERO.UNIT_L.Equals(Unit_Ls.MM) ? "0.0" : "0";
+            var disformat = EL_PRITERO.UNIT_L.Equals(Unit_Ls.inch) ? "0.0" : "0";
             grdDisplacements.Columns.Clear();
             var txtcol = new DataGridTextColumn() { Header = "Node", Binding = new Binding("NODE_S") };
             MyFunctions.SetStyleHorizontalAlignmentforDataGrid(txtcol, System.Windows.HorizontalAlignment.Right);
@@ -186,9 +186,9 @@ namespace SPDFViewer
                 strColumns = strSteels.Where(r => r.BeamType == BeamTypes.Column).ToList();
             }
             List<StrSteel>? strBeams = null;
-            if (strSteels != null && strSteels.Where(r => r.BeamType != BeamTypes.Column && r.BeamType != BeamTypes.Brace).Count() > 0)
+            if (strSteels != null && strSteels.Where(r => r.BeamType != BeamTypes.Column && r.BeamType != BeamTypes.Bracing).Count() > 0)
             {
-                strBeams = strSteels.Where(r => r.BeamType != BeamTypes.Column && r.BeamType != BeamTypes.Brace).ToList();
+                strBeams = strSteels.Where(r => r.BeamType != BeamTypes.Column && r.BeamType != BeamTypes.Bracing).ToList();
             }
 
             if (strColumns != null)
@@ -251,7 +251,7 @@ namespace SPDFViewer
 
             // This factor shifts the STAAD model view: 25.4 when the model unit is MM, 1
             // otherwise.
-            var ratio = EL_PRITERO.UNIT_L.Equals(Unit_Ls.MM) ? 25.4 : 1;  //for specify the STAAD google sketchup model view shifting
+            var ratio = EL_PRITERO.UNIT_L.Equals(Unit_Ls.inch) ? 25.4 : 1;  //for specify the STAAD google sketchup model view shifting
             var count = 0;
             bool OptISOView = (bool)optISOView.IsChecked;
             bool OptPlanView = (bool)optPlanView.IsChecked;
@@ -284,11 +284,11 @@ namespace SPDFViewer
 
             // A STAAD module uses only steel tagged with its own name. Any other module uses all
             // steel whose module name does not end in "(STAAD)".
-            var strSteelsx = moduleDefineTable.ModuleOrigin.Equals(ModuleOrigins.STAAD) ? strSteels.Where(r => r.Module == moduleDefineTable.Name).ToList() : strSteels.Where(r => !r.Module.EndsWith("(STAAD)")).ToList();
+            var strSteelsx = moduleDefineTable.ModuleOrgin.Equals(ModuleOrigins.PerSTAAD) ? strSteels.Where(r => r.Module == moduleDefineTable.Name).ToList() : strSteels.Where(r => !r.Module.EndsWith("(STAAD)")).ToList();
             // memberStandard is passed by ref through the loop, so each member stores the value
             // left by its own CreateVisual3D call.
             MemberStandards memberStandard = default;
-            if (moduleDefineTable.ModuleOrigin.Equals(ModuleOrigins.STAAD))
+            if (moduleDefineTable.ModuleOrgin.Equals(ModuleOrigins.PerSTAAD))
             {
                 SteelMember3Ds.Clear();
                 foreach (var rSM in this.STAAD.Members)
@@ -341,13 +341,13 @@ namespace SPDFViewer
                     SortViewPort.Children.Add(sMember3D.T_V3D);
                 }             
             }
-            foreach (SteelMember3D sMember3D in SteelMember3Ds.Where(r => r.BeamType.Equals(BeamTypes.Brace)))
+            foreach (SteelMember3D sMember3D in SteelMember3Ds.Where(r => r.BeamType.Equals(BeamTypes.Bracing)))
             {
                 SortViewPort.Children.Add(sMember3D.V3D);
                 SortViewPort.Children.Add(sMember3D.T_V3D);             
             }
             //beam
-            foreach (SteelMember3D sMember3D in SteelMember3Ds.Where(r => r.BeamType.Equals(BeamTypes.Beam)))
+            foreach (SteelMember3D sMember3D in SteelMember3Ds.Where(r => r.BeamType.Equals(BeamTypes.LongiBeam)))
             {
                 SortViewPort.Children.Add(sMember3D.V3D);
                 // Beam labels are shown only when their text runs almost along X or Z (within 0.99
@@ -358,13 +358,13 @@ namespace SPDFViewer
                 }
             }
             //joist
-            foreach (SteelMember3D sMember3D in SteelMember3Ds.Where(r => r.BeamType.Equals(BeamTypes.Joist)))
+            foreach (SteelMember3D sMember3D in SteelMember3Ds.Where(r => r.BeamType.Equals(BeamTypes.TransBeam)))
             {
                 SortViewPort.Children.Add(sMember3D.V3D);
             }
 
             //add nodes
-            if (moduleDefineTable.ModuleOrigin.Equals(ModuleOrigins.STAAD))
+            if (moduleDefineTable.ModuleOrgin.Equals(ModuleOrigins.PerSTAAD))
             {
                 // Nodes are drawn only for STAAD modules and only when a STAAD model is loaded.
                 if(this.STAAD!=null)

@@ -276,7 +276,7 @@ namespace SPDFViewer
             frmSPDFViewer.watch3_Start(sourcefolder);
             frmSPDFViewer.sPDFs.RemoveAll(r => successfullyMoved.Contains(r));
 
-            if (frmSPDFViewer.sPDFViewMode == Tools.sPDFViewModes.StressInformation_NEW || frmSPDFViewer.sPDFViewMode == Tools.sPDFViewModes.Details || frmSPDFViewer.chkShowOldNew.IsChecked.GetValueOrDefault())
+            if (frmSPDFViewer.sPDFViewMode == Tools.sPDFViewModes.StressVSNEW || frmSPDFViewer.sPDFViewMode == Tools.sPDFViewModes.DesignVSNEW || frmSPDFViewer.chkShowOldNew.IsChecked.GetValueOrDefault())
             {
                 // The main viewer is retrieved again only when it is in a mode that lists new
                 // drawings and one of the moved drawings is shown there.

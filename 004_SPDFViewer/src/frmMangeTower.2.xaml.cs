@@ -73,7 +73,7 @@ namespace SPDFViewer
                         cII_COOR_TBLs.AddRange((Pts.r2.sPDF2 as SPDF).sGenM.CII_COOR_TBLs);
                 }
 
-                dIM_3D = new DIM_3D(Pts.r1.EL_TBL1, Pts.r2.EL_TBL2, cII_COOR_TBLs, MyPrograms.CAESAR_II, false, false);
+                dIM_3D = new DIM_3D(Pts.r1.EL_TBL1, Pts.r2.EL_TBL2, cII_COOR_TBLs, MyPrograms.sPDFViewer, false, false);
 
                 foreach (var i3s in dIM_3D.V3Ds)
                     MainViewPort.Children.Add(i3s);
@@ -328,7 +328,7 @@ namespace SPDFViewer
                 // one decimal place otherwise.
                 if (st == "")
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.IPS)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.mm)
                         st = supp_PRITERO.OD.ToString("0") + " " + EL_PRITERO.UNIT_L.ToString();
                     else
                         st = supp_PRITERO.OD.ToString("0.0") + " " + EL_PRITERO.UNIT_L.ToString();
@@ -367,7 +367,7 @@ namespace SPDFViewer
                     else
                     {
                         string st;
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.IPS)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.mm)
                             st = supp_3DMs1[0].OD.ToString("0") + " " + EL_PRITERO.UNIT_L.ToString();
                         else
                             st = supp_3DMs1[0].OD.ToString("0.0") + " " + EL_PRITERO.UNIT_L.ToString();

@@ -33,8 +33,8 @@ namespace SPDFViewer
             dlg.Filter = "STAAD input (*.std)|*.std|All files (*.*)|*.*";
             if (dlg.ShowDialog() != true)
                 return;
-            if (EL_PRITERO.UNIT_L == Unit_Ls.I)
-                EL_PRITERO.UNIT_L = Unit_Ls.W;
+            if (EL_PRITERO.UNIT_L == Unit_Ls.TBD)
+                EL_PRITERO.UNIT_L = Unit_Ls.mm;
             bool isFromSTAAD = true;
             STAAD = new OpenSTAAD.STAADModel(isFromSTAAD);
             lblStatus.Text = "Reading STAAD...";
@@ -72,16 +72,16 @@ namespace SPDFViewer
             {
                 if (sPDFs.Count() == 0)
                 {
-                    if (STAAD.Unit_L == Unit_Ls.F || STAAD.Unit_L == Unit_Ls.E)
-                        EL_PRITERO.UNIT_L = Unit_Ls.F;
+                    if (STAAD.Unit_L == Unit_Ls.inch || STAAD.Unit_L == Unit_Ls.ft)
+                        EL_PRITERO.UNIT_L = Unit_Ls.inch;
                     else
-                        if (STAAD.Unit_L == Unit_Ls.M || STAAD.Unit_L == Unit_Ls.W)
-                        EL_PRITERO.UNIT_L = Unit_Ls.W;
+                        if (STAAD.Unit_L == Unit_Ls.m || STAAD.Unit_L == Unit_Ls.mm)
+                        EL_PRITERO.UNIT_L = Unit_Ls.mm;
                 }
                 else
                 {
-                    if ((STAAD.Unit_L == Unit_Ls.E && (EL_PRITERO.UNIT_L == Unit_Ls.W || EL_PRITERO.UNIT_L == Unit_Ls.M)) ||
-                        ((STAAD.Unit_L == Unit_Ls.M && EL_PRITERO.UNIT_L == Unit_Ls.F)))
+                    if ((STAAD.Unit_L == Unit_Ls.ft && (EL_PRITERO.UNIT_L == Unit_Ls.mm || EL_PRITERO.UNIT_L == Unit_Ls.m)) ||
+                        ((STAAD.Unit_L == Unit_Ls.m && EL_PRITERO.UNIT_L == Unit_Ls.inch)))
                     {
                         MessageBox.Show($"Sorry, STAAD unit system [{STAAD.Unit_L}] cannot be processed against Digital Stress ISOs unit system [{EL_PRITERO.UNIT_L}].",
                             "Warning", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -136,7 +136,7 @@ namespace SPDFViewer
         }
         private void mnuSTAADUpdate_SubmenuOpened(object sender, RoutedEventArgs e)
         {
-            if (moduleDefineTable != null && moduleDefineTable.ModuleOrigin == ModuleOrigins.STAAD)
+            if (moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD)
             {
                 mnuRotateAndTranslateSTAAD.IsEnabled = true;
             }
@@ -169,8 +169,8 @@ namespace SPDFViewer
                 GPS * (steelNode.CoordPoint.Z + CII_COOR_TBL.Shift_Z));
             // The marker size depends on the unit family. In W, dia = 100 × GPS and ANIM_MAX =
             // 1500 × GPS, so ANIM_STEP = 500 × GPS. Otherwise they are 4, 60 and 20 times GPS.
-            var dia = (UNIT_L == Unit_Ls.W ? 100 : 4) * GPS;
-            ANIM_MAX = (UNIT_L == Unit_Ls.W ? 1500 : 60) * GPS;
+            var dia = (UNIT_L == Unit_Ls.mm ? 100 : 4) * GPS;
+            ANIM_MAX = (UNIT_L == Unit_Ls.mm ? 1500 : 60) * GPS;
             ANIM_STEP = ANIM_MAX / 3;
             StartCylinderAnimation(pt0, dia);
 
@@ -427,7 +427,7 @@ namespace SPDFViewer
 
             // When the support has no OD, a default is used: 3.5 in × 25.4 = 88.9 in W, otherwise
             // 3. Either value is then scaled by GPS.
-            double nOD = (sUPP_PRITERO.OD != 0 ? sUPP_PRITERO.OD : (EL_PRITERO.UNIT_L == Unit_Ls.W ? 3.5 * 25.4 : 3)) * GPS;
+            double nOD = (sUPP_PRITERO.OD != 0 ? sUPP_PRITERO.OD : (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 3.5 * 25.4 : 3)) * GPS;
             int beamId = 0;
 
             var ptt = new Point3D(0, 0, 0);   ////  بهسازی 2024  05  تعیین نقطه شروع خط کوتاه پائین ستون که المان با توجه به نود خط بالا پیدا شود
@@ -451,7 +451,7 @@ namespace SPDFViewer
             // strictly between the column's two end elevations.
             if (beamId == 0)   ////  بهسازی 2024  05  تعیین نقطه شروع خط کوتاه پائین ستون که المان با توجه به نقطه پایین ستون در مسطح پیدا شود و فاصله از 1.5 متر مساوی یا کمتر باشد
             {
-                double cine = UNIT_L == Unit_Ls.W ? 6000 : 240;
+                double cine = UNIT_L == Unit_Ls.mm ? 6000 : 240;
                 double nrth = NorthDir == "-X" ? -lOADS_TBL.C_NORTH : lOADS_TBL.C_EAST;
                 double east = NorthDir == "-X" ? -lOADS_TBL.C_EAST : -lOADS_TBL.C_NORTH;
                 double elv = lOADS_TBL.C_EL_TOS;
@@ -477,7 +477,7 @@ namespace SPDFViewer
             var adjVec = Point3D.Subtract(ptr, ptt);
             adjVec.Normalize();
 
-            bool isUnitMM = STAAD != null && STAAD.Unit_L == Unit_Ls.E;
+            bool isUnitMM = STAAD != null && STAAD.Unit_L == Unit_Ls.ft;
             var axix = new Vector3D(lOADS_TBL.COOR_TBL.COOR_VH.X, lOADS_TBL.COOR_TBL.COOR_VH.Y, lOADS_TBL.COOR_TBL.COOR_VH.Z);
             // A zero-length axis falls back to X so the dimension text still has a direction.
             var axi = axix.Length == 0 ? new Vector3D(1, 0, 0) : axix;

@@ -31,7 +31,7 @@ namespace SPDFViewer
             // txtSearch there, so the format must stay the same.
             string SPDFInfo = "";
 
-            if (sPDFReviewMode == sPDFReviewModes.Structure3D)
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
             {
                 //---------------------------------------------------------------------------------------------
                 // Set Current Structure Modules
@@ -109,7 +109,7 @@ namespace SPDFViewer
                 {
                     StrSteel.UpdateSteelDataforLoadTable(sPDF.sReport.LOADS_TBLs, sPDF.sReport.CII_COOR_TBLs,
                                                          strSteels.Where(r => r.IsColumn).ToList(), strSteels.Where(r => r.IsHoriBeam).ToList(),
-                                                         moduleDefineTable != null && moduleDefineTable.ModuleOrigin == ModuleOrigins.STAAD);
+                                                         moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD);
                 };
             };
 
@@ -144,16 +144,16 @@ namespace SPDFViewer
 
             // ----------------------------------------------------------------------------
             // Create CutPlance Data
-            if (sPDFReviewMode == sPDFReviewModes.Structure3D)
+            if (sPDFReviewMode == sPDFReviewModes.StructuralZone)
             {
                 List<StrSteel> strSel = new List<StrSteel>();
 
                 // A STAAD zone keeps only its own members; any other zone keeps every member whose
                 // module does not end in "(STAAD)".
-                if (moduleDefineTable.ModuleOrigin == ModuleOrigins.STAAD) strSel = strSteels.Where(r => (r.Module == moduleDefineTable.Name)).ToList();
+                if (moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD) strSel = strSteels.Where(r => (r.Module == moduleDefineTable.Name)).ToList();
                 else strSel = strSteels.Where(r => (!r.Module.EndsWith("(STAAD)"))).ToList();
 
-                if (moduleDefineTable.ModuleOrigin == ModuleOrigins.STAAD)
+                if (moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD)
                 {
                     SteelMember3Ds.Clear();
                     MemberStandards strSection = null;
@@ -245,7 +245,7 @@ namespace SPDFViewer
             sPDFViewModes? CurrentMode = frmSPDFViewer.sPDFViewMode;
             // The main viewer list is only rewritten in Structure3D mode when its search text
             // differs, which avoids rebinding the same group again.
-            if (CurrentMode == sPDFViewModes.Structure3D && frmSPDFViewer.txtSearch.Text != SPDFInfo)
+            if (CurrentMode == sPDFViewModes.DesignVSStress && frmSPDFViewer.txtSearch.Text != SPDFInfo)
             {
                 frmSPDFViewer.txtSearch.Text = SPDFInfo;
                 frmSPDFViewer.lblgrpsPDFsHeader.Text = "Latest sPDFs";
@@ -279,7 +279,7 @@ namespace SPDFViewer
                 IsChangefromThis = false;
             };
 
-            if (moduleDefineTable?.ModuleOrigin == ModuleOrigins.STAAD) SetComboBoxBackground(cmbPlotGroup, Brushes.Beige);
+            if (moduleDefineTable?.ModuleOrgin == ModuleOrigins.PerSTAAD) SetComboBoxBackground(cmbPlotGroup, Brushes.Beige);
             else SetComboBoxBackground(cmbPlotGroup, SystemColors.ControlBrush);
         }
     }
