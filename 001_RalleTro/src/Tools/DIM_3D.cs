@@ -1,5 +1,6 @@
 using RalleTro.Extensions;
 using HelixToolkit.Wpf;
+using Point3DExtensions = HelixToolkit.Wpf.Point3DExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -29,6 +29,7 @@ namespace RalleTro.Tools
         SGC,
         PRIVALOR,
         HITECHENG,
+        VELRIVEX,
     }
 
     public enum Connection_Types
