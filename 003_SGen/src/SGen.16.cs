@@ -320,12 +320,12 @@ namespace S_Gen
         /// <summary>
         /// Plain reversal, with no realignment of elbows or dummy segments.
         /// </summary>
-        private void Segment_Reverse(int SEGM_ID)
+        internal void Segment_Reverse(int SEGM_ID)
         {
             Segment_Reverse(SEGM_ID, false);
         }
 
-        private void Segment_Merge(int SEGMID1, int SEGMID2, double NEW_X = 0.0, double NEW_Y = 0.0, double NEW_Z = 0.0)
+        internal void Segment_Merge(int SEGMID1, int SEGMID2, double NEW_X = 0.0, double NEW_Y = 0.0, double NEW_Z = 0.0)
         {
             string SEGM_MEMO = "";
 

@@ -148,7 +148,7 @@ namespace S_Gen
                 // different index to NTL_SEGM_NAME.
                 ii = ii + 1;
                 strNodes = row.SEGM_MEMO;
-                symbol = Segment.NTL_SEGM_NAME(ii);
+                symbol = NTL_SEGM_NAME(ii);
                 vNodes = strNodes.Split2('-');
 
 
@@ -258,7 +258,7 @@ namespace S_Gen
             {
                 ii = ii + 1;
                 strNodes = r3.SEGM_MEMO;
-                symbol = Segment.NTL_SEGM_NAME(ii);
+                symbol = NTL_SEGM_NAME(ii);
                 vNodes = strNodes.Split2('-');
                 var query_SEGMAPPs = REF_NODEMAPP_TBLs.Select(r => r);
                 // Types 9 and 19 reuse the start node's mapping with a negative NODE_SEGM_SORT.
@@ -341,7 +341,7 @@ namespace S_Gen
                 if (r3.SEGM_MEMO2 != null)
                 {
                     ii = ii + 1;
-                    symbol = Segment.NTL_SEGM_NAME(ii);
+                    symbol = NTL_SEGM_NAME(ii);
                     strNodes = r3.SEGM_MEMO2;
                     vNodes = strNodes.Split2('-');
                     symbolIDX = 0;
@@ -457,7 +457,7 @@ namespace S_Gen
                 for (i = 0; i < vNodes.Length; i++)
                 {
                     ii = ii + 1;
-                    symbol = Segment.NTL_SEGM_NAME(ii);
+                    symbol = NTL_SEGM_NAME(ii);
                     strNodes = vNodes[i].Trim();
                     vNodes2 = strNodes.Split2('-');
                     if (i == 0)
