@@ -33,6 +33,59 @@ namespace SPDFViewer
             this.sPDFViewMode = sPDFViewModes.DesignVSStress;
         }
 
+        /// <summary>
+        /// A comparison of NEW ISOs needs a working folder whose NEW folder holds sPDFs, and the
+        /// sPDFs to compare them with (stressed sPDFs for Stress vs NEW, sPDFs with 3D CAD data for
+        /// Design vs NEW); a comparison of IFC ISOs needs the IFC ISOs. The user is told what is
+        /// missing.
+        /// </summary>
+        private bool CheckIfIFCorNEWComparisonReady(string fldName, sPDFViewModes mode)
+        {
+            string msg = "";
+            if (string.IsNullOrEmpty(fldName) || !Directory.Exists(fldName))
+                msg = "Select a folder for sPDFs first [Main Menu >> File >> Select a Folder for sPDFs].";
+            else if (mode == sPDFViewModes.StressVSIFC)
+            {
+                if (sPDFs_IFC.Count == 0) msg = "Select IFC ISOs first [Main Menu >> File >> Select IFC ISOs].";
+            }
+            else
+            {
+                string folderNEW = Path.Combine(fldName, "NEW");
+                bool hasNEW = Directory.Exists(folderNEW) && Directory.GetFiles(folderNEW, "*.sPDF", SearchOption.TopDirectoryOnly).Length > 0;
+                if (!hasNEW)
+                    msg = $"There is no NEW sPDF in [{folderNEW}].";
+                else if (mode == sPDFViewModes.DesignVSNEW && !sPDFs.Any(r => r.IsWithISOSource))
+                    msg = "There is no sPDF with 3D CAD data to compare the NEW sPDFs with.";
+                else if (mode != sPDFViewModes.DesignVSNEW && Directory.GetFiles(fldName, "*.sPDF", SearchOption.TopDirectoryOnly).Length == 0)
+                    msg = "There is no stressed sPDF to compare the NEW sPDFs with.";
+            }
+            if (msg == "") return true;
+            MessageBox.Show(msg, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+            return false;
+        }
+
+        /// <summary>
+        /// The supports of the ISO sources (IDF/PCF) become stress supports through the working
+        /// folder's one support mapping file (*.MAPP). When the folder has none, or several, the
+        /// sPDFs with an ISO source from index startIndex on cannot be processed: their names go to
+        /// iSOsNotProcessed and the user is told. Returns whether the mapping file is there.
+        /// </summary>
+        private bool CheckifSupportMappingFileAvailable(int startIndex, string fldName, ref List<string> iSOsNotProcessed)
+        {
+            int count = Directory.Exists(fldName) ? Directory.GetFiles(fldName, "*.MAPP", SearchOption.TopDirectoryOnly).Length : 0;
+            if (count == 1) return true;
+            List<string> names = sPDFs.Skip(startIndex).Where(r => r.IsLatest && r.IsWithISOSource).Select(r => r.Name_sPDF2).ToList();
+            iSOsNotProcessed.AddRange(names);
+            if (names.Count > 0)
+            {
+                string msg = count == 0 ? "There is no support mapping file (*.MAPP) in the working folder."
+                                        : $"There are {count} support mapping files (*.MAPP) in the working folder; one is used.";
+                msg += $"\r\nSupports of {names.Count} sPDF(s) with ISO source cannot be mapped to stress supports.";
+                MessageBox.Show(msg, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            return false;
+        }
+
         private void ShowHourGlass()
         {
             Mouse.OverrideCursor = Cursors.Wait;
