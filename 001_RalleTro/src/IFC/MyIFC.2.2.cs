@@ -132,9 +132,9 @@ namespace RalleTro.IFC
 
                         var col = i.New<IfcColourRgb>(c =>
                         {
-                            c.Red = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_R : Options_IFC.Color1_R) : Options_IFC.Color4_R;   // 0 - 1.0
-                            c.Green = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_G : Options_IFC.Color1_G) : Options_IFC.Color4_G;
-                            c.Blue = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_B : Options_IFC.Color1_B) : Options_IFC.Color4_B;
+                            c.Red = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_RF : Options_IFC.Color1_RF) : Options_IFC.Color4_RF;   // 0 - 1.0
+                            c.Green = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_GF : Options_IFC.Color1_GF) : Options_IFC.Color4_GF;
+                            c.Blue = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_BF : Options_IFC.Color1_BF) : Options_IFC.Color4_BF;
                         });
                         var surfStyleRendering = i.New<IfcSurfaceStyleRendering>(sr =>
                         {
@@ -212,14 +212,14 @@ namespace RalleTro.IFC
                     {
                         props.Add(i.New<IfcPropertySingleValue>(p =>
                         {
-                            p.Name = Options_IFC.PDFLinkAltName;
+                            p.Name = Options_IFC.AltFolderTitle;
                             string[] seps = { @"\IFC\" };
                             // The URI is split on the first and any later "\IFC\" segment, and
                             // only the text after the last one is kept and appended to the
                             // alternative root. If the URI has no such segment, the whole URI is
                             // appended.
                             string[] temp = sPDFLinkUri.Split(seps, StringSplitOptions.None);
-                            p.NominalValue = new IfcLabel(Options_IFC.PDFLinkAltTo + temp[temp.Length - 1]);
+                            p.NominalValue = new IfcLabel(Options_IFC.AltFolderPath + temp[temp.Length - 1]);
                             p.Description = Options_IFC.PDFLinkAltDesc;
                         }));
                     }
@@ -395,9 +395,9 @@ namespace RalleTro.IFC
                             s.Side = IfcSurfaceSide.BOTH;
                             var col = i.New<IfcColourRgb>(c =>
                             {
-                                c.Red = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_R : Options_IFC.Color1_R) : Options_IFC.Color4_R;   // 0 - 1.0
-                                c.Green = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_G : Options_IFC.Color1_G) : Options_IFC.Color4_G;
-                                c.Blue = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_B : Options_IFC.Color1_B) : Options_IFC.Color4_B;
+                                c.Red = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_RF : Options_IFC.Color1_RF) : Options_IFC.Color4_RF;   // 0 - 1.0
+                                c.Green = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_GF : Options_IFC.Color1_GF) : Options_IFC.Color4_GF;
+                                c.Blue = _isStressed ? (_isVisualCheck ? Options_IFC.Color5_BF : Options_IFC.Color1_BF) : Options_IFC.Color4_BF;
                             });
                             var surfStyleRendering = i.New<IfcSurfaceStyleRendering>(sr =>
                             {
@@ -507,12 +507,12 @@ namespace RalleTro.IFC
                     {
                         props.Add(i.New<IfcPropertySingleValue>(p =>
                         {
-                            p.Name = Options_IFC.PDFLinkAltName;
+                            p.Name = Options_IFC.AltFolderTitle;
                             // The alternative link takes the text after the last "\IFC\" segment,
                             // or the whole URI when there is none.
                             string[] seps = { @"\IFC\" };
                             string[] temp = sPDFLinkUri.Split(seps, StringSplitOptions.None);
-                            p.NominalValue = new IfcLabel(Options_IFC.PDFLinkAltTo + temp[temp.Length - 1]);
+                            p.NominalValue = new IfcLabel(Options_IFC.AltFolderPath + temp[temp.Length - 1]);
                             p.Description = Options_IFC.PDFLinkAltDesc;
                         }));
                     }

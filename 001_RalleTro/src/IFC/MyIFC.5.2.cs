@@ -439,7 +439,7 @@ namespace RalleTro.IFC
 
 
                 //Assigning properties to the support
-                var sPDFLinkUri = MyIFC.ToFileUri(MyIFC.GetAltFilePath(Options_IFC.AltFolderPath, sPDFName));
+                var sPDFLinkUri = MyIFC.ToFileUri(MyIFC.GetAltFilePath(Options_IFC.AltFolderPath, sPDFName, !string.IsNullOrEmpty(stressFile) && stressFile != "N/A"));
                 props.Add(model.Instances.New<IfcPropertySingleValue>(p =>
                 {
                     p.Name = "Stress ISO Link";

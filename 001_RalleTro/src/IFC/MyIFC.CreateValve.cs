@@ -82,7 +82,7 @@ namespace RalleTro.IFC
 
                 // The real pipe section is used only for polygon sections outside visual-check
                 // mode. Otherwise a fixed box section stands in.
-                IFCSections _section = (IsPolygonSection(IFCSection) && !isVisualCheck) ? IFCSection : IFCSections.Box_100x100;
+                IFCSections _section = (IsPolygonSection(IFCSection) && !isVisualCheck) ? IFCSection : IFCSections.Rectangle;
 
                 // This one profile is shared by both end extrusions.
                 var axisRep = CreateSectionProfile(model, _section, oDFlg);
@@ -153,9 +153,9 @@ namespace RalleTro.IFC
                                     r.SurfaceColour = i.New<IfcColourRgb>(rgb =>
                                     {
                                         rgb.Name = "Irish Green";
-                                        rgb.Red = Options_IFC.Color1_R * (iswiteneer ? 0.9 : 1);
-                                        rgb.Green = Options_IFC.Color1_G * (iswiteneer ? 0.9 : 1);
-                                        rgb.Blue = Options_IFC.Color1_B * (iswiteneer ? 0.9 : 1);
+                                        rgb.Red = Options_IFC.Color1_RF * (iswiteneer ? 0.9 : 1);
+                                        rgb.Green = Options_IFC.Color1_GF * (iswiteneer ? 0.9 : 1);
+                                        rgb.Blue = Options_IFC.Color1_BF * (iswiteneer ? 0.9 : 1);
                                     });
                                     r.Transparency = (item is IfcFlowFitting) ? 0 : color_TF;
                                 })
@@ -260,7 +260,7 @@ namespace RalleTro.IFC
                             property.Name = "ISO_ALT_FOLDER";
                             property.Description = "Alternate PDF folder path";
                             // This records the output folder, not a specific PDF file.
-                            property.NominalValue = new IfcLabel(ToFileUri(Options_IFC.OutputFolderName));
+                            property.NominalValue = new IfcLabel(ToFileUri(Options_IFC.AltFolderPath));
                         }));
                     }
                 }

@@ -312,7 +312,7 @@ namespace RalleTro.IFC
                     {
                         ps.Name = "Hyper Link";
                         ps.Description = "The Isometric Drawing in PDF will be opend in ISO Reviewer.";
-                        ps.NominalValue = new Xbim.Ifc4.MeasureResource.IfcURIReference(sPDFLinkUri.OriginalString);
+                        ps.NominalValue = new Xbim.Ifc4.MeasureResource.IfcURIReference(sPDFLinkUri);
                     }));
                     if (Options_IFC.IsAltFolder)
                     {
@@ -579,7 +579,7 @@ namespace RalleTro.IFC
                         {
                             ps.Name = "Hyper Link";
                             ps.Description = "The Isometric Drawing in PDF will be opend in ISO Reviewer.";
-                            ps.NominalValue = new Xbim.Ifc4.MeasureResource.IfcURIReference(sPDFLinkUri.OriginalString);
+                            ps.NominalValue = new Xbim.Ifc4.MeasureResource.IfcURIReference(sPDFLinkUri);
                         }));
                         if (Options_IFC.IsAltFolder)
                         {

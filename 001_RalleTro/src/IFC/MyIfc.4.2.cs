@@ -277,8 +277,8 @@ namespace RalleTro.IFC
                 v.Description = "some bounded property description";
 
                 // The lower bound must stay at or below the upper bound.
-                v.LowerBoundValue = new Xbim.Ifc4.MeasureResource.IfcLength(34);
-                v.UpperBoundValue = new Xbim.Ifc4.MeasureResource.IfcLength(165);
+                v.LowerBoundValue = new Xbim.Ifc4.MeasureResource.IfcLengthMeasure(34);
+                v.UpperBoundValue = new Xbim.Ifc4.MeasureResource.IfcLengthMeasure(165);
 
             });
 
@@ -441,7 +441,7 @@ namespace RalleTro.IFC
             {
                 rdp.Name = "Relates the Complex Property definition to sphere";
                 rdp.Description = "Relates the Complex Property definition to sphere";
-                rdp.RelatedObjects.Add(wall);
+                rdp.RelatedObjects.Add((Xbim.Ifc4.Kernel.IfcObjectDefinition)wall);
                 rdp.RelatingPropertyDefinition = ifcPropertySet;
             });
         }
@@ -574,7 +574,7 @@ namespace RalleTro.IFC
             {
                 rdp.Name = "Relates Wall to Quantity";
                 rdp.Description = "Relates the Wall Property definition to sphere";
-                rdp.RelatedObjects.Add(wall);
+                rdp.RelatedObjects.Add((Xbim.Ifc4.Kernel.IfcObjectDefinition)wall);
                 rdp.RelatingPropertyDefinition = ifcElementQuantity;
             });
         }

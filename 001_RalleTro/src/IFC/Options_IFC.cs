@@ -275,4 +275,25 @@ public static class Options_IFC
     /// "-" means no alternative folder is set; IsAltFolder checks for this value.
     /// </summary>
     public static string AltFolderPath { get; set; } = "-";
+
+    // Names and descriptions of the properties written for each pipe and flange, and of their
+    // property set.
+    public static string CaseCasePropertyName { get; set; } = "Stress";
+    public static string PipeNameName { get; set; } = "Name";
+    public static string PipeNameDesc { get; set; } = "Element name";
+    public static string LineNumberName { get; set; } = "LineNo";
+    public static string LineNumberDesc { get; set; } = "Line number";
+    public static string CaseNameName { get; set; } = "Stress Analysis File";
+    public static string CaseNameDesc { get; set; } = "Stress analysis file of the element";
+    public static string PDFLinkName { get; set; } = "Stress ISO Link";
+    public static string PDFLinkDesc { get; set; } = "Link to the sPDF of the stress ISO";
+    public static string PDFLinkAltDesc { get; set; } = "Link to the sPDF in the alternative folder";
+    public static string CaseColor { get; set; } = "Case Colour";
+    public static string CaseColorDesc { get; set; } = "Transparency code of the case colour";
+    public static string CaseDateName { get; set; } = "Case Year";
+    public static string CaseDateDesc { get; set; } = "Date of the IFC export";
+    public static string PDFFileName { get; set; } = "sPDFName";
+    public static string PDFFileDesc { get; set; } = "File name of the sPDF";
+    public static string PDFDateName { get; set; } = "sPDFDate";
+    public static string PDFDateDesc { get; set; } = "Date of the sPDF";
 }
