@@ -420,10 +420,10 @@ namespace SPDFViewer
             frmMangeTower.Show();
         }
 
-        /// <summary>Opens the window that is being tried out (frmTestforTransparency).</summary>
+        /// <summary>The test item opens the transparency test window (MenuItem_Click).</summary>
         private void mnuTest_Click(object sender, RoutedEventArgs e)
         {
-            new frmTestforTransparency { Owner = this }.Show();
+            MenuItem_Click(sender, e);
         }
         #endregion
 

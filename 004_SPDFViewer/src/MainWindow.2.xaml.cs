@@ -413,8 +413,12 @@ namespace SPDFViewer
                 new System.Windows.Controls.Separator(),
                 Item(mnuTest, "Test"),
                 Item(new System.Windows.Controls.MenuItem(), "E_xit", RalleTro.Tools.MyCommands.Exit));
+            // Re-reading the database has a handler but no named item, so its item is wired here.
+            var mnuRereadDB = Item(new System.Windows.Controls.MenuItem(), "Re-R_ead DB");
+            mnuRereadDB.Click += MnuRereadDB_Click;
             var mnuDatabase = Item(new System.Windows.Controls.MenuItem(), "_Database",
                 Item(mnuDB, "_Update DB"),
+                mnuRereadDB,
                 Item(mnuRecreateDB, "_Re-Create DB"));
             mnuDB.IsEnabled = false;
             foreach (var m in new[] { mnuView_DesignvsStress, mnuView_StressvsStress, mnuView_DesignvsDesign, mnuView_StressvsNEW,
@@ -443,6 +447,9 @@ namespace SPDFViewer
                     Item(mnuViewOption_Smart_Dim, "Show Dims", RalleTro.Tools.MyCommands.ShowDimsforChanges),
                     Item(mnuViewOption_Smart_HotDeformed, "Show Deformed Piping", RalleTro.Tools.MyCommands.ShowHotDeformed)),
                 Item(mnuView_Reset, "_Reset View"));
+            // The S-Box editor has a handler but no named item, so its item is wired here.
+            var mnuSBoxEditor = Item(new System.Windows.Controls.MenuItem(), "S-_Box Editor...");
+            mnuSBoxEditor.Click += mnuSBoxEditor_Click;
             Item(mnuTools, "_Tools",
                 Item(mnuOptions, "_Options..."),
                 Item(mnusPDFCreate, "_Create sPDFs..."),
@@ -453,6 +460,7 @@ namespace SPDFViewer
                 Item(mnuMangeTower, "Manage _Tower..."),
                 new System.Windows.Controls.Separator(),
                 Item(mnuSuppLoadPlan, "Support _Load Plan..."),
+                mnuSBoxEditor,
                 Item(mnuShowStatistics, "_Statistics..."),
                 Item(mnuGARNEMEX_SACE2, "SACE2..."),
                 new System.Windows.Controls.Separator(),
