@@ -1,0 +1,135 @@
+using RalleTro.Extensions;
+using RalleTro.S_GenM;
+using RalleTro.Tools;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace RalleTro
+{
+    public static partial class ModelComparison
+    {
+        /// <summary>
+        /// Compares the model of one drawing (target: its SGenM or SReport) with the models it is
+        /// checked against (opponents, SGenM or SReport) by node coordinates, and adds a change
+        /// point for each element node of the target that no opponent has within the tolerance
+        /// (layout change), and for each matched node whose restraint types differ (support
+        /// change). Refspanbetween, when positive, is the matching tolerance in the model's length
+        /// unit; otherwise 10 mm or 0.5 in. With IsISOSourceforMultiple only nodes of elements
+        /// whose reference file is the drawing's (EL_REF_FID of the target's elements) are
+        /// compared, since the source then holds several drawings.
+        /// </summary>
+        public static void TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes sPDFViewMode, string name_sPDF2, string northDir, Unit_Ls unitL,
+            IEnumerable<object> opponents, object target, List<CNG_POINT_TBL> cNG_POINT_TBLs,
+            out bool isLayoutChanged, out bool isSupportChanged, int Refspanbetween = -1, bool IsISOSourceforMultiple = false)
+        {
+            isLayoutChanged = false;
+            isSupportChanged = false;
+            if (target == null || opponents == null || cNG_POINT_TBLs == null) return;
+            if (!GetTables(target, out var coors, out var els, out var rests)) return;
+
+            double tol = Refspanbetween > 0 ? Refspanbetween : (unitL == Unit_Ls.inch ? 0.5 : 10.0);
+            var others = new List<(List<CII_COOR_TBL> Coors, List<CII_REST_TBL> Rests)>();
+            foreach (object opponent in opponents)
+                if (GetTables(opponent, out var c2, out var e2, out var r2)) others.Add((c2, r2));
+            if (others.Count == 0) return;
+
+            var elsToCompare = els;
+            if (IsISOSourceforMultiple && els.Count > 0)
+            {
+                int fid = els.GroupBy(r => r.EL_REF_FID).OrderByDescending(g => g.Count()).First().Key;
+                elsToCompare = els.Where(r => r.EL_REF_FID == fid).ToList();
+            }
+            var nodes = elsToCompare.SelectMany(r => new[] { r.EL_FROM, r.EL_TO }).Distinct().ToList();
+            int nextID = cNG_POINT_TBLs.Count > 0 ? cNG_POINT_TBLs.Max(r => r.CNG_ID) + 1 : 1;
+
+            foreach (int node in nodes)
+            {
+                CII_COOR_TBL coor = coors.FirstOrDefault(r => r.COOR_NODE == node);
+                if (coor == null) continue;
+                CII_COOR_TBL match = null;
+                List<CII_REST_TBL> matchRests = null;
+                double best = double.MaxValue;
+                foreach (var other in others)
+                {
+                    foreach (CII_COOR_TBL c in other.Coors)
+                    {
+                        double d = MyFunctions.Dis(coor.COOR_X, coor.COOR_Y, coor.COOR_Z, c.COOR_X, c.COOR_Y, c.COOR_Z);
+                        if (d <= tol && d < best)
+                        {
+                            best = d;
+                            match = c;
+                            matchRests = other.Rests;
+                        }
+                    }
+                }
+
+                string newTypes = RestTypes(rests, node);
+                if (match == null)
+                {
+                    isLayoutChanged = true;
+                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, 0, els, $"Node {node} is not in the compared model", "", "", newTypes));
+                    continue;
+                }
+                string oldTypes = RestTypes(matchRests, match.COOR_NODE);
+                if (oldTypes != newTypes)
+                {
+                    isSupportChanged = true;
+                    string note = oldTypes == "" ? $"Support {newTypes} added" : newTypes == "" ? $"Support {oldTypes} removed" : $"Support {oldTypes} changed to {newTypes}";
+                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, match.COOR_NODE, els, "", note, oldTypes, newTypes));
+                }
+            }
+        }
+
+        private static bool GetTables(object model, out List<CII_COOR_TBL> coors, out List<CII_EL_TBL> els, out List<CII_REST_TBL> rests)
+        {
+            switch (model)
+            {
+                case SGenM sGenM:
+                    coors = sGenM.CII_COOR_TBLs; els = sGenM.CII_EL_TBLs; rests = sGenM.CII_REST_TBLs;
+                    return coors != null && els != null;
+                case SReport sReport:
+                    coors = sReport.CII_COOR_TBLs; els = sReport.CII_EL_TBLs; rests = sReport.CII_REST_TBLs;
+                    return coors != null && els != null;
+                default:
+                    coors = null; els = null; rests = null;
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// The node's restraint types as their names, sorted and joined by ", "; "" for none.
+        /// </summary>
+        private static string RestTypes(List<CII_REST_TBL> rests, int node)
+        {
+            if (rests == null) return "";
+            return string.Join(", ", rests.Where(r => r.REST_NODE == node).Select(r => CII_REST_TBL.STR_REST_TYPE(r.REST_TYPE)).Distinct().OrderBy(r => r));
+        }
+
+        private static CNG_POINT_TBL NewPoint(int id, string name_sPDF2, string northDir, CII_COOR_TBL coor, int node, int oldNode,
+            List<CII_EL_TBL> els, string notesLayout, string notesSupport, string oldTypes, string newTypes)
+        {
+            // Plant coordinates as the PCF writer turns them: north -X gives east -Z, north -X;
+            // otherwise east X, north -Z. EL is Y.
+            double east = northDir == "-X" ? -coor.COOR_Z : coor.COOR_X;
+            double north = northDir == "-X" ? -coor.COOR_X : -coor.COOR_Z;
+            return new CNG_POINT_TBL
+            {
+                CNG_ID = id,
+                CNG_SPDF2 = name_sPDF2,
+                CNG_NODE1 = oldNode,
+                CNG_NODE2 = node,
+                CNG_NODE_SHOW = node.ToString(),
+                CNG_EAST = east,
+                CNG_NORTH = north,
+                CNG_EL = coor.COOR_Y,
+                CNG_NOTES_LAYOUT = notesLayout,
+                CNG_NOTES_SUPPORT = notesSupport,
+                CNG_OLD_TYPEs = oldTypes,
+                CNG_NEW_TYPEs = newTypes,
+                CNG_CII_COOR_TBL = coor,
+                CNG_CII_EL_TBLs = els.Where(r => r.EL_FROM == node || r.EL_TO == node).ToList(),
+            };
+        }
+    }
+}
