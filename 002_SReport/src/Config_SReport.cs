@@ -172,21 +172,21 @@ namespace S_Report
                 {
                     case "N":
                         lOAD_UNIT_HW = "N";
-                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.N;
+                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.N_1;
                         break;
                     case "KN":
                         lOAD_UNIT_HW = "kN";
-                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.kN;
+                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.kN_3;
                         break;
                     case "LB":
                     case "LBS":
                     case "LBF":
                         lOAD_UNIT_HW = "lbf";
-                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.lbf;
+                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.lbf_0;
                         break;
                     default:
                         lOAD_UNIT_HW = "kgf";
-                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.kgf;
+                        LOADS_TBL.LOAD_UNIT_HW = ForceUnits.kgf_2;
                         break;
                 }
             }

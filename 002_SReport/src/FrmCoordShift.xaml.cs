@@ -44,7 +44,7 @@ namespace S_Report
 
             // Inch models take feet-inch text through ToInch2. A blank box leaves that axis
             // unshifted.
-            if (sReport.COOR_UNIT_L == Unit_Ls.Inch)
+            if (sReport.COOR_UNIT_L == Unit_Ls.inch)
             {
                 if (txtNorth.Text.Trim() != "")
                 {
@@ -160,7 +160,7 @@ namespace S_Report
             var cII_COOR_TBL = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE == node).First();
 
             grpOrigin.Header = "Coord. of Origin (Please Copy & Paste This to CAESARII's Title Block)";
-            if (sReport.COOR_UNIT_L == Unit_Ls.Inch)
+            if (sReport.COOR_UNIT_L == Unit_Ls.inch)
             {
                 // Display mapping. With north at -X, East = -Z and North = -X. Otherwise East = X
                 // and North = -Z. EL is always Y. CmdOK_Click, the origin line and
@@ -205,7 +205,7 @@ namespace S_Report
             {
                 txtOrigin.Text = "NORTH=-Z;NODE=" + node;
             }
-            if (sReport.COOR_UNIT_L == Unit_Ls.Inch)
+            if (sReport.COOR_UNIT_L == Unit_Ls.inch)
             {
                 if (sReport.NorthDir == "-X")
                 {
@@ -247,7 +247,7 @@ namespace S_Report
             }
             // In inch mode the origin line is reformatted to feet-inch only when all three boxes
             // parse. Otherwise the raw typed text is copied as it is.
-            if (EL_PRITERO.UNIT_L == Unit_Ls.Inch && txtEast.Text.IsNumeric2(EL_PRITERO.UNIT_L) && txtNorth.Text.IsNumeric2(EL_PRITERO.UNIT_L) && txtEL.Text.IsNumeric2(EL_PRITERO.UNIT_L))
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch && txtEast.Text.IsNumeric2(EL_PRITERO.UNIT_L) && txtNorth.Text.IsNumeric2(EL_PRITERO.UNIT_L) && txtEL.Text.IsNumeric2(EL_PRITERO.UNIT_L))
             {
                 txtOrigin.Text = txtOrigin.Text + ";E=" + txtEast.Text.ToInch2().ToShowFtInch(2) + ";N=" + txtNorth.Text.ToInch2().ToShowFtInch(2) + ";EL=" + txtEL.Text.ToInch2().ToShowFtInch(2);
             }
@@ -261,7 +261,7 @@ namespace S_Report
             if (lblEast.Text.IsNumeric2(EL_PRITERO.UNIT_L) && lblNorth.Text.IsNumeric2(EL_PRITERO.UNIT_L) && lblEL.Text.IsNumeric2(EL_PRITERO.UNIT_L) &&
                txtEast.Text.IsNumeric2(EL_PRITERO.UNIT_L) && txtNorth.Text.IsNumeric2(EL_PRITERO.UNIT_L) && txtEL.Text.IsNumeric2(EL_PRITERO.UNIT_L))
             {
-                if (EL_PRITERO.UNIT_L == Unit_Ls.Inch)
+                if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                 {
                     var temp = Math.Abs(lblEast.Text.ToInch2() - txtEast.Text.ToInch2()) +
                         Math.Abs(lblNorth.Text.ToInch2() - txtNorth.Text.ToInch2()) +

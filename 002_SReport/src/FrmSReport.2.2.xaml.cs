@@ -425,26 +425,26 @@ namespace S_Report
                     {
                         case "N":
                         case "NEWTON":
-                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.N)
+                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.N_1)
                                 isConversionNeeded = false;
                             break;
                         case "KN":
-                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.KN)
+                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.kN_3)
                                 isConversionNeeded = false;
                             break;
                         case "LB":
                         case "LBF":
                         case "LBS":
-                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.LBS)
+                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.lbf_0)
                                 isConversionNeeded = false;
                             break;
                         case "KIP":
                         case "KIPS":
-                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.KIPS)
+                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.kip_4)
                                 isConversionNeeded = false;
                             break;
                         default:
-                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.DAN)
+                            if (LOADS_TBL.LOAD_UNIT_HW != ForceUnits.kgf_2)
                                 isConversionNeeded = false;
                             break;
                     }

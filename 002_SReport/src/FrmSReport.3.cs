@@ -30,7 +30,7 @@ namespace S_Report
 
                 ResetforNewTask();
             }
-            SReportRunMode = SReportRunModes.AdjustMode;
+            SReportRunMode = SReportRunModes.AdjustWithoutC2Report;
             FileTypes FType;
             if (sender as MenuItem == mnuOpenPDFsTosPDFs)
                 FType = FileTypes.PDF;

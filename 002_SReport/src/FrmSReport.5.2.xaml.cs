@@ -111,7 +111,7 @@ namespace S_Report
                 }
                 else
                 {
-                    double multiplier = sReport.COOR_UNIT_L == Unit_Ls.ENGLISH_UNITS ? 25.4 : 1;
+                    double multiplier = sReport.COOR_UNIT_L == Unit_Ls.inch ? 25.4 : 1;
 
                     // Supports marked with type 1 are left out of the node matching.
                     var newSupports = sPDF.sGenM.ORI_REST_TBLs.Where(r => !r.REST_TYPEs.Contains(1)).ToList();
@@ -120,7 +120,7 @@ namespace S_Report
                         // The margin is 4 in inch units and 100 otherwise. The box is built from
                         // the coordinates of nodes 0 and 1 only. For example, if their lowest X is
                         // 1000 and the units are not inches, x1 = 900.
-                        double multiple = EL_PRITERO.UNIT_L == Unit_Ls.INCH_UNITS ? 4 : 100;
+                        double multiple = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 4 : 100;
 
                         var bORIs = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE > sReport.ModelLimit && r.COOR_NODE < sReport.ModelLimit + 1000 && r.REST_TYPE > 0);
                         // The box filter applies only when the model has restrained coordinate
@@ -198,7 +198,7 @@ namespace S_Report
                             double dis = MyFunctions.Dis(sCII_COOR.COOR_X, sCII_COOR.COOR_Y, sCII_COOR.COOR_Z, oRI_REST_TBL1.REST_X, oRI_REST_TBL1.REST_Y, oRI_REST_TBL1.REST_Z);
                             // The relocation tolerance is 50 in English units and 2 otherwise,
                             // measured straight between the model node and the drawing support.
-                            if (dis > (sReport.COOR_UNIT_L == Unit_Ls.ENGLISH_UNITS ? 50 : 2))
+                            if (dis > (sReport.COOR_UNIT_L == Unit_Ls.inch ? 50 : 2))
                             {
                                 msgs.Add(string.Format("● Node[{0}]: Support relocated.", sNODE));
                             }
@@ -210,7 +210,7 @@ namespace S_Report
                                 if (cii_type == 2 || cii_type == 4)
                                 {
                                     CII_COOR_TBL cii_COOR;
-                                    if (SReportRunMode == SReportRunModes.ECOMP)
+                                    if (SReportRunMode == SReportRunModes.VisualCheck)
                                         cii_COOR = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE == cii_REST.REST_NODE && r.REST_TYPE == 0).FirstOrDefault();
                                     else
                                         cii_COOR = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE == cii_REST.REST_NODE).FirstOrDefault();

@@ -32,10 +32,10 @@ namespace S_Report
             if (!IsContiueAfterCheckifUnSavedsPDFs()) return;
 
             FileTypes ftype;
-            // The menu item that raised the event picks the mode. SPDFs builds new sPDFs from PDF
-            // drawings, IDF/PCF builds them from ISO sources, and anything else (PDFs) opens
+            // The menu item that raised the event picks the mode. PDF builds new sPDFs from PDF
+            // drawings, IDF/PCF builds them from ISO sources, and anything else (SPDF) opens
             // existing .spdf files.
-            if (sender as System.Windows.Controls.MenuItem == mnuOpenPDFsTosPDFs) ftype = FileTypes.SPDFs;
+            if (sender as System.Windows.Controls.MenuItem == mnuOpenPDFsTosPDFs) ftype = FileTypes.PDF;
             else if (sender as System.Windows.Controls.MenuItem == mnuOpenISOSourcesTosPDFs)
             {
                 // The saved SOURCE_TYPE only picks the starting filter here. The extension of the
@@ -43,10 +43,10 @@ namespace S_Report
                 if (config_SReport.SOURCE_TYPE == "IDF") ftype = FileTypes.IDF;
                 else ftype = FileTypes.PCF;
             }
-            else ftype = FileTypes.PDFs;
+            else ftype = FileTypes.SPDF;
 
             var dlg = new Microsoft.Win32.OpenFileDialog();
-            if (ftype == FileTypes.SPDFs) dlg.Filter = "PDF Files (*.pdf)|*.pdf";
+            if (ftype == FileTypes.PDF) dlg.Filter = "PDF Files (*.pdf)|*.pdf";
             else if (ftype == FileTypes.IDF || ftype == FileTypes.PCF)
             {
                 dlg.Filter = "IDF Files (*.idf)|*.idf|PCF Files (*.pcf)|*.pcf";
@@ -76,7 +76,7 @@ namespace S_Report
 
             // True for SPDFs, IDF and PCF, which are the modes that create new .sPDF files next to
             // the sources. Opening existing .spdf files (PDFs) takes the else branch.
-            if (!(ftype != FileTypes.SPDFs && ftype != FileTypes.IDF) || ftype == FileTypes.PCF)
+            if (!(ftype != FileTypes.PDF && ftype != FileTypes.IDF) || ftype == FileTypes.PCF)
             {
                 // A multiselect OpenFileDialog returns files from a single folder, so one
                 // directory serves every output path.
@@ -143,7 +143,7 @@ namespace S_Report
 
             CreateSupportMappingTableperSGenUserDB(config_SReport.ISSGENUSERDB.ToBool());
 
-            if (ftype == FileTypes.SPDFs)
+            if (ftype == FileTypes.PDF)
             {
                 foreach (var r in dlg.FileNames.OrderBy(r => r))
                 {

@@ -72,14 +72,14 @@ namespace S_Report
                     row.IsLayoutChanged = false;
                 }
 
-                double multiplier = sReport.COOR_UNIT_L == RalleTro.Tools.Unit_Ls.MM ? 25.4 : 1;
+                double multiplier = sReport.COOR_UNIT_L == RalleTro.Tools.Unit_Ls.inch ? 25.4 : 1;
                 var ORI_REST_TBLs = item.sGenM.ORI_REST_TBLs.Where(r => r.REST_FID == row.CNG_FID).ToList();
                 if (item.IsISOSourceforMultiple)
                 {
                     // For a source shared by several drawings, restraints are kept only inside
                     // this drawing's node bounding box, padded by 4 in or 100 mm. With no nodes,
                     // no restraints are kept.
-                    double fid_dis = EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.INCH ? 4 : 100;
+                    double fid_dis = EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch ? 4 : 100;
                     if (sReport_Updated.CII_COOR_TBLs.Count() > 0)
                     {
                         double minX = sReport_Updated.CII_COOR_TBLs.Min(r => r.COOR_X) - fid_dis;

@@ -237,7 +237,7 @@ namespace S_Report
                 return config_SReport.ISUPDATEMUTIPLELINENOS.ToBool(); } }
 
         #region StressReport
-        public Tools.SReportRunModes SReportRunMode { get; set; } = Tools.SReportRunModes.Excel;
+        public Tools.SReportRunModes SReportRunMode { get; set; } = Tools.SReportRunModes.UpgradeWithC2Report;
 
         BackgroundWorker bworker = new System.ComponentModel.BackgroundWorker();
         DispatcherTimer dtimer = new System.Windows.Threading.DispatcherTimer();

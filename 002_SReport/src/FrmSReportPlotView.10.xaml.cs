@@ -63,7 +63,7 @@ namespace S_Report
                 {
                     // The diameter from ODfromNPS is divided by 25.4 for inch models, so it is
                     // treated as millimetres; e.g. 168.3 becomes about 6.63 before scaling by GPS.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.in_)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         d = noz.ToDouble() / 25.4 * EL_PRITERO.GPS;
                     else
                         d = noz.ToDouble() * EL_PRITERO.GPS;
@@ -131,7 +131,7 @@ namespace S_Report
                 string noz = r.COOR_REF_PSIZEN.ToString().ODfromNPS();
                 if (noz.IsNumeric())
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.in_)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         d = noz.ToDouble() / 25.4 * EL_PRITERO.GPS;
                     else
                         d = noz.ToDouble() * EL_PRITERO.GPS;
@@ -174,7 +174,7 @@ namespace S_Report
                 string noz = r.COOR_REF_PSIZEN.ToString().ODfromNPS();
                 if (noz.IsNumeric())
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.in_)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         d = noz.ToDouble() / 25.4 * EL_PRITERO.GPS;
                     else
                         d = noz.ToDouble() * EL_PRITERO.GPS;

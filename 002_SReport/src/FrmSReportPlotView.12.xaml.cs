@@ -58,7 +58,7 @@ namespace S_Report
             // Search radius for the nearest beam, in model units after scaling by GPS: 240 when
             // coordinates are in inches, 6000 otherwise. With GPS = 1 a load only picks up a beam
             // whose first point lies within 240 in or 6000 of the other unit in plan.
-            double DimSt = (COOR_UNIT_L == Unit_Ls.Inch ? 240 : 6000) * EL_PRITERO.GPS;
+            double DimSt = (COOR_UNIT_L == Unit_Ls.inch ? 240 : 6000) * EL_PRITERO.GPS;
 
             foreach (var r1 in sReport.LOADS_TBLs.Where(r => r.CASE == "MAX"))
             {
@@ -70,7 +70,7 @@ namespace S_Report
                 {
                     // The OD is divided by 25.4 for an inch model, so it is taken to be in
                     // millimetres. For example, 168.3 becomes 6.626 before scaling by GPS.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.Inch)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         nD = sD.ToDouble() / 25.4 * EL_PRITERO.GPS;
                     else
                         nD = sD.ToDouble() * EL_PRITERO.GPS;

@@ -167,7 +167,7 @@ namespace S_Report
             // The leader line diameter is 10 in millimetre units, divided by 25.4 when the model
             // is in inches, then scaled by the model GPS and the raw slider value, not the
             // stretched one. Example: inch model, GPS 1, slider 1 gives about 0.394.
-            TextVisual3D_JS.LeaderLineDia = 10.0 / (EL_PRITERO.UNIT_L == Unit_Ls.in_ ? 25.4 : 1) * EL_PRITERO.GPS * Hor;
+            TextVisual3D_JS.LeaderLineDia = 10.0 / (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 25.4 : 1) * EL_PRITERO.GPS * Hor;
             // Labels, coordinate text and dimensions are all rebuilt so they pick up the new text
             // size; passing null runs the same refresh as a menu click without changing any
             // option.

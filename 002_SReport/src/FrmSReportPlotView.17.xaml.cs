@@ -199,6 +199,16 @@ namespace S_Report
             foreach (MenuItem m in new[] { mnuViewOption_ViewCoordinates, mnuViewOption_SmartDisplay, mnuViewOption_Smart_Node, mnuViewOption_Smart_Load, mnuViewOption_Smart_Displ,
                                            mnuViewOption_Smart_NozzleSPad, mnuViewOption_Smart_Column, mnuViewOption_Smart_Dim, mnuViewOption_Smart_HotDeformed })
                 mnuViewOptions.Items.Add(m);
+            mnuFindElement.Command = RalleTro.Tools.MyCommands.FindElement;
+            mnuViewOption_ViewCoordinates.Command = RalleTro.Tools.MyCommands.ShowCoordinates;
+            mnuViewOption_Smart_Node.Command = cmforMainViewPort_Smart_Node.Command = RalleTro.Tools.MyCommands.ShowNodes;
+            mnuViewOption_Smart_Load.Command = cmforMainViewPort_Smart_Load.Command = RalleTro.Tools.MyCommands.ShowLoads;
+            mnuViewOption_Smart_Displ.Command = cmforMainViewPort_Smart_Displ.Command = RalleTro.Tools.MyCommands.ShowDisplacements;
+            mnuViewOption_Smart_NozzleSPad.Command = cmforMainViewPort_Smart_NozzleSPad.Command = RalleTro.Tools.MyCommands.ShowNozzleSPads;
+            mnuViewOption_Smart_Column.Command = cmforMainViewPort_Smart_Column.Command = RalleTro.Tools.MyCommands.ShowColumns;
+            mnuViewOption_Smart_Dim.Command = cmforMainViewPort_Smart_Dim.Command = RalleTro.Tools.MyCommands.ShowDimsforChanges;
+            mnuViewOption_Smart_HotDeformed.Command = cmforMainViewPort_Smart_HotDeformed.Command = RalleTro.Tools.MyCommands.ShowHotDeformed;
+            cmforMainViewPort_ViewCoordinates.Command = RalleTro.Tools.MyCommands.ShowCoordinates;
             Menu mnuMain = new Menu();
             mnuMain.Items.Add(mnuReview);
             mnuMain.Items.Add(mnuFindElement);
@@ -404,21 +414,21 @@ namespace S_Report
             // Each pair is attached to a new CommandBinding and added to the window's
             // CommandBindings. The order of the calls sets the order of the bindings in that
             // collection.
-            AddCommandBinding(FindElementCommand_CanExecute, FindElementCommand_Executed);
-            AddCommandBinding(ShowCoordinatesCommand_CanExecute, ShowCoordinatesCommand_Executed);
-            AddCommandBinding(ShowNodesCommand_CanExecute, ShowNodesCommand_Executed);
-            AddCommandBinding(ShowLoadsCommand_CanExecute, ShowLoadsCommand_Executed);
-            AddCommandBinding(ShowDisplacementsCommand_CanExecute, ShowDisplacementsCommand_Executed);
-            AddCommandBinding(ShowNozzleSPadsCommand_CanExecute, ShowNozzleSPadsCommand_Executed);
-            AddCommandBinding(ShowColumnsCommand_CanExecute, ShowColumnsCommand_Executed);
-            AddCommandBinding(ShowDimsforChangesCommand_CanExecute, ShowDimsforChangesCommand_Executed);
-            AddCommandBinding(ShowHotDeformedCommand_CanExecute, ShowHotDeformedCommand_Executed);
-            AddCommandBinding(IncreaseTextSizeCommand_CanExecute, IncreaseTextSizeCommand_Executed);
-            AddCommandBinding(DecreaseTextSizeCommand_CanExecute, DecreaseTextSizeCommand_Executed);
-            AddCommandBinding(IncreaseSuppSizeCommand_CanExecute, IncreaseSuppSizeCommand_Executed);
-            AddCommandBinding(DecreaseSuppSizeCommand_CanExecute, DecreaseSuppSizeCommand_Executed);
-            AddCommandBinding(IncreaseTransparencyCommand_CanExecute, IncreaseTransparencyCommand_Executed);
-            AddCommandBinding(DecreaseTransparencyCommand_CanExecute, DecreaseTransparencyCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.FindElement, FindElementCommand_CanExecute, FindElementCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowCoordinates, ShowCoordinatesCommand_CanExecute, ShowCoordinatesCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowNodes, ShowNodesCommand_CanExecute, ShowNodesCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowLoads, ShowLoadsCommand_CanExecute, ShowLoadsCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowDisplacements, ShowDisplacementsCommand_CanExecute, ShowDisplacementsCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowNozzleSPads, ShowNozzleSPadsCommand_CanExecute, ShowNozzleSPadsCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowColumns, ShowColumnsCommand_CanExecute, ShowColumnsCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowDimsforChanges, ShowDimsforChangesCommand_CanExecute, ShowDimsforChangesCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.ShowHotDeformed, ShowHotDeformedCommand_CanExecute, ShowHotDeformedCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.IncreaseTextSize, IncreaseTextSizeCommand_CanExecute, IncreaseTextSizeCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.DecreaseTextSize, DecreaseTextSizeCommand_CanExecute, DecreaseTextSizeCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.IncreaseSuppSize, IncreaseSuppSizeCommand_CanExecute, IncreaseSuppSizeCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.DecreaseSuppSize, DecreaseSuppSizeCommand_CanExecute, DecreaseSuppSizeCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.IncreaseTransparency, IncreaseTransparencyCommand_CanExecute, IncreaseTransparencyCommand_Executed);
+            AddCommandBinding(RalleTro.Tools.MyCommands.DecreaseTransparency, DecreaseTransparencyCommand_CanExecute, DecreaseTransparencyCommand_Executed);
 
             mnuReview.Click += mnuReview_Click;
 
@@ -550,11 +560,9 @@ namespace S_Report
         /// A single binding carries both handlers. CanExecute is queried often, such as on focus
         /// and input changes, so its handler should stay cheap.
         /// </summary>
-        private void AddCommandBinding(CanExecuteRoutedEventHandler canExecute, ExecutedRoutedEventHandler executed)
+        private void AddCommandBinding(ICommand command, CanExecuteRoutedEventHandler canExecute, ExecutedRoutedEventHandler executed)
         {
-            // The binding is built with only these two handlers and no Command property set. Which
-            // command it answers to is left to how CommandBinding matches a routed command.
-            CommandBinding binding = new CommandBinding();
+            CommandBinding binding = new CommandBinding(command);
             binding.CanExecute += canExecute;
             binding.Executed += executed;
             CommandBindings.Add(binding);

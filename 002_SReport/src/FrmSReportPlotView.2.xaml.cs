@@ -70,11 +70,11 @@ namespace S_Report
             grpDisplacementsEachCase.Visibility = Visibility.Collapsed;
             grpCoordinates.Visibility = Visibility.Collapsed;
 
-            // Coordinates get two decimals only when the report unit is MM; every other unit shows
-            // whole numbers. For example, 1234.567 displays as "1234.57" in MM and as "1235"
+            // Coordinates get two decimals only when the report unit is inch; every other unit shows
+            // whole numbers. For example, 1234.567 displays as "1234.57" in inch and as "1235"
             // otherwise.
             string textFormat = "0";
-            if (sReport.COOR_UNIT_L is Unit_Ls.MM)
+            if (sReport.COOR_UNIT_L is Unit_Ls.inch)
                 textFormat = "0.00";
 
             //位移(SUS)

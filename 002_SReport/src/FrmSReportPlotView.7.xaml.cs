@@ -68,7 +68,7 @@ namespace S_Report
                 // length units, or 12.7 otherwise, since 0.5 in is 12.7 mm.
                 if (rigidNODEs.Contains(r1.COOR_NODE))
                 {
-                    if (sReport.COOR_UNIT_L == Unit_Ls.US)
+                    if (sReport.COOR_UNIT_L == Unit_Ls.inch)
                     {
                         EL_OD = 0.5;
                     }
@@ -84,7 +84,7 @@ namespace S_Report
                     if (r1.COOR_REF_PSIZEN > 0)
                     {
                         EL_OD = r1.COOR_REF_PSIZEN.ToString().ODfromNPS().ToDouble();
-                        if (sReport.COOR_UNIT_L == Unit_Ls.US)
+                        if (sReport.COOR_UNIT_L == Unit_Ls.inch)
                         {
                             EL_OD = r1.COOR_REF_PSIZEN.ToString().OD_inch();
                         }

@@ -114,7 +114,7 @@ namespace S_Report
                     }
                 }
             }
-            else if (frmSReport.SReportRunMode == SReportRunModes.AfterRunningMode)
+            else if (frmSReport.SReportRunMode == SReportRunModes.VisualCheck)
             {
                 if (e.SystemKey == Key.F10)
                 {

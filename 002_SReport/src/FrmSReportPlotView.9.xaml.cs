@@ -212,7 +212,7 @@ namespace S_Report
 
             // Search radius for a nearby steel column: 6000 in decimal-foot drawings, 240
             // otherwise, scaled by GPS into view units.
-            double len1 = ((COOR_UNIT_L == Unit_Ls.DecimalFoot) ? 6000 : 240) * EL_PRITERO.GPS;
+            double len1 = ((COOR_UNIT_L == Unit_Ls.mm) ? 6000 : 240) * EL_PRITERO.GPS;
 
             // Clear every existing label and leader line from both viewports before rebuilding all
             // labels.
@@ -243,22 +243,22 @@ namespace S_Report
             foreach (var r1 in coor_Rests)
             {
                 double gap = 0;
-                // Rigid supports with zero weight get a fixed small offset: 1 in millimetre
+                // Rigid supports with zero weight get a fixed small offset: 1 in inch
                 // models, 25.4 otherwise, scaled by GPS.
                 if (sReport.RBwithZeroWgtNodes.Contains(r1.COOR_NODE))
                 {
-                    gap = (EL_PRITERO.UNIT_L == Unit_Ls.Millimeter ? 1 : 25.4) * EL_PRITERO.GPS;
+                    gap = (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 25.4) * EL_PRITERO.GPS;
                 }
                 else
                 {
                     // Otherwise the offset is the OD looked up from the reference nominal size; in
-                    // millimetre models it is divided by 25.4, so 10.75 becomes about 0.42 before
+                    // inch models it is divided by 25.4, so 10.75 becomes about 0.42 before
                     // scaling.
                     var s1 = r1.COOR_REF_PSIZEN.ToString().ODfromNPS();
 
                     if (s1.IsNumeric())
                     {
-                        if (EL_PRITERO.UNIT_L == Unit_Ls.Millimeter)
+                        if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                             gap = s1.ToDouble() / 25.4 * EL_PRITERO.GPS;
                         else
                             gap = s1.ToDouble() * EL_PRITERO.GPS;

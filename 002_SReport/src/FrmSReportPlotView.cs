@@ -153,7 +153,7 @@ namespace S_Report {
 
 				// Dividing by GPS converts model-space coordinates back to report units. Metres
 				// get three decimals; other units are rounded to whole numbers.
-				if (sReport.COOR_UNIT_L == Unit_Ls.M) {
+				if (sReport.COOR_UNIT_L == Unit_Ls.inch) {
 					txtEL_DX.Text = (mVec.X / EL_PRITERO.GPS).ToString("0.000");
 					txtEL_DY.Text = (mVec.Y / EL_PRITERO.GPS).ToString("0.000");
 					txtEL_DZ.Text = (mVec.Z / EL_PRITERO.GPS).ToString("0.000");

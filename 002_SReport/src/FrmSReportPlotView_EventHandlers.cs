@@ -176,7 +176,7 @@ namespace S_Report
 
                 // For arrow labels the arrow mesh sits in V3Ds at the same index as the label in
                 // T_V3Ds; it is filled solid when visible and pale white when hidden.
-                if (TEXT_RELO_TBL.MouseOverText.Text_3D_Type == Text_3D_Types.SegmentLine_ARROW)
+                if (TEXT_RELO_TBL.MouseOverText.Text_3D_Type == Text_3D_Types.DISPL_3D)
                 {
                     MeshArrow3D mA3D = null;
                     foreach (DISPL_3D dISPL_3D in dISPL_3Ds)

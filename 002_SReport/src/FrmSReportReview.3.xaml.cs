@@ -191,7 +191,7 @@ namespace S_Report
 
             // Only the header label changes with the unit system. The values are shown as the rows
             // hold them.
-            if (EL_PRITERO.UNIT_L == Unit_Ls.ENGLISH)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                 gvCol_InsulD.Header = "Insul. D [lb/cu.ft]";
             else
                 gvCol_InsulD.Header = "Insul. D [kg/cu.m]";

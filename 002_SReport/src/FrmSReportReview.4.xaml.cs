@@ -129,13 +129,13 @@ namespace S_Report {
                     // Compare after rounding to what is displayed: whole units for English, one
                     // decimal otherwise. For example, an English value of 2.4 rounds to 2 and does
                     // not pass a minimum of 2.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.English)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         r1 = r1.Where(r => r.DISP_DA.Round(0) > minValMaxAxial).ToList();
                     else
                         r1 = r1.Where(r => r.DISP_DA.Round(1) > minValMaxAxial).ToList();
                 }
                 else {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.English)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         r1 = r1.Where(r => r.DISP_DL.Round(0) > minValMaxLateral).ToList();
                     else
                         r1 = r1.Where(r => r.DISP_DL.Round(1) > minValMaxLateral).ToList();

@@ -208,7 +208,7 @@ namespace S_Report
                     // Zoom distance is 3000 in model length units when coordinates are in
                     // millimetres; otherwise 118.11023622047244, which is 3000 mm expressed in
                     // inches (3000 / 25.4).
-                    double distance = sReport.COOR_UNIT_L == Unit_Ls.MM ? 3000d : 118.11023622047244;
+                    double distance = sReport.COOR_UNIT_L == Unit_Ls.mm ? 3000d : 118.11023622047244;
                     frmSReportPlotView.ZoomSelectedNode(sNODE_forReview, distance);
                     foreach (EL_PRITERO element in sReport.EL_3DMs.Where(r => r.IsSelected))
                     {
@@ -236,7 +236,7 @@ namespace S_Report
                 {
                     // Flange zoom distance is 1000 mm, or 39.37007874015748 inches (1000 / 25.4)
                     // when coordinates are not in millimetres.
-                    double distance = sReport.COOR_UNIT_L == Unit_Ls.MM ? 1000d : 39.37007874015748;
+                    double distance = sReport.COOR_UNIT_L == Unit_Ls.mm ? 1000d : 39.37007874015748;
                     frmSReportPlotView.ZoomSelectedNode(sNODE_forReview, distance);
                     // The flange is the first flange element with either end at the reviewed node;
                     // if none matches, the zoom still happens but no data panels are refreshed.

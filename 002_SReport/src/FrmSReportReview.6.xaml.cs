@@ -127,12 +127,12 @@ namespace S_Report
                         // while the detail sheets below are added in NODE order.
                         sReport.DUMMY_CALC_TBLs = sReport.DUMMY_CALC_TBLs.OrderBy(r => r.CALCNAME).ToList();
                         var LengthUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
-                                                                Unit_Ls.INCH : //For INCH
+                                                                Unit_Ls.inch : //For INCH
                                                                 Unit_Ls.mm;       // for mm
 
                         var ForceUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
-                                                                ForceUnits.Lb : //For Lb
-                                                                ForceUnits.kN;       // for kN
+                                                                ForceUnits.lbf_0 : //For Lb
+                                                                ForceUnits.kN_3;       // for kN
                         var MomentUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
                                                                 MomentUnits.in_lb : //For Lb (inch-lb)
                                                                 MomentUnits.kN_m;       // for mm (kN-m)
@@ -141,11 +141,11 @@ namespace S_Report
                                                                 PressureUnits.MPa;
 
                         var StressUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
-                                                                StressUnits.psi :
-                                                                StressUnits.MPa;       // for MPa
+                                                                StressUnits.psi_0 :
+                                                                StressUnits.MPa_4;       // for MPa
                         var TemperatureUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
-                                                                TemperatureUnits.F :
-                                                                TemperatureUnits.C;       // for F (otherwise C)
+                                                                TemperatureUnits.F_0 :
+                                                                TemperatureUnits.C_1;       // for F (otherwise C)
                         // Each factor converts from the units the calculation records are stored
                         // in to the units of the chosen template. Stored values are multiplied by
                         // these factors as they are written.

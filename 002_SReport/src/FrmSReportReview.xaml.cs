@@ -158,7 +158,7 @@ namespace S_Report
         {
             // The default minimum displacement thresholds depend on the length unit: 3, 50 and 25
             // in millimetres against 0.125, 2 and 1 otherwise.
-            if (EL_PRITERO.UNIT_L == Unit_Ls.MM)
+            if (EL_PRITERO.UNIT_L == Unit_Ls.mm)
             {
                 txtMinDisp_Sagging.Text = "3";
                 txtMinDisp_MaxAxial.Text = "50";

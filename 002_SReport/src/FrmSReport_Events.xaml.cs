@@ -162,7 +162,7 @@ namespace S_Report
             {
                 // Upgrade mode with sPDFs open needs confirmation. Cancel leaves the current task
                 // untouched.
-                if (SReportRunMode == SReportRunModes.Upgrade && sPDFs.Count() >0)
+                if (SReportRunMode == SReportRunModes.UpgradeWithC2Report && sPDFs.Count() >0)
                 {
                     string msgA = "Do you want to start a new task as [Upgrade] Mode?";
                     msgA += "\r\nThen, current sPDFs will be closed.";
@@ -254,7 +254,7 @@ namespace S_Report
                 }
                 // Set to Normal only after any Upgrade confirmation and only for a file that
                 // passed the sheet check.
-                SReportRunMode = SReportRunModes.Normal;
+                SReportRunMode = SReportRunModes.UpgradeWithC2Report;
                 proceedC2Report(dlg.FileName, lstrings);
                 mnuCreateSystemsPDF.IsEnabled = true;
                 #region Close Review Forms

@@ -153,7 +153,7 @@ namespace S_Report
                     // away from the anchor and the leader line meets its near end. Distant-node
                     // labels are excluded because their position is tied to a boundary arrow
                     // below.
-                    if (Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, directn) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DistantNode)
+                    if (Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, directn) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D)
                     {
                         TEXT_RELO_TBL.SelectedText.Position = Point3D.Add(new Point3D(pointAtPlane.X, pointAtPlane.Y, pointAtPlane.Z), TEXT_RELO_TBL.SelectedText.Width * TEXT_RELO_TBL.SelectedText.TextDirection);
 
@@ -177,7 +177,7 @@ namespace S_Report
                 // Position from the same plane point, and this line then overwrites it with the
                 // raw cursor point.
                 TEXT_RELO_TBL.SelectedText.Position = pointAtPlane;
-                if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DistantNode)
+                if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPL_3D)
                 {
                     MeshArrow3D marrow3D_boundary = null;
                     foreach (var dISPL_3D in dISPL_3Ds)

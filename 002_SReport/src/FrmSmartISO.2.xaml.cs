@@ -193,9 +193,9 @@ namespace S_Report
             maxX = xC + (maxX - xC) * k;
             maxY = yC + (maxY - yC) * k;
             maxZ = zC + (maxZ - zC) * k;
-            var uL = (RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.MM) ? 25.4 : 1;
+            var uL = (RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch) ? 25.4 : 1;
             // max is the largest span turned back into model units and then into mm, because uL is
-            // 25.4 when the unit is MM.
+            // 25.4 when the unit is inch.
             double max = Math.Max(Math.Max(maxX - minX, maxY - minY), maxZ - minZ) / RalleTro.Tools.EL_PRITERO.GPS * uL;
             // Text height is the largest span over 72, clamped between 100 and 2500 mm in scaled
             // units. For example a 36000 mm span gives 500 mm text.
@@ -378,7 +378,7 @@ namespace S_Report
                 var Node = data.CONTI_NODE;
                 var OD = data.CONTI_PSIZE.PSize_NPS().OD_inch() * (RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.mm ? 25.4 : 1);
                 var txt3D = new RalleTro.Extensions.TextVisual3D_JS(masterSReport != null ? masterSReport.JOBNAME : "",
-                                                                      RalleTro.Tools.Text_3D_Types.Data_Bullet, Node, new System.Windows.Media.Media3D.Point3D(data.CONTI_X, data.CONTI_Y, data.CONTI_Z));
+                                                                      RalleTro.Tools.Text_3D_Types.CONTINUE_3D, Node, new System.Windows.Media.Media3D.Point3D(data.CONTI_X, data.CONTI_Y, data.CONTI_Z));
                 txt3D.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Black);
                 txt3D.Padding = new System.Windows.Thickness(2);
                 txt3D.Text = ("CONT. " + data.CONTI_ISO).ToTwoLinesifTooLong();

@@ -53,7 +53,7 @@ namespace S_Report
             // A height of 1 means the default is used: 200 mm, or 7.874 in (200 / 25.4) in inch
             // units. The result is then scaled by TxtGPS.
             if (heightforText != 1) textheight = heightforText;
-            else textheight = 1 * (Unit_L == Unit_Ls.MMs ? 200 : 7.874015748031496);
+            else textheight = 1 * (Unit_L == Unit_Ls.mm ? 200 : 7.874015748031496);
 
             textheight *= ViewOptions.TxtGPS;
 
@@ -154,7 +154,7 @@ namespace S_Report
 
 
 
-                    TextVisual3D_JS sText_3D = new TextVisual3D_JS(masterSReport != null ? masterSReport.JOBNAME : "", Text_3D_Types.ISOCONTINUATIONATACHED, _NII, new System.Windows.Media.Media3D.Point3D(_sCOOR_TBL.COOR_X, _sCOOR_TBL.COOR_Y, _sCOOR_TBL.COOR_Z));
+                    TextVisual3D_JS sText_3D = new TextVisual3D_JS(masterSReport != null ? masterSReport.JOBNAME : "", Text_3D_Types.CONTINUE_3D, _NII, new System.Windows.Media.Media3D.Point3D(_sCOOR_TBL.COOR_X, _sCOOR_TBL.COOR_Y, _sCOOR_TBL.COOR_Z));
                     sText_3D.Foreground = new SolidColorBrush(System.Windows.Media.Colors.Black);
                     sText_3D.Padding = new Thickness(2);
                     sText_3D.Text = ("CONT. " + _sPDF.Name_sPDFID).ToTwoLinesifTooLong();

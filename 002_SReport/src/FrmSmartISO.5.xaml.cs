@@ -72,7 +72,7 @@ namespace S_Report
                 {
                     // For US units the diameter is divided by 25.4 before scaling, e.g. 168.3
                     // becomes 6.626 before GPS is applied.
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.US)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         dim = ss.ToDouble() / 25.4 * EL_PRITERO.GPS;
                     else
                         dim = ss.ToDouble() * EL_PRITERO.GPS;
@@ -111,7 +111,7 @@ namespace S_Report
                 string ss = rl.COOR_REF_PSIZEN.ToString().ODfromNPS();
                 if(ss.IsNumeric())
                 {
-                    if (EL_PRITERO.UNIT_L == Unit_Ls.US)
+                    if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
                         dim = ss.ToDouble() / 25.4 * EL_PRITERO.GPS;
                     else
                         dim = ss.ToDouble() * EL_PRITERO.GPS;
@@ -175,11 +175,11 @@ namespace S_Report
 
             // Search radius in plan (X and Z only): 240 in US units, 6000 in SI; a column farther
             // than this is ignored.
-            double len1 = Unit_L == Unit_Ls.US ? 240 : 6000;
+            double len1 = Unit_L == Unit_Ls.inch ? 240 : 6000;
 
             // The drawn column stub runs dd below and above the node elevation, giving a stub 2*dd
             // long.
-            double dd = Unit_L == Unit_Ls.US ? 40 : 1000;
+            double dd = Unit_L == Unit_Ls.inch ? 40 : 1000;
 
             int aNO = 0;
 
@@ -239,7 +239,7 @@ namespace S_Report
                 {
                     // Here the size is multiplied by 25.4 for SI, the reverse of the note labels,
                     // which divide for US.
-                    double dim = Unit_L == Unit_Ls.SI  ? coorResults.COOR_REF_PSIZEN*25.4 : coorResults.COOR_REF_PSIZEN;
+                    double dim = Unit_L == Unit_Ls.mm  ? coorResults.COOR_REF_PSIZEN*25.4 : coorResults.COOR_REF_PSIZEN;
                     double dimension = dim * EL_PRITERO.GPS;
                     Vector3D vLocal = new Vector3D(coorResults.COOR_VH.X, coorResults.COOR_VH.Y, coorResults.COOR_VH.Z);
                     // A zero COOR_VH falls back to the X axis.

@@ -237,7 +237,7 @@ namespace S_Report
 
             // The leader line is 10 mm, or 10/25.4 in imperial units, scaled by the model scale
             // and the raw slider value rather than by TxtGPS.
-            TextVisual3D_JS.LeaderLineDia = 10 / (EL_PRITERO.UNIT_L == Unit_Ls.IMPERIAL ? 25.4 : 1) * EL_PRITERO.GPS * sldText.Value;
+            TextVisual3D_JS.LeaderLineDia = 10 / (EL_PRITERO.UNIT_L == Unit_Ls.inch ? 25.4 : 1) * EL_PRITERO.GPS * sldText.Value;
 
             Show_Sizables(wsPDF, masterSReport);
             if (wsPDF != null && wsPDF.sReport != null)

@@ -45,7 +45,7 @@ private void MainViewPort_MouseMove(object sender, System.Windows.Input.MouseEve
         Point3D pt_org = new Point3D(TEXT_RELO_TBL.SelectedText.PositionOrg.X, TEXT_RELO_TBL.SelectedText.PositionOrg.Y, TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
 
         // In case of Orientation type, the pt_org should be modified since the text is rotated as half Width
-        if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.ORIENTATION)
+        if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.COOR_3D)
         {
             // Moves the reference half the text width along TextDirection; e.g. Width 40 shifts
             // pt_org by 20 units, so the leader threshold is measured from the centre of the
@@ -76,7 +76,7 @@ private void MainViewPort_MouseMove(object sender, System.Windows.Input.MouseEve
             TEXT_RELO_TBL.SelectedText.LeaderLine.Fill = System.Windows.Media.Brushes.Red;
 
             // Coorect the direction of the Text
-            if (System.Windows.Media.Media3D.Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, new System.Windows.Media.Media3D.Vector3D(ptIntersectionPOI.X - TEXT_RELO_TBL.SelectedText.PositionRef.X, ptIntersectionPOI.Y - TEXT_RELO_TBL.SelectedText.PositionRef.Y, ptIntersectionPOI.Z - TEXT_RELO_TBL.SelectedText.PositionRef.Z)) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPLACEMENTS)
+            if (System.Windows.Media.Media3D.Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, new System.Windows.Media.Media3D.Vector3D(ptIntersectionPOI.X - TEXT_RELO_TBL.SelectedText.PositionRef.X, ptIntersectionPOI.Y - TEXT_RELO_TBL.SelectedText.PositionRef.Y, ptIntersectionPOI.Z - TEXT_RELO_TBL.SelectedText.PositionRef.Z)) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D)
             {
                 // Position must be set before TextDirection is negated, since it is offset one
                 // Width along the old direction, which puts the flipped text's anchor on the far
@@ -102,7 +102,7 @@ private void MainViewPort_MouseMove(object sender, System.Windows.Input.MouseEve
         }
 
         // An orientation text without a LeaderLine stays at its original position
-        if (TEXT_RELO_TBL.SelectedText.LeaderLine == null && TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.ORIENTATION)
+        if (TEXT_RELO_TBL.SelectedText.LeaderLine == null && TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.COOR_3D)
         {
             TEXT_RELO_TBL.SelectedText.Position = new Point3D(TEXT_RELO_TBL.SelectedText.PositionOrg.X, TEXT_RELO_TBL.SelectedText.PositionOrg.Y, TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
         }
@@ -113,7 +113,7 @@ private void MainViewPort_MouseMove(object sender, System.Windows.Input.MouseEve
         }
 
         // In case of Deflection the 3D Arrow should move as well
-        if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPLACEMENTS)
+        if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPL_3D)
         {
             // The arrow is found by index: T_V3Ds and V3Ds of a DISPL_3D are expected to line up,
             // so the text at index i belongs to the arrow at index i.

@@ -402,7 +402,7 @@ namespace S_Report
                 }
                 // For arrow labels, the matching arrow mesh is restyled to match the label's
                 // visibility.
-                if (TEXT_RELO_TBL.MouseOverText.Text_3D_Type == Text_3D_Types.arrowMember)
+                if (TEXT_RELO_TBL.MouseOverText.Text_3D_Type == Text_3D_Types.DISPL_3D)
                 {
                     MeshArrow3D v3d = null;
                     foreach (var disp in dISPL_3Ds)

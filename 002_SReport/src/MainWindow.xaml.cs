@@ -51,7 +51,7 @@ namespace S_Report
 				sReport.DisplayOpt = sReport.DisplayOpt + 10;
 			}
 
-			if (SReportRunMode == SReportRunModes.SReport)
+			if (SReportRunMode == SReportRunModes.UpgradeWithC2Report)
 			{
 				// For one licensed company the load margin setting is ignored and the factor is
 				// fixed at 1.
@@ -156,7 +156,7 @@ namespace S_Report
 					{
 						mBttn = "Do you want to shift model as per the previous data?";
 						mBttn = mBttn + "\rNode Number: " + node;
-						if (sReport.COOR_UNIT_L == Unit_Ls.ft_in)
+						if (sReport.COOR_UNIT_L == Unit_Ls.ft)
 						{
 							mBttn = mBttn + "\rX: " + MyFunctions.ShowFtInch(x2, 2);
 							mBttn = mBttn + "\rY: " + MyFunctions.ShowFtInch(y2, 2);
@@ -195,7 +195,7 @@ namespace S_Report
 
 			string restraintMsg = "";
 
-			if (SReportRunMode == SReportRunModes.SReport)
+			if (SReportRunMode == SReportRunModes.UpgradeWithC2Report)
 			{
 
 				bool removeRestTableDues = config_SReport.chkMaxDisplTblforLoadTbl.ToBool();
@@ -231,7 +231,7 @@ namespace S_Report
 			grdLoads.Columns[grdLoads.Columns.Count - 1].Width = new DataGridLength(1, DataGridLengthUnitType.Auto);
 
 			string CUNIT = "";
-			if (sReport.COOR_UNIT_L == Unit_Ls.ft_in) CUNIT = "ft-in";
+			if (sReport.COOR_UNIT_L == Unit_Ls.ft) CUNIT = "ft-in";
 			else CUNIT = sReport.COOR_UNIT_L.ToString();
 			dataGridTextColumn = new DataGridTextColumn() { Header = "East Coord.\r[" + CUNIT + "]", Binding = new System.Windows.Data.Binding("C_EAST_SHOW"), IsReadOnly = true };
 			// Set HorizontalAlignment for the column's cells
@@ -495,7 +495,7 @@ namespace S_Report
 				}
 				else
 				{
-					if (SReportRunMode == SReportRunModes.C2_Report)
+					if (SReportRunMode == SReportRunModes.AdjustWithoutC2Report)
 					{
 						// In C2_Report mode the load table is never filled here, so an empty table
 						// is expected and is explained to the user.

@@ -40,7 +40,7 @@ namespace S_Report
 
             // Search radius for the nearest beam: 240 in FPS units or 6000 in the other system,
             // scaled by GPS like the coordinates.
-            double len1 = Unit_L == Unit_Ls.FPS ? 240 : 6000;
+            double len1 = Unit_L == Unit_Ls.inch ? 240 : 6000;
 
             // Union already drops duplicates, so a node that is both a support and an end gets
             // only one label.
@@ -70,7 +70,7 @@ namespace S_Report
                 }
                 // A non-numeric size leaves od1 at 0. In FPS the OD is divided by 25.4, so an OD
                 // of 273.1 gives 10.75 before GPS scaling.
-                if (odText.IsNumeric()) od1 = odText.ToDouble() * EL_PRITERO.GPS / (Unit_L == Unit_Ls.FPS ? 25.4 : 1);
+                if (odText.IsNumeric()) od1 = odText.ToDouble() * EL_PRITERO.GPS / (Unit_L == Unit_Ls.inch ? 25.4 : 1);
 
                 // Distances use X and Z only (Y passed as 0), so beams are matched in plan view.
                 var beam = colBEAM_3Ds.Where(r => MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, r1.COOR_X9 * EL_PRITERO.GPS, 0, r1.COOR_Z9 * EL_PRITERO.GPS) < len1 * EL_PRITERO.GPS)
