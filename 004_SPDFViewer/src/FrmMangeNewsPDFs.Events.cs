@@ -1,5 +1,6 @@
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
+using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using RalleTro;
 using RalleTro.Extensions;

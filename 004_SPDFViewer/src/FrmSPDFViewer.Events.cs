@@ -1,3 +1,4 @@
+using HelixToolkit.Wpf;
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Tools;
