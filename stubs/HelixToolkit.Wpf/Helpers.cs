@@ -88,16 +88,17 @@ namespace HelixToolkit.Wpf
 
     public static class MaterialHelper
     {
-        internal static Material CreateMaterial(Brush brush) => new DiffuseMaterial(brush);
-
-        /// <summary>A diffuse material of the colour (ambient grey level as its ambient colour) with a white specular highlight.</summary>
-        public static Material CreateMaterial(Color color, double specularPower = 100, byte ambient = 255, bool freeze = true)
+        /// <summary>A diffuse material of the brush (ambient grey level as its ambient colour) with a white specular highlight.</summary>
+        public static Material CreateMaterial(Brush brush, double specularPower = 100, byte ambient = 255, bool freeze = true)
         {
             var mg = new MaterialGroup();
-            mg.Children.Add(new DiffuseMaterial(new SolidColorBrush(color)) { AmbientColor = Color.FromRgb(ambient, ambient, ambient) });
+            mg.Children.Add(new DiffuseMaterial(brush) { AmbientColor = Color.FromRgb(ambient, ambient, ambient) });
             if (specularPower > 0) mg.Children.Add(new SpecularMaterial(Brushes.White, specularPower));
-            if (freeze) mg.Freeze();
+            if (freeze && mg.CanFreeze) mg.Freeze();
             return mg;
         }
+
+        public static Material CreateMaterial(Color color, double specularPower = 100, byte ambient = 255, bool freeze = true)
+            => CreateMaterial(new SolidColorBrush(color), specularPower, ambient, freeze);
     }
 }

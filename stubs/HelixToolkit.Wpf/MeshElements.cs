@@ -32,7 +32,7 @@ namespace HelixToolkit.Wpf
         /// <summary>Front and back take a diffuse material of the fill brush.</summary>
         protected virtual void OnFillChanged()
         {
-            Material = Fill == null ? null : MaterialHelper.CreateMaterial(Fill);
+            Material = Fill == null ? null : new DiffuseMaterial(Fill);
             BackMaterial = Material;
         }
 
