@@ -1,0 +1,172 @@
+using System.IO;
+using System.Linq;
+using RalleTro.Extensions;
+using RalleTro.Tools;
+
+namespace S_Gen
+{
+    /// <summary>
+    /// The members the CAESAR II input writers (SGen.60-64, SGen_CaesarII) and table fills call:
+    /// the CONTROL section, the six-per-line value writer, the restraint table of a 3D model and
+    /// the node helpers of the restraint writer.
+    /// </summary>
+    public partial class SGen
+    {
+        /// <summary>
+        /// Writes values[1..count] six to a line, each in the CFormat of flag, every line opened
+        /// by two blanks, as the neutral file's numeric sections are read back (Get6Val).
+        /// </summary>
+        private void PrintArray6(StreamWriter outFile, int count, double[] values, int flag)
+        {
+            string line = "";
+            for (int i = 1; i <= count; i++)
+            {
+                line += CFormat(flag, values[i]);
+                if (i % 6 == 0 || i == count)
+                {
+                    outFile.WriteLine(new string(' ', 2) + line);
+                    line = "";
+                }
+            }
+        }
+
+        /// <summary>
+        /// CONTROL: the counts of elements, nozzles, hangers, node names, reducers and flanges
+        /// (the line TableFill_CII_CONTROL_FROM_CII reads), then the counts of elements pointing
+        /// into each auxiliary section, in the order the sections are written. A CAESAR II source
+        /// keeps its own further control lines.
+        /// </summary>
+        private void Write_CONTROL(StreamWriter outFile, string sOURCE_VER, double c2_TARGET_VER)
+        {
+            outFile.WriteLine("#$ " + "CONTROL".PadRight(8));
+
+            var els = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL).ToList();
+            double[] counts = new double[7];
+            counts[1] = els.Count;
+            counts[2] = CII_NOZZ_TBLs.Count;
+            counts[3] = CII_HGRD_TBLs.Count;
+            counts[4] = CII_NODENAME_TBLs.Count;
+            counts[5] = CII_REDU_TBLs.Count;
+            counts[6] = CII_FLAN_TBLs.Select(r => r.FLAN_ID).Distinct().Count();
+            PrintArray6(outFile, 6, counts, 1);
+
+            if ((sOURCE_VER.Left(3) == "CII" || sOURCE_VER.Left(3) == "OUT") && CII_CONT_TBLs.Count > 1)
+            {
+                foreach (CII_CONT_TBL r in CII_CONT_TBLs.Where(r => r.CONT_LN_KEY > 1).OrderBy(r => r.CONT_LN_KEY))
+                {
+                    outFile.WriteLine(r.CONT_CONTENTS);
+                }
+                return;
+            }
+
+            double[] aux = new double[12];
+            aux[1] = els.Count(r => r.EL_BENDAUX > 0);
+            aux[2] = els.Count(r => r.EL_RBAUX > 0);
+            aux[3] = els.Count(r => r.EL_EJAUX > 0);
+            aux[4] = els.Count(r => r.EL_RESAUX > 0);
+            aux[5] = els.Count(r => r.EL_DISAUX > 0);
+            aux[6] = els.Count(r => r.EL_FORAUX > 0);
+            aux[7] = els.Count(r => r.EL_UNIAUX > 0);
+            aux[8] = els.Count(r => r.EL_WINAUX > 0);
+            aux[9] = els.Count(r => r.EL_OFFAUX > 0);
+            aux[10] = els.Count(r => r.EL_ALLOWAUX > 0);
+            aux[11] = els.Count(r => r.EL_INTERSAUX > 0);
+            PrintArray6(outFile, 11, aux, 1);
+        }
+
+        /// <summary>
+        /// The restraints of the model in the CAESAR II table: a CAESAR II source keeps the table
+        /// it read; for a 3D source each support (other than hangers, type -1000) on the end of an
+        /// available element becomes a restraint row in the group of that element, at most four
+        /// (six above version 8) to a group; TableUpdate_CII_RESTRANT then completes the groups.
+        /// </summary>
+        public void TableFill_CII_RESTRANT(string sOURCE_VER, double c2_TARGET_VER)
+        {
+            if (sOURCE_VER.Left(3) != "CII" && sOURCE_VER.Left(3) != "OUT")
+            {
+                int max_Input = c2_TARGET_VER > 8 ? 6 : 4;
+                CII_REST_TBLs.Clear();
+                foreach (CII_EL_TBL el in CII_EL_TBLs) el.EL_RESAUX = 0;
+
+                int rEST_ID = 0;
+                var els = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL).OrderBy(r => r.EL_REF_SORT).ToList();
+                foreach (var node in REF_REST_TBLs.Where(r => r.REST_TYPE > 0 && r.REST_NODE > 0).GroupBy(r => r.REST_NODE))
+                {
+                    // The element ending at the node carries its restraints, else the one starting
+                    // there; further groups go to the other elements at the node.
+                    var carriers = els.Where(r => r.EL_TO == node.Key).Concat(els.Where(r => r.EL_FROM == node.Key)).ToList();
+                    if (carriers.Count == 0) continue;
+                    int carrier = -1, sub = max_Input;
+                    foreach (REF_REST_TBL rest in node)
+                    {
+                        if (sub == max_Input)
+                        {
+                            carrier++;
+                            if (carrier >= carriers.Count) break;
+                            while (carrier < carriers.Count && carriers[carrier].EL_RESAUX > 0) carrier++;
+                            if (carrier >= carriers.Count) break;
+                            carriers[carrier].EL_RESAUX = ++rEST_ID;
+                            sub = 0;
+                        }
+                        CII_REST_TBLs.Add(new CII_REST_TBL
+                        {
+                            REST_ID = rEST_ID,
+                            REST_ID_SUB = ++sub,
+                            REST_NODE = rest.REST_NODE,
+                            REST_TYPE = rest.REST_TYPE,
+                            REST_GAP = rest.REST_GAP,
+                            REST_MU = rest.REST_MU,
+                            REST_TAG = rest.REST_TAG ?? ""
+                        });
+                    }
+                }
+                if (CII_REST_TBLs.Count == 0) return;
+            }
+            TableUpdate_CII_RESTRANT(sOURCE_VER, c2_TARGET_VER);
+        }
+
+        /// <summary>
+        /// The node written for node: its new number in REF_NODEMAPP_TBLs, or node itself when it
+        /// has none.
+        /// </summary>
+        private int NodeMap(int node)
+        {
+            REF_NODEMAPP_TBL m = REF_NODEMAPP_TBLs.FirstOrDefault(r => r.NODE_OLD == node);
+            return IsZero(m) ? node : m.NODE_NEW;
+        }
+
+        /// <summary>
+        /// True for a missing node map row or one without a new number.
+        /// </summary>
+        private static bool IsZero(REF_NODEMAPP_TBL m) => m == null || m.NODE_NEW == 0;
+
+        /// <summary>
+        /// A node as written: numbers above 1000000 (the offset given to reference models' nodes)
+        /// lose the offset, as in Write_BEND.
+        /// </summary>
+        private static int Rep(int node) => node > 1000000 ? node - 1000000 : node;
+
+        /// <summary>
+        /// The CAESAR II restraint type of a row: the one its type text names (REST_TYPE_S, as read
+        /// from a report), else its type code.
+        /// </summary>
+        private static int Rest2ExtractedRest_Type(CII_REST_TBL rest)
+        {
+            if (!string.IsNullOrEmpty(rest.REST_TYPE_S))
+            {
+                int type = CII_REST_TBL.GetC2RestType(rest.REST_TYPE_S);
+                if (type > 0) return type;
+            }
+            return rest.REST_TYPE;
+        }
+
+        /// <summary>
+        /// Starts the execution options afresh before a CAESAR II source's MISCEL_1 lines are read
+        /// into them.
+        /// </summary>
+        private void format_CII_EXEC_TBL()
+        {
+            CII_EXEC_TBL = new CII_EXEC_TBL();
+        }
+    }
+}
