@@ -57,51 +57,29 @@ public partial class FrmSPDFViewer : Window {
     if (sPDFs_NEW.Count() == 0) return;
     ShowHourGlass();
 
-    List<string> missingFiles = [];
+    // A NEW sPDF whose file has gone is reported at the end instead of being read.
+    List<string> missingFiles = sPDFs_NEW.Where(r => !File.Exists(r.Path_sPDF)).Select(r => r.Path_sPDF).ToList();
 
-    await Task.Run(() => {
-      // Conversion must finish before the VBox update below, because the update reads the sGenM
-      // produced here.
-      foreach (SPDF _sPDF_NEW in sPDFs_NEW) _sPDF_NEW.Process_ISO("sReport", isProcessConversion: true,
-        sPDFs: sPDFs);
-    });
-    await Task.Run(() => {
-      foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.IsSReportExist)) {
-        _sPDF_NEW.VBox.Update(_sPDF_NEW.sGenM.VBox);
-      }
-    });
-    foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.IsSReportExist)) {
+    // The models must be built before the VBox update below, because the update reads the sGenM
+    // produced here.
+    await Task.Run(() => ProcessNEWsPDFs(sPDFs_NEW.Where(r => File.Exists(r.Path_sPDF)).ToList()));
+    foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.sGenM != null)) {
       _sPDF_NEW.VBox.Update(_sPDF_NEW.sGenM.VBox);
     }
 
     // Files are gathered per new drawing and then de-duplicated, since one stress file can overlap
     // several new drawings and should be processed once.
     List<SPDF> sPDFsforSReport = [];
-    foreach (SPDF _sPDFs_NEW in sPDFs_NEW.Where(r => r.IsSReportExist)) {
+    foreach (SPDF _sPDFs_NEW in sPDFs_NEW.Where(r => r.sGenM != null)) {
       bool isSReportAlreadyProcessed = false;
       bool isExtnededVBox = false;
       bool isUpdateISOSourceRep = true;
-      sPDFsforSReport.AddRange(SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsStressFile).ToList(), _sPDFs_NEW, isSReportAlreadyProcessed, isExtnededVBox, isUpdateISOSourceRep));
+      sPDFsforSReport.AddRange(SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed).ToList(), _sPDFs_NEW, isSReportAlreadyProcessed, isExtnededVBox, isUpdateISOSourceRep));
     }
     sPDFsforSReport = sPDFsforSReport.Distinct().ToList();
 
-    // Each overlapping stress report is merged into the shared sReport tables as it is processed,
-    // so the coordinate assignment below sees all of them.
-    await Task.Run(() => {
-      foreach (SPDF _sPDF_Stress in sPDFsforSReport.Where(r => r.IsSReportExist)) {
-        _sPDF_Stress.Process_ISO("sReport", false, false, false
-          , sPDFsforSReport
-          , isSaveISOSource: true
-          , ref _sPDF_Stress.sReport);
-        sReport.Update_CII_TBLs(_sPDF_Stress.sReport);
-      }
-    });
-    await Task.Run(() => {
-      // Skipped entirely when no ISO source table is loaded.
-      if (ISOSource_CII_TBL == null) return;
-      foreach (SPDF _sPDF_Stress in sPDFsforSReport)
-        ISOSource_CII_TBL.Asgn_ExtCoor2Local([.. sReport.CII_COOR_TBLs, .. _sPDF_Stress.sReport.CII_COOR_TBLs]);
-    });
+    // Each overlapping stress report is processed once, so the comparison below sees all of them.
+    await Task.Run(() => ProcessStressReports(sPDFsforSReport));
 
     // The change table and the per-drawing change flags are reset before comparison, so results
     // from an earlier run do not carry over.
@@ -110,8 +88,15 @@ public partial class FrmSPDFViewer : Window {
       sPDF.IsLayoutChanged = false;
       sPDF.IsSupportChanged = false;
     }
+    // Each NEW model is compared by coordinates with the reports of the stress ISOs it overlaps.
     await Task.Run(() => {
-      int status = ModelComparison.DoModelComparison(ModelComparison.ChangeModeFeed, sPDF, sPDFsforSReport, CNG_POINT_TBLs_NEWvsStress);
+      foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.sGenM != null)) {
+        List<object> _sReports = SPDF.GetOverwrappedsPDFs(sPDFsforSReport, _sPDF_NEW, true).Where(r => r.sReport != null).Select(r => (object)r.sReport).ToList();
+        if (_sReports.Count == 0) continue;
+        ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.StressVSNEW, _sPDF_NEW.Name_sPDF2, NorthDir, EL_PRITERO.UNIT_L, _sReports, _sPDF_NEW.sGenM, CNG_POINT_TBLs_NEWvsStress, out bool _isLayoutChanged, out bool _isSupportChanged);
+        _sPDF_NEW.IsLayoutChanged = _isLayoutChanged;
+        _sPDF_NEW.IsSupportChanged = _isSupportChanged;
+      }
     });
     // The comparison can record the same change point more than once; duplicates are removed
     // before the list is refreshed.
@@ -146,29 +131,22 @@ public partial class FrmSPDFViewer : Window {
     if (sPDFs_NEW.Count() == 0) return;
     ShowHourGlass();
 
-    List<string> missingFiles = [];
+    List<string> missingFiles = sPDFs_NEW.Where(r => !File.Exists(r.Path_sPDF)).Select(r => r.Path_sPDF).ToList();
 
-    await Task.Run(() => {
-      foreach (SPDF _sPDF_NEW in sPDFs_NEW)
-        _sPDF_NEW.Process_ISO("sReport", isProcessConversion: true, sPDFs: sPDFs);
-    });
-    foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.IsSReportExist)) {
+    await Task.Run(() => ProcessNEWsPDFs(sPDFs_NEW.Where(r => File.Exists(r.Path_sPDF)).ToList()));
+    foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.sGenM != null)) {
       _sPDF_NEW.VBox.Update(_sPDF_NEW.sGenM.VBox);
     }
 
     List<SPDF> sPDFsforSGenM = [];
     // Unlike the stress path, this considers every selected drawing, not only those with a report.
     foreach (SPDF _sPDF_NEW in sPDFs_NEW) {
-      sPDFsforSGenM.AddRange(SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsStressFile).ToList(), _sPDF_NEW, false).ToList());
+      sPDFsforSGenM.AddRange(SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed).ToList(), _sPDF_NEW, false).ToList());
     }
     sPDFsforSGenM = sPDFsforSGenM.Distinct().ToList();
 
-    await Task.Run(() => {
-      // Only files whose stress source still exists are reprocessed.
-      foreach (SPDF _sPDF_Status in sPDFsforSGenM.Where(r => r.IsStressFileExist)) {
-        _sPDF_Status.Process_ISO("s_GenM", false, false, false, sPDFsforSGenM.Where(r => r.IsStressFile).ToList(), isExtnededVBox: false, ref _sPDF_Status.sGenM);
-      }
-    });
+    // Only files that still exist and carry an ISO source get their design model.
+    await Task.Run(() => ProcessNEWsPDFs(sPDFsforSGenM.Where(r => File.Exists(r.Path_sPDF) && r.IsWithISOSource).ToList()));
 
     CNG_POINT_TBLs_NEWvsDesign.Clear();
     foreach (SPDF sPDF in sPDFs_NEW) {
@@ -176,8 +154,15 @@ public partial class FrmSPDFViewer : Window {
       sPDF.IsSupportChanged = false;
     }
 
+    // Each NEW model is compared by coordinates with the design models of the ISOs it overlaps.
     await Task.Run(() => {
-      int status = ModelComparison.DoModelComparison(ModelComparison.ChangeModeDesign, sPDF, sPDFsforSGenM, CNG_POINT_TBLs_NEWvsDesign);
+      foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.sGenM != null)) {
+        List<object> _sGenMs = SPDF.GetOverwrappedsPDFs(sPDFsforSGenM, _sPDF_NEW, false).Where(r => r.sGenM != null).Select(r => (object)r.sGenM).ToList();
+        if (_sGenMs.Count == 0) continue;
+        ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.DesignVSNEW, _sPDF_NEW.Name_sPDF2, NorthDir, EL_PRITERO.UNIT_L, _sGenMs, _sPDF_NEW.sGenM, CNG_POINT_TBLs_NEWvsDesign, out bool _isLayoutChanged, out bool _isSupportChanged);
+        _sPDF_NEW.IsLayoutChanged = _isLayoutChanged;
+        _sPDF_NEW.IsSupportChanged = _isSupportChanged;
+      }
     });
     RalleTro.ModelComparison.TableUpdate_CNG_POINT_TBLs_Delete_Dupleciate(CNG_POINT_TBLs_NEWvsDesign);
 
