@@ -28,7 +28,7 @@ namespace SPDFViewer
         /// design sPDF for the right pane, draws the 3D plot and fills the comparison list. It is
         /// async void, so exceptions thrown after an await are not returned to the caller.
         /// </summary>
-        private async void lstsPDFs_NEW_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        public async void lstsPDFs_NEW_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             sPDF_NEW = (SPDF)lstsPDFs_NEW.SelectedItem;
             sReport = null;

@@ -98,7 +98,7 @@ namespace SPDFViewer
         }
 
         #region sPDF lists
-        private void LstsPDFs_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        public void LstsPDFs_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             sPDF = (SPDF)lstsPDFs.SelectedItem;
             sReport = null;
@@ -180,7 +180,7 @@ namespace SPDFViewer
         /// IFC vs stress: the selected IFC ISO is drawn with the stress ISOs found for it, and its
         /// comparison points fill the comparison list.
         /// </summary>
-        private void lstsPDFs_IFC_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        public void lstsPDFs_IFC_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             sPDF_IFC = (SPDF)lstsPDFs_IFC.SelectedItem;
             sGenM = sPDF_IFC?.sGenM;
@@ -404,7 +404,7 @@ namespace SPDFViewer
                 return;
             }
             if (frmMergedPlotView != null) frmMergedPlotView.Close();
-            frmMergedPlotView = new FrmMergedPlotView(reviewMode, latest, ModuleBreakOption, ModuleDefineTables, strSteels) { Owner = this };
+            frmMergedPlotView = new FrmMergedPlotView(reviewMode, latest, ModuleBreakOption, ModuleDefineTables, strSteels) { Owner = this, frmSPDFViewer = this, NorthDir = NorthDir };
             frmMergedPlotView.Show();
         }
 
@@ -417,7 +417,7 @@ namespace SPDFViewer
                 return;
             }
             if (frmMangeTower != null) frmMangeTower.Close();
-            frmMangeTower = new FrmMangeTower(latest) { Owner = this };
+            frmMangeTower = new FrmMangeTower(latest) { Owner = this, frmSPDFViewer = this, NorthDir = NorthDir };
             frmMangeTower.Show();
         }
 
