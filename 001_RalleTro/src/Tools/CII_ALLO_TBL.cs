@@ -299,8 +299,8 @@ namespace RalleTro.Tools
 
                 // The second OrderByDescending replaces the first ordering, so the highest
                 // matching CODE_ID is picked.
-                var ret = retlist.OrderByDescending(a => a.r2.CODE_VER_C2).OrderByDescending(a => a.r2.CODE_ID).Select(a => new tm<double, int>(a.r2.CODE_VER_C2, a.r2.CODE_ID));
-                tm<double, int> dTMP = ret.FirstOrDefault();
+                var ret = retlist.OrderByDescending(a => a.r2.CODE_VER_C2).OrderByDescending(a => a.r2.CODE_ID).Select(a => new { a.r2.CODE_VER_C2, a.r2.CODE_ID });
+                var dTMP = ret.FirstOrDefault();
                 if (dTMP != null) return dTMP.CODE_ID;
                 return cODE_ID;
             }

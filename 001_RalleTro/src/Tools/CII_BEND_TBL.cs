@@ -301,7 +301,7 @@ namespace RalleTro.Tools
             var retFlag = false;
             // Pairs the element ending at nODE with the next element in the same reference run
             // (sort + 1), giving the incoming and outgoing directions.
-            var el = cII_EL_TBLs.Where(r => r.EL_TO == nODE).Join(cII_EL_TBLs, r1 => new tn<int, int>(r1.EL_REF_FID, r1.EL_REF_SORT + 1), r2 => new tn<int, int>(r2.EL_REF_FID, r2.EL_REF_SORT), (r1, r2) => new to<System.Windows.Media.Media3D.Vector3D, System.Windows.Media.Media3D.Vector3D>(new System.Windows.Media.Media3D.Vector3D(r1.EL_REF_VX, r1.EL_REF_VY, r1.EL_REF_VZ), new System.Windows.Media.Media3D.Vector3D(r2.EL_REF_VX, r2.EL_REF_VY, r2.EL_REF_VZ))).FirstOrDefault();
+            var el = cII_EL_TBLs.Where(r => r.EL_TO == nODE).Join(cII_EL_TBLs, r1 => new { FID = r1.EL_REF_FID, SORT = r1.EL_REF_SORT + 1 }, r2 => new { FID = r2.EL_REF_FID, SORT = r2.EL_REF_SORT }, (r1, r2) => new { V1 = new System.Windows.Media.Media3D.Vector3D(r1.EL_REF_VX, r1.EL_REF_VY, r1.EL_REF_VZ), V2 = new System.Windows.Media.Media3D.Vector3D(r2.EL_REF_VX, r2.EL_REF_VY, r2.EL_REF_VZ) }).FirstOrDefault();
             // True when the incoming leg points straight down or the outgoing leg points straight
             // up, using a tolerance of 0.99 on the Y component.
             if (el != null && ( el.V1.Y < -0.99 || el.V2.Y > 0.99))
@@ -314,7 +314,7 @@ namespace RalleTro.Tools
         public static bool IsBendTopHorizontal(int nODE, List<CII_EL_TBL> cII_EL_TBLs)
         {
             var retFlag = false;
-            var el = cII_EL_TBLs.Where(r => r.EL_TO == nODE).Join(cII_EL_TBLs, r1 => new tn<int, int>(r1.EL_REF_FID, r1.EL_REF_SORT + 1), r2 => new tn<int, int>(r2.EL_REF_FID, r2.EL_REF_SORT), (r1, r2) => new to<System.Windows.Media.Media3D.Vector3D, System.Windows.Media.Media3D.Vector3D>(new System.Windows.Media.Media3D.Vector3D(r1.EL_REF_VX, r1.EL_REF_VY, r1.EL_REF_VZ), new System.Windows.Media.Media3D.Vector3D(r2.EL_REF_VX, r2.EL_REF_VY, r2.EL_REF_VZ))).FirstOrDefault();
+            var el = cII_EL_TBLs.Where(r => r.EL_TO == nODE).Join(cII_EL_TBLs, r1 => new { FID = r1.EL_REF_FID, SORT = r1.EL_REF_SORT + 1 }, r2 => new { FID = r2.EL_REF_FID, SORT = r2.EL_REF_SORT }, (r1, r2) => new { V1 = new System.Windows.Media.Media3D.Vector3D(r1.EL_REF_VX, r1.EL_REF_VY, r1.EL_REF_VZ), V2 = new System.Windows.Media.Media3D.Vector3D(r2.EL_REF_VX, r2.EL_REF_VY, r2.EL_REF_VZ) }).FirstOrDefault();
             if (el != null && (el.V1.Y > 0.99 || el.V2.Y < -0.99))
             {
                 retFlag = true;
@@ -324,7 +324,7 @@ namespace RalleTro.Tools
         public static bool IsBendFlatTurn(int nODE, List<CII_EL_TBL> cII_EL_TBLs)
         {
             var retFlag = false;
-            var el = cII_EL_TBLs.Where(r => r.EL_TO == nODE).Join(cII_EL_TBLs, r1 => new tn<int, int>(r1.EL_REF_FID, r1.EL_REF_SORT + 1), r2 => new tn<int, int>(r2.EL_REF_FID, r2.EL_REF_SORT), (r1, r2) => new to<System.Windows.Media.Media3D.Vector3D, System.Windows.Media.Media3D.Vector3D>(new System.Windows.Media.Media3D.Vector3D(r1.EL_REF_VX, r1.EL_REF_VY, r1.EL_REF_VZ), new System.Windows.Media.Media3D.Vector3D(r2.EL_REF_VX, r2.EL_REF_VY, r2.EL_REF_VZ))).FirstOrDefault();
+            var el = cII_EL_TBLs.Where(r => r.EL_TO == nODE).Join(cII_EL_TBLs, r1 => new { FID = r1.EL_REF_FID, SORT = r1.EL_REF_SORT + 1 }, r2 => new { FID = r2.EL_REF_FID, SORT = r2.EL_REF_SORT }, (r1, r2) => new { V1 = new System.Windows.Media.Media3D.Vector3D(r1.EL_REF_VX, r1.EL_REF_VY, r1.EL_REF_VZ), V2 = new System.Windows.Media.Media3D.Vector3D(r2.EL_REF_VX, r2.EL_REF_VY, r2.EL_REF_VZ) }).FirstOrDefault();
             // True if either leg is within 0.01 of horizontal. It does not require both.
             if (el != null && (Math.Abs(el.V1.Y) < 0.01 || Math.Abs(el.V2.Y) < 0.01 ))
             {
@@ -339,7 +339,7 @@ namespace RalleTro.Tools
             // Takes bend elements whose own leg and next leg are both within 0.1 of horizontal,
             // and returns the reference node plus any non-zero intermediate nodes of those bends.
             // Nodes may repeat.
-            var bends = cII_EL_TBLs.Where(r => r.EL_BENDAUX > 0 && Math.Abs(r.EL_REF_VY) < 0.1).Join(cII_EL_TBLs.Where(r => Math.Abs(r.EL_REF_VY) < 0.1), r1 => new tn<int,int>(r1.EL_REF_FID,r1.EL_REF_SORT+1), r2 => new tn<int,int>(r2.EL_REF_FID,r2.EL_REF_SORT), (r1, r2) => new q<CII_EL_TBL, CII_EL_TBL>(r1, r2)).Join(cII_BEND_TBLs, a => a.r1.EL_BENDAUX, r3 => r3.BEND_ID, (a, r3) => r3);
+            var bends = cII_EL_TBLs.Where(r => r.EL_BENDAUX > 0 && Math.Abs(r.EL_REF_VY) < 0.1).Join(cII_EL_TBLs.Where(r => Math.Abs(r.EL_REF_VY) < 0.1), r1 => new { FID = r1.EL_REF_FID, SORT = r1.EL_REF_SORT + 1 }, r2 => new { FID = r2.EL_REF_FID, SORT = r2.EL_REF_SORT }, (r1, r2) => new { r1, r2 }).Join(cII_BEND_TBLs, a => a.r1.EL_BENDAUX, r3 => r3.BEND_ID, (a, r3) => r3);
             foreach (var item in bends)
             {
                 retList.Add(item.BEND_REF_NODE);

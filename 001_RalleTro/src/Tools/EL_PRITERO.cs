@@ -655,20 +655,20 @@ namespace RalleTro.Tools
         }
         public static void ReturnDeformedPiping(List<EL_PRITERO> eL_3DMs, string TCase, List<OUTPUT_DISPLACEMENTS_TBL> _oUTPUT_DISPLACEMENTS_TBLs, string stressfile_ID, List<EL_PRITERO> eL_PRITEROHs)
         {
-            var disMinMax = _oUTPUT_DISPLACEMENTS_TBLs.GroupBy(gr => gr.NODE).Select(gr => new { NODE = gr.Key, DX = gr.Max(x => x.DX).BigABS(gr.Min(x => x.DX)), DY = gr.Max(x => x.DY).BigABS(gr.Min(x => x.DY)), DZ = gr.Max(x => x.DZ).BigABS(gr.Min(x => x.DZ)) });
+            var disMinMax = _oUTPUT_DISPLACEMENTS_TBLs.GroupBy(gr => gr.NODE).Select(gr => new { NODE = gr.Key, DX = MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)), DY = MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)), DZ = MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)) });
 
             var shapeFactor = DisShapeFactorHot;
 
             if (TCase == "TC")
             {
-                disMinMax = _oUTPUT_DISPLACEMENTS_TBLs.Where(r => r.CASE.Contains("(SUS)")).GroupBy(gr => gr.NODE).Select(gr => new { NODE = gr.Key, DX = gr.Max(x => x.DX).BigABS(gr.Min(x => x.DX)), DY = gr.Max(x => x.DY).BigABS(gr.Min(x => x.DY)), DZ = gr.Max(x => x.DZ).BigABS(gr.Min(x => x.DZ)) });
+                disMinMax = _oUTPUT_DISPLACEMENTS_TBLs.Where(r => r.CASE.Contains("(SUS)")).GroupBy(gr => gr.NODE).Select(gr => new { NODE = gr.Key, DX = MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)), DY = MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)), DZ = MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)) });
                 shapeFactor = DisShapeFactorCold;
             }
             else
             {
                 if (TCase.ToUpper() != "MAX")
                 {
-                    disMinMax = _oUTPUT_DISPLACEMENTS_TBLs.Where(r => r.CASE.Contains("+T" + TCase.Right(1))).GroupBy(gr => gr.NODE).Select(gr => new { NODE = gr.Key, DX = gr.Max(x => x.DX).BigABS(gr.Min(x => x.DX)), DY = gr.Max(x => x.DY).BigABS(gr.Min(x => x.DY)), DZ = gr.Max(x => x.DZ).BigABS(gr.Min(x => x.DZ)) });
+                    disMinMax = _oUTPUT_DISPLACEMENTS_TBLs.Where(r => r.CASE.Contains("+T" + TCase.Right(1))).GroupBy(gr => gr.NODE).Select(gr => new { NODE = gr.Key, DX = MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)), DY = MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)), DZ = MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)) });
                     shapeFactor = DisShapeFactorHot;
                 }
             }

@@ -40,11 +40,11 @@ namespace RalleTro.Tools
                 // Bend elements also bring in their bend nodes, so supports sitting on a bend's
                 // intermediate nodes follow the bend's visibility; node values of zero or less
                 // mean the node is not set.
-                IEnumerable<dh<int, int, int>> bendNodes = from r1 in sReport.EL_3DMs.Where(r => r.V3D.Visible && r.EL_TBL.EL_BENDAUX > 0).Select(r => r.EL_TBL.EL_BENDAUX)
+                var bendNodes = from r1 in sReport.EL_3DMs.Where(r => r.V3D.Visible && r.EL_TBL.EL_BENDAUX > 0).Select(r => r.EL_TBL.EL_BENDAUX)
                                                            join r2 in sReport.CII_BEND_TBLs on r1 equals r2.BEND_ID
-                                                           select new dh<int, int, int>(r2.BEND_NODE1, r2.BEND_NODE2, r2.BEND_NODE3);
+                                                           select new { r2.BEND_NODE1, r2.BEND_NODE2, r2.BEND_NODE3 };
 
-                foreach (dh<int, int,int> h in bendNodes)
+                foreach (var h in bendNodes)
                 {
                     if (h.BEND_NODE1 > 0) NODEs.Add(h.BEND_NODE1);
                     if (h.BEND_NODE2 > 0) NODEs.Add(h.BEND_NODE2);

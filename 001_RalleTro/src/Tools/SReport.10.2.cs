@@ -236,10 +236,10 @@ namespace RalleTro.Tools
                         // This row has the same NODE as the parent row.
                         DISPLACEMENTS_TBLs.Add(new DISPLACEMENTS_TBL { NODE = rs1601.NODE, CNODE = r1.CNODEforALL });
                         var rs1601_dISPLACEMENTS_TBL = DISPLACEMENTS_TBLs.Last();
-                        rs1601_dISPLACEMENTS_TBL.DY_SUS = rs1601.DY_SUS_MAX.BigABS2(rs1601.DY_SUS_MIN);
-                        rs1601_dISPLACEMENTS_TBL.DX_MAX = rs1601.DX_MAX.BigABS2(rs1601.DX_MIN);
-                        rs1601_dISPLACEMENTS_TBL.DY_MAX = rs1601.DY_MAX.BigABS2(rs1601.DY_MIN);
-                        rs1601_dISPLACEMENTS_TBL.DZ_MAX = rs1601.DZ_MAX.BigABS2(rs1601.DZ_MIN);
+                        rs1601_dISPLACEMENTS_TBL.DY_SUS = MyFunctions.BigABS2(rs1601.DY_SUS_MAX, rs1601.DY_SUS_MIN);
+                        rs1601_dISPLACEMENTS_TBL.DX_MAX = MyFunctions.BigABS2(rs1601.DX_MAX, rs1601.DX_MIN);
+                        rs1601_dISPLACEMENTS_TBL.DY_MAX = MyFunctions.BigABS2(rs1601.DY_MAX, rs1601.DY_MIN);
+                        rs1601_dISPLACEMENTS_TBL.DZ_MAX = MyFunctions.BigABS2(rs1601.DZ_MAX, rs1601.DZ_MIN);
                         rs1601_dISPLACEMENTS_TBL.COOR_TBL = r_dISPLACEMENTS_TBL.COOR_TBL;
                         if (nIsVertical)
                         {

@@ -62,8 +62,8 @@ namespace RalleTro.Tools
             // Must run after the removal loop, so results and loads follow the restraints that are
             // left.
             var valid_rest_nodes = CII_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList();
-            OUTPUT_RESTRAINTS_TBLs.RemoveAll(r => !valid_rest_nodes.Contains(r.REST_NODE));
-            LOADS_TBLs.RemoveAll(r => !valid_rest_nodes.Contains(r.REST_NODE));
+            OUTPUT_RESTRAINTS_TBLs.RemoveAll(r => !valid_rest_nodes.Contains(r.NODE));
+            LOADS_TBLs.RemoveAll(r => !valid_rest_nodes.Contains(r.NODE));
 
 
 

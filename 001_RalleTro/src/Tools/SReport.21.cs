@@ -137,7 +137,7 @@ namespace RalleTro.Tools
                 // The bend radius is 10 in a mm model (0.5 otherwise) on longer elements, else a
                 // third of EL_L. In mm the tangent length 1.5R is at most half the element: EL_L
                 // 60 gives R 10 and 15; EL_L 24 gives R 8 and 12.
-                if (sEL.EL_L > ((EL_PRITERO.UNIT_L == UNIT_L.mm) ? 30 : 1)) bEND_R = ((EL_PRITERO.UNIT_L == UNIT_L.mm) ? 10 : 0.5);
+                if (sEL.EL_L > ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 30 : 1)) bEND_R = ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 10 : 0.5);
                 else bEND_R = sEL.EL_L / 3;
 
                 double x3 = 0, y3 = 0, z3 = 0;
@@ -184,7 +184,7 @@ namespace RalleTro.Tools
                     CII_BEND_TBL last_CII_BEND = PCF_BEND_TBLs.Last();
                     last_CII_BEND.BEND_ID = bEND_ID;
                     last_CII_BEND.BEND_REF_NODE = sEL.BEND_NODE;
-                    if (sEL.EL_L > ((EL_PRITERO.UNIT_L == UNIT_L.mm) ? 30 : 1)) bEND_R = ((EL_PRITERO.UNIT_L == UNIT_L.mm) ? 10 : 0.5);
+                    if (sEL.EL_L > ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 30 : 1)) bEND_R = ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 10 : 0.5);
                     else bEND_R = sEL.EL_L / 3;
 
                     double x3 = 0, y3 = 0, z3 = 0;
@@ -290,7 +290,7 @@ namespace RalleTro.Tools
                     CII_BEND_TBL last_CII_BEND = PCF_BEND_TBLs.Last();
                     last_CII_BEND.BEND_ID = bEND_ID;
                     last_CII_BEND.BEND_REF_NODE = sEL.BEND_NODE;
-                    if (sEL.EL_L > ((EL_PRITERO.UNIT_L == UNIT_L.mm) ? 30 : 1)) bEND_R = ((EL_PRITERO.UNIT_L == UNIT_L.mm) ? 10 : 0.5);
+                    if (sEL.EL_L > ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 30 : 1)) bEND_R = ((EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 10 : 0.5);
                     else bEND_R = sEL.EL_L / 3;
 
                     double x3 = 0, y3 = 0, z3 = 0;

@@ -182,7 +182,7 @@ namespace RalleTro.Tools
                 //x=North, y=Up, z=West ==> FN=-FX, FE=-FZ
                 switch (DirOpt)
                 {
-                    case DCOOR_OPTIONS.COOR_STAAD:
+                    case 0:
                         if (BlNoFriction)
                         {
                             if (LOADS_TBLs[idx].MIN_AL_APPLIED)
@@ -238,7 +238,7 @@ namespace RalleTro.Tools
                     // In this option north is -Z and east is +X, a quarter turn from the option
                     // above. Any other DirOpt leaves the directional and coordinate fields
                     // untouched.
-                    case DCOOR_OPTIONS.COOR_ISO_CCW90:
+                    case 1:
                         if (BlNoFriction)
                         {
                             if (LOADS_TBLs[idx].MIN_AL_APPLIED)
@@ -452,11 +452,11 @@ namespace RalleTro.Tools
                             r2.COOR_Y,
                             r2.COOR_Z,
                             COOR_TBL = r2,
-                            MAX_DX_DISPLTBL = r3 == null ? (double?)null : r3.DX,
-                            MAX_DY_DISPLTBL = r3 == null ? (double?)null : r3.DY,
-                            MAX_DZ_DISPLTBL = r3 == null ? (double?)null : r3.DZ,
-                            MAX_DA_DISPLTBL = r3 == null ? (double?)null : r3.DA,
-                            MAX_DL_DISPLTBL = r3 == null ? (double?)null : r3.DL
+                            MAX_DX_DISPLTBL = r3 == null ? (double?)null : r3.DX_MAX,
+                            MAX_DY_DISPLTBL = r3 == null ? (double?)null : r3.DY_MAX,
+                            MAX_DZ_DISPLTBL = r3 == null ? (double?)null : r3.DZ_MAX,
+                            MAX_DA_DISPLTBL = r3 == null ? (double?)null : r3.DA_MAX,
+                            MAX_DL_DISPLTBL = r3 == null ? (double?)null : r3.DL_MAX
                         };
 
             foreach (var r5 in rs3_1)
@@ -535,7 +535,7 @@ namespace RalleTro.Tools
                 {
                     // MAX rows take their north and east values from the already-enveloped FX/FZ,
                     // not from a separate envelope of FN/FE.
-                    case DCOOR_OPTIONS.COOR_STAAD:
+                    case 0:
                         LOADS_TBLs[idx].FN = LOADS_TBLs[idx].FX * -1;
                         LOADS_TBLs[idx].FE = LOADS_TBLs[idx].FZ * -1;
 
@@ -550,7 +550,7 @@ namespace RalleTro.Tools
                         LOADS_TBLs[idx].C_EL = r5.COOR_Y;
                         break;
 
-                    case DCOOR_OPTIONS.COOR_ISO_CCW90:
+                    case 1:
                         LOADS_TBLs[idx].FN = LOADS_TBLs[idx].FZ * -1;
                         LOADS_TBLs[idx].FE = LOADS_TBLs[idx].FX;
 
@@ -870,14 +870,14 @@ namespace RalleTro.Tools
                     {
                         switch (DirOpt)
                         {
-                            case DCOOR_OPTIONS.COOR_STAAD:
+                            case 0:
                                 // The direction is flipped so X is not positive, which gives an
                                 // angle between -90 and 90. For example, (0.7071, 0, 0.7071)
                                 // becomes -45. A component beyond ±1 makes Asin return NaN.
                                 if (vh.X > 0) vh.Negate();
                                 degNorth = (Math.Asin(vh.Z) * 180 / Math.PI);
                                 break;
-                            case DCOOR_OPTIONS.COOR_ISO_CCW90:
+                            case 1:
                                 if (vh.Z > 0) vh.Negate();
                                 // For example, (0.6, 0, 0.8) is flipped to (-0.6, 0, -0.8), and
                                 // Asin(0.6) gives 36.87, which rounds to 37 when stored.
@@ -926,27 +926,27 @@ namespace RalleTro.Tools
             {
                 foreach (var r in LOADS_TBLs)
                 {
-                    r.FY = GetRoundUpNApplyMin_HW(r.FY * LF, r.CASE, (r.IsVertRest && !this.EL_PRITERO.IsZUp));
+                    r.FY = GetRoundUpNApplyMin_HW(r.FY * LF, r.CASE, (r.IsVertRest && !EL_PRITERO.IsZUp));
                     r.FX = GetRoundUpNApplyMin_HW(r.FX * LF, r.CASE, false);
-                    r.FZ = GetRoundUpNApplyMin_HW(r.FZ * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
+                    r.FZ = GetRoundUpNApplyMin_HW(r.FZ * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
                     r.FN = GetRoundUpNApplyMin_HW(r.FN * LF, r.CASE, false);
                     r.FE = GetRoundUpNApplyMin_HW(r.FE * LF, r.CASE, false);
                     r.FA = GetRoundUpNApplyMin_HW(r.FA * LF, r.CASE, false);
                     r.FL = GetRoundUpNApplyMin_HW(r.FL * LF, r.CASE, false);
 
                     r.FX_ORG = GetRoundUpNApplyMin_HW(r.FX_ORG * LF, r.CASE, false);
-                    r.FZ_ORG = GetRoundUpNApplyMin_HW(r.FZ_ORG * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
+                    r.FZ_ORG = GetRoundUpNApplyMin_HW(r.FZ_ORG * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
                     r.FN_ORG = GetRoundUpNApplyMin_HW(r.FN_ORG * LF, r.CASE, false);
                     r.FE_ORG = GetRoundUpNApplyMin_HW(r.FE_ORG * LF, r.CASE, false);
 
                     r.FA_FO = GetRoundUpNApplyMin_HW(r.FA_FO * LF, r.CASE, false);
                     r.FL_FO = GetRoundUpNApplyMin_HW(r.FL_FO * LF, r.CASE, false);
                     r.FX_FO = GetRoundUpNApplyMin_HW(r.FX_FO * LF, r.CASE, false);
-                    r.FZ_FO = GetRoundUpNApplyMin_HW(r.FZ_FO * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
+                    r.FZ_FO = GetRoundUpNApplyMin_HW(r.FZ_FO * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
                     r.FE_FO = GetRoundUpNApplyMin_HW(r.FE_FO * LF, r.CASE, false);
                     r.FN_FO = GetRoundUpNApplyMin_HW(r.FN_FO * LF, r.CASE, false);
 
-                    if (this.EL_PRITERO.IsZUp)
+                    if (EL_PRITERO.IsZUp)
                     {
                         r.FZ_S = GetRoundUpNApplyMin_HW(r.FZ_S * LF, r.CASE, r.IsVertRest);
                         r.FZ_O = GetRoundUpNApplyMin_HW(r.FZ_O * LF, r.CASE, r.IsVertRest);
@@ -972,33 +972,33 @@ namespace RalleTro.Tools
                     r.FE_OPE = GetRoundUpNApplyMin_HW(r.FE_OPE * LF, r.CASE, false);
 
                     r.FX_T = GetRoundUpNApplyMin_HW(r.FX_T * LF, r.CASE, false);
-                    r.FY_T = GetRoundUpNApplyMin_HW(r.FY_T * LF, r.CASE, !this.EL_PRITERO.IsZUp);
-                    r.FZ_T = GetRoundUpNApplyMin_HW(r.FZ_T * LF, r.CASE, this.EL_PRITERO.IsZUp);
+                    r.FY_T = GetRoundUpNApplyMin_HW(r.FY_T * LF, r.CASE, !EL_PRITERO.IsZUp);
+                    r.FZ_T = GetRoundUpNApplyMin_HW(r.FZ_T * LF, r.CASE, EL_PRITERO.IsZUp);
 
                     r.FX_OPE = GetRoundUpNApplyMin_HW(r.FX_OPE * LF, r.CASE, false);
-                    r.FY_OPE = GetRoundUpNApplyMin_HW(r.FY_OPE * LF, r.CASE, !this.EL_PRITERO.IsZUp);
-                    r.FZ_OPE = GetRoundUpNApplyMin_HW(r.FZ_OPE * LF, r.CASE, this.EL_PRITERO.IsZUp);
+                    r.FY_OPE = GetRoundUpNApplyMin_HW(r.FY_OPE * LF, r.CASE, !EL_PRITERO.IsZUp);
+                    r.FZ_OPE = GetRoundUpNApplyMin_HW(r.FZ_OPE * LF, r.CASE, EL_PRITERO.IsZUp);
 
                     r.FX_OO = GetRoundUpNApplyMin_HW(r.FX_OO * LF, r.CASE, false);
-                    r.FY_OO = GetRoundUpNApplyMin_HW(r.FY_OO * LF, r.CASE, (r.IsVertRest && !this.EL_PRITERO.IsZUp));
-                    r.FZ_OO = GetRoundUpNApplyMin_HW(r.FZ_OO * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
+                    r.FY_OO = GetRoundUpNApplyMin_HW(r.FY_OO * LF, r.CASE, (r.IsVertRest && !EL_PRITERO.IsZUp));
+                    r.FZ_OO = GetRoundUpNApplyMin_HW(r.FZ_OO * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
 
                     r.FX_OO_W_PLUS = GetRoundUpNApplyMin_HW(r.FX_OO_W_PLUS * LF, r.CASE, false);
                     r.FX_OO_W_MINUS = GetRoundUpNApplyMin_HW(r.FX_OO_W_MINUS * LF, r.CASE, false);
-                    r.FZ_OO_W_PLUS = GetRoundUpNApplyMin_HW(r.FZ_OO_W_PLUS * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
-                    r.FZ_OO_W_MINUS = GetRoundUpNApplyMin_HW(r.FZ_OO_W_MINUS * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
+                    r.FZ_OO_W_PLUS = GetRoundUpNApplyMin_HW(r.FZ_OO_W_PLUS * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
+                    r.FZ_OO_W_MINUS = GetRoundUpNApplyMin_HW(r.FZ_OO_W_MINUS * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
 
                     r.FX_OO_S_PLUS = GetRoundUpNApplyMin_HW(r.FX_OO_S_PLUS * LF, r.CASE, false);
                     r.FX_OO_S_MINUS = GetRoundUpNApplyMin_HW(r.FX_OO_S_MINUS * LF, r.CASE, false);
-                    r.FZ_OO_S_PLUS = GetRoundUpNApplyMin_HW(r.FZ_OO_S_PLUS * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
-                    r.FZ_OO_S_MINUS = GetRoundUpNApplyMin_HW(r.FZ_OO_S_MINUS * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
+                    r.FZ_OO_S_PLUS = GetRoundUpNApplyMin_HW(r.FZ_OO_S_PLUS * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
+                    r.FZ_OO_S_MINUS = GetRoundUpNApplyMin_HW(r.FZ_OO_S_MINUS * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
 
                     r.FX_OO_D_PLUS = GetRoundUpNApplyMin_HW(r.FX_OO_D_PLUS * LF, r.CASE, false);
                     r.FX_OO_D_MINUS = GetRoundUpNApplyMin_HW(r.FX_OO_D_MINUS * LF, r.CASE, false);
-                    r.FY_OO_D_PLUS = GetRoundUpNApplyMin_HW(r.FY_OO_D_PLUS * LF, r.CASE, (r.IsVertRest && !this.EL_PRITERO.IsZUp));
-                    r.FY_OO_D_MINUS = GetRoundUpNApplyMin_HW(r.FY_OO_D_MINUS * LF, r.CASE, (r.IsVertRest && !this.EL_PRITERO.IsZUp));
-                    r.FZ_OO_D_PLUS = GetRoundUpNApplyMin_HW(r.FZ_OO_D_PLUS * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
-                    r.FZ_OO_D_MINUS = GetRoundUpNApplyMin_HW(r.FZ_OO_D_MINUS * LF, r.CASE, (r.IsVertRest && this.EL_PRITERO.IsZUp));
+                    r.FY_OO_D_PLUS = GetRoundUpNApplyMin_HW(r.FY_OO_D_PLUS * LF, r.CASE, (r.IsVertRest && !EL_PRITERO.IsZUp));
+                    r.FY_OO_D_MINUS = GetRoundUpNApplyMin_HW(r.FY_OO_D_MINUS * LF, r.CASE, (r.IsVertRest && !EL_PRITERO.IsZUp));
+                    r.FZ_OO_D_PLUS = GetRoundUpNApplyMin_HW(r.FZ_OO_D_PLUS * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
+                    r.FZ_OO_D_MINUS = GetRoundUpNApplyMin_HW(r.FZ_OO_D_MINUS * LF, r.CASE, (r.IsVertRest && EL_PRITERO.IsZUp));
                 }
 
                 // MAX rows are rebuilt from the already rounded per-case rows, so their values
@@ -1020,7 +1020,7 @@ namespace RalleTro.Tools
                         r4_1.FL = MyFunctions.BigABS(rs5_3.Min(r => r.FL), rs5_3.Max(r => r.FL));
                     }
 
-                    if (this.EL_PRITERO.IsZUp)
+                    if (EL_PRITERO.IsZUp)
                     {
                         var rs5 = LOADS_TBLs.Where(r => r.NODE == r4_1.NODE && !r.CASE.Contains("WNC") && r.CASE.Contains("SUS") && r.IsValid);
                         // Sustained, hydrotest, operating and wind values keep only the most
@@ -1097,7 +1097,7 @@ namespace RalleTro.Tools
                         r4_1.FZ_T = MyFunctions.BigABS(r4_1.FZ_T, MyFunctions.BigABS(rs2.Min(r => r.FZ), rs2.Max(r => r.FZ)));
                     }
 
-                    if (this.EL_PRITERO.IsZUp)
+                    if (EL_PRITERO.IsZUp)
                     {
                         r4_1.FX_T = MyFunctions.BigABS(r4_1.FX_T, r4_1.FX_OPE3);
                         r4_1.FY_T = MyFunctions.BigABS(r4_1.FY_T, r4_1.FY_OPE3);
@@ -1205,6 +1205,50 @@ namespace RalleTro.Tools
                 // The orientation update sees only MAX rows and runs after rounding.
                 LOADS_TBL.UpdateRestDirs_HW(LOADS_TBLs.Where(r => r.CASE == "MAX").ToList(), CII_REST_TBLs, CII_EL_TBLs);
             }
+        }
+
+        /// <summary>
+        /// A load as the support designer takes it (LOADS_TBL.LOAD_*_HW settings, in LOAD_UNIT_HW): the
+        /// value times the hydro-test factor for a HYD case, else the regular factor, or the over factor
+        /// once it exceeds LOAD_OVER_HW; a vertical load of a sustained case is at least LOAD_SUS_MIN_HW
+        /// (downward when there is none); then rounded up to a multiple of LOAD_ROUNDUP_HW.
+        /// </summary>
+        private static double GetRoundUpNApplyMin_HW(double value, string cASE, bool isVertical)
+        {
+            double a = Math.Abs(value);
+            double factor = cASE != null && cASE.Contains("HYD") ? LOADS_TBL.LOAD_HYD_FACTOR_HW
+                : (a > LOADS_TBL.LOAD_OVER_HW ? LOADS_TBL.LOAD_OVER_FACTOR_HW : LOADS_TBL.LOAD_REG_FACTOR_HW);
+            a *= factor;
+            double sign = value < 0 ? -1 : 1;
+            if (isVertical && cASE != null && cASE.Contains("SUS") && a < LOADS_TBL.LOAD_SUS_MIN_HW)
+            {
+                if (value == 0) sign = -1;
+                a = LOADS_TBL.LOAD_SUS_MIN_HW;
+            }
+            if (LOADS_TBL.LOAD_ROUNDUP_HW > 0)
+                a = Math.Ceiling(a / LOADS_TBL.LOAD_ROUNDUP_HW) * LOADS_TBL.LOAD_ROUNDUP_HW;
+            return sign * a;
+        }
+
+        /// <summary>
+        /// A force rounded up (away from zero) to the step its unit is shown in: 0.1 for kN, whole
+        /// numbers for N and the others.
+        /// </summary>
+        private static double GetRoundUpforNewton(double value, string fUNITS)
+        {
+            double step = fUNITS != null && fUNITS.Replace(".", "").ToUpper() == "KN" ? 0.1 : 1;
+            return Math.Sign(value) * Math.Ceiling(Math.Round(Math.Abs(value) / step, 9)) * step;
+        }
+
+        /// <summary>
+        /// Height of the shoe under an insulated pipe: none for a bare pipe, else the insulation
+        /// thickness taken up to the next 50 mm (2 in for inch models), so the shoe clears it.
+        /// </summary>
+        private static double getShoeHeight(double insulThk, Unit_Ls unit_L)
+        {
+            if (insulThk <= 0) return 0;
+            double step = unit_L == Unit_Ls.inch ? 2 : 50;
+            return Math.Ceiling(insulThk / step) * step;
         }
 
         #endregion

@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Media.Media3D;
+using RalleTro.Extensions;
+
+namespace RalleTro.Tools
+{
+    /// <summary>
+    /// One support load row of a CAESAR II job: the restraint node's forces of one load case (or the
+    /// "MAX" envelope), in model axes (FX, FY, FZ), plant axes (FN, FE), along and across the pipe (FA,
+    /// FL), with the display variants the report builds (_FO friction-only, _ORG before the minimum
+    /// axial load, _OPE/_OO/_T/_S/_H/_E/_O per load kind). SReport.TableFill_LOADS_TBLs fills it;
+    /// DBBackup_SReport saves it as LOADS_TBL.
+    /// </summary>
+    public class LOADS_TBL
+    {
+        #region -------------------- KeyValues -------------------------------------------------------
+        /// <summary>
+        /// The column names of the load table, in the order they are written.
+        /// </summary>
+        public static string KeyValues
+        {
+            get
+            {
+                string str = "SORT;CALCNAME;NODE;TYPE;LCASE_NUM;FX;FY;FZ;FN;FE;FA;FL;RESULTANTF;RESULTANTM;FUNITS;MUNITS;DX;DY;DZ;DN;DE;DA;DL;OD;NPS;C_NORTH;C_EAST;C_EL;C_EL_TOS;LINENO;ISBEND;ISVERTICAL;DEG_NORTH;MIN_AL_APPLIED;CASE";
+                str += ";FY_S;FY_H;FY_O;FN_F;FE_F;FN_FL;FE_FL;FY_OO;FN_OO;FE_OO";
+                str += ";FY_E;FX_T;FY_T;FZ_T;TYPE_C2";
+                str += ";FY_OPE;FN_OPE;FE_OPE";
+                str += ";LINEAREA;LINEPIPESPEC";
+                str += ";FX_OPE;FZ_OPE;FX_OO;FZ_OO";
+                return str;
+            }
+        }
+
+        /// <summary>
+        /// Separates the calculation ID from the rest of CALCNAME.
+        /// </summary>
+        public static char IdDelimiter = '_';
+
+        /// <summary>
+        /// Support design settings for the loads (SReport's SELTATOR rounding): the force unit they are
+        /// in, the least sustained vertical load, the rounding step, the load above which the over
+        /// factor replaces the regular one, and the factors for hydro-test, regular and over loads.
+        /// </summary>
+        public static ForceUnits LOAD_UNIT_HW = ForceUnits.kgf_2;
+        public static double LOAD_SUS_MIN_HW = 50;
+        public static double LOAD_ROUNDUP_HW = 20;
+        public static double LOAD_OVER_HW = 100;
+        public static double LOAD_HYD_FACTOR_HW = 1.10;
+        public static double LOAD_REG_FACTOR_HW = 1.20;
+        public static double LOAD_OVER_FACTOR_HW = 1.05;
+
+        /// <summary>
+        /// Temperature terms ("T1", "T2", ...) whose "+T" cases count; null when every case counts.
+        /// </summary>
+        public static List<string> ValidTs;
+        #endregion
+
+        #region -------------------- Functions -------------------------------------------------------
+        /// <summary>
+        /// The operating key of a case key: the key without its occasional and force terms (+U, +WIN,
+        /// +WNC, +F), e.g. "W+T1+P1+U1" gives "W+T1+P1".
+        /// </summary>
+        public static string GetOpeKey(string cASEKEY)
+        {
+            if (string.IsNullOrEmpty(cASEKEY)) return cASEKEY;
+            var terms = cASEKEY.Split('+');
+            var kept = new List<string> { terms[0] };
+            foreach (var term in terms.Skip(1))
+            {
+                var t = term.Trim();
+                if (t.StartsWith("U") || t.StartsWith("WIN") || t.StartsWith("WNC") || t.StartsWith("F")) continue;
+                kept.Add(term);
+            }
+            return string.Join("+", kept);
+        }
+
+        /// <summary>
+        /// Adds what the structural side of a load needs: the node's coordinate row, the direction of
+        /// the pipe running through the node, and whether a vertical restraint holds it. For an
+        /// exported structure (isforExoStructure) the forces go to kN or kip (divided by 1000).
+        /// </summary>
+        public static void UpdateLoadsforSTAAD(bool isforExoStructure, List<LOADS_TBL> lOADS_TBLs, List<CII_REST_TBL> cII_REST_TBLs,
+            List<CII_EL_TBL> cII_EL_TBLs, List<REF_SEGM_TBL> pCF_SEGM_TBLs, List<CII_COOR_TBL> cII_COOR_TBLs)
+        {
+            if (lOADS_TBLs == null) return;
+            foreach (var load in lOADS_TBLs)
+            {
+                if (load.COOR_TBL == null && cII_COOR_TBLs != null)
+                    load.COOR_TBL = cII_COOR_TBLs.FirstOrDefault(r => r.COOR_NODE == load.NODE);
+
+                var el = cII_EL_TBLs?.FirstOrDefault(r => (r.EL_FROM == load.NODE || r.EL_TO == load.NODE) && r.EL_RBAUX == 0 && r.EL_REF_PSIZE != "-1")
+                         ?? cII_EL_TBLs?.FirstOrDefault(r => r.EL_FROM == load.NODE || r.EL_TO == load.NODE);
+                if (el != null)
+                {
+                    var v = new Vector3D(el.EL_REF_VX, el.EL_REF_VY, el.EL_REF_VZ);
+                    if (v.Length > 0) v.Normalize();
+                    load.RunPipe_VDir = v;
+                }
+
+                // Y (3) and +Y (14) hold the pipe vertically in a Y-up model; Z (4) and +Z (15) in a Z-up one.
+                var vertTypes = EL_PRITERO.IsZUp ? new[] { 4, 15 } : new[] { 3, 14 };
+                load.IsVertRest = cII_REST_TBLs != null && cII_REST_TBLs.Any(r => r.REST_NODE == load.NODE && vertTypes.Contains(r.REST_TYPE));
+
+                if (isforExoStructure)
+                {
+                    foreach (var p in ForceProperties)
+                        p.SetValue(load, (double)p.GetValue(load) / 1000d);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Marks as not valid the "+T" cases whose temperature is not one of ValidTs.
+        /// </summary>
+        public static void UpdateLoadsforValidTs_GARNEMEX(List<LOADS_TBL> lOADS_TBLs)
+        {
+            if (ValidTs == null || lOADS_TBLs == null) return;
+            foreach (var load in lOADS_TBLs.Where(r => r.CASE != null && r.CASE.Contains("+T")))
+            {
+                if (!ValidTs.Any(t => load.CASE.Contains("+" + t)))
+                    load.IsValid = false;
+            }
+        }
+
+        /// <summary>
+        /// Writes the restraint directions of each load's node (vertical, along, lateral) as
+        /// CII_REST_TBL.ReturnRestDirDesc_WH gives them.
+        /// </summary>
+        public static void UpdateRestDirs_HW(List<LOADS_TBL> lOADS_TBLs, List<CII_REST_TBL> cII_REST_TBLs, List<CII_EL_TBL> cII_EL_TBLs)
+        {
+            if (lOADS_TBLs == null) return;
+            foreach (var load in lOADS_TBLs)
+            {
+                CII_REST_TBL.ReturnRestDirDesc_WH(load.NODE, cII_REST_TBLs, cII_EL_TBLs, out string d1, out string d2, out string d3);
+                load.REST_DIR1 = d1;
+                load.REST_DIR2 = d2;
+                load.REST_DIR3 = d3;
+            }
+        }
+
+        private static readonly System.Reflection.PropertyInfo[] ForceProperties = typeof(LOADS_TBL).GetProperties()
+            .Where(p => p.PropertyType == typeof(double) && p.CanWrite && p.Name.StartsWith("F") && p.Name != "FRD").ToArray();
+        #endregion
+
+        #region -------------------- Properties ------------------------------------------------------
+        public int SORT { get; set; }
+        public string CALCNAME { get; set; }
+        public string ISONAME { get; set; } = "*";
+        public int NODE { get; set; }
+        public string TYPE { get; set; }
+        public string TYPE_C2 { get; set; } = "";
+        public int LCASE_NUM { get; set; }
+        public string CASE { get; set; }
+
+        /// <summary>
+        /// The case's load terms, as OUTPUT_RESTRAINTS_TBL keys them: the text after the last ")"
+        /// before any "(*)".
+        /// </summary>
+        public string CASEKEY => CASE.Split2("(*)").First().Split2(")").Last();
+
+        public string FUNITS { get; set; }
+        public string MUNITS { get; set; }
+        private string dISUNITS = "mm";
+        /// <summary>
+        /// Every "." is removed on assignment, so "in." is stored as "in".
+        /// </summary>
+        public string DISUNITS { get => dISUNITS; set => dISUNITS = value.Replace(".", ""); }
+
+        /// <summary>
+        /// False when the case is left out of the load table (e.g. a "+T" case of another temperature).
+        /// </summary>
+        public bool IsValid { get; set; } = true;
+        /// <summary>
+        /// True when the minimum axial load replaced the computed one; CASE then ends with "(*)".
+        /// </summary>
+        public bool MIN_AL_APPLIED { get; set; }
+        public bool ISFRICTIONCASE { get; set; } = true;
+        public bool ISMAXDISPLTBLFORLOADTBL { get; set; }
+        public bool IsVertRest { get; set; }
+
+        public CII_COOR_TBL COOR_TBL { get; set; }
+        public Vector3D RunPipe_VDir { get; set; }
+        public LOADS_USER_TBL LOADS_USER { get; set; }
+
+        public string REST_DIR1 { get; set; } = "";
+        public string REST_DIR2 { get; set; } = "";
+        public string REST_DIR3 { get; set; } = "";
+
+        /// <summary>
+        /// True when the pipe at the node runs skewed in plan (both horizontal parts above 0.01).
+        /// </summary>
+        public bool IsSkewed => COOR_TBL != null && COOR_TBL.COOR_VH.X.Abs() > 0.01 && COOR_TBL.COOR_VH.Z.Abs() > 0.01;
+
+        public double FX { get; set; }
+        public double FY { get; set; }
+        public double FZ { get; set; }
+        public double FN { get; set; }
+        public double FE { get; set; }
+        public double FA { get; set; }
+        public double FL { get; set; }
+        public double FA_ABS => Math.Abs(FA);
+        public double FL_ABS => Math.Abs(FL);
+
+        public double FX_FO { get; set; }
+        public double FZ_FO { get; set; }
+        public double FN_FO { get; set; }
+        public double FE_FO { get; set; }
+        public double FA_FO { get; set; }
+        public double FL_FO { get; set; }
+
+        public double FX_ORG { get; set; }
+        public double FZ_ORG { get; set; }
+        public double FN_ORG { get; set; }
+        public double FE_ORG { get; set; }
+
+        public double FY_S { get; set; }
+        public double FY_H { get; set; }
+        public double FY_O { get; set; }
+        public double FY_E { get; set; }
+        public double FZ_S { get; set; }
+        public double FZ_H { get; set; }
+        public double FZ_O { get; set; }
+        public double FZ_E { get; set; }
+
+        public double FN_F { get; set; }
+        public double FE_F { get; set; }
+        public double FN_FL { get; set; }
+        public double FE_FL { get; set; }
+
+        public double FX_T { get; set; }
+        public double FY_T { get; set; }
+        public double FZ_T { get; set; }
+
+        public double FX_OPE { get; set; }
+        public double FY_OPE { get; set; }
+        public double FZ_OPE { get; set; }
+        public double FN_OPE { get; set; }
+        public double FE_OPE { get; set; }
+
+        public double FX_OO { get; set; }
+        public double FY_OO { get; set; }
+        public double FZ_OO { get; set; }
+        public double FN_OO { get; set; }
+        public double FE_OO { get; set; }
+
+        public double FX_OO_W_PLUS { get; set; }
+        public double FX_OO_W_MINUS { get; set; }
+        public double FX_OO_S_PLUS { get; set; }
+        public double FX_OO_S_MINUS { get; set; }
+        public double FX_OO_D_PLUS { get; set; }
+        public double FX_OO_D_MINUS { get; set; }
+        public double FY_OO_D_PLUS { get; set; }
+        public double FY_OO_D_MINUS { get; set; }
+        public double FZ_OO_W_PLUS { get; set; }
+        public double FZ_OO_W_MINUS { get; set; }
+        public double FZ_OO_S_PLUS { get; set; }
+        public double FZ_OO_S_MINUS { get; set; }
+        public double FZ_OO_D_PLUS { get; set; }
+        public double FZ_OO_D_MINUS { get; set; }
+
+        public double DX { get; set; }
+        public double DY { get; set; }
+        public double DZ { get; set; }
+        public double DN { get; set; }
+        public double DE { get; set; }
+        public double DA { get; set; }
+        public double DL { get; set; }
+
+        public double C_EL_TOS { get; set; }
+        public double OD { get; set; }
+        public string NPS { get; set; } = "";
+        public string LINENO { get; set; } = "_";
+        public string LINEAREA { get; set; } = "_";
+        public string LINEPIPESPEC { get; set; } = "_";
+        public bool ISBEND { get; set; }
+        public bool ISVERTICAL { get; set; }
+        public int DEG_NORTH { get; set; }
+
+        public double FX_OPE3 { get; set; }
+        public double FY_OPE3 { get; set; }
+        public double FZ_OPE3 { get; set; }
+
+        public double C_NORTH { get; set; }
+        public double C_EAST { get; set; }
+        public double C_EL { get; set; }
+        #endregion
+    }
+}

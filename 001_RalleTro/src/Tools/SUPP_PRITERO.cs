@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using HelixToolkit.Wpf;
+using RalleTro.Extensions;
+
+namespace RalleTro.Tools
+{
+    /// <summary>
+    /// A pipe support in the 3D views, beside EL_PRITERO for the pipe: its node, the element it sits
+    /// on, its restraint meshes (V3Ds), its load lines (L3Ds) and its "MAX" load row; selecting it
+    /// colours them all.
+    /// </summary>
+    public class SUPP_PRITERO
+    {
+        /// <summary>
+        /// Colour of a selected support and of its load lines.
+        /// </summary>
+        public static Brush SColor = Brushes.Yellow;
+        public static Color SLColor = Colors.Yellow;
+
+        /// <summary>
+        /// Colour of the load lines when not selected.
+        /// </summary>
+        public static Color DLColor = Colors.Magenta;
+
+        /// <summary>
+        /// Transparency (percent) of supports drawn see-through (anchors).
+        /// </summary>
+        public static double Transparency = 50;
+
+        /// <summary>
+        /// Colour a review gives the support instead of its meshes' own; null for none.
+        /// </summary>
+        public Brush RColor;
+
+        public Point3D PT0 { get; set; }
+        public CII_EL_TBL EL_TBL { get; set; }
+        public LOADS_TBL LOADS_TBL_MAX { get; set; }
+        public bool IsSlopedTOS { get; set; }
+
+        public int NODE = 0;
+        public int CNODE = 0;
+        public int REST_ID = 0;
+
+        public List<MeshSupport3D> V3Ds = new List<MeshSupport3D>();
+        public List<LinesVisual3D> L3Ds = new List<LinesVisual3D>();
+        public SLOADS_3D sLOADS_3D;
+
+        public SUPP_PRITERO()
+        {
+        }
+
+        public SUPP_PRITERO(Point3D pT0, CII_EL_TBL eL_TBL, bool isSlopedTOS)
+            : this(pT0, eL_TBL, null, isSlopedTOS)
+        {
+        }
+
+        /// <summary>
+        /// pT0 is the node's position in the scene; lOADS_TBL_MAX the node's "MAX" load row, or null.
+        /// </summary>
+        public SUPP_PRITERO(Point3D pT0, CII_EL_TBL eL_TBL, LOADS_TBL lOADS_TBL_MAX, bool isSlopedTOS)
+        {
+            PT0 = pT0;
+            EL_TBL = eL_TBL;
+            LOADS_TBL_MAX = lOADS_TBL_MAX;
+            IsSlopedTOS = isSlopedTOS;
+        }
+
+        public string PSIZE => EL_TBL?.EL_REF_PSIZE;
+        public double OD => EL_TBL == null ? 0 : EL_TBL.EL_OD;
+        public string NPS => PSIZE?.PSize_NPS();
+
+        /// <summary>
+        /// The restraint types of the support's meshes.
+        /// </summary>
+        public List<int> REST_TYPEs => V3Ds.Where(r => r.REST_TYPEs != null).SelectMany(r => r.REST_TYPEs).Distinct().ToList();
+
+        private bool isSelected;
+        /// <summary>
+        /// Selecting paints the meshes SColor and the load lines SLColor; deselecting gives back the
+        /// review colour or each mesh's own, and DLColor to the lines.
+        /// </summary>
+        public virtual bool IsSelected
+        {
+            get => isSelected;
+            set
+            {
+                isSelected = value;
+                bool seeThrough = REST_TYPEs.Contains(1);
+                foreach (var mv3 in V3Ds)
+                {
+                    Brush b = isSelected ? SColor : (RColor ?? mv3.DColor);
+                    mv3.Fill = seeThrough && b is SolidColorBrush sb ? sb.ApplyTranspancy(Transparency) : b;
+                }
+                foreach (var lv3 in L3Ds)
+                    lv3.Color = isSelected ? SLColor : DLColor;
+                if (sLOADS_3D != null)
+                    sLOADS_3D.IsSelected = isSelected;
+            }
+        }
+
+        /// <summary>
+        /// The horizontal direction square to the pipe direction v (the lateral one); for a vertical
+        /// pipe, the first horizontal axis.
+        /// </summary>
+        public static Vector3D GetLateralVector(Vector3D v)
+        {
+            Vector3D lat = EL_PRITERO.IsZUp ? new Vector3D(-v.Y, v.X, 0) : new Vector3D(-v.Z, 0, v.X);
+            if (lat.Length < 1e-9) return new Vector3D(1, 0, 0);
+            lat.Normalize();
+            return lat;
+        }
+    }
+}
