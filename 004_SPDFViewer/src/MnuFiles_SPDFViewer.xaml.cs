@@ -32,7 +32,7 @@ namespace SPDFViewer
 
                 if (res == MessageBoxResult.Yes)
                 {
-                    StrSteel.Create_ModuleDefineTablesPerSteels(strSteels, module);
+                    StrSteel.Create_ModuleDefintTablesPerColumns(strSteels, module);
                     // If the user declines, or nothing is derived, the list stays empty and a
                     // blank template is exported under the "_Modules" name.
                     bfound = module.Count() > 0;
@@ -285,7 +285,7 @@ namespace SPDFViewer
             List<ModuleDefineTable> modules = new List<ModuleDefineTable>();
 
             // A successful read fills strSteels in place, together with any modules it finds.
-            if (StrSteel.ReadSteelDefineTablefromFile(path_SteelTable, WFolder, strSteels, modules))
+            if (StrSteel.ReadSteelDefineTable(path_SteelTable, strSteels, modules))
             {
                 Path_SteelTable = path_SteelTable;
                 // Modules from the steel file are used only when no module table is loaded yet, so
