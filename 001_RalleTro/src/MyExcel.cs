@@ -186,6 +186,159 @@ namespace RalleTro.Tools
             return cell == null ? null : ReadCell(workbookPart, cell);
         }
 
+        /// <summary>
+        /// Adds a sheet listing the trunnion (dummy) calculations: No, Calculation (linked to the
+        /// calculation's own sheet), Stress File, Line No, Node, Size and Stress Ratio (%).
+        /// </summary>
+        public static Sheet AddDummyCalcListSheet(WorkbookPart workbookPart, string sheetName, List<DUMMY_CALC_TBL> dummyCalcs)
+        {
+            WorksheetPart worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
+            worksheetPart.Worksheet = new Worksheet(new SheetData());
+            Sheets sheets = workbookPart.Workbook.Sheets ?? workbookPart.Workbook.AppendChild(new Sheets());
+            uint sheetId = sheets.Elements<Sheet>().Select(r => r.SheetId.Value).DefaultIfEmpty(0u).Max() + 1;
+            var sheet = new Sheet { Id = workbookPart.GetIdOfPart(worksheetPart), SheetId = sheetId, Name = SheetName(sheetName) };
+            sheets.Append(sheet);
+
+            string[] headers = { "No", "Calculation", "Stress File", "Line No", "Node", "Size", "Stress Ratio (%)" };
+            for (int c = 0; c < headers.Length; c++) SetCellValue(workbookPart, worksheetPart.Worksheet, ColumnName(c) + "1", headers[c]);
+            var hyperlinks = new Hyperlinks();
+            int row = 1;
+            foreach (DUMMY_CALC_TBL calc in dummyCalcs)
+            {
+                row++;
+                string line = (calc.LINE_AREA != "_" && calc.LINE_AREA != "N/A" ? calc.LINE_AREA + "-" : "") + calc.LINE_NO;
+                object[] values = { row - 1, calc.CALCNAME, calc.STRESSFILE, line, calc.NODE, calc.CALCSIZE, calc.STRESSPERCENT };
+                for (int c = 0; c < values.Length; c++) SetCellValue(workbookPart, worksheetPart.Worksheet, ColumnName(c) + row, values[c]);
+                hyperlinks.Append(new Hyperlink { Reference = "B" + row, Location = "'" + SheetName(calc.CALCNAME) + "'!A1", Display = calc.CALCNAME });
+            }
+            if (hyperlinks.HasChildren) worksheetPart.Worksheet.InsertAfter(hyperlinks, worksheetPart.Worksheet.GetFirstChild<SheetData>());
+            worksheetPart.Worksheet.Save();
+            return sheet;
+        }
+
+        /// <summary>
+        /// Copies a sheet of the workbook, with the drawings and other parts it refers to, under a
+        /// new name (cut to Excel's 31 characters, without the characters Excel forbids), as the
+        /// last sheet when isAtEnd, else right after the source. Returns the copy's part.
+        /// </summary>
+        public static WorksheetPart CopySheetWithinWorkbook(SpreadsheetDocument document, string sourceSheetName, string newSheetName, bool isAtEnd)
+        {
+            WorkbookPart workbookPart = document.WorkbookPart;
+            Sheets sheets = workbookPart.Workbook.Sheets;
+            Sheet source = sheets.Elements<Sheet>().First(r => r.Name == sourceSheetName);
+            var sourcePart = (WorksheetPart)workbookPart.GetPartById(source.Id);
+            WorksheetPart copy = workbookPart.AddNewPart<WorksheetPart>();
+            using (System.IO.Stream stream = sourcePart.GetStream()) copy.FeedData(stream);
+            foreach (IdPartPair part in sourcePart.Parts) copy.AddPart(part.OpenXmlPart, part.RelationshipId);
+            foreach (ExternalRelationship rel in sourcePart.ExternalRelationships) copy.AddExternalRelationship(rel.RelationshipType, rel.Uri, rel.Id);
+            foreach (HyperlinkRelationship rel in sourcePart.HyperlinkRelationships) copy.AddHyperlinkRelationship(rel.Uri, rel.IsExternal, rel.Id);
+            uint sheetId = sheets.Elements<Sheet>().Max(r => r.SheetId.Value) + 1;
+            var sheet = new Sheet { Id = workbookPart.GetIdOfPart(copy), SheetId = sheetId, Name = SheetName(newSheetName) };
+            if (isAtEnd) sheets.Append(sheet); else sheets.InsertAfter(sheet, source);
+            return copy;
+        }
+
+        /// <summary>
+        /// Writes each value at its cell address (e.g. "K19") of the sheet: numbers as numbers,
+        /// anything else as its text; a null value clears the cell.
+        /// </summary>
+        public static void FillDummyCalcSheet(WorksheetPart worksheetPart, List<(string, object)> cellLocationValues)
+        {
+            var workbookPart = worksheetPart.GetParentParts().OfType<WorkbookPart>().First();
+            foreach ((string address, object value) in cellLocationValues)
+                SetCellValue(workbookPart, worksheetPart.Worksheet, address, value);
+            worksheetPart.Worksheet.Save();
+        }
+
+        /// <summary>
+        /// Makes the sheet the workbook's active tab and the only selected one.
+        /// </summary>
+        public static void ActivateSingleSheet(WorkbookPart workbookPart, Sheet sheet)
+        {
+            var sheetList = workbookPart.Workbook.Sheets.Elements<Sheet>().ToList();
+            uint index = (uint)sheetList.FindIndex(r => r.Id == sheet.Id);
+            BookViews bookViews = workbookPart.Workbook.BookViews;
+            if (bookViews == null)
+            {
+                bookViews = new BookViews();
+                workbookPart.Workbook.InsertBefore(bookViews, workbookPart.Workbook.Sheets);
+            }
+            WorkbookView view = bookViews.GetFirstChild<WorkbookView>() ?? bookViews.AppendChild(new WorkbookView());
+            view.ActiveTab = index;
+            view.FirstSheet = 0;
+            foreach (Sheet s in sheetList)
+            {
+                if (!(workbookPart.GetPartById(s.Id) is WorksheetPart part)) continue;
+                SheetViews sheetViews = part.Worksheet.GetFirstChild<SheetViews>();
+                if (sheetViews == null)
+                {
+                    sheetViews = new SheetViews(new SheetView { WorkbookViewId = 0 });
+                    part.Worksheet.InsertAt(sheetViews, part.Worksheet.GetFirstChild<SheetProperties>() != null || part.Worksheet.GetFirstChild<SheetDimension>() != null ? 1 : 0);
+                }
+                foreach (SheetView sv in sheetViews.Elements<SheetView>()) sv.TabSelected = s.Id == sheet.Id;
+            }
+        }
+
+        private static string SheetName(string name)
+        {
+            foreach (char ch in new[] { '[', ']', ':', '*', '?', '/', '\\' }) name = name.Replace(ch, '_');
+            return name.Length > 31 ? name.Substring(0, 31) : name;
+        }
+
+        /// <summary>
+        /// Sets a cell of an existing worksheet, adding its row and cell in order when missing.
+        /// </summary>
+        private static void SetCellValue(WorkbookPart workbookPart, Worksheet worksheet, string address, object value)
+        {
+            SheetData sheetData = worksheet.GetFirstChild<SheetData>();
+            uint rowIndex = uint.Parse(new string(address.SkipWhile(char.IsLetter).ToArray()), CultureInfo.InvariantCulture);
+            Row row = sheetData.Elements<Row>().FirstOrDefault(r => r.RowIndex == rowIndex);
+            if (row == null)
+            {
+                row = new Row { RowIndex = rowIndex };
+                Row after = sheetData.Elements<Row>().LastOrDefault(r => r.RowIndex < rowIndex);
+                if (after == null) sheetData.InsertAt(row, 0); else sheetData.InsertAfter(row, after);
+            }
+            int col = ColumnIndex(address);
+            Cell cell = row.Elements<Cell>().FirstOrDefault(c => c.CellReference != null && c.CellReference.Value == address);
+            if (cell == null)
+            {
+                cell = new Cell { CellReference = address };
+                Cell next = row.Elements<Cell>().FirstOrDefault(c => c.CellReference != null && ColumnIndex(c.CellReference.Value) > col);
+                if (next == null) row.Append(cell); else row.InsertBefore(cell, next);
+            }
+            cell.CellFormula = null;
+            switch (value)
+            {
+                case null:
+                    cell.CellValue = null;
+                    cell.DataType = null;
+                    break;
+                case double _:
+                case float _:
+                case int _:
+                case long _:
+                case decimal _:
+                    cell.CellValue = new CellValue(Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
+                    cell.DataType = CellValues.Number;
+                    break;
+                default:
+                    SharedStringTablePart sst = workbookPart.SharedStringTablePart ?? workbookPart.AddNewPart<SharedStringTablePart>();
+                    if (sst.SharedStringTable == null) sst.SharedStringTable = new SharedStringTable();
+                    string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+                    var items = sst.SharedStringTable.Elements<SharedStringItem>().ToList();
+                    int index = items.FindIndex(r => r.InnerText == text);
+                    if (index < 0)
+                    {
+                        sst.SharedStringTable.AppendChild(new SharedStringItem(new Text(text) { Space = SpaceProcessingModeValues.Preserve }));
+                        index = items.Count;
+                    }
+                    cell.CellValue = new CellValue(index.ToString(CultureInfo.InvariantCulture));
+                    cell.DataType = CellValues.SharedString;
+                    break;
+            }
+        }
+
         private static string ReadCell(WorkbookPart workbookPart, Cell cell)
         {
             if (cell.DataType != null && cell.DataType.Value == CellValues.InlineString)
