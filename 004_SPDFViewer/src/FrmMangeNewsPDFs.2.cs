@@ -341,7 +341,7 @@ namespace SPDFViewer
             {
                 // Stress elements take the global transparency each time they are redrawn.
                 // Design-iso elements above are added as L3D without it.
-                eL_PRITERO.Transparency = RalleTro.Tools.ViewOptions.Transparency;
+                eL_PRITERO.Transparency = RalleTro.Extensions.ViewOptions.Transparency;
                 SortViewPort.Children.Add(eL_PRITERO.V3D);
             }
             Show_Supports();

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using Dsafa.WpfColorPicker;
 using RalleTro.Tools;
+using RalleTro.Extensions;
 using HelixToolkit.Wpf;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Windows.Controls;
@@ -49,7 +50,7 @@ namespace SPDFViewer
         public string Path_ModuleTable { get; set; }
         public string Path_SteelTable { get; set; }
         private TowerDefineTable towerDefineTable { get; set; }
-        public List<Steel.StrSteel> strColumns = new List<Steel.StrSteel>();
+        public List<RalleTro.Steel.StrSteel> strColumns = new List<RalleTro.Steel.StrSteel>();
         private List<DIM_3D> tBEAMDIM_3Ds = new List<DIM_3D>();
         private List<LINENO_3D> lINENO_3Ds = new List<LINENO_3D>();
         private List<COOR_3D> cOOR_3Ds = new List<COOR_3D>();
@@ -59,7 +60,7 @@ namespace SPDFViewer
         private List<DISPL_3D> dISPL_3Ds = new List<DISPL_3D>();
         private List<RESTNOTE_3D> rESTNOTE_3Ds = new List<RESTNOTE_3D>();
         private List<ELNOTE_3D> eLNOTE_3Ds = new List<ELNOTE_3D>();
-        private ViewOptions viewOptions = new RalleTro.Tools.ViewOptions();
+        private ViewOptions viewOptions = new RalleTro.Extensions.ViewOptions();
         private List<Level> levels { get; set; } = new List<Level>();
         private List<VSection> vSections = new List<VSection>();
         public FrmSPDFViewer frmSPDFViewer { get; set; }
@@ -245,7 +246,7 @@ namespace SPDFViewer
                     // The percentage is scaled by 0.5. For example, with ii = 3 of num_sPDFs = 6,
                     // it reports 25%.
                     progress.Report(new ProgressReportModel() { PercentageComplete = (int)(((float)ii / (float)num_sPDFs * 100) * 0.5), StatusText = "Processing " + r.FILENAME });
-                    r.sGenM = new S_GenM.SGenM(r.NorthDir) { ISOSource = r.ISOSource, ISOTYPE = r.ISOTYPE, FILE_ID = r.FILE_ID, REST_MAPP_TBLs = frmSPDFViewer.REST_MAPP_TBLs, USER_REST_TBLs = frmSPDFViewer.USER_REST_TBLs };
+                    r.sGenM = new RalleTro.S_GenM.SGenM(r.NorthDir) { ISOSource = r.ISOSource, ISOTYPE = r.ISOTYPE, FILE_ID = r.FILE_ID, REST_MAPP_TBLs = frmSPDFViewer.REST_MAPP_TBLs, USER_REST_TBLs = frmSPDFViewer.USER_REST_TBLs };
                     r.sGenM.Process(r.ORIREST, r.FILE_ID);
                     ii += 1;
                     progress.Report(new ProgressReportModel() { PercentageComplete = (int)(((float)ii / (float)num_sPDFs * 100) * 0.5), StatusText = "Processing " + r.FILENAME });
@@ -288,7 +289,7 @@ namespace SPDFViewer
                 var r1_2A = SelsPDFs.FirstOrDefault(r => r.FILE_ID == r1_2);
                 if (r1_2A != null)
                 {
-                    r1_2A.sGenM = new S_GenM.SGenM(r1_2A.NorthDir) { ISOSource = r1_2A.ISOSource, ISOTYPE = r1_2A.ISOTYPE, FILE_ID = r1_2A.FILE_ID, REST_MAPP_TBLs = frmSPDFViewer.REST_MAPP_TBLs, USER_REST_TBLs = frmSPDFViewer.USER_REST_TBLs };
+                    r1_2A.sGenM = new RalleTro.S_GenM.SGenM(r1_2A.NorthDir) { ISOSource = r1_2A.ISOSource, ISOTYPE = r1_2A.ISOTYPE, FILE_ID = r1_2A.FILE_ID, REST_MAPP_TBLs = frmSPDFViewer.REST_MAPP_TBLs, USER_REST_TBLs = frmSPDFViewer.USER_REST_TBLs };
                     r1_2A.sGenM.Process(r1_2A.ORIREST, r1_2A.FILE_ID);
                     Parallel.ForEach(SelsPDFs.Where(r => r.sGenM == null && r.FILE_ID == r1_2).ToList(), r =>
                     {

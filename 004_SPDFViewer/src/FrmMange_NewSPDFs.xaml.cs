@@ -1,5 +1,6 @@
 using RalleTro;
 using RalleTro.Tools;
+using RalleTro.Extensions;
 using HelixToolkit.Wpf;
 using OxyPlot;
 using OxyPlot.Axes;

@@ -11,6 +11,7 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using HelixToolkit.Wpf;
 using RalleTro;
 using RalleTro.Tools;
+using RalleTro.Extensions;
 using RalleTro.Steel;
 
 namespace SPDFViewer {

@@ -122,7 +122,7 @@ namespace SPDFViewer
             }
 
             
-            var lists = new List<Tools.SFILE_TBL>();
+            var lists = new List<RalleTro.Tools.SFILE_TBL>();
             if (chkAll_SFile.IsChecked.GetValueOrDefault())
             {
                 lists.AddRange(sFILE_TBLs);
@@ -183,7 +183,7 @@ namespace SPDFViewer
 
             // The selected system name is kept so it can be selected again after the system list
             // is rebuilt; an empty name matches nothing.
-            var stressfile = lstSystems.SelectedItem != null ? (lstSystems.SelectedItem as Tools.SFILE_TBL).SFILE_NAME: "";
+            var stressfile = lstSystems.SelectedItem != null ? (lstSystems.SelectedItem as RalleTro.Tools.SFILE_TBL).SFILE_NAME: "";
 
             // The source and archive folder come from the first selected drawing only, so every
             // selected drawing is moved into that one Archive folder, whatever folder it sits in.
@@ -276,7 +276,7 @@ namespace SPDFViewer
             frmSPDFViewer.watch3_Start(sourcefolder);
             frmSPDFViewer.sPDFs.RemoveAll(r => successfullyMoved.Contains(r));
 
-            if (frmSPDFViewer.sPDFViewMode == Tools.sPDFViewModes.StressVSNEW || frmSPDFViewer.sPDFViewMode == Tools.sPDFViewModes.DesignVSNEW || frmSPDFViewer.chkShowOldNew.IsChecked.GetValueOrDefault())
+            if (frmSPDFViewer.sPDFViewMode == RalleTro.Tools.sPDFViewModes.StressVSNEW || frmSPDFViewer.sPDFViewMode == RalleTro.Tools.sPDFViewModes.DesignVSNEW || frmSPDFViewer.chkShowOldNew.IsChecked.GetValueOrDefault())
             {
                 // The main viewer is retrieved again only when it is in a mode that lists new
                 // drawings and one of the moved drawings is shown there.
