@@ -200,7 +200,7 @@ namespace S_Report
                             int mAX_EL = 50;
                             var s = sReport.CII_EL_TBLs.Where(r => wsPDFIDs.Contains(r.EL_REF_FID))
                                 .GroupBy(r => r.EL_REF_FID)
-                                .Select(gr => new q<int, int>(gr.Key, gr.Count()))
+                                .Select(gr => new { EL_REF_FID = gr.Key, NUM_EL = gr.Count() })
                                 .Where(r => r.NUM_EL > mAX_EL)
                                 .OrderByDescending(r => r.NUM_EL);
 
@@ -299,7 +299,7 @@ namespace S_Report
                                 AddExtension = true
                             };
                             string s = "";
-                            if (this.initialDir != "") s = this.initialDir;
+                            if (initialDir != "") s = initialDir;
                             saveFileDialog.InitialDirectory = s.ReturnDefaultFolderifNotExists();
                             // flag is true when the dialog is cancelled or returns null. Both end
                             // the handler before the target is touched.
@@ -309,7 +309,7 @@ namespace S_Report
 
                             // The chosen folder is remembered as the start folder for the next
                             // save.
-                            this.initialDir = Path.GetDirectoryName(text);
+                            initialDir = Path.GetDirectoryName(text);
                             // Merging stops if the target is open in another program, and the user
                             // is asked to close it.
                             if (MyFunctions.IsFileExistsAndInUsebyOther(text))

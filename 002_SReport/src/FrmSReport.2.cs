@@ -119,8 +119,8 @@ namespace S_Report
             #region Continued Nodes
             // The report's main and continued node lists are computed once, then filtered per file
             // inside the loop.
-            List<int> Ori_MainNodes, Ori_ContinuedNodes;
-            sReport.Return_Nodes_Continued(out Ori_MainNodes, out Ori_ContinuedNodes);
+            List<int> Ori_MainNodes = new List<int>(), Ori_ContinuedNodes = new List<int>();
+            sReport.Return_Nodes_Continued(ref Ori_MainNodes, ref Ori_ContinuedNodes);
 
             List<DISPLACEMENTS_TBL> dRs = sReport.DISPLACEMENTS_TBLs;
             foreach (SPDF sPDF in sPDFs.Where(r => r.sReport != null))
@@ -130,7 +130,7 @@ namespace S_Report
 
                 // An empty result becomes an empty string, so a file that used to have continued
                 // nodes is cleared and marked for update.
-                sReport.Return_Nodes_Continued_For_A_File(Ori_MainNodes, Ori_ContinuedNodes, sPDF.FILE_ID, sPDF.sGenM, out rs);
+                sReport.Return_Nodes_Continued_For_A_File(Ori_MainNodes, Ori_ContinuedNodes, sPDF.FILE_ID, sPDF.sGenM, ref rs);
                 if (rs.Count > 0)
                     Rs_Str = string.Join(",", rs.ToArray());
 

@@ -203,7 +203,7 @@ namespace S_Report
                         var ISOSourceRef = sPDFs.Where(r => r.IsWithISOSource).FirstOrDefault();
                         if (ISOSourceRef != null && ISOSourceRef.ISOSource_LStrings != null)
                             LSTRING = ISOSourceRef.ISOSource_LStrings.ToList<string>();
-                        FrmLINEID frmLINEID = new FrmLINEID(MyPrograms.S_Report, "PDF", sOURCE_TYPE, LSTRING)
+                        FrmLINEID frmLINEID = new FrmLINEID(MyPrograms.SReport, "PDF", sOURCE_TYPE, LSTRING)
                         {
                             JOBNOs = JOBNOs,
                             JOBNO = JOBNO,

@@ -66,7 +66,7 @@ namespace S_Report
 
                     // Only the files already loaded are checked for being locked by another
                     // program, not the newly picked ones.
-                    var sPDFOpened = sPDFs.Where(r => r.Path_sPDF.IsFileExistsAndInUsebyOther()).Select(r => r.Name_sPDF);
+                    var sPDFOpened = sPDFs.Where(r => MyFunctions.IsFileExistsAndInUsebyOther(r.Path_sPDF)).Select(r => r.Name_sPDF);
                     if (sPDFOpened.Count() > 0)
                     {
                         warning = "Please close following sPDF(s) from PDF Editing Software \r\nand try again.";
@@ -184,7 +184,7 @@ namespace S_Report
                             if (sPDF1_WithISOSource != null && sPDF1_WithISOSource.ISOSource_LStrings != null) Lines = sPDF1_WithISOSource.ISOSource_LStrings.ToList();
 
                             FrmLINEID window_LINEID = new FrmLINEID(
- MyPrograms.S_REPT
+ MyPrograms.SReport
  ,"PDF" 
  ,sOURCE_TYPE   
  ,Lines   

@@ -39,7 +39,7 @@ namespace S_Report
                 List<CNG_POINT_TBL> CNG_POINT_TBLs_a = new List<CNG_POINT_TBL>();
                 ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(0, item.Name_PDF2, NorthDir
                     , EL_PRITERO.UNIT_L, new List<object> { item.sGenM }, sReport_Updated
-                    , CNG_POINT_TBLs_a, ref a, ref b, -1, item.IsISOSourceforMultiple);
+                    , CNG_POINT_TBLs_a, out a, out b, -1, item.IsISOSourceforMultiple);
                 // Duplicates are removed before any counting so that a node appears only once in
                 // the notes.
                 ModelComparison.TableUpdate_CNG_POINT_TBLs_Delete_Dupleciate(CNG_POINT_TBLs_a);

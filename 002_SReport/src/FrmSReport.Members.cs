@@ -139,7 +139,7 @@ namespace S_Report
         /// C2 data already holds an element keeps it; the others are matched per 3D ISO, by the
         /// coordinates of both element ends against the ISO model's nodes.
         /// </summary>
-        private void UpdateSReportFILE_ID(bool isKeepMatches, bool isRefreshLists)
+        public void UpdateSReportFILE_ID(bool isKeepMatches, bool isRefreshLists)
         {
             List<int> matchedEL_IDs = new List<int>();
             if (isKeepMatches)

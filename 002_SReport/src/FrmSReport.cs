@@ -73,7 +73,7 @@ public partial class FrmSReport : Window
         bool IsFolder_PDF = config_SReport.ISFOLDER_PDF_CREATOR.ToBool();
         string Folder_sPDF =config_SReport.FOLDER_SPDF_CREATOR;
 
-        var frmPDFCreator = new FrmSPDFCreator(MyPrograms.STRESS, prj_SpecDB,MyLicense.Company, Folder_PDF,IsFolder_PDF,Folder_sPDF )
+        var frmPDFCreator = new FrmSPDFCreator(MyPrograms.SReport, prj_SpecDB,MyLicense.Company, Folder_PDF,IsFolder_PDF,Folder_sPDF )
         {
             JOBNOs = JOBNOs,
             JOBNO = JOBNO,

@@ -97,7 +97,7 @@ namespace S_Report
                 Ecnt += 1;
                 St.SteelNode aSteelNode2 = new St.SteelNode { No = Ecnt, CoordPoint = new System.Windows.Media.Media3D.Point3D(lv.X1, (lv.COOR_Y + DimOffset), lv.Z1) };
 
-                var aNew = new St.SteelMember3D(sReport.NorthDir, lv.ID, lv.Name, lv.Size, aSteelNode1, aSteelNode2, St.BeamTypes.Column, lv.BetaDeg, false, false, isFrictional:true);
+                var aNew = new St.SteelMember3D(sReport.NorthDir, lv.ID, lv.Name, lv.Size, aSteelNode1, aSteelNode2, St.BeamTypes.Column, lv.BetaDeg, false, false, isTransparent:true);
                 colBEAM_3Ds.Add(aNew);
                 SortViewPort.Children.Add(aNew.V3D);
                 // A column shared by several nodes gets its name label only once; each node still

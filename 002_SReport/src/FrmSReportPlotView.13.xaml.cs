@@ -422,7 +422,7 @@ namespace S_Report
             // The PCF tables are copied and the segments rebuilt before each pick, using the smart
             // flag. Update_ELIDs then fills SEGM_ELIDs, which the lookup below depends on.
             sReport.CopyPCFTables(IsSmart);
-            sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(sReport.JunctionNodes_PCF);
+            sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(sReport.JunctionNodes_PCF, null);
             /// Pick highlight segments
 
             foreach (var s in sReport.PCF_SEGM_TBLs)

@@ -111,7 +111,7 @@ namespace S_Report
                     this.SortViewPort.Children.Add(L3DD);
                 }
             }
-            Show_Supports_sGenM_Update(MainViewPort, SortViewPort);
+            Show_Supports_sGenM_Update(MainViewPort, SortViewPort, 1);
 
             // Node labels are redrawn after the supports so they are not hidden under the new
             // meshes.

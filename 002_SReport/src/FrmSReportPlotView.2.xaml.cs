@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using RalleTro.Tools;
+using RalleTro.Extensions;
 using RalleTro;
 using System.Windows.Data;
 

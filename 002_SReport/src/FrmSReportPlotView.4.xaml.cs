@@ -36,7 +36,7 @@ namespace S_Report
 
             // Seeded with rows of node 0, which the table seems to use for its header values;
             // every branch below replaces it.
-            var ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => r.NODE == 0).Select(r => new ap<string, string, string, string>(r.NODE_S, r.DX_S, r.DY_S, r.DZ_S));
+            var ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => r.NODE == 0).Select(r => new { NODE_S = r.NODE_S, DX_S = r.DX_S, DY_S = r.DY_S, DZ_S = r.DZ_S });
 
             nodes.AddRange(sReport.EL_PRITEROHs.Where(r => r.IsSelected).Select(r => r.EL_FROM).ToList().Union(sReport.EL_PRITEROHs.Where(r => r.IsSelected).Select(r => r.EL_TO)).Distinct());
 
@@ -48,12 +48,12 @@ namespace S_Report
             {
                 // For each node, BigABS is given the largest and smallest value over the matching
                 // cases; only load cases whose name contains "SUS" are taken.
-                ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => nodes.Contains(r.NODE) && r.CASE.Contains("SUS")).GroupBy(r => r.NODE).Select(gr => new ap<string, string, string, string> (
-                    gr.Key.ToString(),
-                    MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)).ToString(disPformat),
-                    MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)).ToString(disPformat),
-                     MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)).ToString(disPformat)
-                    )
+                ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => nodes.Contains(r.NODE) && r.CASE.Contains("SUS")).GroupBy(r => r.NODE).Select(gr => new {
+                    NODE_S = gr.Key.ToString(),
+                    DX_S = MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)).ToString(disPformat),
+                    DY_S = MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)).ToString(disPformat),
+                     DZ_S = MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)).ToString(disPformat)
+                    }
                 );
 
                 txtDisplacementsEachCase.Text = "Displacements Data (Sustain Cases)";
@@ -62,24 +62,24 @@ namespace S_Report
             {
                 string TempNum = TCase.Right(1);
 
-                ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => nodes.Contains(r.NODE) && r.CASE.Contains("+T" + TempNum)).GroupBy(r => r.NODE).Select(gr => new ap<string, string, string, string> (
-                    gr.Key.ToString(),
-                    MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)).ToString(disPformat),
-                    MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)).ToString(disPformat),
-                    MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)).ToString(disPformat)
-                    )
+                ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => nodes.Contains(r.NODE) && r.CASE.Contains("+T" + TempNum)).GroupBy(r => r.NODE).Select(gr => new {
+                    NODE_S = gr.Key.ToString(),
+                    DX_S = MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)).ToString(disPformat),
+                    DY_S = MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)).ToString(disPformat),
+                    DZ_S = MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)).ToString(disPformat)
+                    }
                 );
 
                 txtDisplacementsEachCase.Text = "Displacements Data (Temperature-" + TempNum + " Cases)";
             }
             else // Max
             {
-                ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => nodes.Contains(r.NODE)).GroupBy(r => r.NODE).Select(gr => new ap<string, string, string, string> (
-                    gr.Key.ToString(),
-                    MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)).ToString(disPformat),
-                    MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)).ToString(disPformat),
-                    MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)).ToString(disPformat)
-                    )
+                ds = sReport.OUTPUT_DISPLACEMENTS_TBLs.Where(r => nodes.Contains(r.NODE)).GroupBy(r => r.NODE).Select(gr => new {
+                    NODE_S = gr.Key.ToString(),
+                    DX_S = MyFunctions.BigABS(gr.Max(x => x.DX), gr.Min(x => x.DX)).ToString(disPformat),
+                    DY_S = MyFunctions.BigABS(gr.Max(x => x.DY), gr.Min(x => x.DY)).ToString(disPformat),
+                    DZ_S = MyFunctions.BigABS(gr.Max(x => x.DZ), gr.Min(x => x.DZ)).ToString(disPformat)
+                    }
                 );
 
                 txtDisplacementsEachCase.Text = "Displacements Data (Max Case)";

@@ -271,7 +271,7 @@ namespace S_Report {
 				foreach (TextVisual3D_JS item in dIM_3D.T_V3Ds) { MainViewPort.Children.Remove(item); SortViewPort.Children.Remove(item); }
 			}
 			if (bCII_EL_TBL != null && IsViewDim) {
-				dIM_3D = new DIM_3D(bCII_EL_TBL, eCII_EL_TBL, sReport.CII_COOR_TBLs, MyPrograms.Main, false, false);
+				dIM_3D = new DIM_3D(bCII_EL_TBL, eCII_EL_TBL, sReport.CII_COOR_TBLs, MyPrograms.SReport, false, false);
 				foreach (MeshElement3D item in dIM_3D.V3Ds) { SortViewPort.Children.Add(item); }
 				foreach (TextVisual3D_JS item in dIM_3D.T_V3Ds) { SortViewPort.Children.Add(item); }
 			}

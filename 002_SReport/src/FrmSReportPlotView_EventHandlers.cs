@@ -198,7 +198,7 @@ namespace S_Report
                         }
                         else
                         {
-                            mA3D.Fill = Brushes.White.ApplyTranspancy();
+                            mA3D.Fill = Brushes.White.ApplyTranspancy(80);
                         }
                     }
                 }
@@ -270,7 +270,7 @@ namespace S_Report
                                   new Vector3D(-1, -1, -1),
                                   new Vector3D(0, 1, 0),
                                   0);
-            ZoomAll();
+            ZoomAll(1);
         }
 
         private void cmforMainViewPort_SetRotationCenter_Click(object sender, RoutedEventArgs e)

@@ -134,11 +134,11 @@ namespace S_Report
                                                                 ForceUnits.lbf_0 : //For Lb
                                                                 ForceUnits.kN_3;       // for kN
                         var MomentUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
-                                                                MomentUnits.in_lb : //For Lb (inch-lb)
-                                                                MomentUnits.kN_m;       // for mm (kN-m)
+                                                                MomentUnits.lbf_in_4 : //For Lb (inch-lb)
+                                                                MomentUnits.kN_m_3;       // for mm (kN-m)
                         var PressureUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
-                                                                PressureUnits.psi :
-                                                                PressureUnits.MPa;
+                                                                PressureUnits.psi_0 :
+                                                                PressureUnits.MPa_4;
 
                         var StressUnit = TrunnionCalculationTemplateFileName.Contains("-IMPERIAL") ?
                                                                 StressUnits.psi_0 :

@@ -202,7 +202,7 @@ namespace S_Report
         /// <summary>
         /// Reusable sorting mechanism for ListView controls.
         /// </summary>
-        private void SortReviewList(System.Windows.Controls.ListView _lstView, string sortBy, ListSortDirection direction)
+        private void SortReviewList(System.Windows.Controls.ListView _lstView, string paraName, ListSortDirection sortDirection)
         {
             // The default view is shared by every control bound to the same ItemsSource, so this
             // sort also applies to them. The property name is resolved by reflection on the items.
@@ -211,7 +211,7 @@ namespace S_Report
             // Earlier descriptions are cleared so only one column drives the order. Without this,
             // each click would add another key behind the previous ones.
             dataView.SortDescriptions.Clear();
-            SortDescription sd = new SortDescription(sortBy, direction);
+            SortDescription sd = new SortDescription(paraName, sortDirection);
             dataView.SortDescriptions.Add(sd);
             dataView.Refresh();
         }
@@ -219,16 +219,16 @@ namespace S_Report
         /// <summary>
         /// Overload for multi-column sorting.
         /// </summary>
-        private void SortReviewList(System.Windows.Controls.ListView _lstView, List<string> sortBys, List<ListSortDirection> directions)
+        private void SortReviewList(System.Windows.Controls.ListView _lstView, List<string> paraNames, List<ListSortDirection> sortDirections)
         {
             ICollectionView dataView = System.Windows.Data.CollectionViewSource.GetDefaultView(_lstView.ItemsSource);
             dataView.SortDescriptions.Clear();
             // Entries are paired by index. The directions list must have at least as many entries
-            // as sortBys, and extra directions are ignored. The first entry is the primary key,
+            // as paraNames, and extra directions are ignored. The first entry is the primary key,
             // and later ones break ties.
-            for (int i = 0; i < sortBys.Count; i++)
+            for (int i = 0; i < paraNames.Count; i++)
             {
-                SortDescription sd = new SortDescription(sortBys[i], directions[i]);
+                SortDescription sd = new SortDescription(paraNames[i], sortDirections[i]);
                 dataView.SortDescriptions.Add(sd);
             }
             // Refresh reapplies the order at once. Adding the descriptions already re-sorts the

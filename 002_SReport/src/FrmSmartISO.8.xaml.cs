@@ -158,7 +158,7 @@ namespace S_Report
         {
             if (wsPDF == null || wsPDF.IsSystemsPDF) return;
             wsPDF.sReport.CopyPCFTables(false);
-            wsPDF.sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(wsPDF.sReport.JunctionNodes_PCF);
+            wsPDF.sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(wsPDF.sReport.JunctionNodes_PCF, null);
             // Runs before the new pass so labels start from positions with no earlier auto moves.
             cmdCancelRelocation_Click(null, null);
 
@@ -180,7 +180,7 @@ namespace S_Report
         {
             if (wsPDF == null || wsPDF.IsSystemsPDF) return;
             wsPDF.sReport.CopyPCFTables(false);
-            wsPDF.sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(wsPDF.sReport.JunctionNodes_PCF);
+            wsPDF.sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(wsPDF.sReport.JunctionNodes_PCF, null);
             cmdCancelRelocation_Click(null, null);
             List<MeshElement3D> obsmsh = new List<MeshElement3D>();
             foreach (EL_PRITERO r in wsPDF.sReport.EL_3DMs)

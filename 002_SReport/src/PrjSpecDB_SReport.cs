@@ -350,7 +350,7 @@ namespace S_Report
                 reader1 = null;
 
                 // Set ITHICK and LINE_INSUL_D
-                var uis_rs = S_LINE_SPEC_TBLs.Where(r => r.ITCODE != "").Select(r => new cn<string, string, double, double, double>(r.PSIZE, r.ITCODE, r.OPER_TEMP_MAX, r.OPER_TEMP_MIN, r.HOLD_TEMP)).Distinct(); ;
+                var uis_rs = S_LINE_SPEC_TBLs.Where(r => r.ITCODE != "").Select(r => new { r.PSIZE, r.ITCODE, r.OPER_TEMP_MAX, r.OPER_TEMP_MIN, r.HOLD_TEMP }).Distinct(); ;
                 foreach (var r1 in uis_rs)
                 {
                     string OPER_INSUL_MATL = "";
