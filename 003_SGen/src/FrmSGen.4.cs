@@ -153,7 +153,7 @@ namespace S_Gen
 
                         // The assumed anchor is recomputed only when X is a position it depends
                         // on: a skirted tower, or a horizontal vessel that runs along Z.
-                        if (selectedEquipment.EQ_Type == EQ_TYPES.Tower_Vertical_Skirterd || (selectedEquipment.EQ_Type == EQ_TYPES.H_Vessel && selectedEquipment.EQ_Dir_XYZ == "Z"))
+                        if (selectedEquipment.EQ_Type == EQ_TYPES.V_Vessel || (selectedEquipment.EQ_Type == EQ_TYPES.H_Vessel && selectedEquipment.EQ_Dir_XYZ == "Z"))
                         {
                             Update_EQ_ANCHOR_ASSUMED(selectedEquipment);
                         }
@@ -201,7 +201,7 @@ namespace S_Gen
             {
                 if (txtDY.Foreground == colorBlue && selectedEquipment != null)
                 {
-                    if (selectedEquipment.EQ_Type == EQ_TYPES.Tower_Vertical_Skirterd || selectedEquipment.EQ_Type == EQ_TYPES.Pump)
+                    if (selectedEquipment.EQ_Type == EQ_TYPES.V_Vessel || selectedEquipment.EQ_Type == EQ_TYPES.Pump)
                     {
                         switch (selectedEquipment.EQ_TBL.EQ_TYPE_NO)
                         {
@@ -331,7 +331,7 @@ namespace S_Gen
 
                         // For a horizontal vessel, Z affects the assumed anchor only when the
                         // vessel runs along X.
-                        if (selectedEquipment.EQ_Type == EQ_TYPES.Tower_Vertical_Skirterd || (selectedEquipment.EQ_Type == EQ_TYPES.H_Vessel && selectedEquipment.EQ_Dir_XYZ == "X"))
+                        if (selectedEquipment.EQ_Type == EQ_TYPES.V_Vessel || (selectedEquipment.EQ_Type == EQ_TYPES.H_Vessel && selectedEquipment.EQ_Dir_XYZ == "X"))
                         {
                             Update_EQ_ANCHOR_ASSUMED(selectedEquipment);
                         }
