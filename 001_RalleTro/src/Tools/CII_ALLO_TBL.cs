@@ -59,7 +59,7 @@ namespace RalleTro.Tools
         /// </summary>
         public static void Read_CODE_TBLs()
         {
-            List<CII_ALLO_TBL.CODE_TBL> cODE_TBLs = CODE_TBLs;
+            List<CODE_TBL> cODE_TBLs = CODE_TBLs;
             CODE_TBL item = new CODE_TBL()
             {
                 CODE_ID = 1,

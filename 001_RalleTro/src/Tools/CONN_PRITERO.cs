@@ -5,6 +5,7 @@ using HelixToolkit.Wpf;
 using System.Windows.Media.Media3D;
 
 using System.Linq;
+using RalleTro.Extensions;
 
 namespace RalleTro.Tools
 {

@@ -127,7 +127,7 @@ namespace RalleTro.Tools
             var _new_Node = Math.Max(Math.Max(pCF_EL_TBLs.Max(r => r.EL_FROM), pCF_EL_TBLs.Max(r => r.EL_TO)), pCF_COOR_TBLs.Max(r => r.COOR_NODE));
 
             // Stub length is 50 in millimetres, otherwise 2.
-            var _vDist = EL_PRITERO.UNIT_L == EUNIT.MM ? 50 : 2;
+            var _vDist = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 50 : 2;
             foreach (var cONT in cONTINUATION_TBLs.Where(r => _nODEs.Contains(r.CONTI_NODE)))
             {
                 // Nodes that end a bend element are skipped.

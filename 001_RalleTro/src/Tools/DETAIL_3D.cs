@@ -59,7 +59,7 @@ namespace RalleTro.Tools
             // label positions below use the raw coordinates, not this origin.
             Origin = new Point3D(cOOR_X / EL_PRITERO.GPS - CII_COOR_TBL.Shift_X, cOOR_Y / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Y, cOOR_Z / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Z);
 
-            T_V3D = new TextVisual3D_JS(sReport == null? "-" : sReport.JOBNAME, RalleTro.Extensions.Text_3D_Types.NODE_3D, NODE, Origin);
+            T_V3D = new TextVisual3D_JS(sReport == null? "-" : sReport.JOBNAME, Text_3D_Types.NODE_3D, NODE, Origin);
 
             if (heightforText != 1)
                 T_V3D.Height = heightforText * RalleTro.Extensions.ViewOptions.TxtGPS;

@@ -142,9 +142,9 @@ namespace RalleTro.Tools
         public static void CalculateStressRatio(List<DUMMY_CALC_TBL> dUMMY_CALC_TBL, List<REVIEW_DUMMY_TBL> rEVIEW_DUMMY_TBLs, List<REST_NOTE_TBL> rEST_NOTE_TBLs)
         {
             double lengthF = Units.GetLengthConvertF(LengthUnit, Unit_Ls.inch);
-            double forceF = Units.GetForceConvertF(ForceUnit, ForceUnits.lbf);
-            double pressureF = Units.GetPressureConvertF(PressureUnit, PressureUnits.psi);
-            double stressF = Units.GetStressConvertF(StressUnit, StressUnits.psi);
+            double forceF = Units.GetForceConvertF(ForceUnit, ForceUnits.lbf_0);
+            double pressureF = Units.GetPressureConvertF(PressureUnit, PressureUnits.psi_0);
+            double stressF = Units.GetStressConvertF(StressUnit, StressUnits.psi_0);
             foreach (DUMMY_CALC_TBL calc in dUMMY_CALC_TBL)
             {
                 REVIEW_DUMMY_TBL review = rEVIEW_DUMMY_TBLs.FirstOrDefault(r => r.DUMMY_NODE == calc.NODE);

@@ -242,6 +242,14 @@ namespace RalleTro.Tools
             else if(st1.Length == 2) { iRet = ((int)(st1.ToUpper()[0] - 64) * 26) + (int)(st1.ToUpper()[1] - 64); }
             return iRet;
         }
+        /// <summary>
+        /// The alpha code of a colour of the given transparency (0 opaque .. 1 clear), as two hex
+        /// digits: the alpha the brushes get (BrushExtensions.ApplyTranspancy), e.g. 0.25 gives "BF".
+        /// </summary>
+        public static string GetGradientCode(double transparencyFraction)
+        {
+            return (255.0 - transparencyFraction * 255.0).ToInt32().ToString("X2");
+        }
 
         public static double BigABS(double val1, double val2)
         {

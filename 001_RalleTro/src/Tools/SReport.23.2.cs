@@ -111,7 +111,7 @@ namespace RalleTro.Tools
         {
             foreach (VBOX vbt in VBoxes)
             {
-                vbt.SetEL_ID(numAdd + vbt.EL_ID);
+                vbt.EL_ID = numAdd + vbt.EL_ID;
                 vbt.F_ID = vbt.F_ID + numAdd;
                 vbt.EL_TO = vbt.EL_TO + numAdd;
             }

@@ -103,18 +103,18 @@ public partial class SReport
 				where r.SEGM_PART == smallestPartNum
 				select r.SEGM_ID).ToList();
 			var nODEs = (
-				from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs.Contains(r.EL_REF_SEGMENT))
-				select r.EL_FROM).Union(from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs.Contains(r.EL_REF_SEGMENT))
+				from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs.Contains(r.EL_REF_SEGNO))
+				select r.EL_FROM).Union(from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs.Contains(r.EL_REF_SEGNO))
 									   select r.EL_TO).ToList();
 			// Widens the search to segments touching the end nodes or the subpart's own nodes, so
 			// the candidates include nodes one segment beyond the subpart.
 			var sEGM_IDs2 = (
 				from r in PCF_SEGM_TBLs
-				where endNodes.Contains(r.SEGM_FROM) || endNodes.Contains(r.SEGM_TO) || nODEs.Contains(r.SEGM_FROM) || nODEs.Contains(r.SEGM_TO)
+				where endNodes.Contains(r.SEGM_SNODE) || endNodes.Contains(r.SEGM_ENODE) || nODEs.Contains(r.SEGM_SNODE) || nODEs.Contains(r.SEGM_ENODE)
 				select r.SEGM_ID).ToList();
 			var nODEs2 = (
-				from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs2.Contains(r.EL_REF_SEGMENT))
-				select r.EL_FROM).Union(from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs2.Contains(r.EL_REF_SEGMENT))
+				from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs2.Contains(r.EL_REF_SEGNO))
+				select r.EL_FROM).Union(from r in PCF_EL_TBLs.Where((CII_EL_TBL r) => sEGM_IDs2.Contains(r.EL_REF_SEGNO))
 									   select r.EL_TO).ToList();
 			// Every candidate node is paired with every end node and the pairs are sorted by
 			// distance, so the cost grows with the product of the two counts. Only the nearest
@@ -143,10 +143,10 @@ public partial class SReport
 				Point3D pos = new Point3D(r1_1.X1, r1_1.Y1, r1_1.Z1);
 				Point3D pos2 = new Point3D(r1_1.X2, r1_1.Y2, r1_1.Z2);
 				// The new pipe copies area, line number, specs and FID from the first element with
-				// EL_REF_SEGMENT of zero. First throws if there is none.
-				CII_EL_TBL cII_EL_TBL = PCF_EL_TBLs.Where((CII_EL_TBL r) => r.EL_REF_SEGMENT == 0).First();
+				// EL_REF_SEGNO of zero. First throws if there is none.
+				CII_EL_TBL cII_EL_TBL = PCF_EL_TBLs.Where((CII_EL_TBL r) => r.EL_REF_SEGNO == 0).First();
 				int num = (from r in PCF_SEGM_TBLs
-						   where endNodes.Contains(r.SEGM_FROM) || endNodes.Contains(r.SEGM_TO)
+						   where endNodes.Contains(r.SEGM_SNODE) || endNodes.Contains(r.SEGM_ENODE)
 						   select r).First().SEGM_PART;
 				// The new source line number is one past the highest used for that FID. TableFill
 				// takes it by ref and may advance it.

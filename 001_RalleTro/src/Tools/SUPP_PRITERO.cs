@@ -20,10 +20,6 @@ namespace RalleTro.Tools
         public static Brush SColor = Brushes.Yellow;
         public static Color SLColor = Colors.Yellow;
 
-        /// <summary>
-        /// Colour of the load lines when not selected.
-        /// </summary>
-        public static Color DLColor = Colors.Magenta;
 
         /// <summary>
         /// Transparency (percent) of supports drawn see-through (anchors).
@@ -39,6 +35,23 @@ namespace RalleTro.Tools
         public CII_EL_TBL EL_TBL { get; set; }
         public LOADS_TBL LOADS_TBL_MAX { get; set; }
         public bool IsSlopedTOS { get; set; }
+
+        /// <summary>
+        /// Colour of the load lines when not selected, and the mesh roundness factor (times 12
+        /// divisions); the plot picks them per model.
+        /// </summary>
+        public Color DLColor = Colors.Magenta;
+        public double ThetaDivFactor = 1;
+
+        /// <summary>
+        /// The sPDF the support was drawn from, and the node's coordinate row.
+        /// </summary>
+        public SPDF sPDF;
+        public CII_COOR_TBL COOR_TBL { get; set; }
+
+        public bool IsJacketSupport { get; set; }
+        public bool IsCNodeAnchor { get; set; }
+        public bool IsEquipment { get; set; }
 
         public int NODE = 0;
         public int CNODE = 0;
@@ -70,7 +83,21 @@ namespace RalleTro.Tools
 
         public string PSIZE => EL_TBL?.EL_REF_PSIZE;
         public double OD => EL_TBL == null ? 0 : EL_TBL.EL_OD;
-        public string NPS => PSIZE?.PSize_NPS();
+        private string nPS;
+        /// <summary>
+        /// The size shown for the support; the element's nominal size until the plot sets it.
+        /// </summary>
+        public string NPS { get => nPS ?? PSIZE?.PSize_NPS(); set => nPS = value; }
+
+        /// <summary>
+        /// Insulation thickness of the element the support sits on.
+        /// </summary>
+        public double INSUL_THK => EL_TBL == null ? 0 : EL_TBL.EL_INSULTHK;
+
+        /// <summary>
+        /// True when the pipe at the node runs vertically (no horizontal direction).
+        /// </summary>
+        public bool IsVertical => COOR_TBL != null && COOR_TBL.COOR_VH.Length == 0;
 
         /// <summary>
         /// The restraint types of the support's meshes.

@@ -30,6 +30,7 @@ namespace RalleTro.Tools
         PRIVALOR,
         HITECHENG,
         VELRIVEX,
+        한화E_C,
     }
 
     public enum Connection_Types
@@ -155,6 +156,7 @@ namespace RalleTro.Tools
         sPDFViewer,
         HGen,
         SLink,
+        NONE,
     }
 
     public enum OptionsforsPDFSelection

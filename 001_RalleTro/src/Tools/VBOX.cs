@@ -24,7 +24,7 @@ namespace RalleTro.Tools
         /// <summary>
         /// The file and element the box was made for (boxes of a model), 0 when not made for one.
         /// </summary>
-        public int FILE_ID { get; set; }
+        public int F_ID { get; set; }
         public int EL_ID { get; set; }
         public int EL_TO { get; set; }
         public double PSIZE_INCH { get; set; }
@@ -67,7 +67,7 @@ namespace RalleTro.Tools
         public VBOX(string northDir, int fILE_ID, int eL_ID, double pSIZE_INCH, Point3D pointA, Point3D pointB, double oD, int eL_TO)
             : this(northDir, pointA, pointB)
         {
-            FILE_ID = fILE_ID;
+            F_ID = fILE_ID;
             EL_ID = eL_ID;
             EL_TO = eL_TO;
             PSIZE_INCH = pSIZE_INCH;
@@ -125,6 +125,21 @@ namespace RalleTro.Tools
             double dz = Math.Min(Z2, other.Z2) - Math.Max(Z1, other.Z1);
             if (dx <= 0 || dy <= 0 || dz <= 0) return 0;
             return dx * dy * dz;
+        }
+
+        /// <summary>
+        /// The element IDs of the boxes that share volume with this box; with isExtendedVBox the box
+        /// is first widened by 3000 mm (3000/25.4 in) on every side.
+        /// </summary>
+        public List<int> GetOverwrappedELIDs(List<VBOX> vBoxes, bool isExtendedVBox)
+        {
+            var box = this;
+            if (isExtendedVBox)
+            {
+                double ext = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 3000 / 25.4 : 3000;
+                box = new VBOX(X1 - ext, Y1 - ext, Z1 - ext, X2 + ext, Y2 + ext, Z2 + ext) { NorthDir = NorthDir };
+            }
+            return vBoxes.Where(r => box.GetOverWrappedVolWith(r) > 0).Select(r => r.EL_ID).ToList();
         }
 
         /// <summary>
