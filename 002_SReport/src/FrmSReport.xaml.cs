@@ -1,6 +1,7 @@
 using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.Steel;
+using SPDFViewer;
 using RalleTro.Tools;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
