@@ -233,6 +233,10 @@ namespace RalleTro.Tools
         public static double DisShapeFactorHot { get; set; } = 10;
         public static string NorthDir { get; set; } = "-X";
         public static bool IsZUp { get; set; } = false;
+        /// <summary>
+        /// True when the model is processed for an external (exported) structure.
+        /// </summary>
+        public static bool IsExo { get; set; } = false;
         public static GSTDs GSTD { get; set; } = GSTDs.ANSI;
         public static int NofRev { get; set; } = 0;
         public static double MaxPipeOD { get; set; } = 0;

@@ -146,6 +146,11 @@ namespace RalleTro.Tools
 
         #region -------------------- Properties ------------------------------------------------------
         public int SORT { get; set; }
+        public int CALCID = 0;
+        /// <summary>
+        /// -1 until the load is tied to an ISO.
+        /// </summary>
+        public int ISO_FID { get; set; } = -1;
         public string CALCNAME { get; set; }
         public string ISONAME { get; set; } = "*";
         public int NODE { get; set; }

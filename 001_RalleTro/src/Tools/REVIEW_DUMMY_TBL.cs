@@ -50,7 +50,7 @@ namespace RalleTro.Tools
         {
             // Millimetres need one decimal, other length units three; kN and kip forces keep one
             // decimal, other force units none.
-            FormatLength = (DUMMY_CALC_TBL.LengthUnit == LengthUnits.mm_1 ? "0.0" : "0.000");
+            FormatLength = (DUMMY_CALC_TBL.LengthUnit == Unit_Ls.mm ? "0.0" : "0.000");
             FormatForce = (DUMMY_CALC_TBL.ForceUnit == ForceUnits.kN_3 || DUMMY_CALC_TBL.ForceUnit == ForceUnits.kip_4 ? "0.0" : "0");
             FormatStress = (DUMMY_CALC_TBL.StressUnit == StressUnits.kPa_1 ? "0" : "0.0");
             FormatPressure = (DUMMY_CALC_TBL.PressureUnit == PressureUnits.kPa_1 ? "0" : "0.0");

@@ -1373,7 +1373,7 @@ namespace RalleTro.Tools
             // Continuation references are updated before CreatePCFTables builds the segment
             // tables. The segments it creates are stamped with fILE_ID right after.
             CII_EL_TBL.ContinuationReferenceUpdateFIDtoMinusOne(CII_EL_TBLs, NODES_ContinuedOnly, EndNodes);
-            CreatePCFTables(true);
+            CreatePCFTables(true, false);
             foreach (REF_SEGM_TBL rEF_SEGM_TBL in PCF_SEGM_TBLs)
             {
                 rEF_SEGM_TBL.SEGM_FID = fILE_ID;
@@ -1432,7 +1432,7 @@ namespace RalleTro.Tools
             // loop.
             if (REST_NOTE_TBLs.Count() == 0)
             {
-                TableFill_REST_NOTE_TBL();
+                TableFill_REST_NOTE_TBL(false);
                 foreach (REST_NOTE_TBL rEST_NOTE_TBL in REST_NOTE_TBLs)
                 {
                     rEST_NOTE_TBL.REST_FID = fILE_ID;

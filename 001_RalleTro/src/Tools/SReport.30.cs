@@ -7,8 +7,8 @@ namespace RalleTro.Tools
     public partial class SReport
     {
         /// <summary>
-        /// The explicit values fix the stored number for each type: txt 0, pdf 1.
+        /// The explicit values fix the stored number for each type: txt 0, pdf 1, AutoPIPE 2.
         /// </summary>
-        public enum StressReportFileType { txt = 0, pdf = 1 }
+        public enum StressReportFileType { txt = 0, pdf = 1, AutoPIPE = 2 }
     }
 }

@@ -22,7 +22,7 @@ namespace RalleTro.Tools
             int MAX_SUPP_PER_LINE_for_VERT_VENTS = 9999;
             // Support limit applies only when it is enabled and the generation case is per
             // segment; otherwise 9999 serves as no limit.
-            if (IsLimit_MaxSupportPerSEGM && C2ISOGenCase == (int)enum_C2ISOGenCase.Case2_PER_SEGMENT)
+            if (IsLimit_MaxSupportPerSEGM && C2ISOGenCase == 2)
                 MAX_SUPP_PER_LINE = MaxSupportPerSEGM;
 
             foreach (REF_SEGM_TBL segm_0 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE <= 1).OrderBy(r => r.SEGM_SORT))
@@ -77,7 +77,7 @@ namespace RalleTro.Tools
             {
                 FILE_ID += 1;
 
-                if (segm_0.SEGM_HEADERTYPE == (int)enum_PCF_SEGM_HEADERTYPE.NOZZLE_START || segm_0.SEGM_HEADERTYPE == (int)enum_PCF_SEGM_HEADERTYPE.NOZZLE_END)
+                if (segm_0.SEGM_HEADERTYPE == 2 || segm_0.SEGM_HEADERTYPE == 10)
                 {
                     // Throws if no other segment memo holds the start node between dashes, and if
                     // segm_1 has no element touching that node; the nozzle segment then takes that
@@ -205,7 +205,7 @@ namespace RalleTro.Tools
 
                 if (eL_S != null)
                 {
-                    if (segm_0.SEGM_HEADERTYPE == (int)enum_PCF_SEGM_HEADERTYPE.NOZZLE_START || segm_0.SEGM_HEADERTYPE == (int)enum_PCF_SEGM_HEADERTYPE.NOZZLE_END)
+                    if (segm_0.SEGM_HEADERTYPE == 2 || segm_0.SEGM_HEADERTYPE == 10)
                     {
                         jNode = segm_0.SEGM_SNODE;
                     }

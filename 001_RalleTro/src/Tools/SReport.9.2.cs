@@ -76,9 +76,9 @@ namespace RalleTro.Tools
             {
                 if (r2_1A.cII_REST.REST_ID != REST_ID)
                 {
-                    // REST_RESTING must match an element's EL_ID, otherwise First throws and the
+                    // Some element must carry this REST_ID as its EL_RESAUX, otherwise First throws and the
                     // whole pass stops.
-                    cII_EL_TBLTmp = CII_EL_TBLs.First(r => r.EL_ID == r2_1A.cII_REST.REST_RESTING);
+                    cII_EL_TBLTmp = CII_EL_TBLs.First(r => r.EL_RESAUX == r2_1A.cII_REST.REST_ID);
                     REST_ID = r2_1A.cII_REST.REST_ID;
                 }
 
