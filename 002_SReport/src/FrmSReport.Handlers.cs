@@ -55,6 +55,58 @@ namespace S_Report
             if (frmOptions.IsDisplacementLimitChanged && frmSReportPlotView != null && frmSReportPlotView.IsVisible)
                 frmSReportPlotView.ShowPlot();
         }
+        /// <summary>
+        /// Writes the support-load table as shown (MAX and case rows) to an Excel file in the
+        /// report's 20-column layout.
+        /// </summary>
+        private void MnuExportLoadTable_Click(object sender, RoutedEventArgs e)
+        {
+            var rows = grdLoads.Items.OfType<object>().ToList();
+            if (rows.Count == 0)
+            {
+                MessageBox.Show("No load table to export.\r\nPlease show the report first.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+            var dlg = new Microsoft.Win32.SaveFileDialog
+            {
+                Filter = "Excel Files (*.xlsx)|*.xlsx",
+                FileName = sReport.JOBNAME + "_Support Loads.xlsx",
+                InitialDirectory = config_SReport.DFOLDER_OUT.ReturnDefaultFolderifNotExists()
+            };
+            if (dlg.ShowDialog() != true) return;
+            if (MyFunctions.IsFileExistsAndInUsebyOther(dlg.FileName))
+            {
+                MessageBox.Show("Please close the file, [" + dlg.FileName + "] and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
+            // Header text and the row member each column shows, in the export's column order.
+            string[,] columns = {
+                { "NO.", "SORT" }, { "East Coord.", "C_EAST_SHOW" }, { "North Coord.", "C_NORTH_SHOW" }, { "Elevation", "C_EL_SHOW" },
+                { "S. File", "CALCNAME" }, { "Node", "NODE" }, { "Line No", "LINENO" }, { "NPS", "NPS" }, { "Supp Type", "TYPE" }, { "Load Cases", "CASE" },
+                { "F_vertical", "FY" }, { "F_north", "FN" }, { "F_east", "FE" }, { "Dis_north", "DN" }, { "Dis_east", "DE" },
+                { "F_axial", "FA" }, { "F_lateral", "FL" }, { "Dis_axial", "DA" }, { "Dis_lateral", "DL" }, { "Remarks", "REMARK" } };
+            int nCol = columns.GetLength(0);
+            string[,] strdata = new string[rows.Count + 1, nCol];
+            for (int c = 0; c < nCol; c++) strdata[0, c] = columns[c, 0];
+            for (int r = 0; r < rows.Count; r++)
+            {
+                for (int c = 0; c < nCol; c++)
+                {
+                    var prop = rows[r].GetType().GetProperty(columns[c, 1]);
+                    object value = prop != null ? prop.GetValue(rows[r]) : rows[r].GetType().GetField(columns[c, 1])?.GetValue(rows[r]);
+                    strdata[r + 1, c] = value?.ToString() ?? "";
+                }
+            }
+
+            if (sReport.ExportExcelFile(dlg.FileName, "Support Loads", strdata, null))
+            {
+                config_SReport.DFOLDER_OUT = Path.GetDirectoryName(dlg.FileName);
+                lblStatus.Content = "Load table exported to " + dlg.FileName;
+                if (MessageBox.Show("Load table has been exported.\r\nDo you want to open it?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    Process.Start(new ProcessStartInfo(dlg.FileName) { UseShellExecute = true });
+            }
+        }
         #endregion
 
         #region Lists
@@ -203,7 +255,7 @@ namespace S_Report
             }
             foreach (var coor in sReport.CII_COOR_TBLs.Where(r => nodesRef.Contains(r.COOR_NODE)))
                 coor.COOR_FID = -1;
-            foreach (var load in sReport.LOADS_TBLs.Where(r => nodesRef.Contains(r.ELNO)))
+            foreach (var load in sReport.LOADS_TBLs.Where(r => nodesRef.Contains(r.NODE)))
             {
                 load.LINEAREA = "_";
                 load.LINENO = "_";
@@ -229,7 +281,7 @@ namespace S_Report
                     el.EL_REF_PIPESPEC = s.LINE_CLASS;
                 }
                 var nodes = els.SelectMany(r => new[] { r.EL_FROM, r.EL_TO }).Distinct().ToList();
-                foreach (var load in sReport.LOADS_TBLs.Where(r => nodes.Contains(r.ELNO)))
+                foreach (var load in sReport.LOADS_TBLs.Where(r => nodes.Contains(r.NODE)))
                 {
                     load.LINENO = s.LINE_NO;
                     load.LINEAREA = s.LINE_AREA;
