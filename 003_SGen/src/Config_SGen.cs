@@ -169,6 +169,7 @@ namespace S_Gen
         public string ISADDREST { get; set; } = "TRUE";
         public string CMBLINE_ID_ORDER = "0";
         public string CHKKEEPISOBREAKNODES = "TRUE";
+        public string CHKRESTNODEMAP = "FALSE";
         public string FILE_TYPE_REF_NUM = "1";
         public string FUNC_AREA = "";
         public string FUNC_FLUID = "";

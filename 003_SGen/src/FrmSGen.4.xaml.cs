@@ -49,7 +49,7 @@ namespace S_Gen
                     frmSGenPlot.Show();
                     // The view orientation is set after Show, so the viewport already exists when
                     // the iso view is applied.
-                    PlotTools.SetIsoViewUp(frmSGenPlot.MainViewPort, Tools.EL_PRITERO.IsZUp);
+                    PlotTools.SetIsoViewUp(frmSGenPlot.MainViewPort, RalleTro.Tools.EL_PRITERO.IsZUp);
                     frmSGenPlot.ShowPlot();
                 }
                 else // Single Screen
@@ -59,7 +59,7 @@ namespace S_Gen
                     frmSGenPlot.Top = r.Top;
                     frmSGenPlot.Left = r.Left;
                     frmSGenPlot.Show();
-                    PlotTools.SetIsoViewUp(frmSGenPlot.MainViewPort, Tools.EL_PRITERO.IsZUp);
+                    PlotTools.SetIsoViewUp(frmSGenPlot.MainViewPort, RalleTro.Tools.EL_PRITERO.IsZUp);
                     frmSGenPlot.ShowPlot();
                 }
             }

@@ -39,4 +39,41 @@ namespace S_Gen
         FromSGen3DOnly,
         FromSGenCIIOnly,
     }
+
+    /// <summary>
+    /// The six rows of each line's block in the pipe properties grid (GRD_PIPE.ID_REF), in grid
+    /// order: material, schedule/thickness, corrosion allowance, fluid S.G., insulation
+    /// density/material, insulation thickness.
+    /// </summary>
+    public enum SGEN_PIPE_COL_Enum
+    {
+        PIPE_MATL_SOUR,
+        PIPE_PSCH_THK,
+        PIPE_CA,
+        PIPE_FD_SG,
+        PIPE_INSULD_MATL,
+        PIPE_INSULTHK,
+    }
+
+    /// <summary>
+    /// The ISO source kinds, as Config_SGen.SOURCE_TYPE names them.
+    /// </summary>
+    public enum SourceType_Enum
+    {
+        IDF,
+        PCF,
+    }
+
+    /// <summary>
+    /// File-id codes (CII_EL_TBL.EL_REF_FID) of elements with no usable source data, which the
+    /// pipe properties grid leaves out: no reference (file) number, reference data missing, an
+    /// incomplete IDF component. Real files are numbered from 1; -2, -10, -100 and -101 are taken
+    /// by added elements and equipment.
+    /// </summary>
+    public enum FLAG_Enum
+    {
+        CII_REF_REFNO_ZERO = 0,
+        CII_REF_DATA_NOT_EXIST = -1,
+        IDF_INCOMPLETE_COMPONENT = -3,
+    }
 }

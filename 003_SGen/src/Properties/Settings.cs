@@ -341,6 +341,9 @@ namespace S_Gen.Properties
         public string CMBLINE_ID_ORDER { get { return (string)this["CMBLINE_ID_ORDER"]; } set { this["CMBLINE_ID_ORDER"] = value; } }
 
         [UserScopedSetting, DefaultSettingValue("")]
+        public string CHKRESTNODEMAP { get { return (string)this["CHKRESTNODEMAP"]; } set { this["CHKRESTNODEMAP"] = value; } }
+
+        [UserScopedSetting, DefaultSettingValue("")]
         public string CHKKEEPISOBREAKNODES { get { return (string)this["CHKKEEPISOBREAKNODES"]; } set { this["CHKKEEPISOBREAKNODES"] = value; } }
 
         [UserScopedSetting, DefaultSettingValue("")]
