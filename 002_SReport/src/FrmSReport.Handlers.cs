@@ -397,17 +397,25 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Opens the C2 ISO drawing that the picked sPDF was made from.
+        /// Opens the C2 ISO source kept in the picked sPDF for editing: it is written as a PCF to
+        /// the working folder and opened there.
         /// </summary>
         public void CmforlstsPDFs_EditC2ISO_Click(object sender, RoutedEventArgs e)
         {
             if (!(lstsPDFs.SelectedItem is SPDF sPDF)) return;
-            if (!sPDF.IsC2ISO || sPDF.C2ISOSource == "")
+            if (string.IsNullOrEmpty(sPDF.C2ISOSource) || SReport.DFolder_Config == "")
             {
-                MessageBox.Show("[" + sPDF.Name_sPDF2 + "] has no C2 ISO.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show("[" + sPDF.Name_sPDF2 + "] has no C2 ISO source.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
-            OpenInEditor(new List<string>() { sPDF.C2ISOSource });
+            string path = Path.Combine(SReport.DFolder_Config, sPDF.Name_sPDF2 + ".pcf");
+            if (MyFunctions.IsFileExistsAndInUsebyOther(path))
+            {
+                MessageBox.Show("Please close the file, [" + path + "] and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            File.WriteAllText(path, sPDF.C2ISOSource);
+            OpenInEditor(new List<string>() { path });
         }
 
         /// <summary>
