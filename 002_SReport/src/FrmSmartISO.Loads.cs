@@ -21,8 +21,9 @@ namespace S_Report
             if (optShowLoadsTable.IsChecked == true) OptShowLoads = 1;
             else if (optShowLoadsNone.IsChecked == true) OptShowLoads = 2;
             else OptShowLoads = 0;
-            var grdTable = MyLicense.Company == Companies.HITECH ? grdSupportLoadsHTE : grdSupportLoads;
-            grdTable.Visibility = OptShowLoads == 1 ? Visibility.Visible : Visibility.Collapsed;
+            // The drawing shows the licensee's load table again when the table is chosen.
+            grdSupportLoads.Visibility = Visibility.Collapsed;
+            grdSupportLoadsHTE.Visibility = Visibility.Collapsed;
             ShowPlot(wsPDF);
         }
 
@@ -61,8 +62,9 @@ namespace S_Report
                 }
             }
             sLOADS_3Ds.Clear();
-            var grdTable = MyLicense.Company == Companies.HITECH ? grdSupportLoadsHTE : grdSupportLoads;
-            grdTable.Children.Clear();
+            grdSupportLoads.Children.Clear();
+            grdSupportLoadsHTE.Children.Clear();
+            var grdTable = grdSupportLoadsHTE.Visibility == Visibility.Visible ? grdSupportLoadsHTE : grdSupportLoads;
             if (sPDF.sReport == null || optShowLoads == 2) return;
 
             var loads = sPDF.sReport.LOADS_TBLs.Where(r => r.CASE == "MAX" && r.COOR_TBL != null).OrderBy(r => r.COOR_TBL.COOR_NODE).ToList();
