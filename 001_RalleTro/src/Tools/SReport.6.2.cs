@@ -20,7 +20,7 @@ namespace RalleTro.Tools
             int     i = 0, j = 0, k = 0,
                     ij = 0, cNODE = 0, km = 0, pNODE = 0;
             string  nnControl = "";
-            double  dN, dE, dEL,
+            double  dN = 0, dE = 0, dEL = 0,
                     dPositionX_Offset = 0,
                     dPositionY_Offset = 0,
                     dPositionZ_Offset = 0;
@@ -47,7 +47,7 @@ namespace RalleTro.Tools
             nnControl = "-";
             for (i = k; i <= km; i++)
             {
-                if (IsCoordinates(textlines[i], out cNODE, out dN, out dE, out dEL))
+                if (IsCoordinates(textlines[i], ref cNODE, ref dN, ref dE, ref dEL))
                 {
                     if (nnControl.InStr("-" + cNODE.ToString() + "-") == 0)
                     {
@@ -92,17 +92,17 @@ namespace RalleTro.Tools
                 // that are already in the table.
                 var query1 = from CIIEL in CII_EL_TBLs
                              where true
-                             join CIIBEND in CII_BEND_TBLs on CIIEL.EL_NODE equals CIIBEND.BEND_NODE1 into joined1
+                             join CIIBEND in CII_BEND_TBLs on CIIEL.EL_FROM equals CIIBEND.BEND_NODE1 into joined1
                              from j1 in joined1.DefaultIfEmpty()
                              join CIICOOR in CII_COOR_TBLs on j1.BEND_NODE2 equals CIICOOR.COOR_NODE into joined2
                              from j2 in joined2.DefaultIfEmpty()
-                             orderby CIIEL.EL_NODE
+                             orderby CIIEL.EL_FROM
                              select new
                              {
-                                 NODE1 = CIIEL.EL_NODE,
+                                 NODE1 = CIIEL.EL_FROM,
                                  NODE2 = j1 == null ? 0 : j1.BEND_NODE2,
                                  NODE3 = j1 == null ? 0 : j1.BEND_NODE3,
-                                 EL_NODE = CIIEL.EL_NODE,
+                                 EL_NODE = CIIEL.EL_FROM,
                                  CNODE = j2 == null ? 0 : j2.COOR_NODE,
                                  COOR_X = j2 == null ? 0 : j2.COOR_X,
                                  COOR_Y = j2 == null ? 0 : j2.COOR_Y,
@@ -146,8 +146,8 @@ namespace RalleTro.Tools
                 // zero, to be filled from element offsets below.
                 var query2 = from CIIREST in
                                 (from CIIREST in CII_REST_TBLs
-                                 where CIIREST.RST_TYPE == 0
-                                 group CIIREST by CIIREST.RST_NODE into cg
+                                 where CIIREST.REST_TYPE == 0
+                                 group CIIREST by CIIREST.REST_NODE into cg
                                  select new
                                  {
                                      CNODE = cg.Key
@@ -183,7 +183,7 @@ namespace RalleTro.Tools
                 // taken as known. A missing row for either end makes the lookup null.
                 if (zeroCoords.Count > 0)
                 {
-                    var el_Temp = CII_EL_TBLs.Where(x => x.EL_ANGLE > 0);
+                    var el_Temp = CII_EL_TBLs.Where(x => x.EL_LEN > 0);
                     foreach (var el in el_Temp)
                     {
                         var cii_fromPos = CII_COOR_TBLs.Where(z => z.COOR_NODE == el.EL_FROM).FirstOrDefault();
@@ -297,7 +297,7 @@ namespace RalleTro.Tools
                     // The longest element touching the node decides its size and direction; a tie
                     // goes to the smaller diameter. The size is set only if it is still zero, so
                     // an earlier value is kept.
-                    var cii_topPos = sqs.OrderByDescending(x => x.EL_DIST).ThenBy(y => y.EL_DIAM).FirstOrDefault();
+                    var cii_topPos = sqs.OrderByDescending(x => x.EL_LEN).ThenBy(y => y.EL_OD).FirstOrDefault();
                     // if the node is not on the list as FROM or TO 
                     if (cii_topPos != null)
                     {
@@ -343,12 +343,12 @@ namespace RalleTro.Tools
                                    };
 
                         var query = from CIIEL in set1
-                                    join CIIREDU in CII_REDU_TBLs on CIIEL.EL_FROM equals CIIREDU.RDCR_TNODE
+                                    join CIIREDU in CII_REDU_TBLs on CIIEL.EL_FROM equals CIIREDU.REDU_REF_TO
                                     select new
                                     {
                                         EL_FROM = CIIEL.EL_FROM,
                                         EL_OD = CIIEL.EL_OD,
-                                        RDCR_TH = CIIREDU.RDCR_TH,
+                                        RDCR_TH = CIIREDU.REDU_THK2,
                                         EL_REF_VX = CIIEL.EL_REF_VX,
                                         EL_REF_VY = CIIEL.EL_REF_VY,
                                         EL_REF_VZ = CIIEL.EL_REF_VZ
