@@ -643,7 +643,7 @@ namespace S_Gen
                                 vY = vDir.Y;
                                 vZ = vDir.Z;
                             }
-                            else if (MyLicense.Company == Companies.CYDENIX && IsDummyDirectionAvaiable_CYDENIX(restD.REST_TAG, NorthDir, ref vDir))
+                            else if (MyLicense.Company == Companies.CYDENIX && IsDummyDirectionAvaiable_HITECHENG(restD.REST_TAG, NorthDir, ref vDir))
                             {
                                 vX = vDir.X;
                                 vY = vDir.Y;
@@ -712,7 +712,7 @@ namespace S_Gen
                                 vY = vDir.Y;
                                 vZ = vDir.Z;
                             }
-                            else if (MyLicense.Company == Companies.CYDENIX && IsDummyDirectionAvaiable_CYDENIX(restD.REST_TAG, NorthDir, ref vDir))
+                            else if (MyLicense.Company == Companies.CYDENIX && IsDummyDirectionAvaiable_HITECHENG(restD.REST_TAG, NorthDir, ref vDir))
                             {
                                 vX = vDir.X;
                                 vY = vDir.Y;
