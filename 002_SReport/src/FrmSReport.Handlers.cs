@@ -119,7 +119,7 @@ namespace S_Report
             IEnumerable<SPDF> ordered = chkSortperNode.IsChecked == true
                 ? sPDFs.OrderBy(r => r.MinNodeNo).ThenBy(r => r.Name_sPDF)
                 : sPDFs.OrderBy(r => r.Name_sPDF);
-            lstsPDFs.ItemsSource = ordered.ToList();
+            lstsPDFs.ItemsSource = ordered;
             lstsPDFs.SelectedItem = selected;
             if (frmSReportPlotView != null)
             {
