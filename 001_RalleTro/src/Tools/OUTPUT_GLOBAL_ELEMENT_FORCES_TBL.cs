@@ -45,6 +45,17 @@ namespace RalleTro.Tools
 
         public int TMP_VAL = 0;
 
+        /// <summary>
+        /// The node the row's forces are reported at, where the report names one (0 otherwise).
+        /// </summary>
+        public int NODE = 0;
+
+        /// <summary>
+        /// The element's axial load at NODE: the from-end axial force when NODE is the from node,
+        /// else the to-end one.
+        /// </summary>
+        public double ANC_L => NODE != 0 && NODE == FROM_NODE ? AXIAL_FORCEF : AXIAL_FORCET;
+
         public OUTPUT_GLOBAL_ELEMENT_FORCES_TBL() { }
     }
 }

@@ -250,7 +250,7 @@ namespace RalleTro.Tools
                 nODEs_Show.AddRange((from r in CII_REST_TBLs where r.REST_CNODE > 0 select r.REST_CNODE).Distinct().ToList());
             }
 
-            List<int> bendIDswithSupport = (from r in PCF_BEND_TBLs where r.BEND_REF_SUPPORT_FLAG == true select r.BEND_ID).ToList();
+            List<int> bendIDswithSupport = (from r in PCF_BEND_TBLs where CII_REST_TBLs.Any(x => x.REST_NODE == r.BEND_REF_NODE || x.REST_NODE == r.BEND_NODE1 || x.REST_NODE == r.BEND_NODE2 || x.REST_NODE == r.BEND_NODE3) select r.BEND_ID).ToList();
             nODEs_Show.AddRange((from r in PCF_BEND_TBLs where bendIDswithSupport.Contains(r.BEND_REF_NODE) select r.BEND_REF_NODE));
 
             nODEs_Show.AddRange(_tEENodes_BackUp);
