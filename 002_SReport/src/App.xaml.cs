@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace S_Report
@@ -11,7 +12,15 @@ namespace S_Report
         {
             string path_license = e.Args.Length == 1 ? e.Args[0] : "";
             FrmSReport wnd = new FrmSReport(path_license);
-            wnd.Show();
+            try
+            {
+                wnd.Show();
+            }
+            catch (InvalidOperationException)
+            {
+                // The window closed itself while starting (the user left to download a newer version).
+                Shutdown();
+            }
         }
     }
 }
