@@ -118,6 +118,19 @@ namespace S_Gen
         }
 
         /// <summary>
+        /// A GridView with one column per (header, bound property) pair, in the order given.
+        /// </summary>
+        private static GridView Columns(params (string Header, string Path)[] columns)
+        {
+            GridView view = new GridView();
+            foreach (var column in columns)
+            {
+                view.Columns.Add(new GridViewColumn { Header = column.Header, DisplayMemberBinding = new System.Windows.Data.Binding(column.Path) });
+            }
+            return view;
+        }
+
+        /// <summary>
         /// Order matters: CreateElements must run first, because ConnectEvents and BuildLayout read
         /// the fields it assigns, and any field still null there throws NullReferenceException.
         /// </summary>
@@ -207,6 +220,20 @@ namespace S_Gen
 
             lstFILE = new ListView(); lstGRP = new ListView(); lstSEGM = new ListView(); lstEL = new ListView();
             lstLINE = new ListView(); lstEquipment = new ListView(); lstNozzle = new ListView(); lstLDT = new ListView();
+
+            // AdjustColumnWidthforlistFILE shows or hides the file columns by header text, and the
+            // equipment handlers the nozzle columns 2, 6 and 7 (vessel length, shell OD and
+            // thickness) by index, so both lists carry their columns here.
+            lstFILE.View = Columns(("Order", "NODEORDER"), ("File Name", "FILE_NAME"), ("ISO Name", "SKETCH_CURRENT_NAME"),
+                ("Modified Date", "FILE_MODIFIED"));
+            lstNozzle.View = Columns(("No.", "NOZ_NO"), ("NPS", "NOZ_NPS"), ("L", "NOZ_L"), ("OD", "NOZ_OD"), ("THK", "NOZ_THK"),
+                ("Line No.", "NOZ_LINENO"), ("Shell OD", "NOZ_EQ_OD"), ("Shell THK", "NOZ_EQ_THK"), ("DX", "NOZ_DX"), ("DY", "NOZ_DY"),
+                ("DZ", "NOZ_DZ"));
+            lstGRP.DisplayMemberPath = "Group_Name";
+            lstLINE.DisplayMemberPath = "LINE_NO_FULL";
+            lstEL.DisplayMemberPath = "ELTYPE";
+            lstEquipment.DisplayMemberPath = "EQ_NAME";
+            lstLDT.DisplayMemberPath = "LINE";
 
             cmbC2Version = new ComboBox(); cmbCutoffSize = new ComboBox(); cmbEQ_TYPE = new ComboBox();
             cmbEQ_DIR = new ComboBox(); cmbEQ_LINENO = new ComboBox(); cmbEQ_MATCODE = new ComboBox();
