@@ -165,6 +165,7 @@ namespace S_Gen
             if (dialog.ShowDialog() != true) return;
 
             sGen_3D2 = new SGen(Config_SGen);
+            sGen_3D2.STD_REST_MAPP_TBLs.AddRange(sGen_3D.STD_REST_MAPP_TBLs);
             int fileId = sGen_3D.REF_FILES_TBLs.Count == 0 ? 0 : sGen_3D.REF_FILES_TBLs.Max(r => r.FILE_ID);
             foreach (string path in dialog.FileNames)
             {
@@ -265,7 +266,10 @@ namespace S_Gen
 
             Config_SGen.FILE_TYPE = exts[0].Substring(1);
             Config_SGen.DFOLDER = Path.GetDirectoryName(paths[0]);
+            // The company's support mapping rules, read once at start, go on to the new model.
+            var sTD_REST_MAPP_TBLs = sGen_3D.STD_REST_MAPP_TBLs;
             sGen_3D = new SGen(Config_SGen);
+            sGen_3D.STD_REST_MAPP_TBLs.AddRange(sTD_REST_MAPP_TBLs);
             Grid_SGen.sGen = sGen_3D;
             sGen_3D.SGenStatus = SGenStatuses.NOTSET;
             sGen_3D.SGenStatus_Pre = SGenStatuses.NOTSET;
@@ -357,6 +361,9 @@ namespace S_Gen
             // A second model read for merging is joined into the open one here.
             if (job.sGen != sGen_3D)
             {
+                // The added files keep the ids their elements carry (numbered on from the open
+                // model's files in mnuMergeISOs_Click).
+                sGen_3D.REF_FILES_TBLs.AddRange(job.sGen.REF_FILES_TBLs);
                 sGen_3D.MergePCFs(job.sGen);
                 sGen_3D2 = null;
             }
