@@ -102,7 +102,7 @@ namespace S_Report
             lblProgress.Text = "1 of " + wsPDFs.Count.ToString();
             Title = "Creating Smart ISO for " + wsPDF.Name_sPDF2;
 
-            if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HITECH)
+            if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HITECHENG)
             {
                 imgLogo.Visibility = System.Windows.Visibility.Collapsed;
                 brdPrjNameLabel.Visibility = System.Windows.Visibility.Visible;
@@ -292,7 +292,7 @@ namespace S_Report
                 grpShowLoadsOption.Visibility = System.Windows.Visibility.Visible;
                 // The HITECH license uses its own load table layout; the other load grid stays
                 // collapsed.
-                var grdLoads = (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HITECH) ? grdSupportLoadsHTE : grdSupportLoads;
+                var grdLoads = (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HITECHENG) ? grdSupportLoadsHTE : grdSupportLoads;
                 if (OptShowLoads == 1)
                 {
                     grdLoads.Visibility = System.Windows.Visibility.Visible;
