@@ -270,7 +270,7 @@ namespace S_Gen
             else
             {
                 this.cmdSave.Content = "_Convert / Save";
-                if (SGenRunMode == SGenRunModes.ThreeD)
+                if (SGenRunMode == SGenRunModes.SPDF_2_CII)
                 {
                     // In 3D mode Save stays disabled only when the export that was cancelled is
                     // ExportingC2G_S3Smart.
@@ -308,7 +308,7 @@ namespace S_Gen
             // The new SGen is always replaced by sGen_3D or sGen_CII right away; the object that
             // is used depends only on the run mode.
             SGen q1 = new SGen(Config_SGen);
-            if (SGenRunMode == SGenRunModes.ThreeD) q1=sGen_3D;
+            if (SGenRunMode == SGenRunModes.SPDF_2_CII) q1=sGen_3D;
             else q1=sGen_CII;
 
             // The selection dialog opens even after a cancel, because this code sits outside the
