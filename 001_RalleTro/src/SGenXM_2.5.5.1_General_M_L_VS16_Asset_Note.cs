@@ -13,8 +13,6 @@ namespace RalleTro
             public string[] Pipe_Props;
             public string[] Line_Conds;
 
-            private List<int> bendNodes;
-            private List<int> reducerNodes;
 
             public void Apply_Support_Mapping_Table_M(string dUM_UNIT_L)
             {

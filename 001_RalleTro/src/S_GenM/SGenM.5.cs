@@ -52,6 +52,8 @@ namespace RalleTro.S_GenM
         public double ConvD = 0.0;
         public string DBFN = "";
         public bool FLAG_PIPE_SPLITTED_BY_SUPPORT_OR_OLET = false;
+        private List<int> bendNodes;
+        private List<int> reducerNodes;
         public string LINE_NO { get; set; } = "";
         public string LINE_AREA = "";
         public List<EL_PRITERO> EL_3DMs = new List<EL_PRITERO>();//modeling.pritero 결과

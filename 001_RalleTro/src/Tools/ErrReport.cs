@@ -5,6 +5,7 @@ using System.Windows;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Diagnostics;
 using System.IO;
+using RalleTro.Extensions;
 
 namespace RalleTro.Tools
 {
