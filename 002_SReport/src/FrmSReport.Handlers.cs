@@ -107,6 +107,17 @@ namespace S_Report
                     Process.Start(new ProcessStartInfo(dlg.FileName) { UseShellExecute = true });
             }
         }
+        /// <summary>
+        /// Shifts the whole stress model to the coordinates of a chosen node.
+        /// </summary>
+        private void MnuCoordiatesShift_Click(object sender, RoutedEventArgs e)
+        {
+            if (sReport == null || sReport.CII_EL_TBLs.Count == 0) return;
+            FrmCoordShift frmCoordShift = new FrmCoordShift(sReport, sPDFs) { Owner = this };
+            frmCoordShift.ShowDialog();
+            if (frmCoordShift.IsDataChanged && frmSReportPlotView != null)
+                frmSReportPlotView.FollowUpforShiftedCoordinates(null);
+        }
         #endregion
 
         #region Lists
