@@ -118,6 +118,18 @@ namespace S_Report
             if (frmCoordShift.IsDataChanged && frmSReportPlotView != null)
                 frmSReportPlotView.FollowUpforShiftedCoordinates(null);
         }
+        /// <summary>
+        /// Drops the element-to-sPDF matches and makes them again per 3D ISO (coordinates).
+        /// </summary>
+        private void MnuResetsPDFMatchingwithSReport_Click(object sender, RoutedEventArgs e)
+        {
+            if (sPDFs.Count == 0) return;
+            string msg = "Do you want to reset the matches of sPDFs with C2 elements per 3D ISO?";
+            if (MessageBox.Show(msg, "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK) return;
+            UpdateSReportFILE_ID(false, true);
+            IssPDFChanged = true;
+            if (frmSReportPlotView != null) frmSReportPlotView.ShowPlot();
+        }
         #endregion
 
         #region Lists
