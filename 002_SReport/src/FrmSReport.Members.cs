@@ -142,7 +142,13 @@ namespace S_Report
         public void UpdateSReportFILE_ID(bool isKeepMatches, bool isRefreshLists)
         {
             List<int> matchedEL_IDs = new List<int>();
-            if (isKeepMatches)
+            if (!isKeepMatches)
+            {
+                // Matches of the sPDFs with a 3D ISO are dropped first and made again from it below.
+                var isoFileIDs = sPDFs.Where(r => r.sGenM != null && r.sGenM.CII_COOR_TBLs.Count > 0).Select(r => r.FILE_ID).ToList();
+                foreach (var el in sReport.CII_EL_TBLs.Where(r => isoFileIDs.Contains(r.EL_REF_FID))) el.EL_REF_FID = -1;
+            }
+            else
             {
                 foreach (SPDF s in sPDFs.Where(r => r.FILE_ID >= 0 && r.sReport != null && r.sReport.CII_EL_TBLs.Count > 0))
                 {
