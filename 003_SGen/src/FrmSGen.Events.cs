@@ -47,7 +47,8 @@ namespace S_Gen
 
             // The model is kept in the backup database when one was read, then the options are
             // stored and FrmClosing saves the configuration and ends the program.
-            if (sGen_3D != null && sGen_3D.CII_EL_TBLs.Count > 0 && File.Exists(Path.Combine(Config_SGen.DFOLDER_MDB, "S-Gen(WPF).mdb")))
+            // DBBackup_SGen writes to Documents\S-Gen\S-Gen(WPF).mdb, which DBLoad_SGen reads.
+            if (sGen_3D != null && sGen_3D.CII_EL_TBLs.Count > 0 && File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "S-Gen", "S-Gen(WPF).mdb")))
             {
                 try { DBBackup_SGen.Backup(sGen_3D); }
                 catch (Exception ex) { MessageBox.Show("The model could not be backed up.\r\n" + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning); }
