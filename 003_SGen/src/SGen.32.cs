@@ -34,7 +34,7 @@ namespace S_Gen
             double conv_to_mm = EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.mm ? 0.03937007874015748 : 1.000;
             var scale = 1d;
             // Drops this equipment's previous elements first so a rebuild does not add duplicates.
-            EL_3Ds.RemoveAll(xeg => xeg.equipment == equipment);
+            EL_3Ds.RemoveAll(xeg => xeg.EQ_NAME == equipment.EQ_NAME);
 
             // Inner joins on both end coordinates, both node mappings and the pipe spec, so an
             // element missing any of them is skipped. Bend, rigid and "RIG" rows are left joins
