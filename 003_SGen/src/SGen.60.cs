@@ -161,7 +161,7 @@ namespace S_Gen
                 string LINE = vERS.Item2;
                 // Row 4 holds the reference node line unless the source is Neutral. If no element
                 // qualifies, the stored row 4 text is written unchanged.
-                if (vERS.Item1 == 4 && SourceFileType != DataSource.Neutral)
+                if (vERS.Item1 == 4 && SourceFileType != FileTypes.NEUTRAL)
                 {
                     // The reference node is the lowest ELEMENT_KEY element with a positive
                     // ITEM_KEY that has a node mapping and coordinates for its mapped new node.
