@@ -646,8 +646,9 @@ namespace S_Gen
             var config = cmbConfigs.SelectedItem as Custom_Config;
             // UpdateConfigList selects the current config again; that selection reads nothing.
             if (config == null || config.Name.ToUpper() == Config_SGen.CUSTOMCONFIG.ToUpper()) return;
+            // The current config is saved (with its progress dialog) before the other is read.
             UpdateOptions(true);
-            Config_SGen.ConfigsSave(null, Config_SGen.CUSTOMCONFIG);
+            new FrmSavingConfigs(sGen_3D) { Owner = this }.ShowDialog();
             cmbConfigs.Tag = config.Name;
             Config_SGen.ConfigsRead(this, config.Name);
             OptionsShow();
