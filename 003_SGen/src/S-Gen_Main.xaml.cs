@@ -229,6 +229,8 @@ namespace S_Gen
             lstNozzle.View = Columns(("No.", "NOZ_NO"), ("NPS", "NOZ_NPS"), ("L", "NOZ_L"), ("OD", "NOZ_OD"), ("THK", "NOZ_THK"),
                 ("Line No.", "NOZ_LINENO"), ("Shell OD", "NOZ_EQ_OD"), ("Shell THK", "NOZ_EQ_THK"), ("DX", "NOZ_DX"), ("DY", "NOZ_DY"),
                 ("DZ", "NOZ_DZ"));
+            // ISO sources can be dropped on the file list (lstFILE_Drop).
+            lstFILE.AllowDrop = true;
             lstGRP.DisplayMemberPath = "Group_Name";
             lstLINE.DisplayMemberPath = "LINE_NO_FULL";
             lstEL.DisplayMemberPath = "ELTYPE";
