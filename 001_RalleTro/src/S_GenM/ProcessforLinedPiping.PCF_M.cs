@@ -111,8 +111,8 @@ namespace RalleTro.S_GenM
                 // length in millimetres, scaled to model units. With rating 300 and RB_REF2 38, a
                 // metric model gets 38.
                 var rBPSize = (from r in LIB_RB_TBL.DB_RB_TBLs
-                               where (r.RB_FID == fL_NUM_PSIZE150) &&
-                                       (r.RB_PSIZENI == r1_1.PSIZEN)
+                               where (r.RB_RATI == fL_NUM_PSIZE150) &&
+                                       (r.RB_REF1 == r1_1.PSIZEN)
                                select new { r.RB_REF1, r.RB_REF2 }).FirstOrDefault();
                 if (rBPSize != null)
                 {
@@ -307,8 +307,8 @@ namespace RalleTro.S_GenM
                 }
 
                 var rBPSize = (from r in LIB_RB_TBL.DB_RB_TBLs
-                               where (r.RB_FID == fL_NUM_PSIZE150) &&
-                                       (r.RB_PSIZENI == r2_1.PSIZEN)
+                               where (r.RB_RATI == fL_NUM_PSIZE150) &&
+                                       (r.RB_REF1 == r2_1.PSIZEN)
                                select new { r.RB_REF1, r.RB_REF2 }).FirstOrDefault();
                 if (rBPSize != null)
                 {
@@ -542,8 +542,8 @@ namespace RalleTro.S_GenM
                 }
 
                 var rBPSize = (from r in LIB_RB_TBL.DB_RB_TBLs
-                               where (r.RB_FID == fL_NUM_PSIZE150) &&
-                                       (r.RB_PSIZENI == r3_1.PSIZEN1)
+                               where (r.RB_RATI == fL_NUM_PSIZE150) &&
+                                       (r.RB_REF1 == r3_1.PSIZEN1)
                                select new { r.RB_REF1, r.RB_REF2 }).FirstOrDefault();
                 if (rBPSize != null)
                 {
@@ -610,8 +610,8 @@ namespace RalleTro.S_GenM
                 // The to-end size is compared as a formatted pipe size, so library sizes and
                 // PSIZEN2 are matched in the same string form.
                 rBPSize = (from r in LIB_RB_TBL.DB_RB_TBLs
-                           where (r.RB_FID == fL_NUM_PSIZE150) &&
-                                   (StringExtensions.PSize(r.RB_PSIZENI.ToString()) == pSIZE2)
+                           where (r.RB_RATI == fL_NUM_PSIZE150) &&
+                                   (StringExtensions.PSize(r.RB_REF1.ToString()) == pSIZE2)
                            select new { r.RB_REF1, r.RB_REF2 }).FirstOrDefault();
                 if (rBPSize != null)
                 {
@@ -760,8 +760,8 @@ namespace RalleTro.S_GenM
                 }
 
                 var rBPSize = (from r in LIB_RB_TBL.DB_RB_TBLs
-                               where (r.RB_FID == fL_NUM_PSIZE150) &&
-                                       (r.RB_PSIZENI == r4_1.PSIZEN_A)
+                               where (r.RB_RATI == fL_NUM_PSIZE150) &&
+                                       (r.RB_REF1 == r4_1.PSIZEN_A)
                                select new { r.RB_REF1, r.RB_REF2 }).FirstOrDefault();
 
                 if (rBPSize != null)
@@ -867,8 +867,8 @@ namespace RalleTro.S_GenM
                 eL_R2A.EL_DZ = (TANGENT_A - updated_EL_LEN) * eL_R2A.EL_REF_VZ;
 
                 rBPSize = (from r in LIB_RB_TBL.DB_RB_TBLs
-                           where (r.RB_FID == fL_NUM_PSIZE150) &&
-                                   (r.RB_PSIZENI == r4_1.PSIZEN_B)
+                           where (r.RB_RATI == fL_NUM_PSIZE150) &&
+                                   (r.RB_REF1 == r4_1.PSIZEN_B)
                            select new { r.RB_REF1, r.RB_REF2 }).FirstOrDefault();
 
                 if (rBPSize != null)
@@ -963,8 +963,8 @@ namespace RalleTro.S_GenM
                 eL_R2B.EL_DZ = (TANGENT_B - updated_EL_LEN) * eL_R2B.EL_REF_VZ;
 
                 rBPSize = (from r in LIB_RB_TBL.DB_RB_TBLs
-                           where (r.RB_FID == fL_NUM_PSIZE150) &&
-                                   (r.RB_PSIZENI == r4_1.PSIZEN_C)
+                           where (r.RB_RATI == fL_NUM_PSIZE150) &&
+                                   (r.RB_REF1 == r4_1.PSIZEN_C)
                            select new { r.RB_REF1, r.RB_REF2 }).FirstOrDefault();
 
                 if (rBPSize != null)

@@ -103,7 +103,7 @@ namespace RalleTro.S_GenM
                         // Imperial models are taken as inch-based and scaled by 25.4 so the
                         // distance tolerances below are in the same units as the coordinates;
                         // metric keeps a factor of 1.
-                        var convFactor = (UNITs)EL_PRITERO.UNIT_L == UNITs.Imperial1_17 ? 25.4 : 1;
+                        var convFactor = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 25.4 : 1;
                         // A restraint within 1 unit (1 mm, or 25.4 after scaling) of an existing
                         // node is taken to sit on that node.
                         var tol_dis = (1) * convFactor;
@@ -190,7 +190,7 @@ namespace RalleTro.S_GenM
                     // The factor is 0 for metric units, so the distance limit is 0 and no
                     // restraint with size 0 gets a size or direction there; for imperial units the
                     // limit is 0.25*0.25*25.4 = 1.5875.
-                    var mulitply = (UNITs)COOR_UNIT_L == UNITs.Imperial1_17 ? 25.4 : 0;
+                    var mulitply = COOR_UNIT_L == Unit_Ls.inch ? 25.4 : 0;
                     foreach (var r0 in ORI_REST_TBLs.Where(r => r.REST_PSIZEN == 0).ToList())
                     {
                         var rs = ((from r1 in CII_COOR_TBLs

@@ -519,7 +519,7 @@ namespace RalleTro.S_GenM
             // description.
             var q7 = (from a in REF_MATL_TBLs
                       join b in SOURCE_TBLs on new { fID = a.MATL_FID, mID = a.MATL_ID } equals new { fID = b.SOUR_FID, mID = b.SOUR_MATL_ID }
-                      join c in LIB_IDF_CATES.IDF_CATES_TBLs on b.SOUR_CATE equals c.IDFC_CATE
+                      join c in LIB_IDF_CATES.IDF_CATES_TBLs on b.SOUR_CATE equals c.IDFC_CLASS
                       select new { b.SOUR_CATE, a.MATL_RATI, a.MATL_DESC, c.IDFC_ISRB }).Distinct();
             n = 0;
             foreach (var r in q7)
@@ -778,7 +778,7 @@ namespace RalleTro.S_GenM
                 {
                     // When no earlier file has the reference, the first row carrying it, ordered
                     // by SOUR_ID, is used instead.
-                    var r11 = SOURCE_TBLs.Where(x => x.SOUR_CONTENTS == r10.SOUR_CONTENTS).OrderBy(x => x.SOUR_ID).FirstOrDefault();
+                    var r11 = SOURCE_TBLs.Where(x => x.SOUR_CONTENTS == r10.SOUR_CONTENTS).OrderBy(x => x.SOUR_LN).FirstOrDefault();
                     SOURCE_TBL r11a = null, r11b = null;
                     if (r11 != null)
                     {

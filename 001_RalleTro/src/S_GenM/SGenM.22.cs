@@ -135,7 +135,7 @@ namespace RalleTro.S_GenM
                 switch (_position)
                 {
                     case "MM":
-                        r10 = from r in r10 where r.RB_THK == L.RIGI_REF_RBL select r;
+                        r10 = from r in r10 where r.RB_REF2 == L.RIGI_REF_RBL select r;
                         break;
                     default:
                         break;

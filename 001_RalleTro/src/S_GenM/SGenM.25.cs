@@ -77,7 +77,7 @@ namespace RalleTro.S_GenM
                 // The flange length is looked up by pipe size, the LINED class and the rating.
                 // With no matching row, a fixed 10 (scaled by unit) is used.
                 var r1_avec = (from r2 in LIB_RB_TBL.DB_RB_TBLs
-                               where r2.RB_ID == 1 && r2.RB_REF3 == "LINED" && r2.RB_REF1 == r1_1A.EL_REF_PSIZE.ToDouble() && r2.RB_REF4 == rATI
+                               where r2.RB_TAG == "FLG" && r2.RB_CATE == "LINED" && r2.RB_REF1 == r1_1A.EL_REF_PSIZE.ToDouble() && r2.RB_RATI == rATI
                                select new { r2.RB_REF1, r2.RB_REF2 }).FirstOrDefault();
 
                 if (r1_avec != null)
@@ -268,7 +268,7 @@ namespace RalleTro.S_GenM
                 }
 
                 var r2_avec = (from r2 in LIB_RB_TBL.DB_RB_TBLs
-                               where r2.RB_ID == 1 && r2.RB_REF3 == "LINED" && r2.RB_REF1 == r2_1.SOUR_PSIZEN && r2.RB_REF4 == rATI
+                               where r2.RB_TAG == "FLG" && r2.RB_CATE == "LINED" && r2.RB_REF1 == r2_1.SOUR_PSIZEN && r2.RB_RATI == rATI
                                select new { r2.RB_REF1, r2.RB_REF2 }).FirstOrDefault();
 
                 if (r2_avec != null)
@@ -503,7 +503,7 @@ namespace RalleTro.S_GenM
 
                 // The large-end flange length is looked up with the first source size.
                 var r3_avec = (from r2 in LIB_RB_TBL.DB_RB_TBLs
-                               where r2.RB_ID == 1 && r2.RB_REF3 == "LINED" && r2.RB_REF1 == r3_1.SOUR_PSIZEN && r2.RB_REF4 == rATI
+                               where r2.RB_TAG == "FLG" && r2.RB_CATE == "LINED" && r2.RB_REF1 == r3_1.SOUR_PSIZEN && r2.RB_RATI == rATI
                                select new { r2.RB_REF1, r2.RB_REF2 }).FirstOrDefault();
 
                 if (r3_avec != null)
@@ -570,7 +570,7 @@ namespace RalleTro.S_GenM
                 string pSIZE2 = r3_1.SOUR_PSIZEN2.ToString().PSize();
 
                 r3_avec = (from r2 in LIB_RB_TBL.DB_RB_TBLs
-                           where r2.RB_ID == 1 && r2.RB_REF3 == "LINED" && r2.RB_REF1 == pSIZE2.ToDouble() && r2.RB_REF4 == rATI
+                           where r2.RB_TAG == "FLG" && r2.RB_CATE == "LINED" && r2.RB_REF1 == pSIZE2.ToDouble() && r2.RB_RATI == rATI
                            select new { r2.RB_REF1, r2.RB_REF2 }).FirstOrDefault();
 
                 if (r3_avec != null)
@@ -725,7 +725,7 @@ namespace RalleTro.S_GenM
                 }
 
                 var r4_avec = (from r2 in LIB_RB_TBL.DB_RB_TBLs
-                               where r2.RB_ID == 1 && r2.RB_REF3 == "LINED" && r2.RB_REF1 == r4_1.PSIZEN_A && r2.RB_REF4 == rATI
+                               where r2.RB_TAG == "FLG" && r2.RB_CATE == "LINED" && r2.RB_REF1 == r4_1.PSIZEN_A && r2.RB_RATI == rATI
                                select new { r2.RB_REF1, r2.RB_REF2 }).FirstOrDefault();
 
                 if (r4_avec != null)
@@ -832,7 +832,7 @@ namespace RalleTro.S_GenM
                 r4_1A.EL_DZ = (EL_INIT_1_LEN - K_INIT) * r4_1A.EL_REF_VZ;
 
                 r4_avec = (from r2 in LIB_RB_TBL.DB_RB_TBLs
-                           where r2.RB_ID == 1 && r2.RB_REF3 == "LINED" && r2.RB_REF1 == r4_1.PSIZEN_B && r2.RB_REF4 == rATI
+                           where r2.RB_TAG == "FLG" && r2.RB_CATE == "LINED" && r2.RB_REF1 == r4_1.PSIZEN_B && r2.RB_RATI == rATI
                            select new { r2.RB_REF1, r2.RB_REF2 }).FirstOrDefault();
 
                 if (r4_avec != null)
@@ -930,7 +930,7 @@ namespace RalleTro.S_GenM
                 r4_1B.EL_DZ = (EL_INIT_2_LEN - K_INIT) * r4_1B.EL_REF_VZ;
 
                 r4_avec = (from r2 in LIB_RB_TBL.DB_RB_TBLs
-                           where r2.RB_ID == 1 && r2.RB_REF3 == "LINED" && r2.RB_REF1 == r4_1.PSIZEN_C && r2.RB_REF4 == rATI
+                           where r2.RB_TAG == "FLG" && r2.RB_CATE == "LINED" && r2.RB_REF1 == r4_1.PSIZEN_C && r2.RB_RATI == rATI
                            select new { r2.RB_REF1, r2.RB_REF2 }).FirstOrDefault();
 
                 if (r4_avec != null)

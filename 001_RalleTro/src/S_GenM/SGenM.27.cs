@@ -474,12 +474,12 @@ namespace RalleTro.S_GenM
             }
             var uNI_qNIT = uNITS_CO_ORDS;
             // Pairs every coordinate with every other in the same file within distance 2, measured
-            // by calDIST in the co-ordinate unit. The pairs include each point with itself and
+            // by MyFunctions.Dis in the co-ordinate unit. The pairs include each point with itself and
             // both orders of each pair. Each pair becomes a merge row with FROM1 kept and FROM2 to
             // be removed.
             var qqq3 = from r11 in CII_COOR_TBLs
                        join r12 in CII_COOR_TBLs on r11.COOR_FID equals r12.COOR_FID
-                       where (calDIST(r11.COOR_X, r11.COOR_Y, r11.COOR_Z, r12.COOR_X, r12.COOR_Y, r12.COOR_Z, uNI_qNIT) <= 2)
+                       where (Tools.MyFunctions.Dis(r11.COOR_X, r11.COOR_Y, r11.COOR_Z, r12.COOR_X, r12.COOR_Y, r12.COOR_Z) <= 2)
                        select new
                        {
                            NODE1 = r11.COOR_NODE,
@@ -577,7 +577,7 @@ namespace RalleTro.S_GenM
                     }
                     else
                     {
-                        var r3B = CII_COOR_TBLs.Where(r => calDIST(x1, y1, z1, r.COOR_X, r.COOR_Y, r.COOR_Z, uNI_qNIT) <= 2).FirstOrDefault();
+                        var r3B = CII_COOR_TBLs.Where(r => Tools.MyFunctions.Dis(x1, y1, z1, r.COOR_X, r.COOR_Y, r.COOR_Z) <= 2).FirstOrDefault();
                         if (r3B != null)
                         {
                             r2.SOUR_NODE = r3B.COOR_NODE;

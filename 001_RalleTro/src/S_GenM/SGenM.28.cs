@@ -61,7 +61,7 @@ namespace RalleTro.S_GenM
             //----   :2-->PSIZE IN NPS
             string[] st;
             int res = 1;
-            st = eL_COORD.SplitSpace();
+            st = eL_COORD.SplitSpace(1);
             switch (flag_COORD)
             {
                 // Axes are swapped and two of them negated. Example: "END-POINT 10 20 30" gives

@@ -40,7 +40,7 @@ namespace RalleTro.S_GenM
 
                 // When parsing does not return 1, the records keep a null node and are skipped by
                 // the join below.
-                if (GetCoordinatesFromString_PCF(rt3.rec, out cx1, out cy1, out cz1, flag_COORD, out cl1, uNITS_BORE) == 1)
+                if (GetCoordinatesFromString_PCF(rt3.rec, ref cx1, ref cy1, ref cz1, flag_COORD, ref cl1, uNITS_BORE) == 1)
                 {
                     // The tolerance is 1 mm, written as 0.03937 in for inch files. FirstOrDefault
                     // reuses the first node in list order when several lie within it.

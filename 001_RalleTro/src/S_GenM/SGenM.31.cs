@@ -146,7 +146,7 @@ namespace RalleTro.S_GenM
 
             foreach (var r2 in Flangebolts)
             {
-                var rx = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_BRG == RIGI_C && r.RB_PSIZE == r2.RIGI_REF_PSIZE && r.RB_GASKET == "Y" && r.RB_PRESSURECLASS == RIGI_REF_PRESS_CLASS && r.RB_BOLT == "Y").Select(r => new { r.RB_RATI });
+                var rx = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_TAG == r2.RIGI_REF_TAG && r.RB_CONN == r2.RIGI_REF_CONN && r.RB_PSIZE == r2.RIGI_REF_PSIZE && r.RB_REF2 == r2.RIGI_REF_RBL).Select(r => new { r.RB_RATI });
                 if (rx.Count() == 1)
                 {
                     var r3 = CII_RIGID_TBLs.Where(r => r.RIGI_REF_TAG == "FLG" && r.RIGI_REF_CONN == "W" && r.RIGI_REF_RATI == 0 && r.RIGI_REF_PSIZE == r2.RIGI_REF_PSIZE);

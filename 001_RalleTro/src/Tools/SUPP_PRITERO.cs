@@ -24,7 +24,7 @@ namespace RalleTro.Tools
         /// <summary>
         /// Transparency (percent) of supports drawn see-through (anchors).
         /// </summary>
-        public static double Transparency = 50;
+        public double Transparency = 50;
 
         /// <summary>
         /// Colour a review gives the support instead of its meshes' own; null for none.
