@@ -80,7 +80,7 @@ namespace S_Report
 			         {
 				         // This filter uses every file being saved, not only this one, so all
 				         // their view boxes get the current north direction.
-				         IEnumerable<RalleTro.Tools.VBOX> vBoxes = sReport.VBoxes.Where((RalleTro.Tools.VBOX r) => doSaveFileIDs.Contains(r.FILE_ID));
+				         IEnumerable<RalleTro.Tools.VBOX> vBoxes = sReport.VBoxes.Where((RalleTro.Tools.VBOX r) => doSaveFileIDs.Contains(r.F_ID));
 				         if (vBoxes.Count() > 0)
 				         {
 					         foreach (RalleTro.Tools.VBOX mT in vBoxes)
@@ -88,7 +88,7 @@ namespace S_Report
 						         mT.NorthDir = NorthDir;
 					         }
 				         }
-				         item.VBox.Update(sReport.VBoxes.Where((RalleTro.Tools.VBOX r) => eL_IDs.Contains(r.BEND_ID)).ToList());
+				         item.VBox.Update(sReport.VBoxes.Where((RalleTro.Tools.VBOX r) => eL_IDs.Contains(r.EL_ID)).ToList());
 			         }
 			         else if (item.IsWithISOSource && item.sGenM != null)
 			         {
