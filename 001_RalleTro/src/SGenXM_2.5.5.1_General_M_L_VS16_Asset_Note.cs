@@ -80,7 +80,7 @@ namespace RalleTro
                     }
                 }
 
-                List<string> special_Supports = USER_REST_TBLs.Where(x => x.R_USER.ToUpper() != "ONLY1").Select(x => x.R_USER).ToList();
+                List<string> special_Supports = USER_REST_TBLs.Where(x => x.REST_ISSPECIAL).Select(x => x.REST_TAG).ToList();
                 // Rules run in ascending RULE_ID order, and each one overwrites every field it
                 // sets on the rows it matches. When two rules match the same tag, the rule with
                 // the higher ID wins.
@@ -369,18 +369,17 @@ namespace RalleTro
                     // gID is never 0 after the switch above, so this block runs for every rule.
                     if (gID != 0)
                     {
-                        // Candidates are the distinct ASTRESS_TYPE values of non-global rows. The
-                        // query below keeps rows whose REST_TAG equals one of them, so a tag must
-                        // appear as an ASTRESS_TYPE to be mapped.
-                        List<string> tAGs = REF_REST_TBLs.Where(x => x.GLOBAL == "N")
-                                                         .Select(x => x.ASTRESS_TYPE).Distinct().ToList();
+                        // Candidates are the distinct tags of the rows that are no special (user)
+                        // support; the special ones keep what the user table gives them.
+                        List<string> tAGs = REF_REST_TBLs.Where(x => !special_Supports.Contains(x.REST_TAG))
+                                                         .Select(x => x.REST_TAG).Distinct().ToList();
                         // Each "_" becomes the literal text "[_]". StartsWith, Contains and
                         // EndsWith are plain string tests, so a rule text with an underscore only
                         // matches tags that contain "[_]" literally.
                         string tmpStr = (rm.RULE_1TEXT).Replace("_", "[_]");
 
                         // Only 0 (starts with) and 1 (contains) filter the list. Any other value
-                        // leaves every candidate in, so the rule applies to all non-global tags.
+                        // leaves every candidate in, so the rule applies to all tags that are no special support.
                         switch (rm.RULE_1.ToInt32())
                         {
                             case 0:
@@ -419,11 +418,11 @@ namespace RalleTro
                         }
 
                         // Distinct over tag and run size visits a tag once for each run size it
-                        // sits on. The write-back below updates every non-global row with that tag
+                        // sits on. The write-back below updates every row of that tag that is no special support
                         // each time, so the last run size processed sets the final values.
                         using (var r2_iter = (from if_rm in REF_REST_TBLs
 
-                                              where tAGs.Contains(if_rm.REST_TAG) && if_rm.GLOBAL == "N"
+                                              where tAGs.Contains(if_rm.REST_TAG) && !special_Supports.Contains(if_rm.REST_TAG)
 
                                               select new
                                               {
@@ -768,7 +767,7 @@ namespace RalleTro
                                 foreach (var res_tbl in from ref2_iter in REF_REST_TBLs
 
                                                         where ref2_iter.REST_TAG == rst_vals.REST_TAG
-                                                        && ref2_iter.GLOBAL == "N"
+                                                        && !special_Supports.Contains(ref2_iter.REST_TAG)
 
                                                         select ref2_iter)
                                 {
@@ -835,7 +834,7 @@ namespace RalleTro
                 }
 
                 IEnumerable<REF_REST_TBL> refRestNl = from ref_iter in REF_REST_TBLs
-                                                      where ref_iter.GLOBAL == "N"
+                                                      where !special_Supports.Contains(ref_iter.REST_TAG)
                                                       select ref_iter;
 
                 // The "@size" suffix is added only after all rule matching is done, so rules
@@ -850,7 +849,7 @@ namespace RalleTro
                     }
                 }
 
-                // This groups every row, global ones included, by the suffixed tag. Any tag held
+                // This groups every row, special supports included, by the suffixed tag. Any tag held
                 // by exactly one row is then sent back to type 14 with zero gap and no dummy data,
                 // whatever a rule gave it and whether or not the model is Z-up. REST_MAPRULE_ID is
                 // left as the rule set it.
@@ -872,7 +871,7 @@ namespace RalleTro
                 foreach (var rest_map in resttag)
                 {
                     IEnumerable<REF_REST_TBL> refRest = from symg in REF_REST_TBLs
-                                                        where symg.REST_TAG == rest_map.REST_TAG && symg.GLOBAL == "N"
+                                                        where symg.REST_TAG == rest_map.REST_TAG && !special_Supports.Contains(symg.REST_TAG)
                                                         select symg;
                     foreach (REF_REST_TBL rst in refRest)
                     {

@@ -31,6 +31,11 @@ namespace RalleTro.Tools
     public bool SOUR_ISREF = false;
     public double SOUR_WGT = 0;
     public string SOUR_PCF_CONN = "";
+    /// <summary>
+    /// The row belongs to a valve: a PCF VALVE category, or an IDF valve code (class letter V, as
+    /// VBFL, VGBW, V4FL).
+    /// </summary>
+    public bool IsValve => SOUR_CATE != null && (SOUR_CATE.StartsWith("VALVE") || (SOUR_CATE.Length == 4 && SOUR_CATE[0] == 'V'));
 
     /// <summary>
     /// Snaps small off-axis components of each component's node offsets to zero, then rebuilds node

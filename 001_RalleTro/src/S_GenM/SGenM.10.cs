@@ -191,7 +191,7 @@ namespace RalleTro.S_GenM
                     // 해당 Segment의 SNODE, ENODE값 생성
                     //--------------------------------------------------------//
                     rsr2 = (from r1 in REF_SEGM_TBLs
-                            where r1.SEGM_ID == rsr1.SEGM_ID & r1.SEGM_KEY == 0
+                            where r1.SEGM_ID == rsr1.SEGM_ID
                             select r1).FirstOrDefault();
 
                     if (rsr2 != null)

@@ -125,7 +125,7 @@ namespace RalleTro.S_GenM
 
             if (MyLicense.Company == Companies.VELRIVEX)
             {
-                Manuplate_IDF_VELRIVEX_PipeExtendedToTEE_M();
+                Manuplate_IDF_SGC_PipeExtendedToTEE_M();
             }
             
             TableFill_ELEMENTS_NEWSEGMENTS_M();

@@ -599,7 +599,7 @@ namespace RalleTro.S_GenM
             do
             {
                 #region M10 Regenerate nodes to fit FABW, FABW Branches and ELBWs
-                var q25 = from m in MERG_TBLs.Where(x => x.MERG_WEIGHT == 0)
+                var q25 = from m in MERG_TBLs.Where(x => x.MERG_FROM1 > 0 && x.MERG_FROM2 > 0 && x.MERG_FROM1 != x.MERG_FROM2)
                           join c1 in CII_COOR_TBLs on m.MERG_FROM1 equals c1.COOR_NODE
                           join c2 in CII_COOR_TBLs on m.MERG_FROM2 equals c2.COOR_NODE
                           where Math.Sqrt(Math.Pow(c1.COOR_X - c2.COOR_X, 2) + Math.Pow(c1.COOR_Y - c2.COOR_Y, 2) + Math.Pow(c1.COOR_Z - c2.COOR_Z, 2)) <= dislimit

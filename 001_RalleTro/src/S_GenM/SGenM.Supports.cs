@@ -170,7 +170,7 @@ namespace RalleTro.S_GenM
                                                                      List<USER_REST_TBL> uSER_REST_TBLs)
         {
             double dd1 = 0.4, dd2 = 0.1, dd3X = 0, dd3Y = 0, dd4X = 0, dd4Y = 0;
-            List<string> special_Supports = uSER_REST_TBLs.Where(x => x.REST_D_AREA == "[DUM]").Select(x => x.REST_TAG).ToList();
+            List<string> special_Supports = uSER_REST_TBLs.Where(x => x.REST_D_CLASSOPT == "[DUM]").Select(x => x.REST_TAG).ToList();
 
             // Returns without change when no user support is marked with area "[DUM]".
             if (special_Supports.Count() == 0) return;

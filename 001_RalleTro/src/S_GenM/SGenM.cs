@@ -15,11 +15,6 @@ namespace RalleTro.S_GenM
         //==============================
         public void GrdSupp_List_Create_M(List<Tools.GRD_SUPP> gRD_SUPP_NOW)
         {
-            // Removes pick-up node restraints from the shared restraint table before the list is
-            // built, so they are never listed and no longer exist for any later user of
-            // REF_REST_TBLs.
-            REF_REST_TBLs.RemoveAll(r => r.REST_TYPE == Tools.Def.S_RST_PUPNOD);
-            
             List<Tools.GRD_SUPP> gRD_SUPP_ADOPT = new List<Tools.GRD_SUPP>();
             // The caller's list is cleared and refilled in place, so whoever holds this list sees
             // the rebuilt rows.
@@ -27,23 +22,10 @@ namespace RalleTro.S_GenM
 
             List<Tools.GRD_SUPP> gRD_SUPP_ADOPT_USER = new List<Tools.GRD_SUPP>();
 
-            // Only segments with a line type of 0 or more count as valid.
-            var sEGM_IDs = REF_SEGM_TBLs.Where(r => r.SEGM_LINETYPE >= 0).Select(r => r.SEGM_ID).ToList();
-
-            // Valid nodes are the i-nodes of elements whose ELBCNT is 1 plus the j-nodes of
-            // elements whose ELBCNT is -1, with duplicates removed.
-            var nODEs_VALID = CII_EL_TBLs.Where(r => r.CII_EL_TBL_ELBCNT == 1).Select(r => r.CII_EL_TBL_iNODE).Union(CII_EL_TBLs.Where(r => r.CII_EL_TBL_ELBCNT == -1).Select(r => r.CII_EL_TBL_jNODE)).Distinct().ToList();
-            
-
-            // A restraint is kept only if both of its segments are valid (ID2 is compared by
-            // absolute value, so its sign is ignored), node A is valid, and node B is either 0 or
-            // valid. Resting, spring hanger and anchor rows are also dropped unless their backup
-            // type is UAT, 3WAGL or U3WAGL or both nodes are nonzero.
+            // The restraints listed are those on a node of the model's elements.
+            var nODEs_VALID = CII_EL_TBLs.Select(r => r.EL_FROM).Union(CII_EL_TBLs.Select(r => r.EL_TO)).Distinct().ToList();
             var rEFRESTs = from r in REF_REST_TBLs
-                           where sEGM_IDs.Contains(r.REST_SEGM_ID1) && sEGM_IDs.Contains(Math.Abs(r.REST_SEGM_ID2))
-                            && nODEs_VALID.Contains(r.REST_NODE_A) && 
-                                (r.REST_NODE_B == 0 || nODEs_VALID.Contains(r.REST_NODE_B)) && 
-                                (!(r.REST_TYPE == Tools.Def.S_RST_RES || r.REST_TYPE == Tools.Def.S_RST_SPRHAN || r.REST_TYPE == Tools.Def.S_RST_ANC) || r.REST_TYPE_BACKUP == Tools.Def.S_RST_UAT || r.REST_TYPE_BACKUP == Tools.Def.S_RST_3WAGL || r.REST_TYPE_BACKUP == Tools.Def.S_RST_U3WAGL || !(r.REST_NODE_A == 0 || r.REST_NODE_B == 0))
+                           where nODEs_VALID.Contains(r.REST_NODE)
                            orderby r.REST_TAG
                             select new
                            {
