@@ -372,7 +372,7 @@ namespace S_Report
                         }
                         else
                         {
-                            var rbris = from rri in sReport.CII_BEND_TBLs.Where(r => r.BEND_NODE == r1_3.LOAD_TBL.NODE)
+                            var rbris = from rri in sReport.CII_BEND_TBLs.Where(r => r.BEND_REF_NODE == r1_3.LOAD_TBL.NODE)
                                         join bendEL_TBL in sReport.CII_EL_TBLs on rri.BEND_ID equals bendEL_TBL.EL_BENDAUX
                                         select new { bendEL_TBL.EL_REF_LINENO };
 

@@ -156,7 +156,7 @@ namespace S_Report
                     // Elements with EL_RBAUX above zero that also have a rigid entry get a fixed
                     // display size, 50 in inch models and 2 otherwise, scaled by GPS; all others
                     // use their own OD.
-                    if (_r1_0.EL_RBAUX > 0 && sPDF.sReport.PCF_RIGID_TBLs.Where(_ => _.EL_ID == _r1_0.EL_ID).Count() > 0)
+                    if (_r1_0.EL_RBAUX > 0 && sPDF.sReport.PCF_RIGID_TBLs.Where(_ => _.RIGI_ID == _r1_0.EL_RBAUX).Count() > 0)
                         _OD = (sPDF.sReport.COOR_UNIT_L == Unit_Ls.inch ? 50 : 2) * EL_PRITERO.GPS;
                     else
                         _OD = _r1_0.EL_OD * EL_PRITERO.GPS;
