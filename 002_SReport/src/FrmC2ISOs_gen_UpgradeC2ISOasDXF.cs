@@ -261,12 +261,12 @@ namespace S_Report
 								fLUID = divStr[0];
 								sERIAL = divStr[1].Replace('^', '-');
 							}
-							// Matching spec rows are sorted by highest REVISION first. The check
+							// Matching spec rows are sorted by latest revision date first. The check
 							// below lets only the first row for each line number fill a slot, so
 							// the newest revision wins.
 							var _s_LINE_SPEC_TBLs = isArea ? 
-							prjSpecDB_SReport.S_LINE_SPEC_TBLs.Where(v => v.UNIT == aREA && v.FLUID == fLUID && v.SERIAL == sERIAL).OrderByDescending(v => v.REVISION).ToList() :
-							prjSpecDB_SReport.S_LINE_SPEC_TBLs.Where(v => v.FLUID == fLUID && v.SERIAL == sERIAL).OrderByDescending(v => v.REVISION).ToList();
+							prjSpecDB_SReport.S_LINE_SPEC_TBLs.Where(v => v.UNIT == aREA && v.FLUID == fLUID && v.LINE == sERIAL).OrderByDescending(v => v.REV_DATE).ToList() :
+							prjSpecDB_SReport.S_LINE_SPEC_TBLs.Where(v => v.FLUID == fLUID && v.LINE == sERIAL).OrderByDescending(v => v.REV_DATE).ToList();
 
 							foreach (var _s_LINE_SPEC_TBL in _s_LINE_SPEC_TBLs)
 							{
@@ -370,8 +370,8 @@ namespace S_Report
 									// The material, schedule and CA come from the first pipe spec
 									// row for this class that has a matching material code. If
 									// there is no match, the three fields are blanked.
-									var pIPE_SPEC = prjSpecDB_SReport.S_PIPE_SPEC_TBLs.Where(v => v.PIPING_CLASS == _s_LINE_SPEC_TBL.CLASS).Join(
-										RalleTro.Tools.LIB_MATL_TBL.DB_MATL_TBLs, w => w.MATERIAL_CODE, x => x.MATL_CODE, (y, z) => new { z.MATL_DESC, y.PIPE_CA, y.PIPE_PSCH }).FirstOrDefault();
+									var pIPE_SPEC = prjSpecDB_SReport.S_PIPE_SPEC_TBLs.Where(v => v.PIPE_PIPESPEC == _s_LINE_SPEC_TBL.CLASS).Join(
+										RalleTro.Tools.LIB_MATL_TBL.DB_MATL_TBLs, w => w.PIPE_MATCODE, x => x.MATL_ID, (y, z) => new { MATL_DESC = z.MATL_C2_DESC, y.PIPE_CA, y.PIPE_PSCH }).FirstOrDefault();
 									if (pIPE_SPEC != null)
 									{
 										tmpStr = pIPE_SPEC.MATL_DESC.ToString();
