@@ -147,6 +147,10 @@ namespace S_Report
                         isChanged = true;
                     }
                 }
+                else if (obj is COperator op)
+                {
+                    isChanged |= ReplaceInStrings(op.Operands, tagValues);
+                }
                 else if (obj is CSequence inner)
                 {
                     isChanged |= ReplaceInStrings(inner, tagValues);
