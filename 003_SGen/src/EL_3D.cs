@@ -709,7 +709,7 @@ namespace S_Gen
             get { int prec = EL_PRITERO.UNIT_L == Unit_Ls.ft ? 2 : 0; 
                 // The distance is converted to model units and kept to 2 places in feet-inch,
                 // otherwise whole units. Math.Round rounds halves to even, so 1234.5 becomes 1234.
-                return Math.Round(Point3DExtensions.DistanceTo(PT_FROM1, PT_TO1) / EL_PRITERO.GPS, prec); }
+                return Math.Round(HelixToolkit.Wpf.Point3DExtensions.DistanceTo(PT_FROM1, PT_TO1) / EL_PRITERO.GPS, prec); }
         }
         public void CreatTempPipe()
         {

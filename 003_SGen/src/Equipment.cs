@@ -187,7 +187,7 @@ namespace S_Gen
         /// </summary>
         public void Update_EQ_ANCHOR()
         {
-            var eqRow = sGen.REF_EQ_TBLs.Where(r => r.EQ_NAME == EQ_NAME && r.EQ_NOZ_NO == 0).Select(r => new w<string, string, double, double, double>(r.EQ_TYPE, r.EQ_DIR, r.EQ_NOZ_X0, r.EQ_NOZ_Y0, r.EQ_NOZ_Z0)).First();
+            var eqRow = sGen.REF_EQ_TBLs.Where(r => r.EQ_NAME == EQ_NAME && r.EQ_NOZ_NO == 0).Select(r => new { r.EQ_TYPE, r.EQ_DIR, XA = r.EQ_NOZ_X0, YA = r.EQ_NOZ_Y0, ZA = r.EQ_NOZ_Z0 }).First();
             var nozls = sGen.REF_EQ_TBLs.Where(r => r.EQ_NAME == EQ_NAME && r.EQ_NOZ_NO != 0 && r.EQ_NOZ_AVAIL);
             foreach (var nozl in nozls)
             {

@@ -21,7 +21,7 @@ namespace S_Gen
 
         String selectedTab_Old = "tbHome";
         String selectedTab_New = "tbHome";
-        RalleTro.Tools.MyLicense License_SGen = new MyLicense(MyPrograms.S_Gen);
+        RalleTro.Tools.MyLicense License_SGen = new MyLicense(MyPrograms.SGen);
         Brush colorRed = System.Windows.Media.Brushes.Red;
         Brush colorBlack = System.Windows.Media.Brushes.Black;
         Brush colorBlue = System.Windows.Media.Brushes.Blue;
@@ -46,7 +46,7 @@ namespace S_Gen
 
             while (true)
             {
-                FrmLINEID frm = new FrmLINEID(MyPrograms.S_Gen, Config_SGen.FILE_TYPE, sOURCE_TYPE, isoSource_LStrings)
+                FrmLINEID frm = new FrmLINEID(MyPrograms.SGen, Config_SGen.FILE_TYPE, sOURCE_TYPE, isoSource_LStrings)
                 {
                     JOBNOs = jOBNos,
                     JOBNO = Config_SGen.JOBNO,
@@ -353,7 +353,7 @@ namespace S_Gen
             String licesPath = Config_SGen.LICENSE_PATH;
             // The licence check may update the path by reference; it is saved back to the
             // configuration only when the status is Normal.
-            if (this.License_SGen.CheckPGMStatus_Velvania1393694(SGen.ThisVer, ref licesPath) == LicenseStatuses.Normal)
+            if (this.License_SGen.CheckPGMStatus_Velvania1393694(SGen.ThisVer, ref licesPath) == LicenseStatuses.Valid)
             {
                 Config_SGen.LICENSE_PATH = licesPath;
 

@@ -223,7 +223,7 @@ namespace S_Gen
             bool IsFolder_PDF = Config_SGen.ISFOLDER_PDF_CREATOR.ToBool();
             string Folder_beltaLixPDF = Config_SGen.FOLDER_SPDF_CREATOR;
 
-            FrmSPDFCreator frm = new FrmSPDFCreator(RalleTro.Tools.MyPrograms.S_Gen, SPEC_PATH, MyLicense.Company, Folder_PDF, IsFolder_PDF, Folder_beltaLixPDF);
+            FrmSPDFCreator frm = new FrmSPDFCreator(RalleTro.Tools.MyPrograms.SGen, SPEC_PATH, MyLicense.Company, Folder_PDF, IsFolder_PDF, Folder_beltaLixPDF);
 
             frm.JOBNOs = JOBNOs;
             frm.JOBNO = sGen_3D.JOBNO;

@@ -61,7 +61,7 @@ namespace S_Gen
                 // A node counts as an end when it appears at exactly one element end across all
                 // FROM and TO values. A node shared by two elements is a pass-through point and is
                 // dropped here.
-                List<int> ENDNODES = CII_EL_TBLs.Select(r2 => new em<int, int>(r2.EL_ID, r2.EL_FROM)).Union(CII_EL_TBLs.Select(r2 => new em<int, int>(r2.EL_ID, r2.EL_TO))).GroupBy(r => r.NODE).Where(gr => gr.Count() == 1).Select(gr => gr.Key).ToList();
+                List<int> ENDNODES = CII_EL_TBLs.Select(r2 => new { r2.EL_ID, NODE = r2.EL_FROM }).Union(CII_EL_TBLs.Select(r2 => new { r2.EL_ID, NODE = r2.EL_TO })).GroupBy(r => r.NODE).Where(gr => gr.Count() == 1).Select(gr => gr.Key).ToList();
                 ENDNODES.RemoveAll(r => BendNodes.Contains(r)); //Remove EL_BEND_AT nodes
                 List<int> actualNodes = CII_EL_TBLs.Select(r => r.EL_FROM).Union(CII_EL_TBLs.Select(r => r.EL_TO)).Distinct().ToList();
                 // A type-1 restraint whose connecting node lies on the model links two nodes, so

@@ -305,7 +305,7 @@ namespace S_Gen
         {
             REST_NOTE_TBLs.Clear();
 
-            var f_rest_Tags = CII_REST_TBLs.Where(r => r.REST_TAG != "").Select(r => new NodeTagPair<int, string>(r.REST_NODE, r.REST_TAG));
+            var f_rest_Tags = CII_REST_TBLs.Where(r => r.REST_TAG != "").Select(r => new { NODE = r.REST_NODE, TAG = r.REST_TAG });
             foreach (var item in f_rest_Tags)
             {
                 var rNote = REST_NOTE_TBLs.FirstOrDefault(r => r.REST_NODE == item.NODE);
@@ -336,7 +336,7 @@ namespace S_Gen
             }
 
             // Hanger tags are taken as they are, with no bracket stripping.
-            var f_hgrd_Tags = CII_HGRD_TBLs.Where(r => r.HGRD_TAG != "").Select(r => new NodeTagPair<int, string>(r.HGRD_NODE, r.HGRD_TAG));
+            var f_hgrd_Tags = CII_HGRD_TBLs.Where(r => r.HGRD_TAG != "").Select(r => new { NODE = r.HGRD_NODE, TAG = r.HGRD_TAG });
             foreach (var item in f_hgrd_Tags)
             {
                 var rNote = REST_NOTE_TBLs.FirstOrDefault(r => r.REST_NODE == item.NODE);

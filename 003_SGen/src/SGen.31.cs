@@ -211,7 +211,7 @@ namespace S_Gen
                             // and a thickness of 20, it is 20 from Point2 and 80 from Point1. The
                             // else branch also keeps a zero length out of the division.
                             if (R_1_to_2 > tt.FThk * EL_PRITERO.GPS)
-                                element3.PointC = Point3DExtensions.Multiply(Point3D.Add(Point3DExtensions.Multiply(element3.Point1, tt.FThk * EL_PRITERO.GPS), Point3DExtensions.ToVector3D(Point3DExtensions.Multiply(element3.Point2, R_1_to_2 - tt.FThk * EL_PRITERO.GPS))), 1 / R_1_to_2);
+                                element3.PointC = HelixToolkit.Wpf.Point3DExtensions.Multiply(Point3D.Add(HelixToolkit.Wpf.Point3DExtensions.Multiply(element3.Point1, tt.FThk * EL_PRITERO.GPS), HelixToolkit.Wpf.Point3DExtensions.ToVector3D(HelixToolkit.Wpf.Point3DExtensions.Multiply(element3.Point2, R_1_to_2 - tt.FThk * EL_PRITERO.GPS))), 1 / R_1_to_2);
                             else
                                 element3.PointC = element3.Point2;
                             element3.Diameter1 = pipe3.EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;

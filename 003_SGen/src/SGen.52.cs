@@ -175,12 +175,12 @@ namespace S_Gen
             IEnumerable<int> nODEsFLFace = CII_RIGID_TBLs.Where((CII_RIGID_TBL r) => r.RIGI_REF_NODE != 0).Select((CII_RIGID_TBL r) => r.RIGI_REF_NODE).Distinct();
             // Only restraints whose node exists in CII_COOR_TBLs are taken. The list is copied
             // with ToList before the loop, which rewrites REST_NODE.
-            IEnumerable<rn<REF_REST_TBL, int, double, double, double, double>> source = from r1 in REF_REST_TBLs.Where((REF_REST_TBL r1) => (from r2 in CII_COOR_TBLs
+            var source = from r1 in REF_REST_TBLs.Where((REF_REST_TBL r1) => (from r2 in CII_COOR_TBLs
                     where r2.COOR_NODE == r1.REST_NODE
                     select r2).Count() > 0)
                 join r2 in CII_COOR_TBLs on r1.REST_NODE equals r2.COOR_NODE
-                select new rn<REF_REST_TBL, int, double, double, double, double>(r1, r1.REST_NODE, r2.COOR_X, r2.COOR_Y, r2.COOR_Z, r2.COOR_REF_PSIZEN);
-            foreach (rn<REF_REST_TBL, int, double, double, double, double> r1l in source.ToList())
+                select new { REST_TBL = r1, r1.REST_NODE, k1 = r2.COOR_X, k2 = r2.COOR_Y, k3 = r2.COOR_Z, k4 = r2.COOR_REF_PSIZEN };
+            foreach (var r1l in source.ToList())
             {
                 // Any single match on X, Y, Z or size is enough to make a type 5 node a candidate,
                 // so candidates can lie far off. Choosing the nearest one below narrows this down.

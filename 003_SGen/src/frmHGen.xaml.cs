@@ -342,7 +342,7 @@ namespace S_Gen
                 // hides the dimensions without deleting dIM_3D.
                 if (IsViewDim)
                 {
-                    dIM_3D = new DIM_3D(cII_EL_TBL1, cII_EL_TBL2, hGen3D.CII_COOR_TBLs, MyPrograms.S_Gen, false, false);
+                    dIM_3D = new DIM_3D(cII_EL_TBL1, cII_EL_TBL2, hGen3D.CII_COOR_TBLs, MyPrograms.SGen, false, false);
                     foreach (var gr in dIM_3D.V3Ds)
                     {
                          SortViewPort.Children.Add(gr);
@@ -414,7 +414,7 @@ namespace S_Gen
             {
                 if (IsViewDim2)
                 {
-                    dIM_3D2 = new DIM_3D(cII_EL_TBL1, cII_EL_TBL2, hGen3D.CII_COOR_TBL2s, MyPrograms.S_Gen, false, true);
+                    dIM_3D2 = new DIM_3D(cII_EL_TBL1, cII_EL_TBL2, hGen3D.CII_COOR_TBL2s, MyPrograms.SGen, false, true);
                     foreach (var gr in dIM_3D2.V3Ds)
                     {
                         SortViewPort2.Children.Add(gr);
