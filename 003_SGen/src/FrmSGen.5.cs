@@ -105,8 +105,8 @@ namespace S_Gen
             // old numbers. An old node listed twice in the map would give that element more than
             // one match, and the last match wins.
             foreach (var item in hGen3D.CII_EL_TBLs
-                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.EL_FROM, n => n.OLD_NODE, (m, n) => new { eL_TBL = m, NODE_FROM = n.NEW_NODE})                
-                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.eL_TBL.EL_TO, n => n.OLD_NODE, (m, n) => new { m.eL_TBL, m.NODE_FROM, NODE_TO = n.NEW_NODE})                
+                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.EL_FROM, n => n.NODE_OLD, (m, n) => new { eL_TBL = m, NODE_FROM = n.NODE_NEW})                
+                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.eL_TBL.EL_TO, n => n.NODE_OLD, (m, n) => new { m.eL_TBL, m.NODE_FROM, NODE_TO = n.NODE_NEW})                
                 .ToList())
             {
                 item.eL_TBL.EL_FROM = item.NODE_FROM;
@@ -127,7 +127,7 @@ namespace S_Gen
             // gets nodes 29 and 28, which assumes the renumbering leaves those two numbers free
             // ahead of each bend.
             foreach (var item in hGen3D.CII_BEND_TBLs
-                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.BEND_REF_NODE, n => n.OLD_NODE, (m, n) => new { bEND_TBL = m, BEND_REF_NODE = n.NEW_NODE })
+                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.BEND_REF_NODE, n => n.NODE_OLD, (m, n) => new { bEND_TBL = m, BEND_REF_NODE = n.NODE_NEW })
                 .ToList())
             {
                 item.bEND_TBL.BEND_REF_NODE = item.BEND_REF_NODE;
@@ -141,7 +141,7 @@ namespace S_Gen
             }
 
             foreach (var item in hGen3D.CII_SIFS_TBLs
-                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.SIFS_REF_NODE, n => n.OLD_NODE, (m, n) => new { sIFS_TBL = m, SIFS_REF_NODE = n.NEW_NODE })
+                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.SIFS_REF_NODE, n => n.NODE_OLD, (m, n) => new { sIFS_TBL = m, SIFS_REF_NODE = n.NODE_NEW })
                 .ToList())
             {
                 item.sIFS_TBL.SIFS_REF_NODE = item.SIFS_REF_NODE;
@@ -156,7 +156,7 @@ namespace S_Gen
             }
 
             foreach (var item in hGen3D.CII_RIGID_TBLs
-                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.RIGI_REF_NODE, n => n.OLD_NODE, (m, n) => new { rIGID_TBL = m, RIGI_REF_NODE = n.NEW_NODE })
+                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.RIGI_REF_NODE, n => n.NODE_OLD, (m, n) => new { rIGID_TBL = m, RIGI_REF_NODE = n.NODE_NEW })
                 .ToList())
             {
                 item.rIGID_TBL.RIGI_REF_NODE = item.RIGI_REF_NODE;
@@ -180,7 +180,7 @@ namespace S_Gen
             }
 
             foreach (var item in hGen3D.CII_COOR_TBLs
-                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.COOR_NODE, n => n.OLD_NODE, (m, n) => new { cOOR_TBL = m, COOR_NODE = n.NEW_NODE })
+                .Join(sGen_3D.REF_NODEMAPP_TBLs, m => m.COOR_NODE, n => n.NODE_OLD, (m, n) => new { cOOR_TBL = m, COOR_NODE = n.NODE_NEW })
                 .ToList())
             {
                 item.cOOR_TBL.COOR_NODE = item.COOR_NODE;

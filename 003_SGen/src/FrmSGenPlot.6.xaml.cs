@@ -38,7 +38,7 @@ namespace S_Gen
             // mapping entry; ids of 0 or below are dropped. Each mapping row that matches gives
             // one more marker.
             var modelNodes_r1 = (from r1 in restNODEs.Where(x => x > 0)
-                                 join r2 in sGen.CII_COOR_TBLs on r1 equals r2.NODE_ID
+                                 join r2 in sGen.CII_COOR_TBLs on r1 equals r2.COOR_NODE
                                  select new { r1, r2 } into rs
                                  join r3 in sGen.REF_NODEMAPP_TBLs on rs.r2.REF_ELID equals r3.REF_ELID
                                  select new
@@ -111,7 +111,7 @@ namespace S_Gen
             var modelNodes1 = from r2 in (from r1 in (from r in sGen.CII_EL_TBLs
                                                       where r.EL_ISANC == false
                                                       && r.EL_ISBEND == true //Bends
-                                                      join r1 in sGen.CII_COOR_TBLs on r.EL_TNA equals r1.NODE_ID
+                                                      join r1 in sGen.CII_COOR_TBLs on r.EL_TNA equals r1.COOR_NODE
                                               select new { r, r1 })
                                                join r2 in sGen.CII_EL_TBLs on r1.r.EL_FNA equals r2.EL_TNA
                                                select new { r1, r2 })

@@ -177,7 +177,7 @@ namespace S_Gen
 
             // Rows with an empty TAG are dropped from the shared reference list itself, not just
             // from this grid, so later users of REF_REST_TBLs no longer see them.
-            sGen.REF_REST_TBLs.RemoveAll(r => r.TAG == "");
+            sGen.REF_REST_TBLs.RemoveAll(r => r.REST_TAG == "");
 
             // The BASE, NOW and USER lists are rebuilt from scratch on every call, and each row ID
             // is its index in its own list. The Clear methods index NOW and BASE rows by the same
@@ -185,7 +185,7 @@ namespace S_Gen
             gRD_SUPP_BASE.Clear(); gRD_SUPP_NOW.Clear(); gRD_SUPP_USER.Clear();
 
             var l_Segm = sGen.REF_SEGM_TBLs.Where(r => r.FR_PORT != "ALL_INTE..").Select(r => r.SEGM_NO).ToList();
-            var nodes = sGen.CII_EL_TBLs.Select(r => r.FROM_NODE).Union(sGen.CII_EL_TBLs.Select(r => r.TO_NODE)).Distinct().ToList();
+            var nodes = sGen.CII_EL_TBLs.Select(r => r.EL_FROM).Union(sGen.CII_EL_TBLs.Select(r => r.EL_TO)).Distinct().ToList();
 
             // when N1s and N2s are null and there is a Lim which has same length as element REST_DI, the error occurs
             var goodnodes = sGen.CII_EL_TBLs

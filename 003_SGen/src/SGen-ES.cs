@@ -117,7 +117,7 @@ namespace S_Gen
         {
             foreach (var r in VBoxes)
             {
-                r.SetEL_ID(numAdd + r.EL_ID);
+                r.EL_ID = numAdd + r.EL_ID;
                 r.F_ID += numAdd;
                 r.EL_TO += numAdd;
             }

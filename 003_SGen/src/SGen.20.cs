@@ -134,7 +134,7 @@ namespace S_Gen
             foreach (int r1 in REF_REST_TBLs.Where(r => r.REST_NODE != null).Select(r => (int)r.REST_NODE).Union(HGRD).Union(FIXED).Distinct())
             {
                 //Add Node Coord
-                var nc = REF_NODEMAPP_TBLs.Where(r => r.ORI_NODE == r1).Join(CII_COOR_TBLs, a => a.MAPP_NODE, b => b.COOR_REF_NODE,
+                var nc = REF_NODEMAPP_TBLs.Where(r => r.NODE_OLD == r1).Join(CII_COOR_TBLs, a => a.MAPP_NODE, b => b.COOR_REF_NODE,
                   (a, b) => new { a.NODE_NEW, b.COOR_X, b.COOR_Y, b.COOR_Z, b.COOR_REF_PSIZEN }).FirstOrDefault();
 
                 // Nodes without a mapping to coordinates are skipped entirely.
@@ -156,7 +156,7 @@ namespace S_Gen
                     // supplies both the file ID and the direction.
                     if (Fid == -1)
                     {
-                        var r3 = CII_EL_TBLs.Where(r => r.EL_REF_TO == r1).FirstOrDefault();
+                        var r3 = CII_EL_TBLs.Where(r => r.EL_TO == r1).FirstOrDefault();
                         if (r3 != null)
                         {
                             Fid = r3.EL_REF_FID;

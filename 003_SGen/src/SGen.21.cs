@@ -41,7 +41,7 @@ namespace S_Gen
                         SIFS_REF_NODE = x.SIFS_REF_NODE,
                         SIFS_I = x.SIFS_I,
                         SIFS_O = x.SIFS_O,
-                        SIFS_NEW_NODE = y.NEW_NODE,
+                        SIFS_NEW_NODE = y.NODE_NEW,
                         SIFS_ID = x.SIFS_ID,
                         SIFS_RPAD_THK = x.SIFS_RPAD_THK
                     })).ToList();
@@ -194,7 +194,7 @@ namespace S_Gen
                     // the element that ends at the node and comes from the lowest higher node.
                     if (REF_TYPECODE == 1)     // BRANCH
                     {
-                        var TMP6 = CII_EL_TBLs.Where(x => x.EL_NODE1 < NodeNumber && x.EL_NODE2 == NodeNumber).OrderByDescending(x => x.EL_NODE1).ThenByDescending(x => x.EL_THK).FirstOrDefault();
+                        var TMP6 = CII_EL_TBLs.Where(x => x.EL_FROM < NodeNumber && x.EL_TO == NodeNumber).OrderByDescending(x => x.EL_FROM).ThenByDescending(x => x.EL_THK).FirstOrDefault();
                         if (TMP6 != null)
                         {
                             l_EL_ID = TMP6.EL_ID;
@@ -203,7 +203,7 @@ namespace S_Gen
                     }
                     else
                     {
-                        var TMP6 = CII_EL_TBLs.Where(x => x.EL_NODE1 > NodeNumber && x.EL_NODE2 == NodeNumber).OrderBy(x => x.EL_NODE1).FirstOrDefault();
+                        var TMP6 = CII_EL_TBLs.Where(x => x.EL_FROM > NodeNumber && x.EL_TO == NodeNumber).OrderBy(x => x.EL_FROM).FirstOrDefault();
                         if (TMP6 != null)
                         {
                             l_EL_ID = TMP6.EL_ID;
@@ -216,7 +216,7 @@ namespace S_Gen
                     // and no 13 extra lines.
                     if (l_EL_ID == 0)
                     {
-                        var TMP6 = CII_EL_TBLs.Where(x => x.EL_NODE1 == NodeNumber).OrderBy(x => x.EL_ID).FirstOrDefault();
+                        var TMP6 = CII_EL_TBLs.Where(x => x.EL_FROM == NodeNumber).OrderBy(x => x.EL_ID).FirstOrDefault();
                         if (TMP6 != null)
                         {
                             l_EL_ID = TMP6.EL_ID;

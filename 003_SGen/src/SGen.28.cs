@@ -18,7 +18,7 @@ namespace S_Gen
         {
             foreach (var item in VBoxes)
             {
-                item.SetEL_ID(numAdd + item.EL_ID);
+                item.EL_ID = numAdd + item.EL_ID;
             }
             foreach (var item in CII_EL_TBLs)
             {

@@ -40,8 +40,8 @@ namespace S_Gen
             // element missing any of them is skipped. Bend, rigid and "RIG" rows are left joins
             // and fall back to default values. EQ and SEGM ids shift by one so that -1 becomes 0.
             var CII_EL_TBLMores = from c in (from CII_EL_TBL in CII_EL_TBLs where CII_EL_TBL.EL_REF_TAG != "RIG" && CII_EL_TBL.EL_REF_TAG != "CII_WARNING" select CII_EL_TBL)
-                                  join A in CII_COOR_TBLs on c.EL_FROM equals A.IDNO
-                                  join B in CII_COOR_TBLs on c.EL_TO equals B.IDNO
+                                  join A in CII_COOR_TBLs on c.EL_FROM equals A.COOR_NODE
+                                  join B in CII_COOR_TBLs on c.EL_TO equals B.COOR_NODE
                                   join
                                   D in (from CII_BEND_TBL in CII_BEND_TBLs where CII_BEND_TBL.BEND_DEG != 0 select CII_BEND_TBL)
                                   on c.EL_CO equals D.BEND_EL_CO into Ds

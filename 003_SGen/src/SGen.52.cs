@@ -184,7 +184,7 @@ namespace S_Gen
             {
                 // Any single match on X, Y, Z or size is enough to make a type 5 node a candidate,
                 // so candidates can lie far off. Choosing the nearest one below narrows this down.
-                IEnumerable<CII_COOR_TBL> source2 = CII_COOR_TBLs.Where((CII_COOR_TBL r2) => r2.COOR_NODE_TYPE == 5 && (r1l.k1 == r2.COOR_X || r1l.k2 == r2.COOR_Y || r1l.k3 == r2.COOR_Z || r1l.k4 == r2.COOR_PSIZEN));
+                IEnumerable<CII_COOR_TBL> source2 = CII_COOR_TBLs.Where((CII_COOR_TBL r2) => r2.COOR_NODE_TYPE == 5 && (r1l.k1 == r2.COOR_X || r1l.k2 == r2.COOR_Y || r1l.k3 == r2.COOR_Z || r1l.k4 == r2.COOR_REF_PSIZEN));
                 if (source2.Count() <= 0)
                 {
                     continue;
@@ -192,7 +192,7 @@ namespace S_Gen
 
                 // The nearest candidate wins. OrderBy is stable, so on equal distances the earlier
                 // row in CII_COOR_TBLs is kept.
-                CII_COOR_TBL cII_COOR_TBL = source2.OrderBy((CII_COOR_TBL r2) => new Point3D(r1l.k1, r1l.k2, r1l.k3).DistanceBetween(new Point3D(r2.COOR_X, r2.COOR_Y, r2.COOR_Z))).First();
+                CII_COOR_TBL cII_COOR_TBL = source2.OrderBy((CII_COOR_TBL r2) => HelixToolkit.Wpf.Point3DExtensions.DistanceTo(new Point3D(r1l.k1, r1l.k2, r1l.k3), new Point3D(r2.COOR_X, r2.COOR_Y, r2.COOR_Z))).First();
                 r1l.REST_TBL.REST_NODE = cII_COOR_TBL.COOR_NODE;
                 // The largest OD element at the node is preferred, and among those the one with
                 // the smallest vertical component.

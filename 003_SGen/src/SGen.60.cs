@@ -167,7 +167,7 @@ namespace S_Gen
                     // ITEM_KEY that has a node mapping and coordinates for its mapped new node.
                     // NODE prints the original ITEM_KEY, but the coordinates come from the mapped
                     // node.
-                    var c_EL_TBL = CII_EL_TBLs.Where(x => x.ITEM_KEY > 0).Join(REF_NODEMAPP_TBLs, x => x.ITEM_KEY, xx => xx.NODE_ORIGINAL, (x, xx) => new { c_EL_TBL = x, c_REF_NODEMAPP_TBL = xx }).Join(CII_COOR_TBLs, xx => xx.c_REF_NODEMAPP_TBL.NODE_NEW, xxx => xxx.COOR_ITEM, (xx, xxx) => new { xx.c_EL_TBL, c_COOR_TBL = xxx }).OrderBy(x => x.c_EL_TBL.ELEMENT_KEY).Select(x => new { NODE_NEW = x.c_EL_TBL.ITEM_KEY, x.c_COOR_TBL.COOR_X, x.c_COOR_TBL.COOR_Y, x.c_COOR_TBL.COOR_Z, x.c_COOR_TBL.COOR_UNIT_L }).FirstOrDefault();
+                    var c_EL_TBL = CII_EL_TBLs.Where(x => x.ITEM_KEY > 0).Join(REF_NODEMAPP_TBLs, x => x.ITEM_KEY, xx => xx.NODE_OLD, (x, xx) => new { c_EL_TBL = x, c_REF_NODEMAPP_TBL = xx }).Join(CII_COOR_TBLs, xx => xx.c_REF_NODEMAPP_TBL.NODE_NEW, xxx => xxx.COOR_NODE, (xx, xxx) => new { xx.c_EL_TBL, c_COOR_TBL = xxx }).OrderBy(x => x.c_EL_TBL.ELEMENT_KEY).Select(x => new { NODE_NEW = x.c_EL_TBL.ITEM_KEY, x.c_COOR_TBL.COOR_X, x.c_COOR_TBL.COOR_Y, x.c_COOR_TBL.COOR_Z, x.c_COOR_TBL.COOR_UNIT_L }).FirstOrDefault();
                     if (c_EL_TBL != null)
                     {
                         var NORTH_DIR = config_SGen.NORTH_DIR;

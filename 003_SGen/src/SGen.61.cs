@@ -267,8 +267,8 @@ namespace S_Gen
                                select new
                                {
                                    old_refno = R.EL_REF_FID,
-                                   new_node_from = R.NODE_FROM,
-                                   new_node_to = R.NODE_TO,
+                                   new_node_from = R.EL_FROM,
+                                   new_node_to = R.EL_TO,
                                })
                 on bend_tbl.OLD_REFNO equals refno.old_refno
                 join b in CII_BEND_TBLs.Where(r => r.DL > 0.0) on bend_tbl.OLD_REFNO equals b.OLD_REFNO

@@ -202,7 +202,7 @@ namespace S_Gen
             // its old node number in the output.
             var dSIFTs = from s1 in CII_SIFS_TBLs
                          where s1.SIFS_LN_KEY == 1
-                         join m1 in REF_NODEMAPP_TBLs on s1.NODE equals m1.NODE_OLD
+                         join m1 in REF_NODEMAPP_TBLs on s1.SIFS_REF_NODE equals m1.NODE_OLD
                          select new { s1.SIFS_ID, s1.SIFS_CONTENTS, m1.NODE_NEW };
             foreach (var r1_1 in dSIFTs)
             {

@@ -329,8 +329,8 @@ namespace S_Gen
             // node. Rows follow COOR_LINE_KEY order.
             var COOR3 = (from r in
                                      (from z in CII_COOR_TBLs
-                                      where z.COOR_NODE1 != 0
-                                      join r in REF_NODEMAPP_TBLs on z.COOR_NODE1 equals r.ID
+                                      where z.COOR_NODE != 0
+                                      join r in REF_NODEMAPP_TBLs on z.COOR_NODE equals r.ID
                                       select new { z, r })
                              orderby r.z.COOR_LINE_KEY
                              select new { r.z.COOR_NODE1, r.z.COOR_X, r.z.COOR_Y, r.z.COOR_Z, r.z.COOR_X9, r.z.COOR_Z9, r.z.COOR_NODE2 });

@@ -16,13 +16,13 @@ public partial class SGen
             // starts a type 1 element, so that both can be rewritten together.
             var tmpRestList = (from a in CII_REST_TBLs.Where(x => x.REST_TYPE == 8)
                                join b in CII_EL_TBLs.Where(x => x.EL_TYPE == 1) on a.REST_NODE equals b.EL_FROMNODE
-                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 10) on new { a.REST_NODE, a.GUID } equals new { c.REST_NODE, c.GUID }
+                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 10) on new { a.REST_NODE, a.GUID } equals new { c.REST_NODE, c.REST_GUID }
                                select new { a.REST_NODE, b.EL_FROMNODE, b.EL_TONODE, a.GUID, c.LINE_NUM }).ToList();
 
             foreach (var x in tmpRestList)
             {
-                var w = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 8 && l.REST_NODE == x.REST_NODE && l.GUID == x.GUID);
-                var rw = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 10 && l.REST_NODE == x.REST_NODE && l.GUID == x.GUID);
+                var w = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 8 && l.REST_NODE == x.REST_NODE && l.REST_GUID == x.GUID);
+                var rw = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 10 && l.REST_NODE == x.REST_NODE && l.REST_GUID == x.GUID);
                 if (w != null && rw != null)
                 {
                     // The type 8 support becomes type 2 along X, and its type 10 partner becomes
@@ -52,13 +52,13 @@ public partial class SGen
         {
             var tmpRestList = (from a in CII_REST_TBLs.Where(x => x.REST_TYPE == 10)
                                join b in CII_EL_TBLs.Where(x => x.EL_TYPE == 1) on a.REST_NODE equals b.EL_FROMNODE
-                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 8) on new { a.REST_NODE, a.GUID } equals new { c.REST_NODE, c.GUID }
+                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 8) on new { a.REST_NODE, a.GUID } equals new { c.REST_NODE, c.REST_GUID }
                                select new { a.REST_NODE, b.EL_FROMNODE, b.EL_TONODE, a.GUID, c.LINE_NUM }).ToList();
 
             foreach (var x in tmpRestList)
             {
-                var w = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 10 && l.REST_NODE == x.REST_NODE && l.GUID == x.GUID);
-                var rw = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 8 && l.REST_NODE == x.REST_NODE && l.GUID == x.GUID);
+                var w = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 10 && l.REST_NODE == x.REST_NODE && l.REST_GUID == x.GUID);
+                var rw = CII_REST_TBLs.FirstOrDefault(l => l.REST_TYPE == 8 && l.REST_NODE == x.REST_NODE && l.REST_GUID == x.GUID);
                 if (w != null && rw != null)
                 {
                     w.REST_TYPE = 2;
@@ -93,13 +93,13 @@ public partial class SGen
         // missing reference support gives connecting node 0, and a missing map entry gives VH
         // (0,0,0).
         var results = from a in CII_REST_TBLs
-                      join m in REF_NODEMAPP_TBLs on a.REST_NODE equals m.OLD_NODE into ms
+                      join m in REF_NODEMAPP_TBLs on a.REST_NODE equals m.NODE_OLD into ms
                       from z in ms.DefaultIfEmpty()
                       join rr in REF_REST_TBLs.Where(l => l.CNODE > 0).Select(l => new { l.REST_NODE, l.CNODE }).Distinct() on a.REST_NODE equals rr.REST_NODE into bs
                       from b in bs.DefaultIfEmpty()
-                      join n in REF_NODEMAPP_TBLs on (b == null ? 0 : b.CNODE) equals n.OLD_NODE into ns
+                      join n in REF_NODEMAPP_TBLs on (b == null ? 0 : b.CNODE) equals n.NODE_OLD into ns
                       from zc in ns.DefaultIfEmpty()
-                      join cc in CII_COOR_TBLs on (z == null || IsZero(z) ? a.REST_NODE : z.NEW_NODE).ToInt() equals cc.EDT_NODE into cs
+                      join cc in CII_COOR_TBLs on (z == null || IsZero(z) ? a.REST_NODE : z.NEW_NODE).ToInt() equals cc.COOR_NODE into cs
                       from c in cs.DefaultIfEmpty()
                       orderby a.LINE_NUM, a.REST_NODE
                       select new
