@@ -1,0 +1,55 @@
+using RalleTro.Tools;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace RalleTro.Tests
+{
+    // The special-supports list written to Excel and read back (ExcelforSpecialSupports).
+    public class ExcelSpecialSupportsTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "RalleTroExcel_" + Guid.NewGuid().ToString("N"));
+
+        public ExcelSpecialSupportsTests() => Directory.CreateDirectory(folder);
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        [Fact]
+        public void SpecialSupportListRoundTripsThroughExcelSortedByTag()
+        {
+            string path = Path.Combine(folder, "SS_List.xlsx");
+            var supports = new List<USER_REST_TBL>
+            {
+                new USER_REST_TBL { JOBNO = "J-100", REST_TAG = "SS-02", REST_TYPE_STR = "GUIDE,LINESTOP", REST_D_PSIZE = "4", REST_D_LENGTH = "300", REST_D_CLASSOPT = "A1" },
+                new USER_REST_TBL { JOBNO = "J-100", REST_TAG = "SS-01", REST_TYPE_STR = "SPECIAL", REST_D_PSIZE = "", REST_D_LENGTH = "", REST_D_CLASSOPT = "" },
+            };
+
+            ExcelforSpecialSupports.ExportSpeicalSupportList(supports, path);
+            var read = new List<USER_REST_TBL>();
+            ExcelforSpecialSupports.ImportpeicalSupportList(read, path);
+
+            Assert.Equal("SS_List.xlsx", ExcelforSpecialSupports.XlsFileName);
+            Assert.Equal(new[] { "SS-01", "SS-02" }, read.Select(r => r.REST_TAG));
+            USER_REST_TBL guide = read[1];
+            Assert.Equal(("J-100", "GUIDE,LINESTOP", "4", "300", "A1"), (guide.JOBNO, guide.REST_TYPE_STR, guide.REST_D_PSIZE, guide.REST_D_LENGTH, guide.REST_D_CLASSOPT));
+            Assert.Equal("", read[0].REST_D_PSIZE);
+        }
+
+        [Fact]
+        public void ImportReadsNoRowsWhenAHeaderIsMissing()
+        {
+            string path = Path.Combine(folder, "NoClassOption.xlsx");
+            var data = new string[,] { { "Project No", "Tag No", "Support Types", "Dummy Size (If Any)", "Dummy Length (If Any)" }, { "J-1", "SS-01", "SPECIAL", "2", "100" } };
+            var excel = new MyExcel(ref path);
+            excel.AddWorkSheet("SS_List", data, new MyCellFormat[2, 5], new double[5]);
+            excel.Close();
+
+            var read = new List<USER_REST_TBL>();
+            ExcelforSpecialSupports.ImportpeicalSupportList(read, path);
+
+            Assert.Empty(read);
+        }
+    }
+}
