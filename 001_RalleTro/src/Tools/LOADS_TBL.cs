@@ -290,6 +290,99 @@ namespace RalleTro.Tools
         public double C_NORTH { get; set; }
         public double C_EAST { get; set; }
         public double C_EL { get; set; }
+
+        /// <summary>
+        /// Friction (_F), occupancy (_OO_D) and wind (_OO_W) loads in model axes, as the STAAD load
+        /// cases PF, LU and WXP/WZP hold them.
+        /// </summary>
+        public double FX_F { get; set; }
+        public double FZ_F { get; set; }
+        public double FX_OO_D { get; set; }
+        public double FY_OO_D { get; set; }
+        public double FZ_OO_D { get; set; }
+        public double FX_OO_W { get; set; }
+        public double FZ_OO_W { get; set; }
+
+        /// <summary>
+        /// The steel member the load stands on ("Beam-12") and the nearest column, each with the
+        /// load's offset text ("dist=..."); "" until StrSteel assigns them, "N/A" when none is found.
+        /// </summary>
+        public string BEAMNAME { get; set; } = "";
+        public string BEAMDISTANCE { get; set; } = "";
+        public string COLNAME { get; set; } = "";
+        public string COLDISTANCE { get; set; } = "";
+        #endregion
+
+        #region -------------------- STAAD load cases ------------------------------------------------
+        // The forces written into the STAAD load cases: R3 empty pipe (PE-Y), R4 operating fluid
+        // (PO-Y) and 5 hydro test (PT) above the empty pipe (the STAAD reader adds FY_E back),
+        // 6 friction (PF), 7 anchor and guide (PA), 8 occupancy (LU), 14/16 wind in X/Z (WXP/WZP).
+        public double FY_E_STAAD => FY_E;
+        public double FY_OPE_E_STAAD => FY_OPE - FY_E;
+        public double FY_H_E_STAAD => FY_H - FY_E;
+        public double FX_F_STAAD => FX_F;
+        public double FZ_F_STAAD => FZ_F;
+        public double FX_OPE_STAAD => FX_OPE;
+        public double FZ_OPE_STAAD => FZ_OPE;
+        public double FX_OO_D_STAAD => FX_OO_D;
+        public double FY_OO_D_STAAD => FY_OO_D;
+        public double FZ_OO_D_STAAD => FZ_OO_D;
+        public double FX_OO_W_STAAD => FX_OO_W;
+        public double FZ_OO_W_STAAD => FZ_OO_W;
+
+        /// <summary>
+        /// Takes the stress job's load (lOADS_TBL, a "MAX" row) into this STAAD load: its node, job
+        /// and line, and the load of each STAAD case. Occupancy and wind take the larger of the
+        /// plus and minus directions where the job gives only those.
+        /// </summary>
+        public void UpdateforSTAAD(LOADS_TBL lOADS_TBL)
+        {
+            if (lOADS_TBL == null) return;
+            NODE = lOADS_TBL.NODE;
+            ISO_FID = lOADS_TBL.ISO_FID;
+            CALCID = lOADS_TBL.CALCID;
+            CALCNAME = lOADS_TBL.CALCNAME;
+            ISONAME = lOADS_TBL.ISONAME;
+            FUNITS = lOADS_TBL.FUNITS;
+            MUNITS = lOADS_TBL.MUNITS;
+            OD = lOADS_TBL.OD;
+            NPS = lOADS_TBL.NPS;
+            LINENO = lOADS_TBL.LINENO;
+            LINEAREA = lOADS_TBL.LINEAREA;
+            LINEPIPESPEC = lOADS_TBL.LINEPIPESPEC;
+            C_EL_TOS = lOADS_TBL.C_EL_TOS;
+
+            FY_E = lOADS_TBL.FY_E;
+            FY_S = lOADS_TBL.FY_S;
+            FY_OPE = lOADS_TBL.FY_OPE;
+            FY_H = lOADS_TBL.FY_H;
+            FX_F = lOADS_TBL.FX_F;
+            FZ_F = lOADS_TBL.FZ_F;
+            FX_OPE = lOADS_TBL.FX_OPE;
+            FZ_OPE = lOADS_TBL.FZ_OPE;
+            FX_OO_D = lOADS_TBL.FX_OO_D != 0 ? lOADS_TBL.FX_OO_D : MyFunctions.BigABS(lOADS_TBL.FX_OO_D_MINUS, lOADS_TBL.FX_OO_D_PLUS);
+            FY_OO_D = lOADS_TBL.FY_OO_D != 0 ? lOADS_TBL.FY_OO_D : MyFunctions.BigABS(lOADS_TBL.FY_OO_D_MINUS, lOADS_TBL.FY_OO_D_PLUS);
+            FZ_OO_D = lOADS_TBL.FZ_OO_D != 0 ? lOADS_TBL.FZ_OO_D : MyFunctions.BigABS(lOADS_TBL.FZ_OO_D_MINUS, lOADS_TBL.FZ_OO_D_PLUS);
+            FX_OO_W = lOADS_TBL.FX_OO_W != 0 ? lOADS_TBL.FX_OO_W : MyFunctions.BigABS(lOADS_TBL.FX_OO_W_MINUS, lOADS_TBL.FX_OO_W_PLUS);
+            FZ_OO_W = lOADS_TBL.FZ_OO_W != 0 ? lOADS_TBL.FZ_OO_W : MyFunctions.BigABS(lOADS_TBL.FZ_OO_W_MINUS, lOADS_TBL.FZ_OO_W_PLUS);
+        }
+
+        /// <summary>
+        /// Turns the horizontal loads (X, Z pairs) about the vertical axis as STAADModel turns its
+        /// nodes: X' = Z sin + X cos, Z' = Z cos - X sin.
+        /// </summary>
+        public static void RotateLoads(LOADS_TBL lOADS_TBL, double sinea, double cosinea)
+        {
+            if (lOADS_TBL == null) return;
+            (double, double) turn(double x, double z) => (z * sinea + x * cosinea, z * cosinea - x * sinea);
+            (lOADS_TBL.FX, lOADS_TBL.FZ) = turn(lOADS_TBL.FX, lOADS_TBL.FZ);
+            (lOADS_TBL.FX_OPE, lOADS_TBL.FZ_OPE) = turn(lOADS_TBL.FX_OPE, lOADS_TBL.FZ_OPE);
+            (lOADS_TBL.FX_F, lOADS_TBL.FZ_F) = turn(lOADS_TBL.FX_F, lOADS_TBL.FZ_F);
+            (lOADS_TBL.FX_OO, lOADS_TBL.FZ_OO) = turn(lOADS_TBL.FX_OO, lOADS_TBL.FZ_OO);
+            (lOADS_TBL.FX_OO_D, lOADS_TBL.FZ_OO_D) = turn(lOADS_TBL.FX_OO_D, lOADS_TBL.FZ_OO_D);
+            (lOADS_TBL.FX_OO_W, lOADS_TBL.FZ_OO_W) = turn(lOADS_TBL.FX_OO_W, lOADS_TBL.FZ_OO_W);
+            (lOADS_TBL.FX_T, lOADS_TBL.FZ_T) = turn(lOADS_TBL.FX_T, lOADS_TBL.FZ_T);
+        }
         #endregion
     }
 }

@@ -614,6 +614,8 @@ namespace RalleTro.Tools
                 {
                     r5.FE_F = MyFunctions.BigABS(rs5.Min(r => r.FE), rs5.Max(r => r.FE));
                     r5.FN_F = MyFunctions.BigABS(rs5.Min(r => r.FN), rs5.Max(r => r.FN));
+                    r5.FX_F = MyFunctions.BigABS(rs5.Min(r => r.FX), rs5.Max(r => r.FX));
+                    r5.FZ_F = MyFunctions.BigABS(rs5.Min(r => r.FZ), rs5.Max(r => r.FZ));
                 }
 
                 var rs6 = LOADS_TBLs.Where(r =>

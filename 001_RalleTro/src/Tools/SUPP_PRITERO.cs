@@ -128,6 +128,96 @@ namespace RalleTro.Tools
             }
         }
 
+        public int EL_ID => EL_TBL == null ? 0 : EL_TBL.EL_ID;
+        public int SEGM_ID => EL_TBL == null ? 0 : EL_TBL.EL_REF_SEGNO;
+        /// <summary>
+        /// The stress file (EL_REF_FID) and line of the element the support sits on, as EL_PRITERO
+        /// gives them for the pipe.
+        /// </summary>
+        public int FILE_ID => EL_TBL == null ? -1 : EL_TBL.EL_REF_FID;
+        public string LINE_NO => EL_TBL?.EL_REF_LINENO == null ? "N/A" : EL_TBL.EL_REF_LINENO.Replace("N/A-N/A", "N/A").Replace('^', '-');
+        /// <summary>
+        /// The node as the tables show it: "node @cnode" when connected to another node.
+        /// </summary>
+        public string NODE_S => CNODE > 0 ? string.Format("{0} @{1}", NODE, CNODE) : NODE.ToString();
+        /// <summary>
+        /// A hanger (restraint type -1000 among the meshes' types).
+        /// </summary>
+        public bool IsSpring => REST_TYPEs.Contains(-1000);
+        /// <summary>
+        /// A vertical restraint (Y/+Y, or Z/+Z in a Z-up model) is among the support's types.
+        /// </summary>
+        public bool IsIncludeYSupp => REST_TYPEs.Any(t => EL_PRITERO.IsZUp ? (t == 4 || t == 15) : (t == 3 || t == 14));
+        /// <summary>
+        /// The support carries a line up to the structure above it (set by the IFC export's callers).
+        /// </summary>
+        public bool IswithUppderLine { get; set; }
+        /// <summary>
+        /// A displaced (hot case) copy made by ReturnDeformedSupports.
+        /// </summary>
+        public bool IsforHot { get; set; }
+
+        /// <summary>
+        /// The texts the IFC export writes into the support's stress property set: types, loads per
+        /// case, friction, gap, engineering tag and note; the programs fill them from their tables.
+        /// </summary>
+        public string StringforTypes { get; set; }
+        public string StringforLoads { get; set; }
+        public string StringforLoads_HYD { get; set; }
+        public string StringforLoads_SUS { get; set; }
+        public string StringforLoads_OPE { get; set; }
+        public string StringforLoads_WNC { get; set; }
+        public string StringforLoads_FV_MAX { get; set; }
+        public string StringforLoads_FX_OPE { get; set; }
+        public string StringforLoads_FY_OPE { get; set; }
+        public string StringforLoads_FZ_OPE { get; set; }
+        public string StringforLoads_FY_T { get; set; }
+        public string StringforLoads_FZ_T { get; set; }
+        public string StringforFriction { get; set; }
+        public string StringforGap { get; set; }
+        public string StringEngTag { get; set; }
+        public string StringNote { get; set; }
+
+        /// <summary>
+        /// Adds to sUPP_PRITEROHs a hot copy (IsforHot) of each support, moved by its node's
+        /// displacement (DX/DY/DZ_MAX times shapeFactor), as EL_PRITERO.ReturnDeformedPiping does for
+        /// the pipe: matched by node alone for one stress file (stressfile_ID given), else by file
+        /// and node. Supports without a displacement row are copied in place only when
+        /// isIncludeNotDisplaced.
+        /// </summary>
+        public static void ReturnDeformedSupports(List<SUPP_PRITERO> sUPP_3DMs, List<DISPLACEMENTS_TBL> dISPLACEMENTS_TBLs, string stressfile_ID,
+            double shapeFactor, bool isIncludeNotDisplaced, List<SUPP_PRITERO> sUPP_PRITEROHs)
+        {
+            bool isPart = stressfile_ID != "";
+            foreach (var supp in sUPP_3DMs.Where(r => !r.IsforHot))
+            {
+                var dis = dISPLACEMENTS_TBLs.FirstOrDefault(r => r.NODE == supp.NODE && (isPart || r.FID == supp.FILE_ID));
+                if (dis == null && !isIncludeNotDisplaced) continue;
+                var v = dis == null ? new Vector3D() : shapeFactor * new Vector3D(dis.DX_MAX, dis.DY_MAX, dis.DZ_MAX);
+
+                var hot = (SUPP_PRITERO)supp.MemberwiseClone();
+                hot.IsforHot = true;
+                hot.PT0 = Point3D.Add(supp.PT0, v * EL_PRITERO.GPS);
+                if (supp.COOR_TBL != null)
+                {
+                    hot.COOR_TBL = supp.COOR_TBL.Clone();
+                    hot.COOR_TBL.COOR_X += v.X;
+                    hot.COOR_TBL.COOR_Y += v.Y;
+                    hot.COOR_TBL.COOR_Z += v.Z;
+                }
+                hot.V3Ds = new List<MeshSupport3D>();
+                foreach (var m in supp.V3Ds)
+                {
+                    var coor = m.COOR_TBL?.Clone();
+                    if (coor != null) { coor.COOR_X += v.X; coor.COOR_Y += v.Y; coor.COOR_Z += v.Z; }
+                    hot.V3Ds.Add(new MeshSupport3D(m.EL_TBL, coor, m.REST_TYPEs, m.IsDeadEnd, m.IsBendPoint, m.IsEquipment, m.IsHanger, m.SkewedRests, m.IsJacketSupport, m.IsCNode));
+                }
+                hot.L3Ds = new List<LinesVisual3D>();
+                hot.sLOADS_3D = null;
+                sUPP_PRITEROHs.Add(hot);
+            }
+        }
+
         /// <summary>
         /// The horizontal direction square to the pipe direction v (the lateral one); for a vertical
         /// pipe, the first horizontal axis.
