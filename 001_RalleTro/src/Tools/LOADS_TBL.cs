@@ -13,7 +13,7 @@ namespace RalleTro.Tools
     /// axial load, _OPE/_OO/_T/_S/_H/_E/_O per load kind). SReport.TableFill_LOADS_TBLs fills it;
     /// DBBackup_SReport saves it as LOADS_TBL.
     /// </summary>
-    public class LOADS_TBL
+    public class LOADS_TBL : System.ComponentModel.INotifyPropertyChanged
     {
         #region -------------------- KeyValues -------------------------------------------------------
         /// <summary>
@@ -283,9 +283,39 @@ namespace RalleTro.Tools
         public bool ISVERTICAL { get; set; }
         public int DEG_NORTH { get; set; }
 
-        public double FX_OPE3 { get; set; }
-        public double FY_OPE3 { get; set; }
-        public double FZ_OPE3 { get; set; }
+        // The loads in force: the user's value (LOADS_USER) where one is entered, else the job's;
+        // the text forms as the reports print forces (kN with one decimal, others whole).
+        public double FX3 => LOADS_USER?.FX ?? FX;
+        public double FY3 => LOADS_USER?.FY ?? FY;
+        public double FZ3 => LOADS_USER?.FZ ?? FZ;
+        public double FX_T3 => LOADS_USER?.FX_T ?? FX_T;
+        public double FZ_T3 => LOADS_USER?.FZ_T ?? FZ_T;
+        public double FY_S3 => LOADS_USER?.FY_S ?? FY_S;
+        public double FX_OPE3 => LOADS_USER?.FX_OPE ?? FX_OPE;
+        public double FY_OPE3 => LOADS_USER?.FY_OPE ?? FY_OPE;
+        public double FZ_OPE3 => LOADS_USER?.FZ_OPE ?? FZ_OPE;
+        public double FA_ABS3 => FA_ABS;
+        public double FL_ABS3 => FL_ABS;
+        private string ForceFormat => (FUNITS ?? "").Trim().ToUpper() == "KN" ? "0.0" : "0";
+        public string FX3_ => FX3.ToString(ForceFormat);
+        public string FY3_ => FY3.ToString(ForceFormat);
+        public string FZ3_ => FZ3.ToString(ForceFormat);
+        public string FA_ABS3_ => FA_ABS3.ToString(ForceFormat);
+        public string FL_ABS3_ => FL_ABS3.ToString(ForceFormat);
+
+        /// <summary>
+        /// Raised when a user load changes, so the grids bound to the loads in force refresh.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// Tells the views that the user load memberPath (e.g. "FX") changed: the member, its load in
+        /// force (FX3) and that one's text (FX3_).
+        /// </summary>
+        public void NotifyEditChanged(string memberPath)
+        {
+            foreach (var name in new[] { memberPath, memberPath + "3", memberPath + "3_" })
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
+        }
 
         public double C_NORTH { get; set; }
         public double C_EAST { get; set; }
