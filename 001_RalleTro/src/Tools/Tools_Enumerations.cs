@@ -125,6 +125,13 @@ namespace RalleTro.Tools
     {
         PointToPoint,
         PointToLine,
+        // Names the programs use beside the ones above.
+        PIPE,
+        PointAtTee,
+        PointOnLine,
+        TEE,
+        Tee_Bend_PipePass,
+        Two_Pipes,
     }
 
     /// <summary>
@@ -153,6 +160,22 @@ namespace RalleTro.Tools
         TBD,
         SRPT,
         IDF_PCF,
+        // Names the programs use beside the ones above.
+        C2Report,
+        CAEPIPE,
+        CAESAR,
+        CAESAR2_XML,
+        DataBase,
+        FBA,
+        FLOAD_TXT,
+        FLOWNEX,
+        HANDHELD,
+        IsoFile,
+        NEUTRAL,
+        None,
+        PXF,
+        SIF,
+        Unknown,
     }
 
     /// <summary>
@@ -171,6 +194,11 @@ namespace RalleTro.Tools
     {
         ANSI,
         JIS,
+        // Names the programs use beside the ones above.
+        ASME,
+        CII,
+        ams,
+        en_JISB2238_2018,
     }
 
     public enum LengthUnits
@@ -194,6 +222,8 @@ namespace RalleTro.Tools
     {
         ISOSourcevsInputEcho,
         SplittedSReportvsInputEcho,
+        // Names the programs use beside the ones above.
+        NewModel,
     }
 
     /// <summary>
@@ -251,6 +281,8 @@ namespace RalleTro.Tools
     {
         ForC2ISOs,
         ForSmartISOs,
+        // Names the programs use beside the ones above.
+        FrompDMSWebAPP,
     }
 
     /// <summary>
@@ -291,6 +323,47 @@ namespace RalleTro.Tools
         New,
         Rev,
         Rep,
+        // Names the programs use beside the ones above.
+        AFTER_CAESAR,
+        AfterStress,
+        CHECK_MODEL,
+        CII,
+        CII3D,
+        CIIDataOnly,
+        CII_3D_M,
+        CII_UPGRADE,
+        Caesar2_UPGRADE,
+        Color,
+        ConversionMode,
+        DesignMode,
+        Highlight,
+        NEDF,
+        NEDF_REPORT,
+        Normal,
+        PCC_CII_HTML_PCF,
+        PCC_PCF,
+        PCF_3DModel,
+        PCF_OutputReport,
+        PcfGen,
+        REF,
+        REVIEW,
+        Revise_CII,
+        RunType3D,
+        RunTypeCII,
+        RunTypeCIIOld,
+        SGEN3D,
+        SGENCII,
+        SGEN_3D,
+        SGEN_CII,
+        SGen29,
+        SGen3D,
+        SGenLite,
+        SGenMain,
+        SGen_8,
+        SLine,
+        SPDF_2_CII,
+        STRESS,
+        Segment_Cut_Section,
     }
 
     public enum SGenStatuses
@@ -300,6 +373,14 @@ namespace RalleTro.Tools
         Preconverion_done,
         file_Creation_ing,
         file_Creation_done,
+        // Names the programs use beside the ones above.
+        CANC_DONE,
+        Converted,
+        ExportingC2G_S3Smart,
+        IDF_PCF_Complete,
+        MTO_Complete,
+        NOTSET,
+        WorkFilesLoaded,
     }
 
     public enum SReportRunModes
@@ -324,6 +405,8 @@ namespace RalleTro.Tools
     {
         CAESARII,
         AutoPIPE,
+        // Names the programs use beside the ones above.
+        None,
     }
 
     /// <summary>
@@ -346,6 +429,12 @@ namespace RalleTro.Tools
         CII_14_0,
         CII_15_0,
         NTL_9_0,
+        // Names the programs use beside the ones above.
+        CII_5,
+        CII_6,
+        CII_7,
+        CII_10,
+        CII_11,
     }
 
     public enum TEE_TYPES
@@ -357,6 +446,8 @@ namespace RalleTro.Tools
         Weldolet,
         Extruded,
         Socket,
+        // Names the programs use beside the ones above.
+        REGULAR_TEE,
     }
 
     public enum TemperatureUnits
