@@ -555,7 +555,7 @@ namespace S_Gen
 					// refresh at the end of the handler is not reached.
 					if (sEGM_ID_SGenCII <= 0)
 					{
-						Show_Dim(enabled: false);
+						Show_Dim(false);
 						Segment_dir_Checked(null, null);
 						return;
 					}
@@ -839,7 +839,7 @@ namespace S_Gen
 				}
 				// Runs after every selection that falls through, from either model, to refresh the
 				// dimensions and the segment direction display.
-				Show_Dim(enabled: false);
+				Show_Dim(false);
 				Segment_dir_Checked(null, null);
 			}
 		}

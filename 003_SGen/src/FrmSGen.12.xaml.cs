@@ -154,7 +154,7 @@ namespace S_Gen
                                    sGen_3D.S_PIPE_SPEC_TBLs, 
                                    sGen_3D.S_INSUL_SPEC_TBLs,
                                    LIB_MATL_TBL.DB_MATL_TBLs,
-                                   sGen_3D.IsAreaUsedAsKey, sGen_3D.IsPipeSpecUsedAsKey);
+                                   sGen_3D.IsAreaUsedAsKey, sGen_3D.IsPipeSpecUsedAsKey, false);
                 }
                 else 
                 {
@@ -163,7 +163,7 @@ namespace S_Gen
                                    null, 
                                    null,
                                    null,
-                                   false, false);
+                                   false, false, false);
                 }
                 // The paths now point at the new sPDF. A later run will therefore name the target
                 // from SKETCH_CURRENT_NAME rather than FILE_NAME2.

@@ -123,7 +123,7 @@ namespace S_Gen
 
             if (SGenRunMode== SGenRunModes.CII3D)
             {
-                sGen_3D.ConverToSReport(sReport, outer_CILDiameter: true);
+                sGen_3D.ConverToSReport(sReport, true);
             }
             else
             {

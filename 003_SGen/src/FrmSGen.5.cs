@@ -58,7 +58,7 @@ namespace S_Gen
             var REF_FILES_TBL = sGen_3D.REF_FILES_TBLs.Where(m => m.sPDF != null).ToList();
             foreach (var item in REF_FILES_TBL)
             {
-                frmHGen.sPDFs.Add(item.sPDF);
+                frmHGen.sPDFs.Add((SPDF)item.sPDF);
                 frmHGen.sPDFs.Last().FILE_ID = item.FILE_ID;                                
             }
 

@@ -424,7 +424,7 @@ namespace S_Gen
             }
         }
 
-        private void chkCutOff_Click(object sender, RoutedEventArgs e)
+        public void chkCutOff_Click(object sender, RoutedEventArgs e)
         {
             Config_SGen.CHKCUTOFF = chkCutOff.IsChecked.GetValueOrDefault().ToString().ToUpper();
             Config_SGen.CHKCUTOFF2 = chkCutOff2.IsChecked.GetValueOrDefault().ToString().ToUpper();

@@ -451,7 +451,7 @@ namespace S_Gen
 
             // Shift is removed from the stored coordinates, so new node coordinates are kept in
             // the same unshifted frame as the table.
-            CII_COOR_TBL.ReturnShiftXYZ(out double dx, out double dy, out double dz);
+            double dx = 0, dy = 0, dz = 0; CII_COOR_TBL.ReturnShiftXYZ(ref dx, ref dy, ref dz);
             // SNODE_CONN picks which open end the candidate joins, which decides whether EL_FROM1
             // or EL_TO1 holds the far node.
             if (eL_3D.SNODE_CONN)

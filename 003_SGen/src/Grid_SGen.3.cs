@@ -63,7 +63,7 @@ namespace S_Gen
                 var r1 = sGen.CII_COOR_TBLs.Where(r => r.COOR_NODE == r2.EL_FROM).FirstOrDefault();
                 if (r1 != null)
                 {
-                    strX = r1.COOR_REF_PSIZEN.ToString("0.0000").OD();
+                    strX = r1.COOR_REF_PSIZEN.ToString("0.0000").OD(EL_PRITERO.UNIT_L);
                     OD = Convert.ToDouble(strX);
                     REF_CII_PSIZE = OD.NPSFROMOD("MM");
 

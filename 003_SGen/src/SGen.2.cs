@@ -427,8 +427,8 @@ namespace S_Gen
 				if (_RP.Count() > 0)
 				{
 					loop = 0;
-					FIND_START_RING_C2PCF(_juncNodes, out el_id, out _fromnode, out _tonode, out nps, out _vx, out _vy, out _vz);
-					NEWSEGMENTS_RING_C2PCF(el_id, _fromnode, _tonode, nps, _vx, _vy, _vz, out segment_id, out ring);
+					FIND_START_RING_C2PCF(_juncNodes, ref el_id, ref _fromnode, ref _tonode, ref nps, ref _vx, ref _vy, ref _vz);
+					NEWSEGMENTS_RING_C2PCF(el_id, _fromnode, _tonode, nps, _vx, _vy, _vz, ref segment_id, ref ring);
 					// On a ring, the starting element is also tagged with the new segment id.
 					if (ring == 1)
 					{

@@ -2246,7 +2246,7 @@ namespace S_Gen
                     {
                         string[] arrstr = rfnc.FILE_PATH.Split2(@"\");
 
-                        if (arrstr.Reverse().Skip(1).First() != rfnc.SOUR_CATE)
+                        if (Enumerable.Reverse(arrstr).Skip(1).First() != rfnc.SOUR_CATE)
                         {
                             string cp = Path.Combine(Path.GetDirectoryName(REF_FILES_TBLs.First().FILE_PATH), rfnc.SOUR_CATE);
                             if (!Directory.Exists(cp))

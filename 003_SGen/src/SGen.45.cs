@@ -74,7 +74,7 @@ namespace S_Gen
 
 				REF_REST_TBLs.Last().REST_REF_FID = doc.SOUR_FID;
 				REF_REST_TBLs.Last().REST_R_PSIZE = doc.SOUR_PSIZEN.ToString().PSize();
-				REF_REST_TBLs.Last().SetDummyDirection(this.GetVectorDummmy(this.NorthDir, doc.SOUR_DIR));
+				REF_REST_TBLs.Last().SetDummyDirection(GetVectorDummmy(this.NorthDir, doc.SOUR_DIR));
 			}
 
 			// A REST row counts as rest-on-steel when the very next line of the same file is a

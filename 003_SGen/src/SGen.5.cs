@@ -205,9 +205,9 @@ namespace S_Gen
             AddNofRevToCII(EL_PRITERO.NofRev);
 
             //POST-PROCESSING
-            CopyPCFTables();
+            CopyPCFTables(false);
 
-            TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(JunctionNodes_PCF);
+            TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(JunctionNodes_PCF, sender);
 
             ShowProgress(90, sender);
             // Each segment collects its element IDs only after all segments have been built.

@@ -36,7 +36,7 @@ namespace S_Gen
             }
             if (aa.Length - 1 < 2)
             {
-                aa = mATL_DESC.SplitSpace();
+                aa = mATL_DESC.SplitSpace(1);
             }
 
             // Step 2: Search B31 Pipe Material Description
@@ -87,7 +87,7 @@ namespace S_Gen
             {
                 for (int i = 0; i < aa.Length; i++)
                 {
-                    string[] bb = aa[i].SplitSpace();
+                    string[] bb = aa[i].SplitSpace(1);
 
                     // Only a token of exactly two words, such as "A106 B", is read as spec and
                     // grade.
@@ -199,7 +199,7 @@ namespace S_Gen
                     // Anything after the first word is dropped, so "CL.300 RF" leaves "300".
                     if (B31.InStr(" ") != 0)
                     {
-                        D32 = B31.SplitSpace();
+                        D32 = B31.SplitSpace(1);
                         B31 = D32[0];
                     }
 
@@ -223,7 +223,7 @@ namespace S_Gen
                     B31 = B31.Replace("CL", "");
                     if (B31.InStr(" ") != 0)
                     {
-                        D32 = B31.SplitSpace();
+                        D32 = B31.SplitSpace(1);
                         B31 = D32[0];
                     }
 

@@ -139,8 +139,8 @@ namespace S_Gen
                .Distinct()
               .Join(this.OPT_LINE_TBLs.Where(r=>!string.IsNullOrEmpty(r.ITCODE))
               .Select(r=>new {r.LINE_AREA,r.LINE_LINENO,r.LINE_PIPESPEC,r.OPER_TEMP_MAX,r.OPER_TEMP_MIN,r.ITCODE,r.HOLD_TEMP}).Distinct(),
-              r1 => new { r1.PIPE_AREA, r1.PIPE_LINENO, r1.PIPE_PIPESPEC},
-              r2 => new { r2.LINE_AREA,r2.LINE_LINENO,r2.LINE_PIPESPEC },
+              r1 => new { AREA = r1.PIPE_AREA, LINENO = r1.PIPE_LINENO, PIPESPEC = r1.PIPE_PIPESPEC},
+              r2 => new { AREA = r2.LINE_AREA, LINENO = r2.LINE_LINENO, PIPESPEC = r2.LINE_PIPESPEC },
               (r1, r2) => new
               {
                   r1,

@@ -136,6 +136,15 @@ namespace S_Gen
             if (SEGM_NAME == "") SEGM_NAME = SEGNAME(SORT);
         }
 
+        /// <summary>
+        /// Takes sEGM_MEMO as the segment's new node list and brings the row up to date.
+        /// </summary>
+        public void Update(string sEGM_MEMO)
+        {
+            SEGM_TBL.SEGM_MEMO = sEGM_MEMO;
+            Update();
+        }
+
         public void Reverse()
         {
             sGen.Segment_Reverse(SEGM_ID);
