@@ -754,6 +754,67 @@ namespace RalleTro
             }
         }
         /// <summary>
+        /// True when the file is a module table with at least one named module.
+        /// </summary>
+        public static bool IsValidModuleDefineTable(string path_ModuleTable)
+        {
+            if (string.IsNullOrWhiteSpace(path_ModuleTable)) return false;
+            return ReadModuleDefineTable(path_ModuleTable, new List<ModuleDefineTable>());
+        }
+
+        /// <summary>
+        /// Reads the table as the two-argument form and gives the modules whose elevations the
+        /// table leaves out the window elevation1 .. elevation2.
+        /// </summary>
+        public static bool ReadModuleDefineTable(string path_ModuleTable, double elevation1, double elevation2, List<ModuleDefineTable> moduleDefineTables)
+        {
+            bool isRead = ReadModuleDefineTable(path_ModuleTable, moduleDefineTables);
+            SetElevationWindow(moduleDefineTables, elevation1, elevation2);
+            return isRead;
+        }
+
+        /// <summary>
+        /// Reads the folder's module table as the three-argument form, with the elevation window
+        /// of the four-argument ReadModuleDefineTable.
+        /// </summary>
+        public static void ReadModuleDefineTablefromFolder(string fldName, List<ModuleDefineTable> moduleDefineTables, double elevation1, double elevation2, ref string errMsg)
+        {
+            ReadModuleDefineTablefromFolder(fldName, moduleDefineTables, ref errMsg);
+            SetElevationWindow(moduleDefineTables, elevation1, elevation2);
+        }
+
+        private static void SetElevationWindow(List<ModuleDefineTable> moduleDefineTables, double elevation1, double elevation2)
+        {
+            foreach (ModuleDefineTable md in moduleDefineTables.Where(r => r.EL1 == 0 && r.EL2 == 0))
+            {
+                md.EL1 = elevation1;
+                md.EL2 = elevation2;
+            }
+        }
+
+        /// <summary>
+        /// The STAAD model as a module (origin PerSTAAD, box from its node extents, as
+        /// STAADModel.Create_ModuleDefineTable_StrSteels_BU makes it; the caller names it), with
+        /// the members' beam types set: vertical members are columns, horizontal ones longitudinal
+        /// along the module's main axis or transverse across it, the rest bracing. Null for a
+        /// model without nodes.
+        /// </summary>
+        public static ModuleDefineTable CreatModulePerSTAADnUpdateBeamTypes(string northDir, RalleTro.OpenSTAAD.STAADModel staad)
+        {
+            if (staad == null || !staad.Create_ModuleDefineTable_StrSteels_BU("", northDir, new List<StrSteel>(), out ModuleDefineTable module)) return null;
+            var mainV = module.MainVDir;
+            foreach (SteelMember3D member in staad.Members)
+            {
+                var v = member.VDir;
+                if (Math.Abs(v.Y) > 0.99) member.BeamType = BeamTypes.Column;
+                else if (Math.Abs(v.Y) < 0.01)
+                    member.BeamType = Math.Abs(System.Windows.Media.Media3D.Vector3D.DotProduct(v, mainV)) > 0.99 ? BeamTypes.LongiBeam : BeamTypes.TransBeam;
+                else member.BeamType = BeamTypes.Bracing;
+            }
+            return module;
+        }
+
+        /// <summary>
         /// Returns true only when at least one named module was read.
         /// </summary>
         public static bool ReadModuleDefineTable(string path_ModuleTable, List<ModuleDefineTable> moduleDefineTables)

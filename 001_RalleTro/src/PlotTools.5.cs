@@ -20,8 +20,8 @@ namespace RalleTro
         
 
         public static void Create_Supports3D_sGenM(SGenM _sGenM, SPDF sPDF, 
-            bool isLatest, bool isStressed, int showCase, bool isforPlan, Level level, VSection vSection,
-            List<int> _sUPPNodes, Double heightforSmartISO,VBOX vBOX = null)
+            bool isLatest, bool isStressed, int showCase = 0, bool isforPlan = false, Level level = null, VSection vSection = null,
+            List<int> _sUPPNodes = null, Double heightforSmartISO = 1, VBOX vBOX = null)
         {
             SGenM sGenM = _sGenM != null ? _sGenM : sPDF.sGenM;
 

@@ -33,6 +33,18 @@ namespace RalleTro.Steel
         private string mType = "W";
         public string MType { get { return mType; } }
         public string Module { get; set; } = "";
+
+        /// <summary>
+        /// True, with the list in message, when any steel has no usable section: an empty size or
+        /// one whose dimensions do not read as positive numbers.
+        /// </summary>
+        public static bool ReturnMesaageifAnyNotDefinedStrSteel(List<StrSteel> strSteels, ref string message)
+        {
+            var notDefined = strSteels.Where(r => string.IsNullOrWhiteSpace(r.Size) || !(r.EastLen > 0) || !(r.NorthLen > 0)).ToList();
+            if (notDefined.Count == 0) return false;
+            message = "The sections of these steels are not defined:\r\n" + string.Join("\r\n", notDefined.Select(r => $"{r.Name} ({r.Size})"));
+            return true;
+        }
         /// <summary>Member number of the source model (STAAD), 0 when the member comes from a table.</summary>
         public int ID { get; set; } = 0;
         /// <summary>Rotation of the section about the member axis (STAAD BETA angle), in degrees.</summary>
