@@ -21,24 +21,7 @@ namespace RalleTro.IFC
             double convToMM, ref double supOffsetV, bool isforHot)
         {
             var i = model.Instances;
-            MeshSupport3D support = supp_3D.V3Ds.First();
-            Point3D modelPt = new Point3D(convToMM * (support.PT0.X / EL_PRITERO.GPS - CII_COOR_TBL.Shift_X),
-                convToMM * (support.PT0.Y / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Y),
-                convToMM * (support.PT0.Z / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Z));
-
-            // Same axis turn and shifts as the leading line: "-Z" maps (x, y, z) to (x, -z, y),
-            // others to (-z, -x, y); the pipe direction keeps its plan part only.
-            Point3D ptIFC; Vector3D vecIFC;
-            if (northDir == "-Z")
-            {
-                ptIFC = new Point3D(modelPt.X, -modelPt.Z, modelPt.Y); vecIFC = new Vector3D(supp_3D.COOR_TBL.COOR_VH.X, -supp_3D.COOR_TBL.COOR_VH.Z, 0);
-            }
-            else
-            {
-                ptIFC = new Point3D(-modelPt.Z, -modelPt.X, modelPt.Y); vecIFC = new Vector3D(-supp_3D.COOR_TBL.COOR_VH.Z, -supp_3D.COOR_TBL.COOR_VH.X, 0);
-            }
-            if (Options_IFC.EastShift != 0 || Options_IFC.NorthShift != 0 || Options_IFC.ELShift != 0)
-                ptIFC = Point3D.Add(ptIFC, new Vector3D(Options_IFC.EastShift, Options_IFC.NorthShift, Options_IFC.ELShift));
+            Point3D ptIFC = SupportPointIFC(northDir, supp_3D, convToMM, out Vector3D vecIFC);
             if (vecIFC.Length != 0) vecIFC.Normalize(); else vecIFC = new Vector3D(1, 0, 0);
 
             double oD = convToMM * supp_3D.OD;
@@ -96,6 +79,45 @@ namespace RalleTro.IFC
             supOffsetV = rotAngle;
             AddPropSet_Stress(model, wall, stressFile, new List<string>(), lineNo, sPDFName, sPDFDate, supp_3D, ptIFC, convToMM, northDir, displacData);
             return wall;
+        }
+
+        /// <summary>
+        /// The support's node in IFC coordinates (east, north, elevation) in the units convToMM
+        /// gives, with the IFC shifts, and the pipe's plan direction there (not normalized).
+        /// </summary>
+        private static Point3D SupportPointIFC(string northDir, SUPP_PRITERO supp_3D, double convToMM, out Vector3D vecIFC)
+        {
+            // First() throws when V3Ds is empty. Only the first mesh's PT0 sets the position.
+            MeshSupport3D support = supp_3D.V3Ds.First();
+            // Worked example: PT0.X / GPS = 12.5, Shift_X = 2.5 and convToMM = 1000 give X =
+            // 10000.
+            Point3D startPt = new Point3D(convToMM * (support.PT0.X / EL_PRITERO.GPS - CII_COOR_TBL.Shift_X),
+                convToMM * (support.PT0.Y / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Y),
+                convToMM * (support.PT0.Z / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Z)
+                );
+
+
+            Point3D ptIFC;
+            // "-Z" maps the model (x, y, z) to (x, -z, y). Every other value maps to (-z, -x, y).
+            // Both keep model Y as the IFC elevation, and the direction vector drops its vertical
+            // part.
+            if (northDir == "-Z")
+            {
+                ptIFC = new Point3D(startPt.X, -startPt.Z, startPt.Y); vecIFC = new Vector3D(supp_3D.COOR_TBL.COOR_VH.X, -supp_3D.COOR_TBL.COOR_VH.Z, 0);
+            }
+            else
+            {
+                ptIFC = new Point3D(-startPt.Z, -startPt.X, startPt.Y); vecIFC = new Vector3D(-supp_3D.COOR_TBL.COOR_VH.Z, -supp_3D.COOR_TBL.COOR_VH.X, 0);
+            }
+
+            // The shifts are added after the axis swap, so they act along the IFC east, north and
+            // elevation axes in the units of ptIFC.
+            if (Options_IFC.EastShift != 0 || Options_IFC.NorthShift != 0 || Options_IFC.ELShift != 0)
+            {
+                var vec = new Vector3D(Options_IFC.EastShift, Options_IFC.NorthShift, Options_IFC.ELShift);
+                ptIFC = Point3D.Add(ptIFC, vec);
+            }
+            return ptIFC;
         }
     }
 }

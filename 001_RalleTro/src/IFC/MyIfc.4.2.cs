@@ -23,36 +23,7 @@ namespace RalleTro.IFC
         public static Xbim.Ifc4.SharedBldgElements.IfcWallStandardCase CreateSupport_LeadingLine(IfcStore model, string northDir, SUPP_PRITERO supp_3D, double convToMM, double rotAngleVertical, bool isforHot)
         {
             var i = model.Instances;
-            // First() throws when V3Ds is empty. Only the first mesh's PT0 sets the position.
-            MeshSupport3D support = supp_3D.V3Ds.First();
-            // Worked example: PT0.X / GPS = 12.5, Shift_X = 2.5 and convToMM = 1000 give X =
-            // 10000.
-            Point3D startPt = new Point3D(convToMM * (support.PT0.X / EL_PRITERO.GPS - CII_COOR_TBL.Shift_X),
-                convToMM * (support.PT0.Y / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Y),
-                convToMM * (support.PT0.Z / EL_PRITERO.GPS - CII_COOR_TBL.Shift_Z)
-                );
-
-
-            Point3D ptIFC; Vector3D vecIFC;
-            // "-Z" maps the model (x, y, z) to (x, -z, y). Every other value maps to (-z, -x, y).
-            // Both keep model Y as the IFC elevation, and the direction vector drops its vertical
-            // part.
-            if (northDir == "-Z")
-            {
-                ptIFC = new Point3D(startPt.X, -startPt.Z, startPt.Y); vecIFC = new Vector3D(supp_3D.COOR_TBL.COOR_VH.X, -supp_3D.COOR_TBL.COOR_VH.Z, 0);
-            }
-            else
-            {
-                ptIFC = new Point3D(-startPt.Z, -startPt.X, startPt.Y); vecIFC = new Vector3D(-supp_3D.COOR_TBL.COOR_VH.Z, -supp_3D.COOR_TBL.COOR_VH.X, 0);
-            }
-
-            // The shifts are added after the axis swap, so they act along the IFC east, north and
-            // elevation axes in the units of ptIFC.
-            if (Options_IFC.EastShift != 0 || Options_IFC.NorthShift != 0 || Options_IFC.ELShift != 0)
-            {
-                var vec = new Vector3D(Options_IFC.EastShift, Options_IFC.NorthShift, Options_IFC.ELShift);
-                ptIFC = Point3D.Add(ptIFC, vec);
-            }
+            Point3D ptIFC = SupportPointIFC(northDir, supp_3D, convToMM, out Vector3D vecIFC);
 
             // Normalizing a zero vector would give NaN components, so a zero vector is left as it
             // is.
