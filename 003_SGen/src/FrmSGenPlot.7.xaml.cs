@@ -342,12 +342,12 @@ namespace S_Gen
             // set.
             if (frmSGen == null) return;
             if (sldText.Value <= 1)
-                ViewOptions.TxtGPS = sldText.Value;
+                RalleTro.Extensions.ViewOptions.TxtGPS = sldText.Value;
             else
             {
                 // Above 1 the slider grows text five times faster. A slider value of 0.8 gives
                 // TxtGPS 0.8, and a value of 1.5 gives 1 + 0.5 * 5 = 3.5.
-                ViewOptions.TxtGPS = 1 + (sldText.Value - 1) * 5;
+                RalleTro.Extensions.ViewOptions.TxtGPS = 1 + (sldText.Value - 1) * 5;
             }
             Show_Dim(false);
             if (frmSGen.SGenRunMode == SGenRunModes.SGEN3D)

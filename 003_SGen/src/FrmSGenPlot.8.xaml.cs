@@ -198,7 +198,7 @@ namespace S_Gen
                     // times TxtGPS.
                     textPoint = 2 *
                     EL_PRITERO.GetUnitLengthonPlot(
-                        EL_TBL2.EL_OD, 1) * ViewOptions.TxtGPS;
+                        EL_TBL2.EL_OD, 1) * RalleTro.Extensions.ViewOptions.TxtGPS;
                     Vector3D unitVector;                    
                     if(isConnected)
                         unitVector =  new Vector3D(EL_TBL2.EL_REF_VX, EL_TBL2.EL_REF_VY, EL_TBL2.EL_REF_VZ);
@@ -232,7 +232,7 @@ namespace S_Gen
                 {
                     textPoint = 2 *
                     EL_PRITERO.GetUnitLengthonPlot(
-                        EL_TBL2.EL_OD, 1) * ViewOptions.TxtGPS;
+                        EL_TBL2.EL_OD, 1) * RalleTro.Extensions.ViewOptions.TxtGPS;
                     pointFrom = new Point3D(
                        T_SEL.CNG_CII_COOR_TBL.COOR_X9 - EL_TBL2.EL_OD * 0.5 * .707 - textPoint * .707,
                        T_SEL.CNG_CII_COOR_TBL.COOR_Y9,

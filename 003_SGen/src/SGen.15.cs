@@ -170,11 +170,11 @@ namespace S_Gen
                                 // m and n are the positions of k's start and end nodes in j's
                                 // memo, where 0 means not found. mm is the position of the first
                                 // node the two memos share, used only when neither end matches.
-                                m = InStr(memoObjects[j], "-" + nodeS[k].ToString() + "-");
-                                n = InStr(memoObjects[j], "-" + nodeE[k].ToString() + "-");
+                                m = RalleTro.Extensions.StringExtensions.InStr(memoObjects[j], "-" + nodeS[k].ToString() + "-");
+                                n = RalleTro.Extensions.StringExtensions.InStr(memoObjects[j], "-" + nodeE[k].ToString() + "-");
                                 mm = 0;
                                 string sn = (from r in memoObjects[j].Split2('-') where memoObjects[k].Split2('-').Contains(r)  select r).FirstOrDefault();
-                                if (sn != null) mm = InStr(memoObjects[j], "-" + sn + "-");
+                                if (sn != null) mm = RalleTro.Extensions.StringExtensions.InStr(memoObjects[j], "-" + sn + "-");
                                 if (m != 0)
                                 {
                                     // A child key is the parent key plus "_" and the 4-digit
@@ -309,7 +309,7 @@ namespace S_Gen
                                 n = memoObjects[k].InStr("-" + nodeE[j].ToString() + "-");
                                 mm = 0;
                                 string sn = (from r in memoObjects[j].Split2('-') where memoObjects[k].Split2('-').Contains(r) select r).FirstOrDefault();
-                                if (sn != null) mm = InStr(memoObjects[j], "-" + sn + "-");
+                                if (sn != null) mm = RalleTro.Extensions.StringExtensions.InStr(memoObjects[j], "-" + sn + "-");
                                 if (m != 0)
                                 {
                                     segmSorts[j] = segmSorts[k] + "_" + (m + 1).ToString("0000");
@@ -431,7 +431,7 @@ namespace S_Gen
             {
                 for (j = 0; j < id.Count; j++)
                 {
-                    m = InStr(memoObjects[j], "-" + RFSGM.SEGM_SNODE.ToString() + "-");
+                    m = RalleTro.Extensions.StringExtensions.InStr(memoObjects[j], "-" + RFSGM.SEGM_SNODE.ToString() + "-");
                     if (m > 0) {
                         // Header-type WDPR segments are placed by the memo that first contains
                         // their start node. The value (j+1)*1000 + m puts them after all main
