@@ -25,7 +25,7 @@ namespace S_Gen
         /// <summary>
         /// CAESAR applies only until the constructor runs, which always overwrites it.
         /// </summary>
-        StressPrograms sPGMName = StressPrograms.CAESAR;
+        StressPrograms sPGMName = StressPrograms.CAESARII;
         public ConversionReport( SGen sGen, string _xlsPath, RalleTro.Tools.StressPrograms sPGM)
         {
             this.xlsPath = _xlsPath;

@@ -312,19 +312,19 @@ namespace S_Gen
 
                     switch (RalleTro.Tools.MyLicense.Company)
                     {
-                        case Companies.BeltaLix:
+                        case Companies.SK:
                             imgSK.Visibility = Visibility.Visible;
                             break;
-                        case Companies.Hatch:
+                        case Companies.GARNEMEX:
                             imgGARNEMEX.Visibility = Visibility.Visible;
                             break;
                         case Companies.SELTATOR:
                             imgSELTATOR.Visibility = Visibility.Visible;
                             break;
-                        case Companies.CydeNix:
+                        case Companies.CYDENIX:
                             imgCYDENIX.Visibility = Visibility.Visible;
                             break;
-                        case Companies.Standard:
+                        case Companies.STD:
                             imgSTD.Visibility = Visibility.Visible;
                             break;
                         case Companies.VELRIVEX:
@@ -471,19 +471,19 @@ namespace S_Gen
 
                 switch (RalleTro.Tools.MyLicense.Company)
                 {
-                    case Companies.BeltaLix:
+                    case Companies.SK:
                         imgSK.Visibility = Visibility.Visible;
                         break;
-                    case Companies.Hatch:
+                    case Companies.GARNEMEX:
                         imgGARNEMEX.Visibility = Visibility.Visible;
                         break;
                     case Companies.SELTATOR:
                         imgSELTATOR.Visibility = Visibility.Visible;
                         break;
-                    case Companies.CydeNix:
+                    case Companies.CYDENIX:
                         imgCYDENIX.Visibility = Visibility.Visible;
                         break;
-                    case Companies.Standard:
+                    case Companies.STD:
                         imgSTD.Visibility = Visibility.Visible;
                         break;
                     case Companies.VELRIVEX:

@@ -317,7 +317,7 @@ namespace S_Gen
             frmC2SEL.FindC2Versions();
             frmC2SEL.ShowDialog();
 
-            if (q1.SPGM == StressPrograms.C2)
+            if (q1.SPGM == StressPrograms.CAESARII)
             {
                 #region "Try to create conversion report"
                 MessageBoxResult q100;

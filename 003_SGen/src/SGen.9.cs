@@ -423,7 +423,7 @@ namespace S_Gen
             get
             {
                 // Only code "4" selects CAESAR II. The same code selects version 12 in TARGET_VER.
-                if (config_SGen.OUTPUTFILE == "4") return RalleTro.Tools.StressPrograms.CAESAR2;
+                if (config_SGen.OUTPUTFILE == "4") return RalleTro.Tools.StressPrograms.CAESARII;
                 return RalleTro.Tools.StressPrograms.None;
             }
         }
@@ -571,7 +571,7 @@ namespace S_Gen
                 else if (config_SGen.OUTPUTFILE == "3") return RalleTro.Tools.TARGET_VERs.CII_7;
                 else if (config_SGen.OUTPUTFILE == "14") return RalleTro.Tools.TARGET_VERs.CII_10;
                 else if (config_SGen.OUTPUTFILE == "15") return RalleTro.Tools.TARGET_VERs.CII_11;
-                else if (config_SGen.OUTPUTFILE == "4") return RalleTro.Tools.TARGET_VERs.CII_12;
+                else if (config_SGen.OUTPUTFILE == "4") return RalleTro.Tools.TARGET_VERs.CII_12_0;
                 else return RalleTro.Tools.TARGET_VERs.CII_6;
             }
         }
