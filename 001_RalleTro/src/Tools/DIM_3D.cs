@@ -96,6 +96,11 @@ namespace RalleTro.Tools
         public int NODE1 = 0;
         public int NODE2 = 0;
 
+        /// <summary>
+        /// True when the dimension runs between the two nodes, in either order.
+        /// </summary>
+        public bool IsSameNodePair(int nODE1, int nODE2) => (NODE1 == nODE1 && NODE2 == nODE2) || (NODE1 == nODE2 && NODE2 == nODE1);
+
         public List<Line3D> Line3Ds = new List<Line3D>();
 
         /// <summary>
