@@ -369,7 +369,7 @@ namespace S_Report
             // checked too; anything else falls back to RECTANGLE.
             if (!Enum.TryParse<MyIFC.IFCSections>(IFC_SECTION, true, out var section) || !Enum.IsDefined(typeof(MyIFC.IFCSections), section))
             {
-                section = MyIFC.IFCSections.RECTANGLE;
+                section = MyIFC.IFCSections.Rectangle;
             }
             Options_IFC.IFCSection = section;
 

@@ -235,7 +235,7 @@ namespace S_Report
                 // the element file ID.
                 item.COOR_FID = -1;
             }
-            foreach (var item in this.sReport.LOADS_TBLs.Where(r => NODES_Ref.Contains(r.ELNO)))
+            foreach (var item in this.sReport.LOADS_TBLs.Where(r => NODES_Ref.Contains(r.NODE)))
             {
                 item.LINEAREA = "_";
                 item.LINENO = "_";

@@ -79,7 +79,7 @@ namespace S_Report
             _BPs = _BPs.Distinct().ToList();
 
             _ENodes.AddRange(_BPs);
-            _ENodes.AddRange(sPDF.sReport.LOADS_TBLs.Where(_ => _.LOAD_NODE > 0).Select(_ => _.LOAD_NODE).Distinct());
+            _ENodes.AddRange(sPDF.sReport.LOADS_TBLs.Where(_ => _.NODE > 0).Select(_ => _.NODE).Distinct());
             _ENodes.AddRange(sPDF.sReport.EndNodes);
             _ENodes.AddRange(sPDF.sReport.RestNodes);
             _ENodes.AddRange(sPDF.sReport.ReducerNodes);

@@ -482,28 +482,28 @@ public partial class FrmOptions
         // fallback when it meets an unknown stored value.
         if (optCircular.IsChecked == true)
         {
-            tmpVal = MyIFC.IFCSections.CIRCLE.ToString().ToUpper();
-            Options_IFC.IFCSection = MyIFC.IFCSections.CIRCLE;
+            tmpVal = MyIFC.IFCSections.Circle.ToString().ToUpper();
+            Options_IFC.IFCSection = MyIFC.IFCSections.Circle;
         }
         else if (optPentagonal.IsChecked == true)
         {
-            tmpVal = MyIFC.IFCSections.PENTAGON.ToString().ToUpper();
-            Options_IFC.IFCSection = MyIFC.IFCSections.PENTAGON;
+            tmpVal = MyIFC.IFCSections.Pentagon.ToString().ToUpper();
+            Options_IFC.IFCSection = MyIFC.IFCSections.Pentagon;
         }
         else if (optHexagonal.IsChecked == true)
         {
-            tmpVal = MyIFC.IFCSections.HEXAGON.ToString().ToUpper();
-            Options_IFC.IFCSection = MyIFC.IFCSections.HEXAGON;
+            tmpVal = MyIFC.IFCSections.Hexagon.ToString().ToUpper();
+            Options_IFC.IFCSection = MyIFC.IFCSections.Hexagon;
         }
         else if (optOctagonal.IsChecked == true)
         {
-            tmpVal = MyIFC.IFCSections.OCTAGON.ToString().ToUpper();
-            Options_IFC.IFCSection = MyIFC.IFCSections.OCTAGON;
+            tmpVal = MyIFC.IFCSections.Octagon.ToString().ToUpper();
+            Options_IFC.IFCSection = MyIFC.IFCSections.Octagon;
         }
         else
         {
-            tmpVal = MyIFC.IFCSections.RECTANGLE.ToString().ToUpper();
-            Options_IFC.IFCSection = MyIFC.IFCSections.RECTANGLE;
+            tmpVal = MyIFC.IFCSections.Rectangle.ToString().ToUpper();
+            Options_IFC.IFCSection = MyIFC.IFCSections.Rectangle;
         }
 
         if (config_SReport.IFC_SECTION != tmpVal)
