@@ -90,7 +90,7 @@ namespace S_Report
                 sPDF_.sReport = new SReport(sPDF_.NorthDir);
                 AssingConfigs(sPDF_.sReport, config_SReport);
                 string RSTRLINE = "";
-                sPDF_.GetAttribute(SPDF.KeyValues.RSTRLINE.ToString(), ref RSTRLINE);
+                sPDF_.GetAttribute(SPDF.KeyValues.SREPORT.ToString(), ref RSTRLINE);
                 bool isRemoved = false;
                 // isRemoved is filled by Process. A false result marks the drawing as faulty: it
                 // is downgraded and listed in the warning below, but it stays in sPDFs.

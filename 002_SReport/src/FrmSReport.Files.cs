@@ -441,10 +441,10 @@ namespace S_Report
                     sPDF.sReport = new SReport(sPDF.NorthDir);
 
                     string sString1 = "";
-                    sPDF.GetAttribute(SPDF.KeyValues.S4.ToString(), ref sString1);
+                    sPDF.GetAttribute(SPDF.KeyValues.SREPORT.ToString(), ref sString1);
 
                     bool isSuccess = false;
-                    // The report is parsed from the S4 attribute of the file. An empty attribute
+                    // The report is parsed from the SREPORT attribute of the file. An empty attribute
                     // leaves sString1 as "".
                     sPDF.sReport.Process(sString1, sPDF.Name_sPDF2, sPDF.FILE_ID, ref isSuccess, false);
 
