@@ -42,7 +42,7 @@ namespace S_Gen
                     // listed twice. An empty ErrMsg here means the check found nothing.
                     if (sGen_3D.ErrMsg == "") { sGen_3D.ErrMsg = "Improper usage of 'Elbow' detected in the file.[" + r.FILE_NAME + "]"; }
                     else { sGen_3D.ErrMsg += "\r\nImproper usage of 'Elbow' detected in the file.[" + r.FILE_NAME + "]"; }
-                    var r1_2 = sGen_3D.SOURCE_TBLs.Where(r4 => r4.LINE >= r.LN);
+                    var r1_2 = sGen_3D.SOURCE_TBLs.Where(r4 => r4.SOUR_LN >= r.LN);
                 }
                 #endregion
 

@@ -92,7 +92,7 @@ namespace S_Gen
             var rs5 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)hty.WDPR join c in CII_EL_TBLs on r.SEGM_ENODE equals c.EL_TO select new { r1 = r, r2 = c }) join c in REF_FILES_TBLs on r.r2.EL_REF_FID equals c.FILE_ID where c.SOURCE_TYPE == "PCF" select new { SEGM_TBL = r.r1, r.r2.EL_REF_FID };
             foreach (var rs6 in rs5.ToList())
             {
-                var rs7 = (from r in SOURCE_TBLs where r.FILE_ID == rs6.EL_REF_FID select r).FirstOrDefault();
+                var rs7 = (from r in SOURCE_TBLs where r.SOUR_FID == rs6.EL_REF_FID select r).FirstOrDefault();
                 if (rs7 == null)
                 {
                     rs6.SEGM_TBL.SEGM_HEADERTYPE = (int)hty.SEGM;
