@@ -350,7 +350,7 @@ namespace S_Gen
             Options_IFC.IsIncludeInsulT = IFC_ISINCLUDEINSULT.ToBool();
             // An unknown name, and a numeric string that parses to an undefined enum value, both
             // fall back to RECTANGLE.
-            if (!Enum.TryParse(IFC_SECTION, true, out MyIFC.IFCSections iFCSection) || !Enum.IsDefined(typeof(MyIFC.IFCSections), iFCSection)) { iFCSection = MyIFC.IFCSections.RECTANGLE; }
+            if (!Enum.TryParse(IFC_SECTION, true, out MyIFC.IFCSections iFCSection) || !Enum.IsDefined(typeof(MyIFC.IFCSections), iFCSection)) { iFCSection = MyIFC.IFCSections.Rectangle; }
             Options_IFC.IFCSection = iFCSection;
             Options_IFC.SetColor1(Options_IFC.GetColorFromHexString(IFC_COLOR1));
             Options_IFC.SetColor2(Options_IFC.GetColorFromHexString(IFC_COLOR2));

@@ -205,29 +205,29 @@ namespace S_Gen
 
             if (optCircular.IsChecked.GetValueOrDefault())
             {
-                ifcopt = IFCSections.Circular.ToString().ToUpper();
-                Options_IFC.IFCSection = IFCSections.Circular;
+                ifcopt = IFCSections.Circle.ToString().ToUpper();
+                Options_IFC.IFCSection = IFCSections.Circle;
             }
             else if (optPentagonal.IsChecked.GetValueOrDefault())
             {
-                ifcopt = IFCSections.Pentagonal.ToString().ToUpper();
-                Options_IFC.IFCSection = IFCSections.Pentagonal;
+                ifcopt = IFCSections.Pentagon.ToString().ToUpper();
+                Options_IFC.IFCSection = IFCSections.Pentagon;
             }
             else if (optHexagonal.IsChecked.GetValueOrDefault())
             {
-                ifcopt = IFCSections.Hexagonal.ToString().ToUpper();
-                Options_IFC.IFCSection = IFCSections.Hexagonal;
+                ifcopt = IFCSections.Hexagon.ToString().ToUpper();
+                Options_IFC.IFCSection = IFCSections.Hexagon;
             }
             else if (optOctagonal.IsChecked.GetValueOrDefault())
             {
-                ifcopt = IFCSections.Octagonal.ToString().ToUpper();
-                Options_IFC.IFCSection = IFCSections.Octagonal;
+                ifcopt = IFCSections.Octagon.ToString().ToUpper();
+                Options_IFC.IFCSection = IFCSections.Octagon;
             }
             else
             {
-                // ArbitraryProfile is used when none of the four section shapes is checked.
-                ifcopt = IFCSections.ArbitraryProfile.ToString().ToUpper();
-                Options_IFC.IFCSection = IFCSections.ArbitraryProfile;
+                // Rectangle is used when none of the four other section shapes is checked.
+                ifcopt = IFCSections.Rectangle.ToString().ToUpper();
+                Options_IFC.IFCSection = IFCSections.Rectangle;
             }
             if (Config_SGen.IFC_SECTION != ifcopt)
             {
