@@ -9,7 +9,7 @@ namespace RalleTro
 {
 	public static partial class PlotTools
 	{
-		public static void Create_Elements3D_sGenM(object sPDF, bool isLatest, bool isStressed, int showCase, Unit_Ls unitL, List<REF_FILES_TBL> _rEF_FILES_TBL, VBOX vBOX = null)
+		public static void Create_Elements3D_sGenM(object sPDF, bool isLatest, bool isStressed, int showCase, Unit_Ls unitL, List<REF_FILES_TBL> _rEF_FILES_TBL = null, VBOX vBOX = null)
 		{
 			S_GenM.SGenM sGenM = (sPDF as SPDF).sGenM;
 			sGenM.EL_3DMs.Clear();

@@ -142,6 +142,38 @@ namespace RalleTro.Steel
             }
         }
 
+        /// <summary>
+        /// Width across the flange: the smaller section dimension, as IsInside takes it across a
+        /// beam. "H300X150" gives 150; an "L" gives its leg.
+        /// </summary>
+        public double FlangeWidth => Math.Min(EastLen, NorthLen);
+
+        /// <summary>
+        /// For a pipe element from pt1 to pt2 (model frame, unshifted, as X1/Z1 here): the distance
+        /// along the element from pt1 to where it crosses over this horizontal beam in plan, when
+        /// the element there lies at or above the top of steel within the beam search distance of
+        /// UpdateSteelDataforLoadTable (300 mm or 12 in). -1 when it does not rest on this beam: the
+        /// steel is no horizontal beam, the element is parallel to it or vertical, the crossing lies
+        /// off either member, or the element runs below or too high above the steel.
+        /// </summary>
+        public double GetDistanceFromPT1ForNewSupport(Point3D pt1, Point3D pt2)
+        {
+            double lenLimit = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 300 : 12;
+            if (!IsHoriBeam) return -1;
+            // pt1 + t*(pt2-pt1) = (X1,Z1) + s*((X2,Z2)-(X1,Z1)) in plan, solved by 2D cross products.
+            double dx = pt2.X - pt1.X, dz = pt2.Z - pt1.Z;
+            double bx = X2 - X1, bz = Z2 - Z1;
+            double den = dx * bz - dz * bx;
+            if (Math.Abs(den) < 1e-9) return -1;
+            double wx = X1 - pt1.X, wz = Z1 - pt1.Z;
+            double t = (wx * bz - wz * bx) / den;
+            double s = (wx * dz - wz * dx) / den;
+            if (t < 0 || t > 1 || s < 0 || s > 1) return -1;
+            double gap = pt1.Y + t * (pt2.Y - pt1.Y) - EL_TOS;
+            if (gap < 0 || gap > lenLimit) return -1;
+            return t * (pt2 - pt1).Length;
+        }
+
         public double EL_TOS//Height top of hbeam
         {
             get
