@@ -178,12 +178,12 @@ namespace S_Gen
 
             sPDF.SetAttribute(doc, SPDF.KeyValues.COMPANY.ToString(), sPDF.Company, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.PRJ_NAME.ToString(), sPDF.PRJ_NAME, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.NORTH_DIRECTION.ToString(), sPDF.NorthDir, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE5.ToString(), sPDF.LINE_NO5, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.NORTHDIR.ToString(), sPDF.NorthDir, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_NO5.ToString(), sPDF.LINE_NO5, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_AREA.ToString(), sPDF.LINE_AREA, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_NO.ToString(), sPDF.LINE_NO, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_CLASS.ToString(), sPDF.LINE_CLASS, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_NPS.ToString(), sPDF.LINE_NPS, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.NPS.ToString(), sPDF.LINE_NPS, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.EAST1.ToString(), sPDF.VBox.EAST1.ToString("0.0"), ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.EAST2.ToString(), sPDF.VBox.EAST2.ToString("0.0"), ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.NORTH1.ToString(), sPDF.VBox.NORTH1.ToString("0.0"), ref IsSaved);
@@ -191,27 +191,27 @@ namespace S_Gen
             sPDF.SetAttribute(doc, SPDF.KeyValues.EL1.ToString(), sPDF.VBox.EL1.ToString("0.0"), ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.EL2.ToString(), sPDF.VBox.EL2.ToString("0.0"), ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_SG.ToString(), sPDF.LINE_SG, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_INSUL_SPEC.ToString(), sPDF.INSUL_SPEC, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.INSUL_SPEC.ToString(), sPDF.INSUL_SPEC, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.OPER_TEMP.ToString(), sPDF.OPER_TEMP, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.OPER_PRESS.ToString(), sPDF.OPER_PRESS, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.DESIGN_TEMP.ToString(), sPDF.DGN_TEMP, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.DGN_TEMP.ToString(), sPDF.DGN_TEMP, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_PHASE.ToString(), sPDF.LINE_PHASE, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.TEST_PRESS.ToString(), sPDF.TEST_PRESS, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.TEST_FLAG.ToString(), sPDF.TEST_FLAG, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.DGN_PRSS.ToString(), sPDF.DGN_PRESS, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.PIDNO.ToString(), sPDF.LINE_PID, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.NOTE_FOR_ISO.ToString(), sPDF.LINE_NOTEFOR_ISO, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.FROM.ToString(), sPDF.LINE_FROM, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.TO.ToString(), sPDF.LINE_TO, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.DGN_PRESS.ToString(), sPDF.DGN_PRESS, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_PID.ToString(), sPDF.LINE_PID, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_NOTEFOR_ISO.ToString(), sPDF.LINE_NOTEFOR_ISO, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_FROM.ToString(), sPDF.LINE_FROM, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_TO.ToString(), sPDF.LINE_TO, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.PIPE_MATL.ToString(), sPDF.PIPE_MATL, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.PIPE_SCH.ToString(), sPDF.PIPE_SCH, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.PIPE_CA.ToString(), sPDF.PIPE_CA, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.INSUL_THK.ToString(), sPDF.INSUL_THK, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.INSUL_DEN.ToString(), sPDF.INSUL_DEN, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.RATING.ToString(), sPDF.LINE_RATING, ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.LINE_RATING.ToString(), sPDF.LINE_RATING, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.LEVEL.ToString(), sPDF.LEVEL, ref IsSaved);
             sPDF.SetAttribute(doc, SPDF.KeyValues.ORIREST.ToString(), sPDF.ORIREST, ref IsSaved);
-            sPDF.SetAttribute(doc, SPDF.KeyValues.IsISOSourceforORIG.ToString(), sPDF.IsISOSourceforMultiple.ToString(), ref IsSaved);
+            sPDF.SetAttribute(doc, SPDF.KeyValues.ISISOSOURCEFORMULTIPLE.ToString(), sPDF.IsISOSourceforMultiple.ToString(), ref IsSaved);
 
             if (IsSaved)
                 return true;
