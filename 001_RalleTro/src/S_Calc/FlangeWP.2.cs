@@ -5,7 +5,8 @@ namespace RalleTro.S_Calc {
         /// <summary>
         /// Refills the caller's list with the ASME B16.5 pressure-temperature ratings (°C, bar) that
         /// SCalcFlange.GetWorkingPressure interpolates. The first temperature (38) stands for
-        /// "-29 to 38". Groups without rows here give "ERR" there.
+        /// "-29 to 38". Only group 1.1 is held (B16.5 Table 2-1.1, classes 150 to 2500 without 400);
+        /// every other group, and class 400, has no rows here and gives "ERR" there.
         /// </summary>
         public static void Read_WP_Table(List<FlangeWP> flangeWPs) {
             flangeWPs.Clear();
