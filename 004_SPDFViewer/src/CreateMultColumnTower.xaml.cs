@@ -253,7 +253,7 @@ namespace SPDFViewer
 
             // SelectedItem is cast with 'as'; a non-TowerDefineTable item would give null here and
             // fail on Name.
-            var sppname = (this.cmbPlotGroup.SelectedItem as RalleTro.TowerDefineTable).Name;
+            var sppname = (this.cmbPlotGroup.SelectedItem as TowerDefineTable).Name;
           
 
             string folder = "";
@@ -476,7 +476,7 @@ namespace SPDFViewer
                     var p = e.GetPosition(this.MainViewPort);
 
                     TextVisual3D_JS aTextvisualJS = null;
-                    TEXT_RELO_TBL.GetTV_3D(this.MainViewPort.Viewport , p , nODE_3Ds , sLOADS_3Ds , cOOR_3Ds , rESTNOTE_3Ds ,eLNOTE_3Ds, dIM_3Ds , null , dISPL_3Ds , ref aTextvisualJS);
+                    TEXT_RELO_TBL.GetTV_3D(this.MainViewPort.Viewport , p , nODE_3Ds , sLOADS_3Ds , cOOR_3Ds , rESTNOTE_3Ds ,eLNOTE_3Ds, dIM_3Ds , null , dISPL_3Ds , out aTextvisualJS);
                  
                     if (aTextvisualJS != null)
                     {
@@ -552,7 +552,7 @@ namespace SPDFViewer
 
         }
 
-        private void AppendTowerModel(RalleTro.TowerDefineTable towerDefineTable)
+        private void AppendTowerModel(TowerDefineTable towerDefineTable)
         {
             ProceedModel_Tower(towerDefineTable);
             TableFill_LOADS_VG_TBLs(towerDefineTable);

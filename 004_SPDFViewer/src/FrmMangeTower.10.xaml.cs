@@ -20,7 +20,7 @@ namespace SPDFViewer
         /// leads into the footprint circle, plus reports linked to them by shared continuation
         /// nodes.
         /// </summary>
-        private List<SPDF> GetTowerConnectedsPDFs(List<SPDF> sPDFs, RalleTro.TowerDefineTable _towerDefineTable)
+        private List<SPDF> GetTowerConnectedsPDFs(List<SPDF> sPDFs, TowerDefineTable _towerDefineTable)
         {
             var rVal = new List<SPDF>();
             foreach (var pdf in from r in sPDFs where r.sReport != null select r)

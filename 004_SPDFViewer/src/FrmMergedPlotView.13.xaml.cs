@@ -458,7 +458,7 @@ namespace SPDFViewer
             {
                 // The supports are rebuilt rather than rescaled so that the current SupGPS is
                 // used.
-                PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest, false);
+                PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest, false, null);
                 SUPP_3DMs.AddRange(sPDF.sReport.SUPP_3DMs);
             }
 

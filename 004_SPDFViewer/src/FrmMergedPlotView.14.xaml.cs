@@ -355,7 +355,7 @@ namespace SPDFViewer
 
                 Extensions.TextVisual3D_JS t_v3D = null;
                 Point position = e.GetPosition(this.MainViewPort);
-                Tools.TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, position, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, null, dISPL_3Ds, ref t_v3D);
+                Tools.TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, position, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, null, dISPL_3Ds, out t_v3D);
                 if (t_v3D != null)
                 {
                     bFound = true;

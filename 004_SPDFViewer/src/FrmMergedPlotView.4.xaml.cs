@@ -405,7 +405,7 @@ namespace SPDFViewer
                     Point position_2 = e.GetPosition(MainViewPort);
                     // Searches the text visuals under the cursor, in node, load, coordinate, note,
                     // dimension and displacement labels, for the one to pick.
-                    TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, position_2, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, (List<TextVisual3D_JS>)null, dISPL_3Ds,  ref tV3D);
+                    TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, position_2, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, (List<TextVisual3D_JS>)null, dISPL_3Ds,  out tV3D);
                      
                     if (tV3D != null)
                     {

@@ -215,12 +215,12 @@ namespace SPDFViewer
                         if (sPDF.sReport != null)
                         {
                             PlotTools.Create_Elements3D_sReport(null, sPDF, sPDF.IsLatest);
-                            PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest);
+                            PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest, false, null);
                         }
                         else
                         if (sPDF.sGenM != null)
                         {
-                            PlotTools.Create_Elements3D_sGenM(sPDF, sPDF.IsLatest, sPDF.IsStressed);
+                            PlotTools.Create_Elements3D_sGenM(sPDF, sPDF.IsLatest, sPDF.IsStressed, 1);
                         }
                         #endregion
                     }

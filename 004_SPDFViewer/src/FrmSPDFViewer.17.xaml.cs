@@ -413,7 +413,7 @@ namespace SPDFViewer
                 System.Windows.Point _Point2D = e.GetPosition(MainViewPort);
 
                 TextVisual3D_JS _TextVisual3DFound;
-                TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, _Point2D, NODE_3Ds, SLOADS_3Ds, COOR_3Ds, RESTNOTE_3Ds, ELNOTE_3Ds, DIM_3Ds, null, dISPL_3Ds, out _TextVisual3DFound);
+                TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, _Point2D, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, null, dISPL_3Ds, out _TextVisual3DFound);
 
                 if (_TextVisual3DFound != null)
                 {

@@ -44,17 +44,17 @@ namespace SPDFViewer
                 switch (grCompany.Key)
                 {
                     case "SK":
-                        MyLicense.SetCompany(Companies.BelveRia); break;
+                        MyLicense.SetCompany(Companies.SK); break;
                     case "GARNEMEX":
-                        MyLicense.SetCompany(Companies.AlviMex); break;
+                        MyLicense.SetCompany(Companies.GARNEMEX); break;
                     case "HWENC":
-                        MyLicense.SetCompany(Companies.LansaRel); break;
+                        MyLicense.SetCompany(Companies.HWENC); break;
                     case "HITECHENG":
-                        MyLicense.SetCompany(Companies.ElreTia); break;
+                        MyLicense.SetCompany(Companies.HITECHENG); break;
                     case "SGC":
-                        MyLicense.SetCompany(Companies.ValvaDex); break;
+                        MyLicense.SetCompany(Companies.SGC); break;
                     case "PRIVALOR":
-                        MyLicense.SetCompany(Companies.Privalor); break;
+                        MyLicense.SetCompany(Companies.PRIVALOR); break;
                     default:
                         MyLicense.SetCompany(Companies.NONE);
                         break;
@@ -237,7 +237,7 @@ namespace SPDFViewer
                 }
             }
 
-            var v = sPDFs.Where(r => r.IsStressed == true).Select(r => new CB<string, string> { Id = r.Name_sPDF, Name = r.Company });
+            var v = sPDFs.Where(r => r.IsStressed == true).Select(r => new { Id = r.Name_sPDF, Name = r.Company });
 
 
             // In comparison modes the NEW list drives the selection. An empty list returns here

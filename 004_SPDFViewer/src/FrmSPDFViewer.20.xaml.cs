@@ -156,7 +156,7 @@ namespace SPDFViewer
                 // A source shared by several sPDFs gets no stress match, so the right pane stays
                 // empty and its list is left as it was.
                 if (!sPDF_NEW.IsISOSourceforMultiple)
-                    sPDFs_Stress = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed).ToList(), sPDF_NEW);
+                    sPDFs_Stress = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed).ToList(), sPDF_NEW, false);
                 else
                 {
                     sPDFs_Stress = new List<SPDF>();
@@ -278,13 +278,13 @@ namespace SPDFViewer
             {
                 // Candidates are the latest stressed sPDFs with a source that overlap the NEW one,
                 // plus those sharing its sPDF ID even when they do not overlap.
-                sPDFs_Design = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed && r.IsWithISOSource).ToList(), sPDF_NEW);
+                sPDFs_Design = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed && r.IsWithISOSource).ToList(), sPDF_NEW, false);
                 sPDFs_Design.AddRange(sPDFs.Where(r => r.IsLatest && r.IsStressed && r.IsWithISOSource && r.Name_sPDFID == sPDF_NEW.Name_sPDFID));
                 // Only when no latest candidate exists are earlier (non-latest) revisions searched
                 // the same way.
                 if (sPDFs_Design.Count() == 0)
                 {
-                    sPDFs_Design = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => !r.IsLatest && r.IsStressed && r.IsWithISOSource).ToList(), sPDF_NEW);
+                    sPDFs_Design = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => !r.IsLatest && r.IsStressed && r.IsWithISOSource).ToList(), sPDF_NEW, false);
                     sPDFs_Design.AddRange(sPDFs.Where(r => !r.IsLatest && r.IsStressed && r.IsWithISOSource && r.Name_sPDFID == sPDF_NEW.Name_sPDFID));
                 }
                 // Distinct removes items added by both the overlap search and the ID match.
@@ -394,7 +394,7 @@ namespace SPDFViewer
             // Camera is reset to the default position looking along (-1,-1,-1) with Y up, then
             // zoomed to fit the new model.
             MainViewPort.SetView(cameraDefaultPosition, new Vector3D(-1, -1, -1), new Vector3D(0, 1, 0), 0);
-            ZoomAll();
+            ZoomAll(1);
 
             //Show lstComparison List
             if (sPDFViewMode == sPDFViewModes.StressVSNEW)

@@ -50,7 +50,7 @@ namespace SPDFViewer
 
                     // The maximum pipe OD is refreshed before the supports are regenerated, and
                     // the creation call comes after it.
-                    sPDF_Stress.sReport.CII_EL_TBLs.UpdateMaxPipeOD();
+                    EL_PRITERO.UpdateMaxPipeOD(sPDF_Stress.sReport.CII_EL_TBLs);
                     PlotTools.Create_Supports3D_sReport(sPDF_Stress, sPDF_Stress.IsLatest, false, null, nODEs_Overwrapped);
 
                     foreach (SUPP_PRITERO item in sPDF_Stress.sReport.SUPP_3DMs)
@@ -166,7 +166,7 @@ namespace SPDFViewer
                                     }
                                 }
 
-                                PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest);
+                                PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest, false, null);
 
                                 foreach (SUPP_PRITERO item in sPDF.sReport.SUPP_3DMs)
                                 {
@@ -190,8 +190,8 @@ namespace SPDFViewer
                         }
                     }
 
-                    sPDF.sReport.CII_EL_TBLs.UpdateMaxPipeOD();
-                    PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest);
+                    EL_PRITERO.UpdateMaxPipeOD(sPDF.sReport.CII_EL_TBLs);
+                    PlotTools.Create_Supports3D_sReport(sPDF, sPDF.IsLatest, false, null);
 
                     foreach (SUPP_PRITERO item in sPDF.sReport.SUPP_3DMs)
                     {
@@ -214,8 +214,8 @@ namespace SPDFViewer
                                 }
                             }
 
-                            sPDF_Old.sReport.CII_EL_TBLs.UpdateMaxPipeOD();
-                            PlotTools.Create_Supports3D_sReport(sPDF_Old, sPDF_Old.IsLatest);
+                            EL_PRITERO.UpdateMaxPipeOD(sPDF_Old.sReport.CII_EL_TBLs);
+                            PlotTools.Create_Supports3D_sReport(sPDF_Old, sPDF_Old.IsLatest, false, null);
 
                             foreach (SUPP_PRITERO item in sPDF_Old.sReport.SUPP_3DMs)
                             {

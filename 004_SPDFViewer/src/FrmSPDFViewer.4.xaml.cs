@@ -526,7 +526,7 @@ namespace SPDFViewer
                     TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, currentMousePosition_mouse2,
                                                                     nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds,
                                                                     dIM_3Ds, null, dISPL_3Ds,
-                                                                    ref temp1);
+                                                                    out temp1);
                     if (temp1 != null)
                     {
                         item_IsVisible2 = true;

@@ -54,7 +54,7 @@ namespace SPDFViewer
                     txtVerticalLoadLabelforSupportLoads.Text = "Vertical\r\nLoads [" + sReport.FUNITS2 + "]";
                     txtHorizontalLoadLabelforSupportLoads.Text = "Horizontal\r\nLoads [" + sReport.FUNITS2 + "]";
                     txtOCCLoadLabelforSupportLoads.Text = "Occasional\r\nLoads [" + sReport.FUNITS2 + "]";
-                    this.txtNodeNoforSupportLoads.Text = "{0}".F(r.NODE);
+                    this.txtNodeNoforSupportLoads.Text = string.Format("{0}", r.NODE);
                     if (sLoadMax != null)
                     {
                         // Erection load shows "Not Included" only when WNC loads are excluded and

@@ -53,7 +53,7 @@ namespace SPDFViewer
                     PlotTools.Create_Elements3D_sReport(null, O_SPDF, O_SPDF.IsLatest, false);
                     EL_3DMs.AddRange(O_SPDF.sReport.EL_3DMs);
 
-                    PlotTools.Create_Supports3D_sReport(null, O_SPDF, O_SPDF.IsLatest, false, null, null, null);
+                    PlotTools.Create_Supports3D_sReport(null, O_SPDF, O_SPDF.IsLatest, false, null, null, null, 1);
                     SUPP_3DMs.AddRange(O_SPDF.sReport.SUPP_3DMs);
                 }
                 else if (O_SPDF.IsWithISOSource)
@@ -125,11 +125,11 @@ namespace SPDFViewer
                 PlotTools.ZoomAll_sReports(
                 towerDefineTable.X9_1 * EL_PRITERO.GPS, towerDefineTable.Y9_1 * EL_PRITERO.GPS, towerDefineTable.Z9_1 * EL_PRITERO.GPS,
                 towerDefineTable.X9_2 * EL_PRITERO.GPS, towerDefineTable.Y9_2 * EL_PRITERO.GPS, towerDefineTable.Z9_2 * EL_PRITERO.GPS,
-                zoomFactor: 1.0, viewport: MainViewPort);
+                zoomFactor: 1.0, mainViewPort: MainViewPort);
             }
             else
             {
-                PlotTools.ZoomAll_sReports(-1000, -1000, -1000, 1000, 1000, 1000, zoomFactor: 1.0, viewport: MainViewPort);
+                PlotTools.ZoomAll_sReports(-1000, -1000, -1000, 1000, 1000, 1000, zoomFactor: 1.0, mainViewPort: MainViewPort);
             }
         }
 
@@ -160,7 +160,7 @@ namespace SPDFViewer
                 PlotTools.ZoomAll_sReports(
                 towerDefineTable.X9_1 * EL_PRITERO.GPS, towerDefineTable.Y9_1 * EL_PRITERO.GPS, towerDefineTable.Z9_1 * EL_PRITERO.GPS,
                 towerDefineTable.X9_2 * EL_PRITERO.GPS, towerDefineTable.Y9_2 * EL_PRITERO.GPS, towerDefineTable.Z9_2 * EL_PRITERO.GPS,
-                zoomFactor: 1.5, viewport: MainViewPort);
+                zoomFactor: 1.5, mainViewPort: MainViewPort);
 
                 // The query is never enumerated, so this has no effect.
                 var res = from r in SelsPDFs
@@ -182,7 +182,7 @@ namespace SPDFViewer
                 PlotTools.ZoomAll_sReports(
                 towerDefineTable.X9_1 * EL_PRITERO.GPS, towerDefineTable.Y9_1 * EL_PRITERO.GPS, towerDefineTable.Z9_1 * EL_PRITERO.GPS,
                 towerDefineTable.X9_2 * EL_PRITERO.GPS, towerDefineTable.Y9_2 * EL_PRITERO.GPS, towerDefineTable.Z9_2 * EL_PRITERO.GPS,
-                zoomFactor: 1.0, viewport: MainViewPort);
+                zoomFactor: 1.0, mainViewPort: MainViewPort);
             }
             else if (e.Key == Key.Y)
             {
@@ -192,7 +192,7 @@ namespace SPDFViewer
                 PlotTools.ZoomAll_sReports(
                 towerDefineTable.X9_1 * EL_PRITERO.GPS, towerDefineTable.Y9_1 * EL_PRITERO.GPS, towerDefineTable.Z9_1 * EL_PRITERO.GPS,
                 towerDefineTable.X9_2 * EL_PRITERO.GPS, towerDefineTable.Y9_2 * EL_PRITERO.GPS, towerDefineTable.Z9_2 * EL_PRITERO.GPS,
-                zoomFactor: 1.0, viewport: MainViewPort);
+                zoomFactor: 1.0, mainViewPort: MainViewPort);
             }
             else if (e.Key == Key.Z)
             {
@@ -200,7 +200,7 @@ namespace SPDFViewer
                 PlotTools.ZoomAll_sReports(
                 towerDefineTable.X9_1 * EL_PRITERO.GPS, towerDefineTable.Y9_1 * EL_PRITERO.GPS, towerDefineTable.Z9_1 * EL_PRITERO.GPS,
                 towerDefineTable.X9_2 * EL_PRITERO.GPS, towerDefineTable.Y9_2 * EL_PRITERO.GPS, towerDefineTable.Z9_2 * EL_PRITERO.GPS,
-                zoomFactor: 1.0, viewport: MainViewPort);
+                zoomFactor: 1.0, mainViewPort: MainViewPort);
             }
 
             if (e.Key == Key.F)
@@ -486,7 +486,7 @@ namespace SPDFViewer
                 {
                     TextVisual3D tV3D = null;
                     var point2 = e.GetPosition(MainViewPort);
-                    TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, point2, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, null, dISPL_3Ds, ref tV3D);
+                    TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, point2, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, null, dISPL_3Ds, out tV3D);
                     if (tV3D != null)
                     {
                         // A label is selectable only when one of the selected files owns its

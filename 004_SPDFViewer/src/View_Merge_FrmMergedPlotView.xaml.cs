@@ -276,7 +276,7 @@ namespace SPDFViewer
                 {
                     if (spdf.IsWithISOSource)
                     {
-                        PlotTools.Create_Elements3D_sGenM(spdf, spdf.IsLatest, spdf.IsStressed);
+                        PlotTools.Create_Elements3D_sGenM(spdf, spdf.IsLatest, spdf.IsStressed, 1);
                         this.EL_3DMs.AddRange(spdf.sGenM.EL_3DMs);
                     }
                 }
