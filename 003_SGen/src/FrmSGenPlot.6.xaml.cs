@@ -29,7 +29,7 @@ namespace S_Gen
             restNODEs.AddRange(sGen.CII_HGRD_TBLs.Select(x => x.HGRD_NODE));
             restNODEs = restNODEs.Distinct().ToList();
             var bendNODES = sGen.CII_EL_TBLs.Where(x => x.EL_ISBEND == true).Select(x => x.EL_TNA).ToList();
-            var rIGI_0Wgt_IDs = sGen.CII_RIGID_TBLs.Where(x => x.RIGI_WGT == 0).Select(x => x.RIG_NODE).ToList();
+            var rIGI_0Wgt_IDs = sGen.CII_RIGID_TBLs.Where(x => x.RIGI_WGT == 0).Select(x => x.RIGI_REF_NODE).ToList();
 
             var nodIDswithSupport = sGen.CII_EL_TBLs.Where(x => x.EL_ISANC == true).Select(x => x.EL_TNA)
                 .Union(sGen.CII_EL_TBLs.Where(x => x.EL_ISGUI == true).Select(x => x.EL_ANODE)).Distinct().ToList();

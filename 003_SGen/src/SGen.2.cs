@@ -201,7 +201,7 @@ namespace S_Gen
 					PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVY = _end.EL_REF_VY * (-1);
 					PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVZ = _end.EL_REF_VZ * (-1);
 					PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_MEMO = "-" + _end.EL_TO + "-";
-					ReverseElement_C2PCF(_end.EL_ID);
+					ReverseElement_C2PCF(_end.el_id);
 				}
 			}
 			if (sender != null && (sender as BackgroundWorker).CancellationPending == true)

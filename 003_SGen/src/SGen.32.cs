@@ -181,7 +181,7 @@ namespace S_Gen
                     // drawn as a valve.
                     var rIG = (from CII_RIGID_TBL in CII_RIGID_TBLs
                                where CII_RIGID_TBL.RIGI_REF_NODE == eL_3D.EL_TO
-                               join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.ITEM_TAG == "FLG" && xr.CONN =="FLWN" select xr) on CII_RIGID_TBL.RIGI_REF_TEXT equals bData.ITEM_TEXT 
+                               join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.ITEM_TAG == "FLG" && xr.RB_CONN =="FLWN" select xr) on CII_RIGID_TBL.RIGI_REF_TEXT equals bData.ITEM_TEXT 
                                select new {CII_RIGID_TBL.RIGI_REF_CONN, CII_RIGID_TBL.RIGI_REF_NODE, FThk = bData.FThk * conv_to_mm, DIA3 = bData.DIA3 * conv_to_mm }).FirstOrDefault();
 
                     if (rIG != null)

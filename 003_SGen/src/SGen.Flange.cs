@@ -88,7 +88,7 @@ namespace S_Gen {
                 }
 
                 // The rigid length comes from RB_REF2 of the first library row for this rating.
-                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RATING == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
+                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_RATI == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
 
                 double raigidlength = 0.0;
                 if (rbDims != null)  {
@@ -294,7 +294,7 @@ namespace S_Gen {
                         ratio = rData;
                 }
 
-                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RATING == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
+                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_RATI == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
 
                 if (rbDims != null)
                 {
@@ -552,7 +552,7 @@ namespace S_Gen {
                     }
                 }
 
-                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RATING == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
+                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_RATI == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
 
 
                 if (rbDims != null)
@@ -628,7 +628,7 @@ namespace S_Gen {
                 pSIZE2 = r3_1.SOUR_PSIZEN2.ToString().PSize();
 
                 // Same rating and table as the near end, so the rigid length is the same.
-                var rbDims1 = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RATING == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
+                var rbDims1 = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_RATI == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
 
                 if (rbDims1 != null)
                 {
@@ -785,7 +785,7 @@ namespace S_Gen {
                         ratio = rData;
                 }
 
-                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RATING == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
+                var rbDims = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_RATI == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
                 if (rbDims != null)
                 {
 
@@ -904,7 +904,7 @@ namespace S_Gen {
 
                 #region row B portion
                 // Recomputed for each leg, since leg A may have fallen back to 10 units.
-                var rbDims1 = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RATING == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
+                var rbDims1 = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_RATI == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
                 if (rbDims1 != null)
                 {
                     raigidlength = dISconv * rbDims1.diameter.Value;
@@ -1003,7 +1003,7 @@ namespace S_Gen {
                 #endregion
 
                 #region row C portion
-                rbDims1 = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RATING == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
+                rbDims1 = LIB_RB_TBL.DB_RB_TBLs.Where(r => r.RB_RATI == ratio).Select(r => new { length = r.RB_REF1, diameter = r.RB_REF2 }).FirstOrDefault();
                 if (rbDims1 != null)
                 {
                     raigidlength = dISconv * rbDims1.diameter.Value;

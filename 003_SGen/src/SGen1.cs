@@ -39,7 +39,7 @@ namespace S_Gen
             var CII_EL_NAME_CII = CII_EL_TBLs.Where(r => r.EL_NAME != "").GroupJoin(CII_RIGID_TBLs, r1 => r1.EL_RBAUX, r2 => r2.RIGI_ID, (r1, r2D) => new { r1 = r1, r2D = r2D })
                 .SelectMany(a => a.r2D.DefaultIfEmpty(), (a, r2) => new { a = a, r2 = r2 })
                 .GroupJoin(CII_EXPJT_TBLs, a => a.a.r1.EL_EJAUX, r3 => r3.EXPJ_ID, (a, r3D) => new { a = a, r3D = r3D })
-                .SelectMany(a => a.r3D.DefaultIfEmpty(), (a, r3) => new { cII_EL_TBL = a.a.r1, cII_RIGID_TBL = a.a.r2, cII_EXPJT_TBL = r3 });
+                .SelectMany(a => a.r3D.DefaultIfEmpty(), (a, r3) => new { cII_EL_TBL = a.a.a.r1, cII_RIGID_TBL = a.a.r2, cII_EXPJT_TBL = r3 });
             foreach (var z in CII_EL_NAME_CII)
             {
                 // For example "A1 (T-1) @N" splits to "A1 " before the first '(', '@' or '*'.
