@@ -189,6 +189,19 @@ namespace S_Gen
             }
         }
 
+        /// <summary>
+        /// True for an element of a dummy-leg or base-support segment (header types 9, 10, 19, 20
+        /// and 21, the dummy segments ReturnLINENOforDummy reads).
+        /// </summary>
+        public bool IsDummy
+        {
+            get
+            {
+                var SEGM = sGen.REF_SEGM_TBLs.Where(r => r.SEGM_ID == EL_TBL.EL_REF_SEGNO).FirstOrDefault();
+                return SEGM != null && new[] { 9, 10, 19, 20, 21 }.Contains(SEGM.SEGM_HEADERTYPE);
+            }
+        }
+
         public bool IsEquipment
         {
             get {
