@@ -108,6 +108,34 @@ namespace RalleTro.Tools
             excel.Close();
         }
 
+        /// <summary>
+        /// One sheet at path: an optional title row, the header row and the rows, the cells of
+        /// links (null where none) linked to their files. The other report lists write through it.
+        /// </summary>
+        internal static void WriteSheet(string path, string sheetName, string title, string[] headers, List<string[]> rows, double[] widths, List<string[]> links = null)
+        {
+            int top = string.IsNullOrEmpty(title) ? 0 : 2;
+            var data = new string[top + 1 + rows.Count, headers.Length];
+            var formats = new MyCellFormat[top + 1 + rows.Count, headers.Length];
+            var hyper = new string[top + 1 + rows.Count, headers.Length];
+            if (top > 0) data[0, 0] = title;
+            for (int c = 0; c < headers.Length; c++)
+            {
+                data[top, c] = headers[c];
+                formats[top, c] = MyCellFormat.String_Center_YesBorder_Grey;
+                for (int r = 0; r < rows.Count; r++)
+                {
+                    data[top + 1 + r, c] = c < rows[r].Length ? rows[r][c] ?? "" : "";
+                    formats[top + 1 + r, c] = MyCellFormat.String_Left_YesBorder;
+                    if (links != null && r < links.Count && links[r] != null && c < links[r].Length) hyper[top + 1 + r, c] = links[r][c];
+                }
+            }
+            var excel = new MyExcel(ref path);
+            if (!excel.IsExcelCreated) return;
+            excel.AddWorkSheet(sheetName, data, formats, widths, hyper);
+            excel.Close();
+        }
+
         private static Func<LOADS_TBL, string> PathBy(Dictionary<string, string> sPDFPaths) =>
             l => sPDFPaths != null && l.ISONAME != null && sPDFPaths.TryGetValue(l.ISONAME, out string p) ? p : "";
 
