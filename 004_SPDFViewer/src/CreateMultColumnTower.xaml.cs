@@ -358,17 +358,17 @@ namespace SPDFViewer
                             this.MainViewPort.Children.Remove(TEXT_RELO_TBL.SelectedText.LeaderLine);
                         }
                         TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new Point3D(
-                            TEXT_RELO_TBL.SelectedText.PositionRef.X ,
-                            TEXT_RELO_TBL.SelectedText.PositionRef.Y ,
-                            TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                            TEXT_RELO_TBL.SelectedText.PositionOrg.X ,
+                            TEXT_RELO_TBL.SelectedText.PositionOrg.Y ,
+                            TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                         TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new Point3D(xpoint.X, xpoint.Y, xpoint.Z);
                         TEXT_RELO_TBL.SelectedText.LeaderLine.Diameter = RalleTro.Extensions.TextVisual3D_JS.LeaderLineDia;
                         TEXT_RELO_TBL.SelectedText.LeaderLine.Fill = Brushes.Red;
 
                    
-                        var vec1 = new Vector3D(xpoint.X - TEXT_RELO_TBL.SelectedText.PositionRef.X,
-                                                            xpoint.Y - TEXT_RELO_TBL.SelectedText.PositionRef.Y,
-                                                            xpoint.Z - TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                        var vec1 = new Vector3D(xpoint.X - TEXT_RELO_TBL.SelectedText.PositionOrg.X,
+                                                            xpoint.Y - TEXT_RELO_TBL.SelectedText.PositionOrg.Y,
+                                                            xpoint.Z - TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                         // If the drag crosses to the side opposite the text direction, the label
                         // flips: it is shifted one text width along the old direction and the
                         // direction is reversed, so the text reads away from the leader line.

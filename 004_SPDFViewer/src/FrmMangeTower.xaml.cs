@@ -245,11 +245,11 @@ namespace SPDFViewer
                 {
                     // The percentage is scaled by 0.5. For example, with ii = 3 of num_sPDFs = 6,
                     // it reports 25%.
-                    progress.Report(new ProgressReportModel() { PercentageComplete = (int)(((float)ii / (float)num_sPDFs * 100) * 0.5), StatusText = "Processing " + r.FILENAME });
+                    progress.Report(new ProgressReportModel() { PercentageComplete = (int)(((float)ii / (float)num_sPDFs * 100) * 0.5), sPDF = r });
                     r.sGenM = new RalleTro.S_GenM.SGenM(r.NorthDir) { ISOSource = r.ISOSource, ISOTYPE = r.ISOTYPE, FILE_ID = r.FILE_ID, REST_MAPP_TBLs = frmSPDFViewer.REST_MAPP_TBLs, USER_REST_TBLs = frmSPDFViewer.USER_REST_TBLs };
                     r.sGenM.Process(r.ORIREST, r.FILE_ID);
                     ii += 1;
-                    progress.Report(new ProgressReportModel() { PercentageComplete = (int)(((float)ii / (float)num_sPDFs * 100) * 0.5), StatusText = "Processing " + r.FILENAME });
+                    progress.Report(new ProgressReportModel() { PercentageComplete = (int)(((float)ii / (float)num_sPDFs * 100) * 0.5), sPDF = r });
                 }
                 // Runs only after every package in the sequential loop has an sGenM, because each
                 // iteration reads r.sGenM.
@@ -271,10 +271,7 @@ namespace SPDFViewer
                         }
 
                     }
-                    r.LINE_AREA = r.sGenM.LINE_AREA;
-                    r.LINE_NO = r.sGenM.LINE_NO;
-                    r.LINE_CLASS = r.sGenM.LINE_CLASS;
-                    r.NPS = r.sGenM.NPS;
+                    r.LINE_NO5 = SPDF.GetLINENO5(r.sGenM.LINE_AREA, r.sGenM.LINE_NO, r.sGenM.LINE_PIPESPEC, r.LINE_NPS);
                 });
                 // CRITICAL packages are dropped before report generation. This assigns a new list
                 // to SelsPDFs from inside the background task.

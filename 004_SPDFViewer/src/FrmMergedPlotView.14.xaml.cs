@@ -270,14 +270,14 @@ namespace SPDFViewer
                         // further down.
                         MainViewPort.Children.Remove(Tools.TEXT_RELO_TBL.SelectedText.LeaderLine);
                     }
-                    Tools.TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new Point3D(Tools.TEXT_RELO_TBL.SelectedText.PositionRef.X, Tools.TEXT_RELO_TBL.SelectedText.PositionRef.Y, Tools.TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                    Tools.TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new Point3D(Tools.TEXT_RELO_TBL.SelectedText.PositionOrg.X, Tools.TEXT_RELO_TBL.SelectedText.PositionOrg.Y, Tools.TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                     Tools.TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new Point3D(newpoint.X, newpoint.Y, newpoint.Z);
                     Tools.TEXT_RELO_TBL.SelectedText.LeaderLine.Diameter = TextVisual3D_JS.LeaderLineDia;
                     Tools.TEXT_RELO_TBL.SelectedText.LeaderLine.Fill = System.Windows.Media.Brushes.Red;
 
 
 
-                    Vector3D v = new Vector3D(newpoint.X - Tools.TEXT_RELO_TBL.SelectedText.PositionRef.X, newpoint.Y - Tools.TEXT_RELO_TBL.SelectedText.PositionRef.Y, newpoint.Z - Tools.TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                    Vector3D v = new Vector3D(newpoint.X - Tools.TEXT_RELO_TBL.SelectedText.PositionOrg.X, newpoint.Y - Tools.TEXT_RELO_TBL.SelectedText.PositionOrg.Y, newpoint.Z - Tools.TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                     // When the label is dragged behind its reading direction, the direction is
                     // flipped and the text is shifted by its width, so the leader line meets the
                     // near end of the text. Displacement labels are never flipped.

@@ -56,12 +56,12 @@ namespace SPDFViewer
         /// endpoint of r, so the smallest of the four gives the nearest endpoint pairing regardless
         /// of which way either section runs.
         /// </summary>
-        private double DistanceEndToEnd(VSection r) => moduleDefineTable.CoordPointB.DistanceTo(r.CoordPointB);
+        private double DistanceEndToEnd(VSection r) => moduleDefineTable.VBox.CoordPointB.DistanceTo(r.CoordPointB);
 
-        private double DistanceEndToStart(VSection r) => moduleDefineTable.CoordPointB.DistanceTo(r.CoordPointA);
+        private double DistanceEndToStart(VSection r) => moduleDefineTable.VBox.CoordPointB.DistanceTo(r.CoordPointA);
 
-        private double DistanceStartToStart(VSection r) => moduleDefineTable.CoordPointA.DistanceTo(r.CoordPointA);
+        private double DistanceStartToStart(VSection r) => moduleDefineTable.VBox.CoordPointA.DistanceTo(r.CoordPointA);
 
-        private double DistanceStartToEnd(VSection r) => moduleDefineTable.CoordPointA.DistanceTo(r.CoordPointB);
+        private double DistanceStartToEnd(VSection r) => moduleDefineTable.VBox.CoordPointA.DistanceTo(r.CoordPointB);
     }
 }

@@ -182,7 +182,6 @@ namespace SPDFViewer
                 // Levels are stored deduplicated and ascending, then the plot is redrawn and the
                 // list is saved back to CSV.
                 moduleDefineTable.ELs.AddRange(frm.Result.Distinct().OrderBy(r => r));
-                moduleDefineTable.IsDefinedEls = true;
                 cmbPlotGroup_SelectionChanged(null, null);
                 ELsCSVManager.Save(frmSPDFViewer.WFolder, moduleDefineTable.Name, moduleDefineTable.ELs);
             }

@@ -196,7 +196,7 @@ namespace SPDFViewer
                 // Main_Beam members whose two end nodes both lie inside the work box.
                 if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.TransBeam).Count() > 0)
                 {
-                    var SelBs = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam && mdTbl.WorkVBox.IsIncludes(r.SteelNode1.CoordPoint) && mdTbl.WorkVBox.IsIncludes(r.SteelNode2.CoordPoint)).ToList();
+                    var SelBs = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam && mdTbl.VBox.IsIncludes(r.SteelNode1.CoordPoint) && mdTbl.VBox.IsIncludes(r.SteelNode2.CoordPoint)).ToList();
 
                     foreach (var B in SelBs)
                     {

@@ -50,7 +50,7 @@ namespace SPDFViewer
                 {
                     sReport_TEXT_RELO.TEXT_RELO_TBLs.Add(new RalleTro.Tools.TEXT_RELO_TBL(sReport_TEXT_RELO.JOBNAME, true, RalleTro.Tools.TEXT_RELO_TBL.SelectedText.Text_3D_Type,
                                             RalleTro.Tools.TEXT_RELO_TBL.SelectedText.Text,
-                                            RalleTro.Tools.TEXT_RELO_TBL.SelectedText.Coords_Org, RalleTro.Tools.TEXT_RELO_TBL.SelectedText.Position,
+                                            RalleTro.Tools.TEXT_RELO_TBL.SelectedText.PositionOrg, RalleTro.Tools.TEXT_RELO_TBL.SelectedText.Position,
                                             RalleTro.Tools.TEXT_RELO_TBL.SelectedText.Node, RalleTro.Tools.TEXT_RELO_TBL.SelectedText.CoordsRef,
                                             RalleTro.Tools.TEXT_RELO_TBL.SelectedText.CoordsCenter, RalleTro.Tools.TEXT_RELO_TBL.SelectedText.TextDirection, RalleTro.Tools.TEXT_RELO_TBL.SelectedText.UpDirection));
                 }

@@ -76,7 +76,7 @@ namespace SPDFViewer
                         // axis-aligned box.
                         foreach (var r in sPDFs.Where(r => r.IsLatest && r.IsStressed))
                         {
-                            if (mdTbl.IsInclude(r))
+                            if (mdTbl.VBox.GetOverWrappedVolWith(r.VBox) > 0)
                             {
                                 sPDFs_selected.Add(r);
                             }

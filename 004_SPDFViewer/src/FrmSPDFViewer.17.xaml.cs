@@ -156,7 +156,7 @@ namespace SPDFViewer
                 // still linked and have a loaded report.
                 _sPDF_IFC.StressISOIDs.RemoveAll(r => _sPDFs_Stressed_Removal.Select(x => x.FILE_ID).Contains(r));
                 CNG_POINT_TBLs_IFC.RemoveAll(r => r.CNG_SPDF2 == sPDF_IFC.Name_PDF2);
-                List<object> _sReports = sPDFs.Where(r => _sPDF_IFC.StressISOIDs.Contains(r.FILE_ID) && r.sReport != null).Select(r => r.sReport).ToList();
+                List<object> _sReports = sPDFs.Where(r => _sPDF_IFC.StressISOIDs.Contains(r.FILE_ID) && r.sReport != null).Select(r => (object)r.sReport).ToList();
                 // If no linked report remains, the change-point list stays cleared and the layout
                 // and support flags keep their previous values.
                 if (_sReports.Count() > 0)
@@ -326,11 +326,11 @@ namespace SPDFViewer
                         SortViewPort.Children.Remove(TEXT_RELO_TBL.SelectedText.LeaderLine);
                         MainViewPort.Children.Remove(TEXT_RELO_TBL.SelectedText.LeaderLine);
                     }
-                    TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new System.Windows.Media.Media3D.Point3D(TEXT_RELO_TBL.SelectedText.PositionRef.X, TEXT_RELO_TBL.SelectedText.PositionRef.Y, TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                    TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new System.Windows.Media.Media3D.Point3D(TEXT_RELO_TBL.SelectedText.PositionOrg.X, TEXT_RELO_TBL.SelectedText.PositionOrg.Y, TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                     TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new Point3D(_Point3D.X, _Point3D.Y, _Point3D.Z);
                     TEXT_RELO_TBL.SelectedText.LeaderLine.Diameter = TextVisual3D_JS.LeaderLineDia;
                     TEXT_RELO_TBL.SelectedText.LeaderLine.Fill = System.Windows.Media.Brushes.Red;
-                    Vector3D _Vec = new Vector3D(_Point3D.X - TEXT_RELO_TBL.SelectedText.PositionRef.X, _Point3D.Y - TEXT_RELO_TBL.SelectedText.PositionRef.Y, _Point3D.Z - TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                    Vector3D _Vec = new Vector3D(_Point3D.X - TEXT_RELO_TBL.SelectedText.PositionOrg.X, _Point3D.Y - TEXT_RELO_TBL.SelectedText.PositionOrg.Y, _Point3D.Z - TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                     // A negative dot product means the drop point lies behind the text's reading
                     // direction. The label is then shifted by its own width along the old
                     // direction and flipped, so it reads away from the reference point instead of
@@ -450,7 +450,7 @@ namespace SPDFViewer
                 }
                 else
                 {
-                    sReport.TEXT_RELO_TBLs.Add(new TEXT_RELO_TBL(sReport.JOBNAME, true, TEXT_RELO_TBL.SelectedText.Text_3D_Type, TEXT_RELO_TBL.SelectedText.Text, TEXT_RELO_TBL.SelectedText.Coords_Org, TEXT_RELO_TBL.SelectedText.Position, TEXT_RELO_TBL.SelectedText.Node, TEXT_RELO_TBL.SelectedText.CoordsRef, TEXT_RELO_TBL.SelectedText.CoordsCenter, TEXT_RELO_TBL.SelectedText.TextDirection, TEXT_RELO_TBL.SelectedText.UpDirection));
+                    sReport.TEXT_RELO_TBLs.Add(new TEXT_RELO_TBL(sReport.JOBNAME, true, TEXT_RELO_TBL.SelectedText.Text_3D_Type, TEXT_RELO_TBL.SelectedText.Text, TEXT_RELO_TBL.SelectedText.PositionOrg, TEXT_RELO_TBL.SelectedText.Position, TEXT_RELO_TBL.SelectedText.Node, TEXT_RELO_TBL.SelectedText.CoordsRef, TEXT_RELO_TBL.SelectedText.CoordsCenter, TEXT_RELO_TBL.SelectedText.TextDirection, TEXT_RELO_TBL.SelectedText.UpDirection));
                 }
                 // Dropping ends the drag. Without clearing SelectedText, later mouse moves would
                 // keep dragging it.

@@ -116,7 +116,7 @@ namespace SPDFViewer {
 
             // Removes the visuals of entries with IS_NEW false from both viewports. The entries
             // themselves stay in dIM_3Ds.
-            foreach (var item in dIM_3Ds.Where(r => r.IS_NEW == false)) {
+            foreach (var item in dIM_3Ds.Where(r => r.IsforChange == false)) {
 
                 foreach (MeshElement3D item1 in item.V3Ds) {
                     MainViewPort.Children.Remove(item1);
@@ -158,7 +158,7 @@ namespace SPDFViewer {
             nd3Cords = nd3Cords.Distinct().ToList();
 
             //Erase All Retained
-            dIM_3Ds.RemoveAll(r => r.IS_NEW == true);
+            dIM_3Ds.RemoveAll(r => r.IsforChange == true);
 
             //Add Or Retain Changed
             foreach (var changedBend in stC1.Where(r => nODEs.Contains(r))) {
@@ -190,7 +190,7 @@ namespace SPDFViewer {
 
                         // A dimension is created only while no entry has IS_CHANGED set. The loop
                         // breaks at the first valid endpoint even when nothing is drawn.
-                        DIM_3D dIM_3D = dIM_3Ds.Where(r => r.IS_CHANGED == true).FirstOrDefault();
+                        DIM_3D dIM_3D = dIM_3Ds.Where(r => r.IsforChange == true).FirstOrDefault();
                         if (dIM_3D == null) {
                             Point3D point3D_1 = new Point3D(pt1.X1 * EL_PRITERO.GPS, pt1.Y1 * EL_PRITERO.GPS, pt1.Z1 * EL_PRITERO.GPS);
                             Point3D point3D_2 = new Point3D(pt2.X2 * EL_PRITERO.GPS, pt2.Y2 * EL_PRITERO.GPS, pt2.Z2 * EL_PRITERO.GPS);
@@ -224,7 +224,7 @@ namespace SPDFViewer {
                         nODE1 = changedBend;
                         nODE2 = pt2.EL_TO;
 
-                        DIM_3D dIM_3D = dIM_3Ds.Where(r => r.IS_CHANGED == true).FirstOrDefault();
+                        DIM_3D dIM_3D = dIM_3Ds.Where(r => r.IsforChange == true).FirstOrDefault();
                         if (dIM_3D == null) {
                             Point3D point3D_1 = new Point3D(pt1.X1 * EL_PRITERO.GPS, pt1.Y1 * EL_PRITERO.GPS, pt1.Z1 * EL_PRITERO.GPS);
                             Point3D point3D_2 = new Point3D(pt2.X2 * EL_PRITERO.GPS, pt2.Y2 * EL_PRITERO.GPS, pt2.Z2 * EL_PRITERO.GPS);

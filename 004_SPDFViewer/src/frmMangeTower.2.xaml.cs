@@ -111,7 +111,7 @@ namespace SPDFViewer
                     sReport_TEXT_RELO.TEXT_RELO_TBLs.Add(
                         new TEXT_RELO_TBL(sReport_TEXT_RELO.JOBNAME, true, TEXT_RELO_TBL.SelectedText.Text_3D_Type,
                                              TEXT_RELO_TBL.SelectedText.Text,
-                                             TEXT_RELO_TBL.SelectedText.Coords_Org,
+                                             TEXT_RELO_TBL.SelectedText.PositionOrg,
                                              TEXT_RELO_TBL.SelectedText.Position,
                                              TEXT_RELO_TBL.SelectedText.Node,
                                              TEXT_RELO_TBL.SelectedText.CoordsRef,

@@ -195,11 +195,11 @@ namespace SPDFViewer
                 // sorted from point B of the zone, otherwise from point A.
                 if (NorthDir == "-X" && moduleDefineTable.MainVDir.X.Abs() > 0.99)
                 {
-                    cmbPlotSection.ItemsSource = vSections.OrderBy(r => (moduleDefineTable.CoordPointB.DistanceTo(r.CoordPointB))).ThenByDescending(r => (moduleDefineTable.CoordPointB.DistanceTo(r.CoordPointA)));
+                    cmbPlotSection.ItemsSource = vSections.OrderBy(r => (moduleDefineTable.VBox.CoordPointB.DistanceTo(r.CoordPointB))).ThenByDescending(r => (moduleDefineTable.VBox.CoordPointB.DistanceTo(r.CoordPointA)));
                 }
                 else
                 {
-                    cmbPlotSection.ItemsSource = vSections.OrderBy(r => (moduleDefineTable.CoordPointA.DistanceTo(r.CoordPointA))).ThenByDescending(r => (moduleDefineTable.CoordPointA.DistanceTo(r.CoordPointB)));
+                    cmbPlotSection.ItemsSource = vSections.OrderBy(r => (moduleDefineTable.VBox.CoordPointA.DistanceTo(r.CoordPointA))).ThenByDescending(r => (moduleDefineTable.VBox.CoordPointA.DistanceTo(r.CoordPointB)));
                 }
                 cmbPlotSection.Items.Refresh();
                 cmbPlotSection.DisplayMemberPath = "Desc";

@@ -120,7 +120,7 @@ namespace SPDFViewer
                 if (sReports.Count > 0)
                 {
                     // All iterations write into the shared CNG_POINT_TBLs_IFC table.
-                    ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(this.sPDFViewMode, _sPDF_IFC.Name_PDF2, this.NorthDir,
+                    ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(this.sPDFViewMode.GetValueOrDefault(), _sPDF_IFC.Name_PDF2, this.NorthDir,
                         EL_PRITERO.UNIT_L, sReports, _sPDF_IFC.sGenM, this.CNG_POINT_TBLs_IFC,
                         out isLayoutChanged, out isSupportChanged, -1, false);
                     _sPDF_IFC.IsLayoutChanged = isLayoutChanged;
