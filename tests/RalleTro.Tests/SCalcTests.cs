@@ -71,5 +71,57 @@ namespace RalleTro.Tests
             calc.DTemp = 100;
             Assert.Equal("ERR", calc.GetWorkingPressure());
         }
+
+        [Fact]
+        public void ExpansionLegForCarbonSteelGivesGrowthMinimumLegAndForces()
+        {
+            var calc = new SCalcPipeEXP { UnitS = "Imperial", UnitS_Pre = "Imperial", AmbTemp = 70, DTemp = 200, PLen = 100, NPS = "10", PSch = "STD", ALegL = 10 };
+
+            calc.Calc();
+
+            // 0.99 in growth per 100 ft from 70 to 200 F; leg = 65 * sqrt(10.75 * 0.99) / 12 ft;
+            // the force on the 10 ft leg is (17.67 / 10)^3 times that on the minimum leg.
+            Assert.Equal("1", calc.Delta);
+            Assert.Equal("17.7", calc.MLegL);
+            Assert.Equal("2954", calc.MForce);
+            Assert.Equal("16299", calc.AForce);
+        }
+
+        [Fact]
+        public void ExpansionWithoutGrowthLeavesTheForcesBlank()
+        {
+            var calc = new SCalcPipeEXP { UnitS = "Imperial", UnitS_Pre = "Imperial", AmbTemp = 70, DTemp = 70, PLen = 100, NPS = "10", PSch = "STD", ALegL = 10 };
+
+            calc.Calc();
+
+            Assert.Equal("0", calc.Delta);
+            Assert.Equal("", calc.MForce);
+            Assert.Equal("", calc.AForce);
+        }
+
+        [Fact]
+        public void WaterFilledSpanGivesUnitWeightDeflectionStressAndSupportLoad()
+        {
+            var calc = new SCalcPipeWGT { UnitS = "Imperial", UnitS_Pre = "Imperial", NPS = "10", PSch = "STD", SG = 1, InsulThk = 0, InputType = "Span", Span = "20" };
+
+            calc.Calc();
+
+            // 40.4 plf of steel + 34.2 plf of water; stress from wL^2/12, deflection from 5wL^4/384EI.
+            Assert.Equal("75", calc.UW);
+            Assert.Equal("0.011", calc.Defl);
+            Assert.Equal("998", calc.Stress);
+            Assert.Equal("1492.2", calc.SupportLoad);
+        }
+
+        [Fact]
+        public void StressInputGivesBackTheSpanOfThatStress()
+        {
+            var calc = new SCalcPipeWGT { UnitS = "Imperial", UnitS_Pre = "Imperial", NPS = "10", PSch = "STD", SG = 1, InsulThk = 0, InputType = "Stress", Stress = "998" };
+
+            calc.Calc();
+
+            Assert.Equal("20.0", calc.Span);
+            Assert.Equal("0.011", calc.Defl);
+        }
     }
 }
