@@ -957,9 +957,9 @@ namespace S_Gen
         /// </summary>
         private void proceedC2Report(string c2ReportPath, List<string> lstrings, bool isForRevision)
         {
+            // bworker2 reads the report's lines by the report reader (TableFill_*_CAESARII); the
+            // caller has set the source type to C2Report.
             if (lstrings == null) lstrings = File.ReadAllLines(c2ReportPath).ToList();
-            // bworker2 reads a report's text by the report reader (TableFill_*_CAESARII).
-            sGen_CII.SourceFileType = FileTypes.CAESAR2_XML;
             sGen_CII.OutFN = c2ReportPath;
             StartReadingReference(lstrings);
         }
@@ -969,7 +969,7 @@ namespace S_Gen
         /// </summary>
         private void proceedCII(string ciiPath)
         {
-            sGen_CII.SourceFileType = FileTypes.FLOAD_TXT;
+            // The caller has set the source type to CII, which bworker2 reads with SGen.ReadCII.
             sGen_CII.OutFN = ciiPath;
             StartReadingReference(File.ReadAllLines(ciiPath).ToList());
         }

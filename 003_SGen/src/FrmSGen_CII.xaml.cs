@@ -42,7 +42,7 @@ namespace S_Gen
         /// </summary>
         private void bworker2_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (sGen_CII != null && sGen_CII.SourceFileType == FileTypes.FLOAD_TXT)
+            if (sGen_CII != null && sGen_CII.SourceFileType == FileTypes.CII)
             {
                 var FLOAD_lines = (List<string>)e.Argument;
 
@@ -83,7 +83,7 @@ namespace S_Gen
                 // Boxes are built after the shift, so they follow the moved coordinates.
                 sGen_CII.CreateVBoxes();
             }
-            else if (sGen_CII != null && sGen_CII.SourceFileType == FileTypes.CAESAR2_XML)
+            else if (sGen_CII != null && sGen_CII.SourceFileType == FileTypes.C2Report)
             {
                 // The XML path fills a separate report object and merges its tables into sGen_CII
                 // only after every step has passed. A cancelled or failed read therefore adds no
