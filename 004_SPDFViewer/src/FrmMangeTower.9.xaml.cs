@@ -16,9 +16,9 @@ namespace SPDFViewer
 
         private void Show_Changed_Dims_forSystemView()
         {
-            // Returns before any cleanup, so when no selected file has CII_NEW, changed-bend
+            // Returns before any cleanup, so when no selected file has an sReport, changed-bend
             // dimensions from an earlier call stay in the view.
-            if (SelsPDFs.Where(r => r.CII_NEW != null).Count() == 0) return;
+            if (SelsPDFs.Where(r => r.sReport != null).Count() == 0) return;
 
             // Scale factor handed to DIM_3D: 25.4 when EL_PRITERO.UNIT_L is METER, otherwise 1.
             double unitConv = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 25.4 : 1;
@@ -27,7 +27,7 @@ namespace SPDFViewer
             // RemoveAll below. Once an entry is gone, nothing refers to its visuals and they could
             // not be removed later. Only changed-bend dimensions are cleared; other dimensions are
             // kept.
-            foreach (var item in dIM_3Ds.Where(r => r.IsChangedBend_Dim))
+            foreach (var item in dIM_3Ds.Where(r => r.IsforChange))
             {
                 foreach (var meshEle in item.V3Ds)
                 {
@@ -46,14 +46,14 @@ namespace SPDFViewer
                 }
             }
             // Done after the removal loop because the loop enumerates this same list.
-            dIM_3Ds.RemoveAll(r => r.IsChangedBend_Dim);
+            dIM_3Ds.RemoveAll(r => r.IsforChange);
 
-            foreach (SPDF SelPDF in SelsPDFs.Where(r => r.CII_NEW != null))
+            foreach (SPDF SelPDF in SelsPDFs.Where(r => r.sReport != null))
             {
                 int NODE1 = 0, NODE2 = 0;
                 SReport sReport = SelPDF.sReport;
-                // A bend is identified by the FROM node of each element flagged IsBend.
-                var bendNodes = sReport.CII_EL_TBLs.Where(r => r.IsBend).Select(r => r.EL_FROM).ToList();
+                // A bend is identified by the FROM node of each element with a bend (EL_BENDAUX).
+                var bendNodes = sReport.CII_EL_TBLs.Where(r => r.EL_BENDAUX > 0).Select(r => r.EL_FROM).ToList();
                 var change_Bends = RalleTro.SPDF.GetChangedBends(sReport.COOR_UNIT_L, bendNodes, sReport.CII_COOR_TBLs, sReport.CII_EL_TBLs, SelPDF);
                 var nodeFranNFolds =
                     sReport.CII_COOR_TBLs.Select(r => r.COOR_NODE)
@@ -72,7 +72,7 @@ namespace SPDFViewer
                 // starts at that node.
                 foreach (var change_Bend in change_Bends.Where(r => nodeFranNFolds.Contains(r)))
                 {
-                    var cII_EL_TBL = sReport.CII_EL_TBLs.Where(r => r.IsBend).Where(r1 => r1.EL_FROM == change_Bend).First();
+                    var cII_EL_TBL = sReport.CII_EL_TBLs.Where(r => r.EL_BENDAUX > 0).Where(r1 => r1.EL_FROM == change_Bend).First();
                     double EL_OD = cII_EL_TBL.EL_OD * EL_PRITERO.GPS;
                     int EL_ID = cII_EL_TBL.EL_ID;
                     var EL_coor = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE == change_Bend)
@@ -94,8 +94,7 @@ namespace SPDFViewer
                             NODE1 = change_Bend; NODE2 = coor.EL_TO;
                             // A pair is matched in either order, so when two bends reach each
                             // other only one dimension is made for them.
-                            DIM_3D dIM_3D = dIM_3Ds.Where(r => r.ChangedBend_Dim_NODES.Contains(NODE1) &&
-                             r.ChangedBend_Dim_NODES.Contains(NODE2))
+                            DIM_3D dIM_3D = dIM_3Ds.Where(r => r.IsSameNodePair(NODE1, NODE2))
                                 .FirstOrDefault();
                             if (dIM_3D == null)
                             {
@@ -128,8 +127,7 @@ namespace SPDFViewer
                         {
                             NODE1 = change_Bend; NODE2 = coor.EL_TO;
 
-                            DIM_3D dIM_3D = dIM_3Ds.Where(r => r.ChangedBend_Dim_NODES.Contains(NODE1) &&
-                              r.ChangedBend_Dim_NODES.Contains(NODE2))
+                            DIM_3D dIM_3D = dIM_3Ds.Where(r => r.IsSameNodePair(NODE1, NODE2))
                                  .FirstOrDefault();
                             if (dIM_3D == null)
                             {
@@ -145,7 +143,7 @@ namespace SPDFViewer
                 }
             }
             // New visuals are added to SortViewPort only. Removal above also clears MainViewPort.
-            foreach (var item in dIM_3Ds.Where(r => r.IsChangedBend_Dim))
+            foreach (var item in dIM_3Ds.Where(r => r.IsforChange))
             {
                 foreach (var meshEle in item.V3Ds)
                 {
@@ -161,7 +159,7 @@ namespace SPDFViewer
         public void Show_Displ_Plot(TowerDefineTable _towerDefineTable)
         {
             // Same early return. The old displacement labels stay shown when nothing qualifies.
-            if (SelsPDFs.Where(r => r.CII_NEW != null).Count() == 0) return;
+            if (SelsPDFs.Where(r => r.sReport != null).Count() == 0) return;
             foreach (var item in dISPL_3Ds)
             {
                 foreach (var meshEle in item.V3Ds)
@@ -184,7 +182,7 @@ namespace SPDFViewer
             // Cleared only after every visual has been removed from both viewports.
             dISPL_3Ds.Clear();
 
-            foreach (var sReport in SelsPDFs.Where(r => r.CII_NEW != null).Select(r => r.CII_NEW))
+            foreach (var sReport in SelsPDFs.Where(r => r.sReport != null).Select(r => r.sReport))
             {
                 var allNodes = sReport.CII_COOR_TBLs.Select(r => r.COOR_NODE).Distinct().ToList();
                 // Normalizes the unit text so the "mm" checks below match. Any other unit rounds

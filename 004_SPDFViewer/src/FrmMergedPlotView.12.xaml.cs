@@ -124,9 +124,9 @@ namespace SPDFViewer
         {
             if (SelsPDFs.Count() == 0) return;
             double fT = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 25.4;
-            // Only dimensions flagged restoreD are torn down and dropped. Dimensions without that
+            // Only dimensions flagged IsforChange are torn down and dropped. Dimensions without that
             // flag stay in dIM_3Ds across calls.
-            foreach (var dIM_3D in dIM_3Ds.Where(k => k.restoreD))
+            foreach (var dIM_3D in dIM_3Ds.Where(k => k.IsforChange))
             {
                 foreach (var v3d in dIM_3D.V3Ds)
                 {
@@ -144,7 +144,7 @@ namespace SPDFViewer
                     }
                 }
             }
-            dIM_3Ds.RemoveAll(k => k.restoreD);
+            dIM_3Ds.RemoveAll(k => k.IsforChange);
 
             foreach (SPDF sPDF in SelsPDFs.Where(k => k.sReport != null))
             {
@@ -241,9 +241,9 @@ namespace SPDFViewer
                 }
             }
 
-            // Every dimension without the restoreD flag is added again, including ones kept from
+            // Every dimension without the IsforChange flag is added again, including ones kept from
             // earlier calls, so they may already be present in SortViewPort.
-            foreach (var dIM_3D in dIM_3Ds.Where(k => !k.restoreD))
+            foreach (var dIM_3D in dIM_3Ds.Where(k => !k.IsforChange))
             {
                 foreach (var v3d in dIM_3D.V3Ds)
                 {

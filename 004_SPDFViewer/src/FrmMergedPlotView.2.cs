@@ -224,17 +224,17 @@ namespace SPDFViewer
             {
                 txtBeamID.Text = "Various";
                 txtBeamSize.Text = selectedMembers.Select(r => r.SecName).Distinct().ToList().Count() == 1 ? selectedMembers[0].SecName : "Various";
-                txtBeamLength.Text = selectedMembers.Select(r => r.Length).Distinct().ToList().Count() == 1 ? selectedMembers[0].Length.ShowCoordinates(_Unit_L, true) : "Various";
+                txtBeamLength.Text = selectedMembers.Select(r => r.Length).Distinct().ToList().Count() == 1 ? MyFunctions.ShowCoordinates(selectedMembers[0].Length, _Unit_L, true) : "Various";
 
                 txtSTAADBeamStartNode.Text = selectedMembers.Select(r => r.N1).Distinct().ToList().Count() == 1 ? selectedMembers[0].N1.ToString() : "Various";
-                txtBeamStartEast.Text = selectedMembers.Select(r => r.East1).Distinct().ToList().Count() == 1 ? selectedMembers[0].East1.ShowCoordinates(_Unit_L, true) : "Various";
-                txtBeamStartNorth.Text = selectedMembers.Select(r => r.North1).Distinct().ToList().Count() == 1 ? selectedMembers[0].North1.ShowCoordinates(_Unit_L, true) : "Various";
-                txtBeamStartEL.Text = selectedMembers.Select(r => r.Elev1).Distinct().ToList().Count() == 1 ? selectedMembers[0].Elev1.ShowCoordinates(_Unit_L, true) : "Various";
+                txtBeamStartEast.Text = selectedMembers.Select(r => r.East1).Distinct().ToList().Count() == 1 ? MyFunctions.ShowCoordinates(selectedMembers[0].East1, _Unit_L, true) : "Various";
+                txtBeamStartNorth.Text = selectedMembers.Select(r => r.North1).Distinct().ToList().Count() == 1 ? MyFunctions.ShowCoordinates(selectedMembers[0].North1, _Unit_L, true) : "Various";
+                txtBeamStartEL.Text = selectedMembers.Select(r => r.Elev1).Distinct().ToList().Count() == 1 ? MyFunctions.ShowCoordinates(selectedMembers[0].Elev1, _Unit_L, true) : "Various";
 
                 txtSTAADBeamEndNode.Text = selectedMembers.Select(r => r.N2).Distinct().ToList().Count() == 1 ? selectedMembers[0].N2.ToString() : "Various";
-                txtBeamEndEast.Text = selectedMembers.Select(r => r.East2).Distinct().ToList().Count() == 1 ? selectedMembers[0].East2.ShowCoordinates(_Unit_L, true) : "Various";
-                txtBeamEndNorth.Text = selectedMembers.Select(r => r.North2).Distinct().ToList().Count() == 1 ? selectedMembers[0].North2.ShowCoordinates(_Unit_L, true) : "Various";
-                txtBeamEndEL.Text = selectedMembers.Select(r => r.Elev2).Distinct().ToList().Count() == 1 ? selectedMembers[0].Elev2.ShowCoordinates(_Unit_L, true) : "Various";
+                txtBeamEndEast.Text = selectedMembers.Select(r => r.East2).Distinct().ToList().Count() == 1 ? MyFunctions.ShowCoordinates(selectedMembers[0].East2, _Unit_L, true) : "Various";
+                txtBeamEndNorth.Text = selectedMembers.Select(r => r.North2).Distinct().ToList().Count() == 1 ? MyFunctions.ShowCoordinates(selectedMembers[0].North2, _Unit_L, true) : "Various";
+                txtBeamEndEL.Text = selectedMembers.Select(r => r.Elev2).Distinct().ToList().Count() == 1 ? MyFunctions.ShowCoordinates(selectedMembers[0].Elev2, _Unit_L, true) : "Various";
 
                 cmdTranslateBeamStart.IsEnabled = false;
                 cmdTranslateBeamEnd.IsEnabled = false;
@@ -247,17 +247,17 @@ namespace SPDFViewer
                 // shown.
                 txtBeamID.Text = STAAD != null ? selectedMembers[0].ID.ToString() : selectedMembers[0].Name;
                 txtBeamSize.Text = selectedMembers[0].SecName;
-                txtBeamLength.Text = selectedMembers[0].Length.ShowCoordinates(_Unit_L, true);
+                txtBeamLength.Text = MyFunctions.ShowCoordinates(selectedMembers[0].Length, _Unit_L, true);
 
                 txtSTAADBeamStartNode.Text = selectedMembers[0].N1.ToString();
-                txtBeamStartEast.Text = selectedMembers[0].East1.ShowCoordinates(_Unit_L, true);
-                txtBeamStartNorth.Text = selectedMembers[0].North1.ShowCoordinates(_Unit_L, true);
-                txtBeamStartEL.Text = selectedMembers[0].Elev1.ShowCoordinates(_Unit_L, true);
+                txtBeamStartEast.Text = MyFunctions.ShowCoordinates(selectedMembers[0].East1, _Unit_L, true);
+                txtBeamStartNorth.Text = MyFunctions.ShowCoordinates(selectedMembers[0].North1, _Unit_L, true);
+                txtBeamStartEL.Text = MyFunctions.ShowCoordinates(selectedMembers[0].Elev1, _Unit_L, true);
 
                 txtSTAADBeamEndNode.Text = selectedMembers[0].N2.ToString();
-                txtBeamEndEast.Text = selectedMembers[0].East2.ShowCoordinates(_Unit_L, true);
-                txtBeamEndNorth.Text = selectedMembers[0].North2.ShowCoordinates(_Unit_L, true);
-                txtBeamEndEL.Text = selectedMembers[0].Elev2.ShowCoordinates(_Unit_L, true);
+                txtBeamEndEast.Text = MyFunctions.ShowCoordinates(selectedMembers[0].East2, _Unit_L, true);
+                txtBeamEndNorth.Text = MyFunctions.ShowCoordinates(selectedMembers[0].North2, _Unit_L, true);
+                txtBeamEndEL.Text = MyFunctions.ShowCoordinates(selectedMembers[0].Elev2, _Unit_L, true);
 
                 cmdTranslateBeamStart.IsEnabled = true;
                 cmdTranslateBeamEnd.IsEnabled = true;

@@ -411,7 +411,7 @@ namespace SPDFViewer
                     {
                         // Finds the report that owns the picked label so later label moves act on
                         // that report.
-                        SPDF sPDF_L = SelsPDFs.Where(q => q.sReport.TEXT_RELO_TBLs.Exists(t => t == tV3D.TEXT_RELO_TBL)).FirstOrDefault();
+                        SPDF sPDF_L = SelsPDFs.Where(q => TEXT_RELO_TBL.IsExisting(q.sReport.TEXT_RELO_TBLs, tV3D, out _)).FirstOrDefault();
                         if (sPDF_L != null)
                         {
                             sReport_TEXT_RELO = sPDF_L.sReport;

@@ -114,7 +114,7 @@ namespace SPDFViewer {
 
             if (sReport == null) return;
 
-            // Removes the visuals of entries with IS_NEW false from both viewports. The entries
+            // Removes the visuals of entries with IsforChange false from both viewports. The entries
             // themselves stay in dIM_3Ds.
             foreach (var item in dIM_3Ds.Where(r => r.IsforChange == false)) {
 
@@ -188,7 +188,7 @@ namespace SPDFViewer {
                         nODE1 = changedBend;
                         nODE2 = pt2.EL_FROM;
 
-                        // A dimension is created only while no entry has IS_CHANGED set. The loop
+                        // A dimension is created only while no entry has IsforChange set. The loop
                         // breaks at the first valid endpoint even when nothing is drawn.
                         DIM_3D dIM_3D = dIM_3Ds.Where(r => r.IsforChange == true).FirstOrDefault();
                         if (dIM_3D == null) {

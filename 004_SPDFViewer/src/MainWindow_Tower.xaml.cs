@@ -484,14 +484,14 @@ namespace SPDFViewer
                 // Always true here, because both stay null when there is no hit.
                 if (eL_3D == null && sUPP_3D == null)
                 {
-                    TextVisual3D tV3D = null;
+                    TextVisual3D_JS tV3D = null;
                     var point2 = e.GetPosition(MainViewPort);
                     TEXT_RELO_TBL.GetTV_3D(MainViewPort.Viewport, point2, nODE_3Ds, sLOADS_3Ds, cOOR_3Ds, rESTNOTE_3Ds, eLNOTE_3Ds, dIM_3Ds, null, dISPL_3Ds, out tV3D);
                     if (tV3D != null)
                     {
                         // A label is selectable only when one of the selected files owns its
-                        // FILE_ID. That file's report becomes the target for relocating the text.
-                        SPDF sPDF_TEXT_RELO = SelsPDFs.Where(r => r.SPDFHasFile_ID(tV3D.FILE_ID)).FirstOrDefault();
+                        // stress file (StressFileID, the report's JOBNAME). That file's report becomes the target for relocating the text.
+                        SPDF sPDF_TEXT_RELO = SelsPDFs.Where(r => r.sReport != null && r.sReport.JOBNAME == tV3D.StressFileID).FirstOrDefault();
                         if (sPDF_TEXT_RELO != null)
                         {
                             sReport_TEXT_RELO = sPDF_TEXT_RELO.sReport;
