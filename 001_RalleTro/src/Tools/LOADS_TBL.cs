@@ -337,6 +337,12 @@ namespace RalleTro.Tools
         /// The steel member the load stands on ("Beam-12") and the nearest column, each with the
         /// load's offset text ("dist=..."); "" until StrSteel assigns them, "N/A" when none is found.
         /// </summary>
+        /// <summary>
+        /// A remark the load lists print beside the load (e.g. a support whose symbol and loads
+        /// disagree), as LOADS_VG_TBL.IMSI_NOTE.
+        /// </summary>
+        public string IMSI_NOTE { get; set; } = "";
+
         public string BEAMNAME { get; set; } = "";
         public string BEAMDISTANCE { get; set; } = "";
         public string COLNAME { get; set; } = "";

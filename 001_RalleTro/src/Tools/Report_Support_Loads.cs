@@ -80,6 +80,7 @@ namespace RalleTro.Tools
             var rows = loads.Where(r => !isExcludeReference || r.ISONAME != "*").ToList();
             if (rows.Any(r => r.CASE == "MAX")) rows = rows.Where(r => r.CASE == "MAX").ToList();
             rows = rows.OrderBy(r => r.ISONAME).ThenBy(r => r.NODE).ToList();
+            columns = columns.Concat(new[] { new Column("Note", l => l.IMSI_NOTE, 30) }).ToList();
 
             int top = string.IsNullOrEmpty(title) ? 0 : 2;
             var data = new string[top + 1 + rows.Count, columns.Count];

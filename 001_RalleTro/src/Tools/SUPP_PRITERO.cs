@@ -137,6 +137,18 @@ namespace RalleTro.Tools
         public int FILE_ID => EL_TBL == null ? -1 : EL_TBL.EL_REF_FID;
         public string LINE_NO => EL_TBL?.EL_REF_LINENO == null ? "N/A" : EL_TBL.EL_REF_LINENO.Replace("N/A-N/A", "N/A").Replace('^', '-');
         /// <summary>
+        /// The line with its area in front ("area-line"), as EL_PRITERO.LINE_NO_FULL.
+        /// </summary>
+        public string LINE_NO_FULL
+        {
+            get
+            {
+                string area = EL_TBL?.EL_REF_AREA;
+                if (LINE_NO == "N/A") return "N/A";
+                return string.IsNullOrEmpty(area) || area == "N/A" || area == "_" ? LINE_NO : area + "-" + LINE_NO;
+            }
+        }
+        /// <summary>
         /// The node as the tables show it: "node @cnode" when connected to another node.
         /// </summary>
         public string NODE_S => CNODE > 0 ? string.Format("{0} @{1}", NODE, CNODE) : NODE.ToString();
@@ -173,6 +185,7 @@ namespace RalleTro.Tools
         public string StringforLoads_FZ_OPE { get; set; }
         public string StringforLoads_FY_T { get; set; }
         public string StringforLoads_FZ_T { get; set; }
+        public string StringforLoads_FX_T { get; set; }
         public string StringforFriction { get; set; }
         public string StringforGap { get; set; }
         public string StringEngTag { get; set; }
