@@ -163,11 +163,10 @@ namespace S_Gen
                 // qualifies, the stored row 4 text is written unchanged.
                 if (vERS.Item1 == 4 && SourceFileType != FileTypes.NEUTRAL)
                 {
-                    // The reference node is the lowest ELEMENT_KEY element with a positive
-                    // ITEM_KEY that has a node mapping and coordinates for its mapped new node.
-                    // NODE prints the original ITEM_KEY, but the coordinates come from the mapped
-                    // node.
-                    var c_EL_TBL = CII_EL_TBLs.Where(x => x.ITEM_KEY > 0).Join(REF_NODEMAPP_TBLs, x => x.ITEM_KEY, xx => xx.NODE_OLD, (x, xx) => new { c_EL_TBL = x, c_REF_NODEMAPP_TBL = xx }).Join(CII_COOR_TBLs, xx => xx.c_REF_NODEMAPP_TBL.NODE_NEW, xxx => xxx.COOR_NODE, (xx, xxx) => new { xx.c_EL_TBL, c_COOR_TBL = xxx }).OrderBy(x => x.c_EL_TBL.ELEMENT_KEY).Select(x => new { NODE_NEW = x.c_EL_TBL.ITEM_KEY, x.c_COOR_TBL.COOR_X, x.c_COOR_TBL.COOR_Y, x.c_COOR_TBL.COOR_Z, x.c_COOR_TBL.COOR_UNIT_L }).FirstOrDefault();
+                    // The reference node is the from-node of the lowest-numbered element whose
+                    // node has a node mapping and coordinates for its mapped new node. NODE prints
+                    // the original node, but the coordinates come from the mapped node.
+                    var c_EL_TBL = CII_EL_TBLs.Where(x => x.EL_FROM > 0).Join(REF_NODEMAPP_TBLs, x => x.EL_FROM, xx => xx.NODE_OLD, (x, xx) => new { c_EL_TBL = x, c_REF_NODEMAPP_TBL = xx }).Join(CII_COOR_TBLs, xx => xx.c_REF_NODEMAPP_TBL.NODE_NEW, xxx => xxx.COOR_NODE, (xx, xxx) => new { xx.c_EL_TBL, c_COOR_TBL = xxx }).OrderBy(x => x.c_EL_TBL.EL_ID).Select(x => new { NODE_NEW = x.c_EL_TBL.EL_FROM, x.c_COOR_TBL.COOR_X, x.c_COOR_TBL.COOR_Y, x.c_COOR_TBL.COOR_Z, x.c_COOR_TBL.COOR_UNIT_L }).FirstOrDefault();
                     if (c_EL_TBL != null)
                     {
                         var NORTH_DIR = config_SGen.NORTH_DIR;
