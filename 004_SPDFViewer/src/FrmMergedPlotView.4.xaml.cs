@@ -90,7 +90,6 @@ namespace SPDFViewer
                                 sUPP_3D = sUPP_3DA;
                                 
                                 Line_SEGM_ID = sUPP_3DA.SEGM_ID;
-                                Line_GROUP_ID = sUPP_3DA.GROUP;
                                 if (sUPP_3DA.sPDF != null)
                                     line_sPDF = (SPDF)sUPP_3DA.sPDF;
                                 Line_NO = sUPP_3DA.LINE_NO;

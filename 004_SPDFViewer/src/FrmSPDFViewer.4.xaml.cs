@@ -193,7 +193,6 @@ namespace SPDFViewer
 
                                 SEGM_ID = r.SEGM_ID;
 
-                                GROUP = r.GROUP;
                                 FILE_ID = r.FILE_ID;
                                 LINE_NO = r.LINE_NO;
 

@@ -305,7 +305,6 @@ namespace SPDFViewer
                             {
                                 sUPP_3D = sUPP_3DT;
                                 E_ID = sUPP_3DT.SEGM_ID;
-                                W_ID = sUPP_3DT.GROUP;
                                 if (sUPP_3DT.sPDF != null) sPDF = (SPDF)sUPP_3DT.sPDF;
                                 LINE_NO = sUPP_3DT.LINE_NO;
                                 // Unlike the element check, this compares brush references. It
@@ -349,7 +348,7 @@ namespace SPDFViewer
                     else
                     {
                         // Ctrl clears the current selection and selects every element sharing this
-                        // E_ID and STAGE.
+                        // segment (SEGM_ID) of the same file (FILE_ID).
                         if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
                         {
                             foreach (EL_PRITERO eL_3DT in EL_3DMs.Where(r => r.IsSelected == true))
@@ -362,7 +361,7 @@ namespace SPDFViewer
                                 sUPP_3DT.IsSelected = false;
                             }
 
-                            foreach (EL_PRITERO eL_3DT in EL_3DMs.Where(r => r.E_ID == eL_3D.E_ID && r.STAGE == eL_3D.STAGE))
+                            foreach (EL_PRITERO eL_3DT in EL_3DMs.Where(r => r.SEGM_ID == eL_3D.SEGM_ID && r.FILE_ID == eL_3D.FILE_ID))
                             {
                                 eL_3DT.IsSelected = true;
                             }
@@ -424,10 +423,10 @@ namespace SPDFViewer
                 {
                     if (IsSelected)
                     {
-                        // Counts distinct segments among supports with a nonzero E_ID. When only
+                        // Counts distinct segments among supports with a nonzero SEGM_ID. When only
                         // one segment exists, a click on a selected support clears all selected
                         // supports.
-                        if (SUPP_3DMs.Where(o => o.E_ID != 0).Select(r => r.SEGM_ID).Distinct().Count() == 1)
+                        if (SUPP_3DMs.Where(o => o.SEGM_ID != 0).Select(r => r.SEGM_ID).Distinct().Count() == 1)
                         {
                             foreach (SUPP_PRITERO sUPP_3DT in SUPP_3DMs.Where(r => r.IsSelected == true).ToList())
                             {

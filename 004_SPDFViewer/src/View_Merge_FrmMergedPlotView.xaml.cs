@@ -206,12 +206,12 @@ namespace SPDFViewer
             });
 
             //READ iso
-            var rs1_2s = this.SelsPDFs.Where(r => r.sGenM == null).GroupBy(r => r.BreadcrumbContent).Select(g => g.Key).ToList();
+            var rs1_2s = this.SelsPDFs.Where(r => r.sGenM == null).GroupBy(r => r.FILE_ID).Select(g => g.Key).ToList();
             foreach (var rs1_2 in rs1_2s)
             {
-                // Records with the same BreadcrumbContent share one ISO source. Only the first one
+                // Records with the same FILE_ID share one ISO source. Only the first one
                 // is processed, and the rest reuse its SGenM.
-                var r1_2A = SelsPDFs.Where(r => r.BreadcrumbContent==rs1_2).FirstOrDefault();
+                var r1_2A = SelsPDFs.Where(r => r.FILE_ID==rs1_2).FirstOrDefault();
                 if (r1_2A != null)
                 {
                     r1_2A.sGenM = new SGenM(r1_2A.NorthDir) { ISOSource = r1_2A.ISOSource, ISOTYPE = r1_2A.ISOTYPE, FILE_ID = r1_2A.FILE_ID,
@@ -219,7 +219,7 @@ namespace SPDFViewer
                     r1_2A.sGenM.Process(r1_2A.ORIREST, r1_2A.FILE_ID);
                     // Every other record in the group gets the same SGenM instance and merges its
                     // VBoxes into its own box.
-                    Parallel.ForEach(SelsPDFs.Where(rs=>rs.BreadcrumbContent == rs1_2).ToList(), rs =>
+                    Parallel.ForEach(SelsPDFs.Where(rs=>rs.FILE_ID == rs1_2).ToList(), rs =>
                     {
                         if (!rs.Equals(r1_2A)) { rs.sGenM = r1_2A.sGenM; rs.VBox.Update(rs.sGenM.VBoxes); }
                     });
@@ -293,7 +293,7 @@ namespace SPDFViewer
                 SteelMember3Ds.Clear();
                 foreach (var rSM in this.STAAD.Members)
                 {
-                    rSM.CreateVisual3D(ref memberStandard);
+                    rSM.CreateVisual3D(out memberStandard);
                     rSM.MemberStandard = memberStandard;
                 }
                 SteelMember3Ds.AddRange(STAAD.Members);
