@@ -194,6 +194,34 @@ namespace RalleTro
         double north2=0;
         public VBOX VBox { get; set; } = new VBOX("-X",0,0,0,0,0,0);
         /// <summary>
+        /// The part of VBox a zone plot works on: VBox narrowed to the elevations of the level and
+        /// to the band of the section along its MainDir axis, as last given to Update_WorkVBox.
+        /// VBox itself before that, and on the sides that a level or section leaves open.
+        /// </summary>
+        public VBOX WorkVBox
+        {
+            get
+            {
+                double x1 = VBox.X1, x2 = VBox.X2, y1 = VBox.Y1, y2 = VBox.Y2, z1 = VBox.Z1, z2 = VBox.Z2;
+                if (workLevel != null) { y1 = Math.Max(y1, workLevel.LowerEL); y2 = Math.Min(y2, workLevel.UpperEL); }
+                if (workVSection != null && workVSection.MainDir == "X") { x1 = Math.Max(x1, workVSection.LowerVal); x2 = Math.Min(x2, workVSection.UpperVal); }
+                else if (workVSection != null && workVSection.MainDir == "Z") { z1 = Math.Max(z1, workVSection.LowerVal); z2 = Math.Min(z2, workVSection.UpperVal); }
+                // A level or section wholly outside VBox leaves a flat box at its near side, not a
+                // reversed one (VBOX would swap the bounds).
+                return new VBOX(x1, y1, z1, Math.Max(x1, x2), Math.Max(y1, y2), Math.Max(z1, z2)) { NorthDir = NorthDir };
+            }
+        }
+        Level workLevel;
+        VSection workVSection;
+        /// <summary>
+        /// Sets the level and section (either may be null) that WorkVBox is narrowed to.
+        /// </summary>
+        public void Update_WorkVBox(Level level, VSection vSection)
+        {
+            workLevel = level;
+            workVSection = vSection;
+        }
+        /// <summary>
         /// Default plan-cut elevations of a steel model: its lowest point, then the elevation of
         /// every horizontal beam, rounded to whole units, without repeats, ascending. Empty for no
         /// steel.
