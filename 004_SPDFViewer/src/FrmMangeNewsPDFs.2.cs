@@ -27,7 +27,7 @@ namespace SPDFViewer
             double dVal = EL_PRITERO.UNIT_L == Unit_Ls.mm ? 25.4 : 1;
             // Visuals must be removed from both viewports before the list entries are dropped,
             // otherwise the models would stay drawn with no owner left to remove them later.
-            foreach (var v1 in dIM_3Ds.Where(r => r.SREPORT.IsStressed == true))
+            foreach (var v1 in dIM_3Ds.Where(r => r.IsforChange))
             {
                 foreach (var v2 in v1.V3Ds)
                 {
@@ -42,17 +42,17 @@ namespace SPDFViewer
             }
             // Clearing after the visuals are gone keeps the list and the viewports in step; the
             // loop below recreates only what is still needed.
-            dIM_3Ds.RemoveAll(r => r.SREPORT.IsStressed == true);
-            foreach (SPDF spdf in SelsPDFs_STRESSED.Where(r => r.IsDesignStress))
+            dIM_3Ds.RemoveAll(r => r.IsforChange);
+            foreach (SPDF spdf in SelsPDFs_STRESSED.Where(r => r.sReport != null && r.IsWithISOSource))
             {
                 var s3d = spdf.sReport;
                 int nODE1 = 0;
                 int nODE2 = 0;
 
 
-                // Candidate bends are the from-nodes of elements whose TYPE is in elType_s;
+                // Candidate bends are the from-nodes of elements with a bend (EL_BENDAUX);
                 // GetChangedBends narrows these to the ones actually dimensioned.
-                List<int> changedBends = s3d.CII_EL_TBLs.Where(r => CII_EL_TBL.elType_s.Contains(r.TYPE)).Select(r => r.EL_FROM).ToList();
+                List<int> changedBends = s3d.CII_EL_TBLs.Where(r => r.EL_BENDAUX > 0).Select(r => r.EL_FROM).ToList();
                 List<int> changedBends_real = SPDF.GetChangedBends(s3d.COOR_UNIT_L, changedBends, s3d.CII_COOR_TBLs, s3d.CII_EL_TBLs, spdf);
                 List<int> nODEs = s3d.CII_COOR_TBLs.Select(r => r.COOR_NODE).Distinct().ToList();
                 // Nodes in this set are never dimensioned. It joins the candidate bends with
@@ -74,7 +74,7 @@ namespace SPDFViewer
                     var elTBL = s3d.CII_EL_TBLs.Where(r => r.EL_FROM == changedBend).First();
                     double OD = elTBL.EL_OD * EL_PRITERO.GPS;
                     int I_ID = elTBL.EL_ID;
-                    var coor = s3d.CII_COOR_TBLs.Where(r => r.COOR_NODE == changedBend).Select(r => new { r.X1, r.Y1, r.Z1, r.Angle }).First();
+                    var coor = s3d.CII_COOR_TBLs.Where(r => r.COOR_NODE == changedBend).Select(r => new { X1 = r.COOR_X, Y1 = r.COOR_Y, Z1 = r.COOR_Z }).First();
                     // Walks element ids downward from the bend's element and stops at the first id
                     // whose from-node has coordinates. Ids with no element or no coordinate row
                     // are skipped.
@@ -85,20 +85,17 @@ namespace SPDFViewer
                             r1.EL_FROM,
                             r1.EL_TO,
                             r1.EL_OD,
-                            r2.X1,
-                            r2.X2,
-                            r2.Y1,
-                            r2.Y2,
-                            r2.Z1,
-                            r2.Z2,
+                            X2 = r2.COOR_X,
+                            Y2 = r2.COOR_Y,
+                            Z2 = r2.COOR_Z,
                         }).FirstOrDefault();
                         if (v != null && nODEs.Contains(v.EL_FROM))
                         {
                             nODE1 = changedBend; nODE2 = v.EL_FROM;
-                            // Only one dimension is kept per report, matched by alias, version and
-                            // revision. Once one exists, later bends of the same report add
+                            // Only one dimension is kept per report, matched by the report's JOBNAME on the
+                            // dimension's labels. Once one exists, later bends of the same report add
                             // nothing.
-                            var dimTmp = dIM_3Ds.Where(r => r.SREPORT.AliasReportName == spdf.AliasReportName && r.SREPORT.ReportVersion == spdf.ReportVersion && r.SREPORT.ReportRevision == spdf.ReportRevision).FirstOrDefault();
+                            var dimTmp = dIM_3Ds.Where(r => r.T_V3Ds.Any(t => t.StressFileID == s3d.JOBNAME)).FirstOrDefault();
                             if (dimTmp == null)
                             {
                                 Point3D point2 = new Point3D(coor.X1 * EL_PRITERO.GPS, coor.Y1 * EL_PRITERO.GPS, coor.Z1 * EL_PRITERO.GPS);
@@ -122,17 +119,14 @@ namespace SPDFViewer
                             r1.EL_FROM,
                             r1.EL_TO,
                             r1.EL_OD,
-                            r2.X1,
-                            r2.X2,
-                            r2.Y1,
-                            r2.Y2,
-                            r2.Z1,
-                            r2.Z2,
+                            X2 = r2.COOR_X,
+                            Y2 = r2.COOR_Y,
+                            Z2 = r2.COOR_Z,
                         }).FirstOrDefault();
                         if (v != null && nODEs.Contains(v.EL_TO))
                         {
                             nODE1 = changedBend; nODE2 = v.EL_TO;
-                            var dimTmp = dIM_3Ds.Where(r => r.SREPORT.AliasReportName == spdf.AliasReportName && r.SREPORT.ReportVersion == spdf.ReportVersion && r.SREPORT.ReportRevision == spdf.ReportRevision).FirstOrDefault();
+                            var dimTmp = dIM_3Ds.Where(r => r.T_V3Ds.Any(t => t.StressFileID == s3d.JOBNAME)).FirstOrDefault();
                             if (dimTmp == null)
                             {
 
@@ -148,7 +142,7 @@ namespace SPDFViewer
                 }
                 // Only the dimension of this report is added back to the sort viewport. Earlier
                 // reports' dimensions were added on their own passes of this loop.
-                var dimTmp_ = dIM_3Ds.Where(r => r.SREPORT.AliasReportName == spdf.AliasReportName && r.SREPORT.ReportVersion == spdf.ReportVersion && r.SREPORT.ReportRevision == spdf.ReportRevision).FirstOrDefault();
+                var dimTmp_ = dIM_3Ds.Where(r => r.T_V3Ds.Any(t => t.StressFileID == s3d.JOBNAME)).FirstOrDefault();
                 if (dimTmp_ != null)
                 {
                     foreach (var v2 in dimTmp_.V3Ds)
@@ -165,7 +159,7 @@ namespace SPDFViewer
 
             // Non-stressed dimensions were not removed above, so adding them again may place the
             // same visual in the viewport twice.
-            foreach (var v1 in dIM_3Ds.Where(r => r.SREPORT.IsStressed == false))
+            foreach (var v1 in dIM_3Ds.Where(r => !r.IsforChange))
             {
                 foreach (var v2 in v1.V3Ds)
                 {
