@@ -39,7 +39,7 @@ namespace SPDFViewer
             // stages.
             Progress<RalleTro.ProgressReportModel> progress = new Progress<RalleTro.ProgressReportModel>();
             progress.ProgressChanged += ReportProgress;
-            await this.ProcessforSelectedNEWISOsvsStress(sPDFs_NEW, progress);
+            await frmSPDFViewer.ProcessforSelectedNEWISOsvsStress(sPDFs_NEW);
             progress.ProgressChanged -= ReportProgress;
 
             int yy = 0;

@@ -53,7 +53,7 @@ public partial class FrmSPDFViewer : Window {
   /// reprocesses those stress reports, then compares the new drawings against them. Returns at once
   /// on an empty list. The hourglass is shown for the whole run and hidden on both exit paths.
   /// </summary>
-  private async Task ProcessforSelectedNEWISOsvsStress(List<SPDF> sPDFs_NEW, bool isSaveISOSource = false) {
+  internal async Task ProcessforSelectedNEWISOsvsStress(List<SPDF> sPDFs_NEW, bool isSaveISOSource = false) {
     if (sPDFs_NEW.Count() == 0) return;
     ShowHourGlass();
 
