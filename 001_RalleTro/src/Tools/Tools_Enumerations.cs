@@ -275,6 +275,8 @@ namespace RalleTro.Tools
         HGen,
         SLink,
         NONE,
+        // S-Gen's CAESAR II 3D view, for the dimension marks (DIM_3D) it draws.
+        CAESAR_II_3D,
     }
 
     public enum OptionsforsPDFSelection
