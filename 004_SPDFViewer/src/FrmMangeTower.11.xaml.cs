@@ -239,7 +239,7 @@ namespace SPDFViewer
                 this.sReport_Tower.TableUpgrade_CII_REST_TBLforJacketSupport();
                 this.sReport_Tower.TableUpgrade_CII_EL_TBLforJacketPiping();
             }
-            this.sReport_Tower.CreatePCFTables();
+            this.sReport_Tower.CreatePCFTables(false, false);
             this.sReport_Tower.IsDataReady = true;
 
             // Plotting comes last, after IsDataReady is set.

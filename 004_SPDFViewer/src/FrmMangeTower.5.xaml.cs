@@ -32,7 +32,7 @@ namespace SPDFViewer
             // Elements and supports are collected separately and each half is made distinct on its
             // own. A drawing selected through both can therefore appear twice, which still counts
             // as one value in every "Various" check below.
-            List<SPDF> sPDFs = EL_3DMs.Where(r => r.IsSelected && r.sPDF != null).Select(r => r.sPDF).Distinct().ToList();
+            List<SPDF> sPDFs = EL_3DMs.Where(r => r.IsSelected && r.sPDF != null).Select(r => (SPDF)r.sPDF).Distinct().ToList();
             sPDFs.AddRange(SUPP_3DMs.Where(r => r.IsSelected && r.sPDF != null).Select(r => r.sPDF).Distinct().ToList());
             if (sPDFs.Count() == 0)
             {

@@ -255,28 +255,10 @@ namespace SPDFViewer
                 // iteration reads r.sGenM.
                 Parallel.ForEach(SelsPDFs.Where(r => r.sReport == null).ToList(), r =>
                 {
-                    // With completed-only mode on, a package marked COMPLETE is lowered to
-                    // PROVISIONAL unless its revision is "1".
-                    if (FrmSPDFViewer.Is_CompletedOnly)
-                    {
-                        if (r.REVISION == "1")
-                        {
-
-                        }
-
-                        else if (r.COMMENT_CODE_REL == CommentCodeRel.COMPLETE)
-                        {
-                            r.COMMENT_CODE_REL = CommentCodeRel.PROVISIONAL;
-                            r.STATUS = SPDF.StatusTypeList[2];
-                        }
-
-                    }
                     r.LINE_NO5 = SPDF.GetLINENO5(r.sGenM.LINE_AREA, r.sGenM.LINE_NO, r.sGenM.LINE_PIPESPEC, r.LINE_NPS);
                 });
-                // CRITICAL packages are dropped before report generation. This assigns a new list
-                // to SelsPDFs from inside the background task.
-                SelsPDFs = SelsPDFs.Where(r => r.COMMENT_CODE_REL != CommentCodeRel.CRITICAL).ToList();
-                frmSPDFViewer.PDFALLGenerateProcess(progress, 0.5, SelsPDFs, FrmSPDFViewer.PPPaths, false, false, false);
+                // The stress reports of the packages are generated with the main window's own step.
+                frmSPDFViewer.ProcessStressReports(SelsPDFs);
             });
             // Packages still without a report after generation are grouped by FILE_ID. One SGenM
             // is built per file and shared by every package of that file that has no sGenM.

@@ -76,7 +76,7 @@ namespace SPDFViewer
             });
         }
 
-        private void ProcessStressReports(List<SPDF> sPDFsforSReport)
+        internal void ProcessStressReports(List<SPDF> sPDFsforSReport)
         {
             // Reports that are already loaded are skipped, so calling this again only processes
             // the new entries.
