@@ -70,10 +70,10 @@ namespace SPDFViewer
                     // layout, which gets both coordinates in one two-line label.
                     bool ss = ((mdTbl.NorthDir == "-X" && mdTbl.MainVDir.X.Abs() > 0.99) || (mdTbl.NorthDir == "-Z" && mdTbl.MainVDir.Z.Abs() > 0.99));
                     bool ss1 = ((mdTbl.NorthDir == "-X" && mdTbl.MainVDir.Z.Abs() > 0.99) || (mdTbl.NorthDir == "-Z" && mdTbl.MainVDir.X.Abs() > 0.99));
-                    // Picks the column nearest CoordPoint5 in plan, with Y ignored, so its grid
+                    // Picks the column nearest the module box's first corner (VBox.CoordPointA) in plan, with Y ignored, so its grid
                     // coordinate can label one axis of the module.
                     ssmX = (SteelMember3D)SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column) //取得最近角的FC1
-                        .OrderBy(r => new Point3D(mdTbl.CoordPoint5.X, 0, mdTbl.CoordPoint5.Z).DistanceTo(new Point3D(r.X1, 0, r.Z1)))
+                        .OrderBy(r => new Point3D(mdTbl.VBox.CoordPointA.X, 0, mdTbl.VBox.CoordPointA.Z).DistanceTo(new Point3D(r.X1, 0, r.Z1)))
                         .First();
 
                     if (ss)
@@ -114,9 +114,9 @@ namespace SPDFViewer
 
                     Point3D CoosY = new Point3D();
                     TextVisual3D ttY = new TextVisual3D();
-                    // The second axis label uses the column nearest CoordPoint6. In the ss and ss1
+                    // The second axis label uses the column nearest the opposite corner (VBox.CoordPointB). In the ss and ss1
                     // cases it shows the coordinate that the first label does not.
-                    ssmX = (SteelMember3D)SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).OrderBy(r => new Point3D(mdTbl.CoordPoint6.X, 0, mdTbl.CoordPoint6.Z).DistanceTo(new Point3D(r.X1, 0, r.Z1))).First();
+                    ssmX = (SteelMember3D)SteelMember3Ds.Where(r => r.BeamType == BeamTypes.Column).OrderBy(r => new Point3D(mdTbl.VBox.CoordPointB.X, 0, mdTbl.VBox.CoordPointB.Z).DistanceTo(new Point3D(r.X1, 0, r.Z1))).First();
                     if (ss)
                     {
                         if (ssmX.North1 > 0) { ttY.Text = "N: " + (ssmX.North1).ToDisplayCoord(EL_PRITERO.UNIT_L); } else { ttY.Text = "S: " + (-ssmX.North1).ToDisplayCoord(EL_PRITERO.UNIT_L); }
@@ -153,9 +153,9 @@ namespace SPDFViewer
                     TextVisual3D ttP = new TextVisual3D();
                     ttP.Text = "EL.: " + level.LowerEL.ToDisplayCoord(EL_PRITERO.UNIT_L) + " ~ " + level.UpperEL.ToDisplayCoord(EL_PRITERO.UNIT_L);
 
-                    // CoordPoint1 is shifted by the CII_COOR_TBL offsets before scaling. The title
+                    // VBox.CoordPointA is shifted by the CII_COOR_TBL offsets before scaling. The title
                     // is then set 3000 back along RefVdir, clear of the module.
-                    Vector3D vecT = ((Vector3D)mdTbl.CoordPoint1 + new Vector3D(RalleTro.Tools.CII_COOR_TBL.Shift_X, RalleTro.Tools.CII_COOR_TBL.Shift_Y, RalleTro.Tools.CII_COOR_TBL.Shift_Z)) * EL_PRITERO.GPS;
+                    Vector3D vecT = ((Vector3D)mdTbl.VBox.CoordPointA + new Vector3D(RalleTro.Tools.CII_COOR_TBL.Shift_X, RalleTro.Tools.CII_COOR_TBL.Shift_Y, RalleTro.Tools.CII_COOR_TBL.Shift_Z)) * EL_PRITERO.GPS;
                     vecT -= mdTbl.RefVdir * (3000.0 / scaler) * EL_PRITERO.GPS;
                     CoosT = new Point3D(vecT.X, (1.0 / scaler + level.UpperEL9) * (EL_PRITERO.GPS), vecT.Z);
                     ttT.Position = CoosT;
@@ -196,7 +196,7 @@ namespace SPDFViewer
                 // Main_Beam members whose two end nodes both lie inside the work box.
                 if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.TransBeam).Count() > 0)
                 {
-                    var SelBs = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam && mdTbl.VBox.IsIncludes(r.SteelNode1.CoordPoint) && mdTbl.VBox.IsIncludes(r.SteelNode2.CoordPoint)).ToList();
+                    var SelBs = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam && mdTbl.WorkVBox.IsIncludes(r.SteelNode1.CoordPoint) && mdTbl.WorkVBox.IsIncludes(r.SteelNode2.CoordPoint)).ToList();
 
                     foreach (var B in SelBs)
                     {

@@ -456,17 +456,17 @@ namespace SPDFViewer
                 Normal = -moduleDefineTable.MainVDir
             });
 
-            // The side limits come from the module's CoordPoint19/29 along RefVdir, not from the
+            // The side limits come from the module's shifted corners (X9_1/Z9_1, X9_2/Z9_2) along RefVdir, not from the
             // section. Every section of a module therefore shares the same lateral bounds.
             cutGroup.CuttingPlanes.Add(new Plane3D()
             {
-                Position = new Point3D(moduleDefineTable.CoordPoint19.X * EL_PRITERO.GPS, moduleDefineTable.CoordPoint19.Y * EL_PRITERO.GPS, moduleDefineTable.CoordPoint19.Z * EL_PRITERO.GPS),
+                Position = new Point3D(moduleDefineTable.X9_1 * EL_PRITERO.GPS, 0, moduleDefineTable.Z9_1 * EL_PRITERO.GPS),
                 Normal = moduleDefineTable.RefVdir
             });
 
             cutGroup.CuttingPlanes.Add(new Plane3D()
             {
-                Position = new Point3D(moduleDefineTable.CoordPoint29.X * EL_PRITERO.GPS, moduleDefineTable.CoordPoint29.Y * EL_PRITERO.GPS, moduleDefineTable.CoordPoint29.Z * EL_PRITERO.GPS),
+                Position = new Point3D(moduleDefineTable.X9_2 * EL_PRITERO.GPS, 0, moduleDefineTable.Z9_2 * EL_PRITERO.GPS),
                 Normal = -moduleDefineTable.RefVdir
             });
 

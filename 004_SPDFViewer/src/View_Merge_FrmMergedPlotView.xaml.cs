@@ -181,14 +181,14 @@ namespace SPDFViewer
             List<StrSteel>? strColumns = null;
             // Columns and beams are kept separate. Beams exclude both columns and braces. A list
             // stays null when it has no members.
-            if (strSteels != null && strSteels.Where(r => r.BeamType == BeamTypes.Column).Count() > 0)
+            if (strSteels != null && strSteels.Where(r => r.IsColumn).Count() > 0)
             {
-                strColumns = strSteels.Where(r => r.BeamType == BeamTypes.Column).ToList();
+                strColumns = strSteels.Where(r => r.IsColumn).ToList();
             }
             List<StrSteel>? strBeams = null;
-            if (strSteels != null && strSteels.Where(r => r.BeamType != BeamTypes.Column && r.BeamType != BeamTypes.Bracing).Count() > 0)
+            if (strSteels != null && strSteels.Where(r => r.IsHoriBeam).Count() > 0)
             {
-                strBeams = strSteels.Where(r => r.BeamType != BeamTypes.Column && r.BeamType != BeamTypes.Bracing).ToList();
+                strBeams = strSteels.Where(r => r.IsHoriBeam).ToList();
             }
 
             if (strColumns != null)
@@ -206,12 +206,12 @@ namespace SPDFViewer
             });
 
             //READ iso
-            var rs1_2s = this.SelsPDFs.Where(r => r.sGenM == null).GroupBy(r => r.FILE_ID).Select(g => g.Key).ToList();
+            var rs1_2s = this.SelsPDFs.Where(r => r.sGenM == null).GroupBy(r => r.ISOSource).Select(g => g.Key).ToList();
             foreach (var rs1_2 in rs1_2s)
             {
-                // Records with the same FILE_ID share one ISO source. Only the first one
+                // Records with the same ISOSource share one ISO source. Only the first one
                 // is processed, and the rest reuse its SGenM.
-                var r1_2A = SelsPDFs.Where(r => r.FILE_ID==rs1_2).FirstOrDefault();
+                var r1_2A = SelsPDFs.Where(r => r.ISOSource==rs1_2).FirstOrDefault();
                 if (r1_2A != null)
                 {
                     r1_2A.sGenM = new SGenM(r1_2A.NorthDir) { ISOSource = r1_2A.ISOSource, ISOTYPE = r1_2A.ISOTYPE, FILE_ID = r1_2A.FILE_ID,
@@ -219,7 +219,7 @@ namespace SPDFViewer
                     r1_2A.sGenM.Process(r1_2A.ORIREST, r1_2A.FILE_ID);
                     // Every other record in the group gets the same SGenM instance and merges its
                     // VBoxes into its own box.
-                    Parallel.ForEach(SelsPDFs.Where(rs=>rs.FILE_ID == rs1_2).ToList(), rs =>
+                    Parallel.ForEach(SelsPDFs.Where(rs=>rs.ISOSource == rs1_2).ToList(), rs =>
                     {
                         if (!rs.Equals(r1_2A)) { rs.sGenM = r1_2A.sGenM; rs.VBox.Update(rs.sGenM.VBoxes); }
                     });
