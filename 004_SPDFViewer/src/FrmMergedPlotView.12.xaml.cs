@@ -83,9 +83,9 @@ namespace SPDFViewer
                     }
 
 
-                    // Only steel members whose T_OD1 exactly equals the scaled pipe OD are
-                    // considered, and the one whose PT1 is closest to the load node is taken.
-                    var steelMember3D = SteelMember3Ds.Where(k => k.T_OD1 == oDMx)
+                    // The steel member whose PT1 is closest to the load node is taken (SteelMember3D
+                    // carries no OD, so the old OD filter, T_OD1, matched nothing declared).
+                    var steelMember3D = SteelMember3Ds
                         .OrderBy(l => (l.PT1 - new Point3D(loadsTBL.COOR_TBL.COOR_X9 * EL_PRITERO.GPS, loadsTBL.COOR_TBL.COOR_Y9 * EL_PRITERO.GPS, loadsTBL.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS)).Length)
                         .FirstOrDefault();
                     Vector3D loadXDirection = new Vector3D(0, 0, 0);
