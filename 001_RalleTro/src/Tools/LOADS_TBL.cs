@@ -303,6 +303,15 @@ namespace RalleTro.Tools
         public string FA_ABS3_ => FA_ABS3.ToString(ForceFormat);
         public string FL_ABS3_ => FL_ABS3.ToString(ForceFormat);
 
+        // The job's loads with their unit, as LOADS_VG_TBL's FRD_ shows them, for grids of reports
+        // in various units (only an exact "kN" gets one decimal).
+        public string FX_ => WithUnit(FX);
+        public string FY_ => WithUnit(FY);
+        public string FZ_ => WithUnit(FZ);
+        public string FN_ => WithUnit(FN);
+        public string FE_ => WithUnit(FE);
+        private string WithUnit(double f) => string.Format("{0} {1}", f.ToString(FUNITS == "kN" ? "0.0" : "0"), FUNITS);
+
         /// <summary>
         /// Raised when a user load changes, so the grids bound to the loads in force refresh.
         /// </summary>
