@@ -303,14 +303,12 @@ namespace RalleTro.Tools
         public string FA_ABS3_ => FA_ABS3.ToString(ForceFormat);
         public string FL_ABS3_ => FL_ABS3.ToString(ForceFormat);
 
-        // The job's loads with their unit, as LOADS_VG_TBL's FRD_ shows them, for grids of reports
-        // in various units (only an exact "kN" gets one decimal).
-        public string FX_ => WithUnit(FX);
-        public string FY_ => WithUnit(FY);
-        public string FZ_ => WithUnit(FZ);
-        public string FN_ => WithUnit(FN);
-        public string FE_ => WithUnit(FE);
-        private string WithUnit(double f) => string.Format("{0} {1}", f.ToString(FUNITS == "kN" ? "0.0" : "0"), FUNITS);
+        // The job's loads with their unit, for grids of reports in various units.
+        public string FX_ => Extensions.DoubleExtensions.ToDisplayForce(FX, FUNITS);
+        public string FY_ => Extensions.DoubleExtensions.ToDisplayForce(FY, FUNITS);
+        public string FZ_ => Extensions.DoubleExtensions.ToDisplayForce(FZ, FUNITS);
+        public string FN_ => Extensions.DoubleExtensions.ToDisplayForce(FN, FUNITS);
+        public string FE_ => Extensions.DoubleExtensions.ToDisplayForce(FE, FUNITS);
 
         /// <summary>
         /// Raised when a user load changes, so the grids bound to the loads in force refresh.
