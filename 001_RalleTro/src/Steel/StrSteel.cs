@@ -1093,6 +1093,15 @@ namespace RalleTro.Steel
             return vBox1.GetOverWrappedVolWith(steelBox) > 0;
         }
 
+        /// <summary>
+        /// As the four-argument form; with apply_horibeams false the beams are not applied: the
+        /// loads get BEAMNAME "N/A" and the nearest column, as for no beam list.
+        /// </summary>
+        public static void UpdateSteelDataforLoadTable(List<LOADS_TBL> lOADS_TBLs, List<CII_COOR_TBL> cII_COOR_TBLs, List<StrSteel> strColumns, List<StrSteel> strBeams, bool apply_horibeams)
+        {
+            UpdateSteelDataforLoadTable(lOADS_TBLs, cII_COOR_TBLs, strColumns, apply_horibeams ? strBeams : null);
+        }
+
         public static void UpdateSteelDataforLoadTable(List<LOADS_TBL> lOADS_TBLs, List<CII_COOR_TBL> cII_COOR_TBLs, List<StrSteel> strColumns, List<StrSteel> strBeams)
         {
             // Paired metric and imperial limits: 100 mm against 4 in for reporting a secondary
