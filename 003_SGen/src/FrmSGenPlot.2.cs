@@ -100,7 +100,7 @@ namespace S_Gen
 
       this. SUPPTAG_3Ds. Clear();
 
-      if (this. frmSGen. SGenRunMode == SGenRunModes. ORIGINAL && this. sGen_3D != null)
+      if (this. frmSGen. SGenRunMode == SGenRunModes. SGEN_3D && this. sGen_3D != null)
         {
         // Distinct on REST_NODE gives one tag per restrained node even when a node has several
         // restraint rows. The join drops nodes with no coordinate row, and a node with several
@@ -161,7 +161,7 @@ namespace S_Gen
           }
         }
       // cii data download from iS2db
-      else if (this. frmSGen. SGenRunMode == SGenRunModes. CORRECTED && this. sGen_CII != null)
+      else if (this. frmSGen. SGenRunMode == SGenRunModes. SGEN_CII && this. sGen_CII != null)
         {
         // Corrected mode reads nodes and coordinates from the downloaded model, but the bend test
         // below still uses sGen_3D.BendNodes.

@@ -287,7 +287,7 @@ namespace S_Gen
                 no++;
                 var node2 = new SteelNode() { No = no, CoordPoint = new Point3D(v.X2, v.Y2, v.Z2) };
 
-                var type = v.IsColumn ? BeamTypes.COLUMN : BeamTypes.SUPPLEMENTARY;
+                var type = v.IsColumn ? BeamTypes.Column : BeamTypes.TBD;
 
                 var m = new SteelMember3D(sGen_3D.NorthDir, v.ID, v.Name, v.Size, node1, node2, type, v.BetaDeg, false, false, true);
                 SteelMember3Ds.Add(m);

@@ -75,30 +75,29 @@ namespace S_Gen
                     if (r1.EL_FROM == r1.RIGI_REF_NODE) rFlan.FLAN_FACE = 0; else rFlan.FLAN_FACE = 1;
                     rFlan.FLAN_BCD = r1.BMATL_BCD;
                     rFlan.FLAN_AREA = r1.BMATL_AREA;
-                    // Each yield value needs an exact match on material, temperature and EL_F6
-                    // against FMATL_DEN. With no match, that SYn keeps the value set by the
-                    // CII_FLAN_TBL constructor.
-                    var r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T1 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    // Each yield value needs an exact match on material and temperature. With no
+                    // match, that SYn keeps the value set by the CII_FLAN_TBL constructor.
+                    var r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T1).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY1 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T2 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T2).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY2 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T3 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T3).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY3 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T4 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T4).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY4 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T5 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T5).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY5 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T6 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T6).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY6 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T7 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T7).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY7 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T8 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T8).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY8 = r.FMATL_SY;
-                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T9 && a.FMATL_DEN == r1.EL_TBL.EL_F6).FirstOrDefault();
+                    r = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_TEMP == r1.EL_T9).FirstOrDefault();
                     if (r != null) rFlan.FLAN_SY9 = r.FMATL_SY;
-                    var cFlan = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE && a.FMATL_DEN == r1.EL_TBL.EL_F6);
-                    // SYC is the highest yield found at any temperature for this material and
-                    // density. If there are no rows, it is left unset.
+                    var cFlan = OPT_FMATL_TBLs.Where(a => a.FMATL_PMATCODE == r1.EL_MATCODE);
+                    // SYC is the highest yield found at any temperature for this material. If there
+                    // are no rows, it is left unset.
                     if (cFlan.Count() > 0) rFlan.FLAN_SYC = cFlan.Max(a => a.FMATL_SY);
                 }
             }

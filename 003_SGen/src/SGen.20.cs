@@ -124,17 +124,17 @@ namespace S_Gen
         {
             ORI_REST_TBLs.Clear();
 
-            // Only hangers whose direction cosine Z is exactly 1.0 count as hanger nodes.
-            List<int> HGRD = CII_HGRD_TBLs.Where(r => r.HGRD_DIR_COSINE_Z == 1.0).Select(r => r.HGRD_REF_NODE).Distinct().ToList();
-            // A node counts as fixed only when all six restraint fields equal 1.
-            List<int> FIXED = CII_REST_TBLs.Where(r => r.REST_RES1 == 1 && r.REST_RES2 == 1 && r.REST_RES3 == 1
-                                && r.REST_RES4 == 1 && r.REST_RES5 == 1 && r.REST_RES6 == 1).Select(r => r.REST_REF_NODE).Distinct().ToList();
+            // Every hanger row gives a hanger node.
+            List<int> HGRD = CII_HGRD_TBLs.Select(r => r.HGRD_NODE).Distinct().ToList();
+            // A node counts as fixed when it carries an anchor (restraint type 1).
+            List<int> FIXED = CII_REST_TBLs.Where(r => r.REST_TYPE == 1
+                               ).Select(r => r.REST_NODE).Distinct().ToList();
 
 
             foreach (int r1 in REF_REST_TBLs.Where(r => r.REST_NODE != null).Select(r => (int)r.REST_NODE).Union(HGRD).Union(FIXED).Distinct())
             {
                 //Add Node Coord
-                var nc = REF_NODEMAPP_TBLs.Where(r => r.NODE_OLD == r1).Join(CII_COOR_TBLs, a => a.MAPP_NODE, b => b.COOR_REF_NODE,
+                var nc = REF_NODEMAPP_TBLs.Where(r => r.NODE_OLD == r1).Join(CII_COOR_TBLs, a => a.NODE_NEW, b => b.COOR_NODE,
                   (a, b) => new { a.NODE_NEW, b.COOR_X, b.COOR_Y, b.COOR_Z, b.COOR_REF_PSIZEN }).FirstOrDefault();
 
                 // Nodes without a mapping to coordinates are skipped entirely.
@@ -147,7 +147,7 @@ namespace S_Gen
 
                     // At a bend end node the reported node number is one lower than the mapped
                     // one.
-                    bool IsBend = CII_BEND_TBLs.Where(r => r.BEND_REF_FRTO2 == r1).Count() > 0;
+                    bool IsBend = CII_BEND_TBLs.Where(r => r.BEND_REF_NODE == r1).Count() > 0;
                     if (IsBend) n -= 1;
 
                     double VX = 0, VY = 0, VZ = 0;
@@ -170,7 +170,7 @@ namespace S_Gen
                         // The element FID is the restraint FID times 10 plus 1, e.g. restraint FID
                         // 7 pairs with element FID 71. If none is found, the direction stays
                         // 0,0,0.
-                        var r3 = CII_REST_TBLs.Where(r => r.REST_REF_NODE == r1).Join(CII_EL_TBLs, a => a.REST_REF_FID * 10 + 1, b => b.EL_REF_FID, (a, b) =>
+                        var r3 = CII_REST_TBLs.Where(r => r.REST_NODE == r1).Join(CII_EL_TBLs, a => a.REST_REF_FID * 10 + 1, b => b.EL_REF_FID, (a, b) =>
                                  new { b.EL_REF_VX, b.EL_REF_VY, b.EL_REF_VZ }).FirstOrDefault();
                         if (r3 != null)
                         {
@@ -180,20 +180,20 @@ namespace S_Gen
                         }
                     }
 
-                    List<string> StringNames = REF_REST_TBLs.Where(r => r.REST_NODE == r1).Select(r => r.NODE_MAPP_NAME()).Distinct().ToList();
+                    List<string> StringNames = REF_REST_TBLs.Where(r => r.REST_NODE == r1).Select(r => r.REST_TAG).Distinct().ToList();
 
                     // When there are no mapped tags, the original node name is used as the single
                     // tag.
                     if (StringNames.Count() == 0)
                     {
-                        var r5 = REF_NODENAME_TBLs.Where(r => r.NNAM_NEW == r1).FirstOrDefault();
+                        var r5 = REF_NODENAME_TBLs.Where(r => r.NNAM_NODE == r1).FirstOrDefault();
                         if (r5 != null)
                         {
                             StringNames.Add(r5.NNAM_ORG);
                         }
                     }
 
-                    List<int> RSTTypes = CII_REST_TBLs.Where(r => r.REST_REF_NODE == r1).Select(r => r.REST_TYPE).Distinct().ToList();
+                    List<int> RSTTypes = CII_REST_TBLs.Where(r => r.REST_NODE == r1).Select(r => r.REST_TYPE).Distinct().ToList();
 
                     // -1000 marks a hanger node, even if it has no restraint row.
                     if (HGRD.Contains(r1) && !RSTTypes.Contains(-1000)) RSTTypes.Add(-1000);    //Hanger Node

@@ -34,7 +34,7 @@ namespace S_Gen
                 // Only rows with negative ids whose reference node appears in the node map are
                 // expanded. A node listed several times in the map produces several expansions.
                 var CII_SIFS_TBL_REF_NODEMAPP_TBL = (CII_SIFS_TBLs.Where(x => x.SIFS_ID < 0)
-                    .Join(REF_NODEMAPP_TBLs, x => x.SIFS_REF_NODE, y => y.N_NODE, (x, y) => new
+                    .Join(REF_NODEMAPP_TBLs, x => x.SIFS_REF_NODE, y => y.NODE_OLD, (x, y) => new
                     { 
                         cII_SIFS_TBL = x,
                         SIFS_REF_TYPECODE = y.N_REFTYPECODE,

@@ -122,7 +122,7 @@ namespace S_Gen
             foreach (var r in (from r in CII_RIGID_TBLs.Where(r => r.RIGI_REF_TAG == "FLG" && r.RIGI_REF_CONN == "W" && r.RIGI_REF_RATI == 0)
                                select new { r.RIGI_REF_TAG, r.RIGI_REF_CONN, r.RIGI_REF_PSIZE, r.RIGI_REF_RBL }).Distinct())
             {
-                var _tag = LIB_RB_TBL.DB_RB_TBLs.Where(t => t.RB_TAG == r.RIGI_REF_TAG && t.RB_CONN == r.RIGI_REF_CONN && t.RB_PSIZE == r.RIGI_REF_PSIZE && t.RB_LONG == r.RIGI_REF_RBL).Select(t => new { t.RB_RATI });
+                var _tag = LIB_RB_TBL.DB_RB_TBLs.Where(t => t.RB_TAG == r.RIGI_REF_TAG && t.RB_CONN == r.RIGI_REF_CONN && t.RB_PSIZE == r.RIGI_REF_PSIZE && t.RB_REF2 == r.RIGI_REF_RBL).Select(t => new { t.RB_RATI });
 
                 // A library rating is applied only when exactly one row matches; zero or several
                 // matches leave the rating at 0.

@@ -90,9 +90,9 @@ namespace S_Gen
             if (PRJ_REST_MAPP_TBLs.Where(p => !p.RULE_RUN_VS_DUMMY.StartsWith("GARNEMEX")).Count() == 0) Support_Mapping_Table_Project_Retrieve(config_SGen.JOBNO);
 
             Support_User_Table_Project_Retrieve(config_SGen.JOBNO);
-            // Tags that the user table stores with type 15 are kept out of rule matching, so no
+            // Tags that the user table marks as special supports are kept out of rule matching, so no
             // rule changes them.
-            special_Supports = PRJ_USER_REST_TBLs.Where(p => p.REST_TYPE == 15).Select(p => p.REST_TAG).ToList();
+            special_Supports = PRJ_USER_REST_TBLs.Where(p => p.REST_ISSPECIAL).Select(p => p.REST_TAG).ToList();
             // Rules run in ascending RULE_ID order, and each one overwrites the rows it matches.
             // So when several rules match a tag, the highest RULE_ID wins. Rules whose
             // run-vs-dummy text starts with "GARNEMEX" are left out here, as in the load check above.

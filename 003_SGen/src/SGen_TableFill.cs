@@ -135,7 +135,7 @@ namespace S_Gen
             {
                 // get ref_rating from LIB_RB_TBL
                 var qRBTBLs = from rb in RalleTro.Tools.LIB_RB_TBL.DB_RB_TBLs
-                              where rb.RB_TYPE == (r1.RIGI_REF_TAG == "FLG_BLD" ? FLG_BLD_TYPE : FLG_TYPE) & rb.RB_CONN == r1.RIGI_REF_CONN & rb.RB_PSIZE == r1.RIGI_REF_PSIZE
+                              where rb.RB_TAG == r1.RIGI_REF_TAG & rb.RB_CONN == r1.RIGI_REF_CONN & rb.RB_PSIZE == r1.RIGI_REF_PSIZE
                               select rb;
                 switch (q2Lc)
                 {

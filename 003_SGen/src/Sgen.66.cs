@@ -92,7 +92,7 @@ namespace S_Gen
                     {
                         // Under JIS the stored thickness is replaced by one derived from size and
                         // schedule; a result of zero or less keeps the database value.
-                        var thk = StringExtensions.PSize_NPS(rec.PIPE_PSIZE).PipeThk_mm_JIS(rec.PIPE_PSCH);
+                        var thk = MyFunctions.PipeThk_mm_JIS(StringExtensions.PSize_NPS(rec.PIPE_PSIZE), rec.PIPE_PSCH);
                         if (thk > 0)
                         {
                             // JIS thickness is in millimetres; inch-unit specs are converted, e.g.

@@ -409,7 +409,7 @@ namespace S_Gen
                         if (EL_PRITERO.UNIT_L == Unit_Ls.ft)
                         {
                             dValue = txtEQ_OD.Text.ToFt() * 12;
-                            txtEQ_OD.Text = (txtEQ_OD.Text.ToFt() * 12).ShowFtInch(2);
+                            txtEQ_OD.Text = (txtEQ_OD.Text.ToFt() * 12).ToShowFtInch(2);
                         }
                         else
                         {
