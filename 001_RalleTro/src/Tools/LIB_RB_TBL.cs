@@ -53,23 +53,25 @@ namespace RalleTro.Tools
 
         /// <summary>
         /// Selects the flange entries of an element's reference file (RB_REF_FILE) for its pipe
-        /// size (RB_REF1, as the LINED flange rows hold it) whose flange length RB_REF2, in the
-        /// model's length unit (catalogue millimetres scaled to inches for inch models), fits
-        /// within length.
+        /// size (psizen, the NPS, as the size code RB_PSIZE that the rigids' RIGI_REF_PSIZE is
+        /// joined on) whose flange length RB_REF2, in the model's length unit (catalogue
+        /// millimetres scaled to inches for inch models), fits within length.
         /// </summary>
         public static Func<DB_RB_TBL, bool> EL_INFO(int refFid, double length, double psizen)
         {
             double n_Add = EL_PRITERO.UNIT_L == Unit_Ls.inch ? 0.03937007874015748 : 1;
-            return r => EL_INFO(refFid, psizen)(r) && n_Add * r.RB_REF2.Value <= length;
+            var ofSize = EL_INFO(refFid, psizen);
+            return r => ofSize(r) && n_Add * r.RB_REF2.Value <= length;
         }
 
         /// <summary>
         /// Selects the flange entries of an element's reference file (RB_REF_FILE) for its pipe
-        /// size (RB_REF1) that carry a flange length RB_REF2; the caller checks the fit.
+        /// size (RB_PSIZE) that carry a flange length RB_REF2; the caller checks the fit.
         /// </summary>
         public static Func<DB_RB_TBL, bool> EL_INFO(int refFid, double psizen)
         {
-            return r => r.RB_TAG == "FLG" && r.RB_REF_FILE == refFid.ToString() && r.RB_REF1 == psizen && r.RB_REF2.HasValue;
+            var pSIZE = psizen.ToString().PSize();
+            return r => r.RB_TAG == "FLG" && r.RB_REF_FILE == refFid.ToString() && r.RB_PSIZE == pSIZE && r.RB_REF2.HasValue;
         }
     }
 }
