@@ -304,7 +304,7 @@ namespace SPDFViewer
                     if (hitToSelected)
                     {
                         //Selecting a Support that already selected 
-                        if (SUPP_3DMs.Where(r => r.IsSelected).Select(r1 => r1.V3Ds.First().NodeTableBase.NODE_ID).Distinct().Count() == 1) //The Support is selected alone
+                        if (SUPP_3DMs.Where(r => r.IsSelected).Select(r1 => r1.NODE).Distinct().Count() == 1) //The Support is selected alone
                         {
                             // Clears every selected support, not only the clicked one, because all
                             // of them share the same node.

@@ -270,7 +270,7 @@ namespace SPDFViewer
 
             List<string> steelOutOfLengthNTonnage = new List<string>();
             // read .strs files to check steel members
-            StrSteel.ReadSteelDefineTablefromFolder(fldName, strSteels, ModuleDefineTables, steelOutOfLengthNTonnage, ref s);
+            StrSteel.ReadSteelDefineTablefromFolder(fldName, strSteels, ModuleDefineTables, ref s);
             if (s != "")
             {
                 MessageBox.Show(s, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
