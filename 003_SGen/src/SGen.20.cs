@@ -170,7 +170,7 @@ namespace S_Gen
                         // The element FID is the restraint FID times 10 plus 1, e.g. restraint FID
                         // 7 pairs with element FID 71. If none is found, the direction stays
                         // 0,0,0.
-                        var r3 = CII_REST_TBLs.Where(r => r.REST_NODE == r1).Join(CII_EL_TBLs, a => a.REST_REF_FID * 10 + 1, b => b.EL_REF_FID, (a, b) =>
+                        var r3 = CII_REST_TBLs.Where(r => r.REST_NODE == r1).Join(CII_EL_TBLs, a => a.REST_FID * 10 + 1, b => b.EL_REF_FID, (a, b) =>
                                  new { b.EL_REF_VX, b.EL_REF_VY, b.EL_REF_VZ }).FirstOrDefault();
                         if (r3 != null)
                         {

@@ -37,7 +37,7 @@ namespace S_Gen
                     .Join(REF_NODEMAPP_TBLs, x => x.SIFS_REF_NODE, y => y.NODE_OLD, (x, y) => new
                     { 
                         cII_SIFS_TBL = x,
-                        SIFS_REF_TYPECODE = y.N_REFTYPECODE,
+                        SIFS_REF_TYPECODE = x.SIFS_REF_TYPECODE,
                         SIFS_REF_NODE = x.SIFS_REF_NODE,
                         SIFS_I = x.SIFS_I,
                         SIFS_O = x.SIFS_O,

@@ -75,7 +75,7 @@ namespace S_Gen
                                 var lrr = REF_REST_TBLs.Last();
                                 lrr.REST_NODE = r.EL_FROM;
                                 lrr.REST_TAG = "*REST*";
-                                lrr.REST_TYPE = (int)RestType.BOTH;
+                                lrr.REST_TYPE = (EL_PRITERO.IsZUp ? 4 : 3);
                                 lrr.REST_MU = DEFAULT_MU;
                                 lrr.REST_REF_FID = r.EL_REF_FID;
                                 lrr.REST_VHH = new Vector3D(axx.X, axx.Y, axx.Z);
@@ -93,7 +93,7 @@ namespace S_Gen
                                 var lrr = REF_REST_TBLs.Last();
                                 lrr.REST_NODE = r.EL_TO;
                                 lrr.REST_TAG = "*REST*";
-                                lrr.REST_TYPE = (int)RestType.BOTH;
+                                lrr.REST_TYPE = (EL_PRITERO.IsZUp ? 4 : 3);
                                 lrr.REST_MU = DEFAULT_MU;
                                 lrr.REST_REF_FID = r.EL_REF_FID;
                                 lrr.REST_VHH = new Vector3D(axx.X, axx.Y, axx.Z);
@@ -197,7 +197,7 @@ namespace S_Gen
                                 var lrr = REF_REST_TBLs.Last();
                                 lrr.REST_NODE = rr;
                                 lrr.REST_TAG = "*REST*";
-                                lrr.REST_TYPE = (int)RestType.BOTH;
+                                lrr.REST_TYPE = (EL_PRITERO.IsZUp ? 4 : 3);
                                 lrr.REST_MU = DEFAULT_MU;
                                 lrr.REST_REF_FID = r.EL_REF_FID;
                                 lrr.REST_VHH = new Vector3D(axx.X, axx.Y, axx.Z);

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Linq;
 
 using RalleTro.Tools;
@@ -18,8 +18,9 @@ namespace S_Gen
         {
             _sReport.ReportFileFullPath = OutFN;
 
-            // Rows with RECORD_TYPE "#ADDI_STRUCT", after trimming, are not copied.
-            foreach (var _cii_el in CII_EL_TBLs.Where(c => c.RECORD_TYPE.Trim() != "#ADDI_STRUCT"))
+            // Every element is copied. (The elements carry no record type: the additional-structure
+            // rows an older layout marked "#ADDI_STRUCT" and left out are not written by any reader.)
+            foreach (var _cii_el in CII_EL_TBLs)
             {
                 _sReport.CII_EL_TBLs.Add(new CII_EL_TBL());
                 CII_EL_TBL.CopyFieldValues(_cii_el, _sReport.CII_EL_TBLs.Last());

@@ -1,4 +1,4 @@
-using RalleTro.Extensions;
+﻿using RalleTro.Extensions;
 using RalleTro.Tools;
 using System;
 using System.Collections.Generic;
@@ -223,8 +223,15 @@ namespace S_Gen
 
                 var nodes = r5.P1_NOTE.Split2("-").Select(r => r.ToInt32()).ToList();
 
+                // A bend's legs are the element that ends at its node and the one that starts there
+                // (a missing one counts 0).
+                Func<int, bool, double> legLength = (node, ending) =>
+                {
+                    var el = CII_EL_TBLs.FirstOrDefault(e => ending ? e.EL_TO == node : e.EL_FROM == node);
+                    return el == null ? 0d : Math.Sqrt(el.EL_DX * el.EL_DX + el.EL_DY * el.EL_DY + el.EL_DZ * el.EL_DZ);
+                };
                 var segBX = from r1 in CII_BEND_TBLs.Where(r => nodes.Contains(r.BEND_REF_NODE))
-                            where r1.BEND_L1 > factor && r1.BEND_L2 > factor
+                            where legLength(r1.BEND_REF_NODE, true) > factor && legLength(r1.BEND_REF_NODE, false) > factor
                             select new { NODE2 = r1.BEND_REF_NODE, TYPE = "B" };
                 var segTX = from r2 in CII_SIFS_TBLs.Where(r => nodes.Contains(r.SIFS_REF_NODE))
                             select new { NODE2 = r2.SIFS_REF_NODE, TYPE = "T" };

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -182,9 +182,10 @@ namespace S_Gen
                 select new { REST_TBL = r1, r1.REST_NODE, k1 = r2.COOR_X, k2 = r2.COOR_Y, k3 = r2.COOR_Z, k4 = r2.COOR_REF_PSIZEN };
             foreach (var r1l in source.ToList())
             {
-                // Any single match on X, Y, Z or size is enough to make a type 5 node a candidate,
+                // Any single match on X, Y, Z or size is enough to make a flange face node (a rigid's
+                // RIGI_REF_NODE, nODEsFLFace above) a candidate,
                 // so candidates can lie far off. Choosing the nearest one below narrows this down.
-                IEnumerable<CII_COOR_TBL> source2 = CII_COOR_TBLs.Where((CII_COOR_TBL r2) => r2.COOR_NODE_TYPE == 5 && (r1l.k1 == r2.COOR_X || r1l.k2 == r2.COOR_Y || r1l.k3 == r2.COOR_Z || r1l.k4 == r2.COOR_REF_PSIZEN));
+                IEnumerable<CII_COOR_TBL> source2 = CII_COOR_TBLs.Where((CII_COOR_TBL r2) => nODEsFLFace.Contains(r2.COOR_NODE) && (r1l.k1 == r2.COOR_X || r1l.k2 == r2.COOR_Y || r1l.k3 == r2.COOR_Z || r1l.k4 == r2.COOR_REF_PSIZEN));
                 if (source2.Count() <= 0)
                 {
                     continue;

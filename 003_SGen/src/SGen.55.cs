@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,9 @@ namespace S_Gen
 		private void TableFill_PCF_ELEMENTS_REST(ref int mAXNODE, int flag_COORD, string uNITS_BORE, string uNITS_CO_ORDS)
 		{
 			int num = 0;
+			// Two points count as the same position within 3 mm (0.118 in), the tolerance
+			// SGenM's support-to-element matching uses; no project table holds another.
+			double nodePosTol = uNITS_CO_ORDS == "INCH" ? 3.0 / 25.4 : 3.0;
 
 			double x = 0;
 			double y = 0;
@@ -228,7 +231,7 @@ namespace S_Gen
 			}
 
 			// A support still unclassified becomes on-pipe only when exactly one PIPE element has
-			// both end nodes within table_PRITERO_NodePosTol / 1000 of it.
+			// both end nodes within nodePosTol of it.
 			var q9 = REF_REST_TBLs.Where(r => r.REST_MCOMP_TYPE == 0).Select(r1 => new { r1.REST_NODE, r1.REST_REF_FID }).Distinct()
 				.Join(CII_COOR_TBLs, r1 => r1.REST_NODE, r2 => r2.COOR_NODE,
 				(r1, r2) => new { r1.REST_REF_FID, r1.REST_NODE, r2.COOR_X, r2.COOR_Y, r2.COOR_Z });
@@ -242,8 +245,8 @@ namespace S_Gen
 
 				var q91 = CII_EL_TBLs.Where(r1 => r1.EL_REF_CLASS == "PIPE").Join(CII_COOR_TBLs, r1 => r1.EL_FROM, r2 => r2.COOR_NODE, (r1, r2) => new { r1, r2 })
 				.Join(CII_COOR_TBLs, a => a.r1.EL_TO, r3 => r3.COOR_NODE, (a, r3) => new { a, r3 })
-								.Where(a => MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.a.r2.COOR_X, a.a.r2.COOR_Y, a.a.r2.COOR_Z) < table_PRITERO_NodePosTol / 1000
-								            && MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.r3.COOR_X, a.r3.COOR_Y, a.r3.COOR_Z) < table_PRITERO_NodePosTol / 1000)
+								.Where(a => MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.a.r2.COOR_X, a.a.r2.COOR_Y, a.a.r2.COOR_Z) < nodePosTol
+								            && MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.r3.COOR_X, a.r3.COOR_Y, a.r3.COOR_Z) < nodePosTol)
 								.Select(a => new
 								{
 									a.a.r1.EL_REF_COMP_NO,
@@ -273,8 +276,8 @@ namespace S_Gen
 
 				var q91 = CII_EL_TBLs.Where(r1 => r1.EL_REF_CLASS == "PIPE").Join(CII_COOR_TBLs, r1 => r1.EL_FROM, r2 => r2.COOR_NODE, (r1, r2) => new { r1, r2 })
 				.Join(CII_COOR_TBLs, a => a.r1.EL_TO, r3 => r3.COOR_NODE, (a, r3) => new { a, r3 })
-								.Where(a => MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.a.r2.COOR_X, a.a.r2.COOR_Y, a.a.r2.COOR_Z) < table_PRITERO_NodePosTol / 1000
-								            && MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.r3.COOR_X, a.r3.COOR_Y, a.r3.COOR_Z) < table_PRITERO_NodePosTol / 1000)
+								.Where(a => MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.a.r2.COOR_X, a.a.r2.COOR_Y, a.a.r2.COOR_Z) < nodePosTol
+								            && MyFunctions.Dis(grp.COOR_X, grp.COOR_Y, grp.COOR_Z, a.r3.COOR_X, a.r3.COOR_Y, a.r3.COOR_Z) < nodePosTol)
 								.Select(a => new
 								{
 									a.a.r1.EL_REF_COMP_NO,

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -711,9 +711,14 @@ namespace S_Gen
                 r3_1.REST_TYPE_BACKUP = r3_1.REST_TYPE;
             }
 
-            // Picks rows whose run size no longer equals the backed-up run size and that carry at
-            // least a base-and-dummy setting.
-            var existDummyTwoRow = REF_REST_TBLs.Where(p => p.REST_R_PSIZE_BACKUP != p.REST_R_PSIZE && p.REST_D_BYUSER >= (int)RefRestByUser.BaseAndDummy);
+            // Picks rows that carry at least a base-and-dummy setting (REST_D_BYUSER 1 base
+            // support, 2 one horizontal dummy, 3 two dummies, as SGenM.InCoOption_SUPPORT_M writes
+            // it) and whose tag stands at more than one run size. The library keeps no backed-up
+            // run size to compare with, so a tag spread over several sizes is what marks a size
+            // change here.
+            var tagsAtSeveralSizes = new HashSet<string>(REF_REST_TBLs.GroupBy(p => p.REST_TAG)
+                .Where(g => g.Select(p => p.REST_R_PSIZE).Distinct().Count() > 1).Select(g => g.Key));
+            var existDummyTwoRow = REF_REST_TBLs.Where(p => tagsAtSeveralSizes.Contains(p.REST_TAG) && p.REST_D_BYUSER >= 1).ToList();
             foreach (var r3_1 in existDummyTwoRow)
             {
                 if (r3_1.REST_TAG.InStr("@") == 0)
@@ -730,9 +735,9 @@ namespace S_Gen
             // renamed with the suffix above are grouped under their new names.
             var Query_RestDup = from t in REF_REST_TBLs
                                 group t by t.REST_TAG into g
-                                where g.Count() >= 2 || g.Count(p => p.REST_D_BYUSER >= (int)RefRestByUser.BaseAndDummy) == 1
+                                where g.Count() >= 2 || g.Count(p => p.REST_D_BYUSER >= 1) == 1
                                 select new { Tag = g.Key, cnt = g.Count(),
-                                    cntDum = g.Count(p => p.REST_D_BYUSER >= (int)RefRestByUser.BaseAndDummy),
+                                    cntDum = g.Count(p => p.REST_D_BYUSER >= 1),
                                     REST_R_PSIZE = g.Min(p => p.REST_R_PSIZE), REST_B_PSIZE = g.Min(p => p.REST_B_PSIZE) };
             foreach (var r3_1 in Query_RestDup)
             {

@@ -1,4 +1,4 @@
-using RalleTro.Tools;
+﻿using RalleTro.Tools;
 using System;
 using System.Linq;
 
@@ -142,7 +142,9 @@ namespace S_Gen
                     case "MM":
                         {
                             qRBTBLs = from rb in qRBTBLs
-                                      where rb.RB_RBL == r1.RIGI_REF_RBL
+                                      // The catalogue's length is RB_REF2, in mm; the rigid's
+                                      // length may differ by rounding, as SGen.70 allows 1.5.
+                                      where rb.RB_REF2.HasValue && Math.Abs(rb.RB_REF2.Value - r1.RIGI_REF_RBL) < 1.5
                                       select rb;
                             break;
                         }   // End work on unit category "MM"
@@ -150,7 +152,8 @@ namespace S_Gen
                     default:
                         {
                             qRBTBLs = from rb in qRBTBLs
-                                      where rb.RB_RB == r1.RIGI_REF_RBL
+                                      // Other units give the rigid's length in inches: compared in mm.
+                                      where rb.RB_REF2.HasValue && Math.Abs(rb.RB_REF2.Value - r1.RIGI_REF_RBL * 25.4) < 1.5
                                       select rb;
                             break;
                         }
@@ -291,7 +294,7 @@ namespace S_Gen
             foreach (var r3 in qt_FlgPairs)
             {
                 // Check if nozzle id has a vessel nodeset and break from each to assign from node based on to node.
-                var r_dr = SOURCE_TBLs.Where(r4 => r4.SOUR_NOZ_ID == r3.EL_TO & r4.SOUR_MATL_ID < 0).FirstOrDefault();
+                var r_dr = SOURCE_TBLs.Where(r4 => r4.SOUR_NODE == r3.EL_TO & r4.SOUR_MATL_ID < 0).FirstOrDefault();
                 // Has a vessel nodeset
                 if (r_dr is object)
                 {
