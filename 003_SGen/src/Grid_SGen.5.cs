@@ -1,4 +1,4 @@
-using System.Windows;
+﻿using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Linq;
@@ -183,16 +183,6 @@ namespace S_Gen
             // is its index in its own list. The Clear methods index NOW and BASE rows by the same
             // ID, so both lists must be filled in the same order.
             gRD_SUPP_BASE.Clear(); gRD_SUPP_NOW.Clear(); gRD_SUPP_USER.Clear();
-
-            var l_Segm = sGen.REF_SEGM_TBLs.Where(r => r.FR_PORT != "ALL_INTE..").Select(r => r.SEGM_NO).ToList();
-            var nodes = sGen.CII_EL_TBLs.Select(r => r.EL_FROM).Union(sGen.CII_EL_TBLs.Select(r => r.EL_TO)).Distinct().ToList();
-
-            // when N1s and N2s are null and there is a Lim which has same length as element REST_DI, the error occurs
-            var goodnodes = sGen.CII_EL_TBLs
-                .Where(r => l_Segm.Any(rr => rr == r.SEGM_NO) || r.N1.StringToSafeSum() != 0 || r.N2.StringToSafeSum() != 0 || r.ITYPE == 1)
-                .Select(r => r.FROM_NODE).Union(sGen.CII_EL_TBLs
-                .Where(r => l_Segm.Any(rr => rr == r.SEGM_NO) || r.N1.StringToSafeSum() != 0 || r.N2.StringToSafeSum() != 0 || r.ITYPE == 1)
-                .Select(r => r.TO_NODE)).Distinct().ToList();
 
             string[] dummies = { "BASE SUPPORT", "HORIZONTAL DUMMY", "HORIZONTAL TWO DUMMIES" };
 

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalleTro.Tools;
@@ -39,16 +39,16 @@ namespace S_Gen
             List<int> nodesAtBlindWeld = GetNodesAtBlindFlangeWeld();
             foreach (var r in (from r in REF_SEGM_TBLs where nodesAtBlindWeld.Contains(r.SEGM_SNODE) select r))
             {
-                r.SEGM_STYPE = (int)wty.SHOE;
+                r.SEGM_STYPE = (int)SegmEndTypes.SHOE;
             }
             foreach (var r in (from r in REF_SEGM_TBLs where nodesAtBlindWeld.Contains(r.SEGM_ENODE) select r))
             {
-                r.SEGM_ETYPE = (int)wty.SHOE;
+                r.SEGM_ETYPE = (int)SegmEndTypes.SHOE;
             }
 
             // Segments with SHOE at both ends get header type 0. That makes them the first group
             // in the main ordering and includes them in orientation and axis detection.
-            var rs1 = from r in REF_SEGM_TBLs where r.SEGM_STYPE == (int)wty.SHOE & r.SEGM_ETYPE == (int)wty.SHOE select r;
+            var rs1 = from r in REF_SEGM_TBLs where r.SEGM_STYPE == (int)SegmEndTypes.SHOE & r.SEGM_ETYPE == (int)SegmEndTypes.SHOE select r;
             foreach (var RFSGM in rs1) { RFSGM.SEGM_HEADERTYPE = 0; }
 
             var rls = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == 0 join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE select new { r1 = r, r2 = c }) join c in CII_COOR_TBLs on r.r1.SEGM_ENODE equals c.COOR_NODE orderby r.r1.SEGM_ID select new
@@ -81,31 +81,31 @@ namespace S_Gen
             // A WDPR segment passing through such a node anywhere other than its start is promoted
             // to a main segment. This is a cross join, so the cost grows with segments times
             // nodes.
-            var rs3 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)hty.WDPR select r).SelectMany(s => rs3_1A, (r1, r2) => new { r1, r2 }) where (r.r1.SEGM_SNODE != r.r2.NODE) && (r.r1.SEGM_MEMO.Contains("-" + r.r2.NODE.ToString() + "-")) select new { r.r1.SEGM_ID };
+            var rs3 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)SegmHeaderTypes.WDPR select r).SelectMany(s => rs3_1A, (r1, r2) => new { r1, r2 }) where (r.r1.SEGM_SNODE != r.r2.NODE) && (r.r1.SEGM_MEMO.Contains("-" + r.r2.NODE.ToString() + "-")) select new { r.r1.SEGM_ID };
             foreach (var rs4 in rs3)
             {
                 var rrsg = (from r in REF_SEGM_TBLs where r.SEGM_ID == rs4.SEGM_ID select r).FirstOrDefault();
-                if (rrsg != null) rrsg.SEGM_HEADERTYPE = (int)hty.SEGM;
+                if (rrsg != null) rrsg.SEGM_HEADERTYPE = (int)SegmHeaderTypes.SEGM;
             }
             // WDPR segments ending at an element from a PCF file with no SOURCE_TBLs row are
             // promoted to main segments.
-            var rs5 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)hty.WDPR join c in CII_EL_TBLs on r.SEGM_ENODE equals c.EL_TO select new { r1 = r, r2 = c }) join c in REF_FILES_TBLs on r.r2.EL_REF_FID equals c.FILE_ID where c.SOURCE_TYPE == "PCF" select new { SEGM_TBL = r.r1, r.r2.EL_REF_FID };
+            var rs5 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)SegmHeaderTypes.WDPR join c in CII_EL_TBLs on r.SEGM_ENODE equals c.EL_TO select new { r1 = r, r2 = c }) join c in REF_FILES_TBLs on r.r2.EL_REF_FID equals c.FILE_ID where c.SOURCE_TYPE == "PCF" select new { SEGM_TBL = r.r1, r.r2.EL_REF_FID };
             foreach (var rs6 in rs5.ToList())
             {
                 var rs7 = (from r in SOURCE_TBLs where r.SOUR_FID == rs6.EL_REF_FID select r).FirstOrDefault();
                 if (rs7 == null)
                 {
-                    rs6.SEGM_TBL.SEGM_HEADERTYPE = (int)hty.SEGM;
+                    rs6.SEGM_TBL.SEGM_HEADERTYPE = (int)SegmHeaderTypes.SEGM;
                     var rf = (from r in REF_FILES_TBLs where r.FILE_ID == rs6.EL_REF_FID select r).FirstOrDefault();
                 }
             }
 
             // WDPR segments whose smallest size reaches the value "3" maps to through PSize are
             // promoted as well.
-            var rs8 = from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)hty.WDPR & Convert.ToInt32(r.SEGM_MINPSIZE) >= (Convert.ToInt32("3".PSize())) select r;
+            var rs8 = from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)SegmHeaderTypes.WDPR & Convert.ToInt32(r.SEGM_MINPSIZE) >= (Convert.ToInt32("3".PSize())) select r;
             foreach (var r in rs8)
             {
-                r.SEGM_HEADERTYPE = (int)hty.SEGM;
+                r.SEGM_HEADERTYPE = (int)SegmHeaderTypes.SEGM;
             }
 
             var rsjkl = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == 0 join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE select new { r1 = r, r2 = c }) select new { r.r1.SEGM_SNODE, r.r1.SEGM_SPSIZE, r.r1.SEGM_VOL, X = r.r2.COOR_X, Y = r.r2.COOR_Y, Z = r.r2.COOR_Z };
@@ -121,7 +121,7 @@ namespace S_Gen
             {
                 // With an axis chosen, equal-size SEGM segments with SEAM at both ends are turned
                 // to run toward increasing coordinate on that axis.
-                var rs9 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)hty.SEGM & r.SEGM_STYPE == (int)wty.SEAM & r.SEGM_ETYPE == (int)wty.SEAM join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE select new { r1 = r, r2 = c }) join c in CII_COOR_TBLs on r.r1.SEGM_ENODE equals c.COOR_NODE select new { r.r1.SEGM_ID, r.r1.SEGM_SPSIZE, r.r1.SEGM_EPSIZE, X_S = r.r2.COOR_X, Y_S = r.r2.COOR_Y, Z_S = r.r2.COOR_Z, X_E = c.COOR_X, Y_E = c.COOR_Y, Z_E = c.COOR_Z };
+                var rs9 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)SegmHeaderTypes.SEGM & r.SEGM_STYPE == (int)SegmEndTypes.SEAM & r.SEGM_ETYPE == (int)SegmEndTypes.SEAM join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE select new { r1 = r, r2 = c }) join c in CII_COOR_TBLs on r.r1.SEGM_ENODE equals c.COOR_NODE select new { r.r1.SEGM_ID, r.r1.SEGM_SPSIZE, r.r1.SEGM_EPSIZE, X_S = r.r2.COOR_X, Y_S = r.r2.COOR_Y, Z_S = r.r2.COOR_Z, X_E = c.COOR_X, Y_E = c.COOR_Y, Z_E = c.COOR_Z };
                 foreach (var rs1A in rs9)
                 {
                     if (rs1A.SEGM_EPSIZE == rs1A.SEGM_SPSIZE)
@@ -133,7 +133,7 @@ namespace S_Gen
             }
             // Main candidates are ordered by header type, size descending, volume descending, then
             // start X and Z. The first one seeds part 1.
-            var rs2 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE < (int)hty.WDPR join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE orderby r.SEGM_HEADERTYPE, r.SEGM_SPSIZE descending, r.SEGM_VOL descending, c.COOR_X, c.COOR_Z select new { r1 = r, r2 = c }) select new { SEGM_ID = r.r1.SEGM_ID, SEGM_HEADERTYPE = r.r1.SEGM_HEADERTYPE, SEGM_SNODE = r.r1.SEGM_SNODE, SEGM_ENODE = r.r1.SEGM_ENODE, SEGM_MEMO = r.r1.SEGM_MEMO, SEGM_SPSIZE = r.r1.SEGM_SPSIZE, SEGM_VOL = r.r1.SEGM_VOL, COOR_X = r.r2.COOR_X, COOR_Z = r.r2.COOR_Z };
+            var rs2 = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE < (int)SegmHeaderTypes.WDPR join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE orderby r.SEGM_HEADERTYPE, r.SEGM_SPSIZE descending, r.SEGM_VOL descending, c.COOR_X, c.COOR_Z select new { r1 = r, r2 = c }) select new { SEGM_ID = r.r1.SEGM_ID, SEGM_HEADERTYPE = r.r1.SEGM_HEADERTYPE, SEGM_SNODE = r.r1.SEGM_SNODE, SEGM_ENODE = r.r1.SEGM_ENODE, SEGM_MEMO = r.r1.SEGM_MEMO, SEGM_SPSIZE = r.r1.SEGM_SPSIZE, SEGM_VOL = r.r1.SEGM_VOL, COOR_X = r.r2.COOR_X, COOR_Z = r.r2.COOR_Z };
             if (T1)
             {
                 // LINQ OrderBy is stable, so this re-sort keeps the earlier order, including
@@ -410,7 +410,7 @@ namespace S_Gen
                     }
                 }
             }
-            var rs = from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE < (int)hty.WDPR select r;
+            var rs = from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE < (int)SegmHeaderTypes.WDPR select r;
             foreach (var REF_SEGM_TBL in rs)
             {
                 for (j = 0; j < id.Count; j++)
@@ -426,7 +426,7 @@ namespace S_Gen
                     }
                 }
             }
-            var rsx = from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)hty.WDPR select r;
+            var rsx = from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == (int)SegmHeaderTypes.WDPR select r;
             foreach (var RFSGM in rsx)
             {
                 for (j = 0; j < id.Count; j++)
@@ -456,7 +456,7 @@ namespace S_Gen
             int Len = 0;
             do
             {
-                var rsPairs = from r1 in REF_SEGM_TBLs where r1.SEGM_HEADERTYPE <= (int)hty.SEGM from r2 in REF_SEGM_TBLs where r2.SEGM_HEADERTYPE <= (int)hty.SEGM where r1.SEGM_SORT > r2.SEGM_SORT orderby r1.SEGM_ID, r2.SEGM_ID select new { SGMID1 = r1.SEGM_ID, SEGMSORT1 = r1.SEGM_SORT, SEGMMEMO1 = r1.SEGM_MEMO, SEGMSNODE1 = r1.SEGM_SNODE, SGMID2 = r2.SEGM_ID, SEGMSORT2 = r2.SEGM_SORT, SEGMMEMO2 = r2.SEGM_MEMO, SEGMSNODE2 = r2.SEGM_SNODE };
+                var rsPairs = from r1 in REF_SEGM_TBLs where r1.SEGM_HEADERTYPE <= (int)SegmHeaderTypes.SEGM from r2 in REF_SEGM_TBLs where r2.SEGM_HEADERTYPE <= (int)SegmHeaderTypes.SEGM where r1.SEGM_SORT > r2.SEGM_SORT orderby r1.SEGM_ID, r2.SEGM_ID select new { SGMID1 = r1.SEGM_ID, SEGMSORT1 = r1.SEGM_SORT, SEGMMEMO1 = r1.SEGM_MEMO, SEGMSNODE1 = r1.SEGM_SNODE, SGMID2 = r2.SEGM_ID, SEGMSORT2 = r2.SEGM_SORT, SEGMMEMO2 = r2.SEGM_MEMO, SEGMSNODE2 = r2.SEGM_SNODE };
                 j = 1;
 
                 foreach (var r in rsPairs.ToList())

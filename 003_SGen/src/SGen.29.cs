@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalleTro.Tools;
@@ -23,7 +23,7 @@ namespace S_Gen
             // Only available segments of the two nozzle header types are grouped. The order by
             // part then sort lets a change in SEGM_PART start a new group.
             var grpBys = rePart
-                .Where(r => r.SEGM_REF_AVAIL && new[] { RalleTro.Tools.REF_SEGM_TBL.SEGM_HTYPES.CP_SCALE_NZZLE_PART.GetHashCode(), RalleTro.Tools.REF_SEGM_TBL.SEGM_HTYPES.RCP_NZZLE_PART.GetHashCode() }.Contains(r.SEGM_HEADERTYPE))
+                .Where(r => r.SEGM_REF_AVAIL && new[] { SEGM_HTYPES.CP_SCALE_NZZLE_PART, SEGM_HTYPES.RCP_NZZLE_PART }.Contains(r.SEGM_HEADERTYPE))
                 .GroupJoin(REF_NODENAME_TBLs,
                 r1 => r1.SEGM_SNODE,
                 r2 => r2.NNAM_NODE,
@@ -111,7 +111,7 @@ namespace S_Gen
             // The equipment group is found by name, so it is added at most once per run.
             segGr = SegGroups.Where(r => r.Group_Name == "Group-Equipment").FirstOrDefault();
 
-            if (segGr == null && rePart.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE == RalleTro.Tools.REF_SEGM_TBL.SEGM_HTYPES.EQUIPMENT_PART.GetHashCode()).Count() > 0)
+            if (segGr == null && rePart.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART).Count() > 0)
             {
                 SegGroups.Add(new SegGroup(this));
                 segGr = SegGroups.Last();
@@ -123,7 +123,7 @@ namespace S_Gen
                 segGr.IsValid = true;
             }
 
-            int EquipmentsCnt = REF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == RalleTro.Tools.REF_SEGM_TBL.SEGM_HTYPES.EQUIPMENT_PART.GetHashCode()).Count();
+            int EquipmentsCnt = REF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART).Count();
 
             // Start and end node names are left joins, but both coordinate joins are inner joins.
             // A segment whose start or end node has no CII_COOR_TBLs row is dropped, and a node
@@ -181,7 +181,7 @@ namespace S_Gen
                 Segment seg = Segments.Last();
                 iCnt++;
 
-                if(r.SEGM_HEADERTYPE == REF_SEGM_TBL.SEGM_HTYPES.EQUIPMENT_PART.GetHashCode())
+                if(r.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART)
                 {
                     // Equipment segments take the number of the last group in SegGroups. That is
                     // the equipment group when it was added just above.

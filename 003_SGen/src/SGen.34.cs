@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
@@ -260,19 +260,11 @@ namespace S_Gen
                 strNodes = r3.SEGM_MEMO;
                 symbol = NTL_SEGM_NAME(ii);
                 vNodes = strNodes.Split2('-');
-                var query_SEGMAPPs = REF_NODEMAPP_TBLs.Select(r => r);
-                // Types 9 and 19 reuse the start node's mapping with a negative NODE_SEGM_SORT.
-                // Other bends need a positive one from the last run segment (iSaveSegm). With no
-                // match the counter is rounded up instead.
-                if (r3.SEGM_HEADERTYPE == 9 || r3.SEGM_HEADERTYPE == 19)
-                {
-                    query_SEGMAPPs = query_SEGMAPPs.Where(r => r.NODE_OLD == r3.SEGM_SNODE && r.NODE_SEGM_SORT < 0);
-                }
-                else
-                {
-                    query_SEGMAPPs = query_SEGMAPPs.Where(r => r.NODE_OLD == r3.SEGM_SNODE && r.NODE_SEGM_SORT > 0 && r.NODE_SEGM_ID == iSaveSegm);
-                }
-                var rec2 = query_SEGMAPPs.FirstOrDefault();
+                // The start node's mapping. The map rows carry no segment of their own: they are
+                // added segment by segment above, so types 9 and 19 (bend stubs) take the node's
+                // first mapping and other bends the one added last, from the latest run segment.
+                var query_SEGMAPPs = REF_NODEMAPP_TBLs.Where(r => r.NODE_OLD == r3.SEGM_SNODE);
+                var rec2 = (r3.SEGM_HEADERTYPE == 9 || r3.SEGM_HEADERTYPE == 19) ? query_SEGMAPPs.FirstOrDefault() : query_SEGMAPPs.LastOrDefault();
                 if (rec2 != null)
                 {
                     iNode = rec2.NODE_NEW;

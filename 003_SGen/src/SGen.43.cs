@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -251,7 +251,7 @@ namespace S_Gen
                     CII_REST_TBLs.RemoveAll(r3 => r3.REST_ID == r2_1.REST_ID);
 
                     // Correct ELEMENT
-                    foreach (CII_EL_TBL rr in CII_EL_TBLs.Where(r1 => r1.EL_RESAUX > 0 && r1.EL_ID > 0 && r1.EL_REF_VX == 0 && r1.EL_REF_VY == 0 && r1.EL_REF_VZ == 0 && (r1.EL_REF_NODE == r2_1.REST_NODE || r1.EL_FROM == r2_1.REST_NODE || r1.EL_TO == r2_1.REST_NODE || r1.EL_NODE1_CORRD == r2_1.REST_NODE || r1.EL_NODE2_CORRD == r2_1.REST_NODE)))
+                    foreach (CII_EL_TBL rr in CII_EL_TBLs.Where(r1 => r1.EL_RESAUX > 0 && r1.EL_ID > 0 && r1.EL_REF_VX == 0 && r1.EL_REF_VY == 0 && r1.EL_REF_VZ == 0 && (r1.EL_FROM == r2_1.REST_NODE || r1.EL_TO == r2_1.REST_NODE)))
                     {
                         rr.EL_RESAUX = 0;
                     }
@@ -321,7 +321,8 @@ namespace S_Gen
             TableFill_IDF_ELEMENTS(sOURCE_VER, ref CII_EL_TAB, UNITS_IDF_BORE, UNITS_IDF_CO_ORDS, sender);
             if (MyLicense.Company == Companies.VELRIVEX)
             {
-                Manuplate_IDF_VELRIVEX_PipeExtendedToTEE();
+                // The same rule SGenM runs for this company (SGenM.16).
+                Manuplate_IDF_SGC_PipeExtendedToTEE();
             }
             ShowProgress(50, sender);
 

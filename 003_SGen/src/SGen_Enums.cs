@@ -1,4 +1,4 @@
-namespace S_Gen
+﻿namespace S_Gen
 {
     /// <summary>
     /// Equipment kinds, from the equipment type number: 0 a vertical vessel, 10-13 a horizontal
@@ -75,5 +75,39 @@ namespace S_Gen
         CII_REF_REFNO_ZERO = 0,
         CII_REF_DATA_NOT_EXIST = -1,
         IDF_INCOMPLETE_COMPONENT = -3,
+    }
+
+    /// <summary>
+    /// Segment header types (REF_SEGM_TBL.SEGM_HEADERTYPE) of the parts S-Gen's plot groups: an
+    /// equipment part is 100, as Equipment.3 writes its segments. The two nozzle parts (a CP-scale
+    /// and an RCP nozzle part) are written by no reader in this build, so the plot's nozzle groups
+    /// stay empty; their codes only keep them apart from the codes the readers do write (0-21, 100).
+    /// </summary>
+    public static class SEGM_HTYPES
+    {
+        public const int EQUIPMENT_PART = 100;
+        public const int CP_SCALE_NZZLE_PART = 101;
+        public const int RCP_NZZLE_PART = 102;
+    }
+
+    /// <summary>
+    /// Segment end types (REF_SEGM_TBL.SEGM_STYPE/SEGM_ETYPE) as SGen.11 writes them: 0 a free
+    /// end (SHOE), 1 an end at a branch junction (SEAM); the same codes SGenM's segment sort reads.
+    /// </summary>
+    public enum SegmEndTypes
+    {
+        SHOE = 0,
+        SEAM = 1,
+    }
+
+    /// <summary>
+    /// Segment header types (REF_SEGM_TBL.SEGM_HEADERTYPE) of the segment sort: 1 a header (main)
+    /// segment, 2 a branch; 0 (free at both ends) and 9/10/19/20/21 (stubs and supports) are set
+    /// as plain numbers where they are written.
+    /// </summary>
+    public enum SegmHeaderTypes
+    {
+        SEGM = 1,
+        WDPR = 2,
     }
 }

@@ -738,7 +738,7 @@ namespace S_Gen
                                 where g.Count() >= 2 || g.Count(p => p.REST_D_BYUSER >= 1) == 1
                                 select new { Tag = g.Key, cnt = g.Count(),
                                     cntDum = g.Count(p => p.REST_D_BYUSER >= 1),
-                                    REST_R_PSIZE = g.Min(p => p.REST_R_PSIZE), REST_B_PSIZE = g.Min(p => p.REST_B_PSIZE) };
+                                    REST_R_PSIZE = g.Min(p => p.REST_R_PSIZE) };
             foreach (var r3_1 in Query_RestDup)
             {
                 foreach (var r3_2 in REF_REST_TBLs.Where(p => p.REST_TAG == r3_1.Tag))
