@@ -200,7 +200,7 @@ namespace S_Report
                     {
                         r.T_V3D.RotateAuto(masterSReport, MainViewPort);
                     }
-                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                     {
                         r.T_V3D.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
                     }
@@ -216,7 +216,7 @@ namespace S_Report
                     {
                         r.RotateAuto(masterSReport, MainViewPort);
                     }
-                    if (r.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                    if (r.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                     {
                         r.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
                     }
@@ -234,7 +234,7 @@ namespace S_Report
                         {
                             s3m.T_V3D.RotateAuto(masterSReport, MainViewPort);
                         }
-                        if (s3m.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                        if (s3m.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                         {
                             s3m.T_V3D.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
                         }
@@ -251,7 +251,7 @@ namespace S_Report
                     {
                         r.T_V3D.RotateAuto(masterSReport, MainViewPort);
                     }
-                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                     {
                         r.T_V3D.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
                     }
@@ -277,7 +277,7 @@ namespace S_Report
                             dospl = true;
                             r1.RotateAuto(masterSReport, MainViewPort);
                         }
-                        if (r1.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                        if (r1.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                         {
                             dospl = true;
                             r1.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
@@ -313,7 +313,7 @@ namespace S_Report
                     {
                         r.T_V3D.RotateAuto(masterSReport, MainViewPort);
                     }
-                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                     {
                         r.T_V3D.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
                     }
@@ -329,7 +329,7 @@ namespace S_Report
                     {
                         r.T_V3D.RotateAuto(masterSReport, MainViewPort);
                     }
-                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                    if (r.T_V3D.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                     {
                         r.T_V3D.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
                     }
@@ -349,7 +349,7 @@ namespace S_Report
                         {
                             r1.RotateAuto(masterSReport, MainViewPort);
                         }
-                        if (r1.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh))
+                        if (r1.IsOverwrapped2D(MainViewPort.Viewport, txtToCompare, obsmsh, 0))
                         {
                             r1.RelocaAuto(masterSReport, MainViewPort, SortViewPort, txtToCompare, obsmsh);
 
