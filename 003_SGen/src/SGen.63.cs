@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.IO;
 using System.Windows;
 using System.Data.SqlClient;
@@ -155,16 +155,16 @@ namespace S_Gen
             var nHangers = default(int);
             var iE = 0;
 
-            // The group join followed by "from f in rst" acts as an inner join. Hangers with no
-            // restraint at a positive node are dropped. A hanger whose id matches several distinct
-            // restraint nodes appears once per node. Rows are sorted by node, and every later
-            // position repeats this order.
-            var t = from r in CII_HGRD_TBLs
-                    join d in REF_NODEMAPP_TBLs on r.HGRD_ID equals d.FLD_NUMBER
-                    join s in (from a in REF_REST_TBLs where a.REST_NODE > 0 select new { REST_ID = a.REST_ID, NODE = a.REST_NODE }).Distinct()
-                        on r.HGRD_ID equals s.REST_ID into rst
-                    from f in rst
-                    orderby f.NODE
+            // One row per hanger, at its node HGRD_NODE written under its new number (the node
+            // map's NODE_NEW for its NODE_OLD; a node the map lacks keeps its number). The support
+            // at the node gives its component type (REST_MCOMP_TYPE, 0 with none). Rows are sorted
+            // by node, and every later position repeats this order.
+            var newNumbers = REF_NODEMAPP_TBLs.GroupBy(m => m.NODE_OLD).ToDictionary(g => g.Key, g => g.First().NODE_NEW);
+            var mcompTypes = REF_REST_TBLs.Where(a => a.REST_NODE > 0).GroupBy(a => a.REST_NODE).ToDictionary(g => g.Key, g => g.Max(a => a.REST_MCOMP_TYPE));
+            Func<int, int> newNode = n => newNumbers.TryGetValue(n, out int v) ? v : n;
+            Func<int, int> mcompType = n => mcompTypes.TryGetValue(n, out int v) ? v : 0;
+            var t = (from r in CII_HGRD_TBLs
+                    orderby newNode(r.HGRD_NODE)
                     select new
                     {
                         HGRD_STIFF = r.HGRD_STIFF,
@@ -188,11 +188,10 @@ namespace S_Gen
                         HGRD_CNODE = r.HGRD_CNODE,
                         HGRD_TAG = r.HGRD_TAG,
                         HGRD_GUID = r.HGRD_GUID,
-                        REST_MCOMP_TYPE = r.REST_MCOMP_TYPE,
-                        NODE = f.NODE
-                    };
+                        REST_MCOMP_TYPE = mcompType(r.HGRD_NODE),
+                        NODE = newNode(r.HGRD_NODE)
+                    }).ToList();
 
-            // t is a deferred query, so Count and each foreach below run the joins again.
             nHangers = t.Count();
 
             // With no matched hangers the whole section is skipped, positions 3 to 10 included.

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -324,19 +324,19 @@ namespace S_Gen
                     break;
             }
 
-            // Only nodes with a nonzero COOR_NODE1 that also appear in REF_NODEMAPP_TBLs are
-            // written. The inner join drops unmatched nodes, and duplicate IDs there repeat a
-            // node. Rows follow COOR_LINE_KEY order.
-            var COOR3 = (from r in
-                                     (from z in CII_COOR_TBLs
-                                      where z.COOR_NODE != 0
-                                      join r in REF_NODEMAPP_TBLs on z.COOR_NODE equals r.ID
-                                      select new { z, r })
-                             orderby r.z.COOR_LINE_KEY
-                             select new { r.z.COOR_NODE1, r.z.COOR_X, r.z.COOR_Y, r.z.COOR_Z, r.z.COOR_X9, r.z.COOR_Z9, r.z.COOR_NODE2 });
+            // The section gives the absolute position of every node where a run starts: a node
+            // that begins an element and ends none. Each is written under its new number (the node
+            // map's NODE_NEW for its NODE_OLD); a node the map lacks is not written. Rows follow the
+            // new node numbers.
+            var startNodes = new HashSet<int>(CII_EL_TBLs.Select(e => e.EL_FROM));
+            startNodes.ExceptWith(CII_EL_TBLs.Select(e => e.EL_TO));
+            var COOR3 = (from z in CII_COOR_TBLs
+                         where z.COOR_NODE != 0 && startNodes.Contains(z.COOR_NODE)
+                         join m in REF_NODEMAPP_TBLs on (long)z.COOR_NODE equals m.NODE_OLD
+                         orderby m.NODE_NEW
+                         select new { z.COOR_X, z.COOR_Y, z.COOR_Z, z.COOR_X9, z.COOR_Z9, COOR_NODE2 = m.NODE_NEW }).ToList();
 
-            // This query is deferred, so Count() and the loop each run it again. With no rows, the
-            // whole section, including its header, is left out.
+            // With no rows, the whole section, including its header, is left out.
             if (COOR3.Count() > 0)
             {
             // "#$ COORDS" is 9 characters, so it gets 2 trailing spaces. The next line is the node
