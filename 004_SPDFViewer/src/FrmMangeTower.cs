@@ -150,16 +150,10 @@ namespace SPDFViewer
 
                     double INSULTHK = 0.0;
                     string ppap = "_";
-                    // The hanger is matched to a PCF segment whose connected node is within 10 and
-                    // whose start point is within 2 in each axis. If there is no such segment, the
+                    // The hanger is matched to a PCF segment whose start point (the coordinates of its
+                    // SEGM_SNODE) is within 2 in each axis. If there is no such segment, the
                     // hanger is skipped.
-                    var r3As = r3.PCF_SEGM_TBLs.Where(r1 => r1.SEGM_CNODE > 0
-                           && Math.Abs(r1.SEGM_CNODE - r1A.CNODE) < 10
-                           && Math.Abs(r1.SEGM_SNODE_X - r1A.SNODE_X) <= 2
-                           && Math.Abs(r1.SEGM_SNODE_Y - r1A.SNODE_Y) <= 2
-                           && Math.Abs(r1.SEGM_SNODE_Z - r1A.SNODE_Z) <= 2
-                           ).
-                           Join(r3.CII_COOR_TBLs, r1 => r1.SEGM_SNODE, r2 => r2.COOR_NODE,
+                    var r3As = r3.PCF_SEGM_TBLs.Join(r3.CII_COOR_TBLs, r1 => r1.SEGM_SNODE, r2 => r2.COOR_NODE,
                           (r1, r2) => new
                           {
                               NODE0 = r2.COOR_NODE,
@@ -167,13 +161,14 @@ namespace SPDFViewer
                               SNODE_Y = r2.COOR_Y,
                               SNODE_Z = r2.COOR_Z
                           }
-                          ).FirstOrDefault();
+                          ).FirstOrDefault(r => Math.Abs(r.SNODE_X - r1A.SNODE_X) <= 2
+                           && Math.Abs(r.SNODE_Y - r1A.SNODE_Y) <= 2
+                           && Math.Abs(r.SNODE_Z - r1A.SNODE_Z) <= 2);
 
                     {
                         if (r3As == null) continue;
-                        // This matches an element whose id is CNODE - 1 and whose OD is within 1
-                        // of CNODE. When none matches, insulation falls back to 0 and NPS to "_".
-                        var r3AsUT = r3.CII_EL_TBLs.Where(r => r.EL_IDENT == (r1A.CNODE - 1) && Math.Abs(r.EL_OD - r1A.CNODE) < 1).
+                        // This matches an element that ends at the hanger's connected node (CNODE). When none matches, insulation falls back to 0 and NPS to "_".
+                        var r3AsUT = r3.CII_EL_TBLs.Where(r => r.EL_TO == r1A.CNODE || r.EL_FROM == r1A.CNODE).
                           OrderByDescending(r => r.EL_OD).FirstOrDefault();
                         if (r3AsUT != null) { INSULTHK = r3AsUT.EL_INSULTHK; ppap = r3AsUT.EL_REF_PSIZE.PSize_NPS(); }
                         else { INSULTHK = 0.0; ppap = "_"; }
@@ -195,9 +190,8 @@ namespace SPDFViewer
                         else if (VeC.X < 0 && VeC.Z >= 0) { São_radial_horizontal_angle_from_North = 360 - Math.Atan(VeC.Z / -VeC.X) * 180 / Math.PI; }
 
 
-                        // Hanger loads are picked by connected node, while support loads above are
-                        // picked by the support's own node.
-                        foreach (var r5 in r3.LOADS_TBLs.Where(r => r.CNODE == r1A.CNODE))
+                        // Hanger loads are picked by the hanger's own node (LOADS_TBL rows are per restraint node).
+                        foreach (var r5 in r3.LOADS_TBLs.Where(r => r.NODE == r1A.SNODE))
                         {
                             LOADS_VG_TBLs.Add(new LOADS_VG_TBL()
                             {

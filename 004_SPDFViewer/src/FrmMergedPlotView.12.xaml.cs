@@ -154,7 +154,7 @@ namespace SPDFViewer
 
                 // Element numbers of 88888 and above are excluded, both from the bend search and
                 // from the nodes that block a dimension.
-                var queryn2 = sReport.CII_EL_TBLs.Where(k => k.EL_NO < 88888).Select(k => k.EL_FROM).ToList();
+                var queryn2 = sReport.CII_EL_TBLs.Where(k => k.EL_ID < 88888).Select(k => k.EL_FROM).ToList();
                 var queryn3 = SPDF.GetChangedBends(sReport.COOR_UNIT_L, queryn2, sReport.CII_COOR_TBLs, sReport.CII_EL_TBLs, sPDF);
 
                 var nODEs = sReport.CII_COOR_TBLs.Select(k => k.COOR_NODE).Distinct().ToList();

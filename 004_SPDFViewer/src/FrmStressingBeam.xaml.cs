@@ -82,13 +82,11 @@ namespace SPDFViewer
             // once. At most one column is drawn per node.
             foreach (int nODE in restNodes.Distinct().Where(r => r >= 200))
             {
-                // The candidate is the support or site-bolt support steel with a positive column
-                // id and the smallest shape height. Nodes without such steel are skipped.
-                var bSRs = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE == nODE
-                && ((r.IS_SITEBOLT_SUPPORT == "Y" || r.IS_SUPPORT == "Y")))
-                    .SelectMany(r => r.Steels, (r, s) => new { r, s })
-                    .Where(r => r.s.COLUNM_ID > 0)
-                    .OrderBy(r => r.s.ShapeHeight)
+                // The candidate is the column of the steel table that the node's loads were placed on
+                // (LOADS_TBL.COLNAME, set by StrSteel.UpdateSteelDataforLoadTable). Nodes without such
+                // a column are skipped.
+                var bSRs = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE == nODE)
+                    .SelectMany(r => strSteels.Where(c => c.IsColumn && sReport.LOADS_TBLs.Any(l => l.NODE == nODE && l.COLNAME == c.Name)), (r, s) => new { r, s })
                     .Select(r => new
                     {
                         r.r.COOR_NODE,
@@ -101,7 +99,7 @@ namespace SPDFViewer
                         r.r.COOR_VH,
                         r.s.X1,
                         r.s.Z1,
-                        ID = r.s.COLUNM_ID,
+                        ID = r.s.ID,
                         r.s.Size,
                         r.s.BetaDeg
                     }).FirstOrDefault();
