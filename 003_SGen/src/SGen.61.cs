@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.ComponentModel.Design;
 using System.Data;
 using System.IO;
@@ -33,13 +33,14 @@ namespace S_Gen
             /// To check if refnos are using for P1 or P2 (for compatability with CAEPIPE)
             CheckIfOnlyP1(ref intOnlyP1, ref intOnlyP2);
 
-            // This is an inner join, so elements with no node-mapping row are left out. Output
-            // follows the mapping SEQ.
-            var countTemp =
-                        (from row1 in CII_EL_TBLs
-                         join row2 in REF_NODEMAPP_TBLs on row1.EL_REF_ID equals row2.ID
-                         orderby row2.SEQ
-                         select new { row1.NODE_FROM, row1.NODE_TO, row1.EL_DX, row1.EL_DY, row1.EL_DZ, row1.EL_OD, row1.EL_THK, row1.EL_INSULTHK, row1.EL_CA, row1.EL_T1, row1.EL_T2, row1.EL_T3, row1.EL_T4, row1.EL_T5, row1.EL_T6, row1.EL_T7, row1.EL_T8, row1.EL_T9, row1.EL_P1, row1.EL_P2, row1.EL_P3, row1.EL_P4, row1.EL_P5, row1.EL_P6, row1.EL_P7, row1.EL_P8, row1.EL_P9, row1.EL_E, row1.EL_PR, row1.EL_PD, row1.EL_INSULD, row1.EL_FD, row1.EL_PMT, row1.EL_MMT, row1.EL_SW, row1.EL_HP, row1.EL_HE1, row1.EL_HE2, row1.EL_HE3, row1.EL_HE4, row1.EL_HE5, row1.EL_HE6, row1.EL_HE7, row1.EL_HE8, row1.EL_HE9, row1.EL_wL, row1.EL_47, row1.EL_48, row1.EL_49, row1.EL_50, row1.EL_51, row1.EL_52, row1.EL_53, row1.EL_BENDAUX, row1.EL_RBAUX, row1.EL_EJAUX, row1.EL_RESAUX, row1.EL_DISAUX, row1.EL_FORAUX, row1.EL_UNIAUX, row1.EL_WINAUX, row1.EL_OFFAUX, row1.EL_ALLOWAUX, row1.EL_INTERSAUX, row1.EL_NNAMEAUX, row1.EL_REDAUX, row1.EL_FLGAUX, row1.EL_EQNLAUX, row1.EL_NAME, row1.AREA, row1.PIPESPEC, row1.LINENO, row1.EL_REF_FID, row1.EL_REF_CLASS, row1.EL_FROM, row1.EL_TO, row1.EL_REF_VX, row1.EL_REF_VY, row1.EL_REF_VZ });
+            // The elements written are the available ones and the added ones (file codes -100,
+            // -101, -10), in EL_REF_SORT order: the same rows and order Write_RIGID numbers its
+            // rigids by. Their nodes are written under their new numbers (the node map's NODE_NEW
+            // for its NODE_OLD; a node the map lacks keeps its number).
+            var newNumbers = REF_NODEMAPP_TBLs.GroupBy(m => m.NODE_OLD).ToDictionary(g => g.Key, g => g.First().NODE_NEW);
+            Func<int, int> newNode = n => newNumbers.TryGetValue(n, out int v) ? v : n;
+            var countTemp = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL || new int[] { -100, -101, -10 }.Contains(r.EL_REF_FID))
+                .OrderBy(r => r.EL_REF_SORT).ToList();
 
             intRigidRefnumvs = 0;
 
@@ -82,8 +83,8 @@ namespace S_Gen
                     }
                 }
 
-                C2_TMP[1] = row.NODE_FROM;
-                C2_TMP[2] = row.NODE_TO;
+                C2_TMP[1] = newNode(row.EL_FROM);
+                C2_TMP[2] = newNode(row.EL_TO);
                 C2_TMP[3] = row.EL_DX;
                 C2_TMP[4] = d_EL_DY;
                 C2_TMP[5] = row.EL_DZ;
@@ -168,7 +169,7 @@ namespace S_Gen
                 {
                     string strELEMENT = row.EL_NAME;
 
-                    strCII_NAME = RalleTro.Tools.CII_EL_TBL.GetShowLineNo(CII_EL_TBLs, IsAreaUsedAsKey, row.AREA, IsPipeSpecUsedAsKey, row.PIPESPEC, row.LINENO, row.EL_REF_FID, row.EL_REF_CLASS, row.EL_FROM, row.EL_TO);
+                    strCII_NAME = RalleTro.Tools.CII_EL_TBL.GetShowLineNo(IsAreaUsedAsKey, row.EL_REF_AREA ?? "_", IsPipeSpecUsedAsKey, row.EL_REF_PIPESPEC ?? "", row.EL_REF_LINENO ?? "");
                     // The CII name is appended to the element name with a '*' prefix, but only
                     // when it differs from the previous element's. Example: name "E1" with new CII
                     // name "L100" gives "E1 *L100". The first element compares against "", so a
@@ -257,46 +258,41 @@ namespace S_Gen
 
             outFile.WriteLine("#$ " + "BEND".PadRight(8));
 
-            // Only bends with DL > 0 that have both a node-mapping row and an element sharing
-            // OLD_REFNO are written. There is one record per combination the joins produce,
-            // ordered by the absolute first node.
-            foreach (var r in
-                from bend_tbl in CII_BEND_TBLs.Where(r => r.DL > 0.0)
-                join nodemapp in REF_NODEMAPP_TBLs on bend_tbl.OLD_REFNO equals nodemapp.FID
-                join refno in (from R in CII_EL_TBLs
-                               select new
-                               {
-                                   old_refno = R.EL_REF_FID,
-                                   new_node_from = R.EL_FROM,
-                                   new_node_to = R.EL_TO,
-                               })
-                on bend_tbl.OLD_REFNO equals refno.old_refno
-                join b in CII_BEND_TBLs.Where(r => r.DL > 0.0) on bend_tbl.OLD_REFNO equals b.OLD_REFNO
-                into newG
-                from p in newG
-                orderby (p == null ? 0 : p.BEND_NODE1 == 0 ? p.OLD_NODE1 : p.BEND_NODE1).Abs()
-                select
-                 new
-                 {
-                     p.BEND_R,
-                     BEND_TYPE = (p == null ? 0 : p.BEND_NODE1 == 0 ? 0 : p.BEND_TYPE),
-                     BEND_ANG1 = (p == null ? 0 : p.BEND_NODE1 == 0 ? 0 : p.BEND_ANG1),
-                     BEND_NODE1 = (p == null ? 0 : p.BEND_NODE1 == 0 ? p.OLD_NODE1 : p.BEND_NODE1),
-                     p.BEND_ANG2,
-                     p.BEND_NODE2,
-                     p.BEND_ANG3,
-                     p.BEND_NODE3,
-                     p.BEND_MITER,
-                     p.BEND_THK,
-                     p.BEND_SEAM,
-                     p.BEND_FLEX,
-                     p.BEND_R_FROM,
-                     BEND_DEG_FROM = p.DEG_FROM,
-                     p.NODE_NEW,
-                     p.DL,
-                     p.BEND_DEG
-                 }
-                 )
+            // One record per bend element (EL_BENDAUX > 0, the bend row with that BEND_ID) of
+            // non-zero length DL, in the order Write_ELEMENTS writes the elements. NODE_NEW is the
+            // new number of the element's to-node (the node map's NODE_NEW for its NODE_OLD); the
+            // bend before it is the bend of the element that ends at its from-node (radius and
+            // angle 0 with none). A bend with no first node writes type, angle and node 0.
+            var newNumbers = REF_NODEMAPP_TBLs.GroupBy(m => m.NODE_OLD).ToDictionary(g => g.Key, g => g.First().NODE_NEW);
+            Func<int, int> newNode = n => newNumbers.TryGetValue(n, out int v) ? v : n;
+            var bendRows = (from el in CII_EL_TBLs.Where(r => r.EL_BENDAUX > 0 && (r.EL_REF_AVAIL || new int[] { -100, -101, -10 }.Contains(r.EL_REF_FID)))
+                            orderby el.EL_REF_SORT
+                            let p = CII_BEND_TBLs.FirstOrDefault(b => b.BEND_ID == el.EL_BENDAUX)
+                            let DL = MyFunctions.Len(el.EL_DX, el.EL_DY, el.EL_DZ)
+                            where p != null && DL > 0.0
+                            let prevEl = CII_EL_TBLs.FirstOrDefault(e => e.EL_TO == el.EL_FROM && e.EL_BENDAUX > 0)
+                            let prev = prevEl == null ? null : CII_BEND_TBLs.FirstOrDefault(b => b.BEND_ID == prevEl.EL_BENDAUX)
+                            select new
+                            {
+                                p.BEND_R,
+                                BEND_TYPE = p.BEND_NODE1 == 0 ? 0 : p.BEND_TYPE,
+                                BEND_ANG1 = p.BEND_NODE1 == 0 ? 0 : p.BEND_ANG1,
+                                p.BEND_NODE1,
+                                p.BEND_ANG2,
+                                p.BEND_NODE2,
+                                p.BEND_ANG3,
+                                p.BEND_NODE3,
+                                p.BEND_MITER,
+                                p.BEND_THK,
+                                p.BEND_SEAM,
+                                p.BEND_FLEX,
+                                BEND_R_FROM = prev == null ? 0.0 : prev.BEND_R,
+                                BEND_DEG_FROM = prev == null ? 0.0 : prev.BEND_DEG,
+                                NODE_NEW = newNode(el.EL_TO),
+                                DL,
+                                p.BEND_DEG
+                            }).ToList();
+            foreach (var r in bendRows)
             {
                 // The source format is taken from the first three characters of sOURCE_VER.
                 switch (sOURCE_VER.Left(3))

@@ -1,8 +1,9 @@
-using System;
+﻿using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Media.Media3D;
 using RalleTro.Extensions;
+using RalleTro.Tools;
 
 namespace S_Gen;
 public partial class SGen
@@ -13,11 +14,10 @@ public partial class SGen
         if (!config_SGen.CHKLIMGUIPREFERRED.ToBool())
         {
             // Pairs a type 8 and a type 10 support that share a node and GUID, where that node
-            // starts a type 1 element, so that both can be rewritten together.
-            var tmpRestList = (from a in CII_REST_TBLs.Where(x => x.REST_TYPE == 8)
-                               join b in CII_EL_TBLs.Where(x => x.EL_TYPE == 1) on a.REST_NODE equals b.EL_FROMNODE
-                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 10) on new { a.REST_NODE, a.GUID } equals new { c.REST_NODE, c.REST_GUID }
-                               select new { a.REST_NODE, b.EL_FROMNODE, b.EL_TONODE, a.GUID, c.LINE_NUM }).ToList();
+            // starts an element, so that both can be rewritten together.
+            var tmpRestList = (from a in CII_REST_TBLs.Where(x => x.REST_TYPE == 8 && CII_EL_TBLs.Any(e => e.EL_FROM == x.REST_NODE))
+                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 10) on new { a.REST_NODE, a.REST_GUID } equals new { c.REST_NODE, c.REST_GUID }
+                               select new { a.REST_NODE, GUID = a.REST_GUID }).Distinct().ToList();
 
             foreach (var x in tmpRestList)
             {
@@ -50,10 +50,9 @@ public partial class SGen
         }
         else
         {
-            var tmpRestList = (from a in CII_REST_TBLs.Where(x => x.REST_TYPE == 10)
-                               join b in CII_EL_TBLs.Where(x => x.EL_TYPE == 1) on a.REST_NODE equals b.EL_FROMNODE
-                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 8) on new { a.REST_NODE, a.GUID } equals new { c.REST_NODE, c.REST_GUID }
-                               select new { a.REST_NODE, b.EL_FROMNODE, b.EL_TONODE, a.GUID, c.LINE_NUM }).ToList();
+            var tmpRestList = (from a in CII_REST_TBLs.Where(x => x.REST_TYPE == 10 && CII_EL_TBLs.Any(e => e.EL_FROM == x.REST_NODE))
+                               join c in CII_REST_TBLs.Where(x => x.REST_TYPE == 8) on new { a.REST_NODE, a.REST_GUID } equals new { c.REST_NODE, c.REST_GUID }
+                               select new { a.REST_NODE, GUID = a.REST_GUID }).Distinct().ToList();
 
             foreach (var x in tmpRestList)
             {
@@ -89,23 +88,24 @@ public partial class SGen
         string strSPACE = new string(' ', 11 - "#$ RESTRANT".Length);
         outFile.WriteLine("#$ RESTRANT" + strSPACE);
 
-        // These are left joins throughout. A missing or zero node map keeps the original node, a
-        // missing reference support gives connecting node 0, and a missing map entry gives VH
-        // (0,0,0).
-        var results = from a in CII_REST_TBLs
-                      join m in REF_NODEMAPP_TBLs on a.REST_NODE equals m.NODE_OLD into ms
-                      from z in ms.DefaultIfEmpty()
-                      join rr in REF_REST_TBLs.Where(l => l.CNODE > 0).Select(l => new { l.REST_NODE, l.CNODE }).Distinct() on a.REST_NODE equals rr.REST_NODE into bs
-                      from b in bs.DefaultIfEmpty()
-                      join n in REF_NODEMAPP_TBLs on (b == null ? 0 : b.CNODE) equals n.NODE_OLD into ns
-                      from zc in ns.DefaultIfEmpty()
-                      join cc in CII_COOR_TBLs on (z == null || IsZero(z) ? a.REST_NODE : z.NEW_NODE).ToInt() equals cc.COOR_NODE into cs
-                      from c in cs.DefaultIfEmpty()
-                      orderby a.LINE_NUM, a.REST_NODE
+        // One record per restraint, in the order they were read (REST_ID, REST_ID_SUB), then by
+        // node. The node is written under its new number (the node map's NODE_NEW for its
+        // NODE_OLD, or the node map option's NodeMap), a node the map lacks keeps its number; the
+        // connecting node likewise. The reference support at the node (REF_REST_TBLs) gives the
+        // component type (0 with none) and the run direction VH ((0,0,0) with none).
+        var refRests = REF_REST_TBLs.Where(l => l.REST_NODE > 0).GroupBy(l => l.REST_NODE).ToDictionary(g => g.Key, g => g.First());
+        var newNumbers = REF_NODEMAPP_TBLs.GroupBy(m => m.NODE_OLD).ToDictionary(g => g.Key, g => g.First());
+        Func<int, REF_NODEMAPP_TBL> mapOf = n => newNumbers.TryGetValue(n, out REF_NODEMAPP_TBL m) ? m : null;
+        Func<int, REF_REST_TBL> refOf = n => refRests.TryGetValue(n, out REF_REST_TBL rr) ? rr : null;
+        var results = (from a in CII_REST_TBLs
+                      let z = mapOf(a.REST_NODE)
+                      let zc = a.REST_CNODE > 0 ? mapOf(a.REST_CNODE) : null
+                      let b = refOf(a.REST_NODE)
+                      orderby a.REST_ID, a.REST_ID_SUB, a.REST_NODE
                       select new
                       {
-                          REST_NODE2 = config_SGen.CHKRESTNODEMAP.ToBool() ? NodeMap(a.REST_NODE) : Rep((z == null || IsZero(z) ? a.REST_NODE : z.NEW_NODE).ToInt()),//i2
-                          a.REST_MCOMP_TYPE,//i3
+                          REST_NODE2 = config_SGen.CHKRESTNODEMAP.ToBool() ? NodeMap(a.REST_NODE) : Rep(IsZero(z) ? a.REST_NODE : z.NODE_NEW),//i2
+                          REST_MCOMP_TYPE = b == null ? 0 : b.REST_MCOMP_TYPE,//i3
                           REST_TYPE = Rest2ExtractedRest_Type(a),//d4
                           a.REST_DIR_X,//d5
                           a.REST_DIR_Y,//d6
@@ -113,12 +113,11 @@ public partial class SGen
                           a.REST_STIFF,//d8
                           a.REST_GAP,//d9
                           a.REST_MU,//d10
-                          a.REST_TAG,//c1
-                          a.REST_GUID,
-                          CNODE = (b == null ? 0 : b.CNODE),
-                          REF_CNODE = (zc == null || IsZero(zc) ? 0 : zc.NEW_NODE),
-                          VH = (!IsZero(z) && z.VH_X != null && z.VH_Y != null && z.VH_Z != null) ? new Vector3D(z.VH_X.ToDbl(), z.VH_Y.ToDbl(), z.VH_Z.ToDbl()) : new Vector3D(0, 0, 0)
-                      };
+                          REST_TAG = a.REST_TAG ?? "",//c1
+                          REST_GUID = a.REST_GUID ?? "",
+                          CNODE = a.REST_CNODE > 0 ? (IsZero(zc) ? a.REST_CNODE : zc.NODE_NEW) : a.REST_CNODE,
+                          VH = b == null ? new Vector3D(0, 0, 0) : b.REST_VHH
+                      }).ToList();
 
         foreach (var o in results)
         {
