@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
@@ -78,24 +78,31 @@ namespace S_Gen
                 frmHGen.IsPipeSpecKey = sGen_3D.config_SGen.CHK_PCF_PIPESPEC.ToBool();
             }
 
-            // Only the highest SEGM_ID is read, and First() throws when REF_SEGM_TBLs is empty.
-            var sEGM_ID = sGen_3D.REF_SEGM_TBLs.OrderByDescending(m=>m.SEGM_ID).First().SEGM_ID;
+            // H-Gen takes the whole model: no table holds a module to pick a part by. Its segment
+            // is the last one the segment sort added (the highest SEGM_ID); with none there is
+            // nothing to hand over.
+            var lastSegm = sGen_3D.REF_SEGM_TBLs.OrderByDescending(m => m.SEGM_ID).FirstOrDefault();
+            if (lastSegm == null)
+            {
+                MessageBox.Show("No segments: read a source file first.", "H-Gen");
+                return;
+            }
             // Old node numbers are collected from both element ends before any renumbering,
             // because the bend, SIF, rigid and coordinate rows are picked by these old numbers and
             // would be missed once the cloned elements carry new ones.
-            List<int> nODES_OLD = sGen_3D.CII_EL_TBLs.Where(m => m.MODULE_ID == sGen_3D.SelectedModule.MODULE_ID).Select(m => m.EL_FROM).ToList();
-            nODES_OLD.AddRange(sGen_3D.CII_EL_TBLs.Where(m => m.MODULE_ID == sGen_3D.SelectedModule.MODULE_ID).Select(m => m.EL_TO).ToList());
+            List<int> nODES_OLD = sGen_3D.CII_EL_TBLs.Select(m => m.EL_FROM).ToList();
+            nODES_OLD.AddRange(sGen_3D.CII_EL_TBLs.Select(m => m.EL_TO).ToList());
             nODES_OLD = nODES_OLD.Distinct().ToList();
 
             var hGen3D = frmHGen.hGen3D;
             // The segment is cloned before it is renumbered so the source model's segment keeps
-            // its original nodes. First() throws if no segment is owned by the selected module.
-            hGen3D.REF_SEGM_TBL = sGen_3D.REF_SEGM_TBLs.First(m => m.OWNER_MODULE_ID == sGen_3D.SelectedModule.MODULE_ID).Clone();
+            // its original nodes.
+            hGen3D.REF_SEGM_TBL = lastSegm.Clone();
             hGen3D.REF_SEGM_TBL.UpdateperNewNodes(sGen_3D.REF_NODEMAPP_TBLs);
 
             // Elements are cloned so that renumbering changes only the copies handed to the HGen
             // window.
-            foreach (var item in sGen_3D.CII_EL_TBLs.Where(m => m.MODULE_ID == sGen_3D.SelectedModule.MODULE_ID))
+            foreach (var item in sGen_3D.CII_EL_TBLs)
             {
                 hGen3D.CII_EL_TBLs.Add(item.Clone());
             }
@@ -162,14 +169,14 @@ namespace S_Gen
                 item.rIGID_TBL.RIGI_REF_NODE = item.RIGI_REF_NODE;
             }
 
-            // Reducers and expansion joints are picked by module and copied without renumbering,
-            // unlike the node-keyed tables above.
-            foreach (var item in sGen_3D.CII_REDU_TBLs.Where(m => m.MODULE_ID == sGen_3D.SelectedModule.MODULE_ID))
+            // Reducers and expansion joints are keyed by the elements' aux numbers, not by nodes,
+            // so they are copied without renumbering.
+            foreach (var item in sGen_3D.CII_REDU_TBLs)
             {
                 hGen3D.CII_REDU_TBLs.Add(item.Clone());
             }
 
-            foreach (var item in sGen_3D.CII_EXPJT_TBLs.Where(m => m.MODULE_ID == sGen_3D.SelectedModule.MODULE_ID))
+            foreach (var item in sGen_3D.CII_EXPJT_TBLs)
             {
                 hGen3D.CII_EXPJT_TBLs.Add(item.Clone());
             }

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -21,41 +21,39 @@ namespace S_Gen
         {
 
             //NODES ========================================================================================================
-            var restNODEs = sGen.CII_REST_TBLs
-                                            .Where(x => x.REST_GUI == 1 || x.REST_GUA == 1 || x.REST_GDI == 1 || x.REST_GDA == 1)
-                                            .Select(x => x.REST_NODE).Distinct().ToList();
-            // Hanger nodes are added after the guide and restraint nodes, and the list is made
-            // distinct again so a node that is both gets one marker.
+            // Support nodes: every restraint node and every hanger node, one marker each.
+            var restNODEs = sGen.CII_REST_TBLs.Select(x => x.REST_NODE).ToList();
             restNODEs.AddRange(sGen.CII_HGRD_TBLs.Select(x => x.HGRD_NODE));
             restNODEs = restNODEs.Distinct().ToList();
-            var bendNODES = sGen.CII_EL_TBLs.Where(x => x.EL_ISBEND == true).Select(x => x.EL_TNA).ToList();
-            var rIGI_0Wgt_IDs = sGen.CII_RIGID_TBLs.Where(x => x.RIGI_WGT == 0).Select(x => x.RIGI_REF_NODE).ToList();
 
-            var nodIDswithSupport = sGen.CII_EL_TBLs.Where(x => x.EL_ISANC == true).Select(x => x.EL_TNA)
-                .Union(sGen.CII_EL_TBLs.Where(x => x.EL_ISGUI == true).Select(x => x.EL_ANODE)).Distinct().ToList();
+            // Anchors (type 1) and guides (type 8) get a fixed marker size.
+            var nodIDswithSupport = sGen.CII_REST_TBLs.Where(x => x.REST_TYPE == 1 || x.REST_TYPE == 8)
+                .Select(x => x.REST_NODE).Distinct().ToList();
 
-            // Restraint and hanger nodes are kept only when they have coordinates and a node
-            // mapping entry; ids of 0 or below are dropped. Each mapping row that matches gives
-            // one more marker.
+            // Nodes are kept only when they have coordinates and a node mapping entry (their new
+            // number, the map's NODE_NEW for NODE_OLD); ids of 0 or below are dropped.
             var modelNodes_r1 = (from r1 in restNODEs.Where(x => x > 0)
                                  join r2 in sGen.CII_COOR_TBLs on r1 equals r2.COOR_NODE
-                                 select new { r1, r2 } into rs
-                                 join r3 in sGen.REF_NODEMAPP_TBLs on rs.r2.REF_ELID equals r3.REF_ELID
+                                 join r3 in sGen.REF_NODEMAPP_TBLs on (long)r1 equals r3.NODE_OLD
                                  select new
                                  {
-                                     COOR_NODE = rs.r2.NODE_ID,
-                                     rs.r2.COOR_REF_PSIZEN,
-                                     rs.r2.COOR_X9,
-                                     rs.r2.COOR_Y9,
-                                     rs.r2.COOR_Z9,
-                                     rs.r2.COOR_VH,
+                                     r2.COOR_NODE,
+                                     r2.COOR_REF_PSIZEN,
+                                     r2.COOR_X9,
+                                     r2.COOR_Y9,
+                                     r2.COOR_Z9,
+                                     r2.COOR_VH,
                                      r3.NODE_NEW,
-                                 });
+                                 }).ToList();
 
             foreach (var r1 in modelNodes_r1)
             {
                 double ps_elmt = 0;
                 bool isjacket = false;
+                // The widest element touching the node, as to- or from-node, says whether it is
+                // jacketed.
+                var el1_thisNode = sGen.CII_EL_TBLs.Where(x => x.EL_TO == r1.COOR_NODE || x.EL_FROM == r1.COOR_NODE)
+                     .OrderByDescending(x => x.EL_OD).FirstOrDefault();
                 if (nodIDswithSupport.Contains(r1.COOR_NODE))
                 {
                     // Supported nodes get a fixed marker size of one inch, scaled by GPS: 1 in
@@ -76,25 +74,13 @@ namespace S_Gen
                         ps_elmt = EL_PRITERO.UNIT_L == Unit_Ls.inch
                                         ? ODfromNPS.ToDouble() / 25.4 * EL_PRITERO.GPS
                                         : ODfromNPS.ToDouble() * EL_PRITERO.GPS;
-                        // A blend element at the node whose EL_BKOD is below its EL_OD marks the
-                        // node as jacketed.
-                        var blendHeldInNode = sGen.CII_EL_TBLs.Where(x => (x.EL_TNA == r1.COOR_NODE || x.EL_FNA == r1.COOR_NODE) && x.EL_ISBLEND && x.EL_BKOD < x.EL_OD).FirstOrDefault();
-                        if (blendHeldInNode != null) isjacket = true;
                     }
-                    else
+                    else if (el1_thisNode != null)
                     {
-                        // The widest element touching the node, as to- or from-node, sets the
-                        // marker size; when no element touches it, the size stays 0 and the node
-                        // is not jacketed.
-                        var el1_thisNode = sGen.CII_EL_TBLs.Where(x => x.EL_TNA == r1.COOR_NODE || x.EL_FNA == r1.COOR_NODE)
-                             .OrderByDescending(x => x.EL_OD).FirstOrDefault();
-                        if (el1_thisNode != null)
-                        {
-                            ps_elmt = el1_thisNode.EL_OD * EL_PRITERO.GPS;
-                            isjacket = el1_thisNode.EL_ISJACKET;
-                        };
+                        ps_elmt = el1_thisNode.EL_OD * EL_PRITERO.GPS;
                     }
                 }
+                if (el1_thisNode != null) isjacket = el1_thisNode.EL_ISJACKET;
                 // Coordinates and size are all scaled by EL_PRITERO.GPS so the markers match the rest
                 // of the scene.
                 NODE_3D node_3D = new NODE_3D(sGen.NorthDir, r1.NODE_NEW, r1.COOR_X9 * EL_PRITERO.GPS, r1.COOR_Y9 * EL_PRITERO.GPS, r1.COOR_Z9 * EL_PRITERO.GPS,
@@ -102,54 +88,42 @@ namespace S_Gen
                 nODE_3Ds.Add(node_3D);
             }
 
-            //NODES ======================================================    
-            var bendIDswithSupport = sGen.CII_BEND_TBLs.Where(x => x.BEND_ISANC == true).Select(x => x.BEND_TNA).ToList();
-
-            // Bend markers come from non-anchor bend elements whose from-node is also the to-node
-            // of another element, then are sorted by the new node id. Several such elements give
-            // several markers.
-            var modelNodes1 = from r2 in (from r1 in (from r in sGen.CII_EL_TBLs
-                                                      where r.EL_ISANC == false
-                                                      && r.EL_ISBEND == true //Bends
-                                                      join r1 in sGen.CII_COOR_TBLs on r.EL_TNA equals r1.COOR_NODE
-                                              select new { r, r1 })
-                                               join r2 in sGen.CII_EL_TBLs on r1.r.EL_FNA equals r2.EL_TNA
-                                               select new { r1, r2 })
-                              join r3 in sGen.REF_NODEMAPP_TBLs on r2.r1.r1.REF_ELID equals r3.REF_ELID
-                              orderby r3.NODE_NEW
-                              select new
-                              {
-                                  r2.r1.r.EL_TNA,
-                                  r2.r1.r.EL_OD,
-                                  r2.r1.r.EL_ISJACKET,
-                                  r2.r1.r1.COOR_X9,
-                                  r2.r1.r1.COOR_Y9,
-                                  r2.r1.r1.COOR_Z9,
-                                  VX1 = r2.r1.r1.COOR_VH.VX,
-                                  VY1 = r2.r1.r1.COOR_VH.VY,
-                                  VZ1 = r2.r1.r1.COOR_VH.VZ,
-                                  UDir = new Vector3D(r2.r1.r1.COOR_VH.VX, 0, r2.r1.r1.COOR_VH.VZ),
-                                  VX2 = r2.r1.r1.COOR_VV.VX,
-                                  VY2 = r2.r1.r1.COOR_VV.VY,
-                                  VZ2 = r2.r1.r1.COOR_VV.VZ,
-                                  r3.NODE_NEW,
-                              };
-
+            //NODES ======================================================
+            // Bend markers: one per bend node (BEND_REF_NODE) that is not an anchor, has
+            // coordinates, a node mapping entry and an element ending at it (its OD and jacket);
+            // sorted by the new node number.
+            var anchorNodes = sGen.CII_REST_TBLs.Where(x => x.REST_TYPE == 1).Select(x => x.REST_NODE).Distinct().ToList();
+            var modelNodes1 = (from b in sGen.CII_BEND_TBLs.Where(x => !anchorNodes.Contains(x.BEND_REF_NODE))
+                               join c in sGen.CII_COOR_TBLs on b.BEND_REF_NODE equals c.COOR_NODE
+                               join m in sGen.REF_NODEMAPP_TBLs on (long)b.BEND_REF_NODE equals m.NODE_OLD
+                               let el = sGen.CII_EL_TBLs.FirstOrDefault(e => e.EL_TO == b.BEND_REF_NODE)
+                               where el != null
+                               orderby m.NODE_NEW
+                               select new
+                               {
+                                   el.EL_OD,
+                                   el.EL_ISJACKET,
+                                   c.COOR_X9,
+                                   c.COOR_Y9,
+                                   c.COOR_Z9,
+                                   VH = c.COOR_VH,
+                                   ElDir = new Vector3D(el.EL_REF_VX, 0, el.EL_REF_VZ),
+                                   m.NODE_NEW,
+                               }).ToList();
 
             foreach (var r1 in modelNodes1)
             {
                 double contactPipeElement_OD = r1.EL_OD * EL_PRITERO.GPS;
                 Vector3D vector3D;
-                // When the horizontal vector is mostly vertical (|VY| above 0.5), the negated
-                // vertical vector, flattened to the XZ plane, is used as the marker direction
-                // instead.
-                if (Math.Abs(r1.VY1) > 0.5)
+                // When the horizontal vector is mostly vertical (|VY| above 0.5), the direction of
+                // the element ending at the bend, flattened to the XZ plane, is used instead.
+                if (Math.Abs(r1.VH.Y) > 0.5)
                 {
-                    vector3D = new Vector3D(-r1.VX2, 0, -r1.VZ2);
+                    vector3D = r1.ElDir;
                 }
                 else
                 {
-                    vector3D = new Vector3D(r1.VX1, 0, r1.VZ1);
+                    vector3D = new Vector3D(r1.VH.X, 0, r1.VH.Z);
                 }
                 // Bend markers pass true for the bend flag and use the element OD directly, with
                 // no NPS lookup.
