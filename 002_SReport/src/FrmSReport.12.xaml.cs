@@ -104,17 +104,15 @@ namespace S_Report
 
                     List<int> eL_IDs;
 
-                    // EL needs at least two entries. An element matches only when its NODE_NAME
-                    // contains both of them.
-                    eL_IDs = sReport.CII_EL_TBLs.Where(r => r.NODE_NAME.Contains(sPDF.EL[0]) & r.NODE_NAME.Contains(sPDF.EL[1]))
+                    // The sPDF's elements are the C2 elements tied to its file.
+                    eL_IDs = sReport.CII_EL_TBLs.Where(r => r.EL_REF_FID == sPDF.FILE_ID)
                             .Select(r => r.EL_ID).ToList();
 
                     if(eL_IDs.Count() > 0)
                     {
                         // Only view boxes holding the first matching element get the current north
                         // direction.
-                        var VBs = sReport.VBoxes.Where(r => r.EL_IDs != null).
-                                    Where(r => r.EL_IDs.Contains(eL_IDs[0]));
+                        var VBs = sReport.VBoxes.Where(r => r.EL_ID == eL_IDs[0]);
                         if (VBs.Count() > 0)
                         {
                             foreach (var vb in VBs)
@@ -124,8 +122,7 @@ namespace S_Report
                         }
                         // The file's view box is built from boxes holding either the first or the
                         // last matching element.
-                        sPDF.VBox.Update(sReport.VBoxes.Where(r => r.EL_IDs != null).
-                                    Where(r => ((r.EL_IDs.Contains(eL_IDs[0])) | (r.EL_IDs.Contains(eL_IDs[eL_IDs.Count() - 1])))).ToList());
+                        sPDF.VBox.Update(sReport.VBoxes.Where(r => r.EL_ID == eL_IDs[0] || r.EL_ID == eL_IDs[eL_IDs.Count() - 1]).ToList());
                     }
                     else if (sPDF.IsWithISOSource && sPDF.sGenM != null)
                     {

@@ -168,8 +168,8 @@ namespace S_Report
                 {
                     if (sPDF.LINE_NOs.Count <= 1)
                     {
-                        // Loads are matched here on txt_ISONAME, not on Name_sPDF2.
-                        foreach (LOADS_TBL loads_TBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == sPDF.txt_ISONAME))
+                        // Loads are matched on the sPDF name (Name_sPDF2), under which their ISONAME is written.
+                        foreach (LOADS_TBL loads_TBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == sPDF.Name_sPDF2))
                         {
                             // "N/A" in area and pipe spec is stored as "_", for example "N/A"
                             // becomes "_". The line number is copied unchanged.
@@ -192,7 +192,7 @@ namespace S_Report
                         // path, pipe spec is written here as well.
                         if (IsUpdateElementswithMulitpleLineNos)
                         {
-                            foreach (LOADS_TBL loads_TBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == sPDF.txt_ISONAME))
+                            foreach (LOADS_TBL loads_TBL in (sReport.LOADS_TBLs).Where(r => r.ISONAME == sPDF.Name_sPDF2))
                             {
                                 loads_TBL.LINEAREA = sPDF.LINE_AREA.Replace("N/A", "_");
                                 loads_TBL.LINEPIPESPEC = sPDF.LINE_CLASS.Replace("N/A", "_");

@@ -215,7 +215,7 @@ namespace S_Report
         /// </summary>
         public void FollowUpforShiftedCoordinates(SPDF _sPDF)
         {
-            LOADS_TBL.UpdateCoordinates(sReport.NorthDir, sReport.CII_COOR_TBLs, sReport.LOADS_TBLs);
+            LOADS_VG_TBL.UpdateCoordinates(sReport.NorthDir, sReport.CII_COOR_TBLs, sReport.LOADS_TBLs);
             int nCount = sPDFs.
                 Where(r => r.sGenM != null && r.sGenM.CII_COOR_TBLs.Count() > 0 &&
                 r.sReport != null && r.sReport.CII_COOR_TBLs.Count() > 0).

@@ -149,7 +149,6 @@ namespace S_Report
                             {
                                 clickedMeshSupport = mS;
                                 clickedsegmentlid = mS.SEGM_ID;
-                                clickedSupportGroup = mS.GROUP;
                                 clickedfileid = mS.FILE_ID;
                                 clickedlinenumber = mS.LINE_NO;
                                 // The support brush is compared by reference here, not by colour

@@ -10,6 +10,7 @@ using Microsoft.Win32;
 using RalleTro;
 using RalleTro.Steel;
 using RalleTro.Tools;
+using RalleTro.Extensions;
 
 namespace S_Report
 {

@@ -392,7 +392,7 @@ namespace S_Report
                 if (!sUPPNodes_RColors.TryGetValue(r1.SUPP_NODE, out Brush bs))
                 {
                     j++;
-                    bs = j < SUPP_PRITERO.RColors.Count ? SUPP_PRITERO.RColors[j] : SUPP_PRITERO.RColors[SUPP_PRITERO.RColors.Count - 1];
+                    bs = j < EL_PRITERO.RColors.Count ? EL_PRITERO.RColors[j] : EL_PRITERO.RColors[EL_PRITERO.RColors.Count - 1];
                     sUPPNodes_RColors.Add(r1.SUPP_NODE, bs);
                 }
 

@@ -16,30 +16,30 @@ namespace S_Report
             // restoring the saved setting does not fire ValueChanged and rewrite the option or
             // redraw the plot.
             sldText.ValueChanged -= new System.Windows.RoutedPropertyChangedEventHandler<double>(sldText_ValueChanged);
-            if (RalleTro.Tools.ViewOptions.TxtGPS <= 1)
-                sldText.Value = RalleTro.Tools.ViewOptions.TxtGPS;
+            if (RalleTro.Extensions.ViewOptions.TxtGPS <= 1)
+                sldText.Value = RalleTro.Extensions.ViewOptions.TxtGPS;
             else
             {
                 // Inverse of the scale used when the slider sets TxtGPS: values up to 1 map
                 // straight through, larger ones are compressed five to one above 1, so TxtGPS 6
                 // shows as slider 2 and TxtGPS 11 as slider 3.
-                sldText.Value = ((RalleTro.Tools.ViewOptions.TxtGPS - 1) / (2 + 3) + 1);
+                sldText.Value = ((RalleTro.Extensions.ViewOptions.TxtGPS - 1) / (2 + 3) + 1);
             }
             sldText.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(sldText_ValueChanged);
 
 
             sldSupp.ValueChanged -= new System.Windows.RoutedPropertyChangedEventHandler<double>(sldSupp_ValueChanged);
-            if (RalleTro.Tools.ViewOptions.SupGPS <= 1) sldSupp.Value = RalleTro.Tools.ViewOptions.SupGPS;
+            if (RalleTro.Extensions.ViewOptions.SupGPS <= 1) sldSupp.Value = RalleTro.Extensions.ViewOptions.SupGPS;
             else
             {
                 // Same compression as the text slider: SupGPS 6 shows as slider 2, while SupGPS
                 // 0.5 shows as 0.5.
-                sldSupp.Value = ((RalleTro.Tools.ViewOptions.SupGPS - 1) / (2 + 3) + 1);
+                sldSupp.Value = ((RalleTro.Extensions.ViewOptions.SupGPS - 1) / (2 + 3) + 1);
             }
             sldSupp.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(sldSupp_ValueChanged);
 
             sldTransparency.ValueChanged -= new System.Windows.RoutedPropertyChangedEventHandler<double>(sldTransparency_ValueChanged);
-            sldTransparency.Value = RalleTro.Tools.ViewOptions.Transparency;
+            sldTransparency.Value = RalleTro.Extensions.ViewOptions.Transparency;
             sldTransparency.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(sldTransparency_ValueChanged);
 
             grdMain.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
@@ -243,7 +243,7 @@ namespace S_Report
                 {
                     // Report elements take the global transparency so the CAD model behind them
                     // can be seen.
-                    el3dm.Transparency = RalleTro.Tools.ViewOptions.Transparency;
+                    el3dm.Transparency = RalleTro.Extensions.ViewOptions.Transparency;
                     SortViewPort.Children.Add(el3dm.V3D);
                 }
             }
@@ -369,7 +369,7 @@ namespace S_Report
             // A height of 1 marks default mode: 200 mm, or 7.874 in, which is the same length.
             if (heightforText == 1) textHeight = 1 * (Unit_L == RalleTro.Tools.Unit_Ls.mm ? 200 : 7.874015748031496);//Default MODE
             else textHeight = heightforText;
-            textHeight *= RalleTro.Tools.ViewOptions.TxtGPS;
+            textHeight *= RalleTro.Extensions.ViewOptions.TxtGPS;
 
             // Distinct drops duplicate continuation rows, so a node listed twice gets only one
             // label.

@@ -64,7 +64,7 @@ namespace S_Report
                 nodeIndex++;
                 // The palette is indexed by group; once groups outnumber SUPP_PRITERO.RColors, every
                 // extra group reuses the last colour. An empty palette throws here.
-                Brush color = nodeIndex < SUPP_PRITERO.RColors.Count ? SUPP_PRITERO.RColors[nodeIndex] : SUPP_PRITERO.RColors[SUPP_PRITERO.RColors.Count - 1];
+                Brush color = nodeIndex < EL_PRITERO.RColors.Count ? EL_PRITERO.RColors[nodeIndex] : EL_PRITERO.RColors[EL_PRITERO.RColors.Count - 1];
                 TYPES_RColors.Add(r.Types1, color);
             }
             List<int> sUPPNodes_forColorChanged = new List<int>();

@@ -74,7 +74,7 @@ namespace S_Report
 			         }
 			         // Bend elements of this file whose two end nodes are both valid. Their IDs
 			         // pick which view boxes this file gets.
-			         List<int> eL_IDs = (from r in sReport.CII_EL_TBLs.Where((RalleTro.Tools.CII_EL_TBL r) => r.EL_REF_FID == item.FILE_ID && r.BEND_FID >= 0 && Nodes_Valid.Contains(r.EL_FROM) && Nodes_Valid.Contains(r.EL_TO))
+			         List<int> eL_IDs = (from r in sReport.CII_EL_TBLs.Where((RalleTro.Tools.CII_EL_TBL r) => r.EL_REF_FID == item.FILE_ID && r.EL_BENDAUX > 0 && Nodes_Valid.Contains(r.EL_FROM) && Nodes_Valid.Contains(r.EL_TO))
 				         select r.EL_ID).ToList();
 			         if (eL_IDs.Count() > 0)
 			         {
