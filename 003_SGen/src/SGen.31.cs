@@ -1,4 +1,4 @@
-using RalleTro.Extensions;
+﻿using RalleTro.Extensions;
 using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using S_Gen;
@@ -41,7 +41,7 @@ namespace S_Gen
             {
                 // This must run before the query loop, because the coloring and the filters of the
                 // last three loops read EL_REF_AVAIL.
-                foreach (var CII_EL_TBL in CII_EL_TBLs.Where(x => x.SEGM_ID == REF_SEGM_TBL.SEGM_ID))
+                foreach (var CII_EL_TBL in CII_EL_TBLs.Where(x => x.EL_REF_SEGNO == REF_SEGM_TBL.SEGM_ID))
                 {
                     CII_EL_TBL.EL_REF_AVAIL = REF_SEGM_TBL.SEGM_REF_AVAIL;
                 }
@@ -51,31 +51,32 @@ namespace S_Gen
             Dictionary<int, Vector3D> DirectionVectorOrgPipeBends = new Dictionary<int, Vector3D>();
             // Elements without a coordinate row or a segment row produce no rows. Bend and rigid
             // are left joins and are null when absent.
-            var q = from el in CII_EL_TBLs.Where(x => sEGM_IDs.Contains(x.SEGM_ID))
-                    join cor in CII_COOR_TBLs on el.EL_ID equals cor.EL_ID
-                    join cor2 in CII_COOR_TBLs on el.EL_ID equals cor2.EL_ID
+            // An element belongs to its segment by EL_REF_SEGNO; its ends are the coordinate
+            // rows of EL_FROM and EL_TO, its bend the row EL_BENDAUX names, its rigid the row
+            // EL_RBAUX names.
+            var q = from el in CII_EL_TBLs.Where(x => sEGM_IDs.Contains(x.EL_REF_SEGNO))
+                    join cor in CII_COOR_TBLs on el.EL_FROM equals cor.COOR_NODE
+                    join cor2 in CII_COOR_TBLs on el.EL_TO equals cor2.COOR_NODE
                     join bend in CII_BEND_TBLs
-                    .Where(x => sEGM_IDs.Contains(x.SEGM_ID))//To have only the one that are available
-                    on el.EL_ID equals bend.EL_ID into bendgroup
+                    on el.EL_BENDAUX equals bend.BEND_ID into bendgroup
                     from bend in bendgroup.DefaultIfEmpty()
                     join rg in CII_RIGID_TBLs
-                    .Where(x => sEGM_IDs.Contains(x.SEGM_ID))//To have only the one that are available
-                    on el.EL_ID equals rg.EL_ID into rgroup
+                    on el.EL_RBAUX equals rg.RIGI_ID into rgroup
                     from rg in rgroup.DefaultIfEmpty()
                     join ss in REF_SEGM_TBLs
-                    on el.SEGM_ID equals ss.SEGM_ID
+                    on el.EL_REF_SEGNO equals ss.SEGM_ID
                     orderby el.EL_ID
                     select new { CII_EL_TBL = el, CII_COOR_TBL = cor, CII_BEND_TBL = bend, CII_RIGID_TBL = rg, REF_SEGM_TBL = ss };
             foreach (var row in q)
             {
                 EL_3D pipe3 = new EL_3D(this, row.CII_EL_TBL);
-                pipe3.FILE_ID = row.REF_SEGM_TBL.EL_REF_FID;
+                pipe3.FILE_ID = row.CII_EL_TBL.EL_REF_FID;
                 // With area "A1", line "100" and spec "B2", this yields "A1-100-B2". An area of
                 // "_" gives "100-B2".
-                pipe3.LINE_NO_FULL = row.REF_SEGM_TBL.EL_REF_LINENO + "-" + row.REF_SEGM_TBL.EL_REF_PIPESPEC;
-                if (row.REF_SEGM_TBL.EL_REF_AREA != "_")
+                pipe3.LINE_NO_FULL = row.CII_EL_TBL.EL_REF_LINENO + "-" + row.CII_EL_TBL.EL_REF_PIPESPEC;
+                if (row.CII_EL_TBL.EL_REF_AREA != "_")
                 {
-                    pipe3.LINE_NO_FULL = row.REF_SEGM_TBL.EL_REF_AREA + "-" + pipe3.LINE_NO_FULL;
+                    pipe3.LINE_NO_FULL = row.CII_EL_TBL.EL_REF_AREA + "-" + pipe3.LINE_NO_FULL;
                 }
 
                 // Unavailable elements are gray whatever their type or mode. Outside STRESS mode,
@@ -140,15 +141,14 @@ namespace S_Gen
                     MeshElbow3D element3 = new MeshElbow3D();
                     element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
                     element3.PointB = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
-                    // Bend rows are matched by coordinates rounded to whole units. Math.Round
-                    // rounds halves to even, so 1.5 and 2.5 both give 2. With no match, bendtbl is
-                    // null and the tangent calculation below throws NullReferenceException.
-                    var bendtbl = CII_BEND_TBLs.Where(x => x.SEGM_ID == pipe3.SEGM_ID).Where(x => Math.Round(x.BEND_RE, 0) == Math.Round(pipe3.PT_FROM.X, 0) && Math.Round(x.BEND_RN, 0) == Math.Round(pipe3.PT_FROM.Y, 0) && Math.Round(x.BEND_RU, 0) == Math.Round(pipe3.PT_FROM.Z, 0)).FirstOrDefault();
-                    CII_EL_TBL cII_EL_TBL = CII_EL_TBLs.Where(x => x.SEGM_ID == row.CII_EL_TBL.SEGM_ID).First();
+                    // The bend is the element's own bend row (EL_BENDAUX); with none the tangent
+                    // length is 0.
+                    var bendtbl = row.CII_BEND_TBL;
+                    CII_EL_TBL cII_EL_TBL = CII_EL_TBLs.Where(x => x.EL_REF_SEGNO == row.CII_EL_TBL.EL_REF_SEGNO).First();
                     // This is the tangent length from the bend point to the arc end, R * tan(angle
                     // / 2), with degrees converted to radians. A 90 degree bend with R 150 gives
                     // 150 * GPS.
-                    double Tangensial = bendtbl.BEND_R * Math.Tan(0.5 * row.CII_EL_TBL.BEND_DEG * Math.PI / 180) * EL_PRITERO.GPS;
+                    double Tangensial = bendtbl == null ? 0 : bendtbl.BEND_R * Math.Tan(0.5 * bendtbl.BEND_DEG * Math.PI / 180) * EL_PRITERO.GPS;
                     // PointA steps back from the bend point along this element's direction. Point2
                     // steps forward by the same length along the direction of the element used as
                     // the dictionary key.
@@ -171,20 +171,20 @@ namespace S_Gen
                 }//Flanges
                 else if (pipe3.IsRB)
                 {
-                    if (row.CII_RIGID_TBL.RTAG == "FLG")
+                    if (row.CII_RIGID_TBL != null && row.CII_RIGID_TBL.RIGI_REF_TAG == "FLG")
                     {
                         // With no library flange for this type and standard the result is null,
                         // and the element is drawn as a valve instead.
-                        var tt = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID)
-                        .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RIGI_REF_RTYPE == "FLG"),
-                        x => new { x.RIGI_REF_RTYPE, x.RIGI_REF_STAND },
-                        y => new { y.RIGI_REF_RTYPE, y.RIGI_REF_STAND },
+                        var tt = CII_RIGID_TBLs.Where(x => x.RIGI_ID == pipe3.EL_TBL.EL_RBAUX)
+                        .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RB_TAG == "FLG"),
+                        x => x.RIGI_REF_PSIZE,
+                        y => y.RB_PSIZE,
                         (x, y) => new
                         {
-                            y.RIGI_REF_CONN,
+                            RIGI_REF_CONN = y.RB_CONN,
                             x.RIGI_REF_NODE,
-                            DIA3 = y.DIA3 * conv_to_mm,
-                            FThk = y.FThk * conv_to_mm,
+                            DIA3 = y.RB_OD * conv_to_mm,
+                            FThk = (y.RB_REF2 ?? 0) * conv_to_mm,
                         })
                         .FirstOrDefault();
                         if (tt != null)
@@ -230,13 +230,13 @@ namespace S_Gen
                             element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
                             element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
 
-                            var tt2 = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID)
-                            .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RIGI_REF_RTYPE == "VAL"),
-                            x => new { x.RIGI_REF_RTYPE, x.RIGI_REF_STAND },
-                            y => new { y.RIGI_REF_RTYPE, y.RIGI_REF_STAND },
+                            var tt2 = CII_RIGID_TBLs.Where(x => x.RIGI_ID == pipe3.EL_TBL.EL_RBAUX)
+                            .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RB_TAG == "VLV"),
+                            x => x.RIGI_REF_PSIZE,
+                            y => y.RB_PSIZE,
                             (x, y) => new
                             {
-                                DIA3 = y.DIA3 * conv_to_mm
+                                DIA3 = y.RB_OD * conv_to_mm
                             })
                             .FirstOrDefault();
                             if (tt2 != null)
@@ -258,7 +258,7 @@ namespace S_Gen
                             // This writes into the shared rigid table, so the changed tag persists
                             // after the method returns and is seen by later calls. An existing
                             // "FLG" tag is left unchanged.
-                            CII_RIGID_TBL row_rb_old = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID).FirstOrDefault();
+                            CII_RIGID_TBL row_rb_old = CII_RIGID_TBLs.Where(x => x.RIGI_ID == pipe3.EL_TBL.EL_RBAUX).FirstOrDefault();
                             if (row_rb_old != null)
                             {
                                 if (row_rb_old.RIGI_REF_TAG != "FLG")
@@ -274,13 +274,13 @@ namespace S_Gen
                         element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
                         element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
 
-                        var tt2 = CII_RIGID_TBLs.Where(x => x.EL_ID == pipe3.EL_ID)
-                        .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RIGI_REF_RTYPE == "VAL"),
-                        x => new { x.RIGI_REF_RTYPE, x.RIGI_REF_STAND },
-                        y => new { y.RIGI_REF_RTYPE, y.RIGI_REF_STAND },
+                        var tt2 = CII_RIGID_TBLs.Where(x => x.RIGI_ID == pipe3.EL_TBL.EL_RBAUX)
+                        .Join(LIB_RB_TBL.DB_RB_TBLs.Where(x => x.RB_TAG == "VLV"),
+                        x => x.RIGI_REF_PSIZE,
+                        y => y.RB_PSIZE,
                         (x, y) => new
                         {
-                            DIA3 = y.DIA3 * conv_to_mm
+                            DIA3 = y.RB_OD * conv_to_mm
                         })
                         .FirstOrDefault();
                         if (tt2 != null)
@@ -303,19 +303,20 @@ namespace S_Gen
                     element3.Point1 = new Point3D(pipe3.PT_FROM.X, pipe3.PT_FROM.Y, pipe3.PT_FROM.Z);
                     element3.Point2 = new Point3D(pipe3.PT_TO.X, pipe3.PT_TO.Y, pipe3.PT_TO.Z);
 
-                    CII_EL_TBL Prev = CII_EL_TBLs.Where(x => x.EL_ID == row.CII_EL_TBL.EL_PREVEL).FirstOrDefault();
+                    // The previous element ends where this one starts; the next one starts where it ends.
+                    CII_EL_TBL Prev = CII_EL_TBLs.Where(x => x.EL_TO == row.CII_EL_TBL.EL_FROM).FirstOrDefault();
                     element3.Diameter1 = pipe3.EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
-                    CII_EL_TBL Next = CII_EL_TBLs.Where(x => x.EL_ID == row.CII_EL_TBL.EL_NEXTEL).FirstOrDefault();
+                    CII_EL_TBL Next = CII_EL_TBLs.Where(x => x.EL_FROM == row.CII_EL_TBL.EL_TO).FirstOrDefault();
                     // A negative EL_REDAUX on Next falls through to the last branch, which uses
                     // this element's own OD.
                     if (Next != null && Next.EL_REDAUX == 0)
                         element3.Diameter2 = Next.EL_OD * EL_PRITERO.GPS * increasedDia;
                     else if (Next != null && Next.EL_REDAUX > 0 || Next == null)
                     {
-                        // First throws InvalidOperationException when the next element has no
-                        // coordinate row with CII_CONN "-2".
-                        var doul = CII_COOR_TBLs.Where(x => x.EL_ID == pipe3.EL_TBL.EL_NEXTEL).Where(x => x.CII_CONN == "-2").Select(x => x.CII_DI).First();
-                        element3.Diameter2 = (doul.ToString("0.0000").OD(EL_PRITERO.UNIT_L)).ToDouble() * EL_PRITERO.GPS * increasedDia;
+                        // The reducer's own row (EL_REDAUX) gives its second diameter; with none
+                        // the element's OD is kept.
+                        var redu = CII_REDU_TBLs.FirstOrDefault(x => x.REDU_ID == pipe3.EL_TBL.EL_REDAUX);
+                        element3.Diameter2 = (redu != null && redu.REDU_DIA2 > 0 ? redu.REDU_DIA2 : pipe3.EL_TBL.EL_OD) * EL_PRITERO.GPS * increasedDia;
                     }
                     else
                         element3.Diameter2 = pipe3.EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
@@ -400,7 +401,7 @@ namespace S_Gen
             }
 
             //Line Number for Valves and Dummy Pipes
-            foreach (EL_3D EL_3Di in EL_3Ds.Where(x => x.EL_TBL.EL_REF_AVAIL == false && (x.EL_TBL.EL_ISVALVE == true || x.IsDummy == true || x.IsEquipment == true)))
+            foreach (EL_3D EL_3Di in EL_3Ds.Where(x => x.EL_TBL.EL_REF_AVAIL == false && ((x.EL_TBL.EL_RBAUX > 0 && CII_RIGID_TBLs.Any(rg => rg.RIGI_ID == x.EL_TBL.EL_RBAUX && rg.RIGI_REF_TAG == "VLV")) || x.IsDummy == true || x.IsEquipment == true)))
             {
                 string SEGM_LINENO = "";
                 if (ReturnLINENOforDummy(EL_3Di.SEGM_ID, ref SEGM_LINENO))
