@@ -291,7 +291,7 @@ namespace S_Report
                 }
                 else
                 {
-                    sReport.TEXT_RELO_TBLs.Add(new TEXT_RELO_TBL(sReport.JOBNAME, true, TEXT_RELO_TBL.SelectedText.Text_3D_Type, TEXT_RELO_TBL.SelectedText.Text, TEXT_RELO_TBL.SelectedText.Coords_Org,
+                    sReport.TEXT_RELO_TBLs.Add(new TEXT_RELO_TBL(sReport.JOBNAME, true, TEXT_RELO_TBL.SelectedText.Text_3D_Type, TEXT_RELO_TBL.SelectedText.Text, TEXT_RELO_TBL.SelectedText.PositionOrg,
                         TEXT_RELO_TBL.SelectedText.Position, TEXT_RELO_TBL.SelectedText.Node, TEXT_RELO_TBL.SelectedText.CoordsRef, TEXT_RELO_TBL.SelectedText.CoordsCenter,
                         TEXT_RELO_TBL.SelectedText.TextDirection, TEXT_RELO_TBL.SelectedText.UpDirection));
                 }

@@ -137,7 +137,7 @@ namespace S_Report
                                                                       true,
                                                                       TEXT_RELO_TBL.MouseOverText.Text_3D_Type,
                                                                       TEXT_RELO_TBL.MouseOverText.Text,
-                                                                      TEXT_RELO_TBL.MouseOverText.Coords_Org,
+                                                                      TEXT_RELO_TBL.MouseOverText.PositionOrg,
                                                                       TEXT_RELO_TBL.MouseOverText.Position,
                                                                       TEXT_RELO_TBL.MouseOverText.Node,
                                                                       TEXT_RELO_TBL.MouseOverText.CoordsRef,

@@ -141,12 +141,12 @@ namespace S_Report
                         this.MainViewPort.Children.Remove(TEXT_RELO_TBL.SelectedText.LeaderLine);
                         this.SortViewPort.Children.Remove(TEXT_RELO_TBL.SelectedText.LeaderLine);
                     }
-                    TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new Point3D(TEXT_RELO_TBL.SelectedText.PositionRef.X, TEXT_RELO_TBL.SelectedText.PositionRef.Y, TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                    TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new Point3D(TEXT_RELO_TBL.SelectedText.PositionOrg.X, TEXT_RELO_TBL.SelectedText.PositionOrg.Y, TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
                     TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new Point3D(pointAtPlane.X, pointAtPlane.Y, pointAtPlane.Z);
                     TEXT_RELO_TBL.SelectedText.LeaderLine.Diameter = TextVisual3D_JS.LeaderLineDia;
                     TEXT_RELO_TBL.SelectedText.LeaderLine.Fill = Brushes.Red;
 
-                    Vector3D directn = new(pointAtPlane.X - TEXT_RELO_TBL.SelectedText.PositionRef.X, pointAtPlane.Y - TEXT_RELO_TBL.SelectedText.PositionRef.Y, pointAtPlane.Z - TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+                    Vector3D directn = new(pointAtPlane.X - TEXT_RELO_TBL.SelectedText.PositionOrg.X, pointAtPlane.Y - TEXT_RELO_TBL.SelectedText.PositionOrg.Y, pointAtPlane.Z - TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
 
                     // When the label is dragged to the side opposite its reading direction, it is
                     // shifted by its own width and its direction flipped, so the text still reads

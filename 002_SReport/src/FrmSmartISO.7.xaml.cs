@@ -70,13 +70,13 @@ private void MainViewPort_MouseMove(object sender, System.Windows.Input.MouseEve
             }
 
             // Create and Drow the new LeaderLine
-            TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new Point3D(TEXT_RELO_TBL.SelectedText.PositionRef.X, TEXT_RELO_TBL.SelectedText.PositionRef.Y, TEXT_RELO_TBL.SelectedText.PositionRef.Z);
+            TEXT_RELO_TBL.SelectedText.LeaderLine.Point1 = new Point3D(TEXT_RELO_TBL.SelectedText.PositionOrg.X, TEXT_RELO_TBL.SelectedText.PositionOrg.Y, TEXT_RELO_TBL.SelectedText.PositionOrg.Z);
             TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new Point3D(ptIntersectionPOI.X, ptIntersectionPOI.Y, ptIntersectionPOI.Z);
             TEXT_RELO_TBL.SelectedText.LeaderLine.Diameter = TextVisual3D_JS.LeaderLineDia;
             TEXT_RELO_TBL.SelectedText.LeaderLine.Fill = System.Windows.Media.Brushes.Red;
 
             // Coorect the direction of the Text
-            if (System.Windows.Media.Media3D.Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, new System.Windows.Media.Media3D.Vector3D(ptIntersectionPOI.X - TEXT_RELO_TBL.SelectedText.PositionRef.X, ptIntersectionPOI.Y - TEXT_RELO_TBL.SelectedText.PositionRef.Y, ptIntersectionPOI.Z - TEXT_RELO_TBL.SelectedText.PositionRef.Z)) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D)
+            if (System.Windows.Media.Media3D.Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, new System.Windows.Media.Media3D.Vector3D(ptIntersectionPOI.X - TEXT_RELO_TBL.SelectedText.PositionOrg.X, ptIntersectionPOI.Y - TEXT_RELO_TBL.SelectedText.PositionOrg.Y, ptIntersectionPOI.Z - TEXT_RELO_TBL.SelectedText.PositionOrg.Z)) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D)
             {
                 // Position must be set before TextDirection is negated, since it is offset one
                 // Width along the old direction, which puts the flipped text's anchor on the far
@@ -198,7 +198,7 @@ private void MainViewPort_MouseLeftButtonUp(object sender, MouseButtonEventArgs 
         }
         else
         {
-            masterSReport.TEXT_RELO_TBLs.Add(new TEXT_RELO_TBL(masterSReport.JOBNAME, true, TEXT_RELO_TBL.SelectedText.Text_3D_Type, TEXT_RELO_TBL.SelectedText.Text, TEXT_RELO_TBL.SelectedText.Coords_Org, TEXT_RELO_TBL.SelectedText.Position, TEXT_RELO_TBL.SelectedText.Node, TEXT_RELO_TBL.SelectedText.CoordsRef, TEXT_RELO_TBL.SelectedText.CoordsCenter, TEXT_RELO_TBL.SelectedText.TextDirection, TEXT_RELO_TBL.SelectedText.UpDirection));
+            masterSReport.TEXT_RELO_TBLs.Add(new TEXT_RELO_TBL(masterSReport.JOBNAME, true, TEXT_RELO_TBL.SelectedText.Text_3D_Type, TEXT_RELO_TBL.SelectedText.Text, TEXT_RELO_TBL.SelectedText.PositionOrg, TEXT_RELO_TBL.SelectedText.Position, TEXT_RELO_TBL.SelectedText.Node, TEXT_RELO_TBL.SelectedText.CoordsRef, TEXT_RELO_TBL.SelectedText.CoordsCenter, TEXT_RELO_TBL.SelectedText.TextDirection, TEXT_RELO_TBL.SelectedText.UpDirection));
         }
 
         // Ends the drag so later mouse moves only hover.

@@ -381,7 +381,7 @@ namespace S_Report
                         // A new record is added with the manual flag true; Last() returns that
                         // record.
                         masterSReport.TEXT_RELO_TBLs.Add(new TEXT_RELO_TBL(masterSReport.JOBNAME, true, TEXT_RELO_TBL.MouseOverText.Text_3D_Type, TEXT_RELO_TBL.MouseOverText.Text,
-                            TEXT_RELO_TBL.MouseOverText.Coords_Org, TEXT_RELO_TBL.MouseOverText.Position, TEXT_RELO_TBL.MouseOverText.Node,
+                            TEXT_RELO_TBL.MouseOverText.PositionOrg, TEXT_RELO_TBL.MouseOverText.Position, TEXT_RELO_TBL.MouseOverText.Node,
                             TEXT_RELO_TBL.MouseOverText.CoordsRef, TEXT_RELO_TBL.MouseOverText.CoordsCenter, TEXT_RELO_TBL.MouseOverText.TextDirection, TEXT_RELO_TBL.MouseOverText.UpDirection));
                         temp1 = masterSReport.TEXT_RELO_TBLs.Last();
                     }
