@@ -313,7 +313,7 @@ namespace S_Report
             // out of the viewports but remain in dIM_3Ds, so the node-pair check still sees them.
             if (!isShowAllKyDims)
             {
-                foreach (var dIM_3D in dIM_3Ds.Where(_ => _.Visible == false))
+                foreach (var dIM_3D in dIM_3Ds.Where(_ => _.IsValid == false))
                 {
                     foreach (var v3d in dIM_3D.V3Ds)
                     {
