@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Linq;
 using System.IO;
 using System.Windows.Media.Media3D;
@@ -36,71 +36,38 @@ namespace S_Gen
             // Drops this equipment's previous elements first so a rebuild does not add duplicates.
             EL_3Ds.RemoveAll(xeg => xeg.EQ_NAME == equipment.EQ_NAME);
 
-            // Inner joins on both end coordinates, both node mappings and the pipe spec, so an
-            // element missing any of them is skipped. Bend, rigid and "RIG" rows are left joins
-            // and fall back to default values. EQ and SEGM ids shift by one so that -1 becomes 0.
-            var CII_EL_TBLMores = from c in (from CII_EL_TBL in CII_EL_TBLs where CII_EL_TBL.EL_REF_TAG != "RIG" && CII_EL_TBL.EL_REF_TAG != "CII_WARNING" select CII_EL_TBL)
+            // The equipment's elements are those of its segments (the segments named after it,
+            // SEGM_EQ_NAME, and its own SEGM_ID), with coordinates at both ends. Each carries its
+            // bend (EL_BENDAUX, a non-zero angle), its rigid (EL_RBAUX) and the direction of the
+            // element that starts at its to-node (VX2/VY2/VZ2, 0 with none), which the elbow
+            // steps along.
+            var eqSegms = new System.Collections.Generic.HashSet<int>(REF_SEGM_TBLs.Where(r => r.SEGM_EQ_NAME == equipment.EQ_NAME).Select(r => r.SEGM_ID)) { equipment.SEGM_ID };
+            var CII_EL_TBLMores = (from c in CII_EL_TBLs.Where(x => eqSegms.Contains(x.EL_REF_SEGNO))
                                   join A in CII_COOR_TBLs on c.EL_FROM equals A.COOR_NODE
                                   join B in CII_COOR_TBLs on c.EL_TO equals B.COOR_NODE
-                                  join
-                                  D in (from CII_BEND_TBL in CII_BEND_TBLs where CII_BEND_TBL.BEND_DEG != 0 select CII_BEND_TBL)
-                                  on c.EL_CO equals D.BEND_EL_CO into Ds
-                                  from D in Ds.DefaultIfEmpty()
-
-                                  join
-                                  E in (from CII_RIGID_TBL in CII_RIGID_TBLs where CII_RIGID_TBL.RIGI_REF_NODE != -1 select CII_RIGID_TBL) on A.IDNO equals E.RIGI_REF_NODE into Es
-                                  from E in Es.DefaultIfEmpty()
-                                  join
-                                  F in (from CII_EL_TBL in CII_EL_TBLs where CII_EL_TBL.EL_REF_TAG == "RIG" select CII_EL_TBL) on c.EL_CO equals F.EL_CO into Fs
-                                  from F in Fs.DefaultIfEmpty()
-                                  join
-                                  G in REF_NODEMAPP_TBLs on c.EL_FROM equals G.EQ_NODE
-                                  join
-                                  H in REF_NODEMAPP_TBLs on c.EL_TO equals H.EQ_NODE
-                                  join
-                                  I in REF_SEGM_TBLs on c.EL_REF_PIPESPEC equals I.PIPESPEC
-
-                                  orderby (c.EL_FROM)
-
-                                  select new { EL_TBL = c,//CII_EL_TBL
-                                      c.EL_FROM,//CII_EL_TBL
-                                      c.EL_TO,//CII_EL_TBL
-                                      c.DELTA_X,//CII_EL_TBL
-                                      c.DELTA_Y,//CII_EL_TBL
-                                      c.DELTA_Z,//CII_EL_TBL
-                                      c.EL_LEN,//CII_EL_TBL
-                                      c.EL_RHO,//CII_EL_TBL
-                                      c.VX2,//CII_EL_TBL
-                                      c.VY2,//CII_EL_TBL
-                                      c.VZ2,
+                                  let D = c.EL_BENDAUX > 0 ? CII_BEND_TBLs.FirstOrDefault(x => x.BEND_ID == c.EL_BENDAUX && x.BEND_DEG != 0) : null
+                                  let E = c.EL_RBAUX > 0 ? CII_RIGID_TBLs.FirstOrDefault(x => x.RIGI_ID == c.EL_RBAUX) : null
+                                  let N = CII_EL_TBLs.FirstOrDefault(x => x.EL_FROM == c.EL_TO)
+                                  orderby c.EL_FROM
+                                  select new
+                                  {
+                                      EL_TBL = c,
+                                      c.EL_FROM,
+                                      c.EL_TO,
+                                      VX2 = N == null ? 0 : N.EL_REF_VX,
+                                      VY2 = N == null ? 0 : N.EL_REF_VY,
+                                      VZ2 = N == null ? 0 : N.EL_REF_VZ,
                                       c.EL_REF_LINENO,
                                       c.EL_REF_PIPESPEC,
                                       c.EL_REF_AREA,
                                       c.EL_REF_FID,
-                                      c.EL_REF_TAG,
-                                      c.SECT_SIZE,
-                                      c.EL_OD, // CII_EL_TBL
-                                      XF = A.X, //CII_COOR_TBL
-                                      YF = A.Y, //CII_COOR_TBL
-                                      ZF = A.Z, //CII_COOR_TBL
-                                      XT = B.X, //CII_COOR_TBL
-                                      YT = B.Y, //CII_COOR_TBL
-                                      ZT = B.Z, //CII_COOR_TBL
-                                      BEND_R = D != null ? D.BEND_R : default,//CII_BEND_TBL
-                                      BEND_DEG = D != null ? D.BEND_DEG : default, //CII_BEND_TBL
-                                      BEND_TYPE = D != null ? D.BEND_TYPE : default,//CII_BEND_TBL
-                                      BEND_INTER_ANGLE = D != null ? D.BEND_INTER_ANGLE : default,//CII_BEND_TBL
-                                      RTAG = E != null ? E.RIGI_REF_TAG : default,//CII_RIGID_TBL
-                                      RIGI_REF_CONN = E != null ? E.RIGI_REF_CONN : default,//CII_RIGID_TBL
-                                      RIGI_REF_OFFSET = E != null ? E.RIGI_REF_OFFSET : default,//CII_RIGID_TBL
-                                      F_PIPESPEC = F != null ? F.EL_REF_PIPESPEC : default,//CII_EL_TBL
-                                      F_TAG = F != null ? F.EL_REF_TAG : default,//CII_EL_TBL
-                                      F_PTAG = F != null ? F.EL_REF_PTAG : default,//CII_EL_TBL
-                                      EQ_FROM = (G.EQ_ID == -1 ? 0 : (int)G.EQ_ID + 1), //REF_NODEMAPP_TBL
-                                      EQ_TO = (H.EQ_ID == -1 ? 0 : (int)H.EQ_ID + 1), //REF_NODEMAPP_TBL
-                                      SEGM_ID = (I.SEGM_ID == -1 ? 0 : (int)I.SEGM_ID + 1)  //REF_SEGM_TBL
-
-                                  };
+                                      c.EL_OD,
+                                      BEND = D,
+                                      BEND_R = D != null ? D.BEND_R : 0,
+                                      BEND_DEG = D != null ? D.BEND_DEG : 0,
+                                      RTAG = E != null ? E.RIGI_REF_TAG : null,
+                                      RIGI_REF_CONN = E != null ? E.RIGI_REF_CONN : null,
+                                  }).ToList();
 
             foreach (var CII_EL in CII_EL_TBLMores)
             {
@@ -134,15 +101,13 @@ namespace S_Gen
 
                     // First bend row for this element, found with no BEND_DEG filter; a missing
                     // row gives null here and BEND_R would throw.
-                    var aTI = (from CII_BEND_TBL in CII_BEND_TBLs
-                                 where CII_BEND_TBL.BEND_EL_CO == eL_TBL.EL_CO
-                                 select CII_BEND_TBL).FirstOrDefault<CII_BEND_TBL>();
+                    var aTI = CII_EL.BEND;
 
 
                     // Tangent length from bend point to each bend end: R * tan(deg/2), scaled by
                     // GPS. For R = 150 and a 90 degree bend, tan(45) = 1, so each end lies 150 *
                     // GPS from the corner.
-                    double rTO = aTI.BEND_R * Math.Tan(0.5 * CII_EL.BEND_DEG * Math.PI / 180) * EL_PRITERO.GPS;
+                    double rTO = aTI == null ? 0 : aTI.BEND_R * Math.Tan(0.5 * CII_EL.BEND_DEG * Math.PI / 180) * EL_PRITERO.GPS;
 
                     bend.PointA = Point3D.Add(bend.PointB, -rTO * new Vector3D(
                         eL_3D.EL_TBL.EL_REF_VX,
@@ -181,8 +146,8 @@ namespace S_Gen
                     // drawn as a valve.
                     var rIG = (from CII_RIGID_TBL in CII_RIGID_TBLs
                                where CII_RIGID_TBL.RIGI_REF_NODE == eL_3D.EL_TO
-                               join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.ITEM_TAG == "FLG" && xr.RB_CONN =="FLWN" select xr) on CII_RIGID_TBL.RIGI_REF_TEXT equals bData.ITEM_TEXT 
-                               select new {CII_RIGID_TBL.RIGI_REF_CONN, CII_RIGID_TBL.RIGI_REF_NODE, FThk = bData.FThk * conv_to_mm, DIA3 = bData.DIA3 * conv_to_mm }).FirstOrDefault();
+                               join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.RB_TAG == "FLG" && xr.RB_CONN =="FLWN" select xr) on CII_RIGID_TBL.RIGI_REF_PSIZE equals bData.RB_PSIZE
+                               select new {CII_RIGID_TBL.RIGI_REF_CONN, CII_RIGID_TBL.RIGI_REF_NODE, FThk = (bData.RB_REF2 ?? 0) * conv_to_mm, DIA3 = bData.RB_OD * conv_to_mm }).FirstOrDefault();
 
                     if (rIG != null)
                     {
@@ -231,8 +196,8 @@ namespace S_Gen
                         val.Point2 = new Point3D(eL_3D.PT_TO.X, eL_3D.PT_TO.Y, eL_3D.PT_TO.Z);
                         var valve_rb = (from CII_RIGID_TBL in CII_RIGID_TBLs
                                         where CII_RIGID_TBL.RIGI_REF_NODE == eL_3D.EL_TO
-                                        join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.ITEM_TAG == "VLV" select xr) on CII_RIGID_TBL.RIGI_REF_TEXT equals bData.ITEM_TEXT 
-                                        select new { DIA3 = bData.DIA3 * conv_to_mm }).FirstOrDefault();
+                                        join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.RB_TAG == "VLV" select xr) on CII_RIGID_TBL.RIGI_REF_PSIZE equals bData.RB_PSIZE
+                                        select new { DIA3 = bData.RB_OD * conv_to_mm }).FirstOrDefault();
 
                         if (valve_rb != null)
                         {
