@@ -144,7 +144,10 @@ namespace S_Gen
                     // The bend is the element's own bend row (EL_BENDAUX); with none the tangent
                     // length is 0.
                     var bendtbl = row.CII_BEND_TBL;
-                    CII_EL_TBL cII_EL_TBL = CII_EL_TBLs.Where(x => x.EL_REF_SEGNO == row.CII_EL_TBL.EL_REF_SEGNO).First();
+                    // The element after the elbow (the one starting at its to-node; the elbow itself
+                    // at a free end) gives the direction the arc leaves in, and its start is moved
+                    // to the arc's end below.
+                    CII_EL_TBL cII_EL_TBL = CII_EL_TBLs.FirstOrDefault(x => x.EL_FROM == row.CII_EL_TBL.EL_TO) ?? row.CII_EL_TBL;
                     // This is the tangent length from the bend point to the arc end, R * tan(angle
                     // / 2), with degrees converted to radians. A 90 degree bend with R 150 gives
                     // 150 * GPS.
@@ -157,10 +160,9 @@ namespace S_Gen
                     dX = Tangensial * cII_EL_TBL.EL_REF_VX;
                     dY = Tangensial * cII_EL_TBL.EL_REF_VY;
                     dZ = Tangensial * cII_EL_TBL.EL_REF_VZ;
-                    // The key is the first element of the elbow's segment, not the elbow itself. A
-                    // second elbow in the same segment produces the same key, and Add throws
-                    // ArgumentException.
-                    DirectionVectorOrgPipeBends.Add(cII_EL_TBL.EL_ID, new Vector3D(dX, dY, dZ));
+                    // Keyed by the element after the elbow; only one elbow ends where an element
+                    // starts, so each key is set once.
+                    if (cII_EL_TBL != row.CII_EL_TBL) DirectionVectorOrgPipeBends[cII_EL_TBL.EL_ID] = new Vector3D(dX, dY, dZ);
                     element3.Point2 = Point3D.Add(element3.PointB, new Vector3D(dX, dY, dZ));
                     element3.PointC = MyFunctions.Get_Bend_Centre_PT(element3.PointA, element3.Point2, element3.PointB);
                     element3.Diameter = row.CII_EL_TBL.EL_OD * EL_PRITERO.GPS * increasedDia;
@@ -367,9 +369,10 @@ namespace S_Gen
             {
 
                 // This loop runs only after every mesh exists, because the keyed element may come
-                // later in EL_ID order than its elbow. First throws if that element produced no
-                // EL_3D.
-                var item = EL_3Ds.First(x => x.EL_ID == preLength.Key);
+                // later in EL_ID order than its elbow. An element not drawn (another segment) is
+                // left as it is.
+                var item = EL_3Ds.FirstOrDefault(x => x.EL_ID == preLength.Key);
+                if (item == null || item.V3D == null) continue;
                 // The comparison is by exact type, so flanges, valves, reducers and subclasses of
                 // these meshes are never shifted.
                 if (item.V3D.GetType() == typeof(MeshPipe3D))
