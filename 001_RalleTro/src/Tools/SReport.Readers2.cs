@@ -104,6 +104,64 @@ namespace RalleTro.Tools
         }
 
         /// <summary>
+        /// Rebuilds STRESSES_TBLs from the report's code compliance section (code 12): under each
+        /// "CASE n (...)" line, every node line (a node number, "Number (Name)" cut to the number,
+        /// then numbers) gives one row whose last three numbers are the code stress, the allowable
+        /// stress and the ratio (%); a trailing piping-code name is skipped. The case's definition
+        /// comes from LCASES_TBLs. Without that section the table stays empty.
+        /// </summary>
+        public void TableFill_STRESSES_CAESARII(List<string> textlines, ref string errMsg)
+        {
+            STRESSES_TBLs.Clear();
+            int startline = 0, endline = 0;
+            _ReturnRange(12, ref startline, ref endline);
+            if (startline == 0) return;
+
+            string caseLine = "";
+            int lcaseNum = 0;
+            string lcase = "";
+            int dateInt = FDate.ToInt();
+            for (int i = startline; i <= endline && i < textlines.Count; i++)
+            {
+                string textline = textlines[i].Replace("********", "99999999");
+                if (textline.Trim().Left(4) == "CASE")
+                {
+                    caseLine = textline.Trim();
+                    lcaseNum = StringExtensions.Split2(caseLine, "(").ToList()[0].Replace("CASE", "").Trim().ToInt32();
+                    int p1 = caseLine.IndexOf('(');
+                    int p2 = caseLine.IndexOf(')');
+                    lcase = p1 >= 0 && p2 > p1 ? caseLine.Substring(p1, p2 - p1 + 1) : "";
+                    continue;
+                }
+                if (caseLine == "") continue;
+
+                var cLine = textline.Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).ToList();
+                if (cLine.Count == 1) cLine = textline.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                if (cLine.Count == 0) continue;
+                var n1 = StringExtensions.InStr(cLine[0], "(");
+                if (n1 > 0) { cLine[0] = StringExtensions.Left(cLine[0], n1 - 1).Trim(); }
+                if (!cLine[0].IsNumeric()) continue;
+                if (!cLine.Last().IsNumeric()) cLine.RemoveAt(cLine.Count - 1);
+                // The node and at least the three stress columns; every one numeric.
+                if (cLine.Count < 4 || cLine.Any(r => !r.IsNumeric())) continue;
+
+                var lc = LCASES_TBLs.FirstOrDefault(r => r.LCASE_NUM == lcaseNum);
+                STRESSES_TBLs.Add(new STRESSES_TBL
+                {
+                    NODE = int.Parse(cLine[0]),
+                    CODE_STRESS = double.Parse(cLine[cLine.Count - 3]),
+                    ALLOW_STRESS = double.Parse(cLine[cLine.Count - 2]),
+                    RATIO = double.Parse(cLine[cLine.Count - 1]),
+                    LCASE_NUM = lcaseNum,
+                    LCASE = lc != null ? lc.LCASE : lcase,
+                    LCASEDESC = lc != null ? lc.LCASEDESC : "",
+                    LCASEDESC2 = lc != null ? lc.LCASEDESC2 : "",
+                    DATE_INT = dateInt
+                });
+            }
+        }
+
+        /// <summary>
         /// Splits an end's global force and moment along the element's unit direction u: the axial
         /// force and the torsion are the components along u, the bending moment is the size of the
         /// moment's part across it.
