@@ -162,6 +162,32 @@ namespace RalleTro.Tools
         }
 
         /// <summary>
+        /// Rebuilds CII_VERS_TBLs, the title-page rows S-Gen writes back as the input file's version
+        /// block, from the report's "Job Description:" section (code 131): each of its lines in
+        /// order, keyed from 1, up to the next section's title. The program's own version
+        /// (C2_SOURCE_VER, PGMVer) was read by TableFill_Ready_CAESARII from the page headers. A
+        /// report without a job description leaves the table empty.
+        /// </summary>
+        public void TableFill_VERSIONS_CAESARII(List<string> textlines, ref string errMsg)
+        {
+            CII_VERS_TBLs.Clear();
+            int startline = 0, endline = 0;
+            _ReturnRange(131, ref startline, ref endline);
+            if (startline == 0) return;
+
+            // A section's range runs one line past the next section's title, so the title is cut off.
+            var next = CAESARIICates.Where(r => r.SLN > startline).OrderBy(r => r.SLN).FirstOrDefault();
+            if (next != null && next.SLN - 1 < endline) endline = next.SLN - 1;
+
+            int key = 0;
+            for (int i = startline + 1; i <= endline && i < textlines.Count; i++)
+            {
+                key++;
+                CII_VERS_TBLs.Add(new CII_VERS_TBL { VERS_LN_KEY = key, VERS_CONTENTS = textlines[i] });
+            }
+        }
+
+        /// <summary>
         /// Splits an end's global force and moment along the element's unit direction u: the axial
         /// force and the torsion are the components along u, the bending moment is the size of the
         /// moment's part across it.
