@@ -188,6 +188,98 @@ namespace RalleTro.Tools
         }
 
         /// <summary>
+        /// Upgrades L_HANGERS_TBLs for the chosen spring hot load cases. The chosen cases are marked
+        /// LCASE_ISFORSPRHOT and named in each hanger's HOT_LOAD_CASE. A hanger with a line in the
+        /// report's hanger table (HANGER REPORT, code 121: node, number required, figure, size,
+        /// vertical movement, hot load, theoretical installed load, actual installed load, spring
+        /// rate, horizontal movement) takes those values and is flagged HGR_ISREPORT_*. Any other
+        /// hanger gets its hot load and movements from the restraint output of the chosen cases at its
+        /// node (relative to its connecting node when it has one): the per-hanger load furthest from
+        /// the cold load, the largest vertical movement by size with its sign, the largest plan
+        /// movement.
+        /// </summary>
+        public void TableUpgrade_HANGERS_CAESARII(List<string> textlines, List<int> springHotLoadCaseNums, ref string errMsg)
+        {
+            var lcases = LCASES_TBLs.Where(r => springHotLoadCaseNums.Contains(r.LCASE_NUM)).ToList();
+            foreach (LCASES_TBL lc in LCASES_TBLs) lc.LCASE_ISFORSPRHOT = springHotLoadCaseNums.Contains(lc.LCASE_NUM);
+            string hotCase = lcases.Count == 1 ? lcases[0].LCASE_SHOW : string.Join(", ", lcases.Select(r => r.LCASE_SHOW.Trim()));
+            foreach (L_HANGERS_TBL h in L_HANGERS_TBLs) h.HOT_LOAD_CASE = hotCase;
+
+            int startline = 0, endline = 0;
+            _ReturnRange(121, ref startline, ref endline);
+            if (startline != 0)
+            {
+                var next = CAESARIICates.Where(r => r.SLN > startline).OrderBy(r => r.SLN).FirstOrDefault();
+                if (next != null && next.SLN - 1 < endline) endline = next.SLN - 1;
+            }
+            for (int i = startline + 1; startline != 0 && i <= endline && i < textlines.Count; i++)
+            {
+                var cLine = textlines[i].Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).ToList();
+                if (cLine.Count == 1) cLine = textlines[i].Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                if (cLine.Count < 8) continue;
+                var n1 = StringExtensions.InStr(cLine[0], "(");
+                if (n1 > 0) { cLine[0] = StringExtensions.Left(cLine[0], n1 - 1).Trim(); }
+                int c = cLine.Count;
+                if (!cLine[0].IsNumeric() || !cLine[1].IsNumeric() || cLine.Skip(c - 6).Any(r => !r.IsNumeric())) continue;
+
+                int node = int.Parse(cLine[0]);
+                foreach (L_HANGERS_TBL h in L_HANGERS_TBLs.Where(r => r.NODE == node))
+                {
+                    var figSize = cLine.Skip(2).Take(c - 8).ToList();
+                    if (figSize.Count > 0)
+                    {
+                        h.FIGSTR = figSize[0];
+                        h.SIZESTR = figSize.Count > 1 ? figSize[1] : "";
+                        h.HGR_ISREPORT_FIGSIZE = true;
+                    }
+                    int numreq = cLine[1].ToDouble().ToInt32();
+                    if (numreq > 0) h.NUMREQ = numreq;
+                    h.VER_MOVE = double.Parse(cLine[c - 6]); h.HGR_ISREPORT_VMOVE = true;
+                    h.HOT_LOAD = double.Parse(cLine[c - 5]); h.HGR_ISREPORT_HLOAD = true;
+                    h.COLD_LOAD_THE = double.Parse(cLine[c - 4]); h.HGR_ISREPORT_CLOAD_THE = true;
+                    h.COLD_LOAD_WNC = double.Parse(cLine[c - 3]); h.HGR_ISREPORT_CLOAD_WNC = true;
+                    h.SPRING_RATE = double.Parse(cLine[c - 2]); h.HGR_ISREPORT_SR = true;
+                    h.HOR_MOVE = double.Parse(cLine[c - 1]); h.HGR_ISREPORT_HMOVE = true;
+                    if (h.HOT_LOAD > 0) h.LOAD_VARI_AC = (100 * (h.HOT_LOAD - h.COLD_LOAD_THE).Abs() / h.HOT_LOAD).Round(1);
+                }
+            }
+
+            foreach (L_HANGERS_TBL h in L_HANGERS_TBLs.Where(r => r.HGR_ISREPORT_HLOAD == false))
+            {
+                var restrs = OUTPUT_RESTRAINTS_TBLs.Where(r => springHotLoadCaseNums.Contains(r.LCASE_NUM) && r.NODE == h.NODE).ToList();
+                if (restrs.Count == 0) continue;
+                double hor = 9999, ver = 9999, hot = h.COLD_LOAD_THE;
+                foreach (OUTPUT_RESTRAINTS_TBL r1 in restrs)
+                {
+                    double dx0 = 0, dy0 = 0, dz0 = 0;
+                    bool hasRef = h.CNODE == 0;
+                    if (h.CNODE != 0)
+                    {
+                        // The connecting node's displacement row first, else its restraint row.
+                        var d2 = OUTPUT_DISPLACEMENTS_TBLs.FirstOrDefault(r => r.LCASE_NUM == r1.LCASE_NUM && r.NODE == h.CNODE);
+                        var r3 = OUTPUT_RESTRAINTS_TBLs.FirstOrDefault(r => r.LCASE_NUM == r1.LCASE_NUM && r.NODE == h.CNODE);
+                        if (d2 != null) { dx0 = d2.DX; dy0 = d2.DY; dz0 = d2.DZ; hasRef = true; }
+                        else if (r3 != null) { dx0 = r3.DX; dy0 = r3.DY; dz0 = r3.DZ; hasRef = true; }
+                    }
+                    if (hasRef)
+                    {
+                        double hroi = Math.Pow(Math.Pow(r1.DX - dx0, 2) + Math.Pow(r1.DZ - dz0, 2), 0.5);
+                        if (hor == 9999 || hroi > hor) hor = hroi;
+                        double vroi = (r1.DY - dy0).Round(3);
+                        if (ver == 9999 || vroi.Abs() > ver.Abs()) ver = vroi;
+                    }
+                    double load = r1.FY.Abs() / Math.Max(1, h.NUMREQ);
+                    if (load > 0 && (load - h.COLD_LOAD_THE).Abs() > (hot - h.COLD_LOAD_THE).Abs()) hot = load;
+                }
+                h.HOR_MOVE = hor.Round(3);
+                h.VER_MOVE = ver.Round(3);
+                h.HOT_LOAD = hot;
+                h.HGR_ISCALC_HLOAD = true;
+                if (h.HOT_LOAD > 0) h.LOAD_VARI_AC = (100 * (h.HOT_LOAD - h.COLD_LOAD_THE).Abs() / h.HOT_LOAD).Round(1);
+            }
+        }
+
+        /// <summary>
         /// Splits an end's global force and moment along the element's unit direction u: the axial
         /// force and the torsion are the components along u, the bending moment is the size of the
         /// moment's part across it.
