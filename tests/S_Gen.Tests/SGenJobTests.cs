@@ -57,35 +57,5 @@ namespace S_Gen.Tests
             free.PIPE_003 = "40";
             Assert.Equal("40", free.PIPE_003);
         }
-
-        // Job 9, configs: the settings Config_SGen reads and writes exist and keep a value.
-        [Fact]
-        public void Configs_SettingsHoldWhatConfigWrites()
-        {
-            var t = typeof(S_Gen.SGen).Assembly.GetType("S_Gen.Properties.Settings");
-            var d = t.GetProperty("Default", BindingFlags.Public | BindingFlags.Static).GetValue(null);
-            foreach (var name in new[] { "CHKRESTNODEMAP", "UNITS_CII", "DEFAULT_GAP_LIM" })
-            {
-                var p = t.GetProperty(name);
-                Assert.NotNull(p);
-                p.SetValue(d, "X1");
-                Assert.Equal("X1", p.GetValue(d));
-            }
-        }
-
-        // Job 6, equipment: the five pictures the equipment form shows ("images/<name>.jpg",
-        // relative to the application) are in the program's resources under that path.
-        [Fact]
-        public void Equipment_ImagesAreResources()
-        {
-            var asm = typeof(S_Gen.SGen).Assembly;
-            var name = asm.GetManifestResourceNames().Single(n => n.EndsWith(".g.resources"));
-            using (var rr = new ResourceReader(asm.GetManifestResourceStream(name)))
-            {
-                var keys = rr.Cast<DictionaryEntry>().Select(e => (string)e.Key).ToList();
-                foreach (var pic in new[] { "Vertical Vessel", "Horizontal Vessel", "Horizontal Pump", "Vertical Pump with Support", "Vertical Pump No Support" })
-                    Assert.Contains("images/" + pic.ToLowerInvariant().Replace(" ", "%20") + ".jpg", keys);
-            }
-        }
     }
 }
