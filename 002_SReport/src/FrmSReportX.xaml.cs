@@ -185,7 +185,7 @@ namespace S_Report
                 else
                 {
                     // branch bend connected to the dummy element
-                    connected = this.sReport.CII_BEND_TBLs.Where(r1 => this.sReport.PCF_EL_TBLs.Where(r2 => r2.EL_BENDAUX == r1.BEND_ID).Count() == 1).Join(this.sReport.PCF_EL_TBLs.Where(r2 => r2.EL_ICOMP == 37 && r2.EL_REF_AREA != "_" && r2.EL_TO == i.EL_FROM), r1 => r1.BEND_ID, r2 => r2.EL_BENDAUX, (r1, r2) => r2);
+                    connected = this.sReport.CII_BEND_TBLs.Where(r1 => this.sReport.PCF_EL_TBLs.Where(r2 => r2.EL_BENDAUX == r1.BEND_ID).Count() == 1).Join(this.sReport.PCF_EL_TBLs.Where(r2 => CII_EL_TBL.IsDummyNode(new List<CII_EL_TBL> { r2 }, r2.EL_TO) && r2.EL_REF_AREA != "_" && r2.EL_TO == i.EL_FROM), r1 => r1.BEND_ID, r2 => r2.EL_BENDAUX, (r1, r2) => r2);
                     if (connected.Count() > 0)
                     {
                         foreach (var el in this.sReport.PCF_EL_TBLs.Where(r => r.EL_ID == i.EL_ID))
