@@ -52,8 +52,7 @@ namespace RalleTro.Tools
                 for (int ii = 0; ii < f_ids.Count; ii++)
                 {
                     c2PCFs[ii].FILE_IDs.Add(f_ids[ii]);
-                    // SOUR_NODE.Value throws if a source row of this file has no node.
-                    c2PCFs[ii].Nodes = (from r in SOURCE_TBLs where r.SOUR_FID == f_ids[ii] select r.SOUR_NODE.Value).ToList();
+                    c2PCFs[ii].Nodes = (from r in SOURCE_TBLs where r.SOUR_FID == f_ids[ii] && r.SOUR_NODE.HasValue select r.SOUR_NODE.Value).ToList();
                     List<int> bend_Ids = (from r in PCF_EL_TBLs where r.EL_REF_FID == f_ids[ii] select r.EL_BENDAUX).ToList();
                     foreach (CII_BEND_TBL r in PCF_BEND_TBLs.Where(r => bend_Ids.Contains(r.BEND_ID)))
                     {
@@ -99,7 +98,7 @@ namespace RalleTro.Tools
                                 I_FACTOR = false;
                                 foreach (var r2_1A in r2s_FID = r2s_FID.Where(r => !f_ids.Contains(r.EL_REF_FID)).ToList())
                                 {
-                                    List<int> _nodes = (from r in SOURCE_TBLs where r.SOUR_FID == r2_1A.EL_REF_FID select r.SOUR_NODE.Value).ToList();
+                                    List<int> _nodes = (from r in SOURCE_TBLs where r.SOUR_FID == r2_1A.EL_REF_FID && r.SOUR_NODE.HasValue select r.SOUR_NODE.Value).ToList();
                                     List<int> bend_Ids = (from r in PCF_EL_TBLs where r.EL_REF_FID == r2_1A.EL_REF_FID select r.EL_BENDAUX).ToList();
                                     foreach (CII_BEND_TBL r in PCF_BEND_TBLs.Where(r => bend_Ids.Contains(r.BEND_ID)))
                                     {
@@ -151,7 +150,7 @@ namespace RalleTro.Tools
                                 GoToken = false;
                                 foreach (var r2_1A in r2s_FID = r2s_FID.Where(r => !f_ids.Contains(r.EL_REF_FID)).ToList())
                                 {
-                                    List<int> _nodes = (from r in SOURCE_TBLs where r.SOUR_FID == r2_1A.EL_REF_FID select r.SOUR_NODE.Value).ToList();
+                                    List<int> _nodes = (from r in SOURCE_TBLs where r.SOUR_FID == r2_1A.EL_REF_FID && r.SOUR_NODE.HasValue select r.SOUR_NODE.Value).ToList();
                                     List<int> bend_Ids = (from r in PCF_EL_TBLs where r.EL_REF_FID == r2_1A.EL_REF_FID select r.EL_BENDAUX).ToList();
                                     foreach (CII_BEND_TBL r in PCF_BEND_TBLs.Where(r => bend_Ids.Contains(r.BEND_ID)))
                                     {
@@ -196,7 +195,7 @@ namespace RalleTro.Tools
                         {
                             c2PCF.FILE_IDs.Add(r2_1.F_ID);
                             f_ids.Remove(r2_1.F_ID);
-                            c2PCF.Nodes.AddRange((from r in SOURCE_TBLs where r.SOUR_FID == r2_1.F_ID select r.SOUR_NODE.Value).ToList());
+                            c2PCF.Nodes.AddRange((from r in SOURCE_TBLs where r.SOUR_FID == r2_1.F_ID && r.SOUR_NODE.HasValue select r.SOUR_NODE.Value).ToList());
                             List<int> bend_Ids = (from r in PCF_EL_TBLs where r.EL_REF_FID == r2_1.F_ID select r.EL_BENDAUX).ToList();
                             foreach (CII_BEND_TBL r in PCF_BEND_TBLs.Where(r => bend_Ids.Contains(r.BEND_ID)))
                             {
