@@ -18,11 +18,13 @@ namespace RalleTro.Tools
         /// <summary>
         /// Marks the jacket's elements: at each jacket restraint, of the parallel pipes at the node
         /// and at its connecting node the one with the larger OD is the jacket; the mark then runs on
-        /// through the elements joined to it that have the same OD.
+        /// through the elements joined to it that have the same OD, rigids (the jacket's flanges and
+        /// valves) included, so a jacket line's PCF elements all carry the mark.
         /// </summary>
         public void TableUpgrade_CII_EL_TBLforJacketPiping()
         {
-            var pipes = CII_EL_TBLs.Where(r => r.EL_RBAUX == 0 && r.EL_REF_PSIZE != "-1").ToList();
+            var sized = CII_EL_TBLs.Where(r => r.EL_REF_PSIZE != "-1").ToList();
+            var pipes = sized.Where(r => r.EL_RBAUX == 0).ToList();
             var jacket = new HashSet<CII_EL_TBL>();
             foreach (var rest in CII_REST_TBLs.Where(r => r.REST_ISJACKET && r.REST_CNODE > 0))
             {
@@ -40,7 +42,7 @@ namespace RalleTro.Tools
             while (todo.Count > 0)
             {
                 var e = todo.Dequeue();
-                foreach (var n in pipes.Where(r => !jacket.Contains(r) && r.EL_OD == e.EL_OD &&
+                foreach (var n in sized.Where(r => !jacket.Contains(r) && r.EL_OD == e.EL_OD &&
                                                    (r.EL_FROM == e.EL_FROM || r.EL_FROM == e.EL_TO || r.EL_TO == e.EL_FROM || r.EL_TO == e.EL_TO)).ToList())
                 {
                     jacket.Add(n);

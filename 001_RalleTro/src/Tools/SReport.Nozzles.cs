@@ -9,8 +9,9 @@ namespace RalleTro.Tools
         /// Builds the nozzle list of the job from what the CAESAR II files gave: the nozzles of the
         /// input (CII_NOZZ_TBLs) and the nodes named as nozzles ("NOZ: ..."). Each nozzle takes size,
         /// design temperature and pressure (with the input units) and file from the pipe element at
-        /// its node, and equipment and nozzle number from the node name ("NOZ: equipment-nozzle").
-        /// A nozzle node with no pipe element is named in msg and left out.
+        /// its node, and its equipment number from the node name (the text before any '$', as
+        /// L_NOZZLES_TBL.UpdateEquipNozzlePerSGenM takes it). A nozzle node with no pipe element is
+        /// left out; the callers stop reading the report on any msg, so none is given for it.
         /// </summary>
         public void TableFill_L_NOZZLES_CAESARII(ref string msg)
         {
@@ -21,11 +22,7 @@ namespace RalleTro.Tools
             foreach (var node in nodes)
             {
                 var el = CII_EL_TBLs.FirstOrDefault(r => (r.EL_FROM == node || r.EL_TO == node) && r.EL_REF_PSIZE != "-1");
-                if (el == null)
-                {
-                    msg += "Nozzle node " + node + " has no pipe element." + "\r";
-                    continue;
-                }
+                if (el == null) continue;
                 var nozzle = new L_NOZZLES_TBL
                 {
                     NODE = node,
@@ -41,13 +38,7 @@ namespace RalleTro.Tools
                 var cii = CII_NOZZ_TBLs.FirstOrDefault(r => r.NOZZ_NODE == node);
                 if (cii != null) nozzle.NOZ_TYPE = cii.NOZZ_TYPE.ToString();
                 var name = REF_NODENAME_TBLs.FirstOrDefault(r => r.NNAM_NODE == node && r.NNAM_SHOW != null && r.NNAM_SHOW.StartsWith("NOZ: "));
-                if (name != null)
-                {
-                    var tag = name.NNAM_SHOW.Substring(5).Split('$').First().Trim();
-                    int dash = tag.LastIndexOf('-');
-                    nozzle.EQUIPNO = dash > 0 ? tag.Substring(0, dash) : tag;
-                    nozzle.NOZNO = dash > 0 ? tag.Substring(dash + 1) : "";
-                }
+                if (name != null) nozzle.EQUIPNO = name.NNAM_SHOW.Substring(5).Split('$').First().Trim();
                 L_NOZZLES_TBLs.Add(nozzle);
             }
         }
