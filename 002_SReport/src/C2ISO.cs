@@ -24,16 +24,27 @@ namespace S_Report
 
         public int C2ISO_ID { get; set; }
         public string Path_ISO_Source { get; set; } = "";
-        public string Path_ISO_Target { get; set; } = "";
+        /// <summary>
+        /// The upgraded copy: the ISO number as file name, beside the drawing and with its
+        /// extension ("" while the drawing has no ISO number).
+        /// </summary>
+        public string Path_ISO_Target
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(ISO_NO) || Path_ISO_Source == "") return "";
+                string name = ISO_NO;
+                foreach (char ch in Path.GetInvalidFileNameChars()) name = name.Replace(ch, '_');
+                return Path.Combine(Path.GetDirectoryName(Path_ISO_Source), name + Path.GetExtension(Path_ISO_Source));
+            }
+        }
         public string ISO_NO { get; set; }
         public List<string> ISO_NOs { get; set; } = new List<string>();
         public List<string> LINE_NOs { get; set; } = new List<string>();
         public List<int> FILE_IDs { get; set; } = new List<int>();
         public List<int> Nodes_C2PCF_B { get; set; } = new List<int>();
-        public int NODE_C2ID { get; set; }
         public List<string> CADFiles_Continue_Org { get; set; } = new List<string>();
         public List<string> CONT_ISO_NOs { get; set; } = new List<string>();
-        public List<string> UPDATED_FILENAMEs { get; set; } = new List<string>();
         public bool IsDesignDataUpdated { get; set; }
 
         /// <summary>The drawing's own CAD file name, as continuation references name it.</summary>

@@ -46,9 +46,8 @@ namespace S_Report
 				}
 				if (r1.Path_ISO_Target != "")
 				{
-					// The text is read as ISO-8859-1, which maps every byte to one char.
-					// WriteAllLines later writes UTF-8 by default, so bytes above 0x7F change form
-					// on the way out.
+					// The text is read as ISO-8859-1, which maps every byte to one char, and is
+					// written back the same way, so every other byte stays as it was.
 					var lString = System.IO.File.ReadAllText(r1.Path_ISO_Target, System.Text.Encoding.GetEncoding("iso-8859-1"));
 					// A drawing number followed by '?' loses only that '?'. This must run before
 					// the blanket '?' removal below, which would otherwise also strip '?' signs
@@ -566,12 +565,12 @@ namespace S_Report
 						// drawing's number.
 						if (lStrings[ii].InStr("_" + File_Name_Key + "_") == 1)
 						{
-							// The full line is tried first, then only its file name part, so a
-							// marker that includes a folder still matches.
-							var r1_match = C2ISOs.Where(s => s.UPDATED_FILENAMEs.Contains(lStrings[ii])).FirstOrDefault();
+							// The marker's CAD file name is tried as is, then with '.' replaced by
+							// '_', as the PDF upgrade matches its continuation references.
+							var r1_match = C2ISOs.Where(s => s.CADFile == C2ISO.GetC2CADFilefromContDRG(lStrings[ii])).FirstOrDefault();
 							if (r1_match == null)
 							{
-								r1_match = C2ISOs.Where(s => s.UPDATED_FILENAMEs.Contains(System.IO.Path.GetFileName(lStrings[ii]))).FirstOrDefault();
+								r1_match = C2ISOs.Where(s => s.CADFile == C2ISO.GetC2CADFilefromContDRG(lStrings[ii]).Replace('.', '_')).FirstOrDefault();
 							}
 							if (r1_match != null)
                             {
@@ -591,11 +590,11 @@ namespace S_Report
 						} 
 						else if (lStrings[ii].InStr("[NODE==") == 1)
 						{
-							// A "[NODE==n]" line is replaced by the number of the drawing whose
-							// NODE_C2ID is n. If no drawing has that node, the line becomes an
-							// error text.
+							// A "[NODE==n]" line is replaced by the number of the other drawing
+							// that lists break node n. If no drawing has that node, the line
+							// becomes an error text.
 							int node_C2PCF_B = lStrings[ii].EXTBETWEEN("[NODE==", "]").ToInt32();
-							var r1_match = C2ISOs.Where(s => s.NODE_C2ID == node_C2PCF_B).FirstOrDefault();
+							var r1_match = C2ISOs.Where(s => s.C2ISO_ID != r1.C2ISO_ID && s.Nodes_C2PCF_B.Contains(node_C2PCF_B)).FirstOrDefault();
 							if (r1_match != null)
 							{
 								if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.caltaLia)
@@ -612,7 +611,7 @@ namespace S_Report
 					}
 					// The write runs on a worker thread. The lambda captures this loop's r1 and
 					// lStrings, which are new for each pass, so each task writes its own file.
-					tasks.Add(System.Threading.Tasks.Task.Run(() => System.IO.File.WriteAllLines(r1.Path_ISO_Target, lStrings)));
+					tasks.Add(System.Threading.Tasks.Task.Run(() => System.IO.File.WriteAllLines(r1.Path_ISO_Target, lStrings, System.Text.Encoding.GetEncoding("iso-8859-1"))));
 					// This is set as soon as the write is queued, before the write has finished or
 					// is known to have succeeded.
 					r1.IsDesignDataUpdated = true;
