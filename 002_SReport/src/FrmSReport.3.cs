@@ -455,6 +455,7 @@ namespace S_Report
             mnuOpensPDFs.IsEnabled = true;
             mnuOpenPDFsTosPDFs.IsEnabled = true;
             mnuOpenISOSourcesTosPDFs.IsEnabled = true;
+            btnOpensPDFs.IsEnabled = true;
             mnuAppendsPDFs.IsEnabled = true;
             Show_Changes();
 

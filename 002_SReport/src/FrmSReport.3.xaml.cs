@@ -192,6 +192,11 @@ namespace S_Report
                     mnuExportLoadTable.IsEnabled = true;
                     mnuCoordiatesShift.IsEnabled = true;
                     mnuShowPlot.IsEnabled = true;
+                    // sPDFs are opened against the report read, in the plot view it has opened.
+                    mnuOpensPDFs.IsEnabled = true;
+                    mnuOpenPDFsTosPDFs.IsEnabled = true;
+                    mnuOpenISOSourcesTosPDFs.IsEnabled = true;
+                    btnOpensPDFs.IsEnabled = true;
 
                     if (config_SReport.ISPRJSPECDB.ToBool())
                     {

@@ -72,7 +72,7 @@ namespace S_Report
                     row.IsLayoutChanged = false;
                 }
 
-                double multiplier = sReport.COOR_UNIT_L == RalleTro.Tools.Unit_Ls.inch ? 25.4 : 1;
+                double multiplier = sReport.COOR_UNIT_L == RalleTro.Tools.Unit_Ls.mm ? 25.4 : 1;
                 var ORI_REST_TBLs = item.sGenM.ORI_REST_TBLs.Where(r => r.REST_FID == row.CNG_FID).ToList();
                 if (item.IsISOSourceforMultiple)
                 {

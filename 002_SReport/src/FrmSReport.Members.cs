@@ -104,7 +104,6 @@ namespace S_Report
             grdLoads.Columns.Clear();
             lstEL.ItemsSource = null;
             lstChanges.ItemsSource = null;
-            gvChanges.Columns.Clear();
 
             mnuShowReport.IsEnabled = false;
             mnuExportLoadTable.IsEnabled = false;
