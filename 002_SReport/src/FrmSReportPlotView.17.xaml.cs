@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -181,6 +182,11 @@ namespace S_Report
         // Builds the window's content from the controls above, then wires them (InitializeLayout)
         private void InitializeComponent()
         {
+            // Each control takes its field's name, as x:Name gives it in a XAML view; handlers
+            // tell their senders apart by these names.
+            foreach (var f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                if (f.GetValue(this) is FrameworkElement fe && fe.Name == "") fe.Name = f.Name;
+
             Title = "S-Report Plot View";
             Width = 1400; Height = 900;
 
@@ -342,15 +348,18 @@ namespace S_Report
             cmforMainViewPort_TextIsVisible.Header = "Text Visible";
             cmforMainViewPort_TextIsVisible.IsCheckable = true;
             cmforMainViewPort_TextDir.Header = "Text Direction";
-            foreach (MenuItem m in new[] { cmforMainViewPort_TextDirPlusX, cmforMainViewPort_TextDirPlusX_PlusY, cmforMainViewPort_TextDirPlusX_MinusZ, cmforMainViewPort_TextDirMinusX,
-                                           cmforMainViewPort_TextDirMinusX_PlusY, cmforMainViewPort_TextDirMinusX_MinusZ, cmforMainViewPort_TextDirPlusY, cmforMainViewPort_TextDirPlusY_MinusX,
-                                           cmforMainViewPort_TextDirPlusY_PlusZ, cmforMainViewPort_TextDirMinusY, cmforMainViewPort_TextDirMinusY_MinusX, cmforMainViewPort_TextDirMinusY_PlusZ,
-                                           cmforMainViewPort_TextDirPlusZ, cmforMainViewPort_TextDirPlusZ_MinusX, cmforMainViewPort_TextDirPlusZ_PlusY, cmforMainViewPort_TextDirMinusZ,
-                                           cmforMainViewPort_TextDirMinusZ_MinusX, cmforMainViewPort_TextDirMinusZ_PlusY, cmforMainViewPort_TextDirDefault })
+            // One submenu per text axis holding its two up directions, then Default; the handlers
+            // check the items themselves.
+            MenuItem[] textDirs = { cmforMainViewPort_TextDirPlusX, cmforMainViewPort_TextDirPlusX_PlusY, cmforMainViewPort_TextDirPlusX_MinusZ, cmforMainViewPort_TextDirMinusX,
+                                    cmforMainViewPort_TextDirMinusX_PlusY, cmforMainViewPort_TextDirMinusX_MinusZ, cmforMainViewPort_TextDirPlusY, cmforMainViewPort_TextDirPlusY_MinusX,
+                                    cmforMainViewPort_TextDirPlusY_PlusZ, cmforMainViewPort_TextDirMinusY, cmforMainViewPort_TextDirMinusY_MinusX, cmforMainViewPort_TextDirMinusY_PlusZ,
+                                    cmforMainViewPort_TextDirPlusZ, cmforMainViewPort_TextDirPlusZ_MinusX, cmforMainViewPort_TextDirPlusZ_PlusY, cmforMainViewPort_TextDirMinusZ,
+                                    cmforMainViewPort_TextDirMinusZ_MinusX, cmforMainViewPort_TextDirMinusZ_PlusY, cmforMainViewPort_TextDirDefault };
+            foreach (MenuItem m in textDirs)
             {
                 m.Header = m.Name.Replace("cmforMainViewPort_TextDir", "").Replace("Plus", "+").Replace("Minus", "-").Replace("_", " / ");
-                m.IsCheckable = true;
-                cmforMainViewPort_TextDir.Items.Add(m);
+                string[] parts = m.Name.Split('_');
+                (parts.Length == 3 ? textDirs.First(p => p.Name == parts[0] + "_" + parts[1]) : cmforMainViewPort_TextDir).Items.Add(m);
             }
             foreach (Control c in new Control[] { cmforMainViewPort_Camera, cmforMainViewPort_Separator1, cmforMainViewPort_Shift, cmforMainViewPort_BendsShift, cmforMainViewPort_Separator2,
                                                   cmforMainViewPort_AssignsPDF, cmforMainViewPort_ConvertToReference, cmforMainViewPort_Separator3, cmforMainViewPort_ViewCoordinates,

@@ -72,7 +72,7 @@ namespace S_Report
                         uDR = new Vector3D(-1, 0, 0);
                     }
                 }
-                else if (cmforMainViewPort_TextDirMinusY_PlusZ.IsChecked && !(cmforMainViewPort_TextDirMinusX_MinusZ.Tag.ToString().ToBool()))
+                else if (cmforMainViewPort_TextDirMinusY_PlusZ.IsChecked && !(cmforMainViewPort_TextDirMinusY_PlusZ.Tag.ToString().ToBool()))
                 {
                     {
                         tDR = new Vector3D(0, -1, 0);
