@@ -371,7 +371,7 @@ namespace S_Report
                             sort = ListSortDirection.Descending;
                         }
                         header.Content = headerContent;
-                        SortReviewList(lstReviewPipeMatl, "PIPE_PIPESPEC", sort);
+                        SortReviewList(lstReviewPipeMatl, "PIPE_PRJ_PIPESPEC", sort);
                     }
                     else if (headerContent.StartsWith("Pipe Sch"))
                     {
