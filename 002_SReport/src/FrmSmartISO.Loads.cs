@@ -64,7 +64,8 @@ namespace S_Report
             sLOADS_3Ds.Clear();
             grdSupportLoads.Children.Clear();
             grdSupportLoadsHTE.Children.Clear();
-            var grdTable = grdSupportLoadsHTE.Visibility == Visibility.Visible ? grdSupportLoadsHTE : grdSupportLoads;
+            // The licensee's own load grid, the one ShowPlot makes visible for the table.
+            var grdTable = MyLicense.Company == Companies.HITECHENG ? grdSupportLoadsHTE : grdSupportLoads;
             if (sPDF.sReport == null || optShowLoads == 2) return;
 
             var loads = sPDF.sReport.LOADS_TBLs.Where(r => r.CASE == "MAX" && r.COOR_TBL != null).OrderBy(r => r.COOR_TBL.COOR_NODE).ToList();
