@@ -12,10 +12,17 @@ namespace RalleTro.Tools
         /// <summary>
         /// Prepares the PCF tables of the chosen sPDFs (all elements when wsPDFIDs is empty) for SavePCF:
         /// the PCF copies of the element tables and their segments, one SOURCE_TBL record block per
-        /// component (ISO number message per sPDF, pipes, tees, anchors, nozzles, supports), the tee nodes,
-        /// the ISO break nodes (where two chosen sPDFs meet) and the ISO end nodes (where the run continues
-        /// in an sPDF not chosen). Elements that have no PCF writer (bends, rigids, reducers) are written as
-        /// the pipe run between their nodes. message is set when nothing can be prepared.
+        /// component, the tee nodes, the ISO break nodes (where two chosen sPDFs meet) and the ISO end
+        /// nodes (where the run continues in an sPDF not chosen). The components: an ISO number message
+        /// per sPDF; welded tees and stub-ins/olets at the junctions; an ELBOW (SKEY ELBW) at each bend,
+        /// between its tangent points, R·tan(θ/2) either side of the bend node (the tangent intersection);
+        /// a REDUCER-CONCENTRIC (RCBW) for each reducer element, with the element's size and the second
+        /// diameter's; a FLANGE for a rigid tagged FLG (weld end, then face) and a VALVE for a rigid with
+        /// a valve tag, with the rigid's class as SKEY (FLWN, VVFL when it has none); a PIPE for every
+        /// other element (blinds, spectacle blinds and untagged rigids too); pipes are cut back to the
+        /// ends of the tees and elbows they meet. Then nozzles, anchors, supports and hangers. Rows of a
+        /// fitting and the cut pipe ends carry the node the fitting sits at; bores are PCF bore text.
+        /// message is set when nothing can be prepared.
         /// </summary>
         public void PreparePCF(string jobName2, string calPGM, List<int> wsPDFIDs, ref List<int> teeNodes,
             ref List<C2PCF_NODE_B> nODEs_ISO_Break, ref List<C2PCF_NODE_E> nODEs_ISO_End, object sender, ref string message)
@@ -31,6 +38,7 @@ namespace RalleTro.Tools
 
             // CreatePCFTables with the chosen sPDFs' elements kept between the copy and the segment fill.
             CopyPCFTables(true);
+            List<CII_EL_TBL> allEls = PCF_EL_TBLs.ToList();
             if (wsPDFIDs != null && wsPDFIDs.Count > 0)
                 PCF_EL_TBLs.RemoveAll(r => !wsPDFIDs.Contains(r.EL_REF_FID));
             if (PCF_EL_TBLs.Count == 0)
@@ -62,6 +70,7 @@ namespace RalleTro.Tools
                 if (v.Length > 0) v.Normalize();
                 return v;
             };
+            Func<CII_EL_TBL, string> bore = el => pCF_NPS_SHOW(el.EL_REF_PSIZE, el.EL_OD);
             ILookup<int, CII_EL_TBL> atNode = els.Select(r => new { N = r.EL_FROM, E = r }).Concat(els.Select(r => new { N = r.EL_TO, E = r }))
                 .ToLookup(a => a.N, a => a.E);
 
@@ -80,6 +89,7 @@ namespace RalleTro.Tools
             // Tees: the header is the straightest pair of elements at the junction, the branch the third.
             // A welding tee (SIF type 3) takes its three ends at min(OD, half length) along each element,
             // a stub-in/olet (other SIF types) its branch end only; the pipes are cut back to those ends.
+            // Every row of the tee carries the tee node, as the cut pipe ends do.
             Dictionary<(int, int), Point3D> cutAt = new Dictionary<(int, int), Point3D>();
             foreach (int node in JunctionNodes_PCF.Where(n => pts.ContainsKey(n) && atNode[n].Count() == 3).OrderBy(n => n))
             {
@@ -98,9 +108,8 @@ namespace RalleTro.Tools
                 if (sif == null || sif.SIFS_REF_TYPECODE == 3)
                 {
                     Point3D pa = end(ha), pb = end(hb), pc = end(br);
-                    TableFill_SOURCE_TBL_for_C2PCF_WTEE(comp, ref ii, ha.EL_REF_AREA, ha.EL_REF_LINENO, ha.EL_REF_PIPESPEC, "",
-                        ha.EL_REF_FID, node, other(ha, node), other(hb, node), other(br, node),
-                        ha.EL_REF_PSIZE, hb.EL_REF_PSIZE, br.EL_REF_PSIZE, pts[node], pa, pb, pc, false);
+                    TableFill_SOURCE_TBL_for_C2PCF_WTEE(comp, ref ii, ha.EL_REF_AREA, ha.EL_REF_LINENO, ha.EL_REF_PIPESPEC, ha.EL_INSULSPEC,
+                        ha.EL_REF_FID, node, node, node, node, bore(ha), bore(hb), bore(br), pts[node], pa, pb, pc, false);
                     cutAt[(ha.EL_ID, node)] = pa;
                     cutAt[(hb.EL_ID, node)] = pb;
                     cutAt[(br.EL_ID, node)] = pc;
@@ -108,21 +117,71 @@ namespace RalleTro.Tools
                 else
                 {
                     Point3D pc = end(br);
-                    TableFill_SOURCE_TBL_for_C2PCF_NOT_WTEE(ref comp, ref ii, ha.EL_REF_AREA, ha.EL_REF_LINENO, ha.EL_REF_PIPESPEC, "",
-                        ha.EL_REF_FID, node, other(br, node), ha.EL_REF_PSIZE, br.EL_REF_PSIZE, pts[node], pc, false, sif.SIFS_REF_TYPECODE);
+                    TableFill_SOURCE_TBL_for_C2PCF_NOT_WTEE(ref comp, ref ii, ha.EL_REF_AREA, ha.EL_REF_LINENO, ha.EL_REF_PIPESPEC, ha.EL_INSULSPEC,
+                        ha.EL_REF_FID, node, node, bore(ha), bore(br), pts[node], pc, false, sif.SIFS_REF_TYPECODE);
                     cutAt[(br.EL_ID, node)] = pc;
                 }
             }
 
-            // Pipes (and the runs of the elements that have no writer of their own).
+            // Bends: CAESAR II puts a bend on the element whose TO node, the bend's reference node, is the
+            // tangent intersection (its coordinates); the elbow runs from the near tangent point on that
+            // element to the far one on the next element (in a chosen sPDF or not), each R·tan(θ/2) from
+            // the intersection, θ being the angle the run turns by there.
+            foreach (CII_EL_TBL el in els.Where(r => r.EL_BENDAUX > 0))
+            {
+                CII_BEND_TBL bd = PCF_BEND_TBLs.FirstOrDefault(r => r.BEND_ID == el.EL_BENDAUX);
+                int node = bd != null && bd.BEND_REF_NODE == el.EL_FROM ? el.EL_FROM : el.EL_TO;
+                List<CII_EL_TBL> next = atNode[node].Where(r => r != el).ToList();
+                if (next.Count == 0)
+                    next = allEls.Where(r => r != el && (r.EL_FROM == node || r.EL_TO == node) && pts.ContainsKey(other(r, node))).ToList();
+                if (bd == null || bd.BEND_R <= 0 || next.Count != 1) continue;
+                Vector3D vIn = -dirFrom(el, node), vOut = dirFrom(next[0], node);
+                double deg = Vector3D.AngleBetween(vIn, vOut);
+                if (!(deg >= 1 && deg <= 179)) continue;
+                Point3D p1 = pts[node] - vIn * bd.BEND_R * Math.Tan(deg * Math.PI / 360), p2 = pts[node] + vOut * bd.BEND_R * Math.Tan(deg * Math.PI / 360);
+                comp++;
+                TableFill_SOURCE_TBL_for_C2PCF_FITTING(comp, ref ii, "ELBOW", "ELBW", el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC, el.EL_INSULSPEC,
+                    el.EL_REF_FID, node, node, bore(el), bore(el), "", "", p1, p2, node, pts[node]);
+                cutAt[(el.EL_ID, node)] = p1;
+                cutAt[(next[0].EL_ID, node)] = p2;
+            }
+
+            // Reducers, flanges, valves and pipes between their (cut) ends; nothing where the cuts leave
+            // less than 1% of the OD.
+            string[] valveTags = { "GAT", "GLB", "CHK", "VLV", "CNT", "PLU", "BAL", "BFY", "PSV", "AVL", "VL3", "VL4" };
+            Func<string, string> endType = conn => conn == "F" ? "FL" : conn == "W" ? "BW" : conn == "S" ? "SW" : conn == "T" ? "SC" : "";
             foreach (CII_EL_TBL el in els)
             {
                 Point3D p1 = cutAt.TryGetValue((el.EL_ID, el.EL_FROM), out Point3D c1) ? c1 : pts[el.EL_FROM];
                 Point3D p2 = cutAt.TryGetValue((el.EL_ID, el.EL_TO), out Point3D c2) ? c2 : pts[el.EL_TO];
-                if ((p2 - p1).Length <= 0) continue;
+                Vector3D d = pts[el.EL_TO] - pts[el.EL_FROM];
+                if (d.Length <= 0 || Vector3D.DotProduct(p2 - p1, d) / d.Length <= 0.01 * el.EL_OD) continue;
                 comp++;
-                TableFill_SOURCE_TBL_for_C2PCF_PIPE(comp, ref ii, el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC, "",
-                    el.EL_REF_FID, el.EL_FROM, el.EL_TO, el.EL_REF_PSIZE, p1, p2, false);
+                CII_REDU_TBL rd = el.EL_REDAUX > 0 ? CII_REDU_TBLs.FirstOrDefault(r => r.REDU_ID == el.EL_REDAUX) : null;
+                CII_RIGID_TBL rb = el.EL_RBAUX > 0 ? PCF_RIGID_TBLs.FirstOrDefault(r => r.RIGI_ID == el.EL_RBAUX) : null;
+                string skey = rb != null && rb.RIGI_REF_CLASS != null && rb.RIGI_REF_CLASS.Length == 4 ? rb.RIGI_REF_CLASS : null;
+                if (rd != null)
+                {
+                    // The element's size stands at the reducer's first node, the second diameter's at the other.
+                    string b2 = pCF_NPS_SHOW(rd.REDU_DIA2.NPSFROMOD(EL_PRITERO.UNIT_L).PSize(), rd.REDU_DIA2);
+                    bool rev = el.EL_FROM == rd.REDU_REF_TO;
+                    TableFill_SOURCE_TBL_for_C2PCF_FITTING(comp, ref ii, "REDUCER-CONCENTRIC", "RCBW", el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
+                        el.EL_INSULSPEC, el.EL_REF_FID, el.EL_FROM, el.EL_TO, rev ? b2 : bore(el), rev ? bore(el) : b2, "", "", p1, p2);
+                }
+                else if (rb != null && rb.RIGI_REF_TAG == "FLG")
+                {
+                    // The face is the rigid's reference node (FindRBTypes_CAESARII); the weld end is written first.
+                    bool rev = rb.RIGI_REF_NODE == el.EL_FROM;
+                    TableFill_SOURCE_TBL_for_C2PCF_FITTING(comp, ref ii, "FLANGE", skey ?? "FLWN", el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
+                        el.EL_INSULSPEC, el.EL_REF_FID, rev ? el.EL_TO : el.EL_FROM, rev ? el.EL_FROM : el.EL_TO, bore(el), bore(el),
+                        endType(rb.RIGI_REF_CONN), "FL", rev ? p2 : p1, rev ? p1 : p2);
+                }
+                else if (rb != null && valveTags.Contains(rb.RIGI_REF_TAG))
+                    TableFill_SOURCE_TBL_for_C2PCF_FITTING(comp, ref ii, "VALVE", skey ?? "VVFL", el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
+                        el.EL_INSULSPEC, el.EL_REF_FID, el.EL_FROM, el.EL_TO, bore(el), bore(el), endType(rb.RIGI_REF_CONN), endType(rb.RIGI_REF_CONN), p1, p2);
+                else
+                    TableFill_SOURCE_TBL_for_C2PCF_PIPE(comp, ref ii, el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC, el.EL_INSULSPEC,
+                        el.EL_REF_FID, el.EL_FROM, el.EL_TO, bore(el), p1, p2, false);
             }
 
             // Nozzles, anchors, supports and hangers at the nodes of the chosen elements.
@@ -132,7 +191,7 @@ namespace RalleTro.Tools
                 CII_EL_TBL el = atNode[noz.NODE].First();
                 Point3D p = pts[noz.NODE];
                 comp++;
-                PreparePCF_Subpart_for_Nozzle(comp, ref ii, noz.NODE, el.EL_REF_PSIZE, el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
+                PreparePCF_Subpart_for_Nozzle(comp, ref ii, noz.NODE, bore(el), el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
                     el.EL_REF_FID, p.X, p.Y, p.Z, string.IsNullOrEmpty(noz.NOZNO) ? noz.EQUIPNO : noz.NOZNO);
                 nozNodes.Add(noz.NODE);
             }
@@ -143,7 +202,7 @@ namespace RalleTro.Tools
                 Vector3D v = dirFrom(el, n);
                 Vector3D vH = new Vector3D(rs.REST_DIR_X, rs.REST_DIR_Y, rs.REST_DIR_Z);
                 Point3D p = pts[n];
-                string nps = el.EL_REF_PSIZE, area = el.EL_REF_AREA, line = el.EL_REF_LINENO, cls = el.EL_REF_PIPESPEC;
+                string nps = bore(el), area = el.EL_REF_AREA, line = el.EL_REF_LINENO, cls = el.EL_REF_PIPESPEC;
                 int fid = el.EL_REF_FID;
                 comp++;
                 switch (rs.REST_TYPE)
@@ -174,7 +233,7 @@ namespace RalleTro.Tools
                 Vector3D v = dirFrom(el, n);
                 Point3D p = pts[n];
                 comp++;
-                PreparePCF_Subpart_for_Supports_31_Hanger(comp, ref ii, n, el.EL_REF_PSIZE, el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
+                PreparePCF_Subpart_for_Supports_31_Hanger(comp, ref ii, n, bore(el), el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
                     el.EL_REF_FID, v.X, v.Y, v.Z, p.X, p.Y, p.Z, new Vector3D(0, 0, 0));
             }
 
