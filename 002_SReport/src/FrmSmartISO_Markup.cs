@@ -187,12 +187,13 @@ namespace S_Report
         }
         private void cmforMainViewPort_Add_Detail_Click(object sender, RoutedEventArgs e)
         {
-            // The first collapsed slot is used. If all four are visible, SelectedImageDetail keeps
-            // its earlier value; it is null only if that value was cleared before.
-            if (imgDetail1.Visibility == Visibility.Collapsed) SelectedImageDetail = imgDetail1;
-            else if (imgDetail2.Visibility == Visibility.Collapsed) SelectedImageDetail = imgDetail2;
-            else if (imgDetail3.Visibility == Visibility.Collapsed) SelectedImageDetail = imgDetail3;
-            else if (imgDetail4.Visibility == Visibility.Collapsed) SelectedImageDetail = imgDetail4;
+            // The first slot not shown is used (hidden by ResetDetail or collapsed by a delete). If
+            // all four are visible, SelectedImageDetail keeps its earlier value; it is null only if
+            // that value was cleared before.
+            if (imgDetail1.Visibility != Visibility.Visible) SelectedImageDetail = imgDetail1;
+            else if (imgDetail2.Visibility != Visibility.Visible) SelectedImageDetail = imgDetail2;
+            else if (imgDetail3.Visibility != Visibility.Visible) SelectedImageDetail = imgDetail3;
+            else if (imgDetail4.Visibility != Visibility.Visible) SelectedImageDetail = imgDetail4;
 
             if (Clipboard.ContainsImage() && SelectedImageDetail != null)
             {
