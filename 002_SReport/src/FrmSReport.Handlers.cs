@@ -183,6 +183,15 @@ namespace S_Report
         }
 
         /// <summary>
+        /// The element list is laid out again each time its tab is shown: the wait cursor that the
+        /// tab change set ends here.
+        /// </summary>
+        private void LstEL_Loaded(object sender, RoutedEventArgs e)
+        {
+            Mouse.OverrideCursor = null;
+        }
+
+        /// <summary>
         /// Marks the elements picked in the element list in the plot and shows their data there.
         /// </summary>
         public void LstEL_SelectionChanged(object sender, SelectionChangedEventArgs e)
