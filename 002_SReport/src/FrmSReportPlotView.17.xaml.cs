@@ -184,7 +184,7 @@ namespace S_Report
         {
             // Each control takes its field's name, as x:Name gives it in a XAML view; handlers
             // tell their senders apart by these names.
-            foreach (var f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            foreach (var f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
                 if (f.GetValue(this) is FrameworkElement fe && fe.Name == "") fe.Name = f.Name;
 
             Title = "S-Report Plot View";
