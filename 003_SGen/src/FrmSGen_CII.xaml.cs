@@ -104,8 +104,10 @@ namespace S_Gen
                 sGenCII.TableFill_INPUT_UNITS_CAESARII(inputLines, ref message);
                 if (message != "") { e.Cancel = true; return; }
 
-                // (The report's version block is not read: the library has no reader for it, and
-                // S-Gen writes its own version block when it writes the model.)
+                ((BackgroundWorker)sender).ReportProgress(iProgVal = 16, "Reading Controls...");
+                if (((BackgroundWorker)sender).CancellationPending) { e.Cancel = true; return; }
+                sGenCII.TableFill_VERSIONS_CAESARII(inputLines, ref message);
+                if (message != "") { e.Cancel = true; return; }
 
                 ((BackgroundWorker)sender).ReportProgress(iProgVal = 20, "Reading Inputs...");
                 if (((BackgroundWorker)sender).CancellationPending) { e.Cancel = true; return; }

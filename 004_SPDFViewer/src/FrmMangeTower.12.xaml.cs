@@ -46,6 +46,7 @@ namespace SPDFViewer
             // inputs, and rigid types need coordinates, restraints and elements.
             sReport_Tower.TableFill_Ready_CAESARII(ReportText, ref errmsg);
             sReport_Tower.TableFill_INPUT_UNITS_CAESARII(ReportText, ref errmsg);
+            sReport_Tower.TableFill_VERSIONS_CAESARII(ReportText, ref errmsg);
             sReport_Tower.TableFill_INPUTS_CAESARII(ReportText, ref errmsg);
             sReport_Tower.TableUpgrade_EL_NAME_CAESARII();
             sReport_Tower.TableFill_HGR_OPTIONS_FROM_OUT(ReportText, ref errmsg);

@@ -329,6 +329,20 @@ namespace RalleTro.Tools
         public double C_EL { get; set; }
 
         /// <summary>
+        /// The coordinates as the load table shows them: feet-inches for inch models, else whole units,
+        /// as CII_COOR_TBL.COOR_EAST does.
+        /// </summary>
+        public string C_EAST_SHOW => ShowCoordinate(C_EAST);
+        public string C_NORTH_SHOW => ShowCoordinate(C_NORTH);
+        public string C_EL_SHOW => ShowCoordinate(C_EL);
+        private static string ShowCoordinate(double value) => EL_PRITERO.UNIT_L == Unit_Ls.inch ? value.ToShowFtInch(2) : value.ToString("0");
+
+        /// <summary>
+        /// The user's remark on the row (the load table's Remarks column).
+        /// </summary>
+        public string REMARK { get; set; } = "";
+
+        /// <summary>
         /// Friction (_F), occupancy (_OO_D) and wind (_OO_W) loads in model axes, as the STAAD load
         /// cases PF, LU and WXP/WZP hold them.
         /// </summary>

@@ -175,7 +175,7 @@ namespace RalleTro.Tools
             }
         }
 
-        private static string GetMultipleHotLoadCaseDesc(string tmpStr1, string tmpStr2)
+        internal static string GetMultipleHotLoadCaseDesc(string tmpStr1, string tmpStr2)
         {
             int i = 0;
             string tmpStr = "";

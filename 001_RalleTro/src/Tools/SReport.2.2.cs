@@ -490,7 +490,7 @@ namespace RalleTro.Tools
 
             if (r1_3A != null)
             {
-                if (C2_TOC_TBLs.Where(r => r.CONTENT == "Displacements").Count() > 0)
+                if (C2_TOC_TBLs.Where(r => r.CONTENT != "Displacements" && r.PAGE > r1_3A.PAGEMin && r.PAGE < r1_3A.PAGEMax).Count() > 0)
                 {
                     // Later messages are appended after a blank line when errMsg already holds
                     // text.
@@ -502,7 +502,7 @@ namespace RalleTro.Tools
 
             if (r1_3B != null)
             {
-                if (C2_TOC_TBLs.Where(r => r.CONTENT == "Global Element Forces Extended").Count() > 0)
+                if (C2_TOC_TBLs.Where(r => r.CONTENT != "Global Element Forces Extended" && r.PAGE > r1_3B.PAGEMin && r.PAGE < r1_3B.PAGEMax).Count() > 0)
                 {
                     errMsg += (errMsg != "" ? "\r\n\r\n" : "") + "[Global Element Forces Extended] should be shown in a row.";
                 }
