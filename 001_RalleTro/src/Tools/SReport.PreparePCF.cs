@@ -20,8 +20,9 @@ namespace RalleTro.Tools
         /// diameter's; a FLANGE for a rigid tagged FLG (weld end, then face) and a VALVE for a rigid with
         /// a valve tag, with the rigid's class as SKEY (FLWN, VVFL when it has none); a PIPE for every
         /// other element (blinds, spectacle blinds and untagged rigids too); pipes are cut back to the
-        /// ends of the tees and elbows they meet. Then nozzles, anchors, supports and hangers. Rows of a
-        /// fitting and the cut pipe ends carry the node the fitting sits at; bores are PCF bore text.
+        /// ends of the tees and elbows they meet. Then nozzles, anchors, supports and hangers, those at a
+        /// bend node at its far tangent point and those at a bend's angle nodes too. Rows of a fitting
+        /// and the cut pipe ends carry the node the fitting sits at; bores are PCF bore text.
         /// message is set when nothing can be prepared.
         /// </summary>
         public void PreparePCF(string jobName2, string calPGM, List<int> wsPDFIDs, ref List<int> teeNodes,
@@ -126,7 +127,10 @@ namespace RalleTro.Tools
             // Bends: CAESAR II puts a bend on the element whose TO node, the bend's reference node, is the
             // tangent intersection (its coordinates); the elbow runs from the near tangent point on that
             // element to the far one on the next element (in a chosen sPDF or not), each R·tan(θ/2) from
-            // the intersection, θ being the angle the run turns by there.
+            // the intersection, θ being the angle the run turns by there. A support at the bend node stands
+            // at the far tangent point, on the next element; one at an angle node of the bend on the bend's
+            // element.
+            Dictionary<int, (CII_EL_TBL E, Point3D P)> onBend = new Dictionary<int, (CII_EL_TBL E, Point3D P)>();
             foreach (CII_EL_TBL el in els.Where(r => r.EL_BENDAUX > 0))
             {
                 CII_BEND_TBL bd = PCF_BEND_TBLs.FirstOrDefault(r => r.BEND_ID == el.EL_BENDAUX);
@@ -138,12 +142,16 @@ namespace RalleTro.Tools
                 Vector3D vIn = -dirFrom(el, node), vOut = dirFrom(next[0], node);
                 double deg = Vector3D.AngleBetween(vIn, vOut);
                 if (!(deg >= 1 && deg <= 179)) continue;
-                Point3D p1 = pts[node] - vIn * bd.BEND_R * Math.Tan(deg * Math.PI / 360), p2 = pts[node] + vOut * bd.BEND_R * Math.Tan(deg * Math.PI / 360);
+                double t = bd.BEND_R * Math.Tan(deg * Math.PI / 360);
+                Point3D p1 = pts[node] - vIn * t, p2 = pts[node] + vOut * t;
                 comp++;
                 TableFill_SOURCE_TBL_for_C2PCF_FITTING(comp, ref ii, "ELBOW", "ELBW", el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC, el.EL_INSULSPEC,
                     el.EL_REF_FID, node, node, bore(el), bore(el), "", "", p1, p2, node, pts[node]);
                 cutAt[(el.EL_ID, node)] = p1;
                 cutAt[(next[0].EL_ID, node)] = p2;
+                onBend[node] = (atNode[node].Contains(next[0]) ? next[0] : el, p2);
+                foreach (int n in new[] { bd.BEND_NODE1, bd.BEND_NODE2, bd.BEND_NODE3 }.Where(n => n > 0 && n != node && pts.ContainsKey(n)))
+                    onBend[n] = (el, pts[n]);
             }
 
             // Reducers, flanges, valves and pipes between their (cut) ends; nothing where the cuts leave
@@ -184,24 +192,26 @@ namespace RalleTro.Tools
                         el.EL_REF_FID, el.EL_FROM, el.EL_TO, bore(el), p1, p2, false);
             }
 
-            // Nozzles, anchors, supports and hangers at the nodes of the chosen elements.
+            // Nozzles, anchors, supports and hangers at the nodes of the chosen elements and their bends.
+            Func<int, CII_EL_TBL> elAt = n => onBend.TryGetValue(n, out var b) ? b.E : atNode.Contains(n) ? atNode[n].First() : null;
+            Func<int, Point3D> ptAt = n => onBend.TryGetValue(n, out var b) ? b.P : pts[n];
             List<int> nozNodes = new List<int>();
-            foreach (L_NOZZLES_TBL noz in L_NOZZLES_TBLs.Where(r => atNode.Contains(r.NODE)))
+            foreach (L_NOZZLES_TBL noz in L_NOZZLES_TBLs.Where(r => elAt(r.NODE) != null))
             {
-                CII_EL_TBL el = atNode[noz.NODE].First();
-                Point3D p = pts[noz.NODE];
+                CII_EL_TBL el = elAt(noz.NODE);
+                Point3D p = ptAt(noz.NODE);
                 comp++;
                 PreparePCF_Subpart_for_Nozzle(comp, ref ii, noz.NODE, bore(el), el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
                     el.EL_REF_FID, p.X, p.Y, p.Z, string.IsNullOrEmpty(noz.NOZNO) ? noz.EQUIPNO : noz.NOZNO);
                 nozNodes.Add(noz.NODE);
             }
-            foreach (CII_REST_TBL rs in CII_REST_TBLs.Where(r => atNode.Contains(r.REST_NODE)).OrderBy(r => r.REST_NODE))
+            foreach (CII_REST_TBL rs in CII_REST_TBLs.Where(r => elAt(r.REST_NODE) != null).OrderBy(r => r.REST_NODE))
             {
                 int n = rs.REST_NODE;
-                CII_EL_TBL el = atNode[n].First();
+                CII_EL_TBL el = elAt(n);
                 Vector3D v = dirFrom(el, n);
                 Vector3D vH = new Vector3D(rs.REST_DIR_X, rs.REST_DIR_Y, rs.REST_DIR_Z);
-                Point3D p = pts[n];
+                Point3D p = ptAt(n);
                 string nps = bore(el), area = el.EL_REF_AREA, line = el.EL_REF_LINENO, cls = el.EL_REF_PIPESPEC;
                 int fid = el.EL_REF_FID;
                 comp++;
@@ -227,11 +237,11 @@ namespace RalleTro.Tools
                     default: PreparePCF_Subpart_for_Supports_Basic(comp, ref ii, n, nps, area, line, cls, fid, v.X, v.Y, v.Z, p.X, p.Y, p.Z, vH); break;
                 }
             }
-            foreach (int n in CII_HGRD_TBLs.Select(r => r.HGRD_NODE).Distinct().Where(n => atNode.Contains(n)).OrderBy(n => n))
+            foreach (int n in CII_HGRD_TBLs.Select(r => r.HGRD_NODE).Distinct().Where(n => elAt(n) != null).OrderBy(n => n))
             {
-                CII_EL_TBL el = atNode[n].First();
+                CII_EL_TBL el = elAt(n);
                 Vector3D v = dirFrom(el, n);
-                Point3D p = pts[n];
+                Point3D p = ptAt(n);
                 comp++;
                 PreparePCF_Subpart_for_Supports_31_Hanger(comp, ref ii, n, bore(el), el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC,
                     el.EL_REF_FID, v.X, v.Y, v.Z, p.X, p.Y, p.Z, new Vector3D(0, 0, 0));
