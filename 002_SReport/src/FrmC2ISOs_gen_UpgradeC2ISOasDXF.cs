@@ -25,24 +25,13 @@ namespace S_Report
 				}
 				if (r1.Path_ISO_Target != "" && r1.Path_ISO_Source != r1.Path_ISO_Target)
 				{
-					var isWritten = false;
-					do
+					// A locked target is retried until the user stops; writes already queued are
+					// awaited before returning.
+					if (!TryCopyWithRetry(r1.Path_ISO_Source, r1.Path_ISO_Target, e, 10000))
 					{
-						try
-						{
-							// Retries with no limit, so a target that stays locked or unwritable
-							// keeps this loop running for good.
-							System.IO.File.Copy(r1.Path_ISO_Source, r1.Path_ISO_Target, true);
-							isWritten = true;
-							lstC2ISOs.Items.Add(System.IO.Path.GetFileName(r1.Path_ISO_Target));
-						}
-						catch
-						{
-							// If write fails, wait 100ms and retry.
-							System.Threading.Thread.Sleep( 100 );
-						}
+						await System.Threading.Tasks.Task.WhenAll(tasks);
+						return;
 					}
-					while (!isWritten);
 				}
 				if (r1.Path_ISO_Target != "")
 				{
