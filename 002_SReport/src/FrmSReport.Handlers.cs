@@ -510,7 +510,12 @@ namespace S_Report
             FrmSmartISO frmSmartISO = new FrmSmartISO(sPDFs, wsPDFs, sReport, StrSteels,
                 config_SReport.CHKAREAUSED.ToBool(), config_SReport.chkMarkUpforNorth.ToBool(),
                 (float)config_SReport.NORTHMARK_SIZE.ToDouble(), (float)config_SReport.SMART_ISO_RESOLUTION.ToDouble(),
-                config_SReport.chkSISORefOnly.ToBool(), stressedBy) { Owner = this };
+                config_SReport.chkSISORefOnly.ToBool(), stressedBy)
+            {
+                Owner = this,
+                BitmapLogo = File.Exists(config_SReport.PATH_LOGO) ? new System.Windows.Media.Imaging.BitmapImage(new Uri(config_SReport.PATH_LOGO)) : null,
+                BitmapSign = File.Exists(config_SReport.PATH_SIGN) ? new System.Windows.Media.Imaging.BitmapImage(new Uri(config_SReport.PATH_SIGN)) : null
+            };
             frmSmartISO.ShowDialog();
             lstsPDFs.Items.Refresh();
             if (frmSReportPlotView != null) frmSReportPlotView.lstsPDFs.Items.Refresh();

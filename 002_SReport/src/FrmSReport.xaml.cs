@@ -214,6 +214,7 @@ namespace S_Report
             }
 
             TemplateFileDeployer.DeployToMyDocuments(true);
+            CopyDummyCalcTemplate();
         }
 
         /// <summary>
