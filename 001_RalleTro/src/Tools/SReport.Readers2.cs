@@ -189,7 +189,8 @@ namespace RalleTro.Tools
 
         /// <summary>
         /// Upgrades L_HANGERS_TBLs for the chosen spring hot load cases. The chosen cases are marked
-        /// LCASE_ISFORSPRHOT and named in each hanger's HOT_LOAD_CASE. A hanger with a line in the
+        /// LCASE_ISFORSPRHOT and named in each hanger's HOT_LOAD_CASE (one case by its LCASE_SHOW,
+        /// several as "MULTI: (2, 3) FOR T1,T2"). A hanger with a line in the
         /// report's hanger table (HANGER REPORT, code 121: node, number required, figure, size,
         /// vertical movement, hot load, theoretical installed load, actual installed load, spring
         /// rate, horizontal movement) takes those values and is flagged HGR_ISREPORT_*. Any other
@@ -202,7 +203,8 @@ namespace RalleTro.Tools
         {
             var lcases = LCASES_TBLs.Where(r => springHotLoadCaseNums.Contains(r.LCASE_NUM)).ToList();
             foreach (LCASES_TBL lc in LCASES_TBLs) lc.LCASE_ISFORSPRHOT = springHotLoadCaseNums.Contains(lc.LCASE_NUM);
-            string hotCase = lcases.Count == 1 ? lcases[0].LCASE_SHOW : string.Join(", ", lcases.Select(r => r.LCASE_SHOW.Trim()));
+            string hotCase = springHotLoadCaseNums.Count == 1 && lcases.Count == 1 ? lcases[0].LCASE_SHOW
+                : L_HANGERS_TBL.GetMultipleHotLoadCaseDesc(string.Join(", ", springHotLoadCaseNums), string.Join(", ", lcases.Select(r => r.LCASE_SHOW)));
             foreach (L_HANGERS_TBL h in L_HANGERS_TBLs) h.HOT_LOAD_CASE = hotCase;
 
             int startline = 0, endline = 0;
