@@ -89,17 +89,26 @@ namespace S_Report
             optShowLoadsTable.Click += new System.Windows.RoutedEventHandler(optShowLoads_Click);
             optShowLoadsNone.Click += new System.Windows.RoutedEventHandler(optShowLoads_Click);
 
-            // wsPDFs must hold at least one item, since First throws on an empty list. The first
-            // drawing gets a fresh SReport filled from the master report before it is plotted.
-            wsPDF = wsPDFs.First();
+            Show_NextsPDF();
+        }
+
+        /// <summary>
+        /// Shows the first chosen drawing not yet done (adr): on opening, and after each drawing
+        /// is saved into its sPDF.
+        /// </summary>
+        private void Show_NextsPDF()
+        {
+            // At least one chosen drawing must be left, since First throws otherwise. The drawing
+            // gets a fresh SReport filled from the master report before it is plotted.
+            wsPDF = wsPDFs.Where(adr).First();
             wsPDF.sReport = new RalleTro.Tools.SReport(wsPDF.NorthDir);
             masterSReport.AssignDataTosPDFsReport(wsPDF.FILE_ID, wsPDF.sReport, wsPDF.NODES_Continued);
             ShowPlot(wsPDF);
 
             // Progress counts drawings already shown: with 4 drawings the bar starts at 0.25 and
-            // the label reads "1 of 4".
-            pbProgress.Value = 1d / wsPDFs.Count;
-            lblProgress.Text = "1 of " + wsPDFs.Count.ToString();
+            // the label reads "1 of 4"; after one is done, 0.5 and "2 of 4".
+            pbProgress.Value = (donesPDFs.Count + 1d) / wsPDFs.Count;
+            lblProgress.Text = (donesPDFs.Count + 1).ToString() + " of " + wsPDFs.Count.ToString();
             Title = "Creating Smart ISO for " + wsPDF.Name_sPDF2;
 
             if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HITECHENG)
@@ -121,7 +130,7 @@ namespace S_Report
             if (BitmapSign != null)
                 imgSign.Source = BitmapSign;
 
-            // With auto relocation on, relocation runs once for the first drawing right away; the
+            // With auto relocation on, relocation runs for each drawing as soon as it is shown; the
             // handler is called with null sender and args, so it must not rely on them.
             if (chkAutoRelocationforNext.IsChecked.GetValueOrDefault())
             {

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using Path = System.IO.Path;
@@ -346,6 +347,87 @@ namespace S_Report
             }
         }
 
+
+        /// <summary>
+        /// Saves the drawing as shown (viewport, title strip and design data) as one A3 landscape
+        /// page into the shown sPDF as its Smart ISO, then shows the next chosen drawing not yet
+        /// done, or closes the window when all are done.
+        /// </summary>
+        private void cmdSaveSmartISO_Click(object sender, RoutedEventArgs e)
+        {
+            if (wsPDF == null) return;
+            // The merge tells nobody when it fails, so a locked sPDF stops here and stays not done.
+            if (MyFunctions.IsFileExistsAndInUsebyOther(wsPDF.Path_sPDF))
+            {
+                MessageBox.Show("Please close the file, [" + Path.GetFileName(wsPDF.Path_sPDF) + "] from other software and try again.", "Information", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                return;
+            }
+            Mouse.OverrideCursor = Cursors.Wait;
+            // The temporary PNG and PDF go to the temp folder with a leading underscore, e.g.
+            // "_ISO-001.png", and are deleted once used.
+            string path_img = Path.Combine(Path.GetTempPath(), "_" + wsPDF.Name_sPDF2 + ".png");
+            string path_pdf = Path.ChangeExtension(path_img, ".pdf");
+            // DPI is 96 times the resolution, so the bitmap keeps the layout and gains pixels. The
+            // grid is drawn through a VisualBrush, so its place in the window does not shift it.
+            double w = grdMain.ActualWidth, h = grdMain.ActualHeight;
+            var BmpRender = new RenderTargetBitmap((int)(w * smartISOResolution), (int)(h * smartISOResolution), 96 * smartISOResolution, 96 * smartISOResolution, PixelFormats.Pbgra32);
+            var drawing = new DrawingVisual();
+            using (DrawingContext dc = drawing.RenderOpen())
+            {
+                dc.DrawRectangle(new VisualBrush(grdMain) { Viewbox = new Rect(0, 0, w, h), ViewboxUnits = BrushMappingMode.Absolute }, null, new Rect(0, 0, w, h));
+            }
+            BmpRender.Render(drawing);
+            var pngEncoder = new PngBitmapEncoder();
+            pngEncoder.Frames.Add(BitmapFrame.Create(BmpRender));
+            using (FileStream file = File.Create(path_img)) pngEncoder.Save(file);
+            try
+            {
+                using (PdfDocument document = new PdfDocument())
+                {
+                    // A3 landscape as the library's blank ISO page; the image keeps its proportions.
+                    PdfPage page = document.AddPage();
+                    page.Width = XUnit.FromMillimeter(420);
+                    page.Height = XUnit.FromMillimeter(297);
+                    using (XGraphics gfx = XGraphics.FromPdfPage(page))
+                    {
+                        using (XImage image = XImage.FromFile(path_img))
+                        {
+                            double k = Math.Min(page.Width.Point / image.PixelWidth, page.Height.Point / image.PixelHeight);
+                            gfx.DrawImage(image, 0, 0, image.PixelWidth * k, image.PixelHeight * k);
+                        }
+                        if (isMarkUpNorthUsed) AddNorthImage(page, gfx, northDir, northMarkUpSize, page.Width.Point);
+                    }
+                    document.Save(path_pdf);
+                }
+            }
+            catch (FileNotFoundException ex)
+            {
+                // The north symbol image is missing: nothing is merged and the drawing stays shown.
+                Mouse.OverrideCursor = null;
+                MessageBox.Show(ex.Message + "\r\n" + ex.FileName, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            finally
+            {
+                File.Delete(path_img);
+            }
+            // IsC2ISO is set before the merge, as the C2 ISO job does: this page is a Smart ISO.
+            wsPDF.IsC2ISO = false;
+            wsPDF.MergePDFPageintosPDF(wsPDF.IsWithDesignISO, wsPDF.IsC2ISO, path_pdf);
+            File.Delete(path_pdf);
+            // The write is S-Report's own, so the main window's folder watcher does not report it
+            // as a change made outside.
+            wsPDF.Date_Watcher = File.GetLastWriteTime(wsPDF.Path_sPDF);
+            Mouse.OverrideCursor = null;
+
+            donesPDFs.Add(wsPDF);
+            if (wsPDFs.Any(adr))
+            {
+                ResetDetail();
+                Show_NextsPDF();
+            }
+            else Close();
+        }
 
         private void ChkViewCoord_Click(object sender, RoutedEventArgs e)
         {
