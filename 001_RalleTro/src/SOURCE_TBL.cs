@@ -212,9 +212,11 @@ namespace RalleTro.Tools
         CII_COOR_TBL adjusted;
         if (!adjustedLookup.TryGetValue(row.SOUR_NODE.Value, out adjusted))
           continue;
-        // Every row of the node is passed in. Rows that are not coordinate records come back
-        // unchanged.
-        row.SOUR_CONTENTS = ReplacePCFCoordinates(row.SOUR_CONTENTS, adjusted.COOR_X, adjusted.COOR_Y, adjusted.COOR_Z, northDir);
+        // Every row of the node is shifted by the node's move, so rows that stand off the node (a
+        // fitting's end points, pipe ends cut back at a fitting) keep their place on it. Rows that
+        // are not coordinate records come back unchanged.
+        var original = originalByNode[row.SOUR_NODE.Value];
+        row.SOUR_CONTENTS = ReplacePCFCoordinates(row.SOUR_CONTENTS, adjusted.COOR_X - original.COOR_X, adjusted.COOR_Y - original.COOR_Y, adjusted.COOR_Z - original.COOR_Z, northDir);
       }
     }
 
@@ -250,7 +252,7 @@ namespace RalleTro.Tools
       double displayX;
       double displayY;
       double displayZ;
-      // Maps internal axes to file axes: for "-X" north (x, y, z) becomes (-z, -x, y), otherwise
+      // Maps the internal move to file axes: for "-X" north (x, y, z) becomes (-z, -x, y), otherwise
       // (x, -z, y).
       if (northDir == "-X")
       {
@@ -265,23 +267,27 @@ namespace RalleTro.Tools
         displayZ = y;
       }
 
-      // Millimetre values are rounded to whole numbers, with halves going to the even neighbour.
-      // The Int32 path throws OverflowException beyond about ±2.1e9.
-      if (EL_PRITERO.UNIT_L == Unit_Ls.mm)
-      {
-        displayX = Convert.ToInt64(displayX);
-        displayY = Convert.ToInt64(displayY);
-        displayZ = northDir == "-X" ? Convert.ToInt64(displayZ) : Convert.ToInt32(displayZ);
-      }
-
-      string coordinateText =
-        displayX.ToString("0.0000", CultureInfo.InvariantCulture) + new string(' ', 4) +
-        displayY.ToString("0.0000", CultureInfo.InvariantCulture) + new string(' ', 4) +
-        displayZ.ToString("0.0000", CultureInfo.InvariantCulture);
-      // Only the first three numbers after the keyword are replaced, and the rest of the line is
+      // Only the first three numbers after the keyword are moved, and the rest of the line is
       // kept. Numbers written with exponents do not match, and such lines stay unchanged.
-      string pattern = @"^(\s*(?:END-POINT|CENTRE-POINT|BRANCH1-POINT|BRANCH2-POINT|CO-ORDS)\s+)[+-]?\d+(?:\.\d+)?\s+[+-]?\d+(?:\.\d+)?\s+[+-]?\d+(?:\.\d+)?";
-      return System.Text.RegularExpressions.Regex.Replace(contents, pattern, m => m.Groups[1].Value + coordinateText, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+      string pattern = @"^(\s*(?:END-POINT|CENTRE-POINT|BRANCH1-POINT|BRANCH2-POINT|CO-ORDS)\s+)([+-]?\d+(?:\.\d+)?)\s+([+-]?\d+(?:\.\d+)?)\s+([+-]?\d+(?:\.\d+)?)";
+      return System.Text.RegularExpressions.Regex.Replace(contents, pattern, m =>
+      {
+        double newX = double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) + displayX;
+        double newY = double.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) + displayY;
+        double newZ = double.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) + displayZ;
+        // Millimetre values are rounded to whole numbers, with halves going to the even neighbour.
+        // The Int32 path throws OverflowException beyond about ±2.1e9.
+        if (EL_PRITERO.UNIT_L == Unit_Ls.mm)
+        {
+          newX = Convert.ToInt64(newX);
+          newY = Convert.ToInt64(newY);
+          newZ = northDir == "-X" ? Convert.ToInt64(newZ) : Convert.ToInt32(newZ);
+        }
+        return m.Groups[1].Value +
+          newX.ToString("0.0000", CultureInfo.InvariantCulture) + new string(' ', 4) +
+          newY.ToString("0.0000", CultureInfo.InvariantCulture) + new string(' ', 4) +
+          newZ.ToString("0.0000", CultureInfo.InvariantCulture);
+      }, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
     }
   }
 }
