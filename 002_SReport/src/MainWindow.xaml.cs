@@ -156,7 +156,7 @@ namespace S_Report
 					{
 						mBttn = "Do you want to shift model as per the previous data?";
 						mBttn = mBttn + "\rNode Number: " + node;
-						if (sReport.COOR_UNIT_L == Unit_Ls.ft)
+						if (sReport.COOR_UNIT_L == Unit_Ls.inch)
 						{
 							mBttn = mBttn + "\rX: " + MyFunctions.ShowFtInch(x2, 2);
 							mBttn = mBttn + "\rY: " + MyFunctions.ShowFtInch(y2, 2);
@@ -231,7 +231,7 @@ namespace S_Report
 			grdLoads.Columns[grdLoads.Columns.Count - 1].Width = new DataGridLength(1, DataGridLengthUnitType.Auto);
 
 			string CUNIT = "";
-			if (sReport.COOR_UNIT_L == Unit_Ls.ft) CUNIT = "ft-in";
+			if (sReport.COOR_UNIT_L == Unit_Ls.inch) CUNIT = "ft-in";
 			else CUNIT = sReport.COOR_UNIT_L.ToString();
 			dataGridTextColumn = new DataGridTextColumn() { Header = "East Coord.\r[" + CUNIT + "]", Binding = new System.Windows.Data.Binding("C_EAST_SHOW"), IsReadOnly = true };
 			// Set HorizontalAlignment for the column's cells

@@ -205,6 +205,8 @@ namespace RalleTro.Tools
         public double FE { get; set; }
         public double FA { get; set; }
         public double FL { get; set; }
+        public double RESULTANTF { get; set; }
+        public double RESULTANTM { get; set; }
         public double FA_ABS => Math.Abs(FA);
         public double FL_ABS => Math.Abs(FL);
 
@@ -316,13 +318,120 @@ namespace RalleTro.Tools
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         /// <summary>
         /// Tells the views that the user load memberPath (e.g. "FX") changed: the member, its load in
-        /// force (FX3) and that one's text (FX3_).
+        /// force (FX3) and that one's text (FX3_), and the user-load editor's FX_EDIT.. members.
         /// </summary>
         public void NotifyEditChanged(string memberPath)
         {
-            foreach (var name in new[] { memberPath, memberPath + "3", memberPath + "3_" })
+            foreach (var name in new[] { memberPath, memberPath + "3", memberPath + "3_", memberPath + "_EDIT", memberPath + "_EDIT_SHOW", memberPath + "_EDIT_BRUSH", memberPath + "_EDIT_TOOLTIP" })
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(name));
         }
+
+        // The user-load editor's columns (FrmEditUserLoads): <name>_EDIT is the load in force, and
+        // typing one sets the user's load (LOADS_USER.<name>; empty clears it); _EDIT_SHOW is its
+        // text, _EDIT_BRUSH marks a user's load red as the plot does, _EDIT_TOOLTIP gives the job's.
+        public double? FX_EDIT { get => GetEdit("FX"); set => SetEdit("FX", value); }
+        public string FX_EDIT_SHOW => EditShow("FX");
+        public System.Windows.Media.Brush FX_EDIT_BRUSH => EditBrush("FX");
+        public string FX_EDIT_TOOLTIP => EditToolTip("FX");
+        public double? FY_EDIT { get => GetEdit("FY"); set => SetEdit("FY", value); }
+        public string FY_EDIT_SHOW => EditShow("FY");
+        public System.Windows.Media.Brush FY_EDIT_BRUSH => EditBrush("FY");
+        public string FY_EDIT_TOOLTIP => EditToolTip("FY");
+        public double? FZ_EDIT { get => GetEdit("FZ"); set => SetEdit("FZ", value); }
+        public string FZ_EDIT_SHOW => EditShow("FZ");
+        public System.Windows.Media.Brush FZ_EDIT_BRUSH => EditBrush("FZ");
+        public string FZ_EDIT_TOOLTIP => EditToolTip("FZ");
+        public double? FX_T_EDIT { get => GetEdit("FX_T"); set => SetEdit("FX_T", value); }
+        public string FX_T_EDIT_SHOW => EditShow("FX_T");
+        public System.Windows.Media.Brush FX_T_EDIT_BRUSH => EditBrush("FX_T");
+        public string FX_T_EDIT_TOOLTIP => EditToolTip("FX_T");
+        public double? FY_T_EDIT { get => GetEdit("FY_T"); set => SetEdit("FY_T", value); }
+        public string FY_T_EDIT_SHOW => EditShow("FY_T");
+        public System.Windows.Media.Brush FY_T_EDIT_BRUSH => EditBrush("FY_T");
+        public string FY_T_EDIT_TOOLTIP => EditToolTip("FY_T");
+        public double? FZ_T_EDIT { get => GetEdit("FZ_T"); set => SetEdit("FZ_T", value); }
+        public string FZ_T_EDIT_SHOW => EditShow("FZ_T");
+        public System.Windows.Media.Brush FZ_T_EDIT_BRUSH => EditBrush("FZ_T");
+        public string FZ_T_EDIT_TOOLTIP => EditToolTip("FZ_T");
+        public double? FY_E_EDIT { get => GetEdit("FY_E"); set => SetEdit("FY_E", value); }
+        public string FY_E_EDIT_SHOW => EditShow("FY_E");
+        public System.Windows.Media.Brush FY_E_EDIT_BRUSH => EditBrush("FY_E");
+        public string FY_E_EDIT_TOOLTIP => EditToolTip("FY_E");
+        public double? FY_S_EDIT { get => GetEdit("FY_S"); set => SetEdit("FY_S", value); }
+        public string FY_S_EDIT_SHOW => EditShow("FY_S");
+        public System.Windows.Media.Brush FY_S_EDIT_BRUSH => EditBrush("FY_S");
+        public string FY_S_EDIT_TOOLTIP => EditToolTip("FY_S");
+        public double? FY_OPE_EDIT { get => GetEdit("FY_OPE"); set => SetEdit("FY_OPE", value); }
+        public string FY_OPE_EDIT_SHOW => EditShow("FY_OPE");
+        public System.Windows.Media.Brush FY_OPE_EDIT_BRUSH => EditBrush("FY_OPE");
+        public string FY_OPE_EDIT_TOOLTIP => EditToolTip("FY_OPE");
+        public double? FY_H_EDIT { get => GetEdit("FY_H"); set => SetEdit("FY_H", value); }
+        public string FY_H_EDIT_SHOW => EditShow("FY_H");
+        public System.Windows.Media.Brush FY_H_EDIT_BRUSH => EditBrush("FY_H");
+        public string FY_H_EDIT_TOOLTIP => EditToolTip("FY_H");
+        public double? FY_OO_D_EDIT { get => GetEdit("FY_OO_D"); set => SetEdit("FY_OO_D", value); }
+        public string FY_OO_D_EDIT_SHOW => EditShow("FY_OO_D");
+        public System.Windows.Media.Brush FY_OO_D_EDIT_BRUSH => EditBrush("FY_OO_D");
+        public string FY_OO_D_EDIT_TOOLTIP => EditToolTip("FY_OO_D");
+        public double? FX_OPE_EDIT { get => GetEdit("FX_OPE"); set => SetEdit("FX_OPE", value); }
+        public string FX_OPE_EDIT_SHOW => EditShow("FX_OPE");
+        public System.Windows.Media.Brush FX_OPE_EDIT_BRUSH => EditBrush("FX_OPE");
+        public string FX_OPE_EDIT_TOOLTIP => EditToolTip("FX_OPE");
+        public double? FX_OO_W_EDIT { get => GetEdit("FX_OO_W"); set => SetEdit("FX_OO_W", value); }
+        public string FX_OO_W_EDIT_SHOW => EditShow("FX_OO_W");
+        public System.Windows.Media.Brush FX_OO_W_EDIT_BRUSH => EditBrush("FX_OO_W");
+        public string FX_OO_W_EDIT_TOOLTIP => EditToolTip("FX_OO_W");
+        public double? FX_OO_S_EDIT { get => GetEdit("FX_OO_S"); set => SetEdit("FX_OO_S", value); }
+        public string FX_OO_S_EDIT_SHOW => EditShow("FX_OO_S");
+        public System.Windows.Media.Brush FX_OO_S_EDIT_BRUSH => EditBrush("FX_OO_S");
+        public string FX_OO_S_EDIT_TOOLTIP => EditToolTip("FX_OO_S");
+        public double? FX_OO_D_EDIT { get => GetEdit("FX_OO_D"); set => SetEdit("FX_OO_D", value); }
+        public string FX_OO_D_EDIT_SHOW => EditShow("FX_OO_D");
+        public System.Windows.Media.Brush FX_OO_D_EDIT_BRUSH => EditBrush("FX_OO_D");
+        public string FX_OO_D_EDIT_TOOLTIP => EditToolTip("FX_OO_D");
+        public double? FZ_OPE_EDIT { get => GetEdit("FZ_OPE"); set => SetEdit("FZ_OPE", value); }
+        public string FZ_OPE_EDIT_SHOW => EditShow("FZ_OPE");
+        public System.Windows.Media.Brush FZ_OPE_EDIT_BRUSH => EditBrush("FZ_OPE");
+        public string FZ_OPE_EDIT_TOOLTIP => EditToolTip("FZ_OPE");
+        public double? FZ_OO_W_EDIT { get => GetEdit("FZ_OO_W"); set => SetEdit("FZ_OO_W", value); }
+        public string FZ_OO_W_EDIT_SHOW => EditShow("FZ_OO_W");
+        public System.Windows.Media.Brush FZ_OO_W_EDIT_BRUSH => EditBrush("FZ_OO_W");
+        public string FZ_OO_W_EDIT_TOOLTIP => EditToolTip("FZ_OO_W");
+        public double? FZ_OO_S_EDIT { get => GetEdit("FZ_OO_S"); set => SetEdit("FZ_OO_S", value); }
+        public string FZ_OO_S_EDIT_SHOW => EditShow("FZ_OO_S");
+        public System.Windows.Media.Brush FZ_OO_S_EDIT_BRUSH => EditBrush("FZ_OO_S");
+        public string FZ_OO_S_EDIT_TOOLTIP => EditToolTip("FZ_OO_S");
+        public double? FZ_OO_D_EDIT { get => GetEdit("FZ_OO_D"); set => SetEdit("FZ_OO_D", value); }
+        public string FZ_OO_D_EDIT_SHOW => EditShow("FZ_OO_D");
+        public System.Windows.Media.Brush FZ_OO_D_EDIT_BRUSH => EditBrush("FZ_OO_D");
+        public string FZ_OO_D_EDIT_TOOLTIP => EditToolTip("FZ_OO_D");
+
+        /// <summary>
+        /// The job's load of that name; where the row has none (FX_OO_S..), the larger of its minus
+        /// and plus directions, as UpdateforSTAAD takes them.
+        /// </summary>
+        private double JobLoad(string name)
+        {
+            double v = typeof(LOADS_TBL).GetProperty(name) is var p && p != null ? (double)p.GetValue(this) : 0;
+            if (v == 0 && typeof(LOADS_TBL).GetProperty(name + "_PLUS") is var pp && pp != null)
+                v = MyFunctions.BigABS((double)typeof(LOADS_TBL).GetProperty(name + "_MINUS").GetValue(this), (double)pp.GetValue(this));
+            return v;
+        }
+        private double? UserLoad(string name) => LOADS_USER == null ? null : (double?)typeof(LOADS_USER_TBL).GetProperty(name).GetValue(LOADS_USER);
+        private double? GetEdit(string name) => UserLoad(name) ?? JobLoad(name);
+        private void SetEdit(string name, double? value)
+        {
+            if (LOADS_USER == null)
+            {
+                if (value == null) return;
+                LOADS_USER = new LOADS_USER_TBL { ISO_FID = ISO_FID, NODE = NODE, LOADS_C2 = this };
+            }
+            typeof(LOADS_USER_TBL).GetProperty(name).SetValue(LOADS_USER, value);
+            NotifyEditChanged(name);
+        }
+        private string EditShow(string name) => GetEdit(name).Value.ToString(ForceFormat);
+        private System.Windows.Media.Brush EditBrush(string name) => UserLoad(name) != null ? System.Windows.Media.Brushes.Red : System.Windows.Media.Brushes.Black;
+        private string EditToolTip(string name) => UserLoad(name) != null ? "C2: " + JobLoad(name).ToString(ForceFormat) + " " + FUNITS : null;
 
         public double C_NORTH { get; set; }
         public double C_EAST { get; set; }
