@@ -290,6 +290,10 @@ namespace RalleTro.Tools
         public double FX3 => LOADS_USER?.FX ?? FX;
         public double FY3 => LOADS_USER?.FY ?? FY;
         public double FZ3 => LOADS_USER?.FZ ?? FZ;
+        // North and east: the job's, or where the user entered FX or FZ, those turned into plant axes
+        // by EL_PRITERO.NorthDir as CII_COOR_TBL.COOR_EAST/COOR_NORTH do.
+        public double FN3 => LOADS_USER?.FX == null && LOADS_USER?.FZ == null ? FN : (EL_PRITERO.NorthDir == "-Z" ? -FZ3 : -FX3);
+        public double FE3 => LOADS_USER?.FX == null && LOADS_USER?.FZ == null ? FE : (EL_PRITERO.NorthDir == "-Z" ? FX3 : -FZ3);
         public double FX_T3 => LOADS_USER?.FX_T ?? FX_T;
         public double FZ_T3 => LOADS_USER?.FZ_T ?? FZ_T;
         public double FY_S3 => LOADS_USER?.FY_S ?? FY_S;
