@@ -281,6 +281,9 @@ namespace S_Report
             grpSupports.Content = pnlSupports;
             grpCoordinates.Header = "Coordinates";
             grpCoordinates.Content = grdCoordinates;
+            // The tables build their own columns; left on, a table first measured after its rows are
+            // set (its group starts collapsed) appends a column for every property of its rows.
+            foreach (DataGrid g in new[] { grdDisplacements, grdDisplacementsEachCase, grdLoads, grdCoordinates }) g.AutoGenerateColumns = false;
 
             grpRigidSupportAnnotations.Header = "Rigid Support Annotation";
             chkC2RigidTagValid.Content = "C2 Tag Valid";
