@@ -951,8 +951,7 @@ namespace RalleTro.Tools
             #region ----- Min Anchor Load -----
 
             // For the company checked here, minimum anchor and friction results are kept only for
-            // thermal cases ("+T"). The first character of the case name must also appear in one
-            // of LOADS_TBL.ValidTs.
+            // thermal cases ("+T") whose case name holds one of LOADS_TBL.ValidTs.
             if (minAnchorL == true && MyLicense.Company == Companies.GARNEMEX && LOADS_TBL.ValidTs != null)
             {
                 var rs14_1a = (from r in OUTPUT_RESTRAINTS_TBLs where r.CASE.Contains("(MIN)") == false select new { r.LCASE_NUM, r.CASE }).Distinct().ToList();
@@ -960,7 +959,7 @@ namespace RalleTro.Tools
 
                 if (rs14_1a.Count() > 0)
                 {
-                    List<int> rs14_1A = (from r in rs14_1a where r.CASE.Contains("+T") && LOADS_TBL.ValidTs.Any(x => x.Contains(r.CASE[0])) select r.LCASE_NUM).ToList();
+                    List<int> rs14_1A = (from r in rs14_1a where r.CASE.Contains("+T") && LOADS_TBL.ValidTs.Any(x => r.CASE.Contains(x)) select r.LCASE_NUM).ToList();
                     if (rs14_1A.Count() > 0)
                     {
                         // "(MIN)" rows for other cases are removed, and every friction value on
