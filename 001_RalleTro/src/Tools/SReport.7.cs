@@ -827,13 +827,14 @@ namespace RalleTro.Tools
 
             foreach (var r8_1 in lst)
             {
-                // A node gets OD and line data only when it is a node of a bend joined to an
+                // A node gets OD and line data from an element ending at it or from a bend on an
                 // element. When nothing matches, its rows keep their existing OD, NPS and line
                 // fields.
                 var ps1 = from r1 in CII_EL_TBLs
                           join r2 in CII_BEND_TBLs on r1.EL_BENDAUX equals r2.BEND_ID into rs2
                           from r2 in rs2.DefaultIfEmpty(new CII_BEND_TBL())
-                          where r2.BEND_NODE1 == r8_1.NODE || r2.BEND_NODE2 == r8_1.NODE ||
+                          where r1.EL_FROM == r8_1.NODE || r1.EL_TO == r8_1.NODE ||
+                                r2.BEND_NODE1 == r8_1.NODE || r2.BEND_NODE2 == r8_1.NODE ||
                                 r2.BEND_NODE3 == r8_1.NODE
                           select new
                           {
