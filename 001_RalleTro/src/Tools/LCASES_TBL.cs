@@ -8,8 +8,8 @@ namespace RalleTro.Tools
         public static bool IsU1Snow { get; set; }
 
         public string JOBNAME;
-        public int LCASE_NUM = 0;
-        public string LCASE;
+        public int LCASE_NUM { get; set; } = 0;
+        public string LCASE { get; set; }
         public string LCASEDESC;
         public string LCASEDESC2;
         /// <summary>

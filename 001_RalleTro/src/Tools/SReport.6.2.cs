@@ -87,14 +87,13 @@ namespace RalleTro.Tools
             else
             {
                 // Adds a row for each element node and for the second and third nodes of any bend
-                // starting at it. Coordinates are copied from the bend's second node when that
-                // node is already listed, and are zero otherwise. These rows may duplicate nodes
-                // that are already in the table.
+                // starting at it, where the node has no row yet. Coordinates are copied from the
+                // bend's second node when that node is already listed, and are zero otherwise.
                 var query1 = from CIIEL in CII_EL_TBLs
                              where true
                              join CIIBEND in CII_BEND_TBLs on CIIEL.EL_FROM equals CIIBEND.BEND_NODE1 into joined1
                              from j1 in joined1.DefaultIfEmpty()
-                             join CIICOOR in CII_COOR_TBLs on j1.BEND_NODE2 equals CIICOOR.COOR_NODE into joined2
+                             join CIICOOR in CII_COOR_TBLs on (j1 == null ? 0 : j1.BEND_NODE2) equals CIICOOR.COOR_NODE into joined2
                              from j2 in joined2.DefaultIfEmpty()
                              orderby CIIEL.EL_FROM
                              select new
@@ -110,7 +109,7 @@ namespace RalleTro.Tools
                              };
                 foreach (var vq1 in query1)
                 {
-                    if (vq1.NODE1 > 0)
+                    if (vq1.NODE1 > 0 && !CII_COOR_TBLs.Any(x => x.COOR_NODE == vq1.NODE1))
                     {
                         addmeI++;
                         CII_COOR_TBLs.Add(new CII_COOR_TBL());                      
@@ -120,7 +119,7 @@ namespace RalleTro.Tools
                         CII_COOR_TBLs[addmeI].COOR_Y = vq1.COOR_Y;
                         CII_COOR_TBLs[addmeI].COOR_Z = vq1.COOR_Z;
                     }
-                    if (vq1.NODE2 > 0)
+                    if (vq1.NODE2 > 0 && !CII_COOR_TBLs.Any(x => x.COOR_NODE == vq1.NODE2))
                     {
                         addmeI++;
                         CII_COOR_TBLs.Add(new CII_COOR_TBL());
@@ -130,7 +129,7 @@ namespace RalleTro.Tools
                         CII_COOR_TBLs[addmeI].COOR_Y = vq1.COOR_Y;
                         CII_COOR_TBLs[addmeI].COOR_Z = vq1.COOR_Z;
                     }
-                    if (vq1.NODE3 > 0)
+                    if (vq1.NODE3 > 0 && !CII_COOR_TBLs.Any(x => x.COOR_NODE == vq1.NODE3))
                     {
                         addmeI++;
                         CII_COOR_TBLs.Add(new CII_COOR_TBL());
