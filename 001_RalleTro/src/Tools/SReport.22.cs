@@ -82,9 +82,9 @@ namespace RalleTro.Tools
                     // to 3,7,12,40, which gives 12.
                     foreach (int r2_1 in PCF_SEGM_TBLs.Where(r => r.SEGM_MEMO.Split2('-').Count() >= 3).OrderBy(r => r.SEGM_MEMO.Split2('-').Select(x => x.ToInt32()).OrderBy(x => x).Skip(2).First()).Select(r => r.SEGM_PART).Distinct())
                     {
-                        // Among matching segments, the one with the most elements seeds the
-                        // drawing. First throws if none match.
-                        int sEGM_ID = PCF_SEGM_TBLs.Where(r => r.SEGM_MEMO.Split2('-').Count() >= 3 && r.SEGM_MEMO.Split2('-').Select(x => x.ToInt32()).OrderBy(x => x).Skip(2).First().Equals(r2_1)).OrderByDescending(r => r.SEGM_NUMEL).First().SEGM_ID;
+                        // Within the part, the segment with the most elements seeds the
+                        // drawing.
+                        int sEGM_ID = PCF_SEGM_TBLs.Where(r => r.SEGM_MEMO.Split2('-').Count() >= 3 && r.SEGM_PART == r2_1).OrderByDescending(r => r.SEGM_NUMEL).First().SEGM_ID;
                         var r2s_FID = (from r in PCF_EL_TBLs where r.EL_REF_SEGNO == sEGM_ID orderby r.EL_ID select new { r.EL_REF_FID }).Distinct().ToList();
                         if (r2s_FID.Count > 0)
                         {
@@ -96,7 +96,7 @@ namespace RalleTro.Tools
                             do
                             {
                                 I_FACTOR = false;
-                                foreach (var r2_1A in r2s_FID = r2s_FID.Where(r => !f_ids.Contains(r.EL_REF_FID)).ToList())
+                                foreach (var r2_1A in r2s_FID = r2s_FID.Where(r => f_ids.Contains(r.EL_REF_FID)).ToList())
                                 {
                                     List<int> _nodes = (from r in SOURCE_TBLs where r.SOUR_FID == r2_1A.EL_REF_FID && r.SOUR_NODE.HasValue select r.SOUR_NODE.Value).ToList();
                                     List<int> bend_Ids = (from r in PCF_EL_TBLs where r.EL_REF_FID == r2_1A.EL_REF_FID select r.EL_BENDAUX).ToList();
@@ -148,7 +148,7 @@ namespace RalleTro.Tools
                             do
                             {
                                 GoToken = false;
-                                foreach (var r2_1A in r2s_FID = r2s_FID.Where(r => !f_ids.Contains(r.EL_REF_FID)).ToList())
+                                foreach (var r2_1A in r2s_FID = r2s_FID.Where(r => f_ids.Contains(r.EL_REF_FID)).ToList())
                                 {
                                     List<int> _nodes = (from r in SOURCE_TBLs where r.SOUR_FID == r2_1A.EL_REF_FID && r.SOUR_NODE.HasValue select r.SOUR_NODE.Value).ToList();
                                     List<int> bend_Ids = (from r in PCF_EL_TBLs where r.EL_REF_FID == r2_1A.EL_REF_FID select r.EL_BENDAUX).ToList();
@@ -188,7 +188,7 @@ namespace RalleTro.Tools
                                     join r2 in (from gr in PCF_EL_TBLs where c2PCF.FILE_IDs.Contains(gr.EL_REF_FID) group gr by gr.EL_REF_FID into gr
                                                 select new {F_ID = gr.Key, EL_Count = gr.Count()}) on r1.SOUR_FID equals r2.F_ID into c
                                     from r2 in c.DefaultIfEmpty()
-                                    where c2PCF.FILE_IDs.Contains(r1.SOUR_FID)
+                                    where f_ids.Contains(r1.SOUR_FID)
                                     orderby r2?.EL_Count descending
                                     select new { F_ID = r1.SOUR_FID, EL_Count = r2 == null? 0:r2.EL_Count }).FirstOrDefault();
                         if (r2_1 != null)
@@ -250,7 +250,7 @@ namespace RalleTro.Tools
             }
 
             List<int> bendIDswithSupport = (from r in PCF_BEND_TBLs where CII_REST_TBLs.Any(x => x.REST_NODE == r.BEND_REF_NODE || x.REST_NODE == r.BEND_NODE1 || x.REST_NODE == r.BEND_NODE2 || x.REST_NODE == r.BEND_NODE3) select r.BEND_ID).ToList();
-            nODEs_Show.AddRange((from r in PCF_BEND_TBLs where bendIDswithSupport.Contains(r.BEND_REF_NODE) select r.BEND_REF_NODE));
+            nODEs_Show.AddRange((from r in PCF_BEND_TBLs where bendIDswithSupport.Contains(r.BEND_ID) select r.BEND_REF_NODE));
 
             nODEs_Show.AddRange(_tEENodes_BackUp);
             //add new node addition
