@@ -50,7 +50,7 @@ namespace S_Report
             else if (ftype == FileTypes.IDF || ftype == FileTypes.PCF)
             {
                 dlg.Filter = "IDF Files (*.idf)|*.idf|PCF Files (*.pcf)|*.pcf";
-                if (ftype == FileTypes.PCF) dlg.FilterIndex = 1;
+                if (ftype == FileTypes.PCF) dlg.FilterIndex = 2;
             }
             else dlg.Filter = "sPDF Files (*.spdf)|*.spdf";
 

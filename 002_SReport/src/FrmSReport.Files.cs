@@ -508,9 +508,9 @@ namespace S_Report
                 #region Prepare For View Support 2
                 if (frmSReportPlotView != null)
                 {
-                    // The rows are rebuilt from all sPDFs with only FILE_ID and FILE_PATH set.
-                    // This replaces the rows above that held an sPDF reference, and reflects any
-                    // FILE_IDs changed by UpdateSReportFILE_ID.
+                    // The rows are rebuilt from all sPDFs, each with its sPDF (the line ID review
+                    // of the next append reads it), and reflect any FILE_IDs changed by
+                    // UpdateSReportFILE_ID.
                     sReport.REF_FILES_TBLs.Clear();
                     foreach (SPDF sPDF in sPDFs)
                     {
@@ -518,6 +518,7 @@ namespace S_Report
                         {
                             FILE_ID = sPDF.FILE_ID,
                             FILE_PATH = sPDF.Path_sPDF,
+                            sPDF = sPDF,
                         });
                     }
                 }

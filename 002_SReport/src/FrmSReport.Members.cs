@@ -134,29 +134,27 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Ties the C2 elements to the sPDFs (EL_REF_FID). With isKeepMatches, an sPDF whose own
-        /// C2 data already holds an element keeps it; the others are matched per 3D ISO, by the
-        /// coordinates of both element ends against the ISO model's nodes.
+        /// Ties the C2 elements to the sPDFs (EL_REF_FID). An sPDF whose own C2 data already holds
+        /// an element keeps it (without isKeepMatches only the sPDFs without a 3D ISO do); the
+        /// others are matched per 3D ISO, by the coordinates of both element ends against the ISO
+        /// model's nodes.
         /// </summary>
         public void UpdateSReportFILE_ID(bool isKeepMatches, bool isRefreshLists)
         {
             List<int> matchedEL_IDs = new List<int>();
+            var isoFileIDs = sPDFs.Where(r => r.sGenM != null && r.sGenM.CII_COOR_TBLs.Count > 0).Select(r => r.FILE_ID).ToList();
             if (!isKeepMatches)
             {
                 // Matches of the sPDFs with a 3D ISO are dropped first and made again from it below.
-                var isoFileIDs = sPDFs.Where(r => r.sGenM != null && r.sGenM.CII_COOR_TBLs.Count > 0).Select(r => r.FILE_ID).ToList();
                 foreach (var el in sReport.CII_EL_TBLs.Where(r => isoFileIDs.Contains(r.EL_REF_FID))) el.EL_REF_FID = -1;
             }
-            else
+            foreach (SPDF s in sPDFs.Where(r => r.FILE_ID >= 0 && r.sReport != null && r.sReport.CII_EL_TBLs.Count > 0 && (isKeepMatches || !isoFileIDs.Contains(r.FILE_ID))))
             {
-                foreach (SPDF s in sPDFs.Where(r => r.FILE_ID >= 0 && r.sReport != null && r.sReport.CII_EL_TBLs.Count > 0))
+                var pairs = new HashSet<Tuple<int, int>>(s.sReport.CII_EL_TBLs.Select(r => Tuple.Create(r.EL_FROM, r.EL_TO)));
+                foreach (var el in sReport.CII_EL_TBLs.Where(r => pairs.Contains(Tuple.Create(r.EL_FROM, r.EL_TO))))
                 {
-                    var pairs = new HashSet<Tuple<int, int>>(s.sReport.CII_EL_TBLs.Select(r => Tuple.Create(r.EL_FROM, r.EL_TO)));
-                    foreach (var el in sReport.CII_EL_TBLs.Where(r => pairs.Contains(Tuple.Create(r.EL_FROM, r.EL_TO))))
-                    {
-                        el.EL_REF_FID = s.FILE_ID;
-                        matchedEL_IDs.Add(el.EL_ID);
-                    }
+                    el.EL_REF_FID = s.FILE_ID;
+                    matchedEL_IDs.Add(el.EL_ID);
                 }
             }
 
@@ -262,6 +260,9 @@ namespace S_Report
                         REST_MAPP_TBLs.Add(rule);
                     }
                 }
+                // Stored legacy types are renamed as S-Gen renames them on loading.
+                foreach (var rule in REST_MAPP_TBLs.Where(r => r.RULE_TYPE == "HOLD-DOWN")) rule.RULE_TYPE = "Y";
+                foreach (var rule in REST_MAPP_TBLs.Where(r => r.RULE_TYPE == "U-BOLT/HOLD-DOWN(LIM)")) rule.RULE_TYPE = "(GARNEMEX) HOLD-DOWN(LIM)";
 
                 cmd = new OleDbCommand("Select * From USER_REST_TBL Where JOBNO = ?", db);
                 cmd.Parameters.AddWithValue("@JOBNO", jobNo);
