@@ -79,7 +79,8 @@ namespace S_Report
                             if (lcase_OPE_first != null)
                                 selected_hanger_cases.Add(lcase_OPE_first.LCASE_NUM);
                         }
-                        // open frunselect
+                        // open frunselect; the dialog starts from the cases flagged for spring hot
+                        foreach (LCASES_TBL lc in sReport.LCASES_TBLs) lc.LCASE_ISFORSPRHOT = selected_hanger_cases.Contains(lc.LCASE_NUM);
                         FrmSelectLoadCase frmSelectLoadCase = new FrmSelectLoadCase(sReport);
                         frmSelectLoadCase.ShowDialog();
                         // The cases passed to the hanger upgrade are the ones chosen in this
