@@ -387,11 +387,11 @@ namespace RalleTro.Tools
                 // Coordinate info is being preserved mostly on BEND NOTE
                 // This BEND Note info is needed to be recorded on COORD table
                 // -----------------------------------
-                foreach (var item in CII_BEND_TBLs)
+                foreach (var item in CII_BEND_TBLs.Where(r => r.BEND_NODE1 > 0))
                 {
-                    // Copies the direction and size of the bend's first node to all its nodes. A
-                    // copy of the vector is taken before any write, and First() throws if a bend
-                    // node has no row.
+                    // Copies the direction and size of the bend's first node to all its nodes; a
+                    // bend with no node of its own has none to copy. A copy of the vector is taken
+                    // before any write, and First() throws if a bend node has no row.
                     var cii_RefVec = CII_COOR_TBLs                                        
                                       .Where(x => x.COOR_NODE == item.BEND_NODE1)
                                       .First();
