@@ -214,7 +214,7 @@ namespace S_Report
                     LOADS_TBL.ValidTs = null;
                     // ValidTs is reset to null on every load and only becomes a list on this
                     // branch.
-                    if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HECA)
+                    if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.GARNEMEX)
                     {
                         // 1.1.0.9 - Get Valid TS
                         bool?[] IsTs = new bool?[10];
