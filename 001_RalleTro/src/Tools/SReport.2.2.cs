@@ -244,6 +244,16 @@ namespace RalleTro.Tools
             this.restNodes = null;
 
             this.nODES_ContinuedOnly = null;
+
+            this.suppNodes = null;
+
+            this.tieRodNodes = null;
+
+            this.junctionNodes = null;
+
+            this.pipeELNodes = null;
+
+            this.rBNodes = null;
         }
 
         /// <summary>
