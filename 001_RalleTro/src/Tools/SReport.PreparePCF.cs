@@ -14,8 +14,9 @@ namespace RalleTro.Tools
         /// the PCF copies of the element tables and their segments, one SOURCE_TBL record block per
         /// component, the tee nodes, the ISO break nodes (where two chosen sPDFs meet) and the ISO end
         /// nodes (where the run continues in an sPDF not chosen). The components: an ISO number message
-        /// per sPDF; welded tees and stub-ins/olets at the junctions; an ELBOW (SKEY ELBW) at each bend,
-        /// between its tangent points, R·tan(θ/2) either side of the bend node (the tangent intersection);
+        /// per sPDF and a line number message per line; welded tees and stub-ins/olets at the junctions;
+        /// an ELBOW (SKEY ELBW) at each bend, between its tangent points, R·tan(θ/2) either side of the
+        /// bend node (the tangent intersection);
         /// a REDUCER-CONCENTRIC (RCBW) for each reducer element, with the element's size and the second
         /// diameter's; a FLANGE for a rigid tagged FLG (weld end, then face) and a VALVE for a rigid with
         /// a valve tag, with the rigid's class as SKEY (FLWN, VVFL when it has none); a PIPE for every
@@ -77,15 +78,6 @@ namespace RalleTro.Tools
 
             int ii = 0;
             int comp = 0;
-
-            // ISO number message, one per sPDF.
-            foreach (int fid in els.Select(r => r.EL_REF_FID).Distinct())
-            {
-                CII_EL_TBL e0 = els.First(r => r.EL_REF_FID == fid);
-                REF_FILES_TBL file = REF_FILES_TBLs.FirstOrDefault(r => r.FILE_ID == fid);
-                TableFill_SOURCE_TBL_for_C2PCF_ISO_NO(ref ii, e0.EL_REF_AREA, e0.EL_REF_LINENO, e0.EL_REF_PIPESPEC, fid,
-                    file != null && !string.IsNullOrEmpty(file.FILE_ISO) ? file.FILE_ISO : fid.ToString());
-            }
 
             // Tees: the header is the straightest pair of elements at the junction, the branch the third.
             // A welding tee (SIF type 3) takes its three ends at min(OD, half length) along each element,
@@ -190,6 +182,20 @@ namespace RalleTro.Tools
                 else
                     TableFill_SOURCE_TBL_for_C2PCF_PIPE(comp, ref ii, el.EL_REF_AREA, el.EL_REF_LINENO, el.EL_REF_PIPESPEC, el.EL_INSULSPEC,
                         el.EL_REF_FID, el.EL_FROM, el.EL_TO, bore(el), p1, p2, false);
+            }
+
+            // ISO number message, one per sPDF, named as the sPDF (Name_sPDF2, which the C2 ISO worker
+            // matches), and a line number message per line of the sPDF. They are indented (embedded)
+            // messages, so they follow the sPDF's elements: SavePCF writes the rows by sPDF, then row,
+            // and they stand in the sPDF's last element component, on its drawing.
+            foreach (int fid in els.Select(r => r.EL_REF_FID).Distinct())
+            {
+                CII_EL_TBL e0 = els.First(r => r.EL_REF_FID == fid);
+                REF_FILES_TBL file = REF_FILES_TBLs.FirstOrDefault(r => r.FILE_ID == fid);
+                TableFill_SOURCE_TBL_for_C2PCF_ISO_NO(ref ii, e0.EL_REF_AREA, e0.EL_REF_LINENO, e0.EL_REF_PIPESPEC, fid,
+                    file != null ? file.FILE_NAME2 : fid.ToString());
+                foreach (var ln in els.Where(r => r.EL_REF_FID == fid).Select(r => new { r.EL_REF_AREA, LINENO = r.EL_REF_LINENO ?? "" }).Distinct())
+                    TableFill_SOURCE_TBL_for_C2PCF_LINE_NO(ref ii, ln.EL_REF_AREA, ln.LINENO, e0.EL_REF_PIPESPEC, fid);
             }
 
             // Nozzles, anchors, supports and hangers at the nodes of the chosen elements and their bends.
