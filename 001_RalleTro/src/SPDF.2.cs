@@ -529,6 +529,9 @@ namespace RalleTro
             str = "";  //INSUL_THK
             GetAttribute(document, KeyValues.INSUL_THK.ToString(), ref str);
             INSUL_THK = str != "" ? str : "N/A"; ;
+            str = "";  //LINE_NOTEFOR_ISO
+            GetAttribute(document, KeyValues.LINE_NOTEFOR_ISO.ToString(), ref str);
+            LINE_NOTEFOR_ISO = str;
             str = "";  //DATE_DESIGN
             GetAttribute(document, KeyValues.DATE_DESIGN.ToString(), ref str);
             // Each date is set only when the stored text parses. Otherwise it keeps its current
