@@ -221,6 +221,9 @@ namespace S_Report
                             CMBLINE_ID_ORDER = config_SReport.CMBLINE_ID_ORDER,
                             CHK_IDF_AREA = config_SReport.CHKAREAUSED,
                             CHK_PCF_AREA = config_SReport.CHKAREAUSED,
+                            COMP_PCF_AREA = config_SReport.COMP_PCF_AREA,
+                            COMP_PCF_FLUID = config_SReport.COMP_PCF_FLUID,
+                            COMP_PCF_LINE = config_SReport.COMP_PCF_LINE,
                             REF_FILES_TBLs = sReport.REF_FILES_TBLs,
                             IsWithISOSourceforAll = IsEIsOptionOn
                         };
@@ -249,6 +252,9 @@ namespace S_Report
                             config_SReport.LINE_ID_LENGTH = frmLINEID.LINE_ID_LENGTH;
                             config_SReport.LINE_ID_LENGTH2 = frmLINEID.LINE_ID_LENGTH2;
                             config_SReport.CMBLINE_ID_ORDER = frmLINEID.CMBLINE_ID_ORDER;
+                            config_SReport.COMP_PCF_AREA = frmLINEID.COMP_PCF_AREA;
+                            config_SReport.COMP_PCF_FLUID = frmLINEID.COMP_PCF_FLUID;
+                            config_SReport.COMP_PCF_LINE = frmLINEID.COMP_PCF_LINE;
 
                         config_SReport.ConfigsSave(config_SReport.CUSTOMCONFIG);
 

@@ -209,6 +209,9 @@ namespace S_Report
          CHK_PCF_AREA = config_SReport.CHKAREAUSED, 
          CHK_IDF_PIPESPEC = config_SReport.CHKPIPESPECUSED,
          CHK_PCF_PIPESPEC = config_SReport.CHKPIPESPECUSED,
+         COMP_PCF_AREA = config_SReport.COMP_PCF_AREA,
+         COMP_PCF_FLUID = config_SReport.COMP_PCF_FLUID,
+         COMP_PCF_LINE = config_SReport.COMP_PCF_LINE,
          REF_FILES_TBLs = sReport.REF_FILES_TBLs,
      }; 
      // The config is written back before Result is checked, so the choices made in the window are
@@ -239,6 +242,9 @@ namespace S_Report
      config_SReport.LINE_ID_LENGTH = window_LINEID.LINE_ID_LENGTH;
      config_SReport.LINE_ID_LENGTH2 = window_LINEID.LINE_ID_LENGTH2;
      config_SReport.CMBLINE_ID_ORDER = window_LINEID.CMBLINE_ID_ORDER;
+     config_SReport.COMP_PCF_AREA = window_LINEID.COMP_PCF_AREA;
+     config_SReport.COMP_PCF_FLUID = window_LINEID.COMP_PCF_FLUID;
+     config_SReport.COMP_PCF_LINE = window_LINEID.COMP_PCF_LINE;
 
      //If cancel button of 'Confirmation & Review' window was clicked, return.
      if (!window_LINEID.Result)
