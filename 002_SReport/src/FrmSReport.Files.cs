@@ -213,6 +213,7 @@ namespace S_Report
          COMP_PCF_FLUID = config_SReport.COMP_PCF_FLUID,
          COMP_PCF_LINE = config_SReport.COMP_PCF_LINE,
          REF_FILES_TBLs = sReport.REF_FILES_TBLs,
+         IsWithISOSourceforAll = hasLine_No,
      }; 
      // The config is written back before Result is checked, so the choices made in the window are
      // kept even when it is cancelled.
