@@ -303,7 +303,7 @@ namespace S_Report
      }
 
                         //Added to take care of the IsReviewRequired=false situation.
-                        foreach (SPDF sPDF in sPDFs.Where(r => r.IsWithISOSource))
+                        foreach (SPDF sPDF in _sPDFs.Where(r => r.IsWithISOSource))
                         {
                             // These defaults stay in place when the extractor does not set them,
                             // giving "_--_-_-N/A".
