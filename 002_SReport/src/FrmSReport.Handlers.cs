@@ -431,7 +431,7 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Opens the C2 ISO source kept in the picked sPDF for editing: it is written as a PCF to
+        /// Opens the C2 ISO source kept in the picked sPDF for editing: it is written as a DXF to
         /// the working folder and opened there.
         /// </summary>
         public void CmforlstsPDFs_EditC2ISO_Click(object sender, RoutedEventArgs e)
@@ -442,13 +442,16 @@ namespace S_Report
                 MessageBox.Show("[" + sPDF.Name_sPDF2 + "] has no C2 ISO source.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
-            string path = Path.Combine(SReport.DFolder_Config, sPDF.Name_sPDF2 + ".pcf");
+            string path = Path.Combine(SReport.DFolder_Config, sPDF.Name_sPDF2 + ".dxf");
             if (MyFunctions.IsFileExistsAndInUsebyOther(path))
             {
                 MessageBox.Show("Please close the file, [" + path + "] and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            File.WriteAllText(path, sPDF.C2ISOSource);
+            // The stored DXF text has its parentheses escaped; it is written back as ISO-8859-1, as
+            // the sPDF viewer writes it.
+            File.WriteAllLines(path, sPDF.C2ISOSource.Replace(@"\(", "(").Replace(@"\)", ")").Split(new[] { "\r\n" }, StringSplitOptions.None),
+                System.Text.Encoding.GetEncoding("iso-8859-1"));
             OpenInEditor(new List<string>() { path });
         }
 
@@ -461,6 +464,7 @@ namespace S_Report
             string msg = "Do you want to remove the C2 ISO from [" + sPDF.Name_sPDF2 + "]?";
             if (MessageBox.Show(msg, "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK) return;
             sPDF.IsC2ISO = false;
+            sPDF.C2ISOSource = "";
             sPDF.IsTobeUpdated = true;
             lstsPDFs.Items.Refresh();
             if (frmSReportPlotView != null) frmSReportPlotView.lstsPDFs.Items.Refresh();
