@@ -155,8 +155,8 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Shows the sPDF picked in the list: its line numbers and change flags, and the same pick in
-        /// the plot view.
+        /// Shows the sPDF picked in the list: its line numbers, its first page, its change flags, and
+        /// the same pick in the plot view.
         /// </summary>
         public void LstsPDFs_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -174,7 +174,7 @@ namespace S_Report
 
             txtsPDF_FULL_LINE_NO.Text = string.Join(",", SPDF.GetFullLineNos(sPDF.LINE_NO, sPDF.LINE_AREA, sPDF.LINE_CLASS, config_SReport.CHKAREAUSED.ToBool(), config_SReport.CHKPIPESPECUSED.ToBool()).Split(',').Distinct());
             txtsPDF_FULL_LINE_NO.ToolTip = sPDF.Name_sPDF2;
-            imgPDF.Source = sPDF.ImgStatus;
+            SPDF.Loadpdf(imgPDF, sPDF.Path_sPDF, false, false, true);
             chkLayoutChanged.IsChecked = sPDF.IsLayoutChanged;
             chkSupportChanged.IsChecked = sPDF.IsSupportChanged;
             chkLayoutChanged.IsEnabled = true;
