@@ -358,6 +358,8 @@ namespace S_Report
             if (sPDFs.Count == 0) return;
             cmdSPDFSave.IsEnabled = false;
             lblStatus.Content = "Saving sPDFs...";
+            // S-Report's own writes are not changes made outside: the sPDF watcher rests meanwhile.
+            if (Watcher_sPDF != null) Watcher_sPDF_Dispose();
             try
             {
                 await SavesPDFsAsync(sPDFs.Where(r => r.FILE_ID >= 0).Select(r => r.FILE_ID).ToList(), NewSaveProgress());
@@ -366,6 +368,7 @@ namespace S_Report
             finally
             {
                 cmdSPDFSave.IsEnabled = true;
+                Watcher_sPDF_Start(Path.GetDirectoryName(sPDFs.First().Path_sPDF));
             }
             lstsPDFs.Items.Refresh();
             if (frmSReportPlotView != null) frmSReportPlotView.lstsPDFs.Items.Refresh();
@@ -379,7 +382,9 @@ namespace S_Report
             var ids = batch.Where(r => !MyFunctions.IsFileExistsAndInUsebyOther(r.Path_sPDF)).Select(r => r.FILE_ID).ToList();
             if (ids.Count == 0) return;
             IProgress<ProgressReportModel> progress = isShowProgress ? NewSaveProgress() : new Progress<ProgressReportModel>();
+            if (Watcher_sPDF != null) Watcher_sPDF_Dispose();
             await SavesPDFsAsyncforSReport(ids, progress);
+            Watcher_sPDF_Start(Path.GetDirectoryName(sPDFs.First().Path_sPDF));
         }
 
         public async void CmforlstsPDFs_Save_Click(object sender, RoutedEventArgs e)
