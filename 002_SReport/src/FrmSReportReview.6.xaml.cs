@@ -192,7 +192,7 @@ namespace S_Report
                                 ("K36",  myDummy.DP * pressureConvertFactor),
                                 ("K37",  (temperatureConvertFactor == 1 ? myDummy.DT
                                                                         : temperatureConvertFactor > 1 ? (myDummy.DT * temperatureConvertFactor) + 32
-                                                                                                      : (myDummy.DT * temperatureConvertFactor) - 32)),
+                                                                                                      : (myDummy.DT - 32) * temperatureConvertFactor)),
                                 ("K38",  myDummy.DUMMY_RUN_MATDESC),
                                 ("K39",  myDummy.ALLOW * stressConvertFactor),
                                 ("D67",  DateTime.Now.ToString("yyyy-MM-dd")),

@@ -457,7 +457,7 @@ namespace RalleTro.Tools
                 case TemperatureUnits.F_0:
                     return 1;
                 case TemperatureUnits.C_1:
-                    return 0.5263157894736842;
+                    return 0.5555555555555556;
 
             }
             return 1;
