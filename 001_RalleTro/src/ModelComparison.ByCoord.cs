@@ -12,12 +12,16 @@ namespace RalleTro
         /// <summary>
         /// Compares the model of one drawing (target: its SGenM or SReport) with the models it is
         /// checked against (opponents, SGenM or SReport) by node coordinates, and adds a change
-        /// point for each element node of the target that no opponent has within the tolerance
-        /// (layout change), and for each matched node whose restraint types differ (support
-        /// change). Refspanbetween, when positive, is the matching tolerance in the model's length
-        /// unit; otherwise 10 mm or 0.5 in. With IsISOSourceforMultiple only nodes of elements
-        /// whose reference file is the drawing's (EL_REF_FID of the target's elements) are
-        /// compared, since the source then holds several drawings.
+        /// point for each elbow, reducer or reducing flange node of the target that no opponent has
+        /// within the tolerance (layout change, noted as "Elbow changed." and so on, the names the
+        /// change review lists), and for each node whose restraint types differ from the matched
+        /// node's, or that has restraints and no match (support change, noted as "Support type(s),
+        /// GUI to be added." or, for all of a node's types, "Support type(s)-all, ..."; the change
+        /// review puts the node in place of "Support type(s),"). Refspanbetween, when positive, is
+        /// the matching tolerance in the model's length unit; otherwise 10 mm or 0.5 in. With
+        /// IsISOSourceforMultiple only nodes of elements whose reference file is the drawing's
+        /// (EL_REF_FID of the target's elements) are compared, since the source then holds several
+        /// drawings.
         /// </summary>
         public static void TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes sPDFViewMode, string name_sPDF2, string northDir, Unit_Ls unitL,
             IEnumerable<object> opponents, object target, List<CNG_POINT_TBL> cNG_POINT_TBLs,
@@ -67,16 +71,19 @@ namespace RalleTro
                 string newTypes = RestTypes(rests, node);
                 if (match == null)
                 {
-                    isLayoutChanged = true;
-                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, 0, els, $"Node {node} is not in the compared model", "", "", newTypes));
+                    string kind = NodeKind(els, node);
+                    string supportNote = newTypes == "" ? "" : SupportNote("", newTypes);
+                    if (kind == "" && supportNote == "") continue;
+                    if (kind != "") isLayoutChanged = true;
+                    if (supportNote != "") isSupportChanged = true;
+                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, 0, els, kind == "" ? "" : kind + " changed.", supportNote, "", newTypes));
                     continue;
                 }
                 string oldTypes = RestTypes(matchRests, match.COOR_NODE);
                 if (oldTypes != newTypes)
                 {
                     isSupportChanged = true;
-                    string note = oldTypes == "" ? $"Support {newTypes} added" : newTypes == "" ? $"Support {oldTypes} removed" : $"Support {oldTypes} changed to {newTypes}";
-                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, match.COOR_NODE, els, "", note, oldTypes, newTypes));
+                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, match.COOR_NODE, els, "", SupportNote(oldTypes, newTypes), oldTypes, newTypes));
                 }
             }
         }
@@ -104,6 +111,35 @@ namespace RalleTro
         {
             if (rests == null) return "";
             return string.Join(", ", rests.Where(r => r.REST_NODE == node).Select(r => CII_REST_TBL.STR_REST_TYPE(r.REST_TYPE)).Distinct().OrderBy(r => r));
+        }
+
+        /// <summary>
+        /// "Elbow" where a bend element ends at the node, "Reducer" at a reducer's end, "Reducing
+        /// Flange" where a rigid meets pipe of two sizes; "" for any other node.
+        /// </summary>
+        private static string NodeKind(List<CII_EL_TBL> els, int node)
+        {
+            var at = els.Where(r => r.EL_FROM == node || r.EL_TO == node).ToList();
+            if (at.Any(r => r.EL_TO == node && r.EL_BENDAUX > 0)) return "Elbow";
+            if (at.Any(r => r.EL_REDAUX > 0)) return "Reducer";
+            if (at.Any(r => r.EL_RBAUX > 0) && at.Select(r => r.EL_OD).Distinct().Count() > 1) return "Reducing Flange";
+            return "";
+        }
+
+        /// <summary>
+        /// The support note from the compared node's types to the node's types (each as RestTypes
+        /// gives them): one line for the types to be added and one for those to be removed.
+        /// </summary>
+        private static string SupportNote(string oldTypes, string newTypes)
+        {
+            if (oldTypes == "") return $"Support type(s)-all, {newTypes} to be added.";
+            if (newTypes == "") return $"Support type(s)-all, {oldTypes} to be removed.";
+            var olds = oldTypes.Split(new[] { ", " }, StringSplitOptions.None);
+            var news = newTypes.Split(new[] { ", " }, StringSplitOptions.None);
+            var lines = new List<string>();
+            if (news.Except(olds).Any()) lines.Add($"Support type(s), {string.Join(", ", news.Except(olds))} to be added.");
+            if (olds.Except(news).Any()) lines.Add($"Support type(s), {string.Join(", ", olds.Except(news))} to be removed.");
+            return string.Join("\r\n", lines);
         }
 
         private static CNG_POINT_TBL NewPoint(int id, string name_sPDF2, string northDir, CII_COOR_TBL coor, int node, int oldNode,
