@@ -227,11 +227,11 @@ namespace RalleTro.Tools
             Sheets sheets = workbookPart.Workbook.Sheets;
             Sheet source = sheets.Elements<Sheet>().First(r => r.Name == sourceSheetName);
             var sourcePart = (WorksheetPart)workbookPart.GetPartById(source.Id);
-            WorksheetPart copy = workbookPart.AddNewPart<WorksheetPart>();
-            using (System.IO.Stream stream = sourcePart.GetStream()) copy.FeedData(stream);
-            foreach (IdPartPair part in sourcePart.Parts) copy.AddPart(part.OpenXmlPart, part.RelationshipId);
-            foreach (ExternalRelationship rel in sourcePart.ExternalRelationships) copy.AddExternalRelationship(rel.RelationshipType, rel.Uri, rel.Id);
-            foreach (HyperlinkRelationship rel in sourcePart.HyperlinkRelationships) copy.AddHyperlinkRelationship(rel.Uri, rel.IsExternal, rel.Id);
+            // Added through another package, the sheet comes back with copies of its drawings and
+            // other parts, which no two sheets may share.
+            WorksheetPart copy;
+            using (var temp = SpreadsheetDocument.Create(new MemoryStream(), document.DocumentType))
+                copy = workbookPart.AddPart(temp.AddWorkbookPart().AddPart(sourcePart));
             uint sheetId = sheets.Elements<Sheet>().Max(r => r.SheetId.Value) + 1;
             var sheet = new Sheet { Id = workbookPart.GetIdOfPart(copy), SheetId = sheetId, Name = SheetName(newSheetName) };
             if (isAtEnd) sheets.Append(sheet); else sheets.InsertAfter(sheet, source);
