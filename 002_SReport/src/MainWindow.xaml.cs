@@ -203,6 +203,9 @@ namespace S_Report
 				// restraintMsg is filled here and shown only after the grid has been built.
 				sReport.TableFill_LOADS_TBLs(removeRestTableDues, LOADS_TBL.ValidTs, ref restraintMsg);
 				sReport.TableFill_LOADS_VG_TBLs();
+				// The trunnion (dummy leg) calculations take their loads from this table; the review
+				// window exports them.
+				sReport.TableFill_DUMMY_CALC_TBL();
 
 				// ISO names and line numbers are written into the load rows, so this must run
 				// after the load table has been filled.
