@@ -209,7 +209,7 @@ namespace S_Report
                 var bitmapImageSource = Clipboard.GetImage();
                 // The detail letter comes from the last character of the control name. A trailing
                 // digit 1 to 4 plus 64 gives 'A' to 'D', so imgDetail2 becomes "DETAIL B".
-                DETAIL_3D detData = new DETAIL_3D(wsPDF.Path_sPDF, $"DETAIL {Convert.ToChar( SelectedImageDetail.Name.Right(1).ToInt32() + 64)}", bitmapImageSource);
+                DETAIL_3D detData = new DETAIL_3D(wsPDF.Name_sPDFID, $"DETAIL {Convert.ToChar( SelectedImageDetail.Name.Right(1).ToInt32() + 64)}", bitmapImageSource);
                 bool isNew = true;
                 // The editor gets the coordinate node numbers in ascending order.
                 List<int> node_ints = wsPDF.sReport.CII_COOR_TBLs.Select(r => r.COOR_NODE).ToList().OrderBy(r => r).Select(r => r).ToList();
