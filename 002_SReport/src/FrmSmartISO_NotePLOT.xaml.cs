@@ -84,9 +84,9 @@ namespace S_Report
                     var topIN = r1.COOR_REF_PSIZEN.ToString().ODfromNPS();
                     if (topIN.IsNumeric())
                     {
-                        // OD in mm is converted to inches before scaling by GPS, e.g. 114.3 mm
-                        // gives 4.5 * GPS.
-                        if (UNIT_L == Unit_Ls.mm)
+                        // OD in mm is converted to inches for an inch model before scaling by
+                        // GPS, e.g. 114.3 mm gives 4.5 * GPS.
+                        if (UNIT_L == Unit_Ls.inch)
                             gr = topIN.ToDouble() / 25.4 * GPS;
                         else
                             gr = topIN.ToDouble() * GPS;

@@ -60,9 +60,9 @@ namespace S_Report
             }
             nODE_3Ds.Clear();
 
-            // Search radius for nearby beams, in model units before GPS scaling: 240 in mm, 6000
+            // Search radius for nearby beams, in model units before GPS scaling: 240 in inch, 6000
             // otherwise.
-            double len1 = (Unit_L == Unit_Ls.mm) ? 240 : 6000;
+            double len1 = (Unit_L == Unit_Ls.inch) ? 240 : 6000;
             // A node that is both a restraint and an end node would otherwise get two overlapping
             // labels.
             var restNODEs = sPDF.sReport.RestNodes.Union(sPDF.sReport.EndNodes).Distinct().ToList();
@@ -92,9 +92,9 @@ namespace S_Report
                             if (vx.Length != 0) vx.Normalize();
                         }
                     }
-                    // gr is OD times GPS; in mm units the OD is divided by 25.4 first, e.g. OD
+                    // gr is OD times GPS; in inch units the OD is divided by 25.4 first, e.g. OD
                     // 168.3 gives 6.626 * GPS. A non-numeric OD leaves gr at 0.
-                    if (topIN.IsNumeric()) gr = topIN.ToDouble() * GPS / ((Unit_L == Unit_Ls.mm) ? 25.4 : 1);
+                    if (topIN.IsNumeric()) gr = topIN.ToDouble() * GPS / ((Unit_L == Unit_Ls.inch) ? 25.4 : 1);
 
                     // Only plan distance (X, Z) counts; elevation is ignored, so a beam directly
                     // above or below still counts as near.
