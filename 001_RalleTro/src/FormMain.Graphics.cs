@@ -42,7 +42,8 @@ namespace RalleTro
         /// Builds the report's elements (all when eL_IDs is null) from its CII tables into the
         /// report's EL_3DMs: latest reports as revised models, older ones and S-Gen references
         /// as transparent reference models. Each element keeps the source files and the sPDF it
-        /// belongs to. The line/pipe spec tables and the area/spec key flags do not change the meshes.
+        /// belongs to, and takes its design data from the line/pipe spec tables (keyed by area and
+        /// pipe spec as the flags say), as the rebuilt elements lose what was set on the old ones.
         /// </summary>
         static public void Create_Elements3D_sReport(SReport _sReport, SPDF sPDF, bool isLastestsReport, List<REF_FILES_TBL> rEF_FILES_TBLs,
             List<int> eL_IDs, List<S_LINE_SPEC_TBL> s_LINE_SPEC_TBLs, List<S_PIPE_SPEC_TBL> s_PIPE_SPEC_TBLs,
@@ -58,6 +59,7 @@ namespace RalleTro
                 eL_3D.sPDF = sPDF;
                 if (rEF_FILES_TBLs != null) eL_3D.REF_FILES_TBLs = rEF_FILES_TBLs;
             }
+            EL_PRITERO.UpdatePrjSpecDBValues(sReport.EL_3DMs, s_LINE_SPEC_TBLs, s_PIPE_SPEC_TBLs, isAreaKey, isPipeSpecKey);
         }
 
         /// <summary>
