@@ -152,8 +152,8 @@ namespace S_Report
                 txtOrigin.Text = string.Format("NORTH=-Z;NODE={0}", x);
             }
 
-            // Foot units are shown as feet and inches; other units are rounded to whole numbers.
-            if (sReport.COOR_UNIT_L == Unit_Ls.ft)
+            // Inch models are shown in feet and inches; other units are rounded to whole numbers.
+            if (sReport.COOR_UNIT_L == Unit_Ls.inch)
             {
                 // With north along -X, east is -Z and north is -X; otherwise east is +X and north
                 // is -Z. Y is always the elevation.
