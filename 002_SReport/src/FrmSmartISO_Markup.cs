@@ -326,8 +326,10 @@ namespace S_Report
 
             if (frmDetaildat.IsOK)
             {
-                // Only the description is refreshed here. The name text block keeps its old text.
+                // Name and description are refreshed, as on add, so the next edit or delete finds
+                // the detail under the name the editor gave it.
                 SetBordernTextLocation();
+                SelectedNameDetail.Text = detData.Name_Detail;
                 SelectedDescDetail.Text = detData.Desc_Detail;
             }
 
