@@ -362,10 +362,9 @@ namespace S_Report
 
                     foreach (var r1_3 in results_HANGER)
                     {
-                        // The load's NODE is compared with EL_ID here; when nothing matches, the
-                        // line number is taken from an element whose bend sits on that node
-                        // instead.
-                        CII_EL_TBL cII_EL_TBL = sReport.CII_EL_TBLs.Where(r => r.EL_ID == r1_3.LOAD_TBL.NODE).FirstOrDefault();
+                        // The line number is taken from the element ending at the load's node;
+                        // when none does, from an element whose bend sits on that node instead.
+                        CII_EL_TBL cII_EL_TBL = sReport.CII_EL_TBLs.Where(r => r.EL_TO == r1_3.LOAD_TBL.NODE).FirstOrDefault();
                         if (cII_EL_TBL != null)
                         {
                             r1_3.LOAD_TBL.LINENO = cII_EL_TBL.EL_REF_LINENO;
