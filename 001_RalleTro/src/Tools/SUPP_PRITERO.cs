@@ -106,8 +106,9 @@ namespace RalleTro.Tools
 
         private bool isSelected;
         /// <summary>
-        /// Selecting paints the meshes SColor and the load lines SLColor; deselecting gives back the
-        /// review colour or each mesh's own, and DLColor to the lines.
+        /// Selecting paints the meshes SColor itself (the views tell a selected support by that brush)
+        /// and the load lines SLColor; deselecting gives back the review colour or each mesh's own
+        /// (see-through for anchors), and DLColor to the lines.
         /// </summary>
         public virtual bool IsSelected
         {
@@ -119,7 +120,7 @@ namespace RalleTro.Tools
                 foreach (var mv3 in V3Ds)
                 {
                     Brush b = isSelected ? SColor : (RColor ?? mv3.DColor);
-                    mv3.Fill = seeThrough && b is SolidColorBrush sb ? sb.ApplyTranspancy(Transparency) : b;
+                    mv3.Fill = !isSelected && seeThrough && b is SolidColorBrush sb ? sb.ApplyTranspancy(Transparency) : b;
                 }
                 foreach (var lv3 in L3Ds)
                     lv3.Color = isSelected ? SLColor : DLColor;
