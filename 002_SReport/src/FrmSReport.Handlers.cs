@@ -259,14 +259,15 @@ namespace S_Report
                 s.IsTobeUpdated = true;
             Update_CII_EL_TBL_LINENO_AND_LOADS_TBL_LINENO_Per_REFsPDF(eL_IDs);
 
-            lstEL.ItemsSource = null;
-            lstEL.ItemsSource = sReport.EL_3DMs;
             lstsPDFs.Items.Refresh();
             if (frmSReportPlotView != null)
             {
                 frmSReportPlotView.lstsPDFs.Items.Refresh();
                 frmSReportPlotView.ShowPlot();
             }
+            // Bound again after the plot has made the elements anew.
+            lstEL.ItemsSource = null;
+            lstEL.ItemsSource = sReport.EL_3DMs;
             MessageBox.Show(string.Format("{0} elements have been converted to reference.", eL_IDs.Count), "Confirmation", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
@@ -465,7 +466,7 @@ namespace S_Report
         /// </summary>
         public void CmforlstsPDFs_RemoveC2ISO_Click(object sender, RoutedEventArgs e)
         {
-            if (!(lstsPDFs.SelectedItem is SPDF sPDF) || !sPDF.IsC2ISO) return;
+            if (!(lstsPDFs.SelectedItem is SPDF sPDF) || !(sPDF.IsC2ISO || sPDF.C2ISOSource != "")) return;
             string msg = "Do you want to remove the C2 ISO from [" + sPDF.Name_sPDF2 + "]?";
             if (MessageBox.Show(msg, "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK) return;
             sPDF.IsC2ISO = false;
