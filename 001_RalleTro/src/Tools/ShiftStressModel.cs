@@ -18,8 +18,7 @@ namespace RalleTro.Tools
         public EL_PRITERO EL_Bend2_PreView { get; set; }
         public EL_PRITERO EL_Bend2 { get; set; }
         /// <summary>
-        /// Removes the bend markers and element lines from the viewport and adds the support lines
-        /// back.
+        /// Removes the bend markers, the element lines and the support lines from the viewport.
         /// </summary>
         public void Reset(HelixViewport3D viewPort, List<EL_PRITERO> eL_3DMs, List<SUPP_PRITERO> sUPP_3DMs)
         {
@@ -35,7 +34,7 @@ namespace RalleTro.Tools
             {
                 foreach (var l in s.L3Ds)
                 {
-                    viewPort.Children.Add(l);
+                    viewPort.Children.Remove(l);
                 }
             }
         }
