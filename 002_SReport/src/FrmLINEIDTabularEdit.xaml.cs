@@ -100,8 +100,9 @@ namespace S_Report
 
             foreach (var fLine in sPDFvsLINENos)
             {
-                // Each entry is split on "|", and every piece is validated on its own.
-                lstFull_Line_No.AddRange(fLine.FULL_LINE_NO.Split2("|"));
+                // Each entry is split on ",", the separator its line numbers are held and typed with,
+                // and every piece is validated on its own.
+                lstFull_Line_No.AddRange(fLine.FULL_LINE_NO.Split2(","));
             }
             if(isAreaUsedAsKey && isPipeSpecUsedAsKey)
             {
@@ -266,9 +267,9 @@ namespace S_Report
             // The column count comes from the first row only. When the clipboard has no non-blank
             // rows, irows and jcols both stay 0.
             if (irows > 0) jcols = arrayClipboardData[0].Length;
-            // The anchor row is its index in a copy of the list ordered by NAME_sPDF. The anchor
-            // column is the display index of the first selected cell.
-            int iTemp1 = sPDFvsLINENos.OrderBy(r => r.NAME_sPDF).ToList().IndexOf(grdLineID.SelectedCells[0].Item as SPDFvsLINENo);
+            // The anchor row is the first selected cell's entry's index in the list, whose order the
+            // grid shows (by FILE_ID). The anchor column is the display index of that cell.
+            int iTemp1 = sPDFvsLINENos.IndexOf(grdLineID.SelectedCells[0].Item as SPDFvsLINENo);
             int iTemp2 = grdLineID.SelectedCells[0].Column.DisplayIndex;
             // These are saved in the static fields so the caller can select the anchor cell again
             // after the grid refreshes.
@@ -375,9 +376,9 @@ namespace S_Report
             //---------------------------------------
             for (int j = 0; j < grdLineID.SelectedCells.Count; j++)
             {
-                // The row's FILE_ID is used as the index into sPDFvsLINENos, not the row's
-                // position in the grid.
-                istart = (grdLineID.SelectedCells[j].Item as SPDFvsLINENo).FILE_ID;
+                // The row's entry is found by its index in sPDFvsLINENos, which is its position in
+                // the grid.
+                istart = FrmLINEIDTabularEdit.sPDFvsLINENos.IndexOf(grdLineID.SelectedCells[j].Item as SPDFvsLINENo);
                 jstart = grdLineID.SelectedCells[j].Column.DisplayIndex;
                 string PropPath = GetBindingPath(grdLineID, jstart);
                 sPDFvsLINENos[istart].SetValuebyName(PropPath, "_");

@@ -219,10 +219,12 @@ namespace S_Report
 
         /// <summary>
         /// Copies the gap and friction settings, including their ignore-zero switches, and the area
-        /// and pipe spec key switches into the report engine.
+        /// and pipe spec key switches into the report engine, and its north direction to
+        /// EL_PRITERO, from which the coordinate and load rows turn X/Z into north and east.
         /// </summary>
         public void AssingConfigs(Tools.SReport _sReport, Config_SReport config_SReport)
         {
+            EL_PRITERO.NorthDir = _sReport.NorthDir;
             _sReport.STDGap = config_SReport.C2ISO_STDGAP.ToDouble();
             _sReport.IsIgnore_ZEROAndLessGap = config_SReport.ISC2ISO_IGNOREZEROANDLESSGAP.ToBool();
             _sReport.STDMu = config_SReport.C2ISO_STDMU.ToDouble();
