@@ -102,14 +102,14 @@ namespace S_Report
                 }                
                 
                 // Escape cancels a pending two-bend coordinate shift only after confirmation.
-                // Reset restores element and support models, and clearing the field ends shift
-                // mode.
+                // Reset takes the bends and the S-Gen model lines off the view, and clearing the
+                // field ends shift mode.
                 if(shiftStressModel!=null && e.Key == Key.Escape)
                 {
                     MessageBoxResult result = MessageBox.Show("Do you want to cancel shifting coordinates by matching two bends?", "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                     if (result == MessageBoxResult.OK)
                     {
-                        shiftStressModel.Reset(this.MainViewPort, eL_3DMs_sGenMs, sUPP_3DMs_sGenMs);
+                        shiftStressModel.Reset(this.SortViewPort, eL_3DMs_sGenMs, sUPP_3DMs_sGenMs);
                         shiftStressModel = null;
                     }
                 }

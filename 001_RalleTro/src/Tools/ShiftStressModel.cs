@@ -18,9 +18,10 @@ namespace RalleTro.Tools
         public EL_PRITERO EL_Bend2_PreView { get; set; }
         public EL_PRITERO EL_Bend2 { get; set; }
         /// <summary>
-        /// Removes the bend markers, the element lines and the support lines from the viewport.
+        /// Removes the bend markers, the element lines and the support lines from the sorting visual
+        /// the plot view draws them in.
         /// </summary>
-        public void Reset(HelixViewport3D viewPort, List<EL_PRITERO> eL_3DMs, List<SUPP_PRITERO> sUPP_3DMs)
+        public void Reset(SortingVisual3D viewPort, List<EL_PRITERO> eL_3DMs, List<SUPP_PRITERO> sUPP_3DMs)
         {
             if (EL_Bend1_PreView != null) viewPort.Children.Remove(EL_Bend1_PreView.V3D);
             if (EL_Bend1 != null) viewPort.Children.Remove(EL_Bend1.V3D);
