@@ -43,6 +43,8 @@ public partial class FrmOptions
     {
         InitializeComponent();
         config_SReport = _config_SReport;
+        // The set active on opening, which Save and Cancel compare with the set chosen.
+        OldCustomConfig = config_SReport.CUSTOMCONFIG;
         PrjSpecDB_SReport = _prjSpecDB_SReport;
         SGENUserDB = _sGenUserDB;
         License_SReport = _license_SReport;
