@@ -15,7 +15,8 @@ namespace RalleTro
     {
         #region "Properties for sPDF"
 
-        public int FILE_ID = 0;
+        // A property, as the sPDF lists (main window, plot view, sPDF pick) show it through a binding.
+        public int FILE_ID { get; set; } = 0;
         public DateTime Date_PDF;
         public DateTime Date_ISOSource;
         public DateTime Date_sPDF;
