@@ -204,7 +204,7 @@ namespace S_Report
             MenuItem mnuViewOptions = new MenuItem { Header = "_View Options" };
             foreach (MenuItem m in new[] { mnuViewOption_ViewCoordinates, mnuViewOption_SmartDisplay, mnuViewOption_Smart_Node, mnuViewOption_Smart_Load, mnuViewOption_Smart_Displ,
                                            mnuViewOption_Smart_NozzleSPad, mnuViewOption_Smart_Column, mnuViewOption_Smart_Dim, mnuViewOption_Smart_HotDeformed })
-                mnuViewOptions.Items.Add(m);
+                (m.Name.Contains("_Smart_") ? mnuViewOption_SmartDisplay : mnuViewOptions).Items.Add(m);
             mnuFindElement.Command = RalleTro.Tools.MyCommands.FindElement;
             mnuViewOption_ViewCoordinates.Command = RalleTro.Tools.MyCommands.ShowCoordinates;
             mnuViewOption_Smart_Node.Command = cmforMainViewPort_Smart_Node.Command = RalleTro.Tools.MyCommands.ShowNodes;
@@ -370,7 +370,7 @@ namespace S_Report
                                                   cmforMainViewPort_Smart_NozzleSPad, cmforMainViewPort_Smart_Column, cmforMainViewPort_Smart_Dim, cmforMainViewPort_Smart_HotDeformed,
                                                   cmforMainViewPort_Separator4, cmforMainViewPort_SlectElements, cmforMainViewPort_Separator5, cmforMainViewPort_CreateSmartISOBatchperSelected,
                                                   cmforMainViewPort_TextIsVisible, cmforMainViewPort_TextDir })
-                cmforMainViewPort.Items.Add(c);
+                (c.Name.Contains("_Smart_") ? cmforMainViewPort_SmartDisplay.Items : cmforMainViewPort.Items).Add(c);
             grdMainViewPort.ContextMenu = cmforMainViewPort;
             grdMainViewPort.Background = System.Windows.Media.Brushes.White;
             MainViewPort.Children.Add(SortViewPort);
