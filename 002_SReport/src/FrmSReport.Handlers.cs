@@ -514,14 +514,23 @@ namespace S_Report
             ShowSmartISOs(ids);
         }
 
+        /// <summary>
+        /// Opens the Smart ISO window for the given sPDFs when the licence holds Smart ISO (item 3);
+        /// the Options resolution is in dpi, the window takes it as a factor of the screen's 96 dpi.
+        /// </summary>
         private void ShowSmartISOs(List<int> fILE_IDs)
         {
+            if (!License_SReport.Licensed_Items.Contains(3))
+            {
+                MessageBox.Show("Sorry, selected license file doesn't include Smart ISO creation.", "Warning", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
             var wsPDFs = sPDFs.Where(r => fILE_IDs.Contains(r.FILE_ID)).OrderBy(r => r.Name_sPDF).ToList();
             if (wsPDFs.Count == 0) return;
             string stressedBy = config_SReport.STRESSEDBY != "" ? config_SReport.STRESSEDBY : System.Windows.Forms.SystemInformation.UserName;
             FrmSmartISO frmSmartISO = new FrmSmartISO(sPDFs, wsPDFs, sReport, StrSteels,
                 config_SReport.CHKAREAUSED.ToBool(), config_SReport.chkMarkUpforNorth.ToBool(),
-                (float)config_SReport.NORTHMARK_SIZE.ToDouble(), (float)config_SReport.SMART_ISO_RESOLUTION.ToDouble(),
+                (float)config_SReport.NORTHMARK_SIZE.ToDouble(), (float)(config_SReport.SMART_ISO_RESOLUTION.ToDouble() / 96),
                 config_SReport.chkSISORefOnly.ToBool(), stressedBy)
             {
                 Owner = this,
