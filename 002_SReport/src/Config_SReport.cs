@@ -107,7 +107,7 @@ namespace S_Report
         public string chkMarkUpforNorth { get; set; } = "FALSE";
         public string chkSISORefOnly { get; set; } = "FALSE";
         public string NORTHMARK_SIZE { get; set; } = "1.0";
-        public string SMART_ISO_RESOLUTION { get; set; } = "1.0";
+        public string SMART_ISO_RESOLUTION { get; set; } = "150";
         private string _chkShowSTDSuppTags = "TRUE";
         public string chkMaxDisplTblforLoadTbl { get; set; } = "FALSE";
         public string chkShowModuleName { get; set; } = "FALSE";
