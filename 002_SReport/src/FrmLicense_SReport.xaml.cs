@@ -239,7 +239,7 @@ namespace S_Report
                     case Companies.SK: imgSK.Visibility = Visibility.Visible; break;
                     case Companies.GARNEMEX: imgGARNEMEX.Visibility = Visibility.Visible; break;
                     case Companies.SELTATOR: imgSELTATOR.Visibility = Visibility.Visible; break;
-                    case Companies.HITECHENG: imgCYDENIX.Visibility = Visibility.Visible; break;
+                    case Companies.CYDENIX: imgCYDENIX.Visibility = Visibility.Visible; break;
                     case Companies.STD: imgSTD.Visibility = Visibility.Visible; break;
                     case Companies.VELRIVEX: imgVELRIVEX.Visibility = Visibility.Visible; break;
                 }

@@ -111,7 +111,7 @@ namespace S_Report
             lblProgress.Text = (donesPDFs.Count + 1).ToString() + " of " + wsPDFs.Count.ToString();
             Title = "Creating Smart ISO for " + wsPDF.Name_sPDF2;
 
-            if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HITECHENG)
+            if (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.CYDENIX)
             {
                 imgLogo.Visibility = System.Windows.Visibility.Collapsed;
                 brdPrjNameLabel.Visibility = System.Windows.Visibility.Visible;
@@ -301,7 +301,7 @@ namespace S_Report
                 grpShowLoadsOption.Visibility = System.Windows.Visibility.Visible;
                 // The HITECH license uses its own load table layout; the other load grid stays
                 // collapsed.
-                var grdLoads = (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.HITECHENG) ? grdSupportLoadsHTE : grdSupportLoads;
+                var grdLoads = (RalleTro.Tools.MyLicense.Company == RalleTro.Tools.Companies.CYDENIX) ? grdSupportLoadsHTE : grdSupportLoads;
                 if (OptShowLoads == 1)
                 {
                     grdLoads.Visibility = System.Windows.Visibility.Visible;

@@ -65,7 +65,7 @@ namespace S_Report
             grdSupportLoads.Children.Clear();
             grdSupportLoadsHTE.Children.Clear();
             // The licensee's own load grid, the one ShowPlot makes visible for the table.
-            var grdTable = MyLicense.Company == Companies.HITECHENG ? grdSupportLoadsHTE : grdSupportLoads;
+            var grdTable = MyLicense.Company == Companies.CYDENIX ? grdSupportLoadsHTE : grdSupportLoads;
             if (sPDF.sReport == null || optShowLoads == 2) return;
 
             var loads = sPDF.sReport.LOADS_TBLs.Where(r => r.CASE == "MAX" && r.COOR_TBL != null).OrderBy(r => r.COOR_TBL.COOR_NODE).ToList();

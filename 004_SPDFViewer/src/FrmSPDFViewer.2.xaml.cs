@@ -50,7 +50,7 @@ namespace SPDFViewer
                     case "HWENC":
                         MyLicense.SetCompany(Companies.HWENC); break;
                     case "HITECHENG":
-                        MyLicense.SetCompany(Companies.HITECHENG); break;
+                        MyLicense.SetCompany(Companies.CYDENIX); break;
                     case "SGC":
                         MyLicense.SetCompany(Companies.SGC); break;
                     case "PRIVALOR":

@@ -154,7 +154,7 @@ namespace RalleTro.Tools
                     company = Companies.SELTATOR;
                     break;
                 case "HI-TECH ENG":
-                    company = Companies.HITECHENG;
+                    company = Companies.CYDENIX;
                     break;
                 case "SGC eTEC E&C":
                     company = Companies.SGC;

@@ -28,7 +28,6 @@ namespace RalleTro.Tools
         CYDENIX,
         SGC,
         PRIVALOR,
-        HITECHENG,
         VELRIVEX,
         한화E_C,
         // Companies and layouts the programs compare with or pick (report layouts by name, e.g.
