@@ -1,4 +1,4 @@
-// Segments_SEGM_SORT2_C2PCF as S-Gen (003_SGen/src/SGen.4.cs) has it: SReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF calls it on its own PCF tables.
+// Segments_SEGM_SORT2 as S-Gen (003_SGen/src/SGen.4.cs) has it: SReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF runs it on its PCF tables, SGenM on the model's own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +16,18 @@ namespace RalleTro.Tools
         /// </summary>
         private void Segments_SEGM_SORT2_C2PCF(List<int> _juncNodes, List<int> _bendNodes)
         {
+            Segments_SEGM_SORT2(PCF_SEGM_TBLs, PCF_COOR_TBLs, PCF_BEND_TBLs, CII_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList(),
+                _juncNodes, _bendNodes, Segment_Reverse_C2PCF);
+        }
+
+        /// <summary>
+        /// The sort on the given segment, coordinate and bend tables, with the restraint nodes,
+        /// junction and bend nodes; segmentReverse turns a segment round in its owner's tables.
+        /// SReport runs it on its PCF tables, SGenM on the model's own.
+        /// </summary>
+        internal static void Segments_SEGM_SORT2(List<REF_SEGM_TBL> segms, List<CII_COOR_TBL> coors, List<CII_BEND_TBL> bends, List<int> restNodes,
+            List<int> _juncNodes, List<int> _bendNodes, Action<int> segmentReverse)
+        {
             int i = 0, j = 0, k = 0, k2 = 0, ws = 0, we = 0;
             List<int> addConnSEGM_IDs = new List<int>(), addConnSNODES = new List<int>(), addConnENODES = new List<int>(), addConnConnPart = new List<int>();
             List<bool> addConnConnRev = new List<bool>();
@@ -26,22 +38,21 @@ namespace RalleTro.Tools
             bool loop1END = false;
             var flagNTICS = false;
             string flgNTICS_dir = "";
-            List<int> restNodes = CII_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList();
 
-            foreach (var r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_STYPE == 0 && r.SEGM_ETYPE == 0))
+            foreach (var r1 in segms.Where(r => r.SEGM_STYPE == 0 && r.SEGM_ETYPE == 0))
                 r1.SEGM_HEADERTYPE = 0;
 
             // ToList takes a snapshot before segments are reversed inside the loop. Short segments
             // touching a bend become type 9. One that ends at a bend is reversed so the bend node
             // becomes its start, which the bend lookup further down depends on.
-            foreach (var r5 in PCF_SEGM_TBLs.Where(r => (r.SEGM_STYPE == 0 || r.SEGM_STYPE == 1) && r.SEGM_ETYPE == 0 && r.SEGM_NUMEL < 3).ToList())
+            foreach (var r5 in segms.Where(r => (r.SEGM_STYPE == 0 || r.SEGM_STYPE == 1) && r.SEGM_ETYPE == 0 && r.SEGM_NUMEL < 3).ToList())
             {
                 if (_bendNodes.Contains(r5.SEGM_SNODE))
                     r5.SEGM_HEADERTYPE = 9;
                 else if (_bendNodes.Contains(r5.SEGM_ENODE))
                 {
                     r5.SEGM_HEADERTYPE = 9;
-                    Segment_Reverse_C2PCF(r5.SEGM_ID);
+                    segmentReverse(r5.SEGM_ID);
                 }
                 else if (r5.SEGM_STYPE == 1 && r5.SEGM_STYPE == 0 && restNodes.Contains(r5.SEGM_ENODE)) //first segment w const
                     r5.SEGM_HEADERTYPE = 10;
@@ -50,8 +61,8 @@ namespace RalleTro.Tools
 
             // Both ends use inner joins, so a type 0 segment whose node has no coordinate row is
             // not reoriented here.
-            var rs3 = (from r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 0)
-                       join r2 in PCF_COOR_TBLs on r1.SEGM_SNODE equals r2.COOR_NODE
+            var rs3 = (from r1 in segms.Where(r => r.SEGM_HEADERTYPE == 0)
+                       join r2 in coors on r1.SEGM_SNODE equals r2.COOR_NODE
                        select new
                        {
                            r1.SEGM_ID,
@@ -62,7 +73,7 @@ namespace RalleTro.Tools
                            Y_S = r2.COOR_Y,
                            Z_S = r2.COOR_Z
                        } into a
-                       join r3 in PCF_COOR_TBLs on a.SEGM_ENODE equals r3.COOR_NODE
+                       join r3 in coors on a.SEGM_ENODE equals r3.COOR_NODE
                        select new
                        {
                            a.SEGM_ID,
@@ -83,18 +94,18 @@ namespace RalleTro.Tools
                 // and ties go to X. Start (10,0,5) to end (2,0,7) has X travel 8 against Z travel
                 // 2, so it is reversed.
                 if (System.Convert.ToInt32(rs.SEGM_EPSIZE) > System.Convert.ToInt32(rs.SEGM_SPSIZE))
-                    Segment_Reverse_C2PCF(rs.SEGM_ID);
+                    segmentReverse(rs.SEGM_ID);
                 else if (rs.SEGM_EPSIZE == rs.SEGM_SPSIZE)
                 {
                     if (SM.Abs(rs.X_S - rs.X_E) >= SM.Abs(rs.Z_S - rs.Z_E))
                     {
                         if (rs.X_S > rs.X_E)
-                            Segment_Reverse_C2PCF(rs.SEGM_ID);
+                            segmentReverse(rs.SEGM_ID);
                     }
                     else
                     {
                         if (rs.Z_S > rs.Z_E)
-                            Segment_Reverse_C2PCF(rs.SEGM_ID);
+                            segmentReverse(rs.SEGM_ID);
                     }
                 }
             }
@@ -102,12 +113,12 @@ namespace RalleTro.Tools
             // Union compares anonymous types by value, so this is a duplicate-free set of
             // junction, bend reference and restraint nodes.
             var rs3_1 = _juncNodes.Select(r1 => new { NODE = r1 }).Distinct().Union(
-                PCF_BEND_TBLs.Select(r2 => new { NODE = r2.BEND_REF_NODE }).Distinct()).Union(
-                CII_REST_TBLs.Select(r3 => new { NODE = r3.REST_NODE }).Distinct());
+                bends.Select(r2 => new { NODE = r2.BEND_REF_NODE }).Distinct()).Union(
+                restNodes.Select(n => new { NODE = n }));
             // Type 2 segments passing through one of these nodes anywhere other than their start
             // are promoted to type 1. Wrapping a node in hyphens matches whole numbers only:
             // "-12-" is not found in "-112-".
-            var rs3_2 = from r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 2) from r2 in rs3_1
+            var rs3_2 = from r1 in segms.Where(r => r.SEGM_HEADERTYPE == 2) from r2 in rs3_1
                         select new { r1, r2 } into a
                         where a.r1.SEGM_SNODE != a.r2.NODE && a.r1.SEGM_MEMO.Contains("-" + a.r2.NODE + "-")
                         select new { SEGM_ID = a.r1.SEGM_ID };
@@ -115,19 +126,19 @@ namespace RalleTro.Tools
             foreach (var r3_1 in rs3_2)
             {
                 // A segment can match several nodes; repeats only set the same value again.
-                var r3_2 = PCF_SEGM_TBLs.Where(r => r.SEGM_ID == r3_1.SEGM_ID).FirstOrDefault();
+                var r3_2 = segms.Where(r => r.SEGM_ID == r3_1.SEGM_ID).FirstOrDefault();
                 if (r3_2 != null)
                     r3_2.SEGM_HEADERTYPE = 1;
             }
 
             // Type 2 segments of at least the size PSize returns for 3 are promoted to type 1 as
             // well.
-            var r31_1 = PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 2 & System.Convert.ToInt32(r.SEGM_MINPSIZE) >= System.Convert.ToInt32(3.ToString().PSize()));
+            var r31_1 = segms.Where(r => r.SEGM_HEADERTYPE == 2 & System.Convert.ToInt32(r.SEGM_MINPSIZE) >= System.Convert.ToInt32(3.ToString().PSize()));
             foreach (var r31 in r31_1)
                 r31.SEGM_HEADERTYPE = 1;
 
-            var r32_1 = (from r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 0)
-                         join r2 in PCF_COOR_TBLs on r1.SEGM_SNODE equals r2.COOR_NODE
+            var r32_1 = (from r1 in segms.Where(r => r.SEGM_HEADERTYPE == 0)
+                         join r2 in coors on r1.SEGM_SNODE equals r2.COOR_NODE
                          select new
                          {
                              r1.SEGM_SNODE,
@@ -178,8 +189,8 @@ namespace RalleTro.Tools
             {
                 // Under the pattern flag, type 1 segments with both ends of type 1 and equal sizes
                 // are turned to run increasing along the chosen axis.
-                var rs16 = (from r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 1 && r.SEGM_STYPE == 1 && r.SEGM_ETYPE == 1)
-                            join r2 in PCF_COOR_TBLs on r1.SEGM_SNODE equals r2.COOR_NODE
+                var rs16 = (from r1 in segms.Where(r => r.SEGM_HEADERTYPE == 1 && r.SEGM_STYPE == 1 && r.SEGM_ETYPE == 1)
+                            join r2 in coors on r1.SEGM_SNODE equals r2.COOR_NODE
                             select new
                             {
                                 r1.SEGM_ID,
@@ -190,7 +201,7 @@ namespace RalleTro.Tools
                                 Y_S = r2.COOR_Y,
                                 Z_S = r2.COOR_Z
                             } into a
-                            join r3 in PCF_COOR_TBLs on a.SEGM_ENODE equals r3.COOR_NODE
+                            join r3 in coors on a.SEGM_ENODE equals r3.COOR_NODE
                             select new
                             {
                                 a.SEGM_ID,
@@ -211,12 +222,12 @@ namespace RalleTro.Tools
                         if (flgNTICS_dir == "X")
                         {
                             if (r16.X_E < r16.X_S)
-                                Segment_Reverse_C2PCF(r16.SEGM_ID);
+                                segmentReverse(r16.SEGM_ID);
                         }
                         else
                         {
                             if (r16.Z_E < r16.Z_S)
-                                Segment_Reverse_C2PCF(r16.SEGM_ID);
+                                segmentReverse(r16.SEGM_ID);
                         }
                     }
                 }
@@ -224,8 +235,8 @@ namespace RalleTro.Tools
 
             // Type 0 and 1 segments are the chaining candidates. The first in this order seeds run
             // 0001, so numbering starts at a type 0 segment of the largest size and volume.
-            var rs17 = from r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE < 2)
-                       join r2 in PCF_COOR_TBLs on r1.SEGM_SNODE equals r2.COOR_NODE
+            var rs17 = from r1 in segms.Where(r => r.SEGM_HEADERTYPE < 2)
+                       join r2 in coors on r1.SEGM_SNODE equals r2.COOR_NODE
                        select new
                        {
                            r1.SEGM_ID,
@@ -512,7 +523,7 @@ namespace RalleTro.Tools
             }
 
 
-            var rss01 = PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE < 2);
+            var rss01 = segms.Where(r => r.SEGM_HEADERTYPE < 2);
             foreach (var r7 in rss01)
             {
 
@@ -525,14 +536,14 @@ namespace RalleTro.Tools
                         r7.SEGM_SORT = i + 1;
                         r7.SEGM_PART = addConnConnPart[i];
                         if (addConnConnRev[i])
-                            Segment_Reverse_C2PCF(r7.SEGM_ID);
+                            segmentReverse(r7.SEGM_ID);
                         break;
                     }
                 }
             }
 
 
-            var rs18 = PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 2);
+            var rs18 = segms.Where(r => r.SEGM_HEADERTYPE == 2);
             foreach (var r18 in rs18)
             {
                 for (i = 0; i < addConnSEGM_IDs.Count; i++)
@@ -553,8 +564,8 @@ namespace RalleTro.Tools
 
             // Max throws on an empty table. Bends are offset past every sort assigned so far, so
             // they come last, grouped the same way.
-            int PCF_SEGM_TOPSORT1 = PCF_SEGM_TBLs.Max(r => r.SEGM_SORT);
-            var rs19 = PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 9 || r.SEGM_HEADERTYPE == 9);
+            int PCF_SEGM_TOPSORT1 = segms.Max(r => r.SEGM_SORT);
+            var rs19 = segms.Where(r => r.SEGM_HEADERTYPE == 9 || r.SEGM_HEADERTYPE == 9);
             foreach (var r19 in rs19)
             {
                 for (i = 0; i < addConnSEGM_IDs.Count; i++)
@@ -563,7 +574,7 @@ namespace RalleTro.Tools
                     // A type 9 segment is placed by the reference node of the bend that has its
                     // start node among its three nodes. First throws if no bend matches.
                     if (r19.SEGM_HEADERTYPE == 9)
-                        NODE = PCF_BEND_TBLs.Where(r => r.BEND_NODE1 == r19.SEGM_SNODE || r.BEND_NODE2 == r19.SEGM_SNODE || r.BEND_NODE3 == r19.SEGM_SNODE).First().BEND_REF_NODE;
+                        NODE = bends.Where(r => r.BEND_NODE1 == r19.SEGM_SNODE || r.BEND_NODE2 == r19.SEGM_SNODE || r.BEND_NODE3 == r19.SEGM_SNODE).First().BEND_REF_NODE;
                     else
                         NODE = r19.SEGM_SNODE;
                     ws = addConnConnsMEMO[i].InStr("-" + NODE + "-");
@@ -577,7 +588,7 @@ namespace RalleTro.Tools
             }
 
             i = 0;
-            var rs19_1 = PCF_SEGM_TBLs.OrderBy(r => r.SEGM_SORT);
+            var rs19_1 = segms.OrderBy(r => r.SEGM_SORT);
             // Renumbers to 1..n; ties keep their table order.
             foreach (var r19 in rs19_1) { i++; r19.SEGM_SORT = i; }      //改回 1~n
 
@@ -587,8 +598,8 @@ namespace RalleTro.Tools
             // happened, which ends the loop.
             do
             {
-                var rs20 = (from r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE <= 1)
-                            from r2 in PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE <= 1)
+                var rs20 = (from r1 in segms.Where(r => r.SEGM_HEADERTYPE <= 1)
+                            from r2 in segms.Where(r => r.SEGM_HEADERTYPE <= 1)
                             select new { r1, r2 }).Where(a => a.r1.SEGM_SORT > a.r2.SEGM_SORT).OrderBy(a => a.r1.SEGM_ID).ThenBy(a => a.r2.SEGM_ID).Select(a => new
                             {
                                 SEGMID1 = a.r1.SEGM_ID,
@@ -608,10 +619,10 @@ namespace RalleTro.Tools
                     if (r20.SEGMMEMO1.InStr("-" + r20.SEGMSNODE2 + "-") != 0 &&
                        r20.SEGMMEMO2.InStr("-" + r20.SEGMSNODE1 + "-") == 0)
                     {
-                        var r201 = PCF_SEGM_TBLs.Where(r => r.SEGM_ID == r20.SEGMID1).FirstOrDefault();
+                        var r201 = segms.Where(r => r.SEGM_ID == r20.SEGMID1).FirstOrDefault();
                         if (r201 != null)
                             r201.SEGM_SORT = r20.SEGMSORT2;
-                        var r202 = PCF_SEGM_TBLs.Where(r => r.SEGM_ID == r20.SEGMID2).FirstOrDefault();
+                        var r202 = segms.Where(r => r.SEGM_ID == r20.SEGMID2).FirstOrDefault();
                         if (r202 != null)
                             r202.SEGM_SORT = r20.SEGMSORT1;
                         k = 0;
