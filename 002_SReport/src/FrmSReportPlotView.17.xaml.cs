@@ -308,15 +308,7 @@ namespace S_Report
             foreach (UIElement u in new UIElement[] { grpLine, grpElements, grpDisplacements, grpDisplacementsEachCase, grpSupports, grpCoordinates,
                                                       grpRigidSupportAnnotations, grpSpringSupportAnnotations, cmdTabularLoadsEditor, grForJS }) pnlGroups.Children.Add(u);
 
-            // left column: the sPDF list over the data groups
-            Grid grdList = new Grid();
-            grdList.RowDefinitions.Add(new RowDefinition());
-            grdList.RowDefinitions.Add(new RowDefinition());
-            Grid.SetRow(pnlList, 0);
             ScrollViewer svGroups = new ScrollViewer { Content = pnlGroups };
-            Grid.SetRow(svGroups, 1);
-            grdList.Children.Add(pnlList);
-            grdList.Children.Add(svGroups);
 
             // viewport with its context menu
             cmforMainViewPort_Camera.Header = "Camera";
@@ -389,17 +381,21 @@ namespace S_Report
             pnlView.Children.Add(pnlViewOptions);
             pnlView.Children.Add(grdMainViewPort);
 
-            // grdDivide1: list column, splitter column and view column
+            // grdDivide1: sPDF list column and its splitter column (ShowPlot collapses both without
+            // sPDFs), data group column and view column
             colWidth_List2.Width = new GridLength(360);
             grdDivide1.ColumnDefinitions.Add(colWidth_List2);
             grdDivide1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(5) });
+            grdDivide1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(360) });
             grdDivide1.ColumnDefinitions.Add(new ColumnDefinition());
             GridSplitter splitter = new GridSplitter { HorizontalAlignment = HorizontalAlignment.Stretch };
-            Grid.SetColumn(grdList, 0);
+            Grid.SetColumn(pnlList, 0);
             Grid.SetColumn(splitter, 1);
-            Grid.SetColumn(pnlView, 2);
-            grdDivide1.Children.Add(grdList);
+            Grid.SetColumn(svGroups, 2);
+            Grid.SetColumn(pnlView, 3);
+            grdDivide1.Children.Add(pnlList);
             grdDivide1.Children.Add(splitter);
+            grdDivide1.Children.Add(svGroups);
             grdDivide1.Children.Add(pnlView);
 
             DockPanel pnlRoot = new DockPanel();

@@ -19,7 +19,7 @@ namespace S_Report
         public void ShowPlot()
         {
             // When no reports are attached, both the document column and the splitter column are
-            // set to zero pixels, so the model takes the whole width. The widths are never
+            // set to zero pixels, so the data groups and the model take the whole width. The widths are never
             // restored here, so a later report has to reset them elsewhere.
             if (sPDFs.Count == 0)
             {
