@@ -515,16 +515,11 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Opens the Smart ISO window for the given sPDFs when the licence holds Smart ISO (item 3);
-        /// the Options resolution is in dpi, the window takes it as a factor of the screen's 96 dpi.
+        /// Opens the Smart ISO window for the given sPDFs; the Options resolution is in dpi, the
+        /// window takes it as a factor of the screen's 96 dpi.
         /// </summary>
         private void ShowSmartISOs(List<int> fILE_IDs)
         {
-            if (!License_SReport.Licensed_Items.Contains(3))
-            {
-                MessageBox.Show("Sorry, selected license file doesn't include Smart ISO creation.", "Warning", MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                return;
-            }
             var wsPDFs = sPDFs.Where(r => fILE_IDs.Contains(r.FILE_ID)).OrderBy(r => r.Name_sPDF).ToList();
             if (wsPDFs.Count == 0) return;
             string stressedBy = config_SReport.STRESSEDBY != "" ? config_SReport.STRESSEDBY : System.Windows.Forms.SystemInformation.UserName;
