@@ -134,8 +134,9 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Ties the C2 elements to the sPDFs (EL_REF_FID). An sPDF whose own C2 data already holds
-        /// an element keeps it (without isKeepMatches only the sPDFs without a 3D ISO do); the
+        /// Ties the C2 elements to the sPDFs (EL_REF_FID). An sPDF of this stress job (StressFileID
+        /// == JOBNAME2) whose own C2 data already holds an element keeps it (without isKeepMatches
+        /// only the sPDFs without a 3D ISO do); the
         /// others are matched per 3D ISO, by the coordinates of both element ends against the ISO
         /// model's nodes.
         /// </summary>
@@ -148,7 +149,7 @@ namespace S_Report
                 // Matches of the sPDFs with a 3D ISO are dropped first and made again from it below.
                 foreach (var el in sReport.CII_EL_TBLs.Where(r => isoFileIDs.Contains(r.EL_REF_FID))) el.EL_REF_FID = -1;
             }
-            foreach (SPDF s in sPDFs.Where(r => r.FILE_ID >= 0 && r.sReport != null && r.sReport.CII_EL_TBLs.Count > 0 && (isKeepMatches || !isoFileIDs.Contains(r.FILE_ID))))
+            foreach (SPDF s in sPDFs.Where(r => r.FILE_ID >= 0 && r.sReport != null && r.StressFileID == sReport.JOBNAME2 && r.sReport.CII_EL_TBLs.Count > 0 && (isKeepMatches || !isoFileIDs.Contains(r.FILE_ID))))
             {
                 var pairs = new HashSet<Tuple<int, int>>(s.sReport.CII_EL_TBLs.Select(r => Tuple.Create(r.EL_FROM, r.EL_TO)));
                 foreach (var el in sReport.CII_EL_TBLs.Where(r => pairs.Contains(Tuple.Create(r.EL_FROM, r.EL_TO))))
