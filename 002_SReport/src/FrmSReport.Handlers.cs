@@ -96,7 +96,7 @@ namespace S_Report
                     var prop = rows[r].GetType().GetProperty(columns[c, 1]);
                     object value = prop != null ? prop.GetValue(rows[r]) : rows[r].GetType().GetField(columns[c, 1])?.GetValue(rows[r]);
                     // As the grid shows them: Trinity's north (and, with north along -X, east) loads and displacements with the sign turned.
-                    if (value is double d && MyLicense.Company == Companies.Trinity && (columns[c, 1] == "FN" || columns[c, 1] == "DN" || sReport.NorthDir == "-X" && (columns[c, 1] == "FE" || columns[c, 1] == "DE"))) value = -d;
+                    if (value is double d && IsSignTurnedforTrinity(columns[c, 1])) value = -d;
                     strdata[r + 1, c] = value?.ToString() ?? "";
                 }
             }

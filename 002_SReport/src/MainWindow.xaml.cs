@@ -392,7 +392,7 @@ namespace S_Report
 				grdLoads.Columns[grdLoads.Columns.Count - 1].Width = new DataGridLength(1, DataGridLengthUnitType.Auto);
 
 				dataGridTextColumn = new DataGridTextColumn() { Header = "F__north\r[" + sReport.FUNITS2 + "]", Binding = new System.Windows.Data.Binding("FN") };
-				if (MyLicense.Company == Companies.Trinity)
+				if (IsSignTurnedforTrinity("FN"))
 				{
 					// This three-section format covers positive, negative and zero values, and the
 					// negative section has no minus sign, so only the displayed sign is flipped: 5
@@ -412,7 +412,7 @@ namespace S_Report
 
 				dataGridTextColumn = new DataGridTextColumn() { Header = "F__east\r[" + sReport.FUNITS2 + "]", Binding = new System.Windows.Data.Binding("FE") };
 				// The east sign is flipped only when north is along -X.
-				if (MyLicense.Company == Companies.Trinity && sReport.NorthDir == "-X")
+				if (IsSignTurnedforTrinity("FE"))
 				{
 					dataGridTextColumn.Binding.StringFormat = "-" + lf1 + ";" + lf1 + ";" + lf1;
 				}
@@ -426,7 +426,7 @@ namespace S_Report
 				grdLoads.Columns[grdLoads.Columns.Count - 1].Width = new DataGridLength(1, DataGridLengthUnitType.Auto);
 
 				dataGridTextColumn = new DataGridTextColumn() { Header = "Dis__north\r[" + sReport.DISUNITS + "]", Binding = new System.Windows.Data.Binding("DN") };
-				if (MyLicense.Company == Companies.Trinity)
+				if (IsSignTurnedforTrinity("DN"))
 				{
 					dataGridTextColumn.Binding.StringFormat = "-" + dis1 + ";" + dis1 + ";" + dis1;
 				}
@@ -440,7 +440,7 @@ namespace S_Report
 				grdLoads.Columns[grdLoads.Columns.Count - 1].Width = new DataGridLength(1, DataGridLengthUnitType.Auto);
 
 				dataGridTextColumn = new DataGridTextColumn() { Header = "Dis__east\r[" + sReport.DISUNITS + "]", Binding = new System.Windows.Data.Binding("DE") };
-				if (MyLicense.Company == Companies.Trinity && sReport.NorthDir == "-X")
+				if (IsSignTurnedforTrinity("DE"))
 				{
 					dataGridTextColumn.Binding.StringFormat = "-" + dis1 + ";" + dis1 + ";" + dis1;
 				}
@@ -582,6 +582,15 @@ namespace S_Report
 				}
 
 			}
+		}
+
+		/// <summary>
+		/// Whether the support-load table shows the load or displacement member (FN, FE, DN, DE)
+		/// with its sign turned: Trinity's north ones, and its east ones with north along -X.
+		/// </summary>
+		private bool IsSignTurnedforTrinity(string member)
+		{
+			return MyLicense.Company == Companies.Trinity && (member == "FN" || member == "DN" || sReport.NorthDir == "-X" && (member == "FE" || member == "DE"));
 		}
 	}
 }
