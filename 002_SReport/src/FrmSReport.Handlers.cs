@@ -46,6 +46,7 @@ namespace S_Report
 
             if (frmOptions.IsPrjSpecDBChanged && config_SReport.ISPRJSPECDB.ToBool())
                 prjSpecDB_SReport = new PrjSpecDB_SReport(config_SReport.PRJSPEC_MDB_PATH);
+            sReport.NorthDir = NorthDir;
             AssingConfigs(sReport, config_SReport);
             UpdateTitle();
 
@@ -496,7 +497,8 @@ namespace S_Report
             List<int> preselected = lstsPDFs.SelectedItem is SPDF sel ? new List<int>() { sel.FILE_ID } : new List<int>();
             FrmSelectsPDFs frmSelectsPDFs = new FrmSelectsPDFs(sPDFs, preselected, OptionsforsPDFSelection.ForSmartISOs, false) { Owner = this };
             frmSelectsPDFs.ShowDialog();
-            if (frmSelectsPDFs.WsPDFIDs == null || frmSelectsPDFs.WsPDFIDs.Count == 0) return;
+            // OK gives a new list, Cancel null; closed with X the dialog keeps the pre-selection.
+            if (frmSelectsPDFs.WsPDFIDs == null || frmSelectsPDFs.WsPDFIDs == preselected || frmSelectsPDFs.WsPDFIDs.Count == 0) return;
             ShowSmartISOs(frmSelectsPDFs.WsPDFIDs);
         }
 
@@ -520,7 +522,7 @@ namespace S_Report
         /// </summary>
         private void ShowSmartISOs(List<int> fILE_IDs)
         {
-            var wsPDFs = sPDFs.Where(r => fILE_IDs.Contains(r.FILE_ID)).OrderBy(r => r.Name_sPDF).ToList();
+            var wsPDFs = sPDFs.Where(r => fILE_IDs.Contains(r.FILE_ID) && r.IsMatchwithSReport).OrderBy(r => r.Name_sPDF).ToList();
             if (wsPDFs.Count == 0) return;
             string stressedBy = config_SReport.STRESSEDBY != "" ? config_SReport.STRESSEDBY : System.Windows.Forms.SystemInformation.UserName;
             FrmSmartISO frmSmartISO = new FrmSmartISO(sPDFs, wsPDFs, sReport, StrSteels,
@@ -545,7 +547,8 @@ namespace S_Report
             List<int> preselected = lstsPDFs.SelectedItem is SPDF sel ? new List<int>() { sel.FILE_ID } : new List<int>();
             FrmSelectsPDFs frmSelectsPDFs = new FrmSelectsPDFs(sPDFs, preselected, OptionsforsPDFSelection.ForC2ISOs, true) { Owner = this };
             frmSelectsPDFs.ShowDialog();
-            if (frmSelectsPDFs.WsPDFIDs == null || frmSelectsPDFs.WsPDFIDs.Count == 0) return;
+            // OK gives a new list, Cancel null; closed with X the dialog keeps the pre-selection.
+            if (frmSelectsPDFs.WsPDFIDs == null || frmSelectsPDFs.WsPDFIDs == preselected || frmSelectsPDFs.WsPDFIDs.Count == 0) return;
             CreateC2ISOs(frmSelectsPDFs.WsPDFIDs, FrmSelectsPDFs.IsControlledISOBreak);
         }
 

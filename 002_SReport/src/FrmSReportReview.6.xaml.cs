@@ -158,6 +158,11 @@ namespace S_Report
 
                         // The list sheet is added before the per-calculation sheets, so it comes
                         // ahead of them in the workbook.
+                        // The run pipe's material description and the stress ratio of each
+                        // calculation are worked out before the sheets are written.
+                        var rEVIEW_DUMMY_TBLs = new List<REVIEW_DUMMY_TBL>();
+                        REVIEW_DUMMY_TBL.TableFill(sReport, rEVIEW_DUMMY_TBLs, false);
+                        DUMMY_CALC_TBL.CalculateStressRatio(sReport.DUMMY_CALC_TBLs, rEVIEW_DUMMY_TBLs, sReport.REST_NOTE_TBLs);
                         var singleListSheet = MyExcel.AddDummyCalcListSheet(workbookPart, "Calculation List", sReport.DUMMY_CALC_TBLs);
 
                         foreach (var myDummy in sReport.DUMMY_CALC_TBLs.OrderBy(r => r.NODE))
