@@ -191,14 +191,14 @@ namespace S_Gen
 			// initialises. Nothing is switched then.
 			if (sGen_3D == null) return;
 			// Only an item text ending in ": JIS" selects JIS; any other selection falls back to
-			// ASME.
+			// ANSI.
 			if (cmbStandard.SelectedItem.ToString().EndsWith(": JIS"))
             {
                 EL_PRITERO.GSTD = GSTDs.JIS;
             }
             else 
             {
-                EL_PRITERO.GSTD = GSTDs.ASME;
+                EL_PRITERO.GSTD = GSTDs.ANSI;
             }
             // The libraries are reread after the standard changes, so they load for the new GSTD.
             Config_SGen.STANDARD = EL_PRITERO.GSTD.ToString();
@@ -303,9 +303,9 @@ namespace S_Gen
 				// loads all selected files.
 				switch (sGen_3D.ReferenceFileType)
                 {
-                    case FileTypes.C2Report:
+                    case FileTypes.OUT:
                         sGen_CII = new SGen(Config_SGen);
-                        sGen_CII.SourceFileType = FileTypes.C2Report;
+                        sGen_CII.SourceFileType = FileTypes.OUT;
                         proceedC2Report(dialog.FileName, null, false);
                         break;
                     case FileTypes.CII:

@@ -65,9 +65,9 @@ namespace S_Gen
             frmHGen.S_LINE_SPEC_TBLs = sGen_3D.S_LINE_SPEC_TBLs;
             frmHGen.S_PIPE_SPEC_TBLs = sGen_3D.S_PIPE_SPEC_TBLs;           
 
-            // ISO sources use the IDF area and pipe-spec settings; every other source type uses
+            // IDF sources use the IDF area and pipe-spec settings; every other source type uses
             // the PCF ones.
-            if (sGen_3D.SourceFileType == FileTypes.IsoFile)
+            if (sGen_3D.SourceFileType == FileTypes.IDF)
             {
                 frmHGen.IsAreaKey = sGen_3D.config_SGen.CHK_IDF_AREA.ToBool();
                 frmHGen.IsPipeSpecKey = sGen_3D.config_SGen.CHK_IDF_PIPESPEC.ToBool();

@@ -83,7 +83,7 @@ namespace S_Gen
                 // Boxes are built after the shift, so they follow the moved coordinates.
                 sGen_CII.CreateVBoxes();
             }
-            else if (sGen_CII != null && sGen_CII.SourceFileType == FileTypes.C2Report)
+            else if (sGen_CII != null && sGen_CII.SourceFileType == FileTypes.OUT)
             {
                 // The XML path fills a separate report object and merges its tables into sGen_CII
                 // only after every step has passed. A cancelled or failed read therefore adds no
@@ -200,7 +200,7 @@ namespace S_Gen
                 }
                 sGenCII.CreatePCFTables(false, false);
                 sGenCII.IsDataReady = true;
-                sGen_CII.SourceFileType = FileTypes.CAESAR2_XML;
+                sGen_CII.SourceFileType = FileTypes.OUT;
 
                 //update edit tables
                 sGen_CII.CII_EL_TBLs.AddRange(sGenCII.CII_EL_TBLs);

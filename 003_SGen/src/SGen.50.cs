@@ -182,9 +182,9 @@ namespace S_Gen
 
                 case "FLBL":
                     eL_REF_CLASS_NEW = "BLIND_FLG";
-                    // The _JIS ending is added only when EL_PRITERO.GSTD equals en_JISB2238_2018; it
+                    // The _JIS ending is added only when EL_PRITERO.GSTD equals JIS; it
                     // goes before any suffix and tag number added after the switch.
-                    if (EL_PRITERO.GSTD == GSTDs.en_JISB2238_2018) eL_REF_CLASS_NEW += "_JIS";
+                    if (EL_PRITERO.GSTD == GSTDs.JIS) eL_REF_CLASS_NEW += "_JIS";
                     rB_TAG = "BFL";
                     rB_CONN = "F";
                     break;
@@ -192,14 +192,14 @@ namespace S_Gen
                 case "FLWN":
                 case "FOWN":
                     eL_REF_CLASS_NEW = "FLANGE_WNK";
-                    if (EL_PRITERO.GSTD == GSTDs.en_JISB2238_2018) eL_REF_CLASS_NEW += "_JIS";
+                    if (EL_PRITERO.GSTD == GSTDs.JIS) eL_REF_CLASS_NEW += "_JIS";
                     rB_TAG = "FLG";
                     rB_CONN = "W";
                     break;
 
                 case "FLSC":
                     eL_REF_CLASS_NEW = "FLANGE_TH";
-                    if (EL_PRITERO.GSTD == GSTDs.en_JISB2238_2018) eL_REF_CLASS_NEW += "_JIS";
+                    if (EL_PRITERO.GSTD == GSTDs.JIS) eL_REF_CLASS_NEW += "_JIS";
                     rB_TAG = "FLG";
                     rB_CONN = "T";
                     break;
@@ -213,7 +213,7 @@ namespace S_Gen
 
                 case "FLSW":
                     eL_REF_CLASS_NEW = "FLANGE_SW";
-                    if (EL_PRITERO.GSTD == GSTDs.en_JISB2238_2018) eL_REF_CLASS_NEW += "_JIS";
+                    if (EL_PRITERO.GSTD == GSTDs.JIS) eL_REF_CLASS_NEW += "_JIS";
                     rB_TAG = "FLG";
                     rB_CONN = "S";
                     break;
@@ -221,7 +221,7 @@ namespace S_Gen
                 case "FLSE":
                 case "FLFL":
                     eL_REF_CLASS_NEW = "FLANGE_LAPJNT";
-                    if (EL_PRITERO.GSTD == GSTDs.en_JISB2238_2018) eL_REF_CLASS_NEW += "_JIS";
+                    if (EL_PRITERO.GSTD == GSTDs.JIS) eL_REF_CLASS_NEW += "_JIS";
                     rB_TAG = "FLG";
                     // Lap-joint flanges use connection L.
                     rB_CONN = "L";

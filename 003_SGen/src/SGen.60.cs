@@ -159,9 +159,9 @@ namespace S_Gen
             foreach (Tuple<int, string> vERS in vERS_TBLs)
             {
                 string LINE = vERS.Item2;
-                // Row 4 holds the reference node line unless the source is Neutral. If no element
+                // Row 4 holds the reference node line unless the source is a CII file. If no element
                 // qualifies, the stored row 4 text is written unchanged.
-                if (vERS.Item1 == 4 && SourceFileType != FileTypes.NEUTRAL)
+                if (vERS.Item1 == 4 && SourceFileType != FileTypes.CII)
                 {
                     // The reference node is the from-node of the lowest-numbered element whose
                     // node has a node mapping and coordinates for its mapped new node. NODE prints

@@ -495,7 +495,7 @@ namespace S_Gen
                 switch (config_SGen.FILE_TYPE_REF_NUM)
                 {
                     case "1":
-                        return RalleTro.Tools.FileTypes.C2Report;
+                        return RalleTro.Tools.FileTypes.OUT;
                     case "2":
                         return RalleTro.Tools.FileTypes.CII;
                     case "4":

@@ -52,7 +52,7 @@ namespace S_Gen
             Config_SGen.CODE = cmbCode.Text;
             Config_SGen.STANDARD = cmbStandard.Text;
             // Any standard other than "JIS" falls back to ams.
-            if (Config_SGen.STANDARD == "JIS") EL_PRITERO.GSTD = GSTDs.JIS; else EL_PRITERO.GSTD = GSTDs.ams;
+            if (Config_SGen.STANDARD == "JIS") EL_PRITERO.GSTD = GSTDs.JIS; else EL_PRITERO.GSTD = GSTDs.ANSI;
             Config_SGen.DFOLDER_MDB = txtDFolder_MDB.Text;
             Config_SGen.DFOLDER_SERVER = txtDFolder_SERVER.Text;
             Config_SGen.DFOLDER_SERVER_AVAIL = chkServer.IsChecked.ToString();

@@ -124,13 +124,14 @@ namespace RalleTro.Tools
     {
         PointToPoint,
         PointToLine,
-        // Names the programs use beside the ones above.
-        PIPE,
-        PointAtTee,
-        PointOnLine,
-        TEE,
-        Tee_Bend_PipePass,
-        Two_Pipes,
+        // Names the programs use for the two above: a pipe from a free end to another segment's
+        // free end (merging the two segments), or to a new tee on another segment's pipe.
+        PIPE = PointToPoint,
+        PointAtTee = PointToLine,
+        PointOnLine = PointToPoint,
+        TEE = PointToLine,
+        Tee_Bend_PipePass = PointToLine,
+        Two_Pipes = PointToPoint,
     }
 
     /// <summary>
@@ -282,8 +283,8 @@ namespace RalleTro.Tools
     {
         ForC2ISOs,
         ForSmartISOs,
-        // Names the programs use beside the ones above.
-        FrompDMSWebAPP,
+        // The C2 ISO selection, which offers the ISO break and start sheet options.
+        FrompDMSWebAPP = ForC2ISOs,
     }
 
     /// <summary>
