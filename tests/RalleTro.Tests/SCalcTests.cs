@@ -47,13 +47,13 @@ namespace RalleTro.Tests
         [Fact]
         public void FlangeWorkingPressureComesFromTheRatingOfTheMaterialsGroup()
         {
-            var calc = new SCalcFlange { IsASME = false, FMatl = "A105", Rating = 300, DTemp = 200 };
+            var calc = new SCalcFlange { IsASME = false, FMatl = "A182 F11 CL.2", Rating = 300, DTemp = 200 };
 
             calc.Calc();
 
-            // Group 1.1, class 300 at 200 C: 43.8 bar, shown in kPa.
-            Assert.Equal("1.1", calc.GroupNo);
-            Assert.Equal("4380.00", calc.WorkingP);
+            // Group 1.9, class 300 at 200 C: 48.0 bar, shown in kPa.
+            Assert.Equal("1.9", calc.GroupNo);
+            Assert.Equal("4800.00", calc.WorkingP);
         }
 
         [Fact]

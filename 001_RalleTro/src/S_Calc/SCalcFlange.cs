@@ -4323,7 +4323,7 @@ namespace RalleTro.S_Calc
                 }
                 else
                 {
-                    BCD = (bCD * conv_L2).ToString("000");
+                    BCD = (bCD * conv_L2).ToString("0.000");
                     BArea = (bArea * conv_A).ToString("0.000");
                 }
                 FlangeYS = (yS * conv_S).ToString("0");
