@@ -165,8 +165,8 @@ namespace RalleTro
                                 {
                                     r1.RIGI_REF_CONN,
                                     r1.RIGI_REF_NODE,
-                                    FThk = ((double)r2.RB_REF1) * conv_to_mm,///这个thk太小，可能会让line长度小于零
-                                    DIA3 = ((double)r2.RB_REF3) * conv_to_mm
+                                    FThk = ((double)r2.RB_REF3) * conv_to_mm,
+                                    DIA3 = ((double)r2.RB_REF1) * conv_to_mm
                                 }
                                 ).FirstOrDefault();
 
