@@ -578,7 +578,8 @@ namespace S_Gen
 			PCF_SEGM_TBLs.RemoveAll(r => r.SEGM_NUMEL == 0);
 			if (sender != null && (sender as BackgroundWorker).CancellationPending == true)
 				return;
-			Segments_SEGM_SORT2_C2PCF(_juncNodes, _bendNodes);
+			SReport.Segments_SEGM_SORT2_C2PCF(PCF_SEGM_TBLs, PCF_COOR_TBLs, PCF_BEND_TBLs, CII_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList(),
+				_juncNodes, _bendNodes, Segment_Reverse_C2PCF);
 		}
 	}
 }

@@ -1,4 +1,3 @@
-// Segments_SEGM_SORT2_M: the S-Gen model's segment sort, SReport.Segments_SEGM_SORT2 on the model's own tables.
 using System.Collections.Generic;
 using System.Linq;
 using RalleTro.Tools;
@@ -25,7 +24,7 @@ namespace RalleTro.S_GenM
                 if (bend.BEND_NODE2 != 0) _bendNodes.Add(bend.BEND_NODE2);
                 if (bend.BEND_NODE3 != 0) _bendNodes.Add(bend.BEND_NODE3);
             }
-            SReport.Segments_SEGM_SORT2(REF_SEGM_TBLs, CII_COOR_TBLs, CII_BEND_TBLs, REF_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList(),
+            SReport.Segments_SEGM_SORT2_C2PCF(REF_SEGM_TBLs, CII_COOR_TBLs, CII_BEND_TBLs, REF_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList(),
                 _juncNodes, _bendNodes, Segment_Reverse_M);
         }
     }

@@ -4,7 +4,6 @@ using RalleTro.Tools;
 using HelixToolkit.Wpf;
 using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using S_Gen;
 using SS = System.Linq;
 using SD = System.Data;
 using SM = System.Math;
@@ -15,9 +14,9 @@ using System.Linq;
 using System.Security.AccessControl;
 using System.Windows.Media.Media3D;
 
-namespace S_Gen
+namespace RalleTro.Tools
 {
-    public partial class SGen
+    public partial class SReport
     {
         /// <summary>
         /// Orients the pipe segments and chains them into connected runs through shared nodes.
@@ -25,6 +24,18 @@ namespace S_Gen
         /// type 1 segments first, then branches by host, then bends.
         /// </summary>
         private void Segments_SEGM_SORT2_C2PCF(List<int> _juncNodes, List<int> _bendNodes)
+        {
+            Segments_SEGM_SORT2_C2PCF(PCF_SEGM_TBLs, PCF_COOR_TBLs, PCF_BEND_TBLs, CII_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList(),
+                _juncNodes, _bendNodes, Segment_Reverse_C2PCF);
+        }
+
+        /// <summary>
+        /// The sort on the given segment, coordinate and bend tables and restraint nodes;
+        /// Segment_Reverse_C2PCF turns a segment round in its owner's tables. SReport runs it on
+        /// its PCF tables, S-Gen on its own, SGenM on the model's.
+        /// </summary>
+        public static void Segments_SEGM_SORT2_C2PCF(List<REF_SEGM_TBL> PCF_SEGM_TBLs, List<CII_COOR_TBL> PCF_COOR_TBLs, List<CII_BEND_TBL> PCF_BEND_TBLs,
+            List<int> restNodes, List<int> _juncNodes, List<int> _bendNodes, Action<int> Segment_Reverse_C2PCF)
         {
             int i = 0, j = 0, k = 0, k2 = 0, ws = 0, we = 0;
             List<int> addConnSEGM_IDs = new List<int>(), addConnSNODES = new List<int>(), addConnENODES = new List<int>(), addConnConnPart = new List<int>();
@@ -36,7 +47,6 @@ namespace S_Gen
             bool loop1END = false;
             var flagNTICS = false;
             string flgNTICS_dir = "";
-            List<int> restNodes = CII_REST_TBLs.Select(r => r.REST_NODE).Distinct().ToList();
 
             foreach (var r1 in PCF_SEGM_TBLs.Where(r => r.SEGM_STYPE == 0 && r.SEGM_ETYPE == 0))
                 r1.SEGM_HEADERTYPE = 0;
@@ -113,7 +123,7 @@ namespace S_Gen
             // junction, bend reference and restraint nodes.
             var rs3_1 = _juncNodes.Select(r1 => new { NODE = r1 }).Distinct().Union(
                 PCF_BEND_TBLs.Select(r2 => new { NODE = r2.BEND_REF_NODE }).Distinct()).Union(
-                CII_REST_TBLs.Select(r3 => new { NODE = r3.REST_NODE }).Distinct());
+                restNodes.Select(r3 => new { NODE = r3 }));
             // Type 2 segments passing through one of these nodes anywhere other than their start
             // are promoted to type 1. Wrapping a node in hyphens matches whole numbers only:
             // "-12-" is not found in "-112-".
