@@ -233,56 +233,8 @@ namespace S_Report
             string jobNo = sPDFs.Where(r => !string.IsNullOrEmpty(r.PRJ_NAME)).GroupBy(r => r.PRJ_NAME).OrderByDescending(gr => gr.Count()).Select(gr => gr.Key).FirstOrDefault() ?? JOBNO;
             try
             {
-                var cmd = new OleDbCommand("Select * From USER_REST_MAPP_TBL Where JOBNO = ? Order by RULE_ID", db);
-                cmd.Parameters.AddWithValue("@JOBNO", jobNo);
-                using (var reader = cmd.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var rule = new REST_MAPP_TBL();
-                        rule.JOBNO = reader["JOBNO"].ToString();
-                        rule.RULE_ID = Convert.ToInt32(reader["RULE_ID"].ToString());
-                        rule.RULE_DESC = reader["RULE_DESC"].ToString();
-                        rule.RULE_1 = reader["RULE_1"].ToString();
-                        rule.RULE_1TEXT = reader["RULE_1TEXT"].ToString();
-                        rule.RULE_2 = reader["RULE_2"].ToString();
-                        rule.RULE_2TEXT = reader["RULE_2TEXT"] != DBNull.Value ? reader["RULE_2TEXT"].ToString() : "";
-                        rule.RULE_AND = reader["RULE_AND"].ToString();
-                        rule.RULE_D_CLASSOPT = reader["RULE_D_CLASSOPT"].ToString();
-                        rule.RULE_D_LEN_COMP = reader["RULE_D_LEN_COMP"].ToString();
-                        rule.RULE_D_LEN_OPT = reader["RULE_D_LEN_OPT"].ToString();
-                        rule.RULE_D_SIZE_COMP = reader["RULE_D_SIZE_COMP"].ToString();
-                        rule.RULE_D_SIZE_OPT = reader["RULE_D_SIZE_OPT"].ToString();
-                        rule.RULE_RUN_VS_DUMMY = reader["RULE_RUN_VS_DUMMY"] != DBNull.Value ? reader["RULE_RUN_VS_DUMMY"].ToString() : "";
-                        rule.RULE_TYPE = reader["RULE_TYPE"].ToString();
-                        rule.RULE_ISINCLUDESPAD = reader["RULE_ISINCLUDESPAD"].ToString().ToBool();
-                        if (reader["RULE_MUFORSPAD"].ToString() != "") rule.RULE_MUFORSPAD = reader["RULE_MUFORSPAD"].ToString().ToDouble();
-                        REST_MAPP_TBLs.Add(rule);
-                    }
-                }
-                // Stored legacy types are renamed as S-Gen renames them on loading.
-                foreach (var rule in REST_MAPP_TBLs.Where(r => r.RULE_TYPE == "HOLD-DOWN")) rule.RULE_TYPE = "Y";
-                foreach (var rule in REST_MAPP_TBLs.Where(r => r.RULE_TYPE == "U-BOLT/HOLD-DOWN(LIM)")) rule.RULE_TYPE = "(GARNEMEX) HOLD-DOWN(LIM)";
-
-                cmd = new OleDbCommand("Select * From USER_REST_TBL Where JOBNO = ?", db);
-                cmd.Parameters.AddWithValue("@JOBNO", jobNo);
-                using (var reader = cmd.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        USER_REST_TBLs.Add(new USER_REST_TBL()
-                        {
-                            JOBNO = reader["JOBNO"].ToString(),
-                            REST_TAG = reader["REST_TAG"].ToString(),
-                            REST_TYPES_FROMDB = reader["REST_TYPE_STR"].ToString(),
-                            REST_GAP = reader["REST_GAP"].ToString(),
-                            REST_MU = reader["REST_MU"].ToString(),
-                            REST_D_PSIZE = reader["REST_D_PSIZE"].ToString(),
-                            REST_D_LENGTH = reader["REST_D_LENGTH"].ToString(),
-                            REST_D_CLASSOPT = reader["REST_D_CLASSOPT"].ToString()
-                        });
-                    }
-                }
+                REST_MAPP_TBL.Support_Mapping_Table_Project_Retrieve(db, jobNo, REST_MAPP_TBLs);
+                USER_REST_TBL.Support_User_Table_Project_Retrieve(db, jobNo, USER_REST_TBLs);
             }
             catch (OleDbException ex)
             {

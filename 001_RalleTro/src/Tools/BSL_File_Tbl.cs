@@ -1,6 +1,7 @@
 using RalleTro.Extensions;
 using System;
 using System.Collections.Generic;
+using System.Data.OleDb;
 using System.Linq;
 
 namespace RalleTro.Tools
@@ -185,6 +186,69 @@ namespace RalleTro.Tools
             {
                 errMsg = "Support mapping file [" + path_Supp_Mapp + "] has duplicate Rule IDs.\r\nContact S-Gen# admin.";
                 return;
+            }
+        }
+
+        /// <summary>
+        /// Refills PRJ_REST_MAPP_TBLs with the support mapping rules of jOBNO stored in the S-Gen
+        /// user database (USER_REST_MAPP_TBL), by rule id; stored legacy rule types are renamed.
+        /// </summary>
+        public static void Support_Mapping_Table_Project_Retrieve(OleDbConnection ConnDB_User, string jOBNO, List<REST_MAPP_TBL> PRJ_REST_MAPP_TBLs)
+        {
+            // Clear drops rules for every job, not only jOBNO. After this call the list holds one
+            // job's rules.
+            PRJ_REST_MAPP_TBLs.Clear();
+            var sql = @"Select * From USER_REST_MAPP_TBL Where JOBNO = ? Order by RULE_ID";
+
+            var cmd = new OleDbCommand(sql, ConnDB_User);
+            cmd.Parameters.AddWithValue("@JOBNO", jOBNO ?? "_");
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                PRJ_REST_MAPP_TBLs.Add(new REST_MAPP_TBL());
+                var current = PRJ_REST_MAPP_TBLs.Last();
+                current.JOBNO = reader["JOBNO"].ToString();
+                // RULE_ID must be a stored number. A null value becomes "" and Convert.ToInt32
+                // throws.
+                current.RULE_ID = Convert.ToInt32(reader["RULE_ID"].ToString());
+                current.RULE_DESC = reader["RULE_DESC"].ToString();
+                current.RULE_1 = reader["RULE_1"].ToString();
+                current.RULE_1TEXT = reader["RULE_1TEXT"].ToString();
+                current.RULE_2 = reader["RULE_2"].ToString();
+                if (reader["RULE_2TEXT"] != DBNull.Value)
+                    current.RULE_2TEXT = reader["RULE_2TEXT"].ToString();
+                else
+                    current.RULE_2TEXT = "";
+                current.RULE_AND = reader["RULE_AND"].ToString();
+                current.RULE_D_CLASSOPT = reader["RULE_D_CLASSOPT"].ToString();
+                current.RULE_D_LEN_COMP = reader["RULE_D_LEN_COMP"].ToString();
+                current.RULE_D_LEN_OPT = reader["RULE_D_LEN_OPT"].ToString();
+                current.RULE_D_SIZE_COMP = reader["RULE_D_SIZE_COMP"].ToString();
+                current.RULE_D_SIZE_OPT = reader["RULE_D_SIZE_OPT"].ToString();
+                if (reader["RULE_RUN_VS_DUMMY"] != DBNull.Value)
+                    current.RULE_RUN_VS_DUMMY = reader["RULE_RUN_VS_DUMMY"].ToString();
+                else
+                    current.RULE_RUN_VS_DUMMY = "";
+                current.RULE_TYPE = reader["RULE_TYPE"].ToString();
+                current.RULE_ISINCLUDESPAD = reader["RULE_ISINCLUDESPAD"].ToString().ToBool();
+                // An empty RULE_MUFORSPAD leaves the property at its default instead of failing
+                // the parse.
+                if (reader["RULE_MUFORSPAD"].ToString() != "")
+                {
+                    current.RULE_MUFORSPAD = reader["RULE_MUFORSPAD"].ToString().ToDouble();
+                }
+            }
+
+            // Stored "HOLD-DOWN" and "U-BOLT/HOLD-DOWN(LIM)" types are renamed after loading. This
+            // matches the same renaming in the company load, so keep both places in step.
+            foreach (var r in PRJ_REST_MAPP_TBLs.Where(r => r.RULE_TYPE == "HOLD-DOWN").ToList())
+            {
+                r.RULE_TYPE = "Y";
+            }
+
+            foreach (var r in PRJ_REST_MAPP_TBLs.Where(r => r.RULE_TYPE == "U-BOLT/HOLD-DOWN(LIM)").ToList())
+            {
+                r.RULE_TYPE = "(GARNEMEX) HOLD-DOWN(LIM)";
             }
         }
 

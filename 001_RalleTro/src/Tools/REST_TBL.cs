@@ -2,6 +2,7 @@ using RalleTro.Extensions;
 using HelixToolkit.Wpf;
 using System;
 using System.Collections.Generic;
+using System.Data.OleDb;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
 using System.Linq;
@@ -290,6 +291,38 @@ namespace RalleTro.Tools
         public string REST_D_PSIZE { get; set; }
         public string REST_D_LENGTH { get; set; }
         public string REST_D_CLASSOPT { get; set; }
+        /// <summary>
+        /// Refills PRJ_USER_REST_TBLs with the user restraints of jOBNO stored in the S-Gen user
+        /// database (USER_REST_TBL), by tag.
+        /// </summary>
+        public static void Support_User_Table_Project_Retrieve(OleDbConnection ConnDB_User, string jOBNO, List<USER_REST_TBL> PRJ_USER_REST_TBLs)
+        {
+            PRJ_USER_REST_TBLs.Clear();
+            // OleDb binds "?" placeholders by position. The "@JOBNO" name is ignored, so parameter
+            // order must match placeholder order.
+            var sql = @"Select * From USER_REST_TBL Where JOBNO = ?";
+            sql += " Order by REST_TAG";
+
+            var cmd = new OleDbCommand(sql, ConnDB_User);
+            // A null job number is sent as "_".
+            cmd.Parameters.AddWithValue("@JOBNO", jOBNO ?? "_");
+            var reader = cmd.ExecuteReader();
+            while (reader.Read())
+            {
+                PRJ_USER_REST_TBLs.Add(new USER_REST_TBL()
+                {
+                    JOBNO = reader["JOBNO"].ToString(),
+                    REST_TAG = reader["REST_TAG"].ToString(),
+                    REST_TYPES_FROMDB = reader["REST_TYPE_STR"].ToString(),
+                    REST_GAP = reader["REST_GAP"].ToString(),
+                    REST_MU = reader["REST_MU"].ToString(),
+                    REST_D_PSIZE = reader["REST_D_PSIZE"].ToString(),
+                    REST_D_LENGTH = reader["REST_D_LENGTH"].ToString(),
+                    REST_D_CLASSOPT = reader["REST_D_CLASSOPT"].ToString()
+                });
+            }
+        }
+
         /// <summary>
         /// A restraint is special when it holds more than one comma-separated type or is exactly
         /// "SPECIAL".
