@@ -32,7 +32,7 @@ namespace RalleTro.Tools
                 string dir = Path.GetDirectoryName(Path.GetFullPath(path));
                 if (!Directory.Exists(dir)) Directory.CreateDirectory(dir);
                 string target = path;
-                for (int n = 1; File.Exists(target) && IsLocked(target); n++)
+                for (int n = 1; MyFunctions.IsFileExistsAndInUsebyOther(target); n++)
                     target = Path.Combine(dir, Path.GetFileNameWithoutExtension(path) + " (" + n + ")" + Path.GetExtension(path));
                 document = SpreadsheetDocument.Create(target, SpreadsheetDocumentType.Workbook);
                 WorkbookPart workbookPart = document.AddWorkbookPart();
@@ -49,19 +49,6 @@ namespace RalleTro.Tools
                 document?.Dispose();
                 document = null;
                 IsExcelCreated = false;
-            }
-        }
-
-        private static bool IsLocked(string file)
-        {
-            try
-            {
-                using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
-                return false;
-            }
-            catch (IOException)
-            {
-                return true;
             }
         }
 
@@ -148,7 +135,7 @@ namespace RalleTro.Tools
 
         /// <summary>
         /// Reads the used range of a worksheet into values[row, column] (from A1; missing cells give
-        /// ""), resolving shared strings and inline strings. False when the sheet has no rows.
+        /// ""), resolving shared strings. False when the sheet has no rows.
         /// </summary>
         public static bool ReturnCellValues(WorkbookPart workbookPart, Worksheet sheet, out string[,] values)
         {
@@ -164,7 +151,7 @@ namespace RalleTro.Tools
                 foreach (Cell cell in row.Elements<Cell>())
                 {
                     colIdx = cell.CellReference != null ? ColumnIndex(cell.CellReference.Value) : colIdx + 1;
-                    cells.Add((rowIdx, colIdx, ReadCell(workbookPart, cell)));
+                    cells.Add((rowIdx, colIdx, C2ExcelReport.GetCellValue((SpreadsheetDocument)workbookPart.OpenXmlPackage, cell)));
                 }
             }
             int nRow = cells.Count == 0 ? rowIdx + 1 : Math.Max(rowIdx + 1, cells.Max(c => c.Row) + 1);
@@ -183,7 +170,7 @@ namespace RalleTro.Tools
             WorkbookPart workbookPart = document.WorkbookPart;
             if (!(workbookPart.GetPartById(sheet.Id) is WorksheetPart worksheetPart)) return null;
             Cell cell = worksheetPart.Worksheet.Descendants<Cell>().FirstOrDefault(c => c.CellReference == address);
-            return cell == null ? null : ReadCell(workbookPart, cell);
+            return cell == null ? null : C2ExcelReport.GetCellValue(document, cell);
         }
 
         /// <summary>
@@ -337,22 +324,6 @@ namespace RalleTro.Tools
                     cell.DataType = CellValues.SharedString;
                     break;
             }
-        }
-
-        private static string ReadCell(WorkbookPart workbookPart, Cell cell)
-        {
-            if (cell.DataType != null && cell.DataType.Value == CellValues.InlineString)
-                return cell.InlineString?.InnerText ?? "";
-            if (cell.CellValue == null) return "";
-            string text = cell.CellValue.Text;
-            if (cell.DataType == null) return text;
-            if (cell.DataType.Value == CellValues.SharedString)
-            {
-                SharedStringTablePart sst = workbookPart.GetPartsOfType<SharedStringTablePart>().FirstOrDefault();
-                return sst == null ? "" : sst.SharedStringTable.ElementAt(int.Parse(text)).InnerText;
-            }
-            if (cell.DataType.Value == CellValues.Boolean) return text == "0" ? "FALSE" : "TRUE";
-            return text;
         }
 
         private static string ColumnName(int index)

@@ -145,7 +145,7 @@ namespace RalleTro.Tools
         /// Returns the cell's raw text, or the shared string it indexes. A cell with no value gives
         /// "".
         /// </summary>
-        static string GetCellValue(SpreadsheetDocument doc, Cell cell)
+        internal static string GetCellValue(SpreadsheetDocument doc, Cell cell)
         {
             SharedStringTablePart stringTablePart = doc.WorkbookPart.SharedStringTablePart;
 
