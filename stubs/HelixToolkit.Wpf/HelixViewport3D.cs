@@ -120,75 +120,17 @@ namespace HelixToolkit.Wpf
             return b;
         }
 
-        private Point lastMouse;
-        private MouseButton? dragButton;
-        private bool dragged;
-
-        /// <summary>Right drag turns the camera about its target, middle (or Shift+right) drag pans, the wheel zooms.</summary>
         protected override void OnMouseDown(MouseButtonEventArgs e)
         {
             base.OnMouseDown(e);
             Focus(); // so that KeyDown reaches the viewport
-            if (e.ChangedButton != MouseButton.Right && e.ChangedButton != MouseButton.Middle || Camera == null) return;
-            dragButton = e.ChangedButton;
-            dragged = false;
-            lastMouse = e.GetPosition(this);
-            CaptureMouse();
-        }
-
-        protected override void OnMouseUp(MouseButtonEventArgs e)
-        {
-            base.OnMouseUp(e);
-            if (e.ChangedButton != dragButton) return;
-            dragButton = null;
-            ReleaseMouseCapture();
-            e.Handled = dragged; // no context menu after a drag
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
             if (CalculateCursorPosition) CursorPosition = FindNearestPoint(e.GetPosition(Viewport));
-            if (dragButton == null) return;
-            var p = e.GetPosition(this);
-            var d = p - lastMouse;
-            lastMouse = p;
-            dragged |= d.Length > 0;
-            var c = Camera;
-            var right = Vector3D.CrossProduct(c.LookDirection, c.UpDirection);
-            if (right.LengthSquared == 0) return;
-            right.Normalize();
-            if (dragButton == MouseButton.Right && (Keyboard.Modifiers & ModifierKeys.Shift) == 0)
-            {
-                var target = CameraController.CameraTarget;
-                var up = ModelUpDirection.LengthSquared > 0 ? ModelUpDirection : c.UpDirection;
-                var m = Matrix3D.Identity;
-                m.Rotate(new Quaternion(up, -d.X * 0.5) * new Quaternion(right, -d.Y * 0.5));
-                c.LookDirection = m.Transform(c.LookDirection);
-                c.UpDirection = m.Transform(c.UpDirection);
-                c.Position = target - c.LookDirection;
-            }
-            else
-            {
-                var up = Vector3D.CrossProduct(right, c.LookDirection);
-                up.Normalize();
-                c.Position += (up * d.Y - right * d.X) * PixelSize(c);
-            }
         }
-
-        protected override void OnMouseWheel(MouseWheelEventArgs e)
-        {
-            base.OnMouseWheel(e);
-            if (Camera == null) return;
-            double f = Math.Pow(0.9, e.Delta / 120.0);
-            if (Camera is OrthographicCamera oc) oc.Width *= f;
-            else CameraController.CameraLookDirection *= f;
-        }
-
-        /// <summary>World units per pixel at the camera target.</summary>
-        private double PixelSize(ProjectionCamera c) => ActualWidth <= 0 ? 0 : c is OrthographicCamera oc
-            ? oc.Width / ActualWidth
-            : 2 * c.LookDirection.Length * Math.Tan(((PerspectiveCamera)c).FieldOfView * Math.PI / 360) / ActualWidth;
 
         /// <summary>The nearest model point under the screen point, in world coordinates, or null.</summary>
         private Point3D? FindNearestPoint(Point p)

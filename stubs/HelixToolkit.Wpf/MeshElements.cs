@@ -82,8 +82,6 @@ namespace HelixToolkit.Wpf
         public static readonly DependencyProperty HeightProperty = Register(nameof(Height), 2.0, typeof(TruncatedConeVisual3D));
         public static readonly DependencyProperty BaseRadiusProperty = Register(nameof(BaseRadius), 1.0, typeof(TruncatedConeVisual3D));
         public static readonly DependencyProperty TopRadiusProperty = Register(nameof(TopRadius), 0.0, typeof(TruncatedConeVisual3D));
-        public static readonly DependencyProperty BaseCapProperty = Register(nameof(BaseCap), true, typeof(TruncatedConeVisual3D));
-        public static readonly DependencyProperty TopCapProperty = Register(nameof(TopCap), true, typeof(TruncatedConeVisual3D));
         public static readonly DependencyProperty ThetaDivProperty = Register(nameof(ThetaDiv), 35, typeof(TruncatedConeVisual3D));
         public TruncatedConeVisual3D() => OnGeometryChanged();
         public Point3D Origin { get => (Point3D)GetValue(OriginProperty); set => SetValue(OriginProperty, value); }
@@ -91,13 +89,11 @@ namespace HelixToolkit.Wpf
         public double Height { get => (double)GetValue(HeightProperty); set => SetValue(HeightProperty, value); }
         public double BaseRadius { get => (double)GetValue(BaseRadiusProperty); set => SetValue(BaseRadiusProperty, value); }
         public double TopRadius { get => (double)GetValue(TopRadiusProperty); set => SetValue(TopRadiusProperty, value); }
-        public bool BaseCap { get => (bool)GetValue(BaseCapProperty); set => SetValue(BaseCapProperty, value); }
-        public bool TopCap { get => (bool)GetValue(TopCapProperty); set => SetValue(TopCapProperty, value); }
         public int ThetaDiv { get => (int)GetValue(ThetaDivProperty); set => SetValue(ThetaDivProperty, value); }
         protected override MeshGeometry3D Tessellate()
         {
             var mb = new MeshBuilder(false, false);
-            mb.AddCone(Origin, Normal, BaseRadius, TopRadius, Height, BaseCap, TopCap, ThetaDiv);
+            mb.AddCone(Origin, Normal, BaseRadius, TopRadius, Height, true, true, ThetaDiv);
             return mb.ToMesh();
         }
     }
@@ -159,23 +155,21 @@ namespace HelixToolkit.Wpf
         }
     }
 
-    /// <summary>A rectangle of Length along LengthDirection and Width across, centred at Origin, facing Normal.</summary>
+    /// <summary>A rectangle of Length along X and Width across, centred at Origin, facing Normal.</summary>
     public class RectangleVisual3D : MeshElement3D
     {
         public static readonly DependencyProperty OriginProperty = Register(nameof(Origin), new Point3D(0, 0, 0), typeof(RectangleVisual3D));
         public static readonly DependencyProperty NormalProperty = Register(nameof(Normal), new Vector3D(0, 0, 1), typeof(RectangleVisual3D));
-        public static readonly DependencyProperty LengthDirectionProperty = Register(nameof(LengthDirection), new Vector3D(1, 0, 0), typeof(RectangleVisual3D));
         public static readonly DependencyProperty LengthProperty = Register(nameof(Length), 10.0, typeof(RectangleVisual3D));
         public static readonly DependencyProperty WidthProperty = Register(nameof(Width), 10.0, typeof(RectangleVisual3D));
         public RectangleVisual3D() => OnGeometryChanged();
         public Point3D Origin { get => (Point3D)GetValue(OriginProperty); set => SetValue(OriginProperty, value); }
         public Vector3D Normal { get => (Vector3D)GetValue(NormalProperty); set => SetValue(NormalProperty, value); }
-        public Vector3D LengthDirection { get => (Vector3D)GetValue(LengthDirectionProperty); set => SetValue(LengthDirectionProperty, value); }
         public double Length { get => (double)GetValue(LengthProperty); set => SetValue(LengthProperty, value); }
         public double Width { get => (double)GetValue(WidthProperty); set => SetValue(WidthProperty, value); }
         protected override MeshGeometry3D Tessellate()
         {
-            var l = LengthDirection;
+            var l = new Vector3D(1, 0, 0);
             var w = Vector3D.CrossProduct(Normal, l);
             if (l.LengthSquared == 0 || w.LengthSquared == 0) return null;
             l.Normalize(); w.Normalize();

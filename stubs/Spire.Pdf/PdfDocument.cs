@@ -1,4 +1,4 @@
-// Stand-in for Spire.Pdf, written for this project: renders pages through PDFtoImage and saves through PDFsharp.
+// Stand-in for Spire.Pdf, written for this project: renders pages through PDFtoImage.
 using System;
 using System.IO;
 using PDFtoImage;
@@ -7,14 +7,6 @@ using Spire.Pdf.Graphics;
 
 namespace Spire.Pdf
 {
-    public enum PdfVersion { Version1_4, Version1_5, Version1_6, Version1_7 }
-    public enum FileFormat { PDF }
-
-    public class PdfDocumentInformation
-    {
-        public PdfVersion Version { get; set; } = PdfVersion.Version1_4;
-    }
-
     public class PdfPageCollection
     {
         private readonly PdfDocument doc;
@@ -28,10 +20,8 @@ namespace Spire.Pdf
         internal byte[] Bytes;
 
         public PdfDocument() { Pages = new PdfPageCollection(this); }
-        public PdfDocument(string filename) : this() { LoadFromFile(filename); }
 
         public PdfPageCollection Pages { get; }
-        public PdfDocumentInformation FileInfo { get; } = new PdfDocumentInformation();
 
         public void LoadFromFile(string filename) => Bytes = File.ReadAllBytes(filename);
 
@@ -54,18 +44,6 @@ namespace Spire.Pdf
 
         /// <summary>Renders page pageIndex (from 0) at screen resolution.</summary>
         public System.Drawing.Image SaveAsImage(int pageIndex, PdfImageType type) => SaveAsImage(pageIndex, 96, 96);
-
-        /// <summary>Writes the document with the version set in FileInfo.</summary>
-        public void SaveToFile(string filename, FileFormat fileFormat)
-        {
-            using (var doc = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(Bytes), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Modify))
-            {
-                doc.Version = 14 + (int)FileInfo.Version;
-                doc.Save(filename);
-            }
-        }
-
-        public void Close() => Bytes = null;
     }
 }
 

@@ -49,9 +49,8 @@ namespace Windows.Data.Pdf
 {
     public class PdfPageRenderOptions
     {
-        /// <summary>Width in pixels; 0 keeps the page's width at 96 DPI. Height follows the page's aspect ratio unless set.</summary>
+        /// <summary>Width in pixels; 0 keeps the page's width at 96 DPI. Height follows the page's aspect ratio.</summary>
         public uint DestinationWidth { get; set; }
-        public uint DestinationHeight { get; set; }
     }
 
     /// <summary>A PDF held as bytes in memory.</summary>
@@ -80,16 +79,14 @@ namespace Windows.Data.Pdf
         private readonly int index;
         internal PdfPage(byte[] bytes, int index) { this.bytes = bytes; this.index = index; }
 
-        public Task RenderToStreamAsync(IRandomAccessStream outputStream) => RenderToStreamAsync(outputStream, new PdfPageRenderOptions());
-
         /// <summary>Writes the page as PNG into outputStream and rewinds it.</summary>
         public async Task RenderToStreamAsync(IRandomAccessStream outputStream, PdfPageRenderOptions options)
         {
             var png = await Task.Run(() =>
             {
                 var size = PDFtoImage.Conversion.GetPageSize(bytes, index);
-                double w = options.DestinationWidth > 0 ? options.DestinationWidth : options.DestinationHeight > 0 ? options.DestinationHeight * size.Width / size.Height : size.Width * 96 / 72;
-                double h = options.DestinationHeight > 0 ? options.DestinationHeight : w * size.Height / size.Width;
+                double w = options.DestinationWidth > 0 ? options.DestinationWidth : size.Width * 96 / 72;
+                double h = w * size.Height / size.Width;
                 using (var bmp = PDFtoImage.Conversion.ToImage(bytes, index, options: new PDFtoImage.RenderOptions(Width: (int)Math.Round(w), Height: (int)Math.Round(h))))
                 using (var data = bmp.Encode(SKEncodedImageFormat.Png, 100))
                     return data.ToArray();
