@@ -1,4 +1,3 @@
-// UpdateTablesPerSpringHotLoadCase_BackUp of L_HANGERS_TBL, moved out of L_HANGERS_TBL.cs unchanged: nothing calls it and the vendor spring catalogue it reads (Spring, SReport.GetHangerSize_Fig) exists nowhere.
 using RalleTro.Extensions;
 using System;
 using System.Collections.Generic;
