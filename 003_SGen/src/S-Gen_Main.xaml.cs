@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -106,6 +108,17 @@ namespace S_Gen
                 panel.Children.Add(child);
             }
             return panel;
+        }
+
+        /// <summary>
+        /// Adds the items to the list in argument order.
+        /// </summary>
+        private static void AddItems(ItemsControl list, params object[] items)
+        {
+            foreach (object item in items)
+            {
+                list.Items.Add(item);
+            }
         }
 
         /// <summary>
@@ -243,6 +256,23 @@ namespace S_Gen
             cmb_PCF_C_Fluid = new ComboBox(); cmb_PCF_C_LINE = new ComboBox(); cmb_PCF_C_AREA = new ComboBox(); cmb_PCF_RATI = new ComboBox();
             cmb_IDF_C_FLUID = new ComboBox(); cmb_IDF_C_LINE = new ComboBox(); cmb_IDF_C_AREA = new ComboBox(); cmb_IDF_RATI = new ComboBox();
             cmbNodeIncreasement1 = new ComboBox();
+            // The code indexes these lists, selects in them by index or matches their text, so
+            // they carry their items (the equipment type and direction as FrmEquipment_Add fills
+            // its own; chkZAxisVertical_Click swaps the north choices when Z is up;
+            // cmbStandard_SelectionChanged reads an item's ": JIS").
+            AddItems(cmbNorth, "-X", "-Z");
+            AddItems(cmbCode, "B31.3", "B31.1");
+            AddItems(cmbStandard, new ComboBoxItem { Content = "ASME" }, new ComboBoxItem { Content = "JIS" });
+            AddItems(cmbNodeIncreasement1, "1", "5", "10");
+            string[] pcfAttributes = Enumerable.Range(1, 10).Select(i => "COMPONENT-ATTRIBUTE" + i).ToArray();
+            string[] idfRecords = Enumerable.Range(80, 10).Select(i => (-i).ToString()).ToArray();
+            foreach (ComboBox list in new[] { cmb_PCF_C_Fluid, cmb_PCF_C_LINE, cmb_PCF_C_AREA }) AddItems(list, pcfAttributes);
+            foreach (ComboBox list in new[] { cmb_IDF_C_FLUID, cmb_IDF_C_LINE, cmb_IDF_C_AREA }) AddItems(list, idfRecords);
+            AddItems(cmb_PCF_RATI, "N/A"); AddItems(cmb_PCF_RATI, pcfAttributes);
+            AddItems(cmb_IDF_RATI, "N/A"); AddItems(cmb_IDF_RATI, idfRecords);
+            AddItems(cmbEQ_TYPE, "Ver. Vessel", "Hor. Vessel", "Pump");
+            AddItems(cmbEQ_DIR, "East(Fixed)-West(Sliding)", "West(Fixed)-East(Sliding)", "North(Fixed)-South(Sliding)",
+                "South(Fixed)-North(Sliding)");
 
             grpCutOffOptions = new GroupBox(); fmVessel = new GroupBox(); fmAnchor = new GroupBox();
             fmAtFlange = new GroupBox(); fmEachNozzle = new GroupBox();
@@ -280,8 +310,18 @@ namespace S_Gen
 
             grdPipe = new DataGrid(); grdLine = new DataGrid(); grdRB = new DataGrid();
             grdSupp = new DataGrid(); grdFlange = new DataGrid(); grdBolt = new DataGrid();
+            // Pasting, clearing and Grid_SGen.SelectCellByIndex work on cells of these four.
+            foreach (DataGrid grid in new[] { grdPipe, grdLine, grdRB, grdSupp }) grid.SelectionUnit = DataGridSelectionUnit.Cell;
 
             fdLicense = new FlowDocumentScrollViewer();
+
+            // Each element carries its field's name, as x:Name gives it: TabChanged,
+            // tcPlot_Changed, cmdColorChange_Click, Grid_SGen.GetBindingPath and the equipment
+            // checks switch on the sender's Name.
+            foreach (FieldInfo field in typeof(FrmSGen).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (field.GetValue(this) is FrameworkElement element && element != this) element.Name = field.Name;
+            }
         }
 
         /// <summary>
@@ -314,10 +354,11 @@ namespace S_Gen
             mnuLaunchsPDFViewer.Click += MnuLaunchsPDFViewer_Click;
             mnuLaunchsSSol.Click += mnuLaunchsSSol_Click;
 
-            // Selector.SelectedEvent bubbles. Besides the tab itself, this handler also sees items
-            // selected in lstFILE, since ListViewItem raises the same event. TabChanged has to
-            // check the event source before acting on it.
-            tbHome.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            // Selector.SelectedEvent bubbles: besides the tab itself, a tab sees the items selected
+            // in its lists and inner tabs (lstFILE, tcPlot, tcOption), which would reload the
+            // options over the edits. TabChanged runs for the tab's own selection only.
+            RoutedEventHandler tabChanged = (sender, e) => { if (e.OriginalSource == sender) TabChanged(sender, e); };
+            tbHome.AddHandler(Selector.SelectedEvent, tabChanged);
             cmdAppendReference.Click += mnuAppendRef_Click;
             cmdSourceFile.Click += cmdSourceFile_Click;
             chkSortperNode.Click += chkSortperNode_Click;
@@ -339,10 +380,7 @@ namespace S_Gen
 
             tbSource.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(tbSource_Selected));
 
-            // tbPlot hosts tcPlot, so Selected events bubble up here from the group, segment,
-            // element, line and equipment tabs, and from items in their lists. TabChanged
-            // therefore also fires on those nested selections.
-            tbPlot.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbPlot.AddHandler(Selector.SelectedEvent, tabChanged);
 
             // The five inner plot tabs share tcPlot_Changed. Their ListView item selections bubble
             // to the same handler, so it also runs when a row in lstGRP, lstSEGM, lstEL, lstLINE,
@@ -428,7 +466,7 @@ namespace S_Gen
             chkAutoZoom.Click += chkAutoZoom_Click;
             cmdShowPlot.Click += cmdShowPlot_Click;
 
-            tbPMatl.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbPMatl.AddHandler(Selector.SelectedEvent, tabChanged);
             // GotFocus bubbles, so this fires whenever any control inside the tab, such as a
             // grdPipe cell, takes focus, not only when the tab header is clicked. The same applies
             // to the other tab GotFocus handlers below.
@@ -443,20 +481,20 @@ namespace S_Gen
             // handling, so grdPipe_Copy decides what Ctrl+C puts on the clipboard for this grid.
             grdPipe.CommandBindings.Add(new CommandBinding(ApplicationCommands.Copy, grdPipe_Copy));
 
-            tbLCond.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbLCond.AddHandler(Selector.SelectedEvent, tabChanged);
             tbLCond.GotFocus += TbLCond_GotFocus;
             cmdGetGPIMs.Click += cmdGetGPIMs_Click;
             grdLine.CellEditEnding += grdLine_CellEditEnding;
             grdLine.KeyDown += grdLine_KeyDown;
             grdLine.PreviewKeyDown += grdLine_PreviewKeyDown;
 
-            tbRB.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbRB.AddHandler(Selector.SelectedEvent, tabChanged);
             tbRB.GotFocus += TbRB_GotFocus;
             grdRB.CellEditEnding += grdRB_CellEditEnding;
             grdRB.KeyDown += grdRB_KeyDown;
             grdRB.PreviewKeyDown += grdRB_PreviewKeyDown;
 
-            tbPSupp.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbPSupp.AddHandler(Selector.SelectedEvent, tabChanged);
             tbPSupp.GotFocus += TbPSupp_GotFocus;
             cmdSupportApply.Click += cmdSupportApply_Click;
             cmdSuppMappingRules.Click += CmdSuppMappingRules_Click;
@@ -465,7 +503,7 @@ namespace S_Gen
             grdSupp.PreviewKeyDown += grdSupp_PreviewKeyDown;
             grdSupp.SelectionChanged += grdSupp_SelectionChanged;
 
-            tbFlange.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbFlange.AddHandler(Selector.SelectedEvent, tabChanged);
             tbFlange.GotFocus += tbFlange_GotFocus;
             grdFlange.CellEditEnding += grdFlange_CellEditEnding;
             grdFlange.KeyDown += grdFlange_KeyDown;
@@ -476,9 +514,7 @@ namespace S_Gen
             grdBolt.PreviewKeyDown += grdBolt_PreviewKeyDown;
             grdBolt.SelectionChanged += grdBolt_SelectionChanged;
 
-            // tbOption contains tcOption, so selecting any options sub-tab bubbles
-            // Selector.SelectedEvent to this TabChanged as well.
-            tbOption.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbOption.AddHandler(Selector.SelectedEvent, tabChanged);
             cmbConfigs.SelectionChanged += cmbConfigs_SelectionChanged;
             cmdConfigNew.Click += cmdConfigNew_Click;
             cmdConfigDelete.Click += cmdConfigDelete_Click;
@@ -531,7 +567,7 @@ namespace S_Gen
 
             // tbLicense holds no ListView or TabControl, so this handler sees Selected only from
             // the tab itself.
-            tbLicense.AddHandler(Selector.SelectedEvent, new RoutedEventHandler(TabChanged));
+            tbLicense.AddHandler(Selector.SelectedEvent, tabChanged);
             cmdNewLicense.Click += cmdNewLicense_Click;
             cmdLatestVersion.Click += cmdLatestVersion_Click;
         }
