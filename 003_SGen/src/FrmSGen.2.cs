@@ -473,7 +473,8 @@ namespace S_Gen
                 {
                     try
                     {
-                        System.IO.File.Copy(fDB_INSTALL, fSGenModDB_APP);
+                        if (File.Exists(fDB_INSTALL)) System.IO.File.Copy(fDB_INSTALL, fSGenModDB_APP);
+                        else UserDB_Fix.Create_UserDB(fSGenModDB_APP);
                     }
                     catch
                     {

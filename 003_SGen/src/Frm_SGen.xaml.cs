@@ -472,7 +472,8 @@ namespace S_Gen
             if (File.Exists(fname2) == false)
             {
                 var fname3 = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\S-Gen_User.mdb";
-                File.Copy(fname3, fname2);
+                if (File.Exists(fname3)) File.Copy(fname3, fname2);
+                else UserDB_Fix.Create_UserDB(fname2);
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.IO;
+using System.Data.OleDb;
+using System.Reflection;
 using System.Windows.Media.Media3D;
 using System.Runtime.InteropServices;
 using ADODB;
@@ -17,6 +19,26 @@ namespace S_Gen
 	internal static class UserDB_Fix
 	{
 		public static string DFOLDER_MDB= "";
+
+		/// <summary>
+		/// Makes the user database at fname where none is installed to copy: an empty Access file
+		/// through the ADOX catalog, then the tables of S-Gen_User.sql (installed beside S_Gen.exe).
+		/// </summary>
+		public static void Create_UserDB(string fname)
+		{
+			string connectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + fname;
+			new Catalog().Create(connectionString + ";Jet OLEDB:Engine Type=5");
+			string schemaPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "S-Gen_User.sql");
+			string schema = string.Join("\n", File.ReadAllLines(schemaPath).Where(line => !line.StartsWith("--")));
+			using (OleDbConnection connection = new OleDbConnection(connectionString))
+			{
+				connection.Open();
+				foreach (string sql in schema.Split(';').Where(sql => sql.Trim() != ""))
+				{
+					new OleDbCommand(sql, connection).ExecuteNonQuery();
+				}
+			}
+		}
 
 		/// <summary>
 		/// Rebuilt from DFOLDER_MDB at the start of each method, so a changed folder applies on the
@@ -65,16 +87,14 @@ namespace S_Gen
 				//// Add new fields RULE_ISINCLUDESPAD and RULE_MUFORSPAD
 				if (bERROR && connection != null)
 				{
-					// ADOX Catalog created from its COM class id.
-					Type type = Marshal.GetTypeFromCLSID(new Guid("00000602-0000-0010-8000-00AA006D2EA4"));
-					Catalog catalog = (Catalog)Activator.CreateInstance(type);
+					// The ADOX stand-in's catalog works over the open connection.
+					Catalog catalog = new Catalog();
 
 					catalog.ActiveConnection = connection;
 
 					Table table = catalog.Tables["USER_REST_MAPP_TBL"];
 
-					Type type2 = Marshal.GetTypeFromCLSID(new Guid("0000061B-0000-0010-8000-00AA006D2EA4"));
-					Column col = (Column)Activator.CreateInstance(type2);
+					Column col = new Column();
 
 					col.Name = "RULE_ISINCLUDESPAD";
 					col.Type = DataTypeEnum.adBoolean;
@@ -87,7 +107,7 @@ namespace S_Gen
 					table.Columns.Append(col, DataTypeEnum.adVarWChar, 0);
 
 					catalog.ActiveConnection = connection;
-					col = (Column)Activator.CreateInstance(type2);
+					col = new Column();
 
 					col.Name = "RULE_MUFORSPAD";
 					col.Type = DataTypeEnum.adDouble;
@@ -138,8 +158,7 @@ namespace S_Gen
 			if (connection != null)
 			{
 				//// Change filed length (REST_TYPE_STR: 30 -> 255)
-				Type type = Marshal.GetTypeFromCLSID(new Guid("00000602-0000-0010-8000-00AA006D2EA4"));
-				Catalog catalog = (Catalog)Activator.CreateInstance(type);
+				Catalog catalog = new Catalog();
 
 				catalog.ActiveConnection = connection;
 
@@ -189,8 +208,7 @@ namespace S_Gen
 
 			if (connection != null)
 			{
-				Type type = Marshal.GetTypeFromCLSID(new Guid("00000602-0000-0010-8000-00AA006D2EA4"));
-				Catalog catalog = (Catalog)Activator.CreateInstance(type);
+				Catalog catalog = new Catalog();
 
 				catalog.ActiveConnection = connection;
 

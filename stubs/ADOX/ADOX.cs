@@ -1,9 +1,10 @@
-// Stand-in for the ADOX COM library, written for this project: reads and alters table columns over System.Data.OleDb.
+// Stand-in for the ADOX COM library, written for this project: reads and alters table columns over System.Data.OleDb; creates a database file through Windows' ADOX catalog.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Globalization;
+using System.Reflection;
 
 namespace ADOX
 {
@@ -15,6 +16,17 @@ namespace ADOX
         public object ActiveConnection { get; set; }
         internal OleDbConnection OleDb => (ActiveConnection as ADODB.Connection)?.OleDb ?? throw new InvalidOperationException("The catalog has no open connection.");
         public Tables Tables => new Tables(this);
+
+        /// <summary>
+        /// Makes an empty database file through Windows' own ADOX catalog (ProgID ADOX.Catalog),
+        /// which OleDb cannot do, and closes the connection that catalog opens on it.
+        /// </summary>
+        public void Create(string connectString)
+        {
+            object catalog = Activator.CreateInstance(Type.GetTypeFromProgID("ADOX.Catalog", true));
+            object connection = catalog.GetType().InvokeMember("Create", BindingFlags.InvokeMethod, null, catalog, new object[] { connectString });
+            connection?.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, connection, null);
+        }
 
         internal void Run(string sql)
         {
