@@ -176,17 +176,15 @@ namespace S_Gen
         }
 
         /// <summary>
-        /// Makes the reference CAESAR II model the working model, so that it is revised and saved.
+        /// Makes the reference CAESAR II model the working model (Revise_CII), so that it is revised
+        /// and saved (upgraded); the 3D model stays as its reference.
         /// </summary>
         private void mnuChangeToRevisionModel_Click(object sender, RoutedEventArgs e)
         {
             if (sGen_CII == null) return;
             if (MessageBox.Show("Do you want to revise the reference model instead of the 3D model?", "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK) return;
             SGenRunMode = SGenRunModes.Revise_CII;
-            sGen_3D = sGen_CII;
-            sGen_CII = null;
-            Grid_SGen.sGen = sGen_3D;
-            ResetfrmSGenPlot();
+            if (frmSGenPlot == null) ResetfrmSGenPlot();
             frmSGenPlot.ShowPlot();
             cmdSave.IsEnabled = true;
         }
