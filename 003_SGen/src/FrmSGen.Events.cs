@@ -167,10 +167,12 @@ namespace S_Gen
 
             sGen_3D2 = new SGen(Config_SGen);
             sGen_3D2.STD_REST_MAPP_TBLs.AddRange(sGen_3D.STD_REST_MAPP_TBLs);
-            int fileId = sGen_3D.REF_FILES_TBLs.Count == 0 ? 0 : sGen_3D.REF_FILES_TBLs.Max(r => r.FILE_ID);
+            // Numbered from 0 in their own model, whose readers index arrays of its file count by
+            // FILE_ID; the merge numbers them on from the open model's files.
+            int fileId = 0;
             foreach (string path in dialog.FileNames)
             {
-                sGen_3D2.REF_FILES_TBLs.Add(new REF_FILES_TBL { FILE_ID = ++fileId, FILE_PATH = path, SOURCE_TYPE = "PCF", FILE_MODIFIED = File.GetLastWriteTime(path) });
+                sGen_3D2.REF_FILES_TBLs.Add(new REF_FILES_TBL { FILE_ID = fileId++, FILE_PATH = path, SOURCE_TYPE = "PCF", FILE_MODIFIED = File.GetLastWriteTime(path) });
             }
             StartReading(sGen_3D2, "PCF");
         }
@@ -273,10 +275,11 @@ namespace S_Gen
             sGen_3D.SGenStatus = SGenStatuses.NOTSET;
             sGen_3D.SGenStatus_Pre = SGenStatuses.NOTSET;
 
+            // Numbered from 0: the readers index arrays of the file count by FILE_ID.
             int fileId = 0;
             foreach (string path in paths.OrderBy(r => r))
             {
-                var file = new REF_FILES_TBL { FILE_ID = ++fileId, FILE_PATH = path, FILE_MODIFIED = File.GetLastWriteTime(path) };
+                var file = new REF_FILES_TBL { FILE_ID = fileId++, FILE_PATH = path, FILE_MODIFIED = File.GetLastWriteTime(path) };
                 if (Config_SGen.FILE_TYPE == "SPDF")
                 {
                     var spdf = new SPDF(path) { FILE_ID = file.FILE_ID, NorthDir = NorthDir };
@@ -326,6 +329,8 @@ namespace S_Gen
 
         private void StartReading(SGen sGen, string sourceType)
         {
+            // The readers take the cut-off choices from the config.
+            chkCutOff_Click(null, null);
             cmdSourceFile.Content = "_Cancel";
             cmdSave.IsEnabled = false;
             sGen.SGenStatus_Pre = sGen.SGenStatus;
@@ -360,8 +365,12 @@ namespace S_Gen
             // A second model read for merging is joined into the open one here.
             if (job.sGen != sGen_3D)
             {
-                // The added files keep the ids their elements carry (numbered on from the open
-                // model's files in mnuMergeISOs_Click).
+                // The added files, their elements and supports are numbered on from the open
+                // model's files.
+                int fileIdAdd = sGen_3D.REF_FILES_TBLs.Max(r => r.FILE_ID) + 1;
+                job.sGen.REF_FILES_TBLs.ForEach(r => r.FILE_ID += fileIdAdd);
+                job.sGen.CII_EL_TBLs.ForEach(r => r.EL_REF_FID += fileIdAdd);
+                job.sGen.REF_REST_TBLs.ForEach(r => r.REST_REF_FID += fileIdAdd);
                 sGen_3D.REF_FILES_TBLs.AddRange(job.sGen.REF_FILES_TBLs);
                 sGen_3D.MergePCFs(job.sGen);
                 sGen_3D2 = null;

@@ -81,6 +81,7 @@ namespace S_Gen
             }
 
             TableFill_ELEMENTS_NEWSEGMENTS(sender);
+            TableUpdate_EL_BENDAUX_AtBendNode();
             BackgroundWorker frm18 = sender as BackgroundWorker;
             int grp18 = (Progress = 85);
             frm18.ReportProgress(grp18, Status);

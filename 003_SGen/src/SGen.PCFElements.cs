@@ -60,6 +60,25 @@ namespace S_Gen
         }
 
         /// <summary>
+        /// Puts each bend of the PCF fill back on the element that ends at its bend node (the
+        /// tangent intersection), from the elbow half that the segments' reversal of an elbow made
+        /// start there; the load check (the bend element followed by the elbow's other half) and
+        /// the plot read it on that element.
+        /// </summary>
+        private void TableUpdate_EL_BENDAUX_AtBendNode()
+        {
+            foreach (CII_EL_TBL el in CII_EL_TBLs.Where(r => r.EL_BENDAUX > 0).ToList())
+            {
+                CII_BEND_TBL bend = CII_BEND_TBLs.FirstOrDefault(r => r.BEND_ID == el.EL_BENDAUX);
+                if (bend == null || el.EL_TO == bend.BEND_REF_NODE) continue;
+                CII_EL_TBL at = CII_EL_TBLs.FirstOrDefault(r => r.EL_TO == bend.BEND_REF_NODE && r.EL_BENDAUX == 0);
+                if (at == null) continue;
+                at.EL_BENDAUX = el.EL_BENDAUX;
+                el.EL_BENDAUX = 0;
+            }
+        }
+
+        /// <summary>
         /// Joins the two pipes that meet at an ISO break (a node shared by exactly two elements of
         /// different files), where both are straight pipe of one size and line, running on in one
         /// direction, and nothing else (support, bend, tee) sits at the node. The option "keep ISO
