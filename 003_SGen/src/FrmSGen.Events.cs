@@ -352,10 +352,19 @@ namespace S_Gen
         {
             var job = (SourceReadJob)e.Argument;
             job.sGen.ErrMsg = "";
-            if (job.SourceType == "IDF")
-                job.sGen.ReadIDF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
-            else
-                job.sGen.ReadPCF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
+            // A reader's exception ends the read as an error, which the completion shows (it
+            // reads only a cancelled run as a failed one).
+            try
+            {
+                if (job.SourceType == "IDF")
+                    job.sGen.ReadIDF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
+                else
+                    job.sGen.ReadPCF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
+            }
+            catch (Exception ex)
+            {
+                job.sGen.ErrMsg = ex.Message;
+            }
 
             if ((sender as BackgroundWorker).CancellationPending || job.sGen.SGenStatus == SGenStatuses.CANC_DONE || job.sGen.ErrMsg != "")
             {
