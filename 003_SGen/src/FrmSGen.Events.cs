@@ -867,91 +867,32 @@ namespace S_Gen
         }
 
         /// <summary>
-        /// Lists where the reference model differs from the working (3D) model, by position:
-        /// a reference support with no working support at its point (removed) or of other types
-        /// (changed), a working support with no reference one (added), and a reference node with
-        /// no working node at its point (layout changed). Runs on bworker2's thread, so it reads
-        /// tables only.
+        /// Lists where the working (3D) model differs from the reference model by node position
+        /// (ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord): layout changes at its elbows,
+        /// reducers and reducing flanges, and support changes against the reference's supports.
+        /// The working supports are those of REF_REST_TBLs, which a load fills. Runs on bworker2's
+        /// thread, so it reads tables only.
         /// </summary>
         public void CreateComparisonTable()
         {
             CNG_POINT_TBLs.Clear();
             if (sGen_3D == null) return;
-
-            List<CII_EL_TBL> refEls = new List<CII_EL_TBL>();
-            List<CII_COOR_TBL> refCoors = new List<CII_COOR_TBL>();
-            List<CII_REST_TBL> refRests = new List<CII_REST_TBL>();
+            var references = new List<object>();
             if (sGen_CII != null && sGen_CII.CII_EL_TBLs.Count > 0)
             {
-                refEls.AddRange(sGen_CII.CII_EL_TBLs);
-                refCoors.AddRange(sGen_CII.CII_COOR_TBLs);
-                refRests.AddRange(sGen_CII.CII_REST_TBLs);
+                references.Add(new SReport(NorthDir) { CII_COOR_TBLs = sGen_CII.CII_COOR_TBLs, CII_EL_TBLs = sGen_CII.CII_EL_TBLs, CII_REST_TBLs = sGen_CII.CII_REST_TBLs });
             }
             else if (sPDFs_Ref != null)
             {
-                foreach (SPDF r in sPDFs_Ref.Where(r => r.sReport != null))
-                {
-                    refEls.AddRange(r.sReport.CII_EL_TBLs);
-                    refCoors.AddRange(r.sReport.CII_COOR_TBLs);
-                    refRests.AddRange(r.sReport.CII_REST_TBLs);
-                }
+                references.AddRange(sPDFs_Ref.Select(r => (object)r.sReport ?? r.sGenM).Where(r => r != null));
             }
-            if (refEls.Count == 0) return;
-
-            // Points closer than 10 mm (0.5 in) are the same point.
-            double tol = EL_PRITERO.UNIT_L == Unit_Ls.inch || EL_PRITERO.UNIT_L == Unit_Ls.ft ? 0.5 : 10;
-            var workCoors = sGen_3D.CII_COOR_TBLs;
-            CII_COOR_TBL Near(IEnumerable<CII_COOR_TBL> coors, CII_COOR_TBL c) =>
-                coors.FirstOrDefault(r => Math.Abs(r.COOR_X - c.COOR_X) < tol && Math.Abs(r.COOR_Y - c.COOR_Y) < tol && Math.Abs(r.COOR_Z - c.COOR_Z) < tol);
-            string Types(IEnumerable<int> types) => string.Join(",", types.Distinct().OrderBy(t => t).Select(t => CII_REST_TBL.C2SuppTypes.ContainsKey(t) ? CII_REST_TBL.C2SuppTypes[t] : t.ToString()));
-
-            int id = 0;
-            void Add(CII_COOR_TBL c, int node, string layout, string support, string oldTypes, string newTypes)
+            var working = new SReport(NorthDir)
             {
-                CNG_POINT_TBLs.Add(new CNG_POINT_TBL
-                {
-                    CNG_ID = ++id,
-                    CNG_NODE2 = node,
-                    CNG_NODE_SHOW = node.ToString(),
-                    CNG_CII_COOR_TBL = c,
-                    CNG_CII_EL_TBLs = refEls.Where(r => r.EL_FROM == node || r.EL_TO == node).ToList(),
-                    CNG_EAST = NorthDir == "-Z" ? c.COOR_X : -c.COOR_Z,
-                    CNG_NORTH = NorthDir == "-Z" ? -c.COOR_Z : -c.COOR_X,
-                    CNG_EL = c.COOR_Y,
-                    CNG_NOTES_LAYOUT = layout,
-                    CNG_NOTES_SUPPORT = support,
-                    CNG_OLD_TYPEs = oldTypes,
-                    CNG_NEW_TYPEs = newTypes
-                });
-            }
-
-            var refNodes = new HashSet<int>(refEls.Select(r => r.EL_FROM).Concat(refEls.Select(r => r.EL_TO)));
-            var workSupportNodes = sGen_3D.CII_REST_TBLs.Where(r => r.REST_NODE > 0).Select(r => r.REST_NODE).Distinct().ToList();
-            var matchedWorkNodes = new HashSet<int>();
-            foreach (CII_COOR_TBL c in refCoors.Where(r => refNodes.Contains(r.COOR_NODE)).OrderBy(r => r.COOR_NODE))
-            {
-                CII_COOR_TBL w = Near(workCoors, c);
-                var refTypes = refRests.Where(r => r.REST_NODE == c.COOR_NODE && r.REST_TYPE > 0).Select(r => r.REST_TYPE).ToList();
-                if (w == null)
-                {
-                    Add(c, c.COOR_NODE, "Layout changed", refTypes.Count > 0 ? "Support removed" : "", Types(refTypes), "");
-                    continue;
-                }
-                if (refTypes.Count == 0) continue;
-                matchedWorkNodes.Add(w.COOR_NODE);
-                var workTypes = sGen_3D.CII_REST_TBLs.Where(r => r.REST_NODE == w.COOR_NODE && r.REST_TYPE > 0).Select(r => r.REST_TYPE).ToList();
-                if (workTypes.Count == 0) Add(c, c.COOR_NODE, "", "Support removed", Types(refTypes), "");
-                else if (Types(refTypes) != Types(workTypes)) Add(c, c.COOR_NODE, "", "Support changed", Types(refTypes), Types(workTypes));
-            }
-            foreach (int node in workSupportNodes.Where(r => !matchedWorkNodes.Contains(r)))
-            {
-                CII_COOR_TBL w = workCoors.FirstOrDefault(r => r.COOR_NODE == node);
-                if (w == null) continue;
-                CII_COOR_TBL c = Near(refCoors, w);
-                if (c != null && refRests.Any(r => r.REST_NODE == c.COOR_NODE && r.REST_TYPE > 0)) continue;
-                var workTypes = sGen_3D.CII_REST_TBLs.Where(r => r.REST_NODE == node && r.REST_TYPE > 0).Select(r => r.REST_TYPE).ToList();
-                Add(c ?? w, c != null ? c.COOR_NODE : 0, "", "Support added", "", Types(workTypes));
-            }
+                CII_COOR_TBLs = sGen_3D.CII_COOR_TBLs,
+                CII_EL_TBLs = sGen_3D.CII_EL_TBLs,
+                CII_REST_TBLs = sGen_3D.REF_REST_TBLs.Select(r => new CII_REST_TBL { REST_NODE = r.REST_NODE, REST_TYPE = r.REST_TYPE }).ToList()
+            };
+            ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.DesignVSStress, "", NorthDir, EL_PRITERO.UNIT_L, references, working, CNG_POINT_TBLs, out _, out _);
         }
 
         /// <summary>
@@ -1001,6 +942,8 @@ namespace S_Gen
             foreach (string path in paths)
             {
                 var spdf = new SPDF(path) { FILE_ID = ++fileId, NorthDir = NorthDir };
+                // An ISO source picked as reference is its own ISO source (no sPDF holds it).
+                if (!path.ToUpper().EndsWith(".SPDF")) spdf.Path_ISOSource = path;
                 sPDFs_Ref.Add(spdf);
             }
             // sPDFs holding stress reports are compared as stress models, others as 3D models.

@@ -266,7 +266,8 @@ namespace S_Gen
                     r.NorthDir = NorthDir;
                     if (sGenM != null)
                     {
-                        r.sGenM = new SGenM(r.NorthDir) { ISOSource = r.ISOSource, ISOTYPE = r.ISOTYPE, FILE_ID = r.FILE_ID, REST_MAPP_TBLs = sGen_3D.PRJ_REST_MAPP_TBLs };
+                        bool isISOSource = r.Path_ISOSource != "";
+                        r.sGenM = new SGenM(r.NorthDir) { ISOSource = isISOSource ? File.ReadAllText(r.Path_ISOSource) : r.ISOSource, ISOTYPE = isISOSource ? System.IO.Path.GetExtension(r.Path_ISOSource).Substring(1).ToUpper() : r.ISOTYPE, FILE_ID = r.FILE_ID, REST_MAPP_TBLs = sGen_3D.PRJ_REST_MAPP_TBLs };
                         r.sGenM.Process(r.ORIREST, r.FILE_ID);
                     }
                     else if (sGen_CII != null)
