@@ -76,9 +76,11 @@ namespace S_Gen
 
         /// <summary>
         /// The restraints of the model in the CAESAR II table: a CAESAR II source keeps the table
-        /// it read; for a 3D source each support (other than hangers, type -1000) on the end of an
-        /// available element becomes a restraint row in the group of that element, at most four
-        /// (six above version 8) to a group; TableUpdate_CII_RESTRANT then completes the groups.
+        /// it read; for a 3D source each support (other than hangers, type -1000) becomes a
+        /// restraint row of a group of at most four (six above version 8) on an available element:
+        /// a group with room of an element at the node (ending there, else starting there), else a
+        /// new group on such an element, else on another element, each row naming its own node.
+        /// TableUpdate_CII_RESTRANT then numbers and completes the groups.
         /// </summary>
         public void TableFill_CII_RESTRANT(string sOURCE_VER, double c2_TARGET_VER)
         {
@@ -92,26 +94,18 @@ namespace S_Gen
                 var els = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL).OrderBy(r => r.EL_REF_SORT).ToList();
                 foreach (var node in REF_REST_TBLs.Where(r => r.REST_TYPE > 0 && r.REST_NODE > 0).GroupBy(r => r.REST_NODE))
                 {
-                    // The element ending at the node carries its restraints, else the one starting
-                    // there; further groups go to the other elements at the node.
-                    var carriers = els.Where(r => r.EL_TO == node.Key).Concat(els.Where(r => r.EL_FROM == node.Key)).ToList();
-                    if (carriers.Count == 0) continue;
-                    int carrier = -1, sub = max_Input;
+                    var atNode = els.Where(r => r.EL_TO == node.Key).Concat(els.Where(r => r.EL_FROM == node.Key)).ToList();
                     foreach (REF_REST_TBL rest in node)
                     {
-                        if (sub == max_Input)
-                        {
-                            carrier++;
-                            if (carrier >= carriers.Count) break;
-                            while (carrier < carriers.Count && carriers[carrier].EL_RESAUX > 0) carrier++;
-                            if (carrier >= carriers.Count) break;
-                            carriers[carrier].EL_RESAUX = ++rEST_ID;
-                            sub = 0;
-                        }
+                        CII_EL_TBL carrier = atNode.FirstOrDefault(r => r.EL_RESAUX > 0 && CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) < max_Input)
+                            ?? atNode.Concat(els).FirstOrDefault(r => r.EL_RESAUX == 0)
+                            ?? els.FirstOrDefault(r => CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) < max_Input);
+                        if (carrier == null) break;
+                        if (carrier.EL_RESAUX == 0) carrier.EL_RESAUX = ++rEST_ID;
                         CII_REST_TBLs.Add(new CII_REST_TBL
                         {
-                            REST_ID = rEST_ID,
-                            REST_ID_SUB = ++sub,
+                            REST_ID = carrier.EL_RESAUX,
+                            REST_ID_SUB = CII_REST_TBLs.Count(g => g.REST_ID == carrier.EL_RESAUX) + 1,
                             REST_NODE = rest.REST_NODE,
                             REST_TYPE = rest.REST_TYPE,
                             REST_GAP = rest.REST_GAP,
