@@ -213,11 +213,14 @@ namespace S_Gen
                 MessageBox.Show(errMsg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
-            if (sGen_3D.CII_REST_TBLs.Count > 0)
+            // The supports of a loaded model are its REF_REST_TBLs; the mapping takes the source's
+            // coordinate unit ("MM" or "INCH"), as the readers hand it.
+            if (sGen_3D.REF_REST_TBLs.Count > 0)
             {
-                sGen_3D.Apply_Support_Mapping_Table(EL_PRITERO.UNIT_L == Unit_Ls.inch ? "inch" : "mm");
+                sGen_3D.Apply_Support_Mapping_Table(sGen_3D.SOURCE_VER.Left(3) == "IDF" ? Config_SGen.UNITS_IDF_CO_ORDS : Config_SGen.UNITS_PCF_CO_ORDS);
                 bool zeroDatatoShow = false;
                 Grid_SGen.DisplayOption_SUPPORT(grdSupp, ref zeroDatatoShow, ref txtSuppUnit);
+                if (frmSGenPlot != null) frmSGenPlot.ShowPlot_Update();
             }
         }
 
