@@ -244,6 +244,9 @@ namespace S_Gen
                 ("DZ", "NOZ_DZ"));
             // ISO sources can be dropped on the file list (lstFILE_Drop).
             lstFILE.AllowDrop = true;
+            // The handlers work on several picked files, groups, segments (Merge takes two),
+            // elements and lines.
+            foreach (ListView list in new[] { lstFILE, lstGRP, lstSEGM, lstEL, lstLINE }) list.SelectionMode = SelectionMode.Extended;
             lstGRP.DisplayMemberPath = "Group_Name";
             lstLINE.DisplayMemberPath = "LINE_NO_FULL";
             lstEL.DisplayMemberPath = "ELTYPE";
