@@ -283,8 +283,10 @@ namespace S_Gen
         /// </summary>
         public void ConfigsRead(FrmSGen _frmSGen)
         {
-            // "[DEFAULT]" selects the per-user application settings instead of an XML file.
+            // "[DEFAULT]" selects the per-user application settings instead of an XML file. They
+            // hold the config active when S-Gen closed (CUSTOMCONFIG), which is read over them.
             ConfigsRead(_frmSGen, "[DEFAULT]");
+            if (CUSTOMCONFIG != "[DEFAULT]") ConfigsRead(_frmSGen, CUSTOMCONFIG);
         }
         public void ConfigsRead(FrmSGen _frmSGen, string configName)
         {

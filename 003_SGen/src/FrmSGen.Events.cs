@@ -521,12 +521,11 @@ namespace S_Gen
 
         private void cmdGetGPIMs_Click(object sender, RoutedEventArgs e)
         {
-            var frm = new FrmGPIMsLine(sGen_3D) { Owner = this };
-            if (frm.ShowDialog() == true)
-            {
-                bool zeroDatatoShow = false;
-                Grid_SGen.DisplayOption_LINE(grdLine, ref zeroDatatoShow, ref txtLineUnit);
-            }
+            // The dialog's OK stores the chosen cases and closes (Cancel stores nothing); the line
+            // grid shows what it holds then.
+            new FrmGPIMsLine(sGen_3D) { Owner = this }.ShowDialog();
+            bool zeroDatatoShow = false;
+            Grid_SGen.DisplayOption_LINE(grdLine, ref zeroDatatoShow, ref txtLineUnit);
         }
 
         private void cmdSupportApply_Click(object sender, RoutedEventArgs e)
@@ -669,6 +668,8 @@ namespace S_Gen
             UpdateOptions(true);
             new FrmSavingConfigs(sGen_3D) { Owner = this }.ShowDialog();
             cmbConfigs.Tag = config.Name;
+            // The [DEFAULT] read takes the active config's name from the settings.
+            Config_SGen.ConfigSave("CUSTOMCONFIG", config.Name.ToUpper());
             Config_SGen.ConfigsRead(this, config.Name);
             OptionsShow();
             UpdateTitle();
@@ -693,6 +694,7 @@ namespace S_Gen
             if (MessageBox.Show("Do you want to delete the config [" + config.Name + "]?", "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK) return;
             File.Delete(config.Path);
             cmbConfigs.Tag = "[DEFAULT]";
+            Config_SGen.ConfigSave("CUSTOMCONFIG", "[DEFAULT]");
             Config_SGen.ConfigsRead(this, "[DEFAULT]");
             Config_SGen.UpdateConfigList();
             OptionsShow();
