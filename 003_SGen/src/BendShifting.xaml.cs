@@ -47,10 +47,10 @@ namespace S_Gen
 					}
 					frmSGen.sGen_CII.EL_3DMs.Clear();
 					frmSGen.sGen_CII.SUPP_3DMs.Clear();
-					// CAESAR and NEUTRAL references, and PCF references whose reference model came
+					// C2 report and CII references, and PCF references whose reference model came
 					// from CAESAR, are shifted through the reference coordinate table. All other
 					// references are shifted PDF by PDF.
-					if (sGen_3D.ReferenceFileType == RalleTro.Tools.FileTypes.CAESAR || sGen_3D.ReferenceFileType == RalleTro.Tools.FileTypes.NEUTRAL || (sGen_3D.ReferenceFileType == RalleTro.Tools.FileTypes.PCF && sGen_CII != null && sGen_CII.SourceFileType == RalleTro.Tools.FileTypes.CAESAR))
+					if (sGen_3D.ReferenceFileType == RalleTro.Tools.FileTypes.C2Report || sGen_3D.ReferenceFileType == RalleTro.Tools.FileTypes.CII || (sGen_3D.ReferenceFileType == RalleTro.Tools.FileTypes.PCF && sGen_CII != null && sGen_CII.SourceFileType == RalleTro.Tools.FileTypes.CAESAR))
 					{
 						shiftCoordsbyBends.ExecuteShift(sGen_CII.CII_COOR_TBLs);
 						// The VBoxes are rebuilt after the shift so overlap tests use the moved

@@ -692,6 +692,16 @@ namespace S_Gen
             }
         }
 
+        /// <summary>
+        /// Where the build puts a program of the suite: its project's bin folder of the
+        /// configuration S-Gen runs from (003_SGen\bin\Debug gives 002_SReport\bin\Debug).
+        /// </summary>
+        private static string BuiltProgramPath(string projectFolder, string exeName)
+        {
+            string binFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            return Path.GetFullPath(Path.Combine(binFolder, "..", "..", "..", projectFolder, "bin", Path.GetFileName(binFolder), exeName));
+        }
+
         private void MnuLaunchSReport_Click(object sender, RoutedEventArgs e)
         {
             string LaucnchedFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -707,6 +717,9 @@ namespace S_Gen
             // swapping that folder name, so an install path without "\\S-Gen#" leaves it unchanged
             // and the file check fails.
             LaucnchedFolder = LaucnchedFolder.Replace("\\S-Gen#", "\\S-Report#\\S-Report.exe");
+            // A build keeps S-Report in its own project's bin folder, beside S-Gen's project.
+            string builtPath = BuiltProgramPath("002_SReport", "S_Report.exe");
+            if (File.Exists(builtPath)) LaucnchedFolder = builtPath;
 
             if (File.Exists(LaucnchedFolder))
             {
@@ -743,6 +756,8 @@ namespace S_Gen
             }
 
             LaucnchedFolder = LaucnchedFolder.Replace("\\S-Gen#", "\\sPDFViewer\\sPDFViewer.exe");
+            string builtPath = BuiltProgramPath("004_SPDFViewer", "SPDFViewer.exe");
+            if (File.Exists(builtPath)) LaucnchedFolder = builtPath;
 
             if (File.Exists(LaucnchedFolder))
             {

@@ -78,31 +78,32 @@ namespace S_Gen
                 frmHGen.IsPipeSpecKey = sGen_3D.config_SGen.CHK_PCF_PIPESPEC.ToBool();
             }
 
-            // H-Gen takes the whole model: no table holds a module to pick a part by. Its segment
-            // is the last one the segment sort added (the highest SEGM_ID); with none there is
-            // nothing to hand over.
-            var lastSegm = sGen_3D.REF_SEGM_TBLs.OrderByDescending(m => m.SEGM_ID).FirstOrDefault();
-            if (lastSegm == null)
+            // The module handed over is the group picked in the group list (a connected piece, its
+            // segments' SEGM_PART): its elements and its first segment.
+            var module = lstGRP.SelectedItem as SegGroup;
+            var moduleSegms = module == null ? new List<REF_SEGM_TBL>() : sGen_3D.REF_SEGM_TBLs.Where(m => m.SEGM_PART == module.GROUP).ToList();
+            if (moduleSegms.Count == 0)
             {
-                MessageBox.Show("No segments: read a source file first.", "H-Gen");
+                MessageBox.Show("Select the group to hand over to H-Gen.", "H-Gen");
                 return;
             }
+            var moduleEls = sGen_3D.CII_EL_TBLs.Where(m => moduleSegms.Any(g => g.SEGM_ID == m.EL_REF_SEGNO)).ToList();
             // Old node numbers are collected from both element ends before any renumbering,
             // because the bend, SIF, rigid and coordinate rows are picked by these old numbers and
             // would be missed once the cloned elements carry new ones.
-            List<int> nODES_OLD = sGen_3D.CII_EL_TBLs.Select(m => m.EL_FROM).ToList();
-            nODES_OLD.AddRange(sGen_3D.CII_EL_TBLs.Select(m => m.EL_TO).ToList());
+            List<int> nODES_OLD = moduleEls.Select(m => m.EL_FROM).ToList();
+            nODES_OLD.AddRange(moduleEls.Select(m => m.EL_TO).ToList());
             nODES_OLD = nODES_OLD.Distinct().ToList();
 
             var hGen3D = frmHGen.hGen3D;
             // The segment is cloned before it is renumbered so the source model's segment keeps
             // its original nodes.
-            hGen3D.REF_SEGM_TBL = lastSegm.Clone();
+            hGen3D.REF_SEGM_TBL = moduleSegms.First().Clone();
             hGen3D.REF_SEGM_TBL.UpdateperNewNodes(sGen_3D.REF_NODEMAPP_TBLs);
 
             // Elements are cloned so that renumbering changes only the copies handed to the HGen
             // window.
-            foreach (var item in sGen_3D.CII_EL_TBLs)
+            foreach (var item in moduleEls)
             {
                 hGen3D.CII_EL_TBLs.Add(item.Clone());
             }

@@ -123,9 +123,9 @@ namespace S_Gen
             var cII_COOR_TBLs = new List<CII_COOR_TBL>();
             if (frmSGen.SGenRunMode == SGenRunModes.SGENCII)
             {
-                // CAESAR and CII sources, and FBA built from a CAESAR file, carry coordinates in
-                // sGen_CII. Other sources take them from every reference PDF report.
-                if (sGen_3D.ReferenceFileType == FileTypes.CAESAR || sGen_3D.ReferenceFileType == FileTypes.CII || (sGen_3D.ReferenceFileType == FileTypes.FBA && sGen_CII!=null && sGen_CII.SourceFileType==FileTypes.CAESAR))
+                // C2 report and CII references, and FBA built from a CAESAR file, carry coordinates
+                // in sGen_CII. Other sources take them from every reference PDF report.
+                if (sGen_3D.ReferenceFileType == FileTypes.C2Report || sGen_3D.ReferenceFileType == FileTypes.CII || (sGen_3D.ReferenceFileType == FileTypes.FBA && sGen_CII!=null && sGen_CII.SourceFileType==FileTypes.CAESAR))
                 {
                     cII_COOR_TBLs.AddRange(sGen_CII.CII_COOR_TBLs);
                 }
@@ -146,7 +146,7 @@ namespace S_Gen
             frmCoordShift_SGen.ShowDialog();
             if (frmCoordShift_SGen.IsDataChanged)
             {
-                if(sGen_3D.ReferenceFileType == FileTypes.CAESAR)
+                if(sGen_3D.ReferenceFileType == FileTypes.C2Report || sGen_3D.ReferenceFileType == FileTypes.CII)
                 {
                     foreach (var c in sGen_CII.CII_COOR_TBLs)
                     {
