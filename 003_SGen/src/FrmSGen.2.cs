@@ -148,7 +148,7 @@ namespace S_Gen
                         errMSG += "\r\nDo you want to see the option?";
                         if (System.Windows.MessageBox.Show(errMSG, "Error", MessageBoxButton.YesNo, MessageBoxImage.Error) == MessageBoxResult.Yes)
                         {
-                            tcMain.SelectedIndex = 7;
+                            tcMain.SelectedItem = tbOption;
                             tcOption.SelectedIndex = 2;
                         }
                     }
@@ -454,7 +454,7 @@ namespace S_Gen
                 {
                     preUSER_REST_MAPP_TBL_IsExist = false;
                     System.Windows.MessageBox.Show("You have to designate a Folder to save User's Entries.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
-                    tcMain.SelectedIndex = 6;
+                    tcMain.SelectedItem = tbOption;
                     cmdFind_Click(null, null);
                     // Returning here leaves the rest of initialisation undone; the window stays
                     // open on the options tab for the user to choose a folder.
@@ -479,7 +479,7 @@ namespace S_Gen
                     catch
                     {
                         System.Windows.MessageBox.Show("You have to designate a Folder to save User's Entries.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
-                        tcMain.SelectedIndex = 6;
+                        tcMain.SelectedItem = tbOption;
                         cmdFind_Click(null, null);
                         return;
                     }                    

@@ -410,7 +410,7 @@ namespace S_Gen
             SaveFileDialog dialog = new SaveFileDialog
             {
                 Title = "Save the CAESAR II Input",
-                Filter = Config_SGen.OUTPUTFILE == "4" ? "sPDF Files (*.spdf)|*.spdf" : "CAESAR II Neutral File (*.cii)|*.cii",
+                Filter = "CAESAR II Neutral File (*.cii)|*.cii",
                 InitialDirectory = (lblWF.Content.ToString() != "" ? lblWF.Content.ToString() : Config_SGen.DFOLDER).ReturnDefaultFolderifNotExists(),
                 FileName = Config_SGen.JOBNO != "_" ? Config_SGen.JOBNO : ""
             };
@@ -861,10 +861,13 @@ namespace S_Gen
                 lblStatus.Content = msg != "" ? "Error..." : "Cancelled by user...";
                 if (msg != "") MessageBox.Show(msg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 sGen_CII = null;
+                if (frmSGenPlot != null) frmSGenPlot.sGen_CII = null;
                 return;
             }
             lblStatus.Content = "Reading the reference model is complete...";
+            // The plot draws, shifts and compares the reference it holds.
             if (frmSGenPlot == null) ResetfrmSGenPlot();
+            frmSGenPlot.sGen_CII = sGen_CII;
             if (sGen_CII != null) frmSGenPlot.ShowPlot_SGenCII(SGenRunMode);
             else if (sGenM != null) frmSGenPlot.ShowPlot_SGenM();
             frmSGenPlot.chkShowReference.IsChecked = true;

@@ -284,7 +284,7 @@ namespace S_Gen
                     {
                         // Switches to the options tab and its LDT page so the user lands on the
                         // setting that failed.
-                        tcMain.SelectedIndex = 7;
+                        tcMain.SelectedItem = tbOption;
                         tcOption.SelectedIndex = 6;   // LDT
                         string sMsg = "Local MDB for LDT is not available.";
                         sMsg = sMsg + "\r\nConnection String: [" + sCaption + "]";
