@@ -167,26 +167,26 @@ namespace S_Gen
 
             sGen_3D2 = new SGen(Config_SGen);
             sGen_3D2.STD_REST_MAPP_TBLs.AddRange(sGen_3D.STD_REST_MAPP_TBLs);
-            int fileId = sGen_3D.REF_FILES_TBLs.Count == 0 ? 0 : sGen_3D.REF_FILES_TBLs.Max(r => r.FILE_ID);
+            // Numbered from 0 in their own model, whose readers index arrays of its file count by
+            // FILE_ID; the merge numbers them on from the open model's files.
+            int fileId = 0;
             foreach (string path in dialog.FileNames)
             {
-                sGen_3D2.REF_FILES_TBLs.Add(new REF_FILES_TBL { FILE_ID = ++fileId, FILE_PATH = path, SOURCE_TYPE = "PCF", FILE_MODIFIED = File.GetLastWriteTime(path) });
+                sGen_3D2.REF_FILES_TBLs.Add(new REF_FILES_TBL { FILE_ID = fileId++, FILE_PATH = path, SOURCE_TYPE = "PCF", FILE_MODIFIED = File.GetLastWriteTime(path) });
             }
             StartReading(sGen_3D2, "PCF");
         }
 
         /// <summary>
-        /// Makes the reference CAESAR II model the working model, so that it is revised and saved.
+        /// Makes the reference CAESAR II model the working model (Revise_CII), so that it is revised
+        /// and saved (upgraded); the 3D model stays as its reference.
         /// </summary>
         private void mnuChangeToRevisionModel_Click(object sender, RoutedEventArgs e)
         {
             if (sGen_CII == null) return;
             if (MessageBox.Show("Do you want to revise the reference model instead of the 3D model?", "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK) return;
             SGenRunMode = SGenRunModes.Revise_CII;
-            sGen_3D = sGen_CII;
-            sGen_CII = null;
-            Grid_SGen.sGen = sGen_3D;
-            ResetfrmSGenPlot();
+            if (frmSGenPlot == null) ResetfrmSGenPlot();
             frmSGenPlot.ShowPlot();
             cmdSave.IsEnabled = true;
         }
@@ -213,11 +213,14 @@ namespace S_Gen
                 MessageBox.Show(errMsg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
-            if (sGen_3D.CII_REST_TBLs.Count > 0)
+            // The supports of a loaded model are its REF_REST_TBLs; the mapping takes the source's
+            // coordinate unit ("MM" or "INCH"), as the readers hand it.
+            if (sGen_3D.REF_REST_TBLs.Count > 0)
             {
-                sGen_3D.Apply_Support_Mapping_Table(EL_PRITERO.UNIT_L == Unit_Ls.inch ? "inch" : "mm");
+                sGen_3D.Apply_Support_Mapping_Table(sGen_3D.SOURCE_VER.Left(3) == "IDF" ? Config_SGen.UNITS_IDF_CO_ORDS : Config_SGen.UNITS_PCF_CO_ORDS);
                 bool zeroDatatoShow = false;
                 Grid_SGen.DisplayOption_SUPPORT(grdSupp, ref zeroDatatoShow, ref txtSuppUnit);
+                if (frmSGenPlot != null) frmSGenPlot.ShowPlot_Update();
             }
         }
 
@@ -275,10 +278,11 @@ namespace S_Gen
             sGen_3D.SGenStatus = SGenStatuses.NOTSET;
             sGen_3D.SGenStatus_Pre = SGenStatuses.NOTSET;
 
+            // Numbered from 0: the readers index arrays of the file count by FILE_ID.
             int fileId = 0;
             foreach (string path in paths.OrderBy(r => r))
             {
-                var file = new REF_FILES_TBL { FILE_ID = ++fileId, FILE_PATH = path, FILE_MODIFIED = File.GetLastWriteTime(path) };
+                var file = new REF_FILES_TBL { FILE_ID = fileId++, FILE_PATH = path, FILE_MODIFIED = File.GetLastWriteTime(path) };
                 if (Config_SGen.FILE_TYPE == "SPDF")
                 {
                     var spdf = new SPDF(path) { FILE_ID = file.FILE_ID, NorthDir = NorthDir };
@@ -328,6 +332,8 @@ namespace S_Gen
 
         private void StartReading(SGen sGen, string sourceType)
         {
+            // The readers take the cut-off choices from the config.
+            chkCutOff_Click(null, null);
             cmdSourceFile.Content = "_Cancel";
             cmdSave.IsEnabled = false;
             sGen.SGenStatus_Pre = sGen.SGenStatus;
@@ -349,10 +355,19 @@ namespace S_Gen
         {
             var job = (SourceReadJob)e.Argument;
             job.sGen.ErrMsg = "";
-            if (job.SourceType == "IDF")
-                job.sGen.ReadIDF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
-            else
-                job.sGen.ReadPCF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
+            // A reader's exception ends the read as an error, which the completion shows (it
+            // reads only a cancelled run as a failed one).
+            try
+            {
+                if (job.SourceType == "IDF")
+                    job.sGen.ReadIDF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
+                else
+                    job.sGen.ReadPCF(job.SourceType, job.ChkCutOff, job.ChkCutOff2, job.CutoffSize, sender);
+            }
+            catch (Exception ex)
+            {
+                job.sGen.ErrMsg = ex.Message;
+            }
 
             if ((sender as BackgroundWorker).CancellationPending || job.sGen.SGenStatus == SGenStatuses.CANC_DONE || job.sGen.ErrMsg != "")
             {
@@ -362,8 +377,12 @@ namespace S_Gen
             // A second model read for merging is joined into the open one here.
             if (job.sGen != sGen_3D)
             {
-                // The added files keep the ids their elements carry (numbered on from the open
-                // model's files in mnuMergeISOs_Click).
+                // The added files, their elements and supports are numbered on from the open
+                // model's files.
+                int fileIdAdd = sGen_3D.REF_FILES_TBLs.Max(r => r.FILE_ID) + 1;
+                job.sGen.REF_FILES_TBLs.ForEach(r => r.FILE_ID += fileIdAdd);
+                job.sGen.CII_EL_TBLs.ForEach(r => r.EL_REF_FID += fileIdAdd);
+                job.sGen.REF_REST_TBLs.ForEach(r => r.REST_REF_FID += fileIdAdd);
                 sGen_3D.REF_FILES_TBLs.AddRange(job.sGen.REF_FILES_TBLs);
                 sGen_3D.MergePCFs(job.sGen);
                 sGen_3D2 = null;
@@ -391,7 +410,7 @@ namespace S_Gen
             SaveFileDialog dialog = new SaveFileDialog
             {
                 Title = "Save the CAESAR II Input",
-                Filter = Config_SGen.OUTPUTFILE == "4" ? "sPDF Files (*.spdf)|*.spdf" : "CAESAR II Neutral File (*.cii)|*.cii",
+                Filter = "CAESAR II Neutral File (*.cii)|*.cii",
                 InitialDirectory = (lblWF.Content.ToString() != "" ? lblWF.Content.ToString() : Config_SGen.DFOLDER).ReturnDefaultFolderifNotExists(),
                 FileName = Config_SGen.JOBNO != "_" ? Config_SGen.JOBNO : ""
             };
@@ -502,12 +521,11 @@ namespace S_Gen
 
         private void cmdGetGPIMs_Click(object sender, RoutedEventArgs e)
         {
-            var frm = new FrmGPIMsLine(sGen_3D) { Owner = this };
-            if (frm.ShowDialog() == true)
-            {
-                bool zeroDatatoShow = false;
-                Grid_SGen.DisplayOption_LINE(grdLine, ref zeroDatatoShow, ref txtLineUnit);
-            }
+            // The dialog's OK stores the chosen cases and closes (Cancel stores nothing); the line
+            // grid shows what it holds then.
+            new FrmGPIMsLine(sGen_3D) { Owner = this }.ShowDialog();
+            bool zeroDatatoShow = false;
+            Grid_SGen.DisplayOption_LINE(grdLine, ref zeroDatatoShow, ref txtLineUnit);
         }
 
         private void cmdSupportApply_Click(object sender, RoutedEventArgs e)
@@ -650,6 +668,8 @@ namespace S_Gen
             UpdateOptions(true);
             new FrmSavingConfigs(sGen_3D) { Owner = this }.ShowDialog();
             cmbConfigs.Tag = config.Name;
+            // The [DEFAULT] read takes the active config's name from the settings.
+            Config_SGen.ConfigSave("CUSTOMCONFIG", config.Name.ToUpper());
             Config_SGen.ConfigsRead(this, config.Name);
             OptionsShow();
             UpdateTitle();
@@ -674,6 +694,7 @@ namespace S_Gen
             if (MessageBox.Show("Do you want to delete the config [" + config.Name + "]?", "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK) return;
             File.Delete(config.Path);
             cmbConfigs.Tag = "[DEFAULT]";
+            Config_SGen.ConfigSave("CUSTOMCONFIG", "[DEFAULT]");
             Config_SGen.ConfigsRead(this, "[DEFAULT]");
             Config_SGen.UpdateConfigList();
             OptionsShow();
@@ -840,10 +861,13 @@ namespace S_Gen
                 lblStatus.Content = msg != "" ? "Error..." : "Cancelled by user...";
                 if (msg != "") MessageBox.Show(msg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 sGen_CII = null;
+                if (frmSGenPlot != null) frmSGenPlot.sGen_CII = null;
                 return;
             }
             lblStatus.Content = "Reading the reference model is complete...";
+            // The plot draws, shifts and compares the reference it holds.
             if (frmSGenPlot == null) ResetfrmSGenPlot();
+            frmSGenPlot.sGen_CII = sGen_CII;
             if (sGen_CII != null) frmSGenPlot.ShowPlot_SGenCII(SGenRunMode);
             else if (sGenM != null) frmSGenPlot.ShowPlot_SGenM();
             frmSGenPlot.chkShowReference.IsChecked = true;
@@ -851,91 +875,32 @@ namespace S_Gen
         }
 
         /// <summary>
-        /// Lists where the reference model differs from the working (3D) model, by position:
-        /// a reference support with no working support at its point (removed) or of other types
-        /// (changed), a working support with no reference one (added), and a reference node with
-        /// no working node at its point (layout changed). Runs on bworker2's thread, so it reads
-        /// tables only.
+        /// Lists where the working (3D) model differs from the reference model by node position
+        /// (ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord): layout changes at its elbows,
+        /// reducers and reducing flanges, and support changes against the reference's supports.
+        /// The working supports are those of REF_REST_TBLs, which a load fills. Runs on bworker2's
+        /// thread, so it reads tables only.
         /// </summary>
         public void CreateComparisonTable()
         {
             CNG_POINT_TBLs.Clear();
             if (sGen_3D == null) return;
-
-            List<CII_EL_TBL> refEls = new List<CII_EL_TBL>();
-            List<CII_COOR_TBL> refCoors = new List<CII_COOR_TBL>();
-            List<CII_REST_TBL> refRests = new List<CII_REST_TBL>();
+            var references = new List<object>();
             if (sGen_CII != null && sGen_CII.CII_EL_TBLs.Count > 0)
             {
-                refEls.AddRange(sGen_CII.CII_EL_TBLs);
-                refCoors.AddRange(sGen_CII.CII_COOR_TBLs);
-                refRests.AddRange(sGen_CII.CII_REST_TBLs);
+                references.Add(new SReport(NorthDir) { CII_COOR_TBLs = sGen_CII.CII_COOR_TBLs, CII_EL_TBLs = sGen_CII.CII_EL_TBLs, CII_REST_TBLs = sGen_CII.CII_REST_TBLs });
             }
             else if (sPDFs_Ref != null)
             {
-                foreach (SPDF r in sPDFs_Ref.Where(r => r.sReport != null))
-                {
-                    refEls.AddRange(r.sReport.CII_EL_TBLs);
-                    refCoors.AddRange(r.sReport.CII_COOR_TBLs);
-                    refRests.AddRange(r.sReport.CII_REST_TBLs);
-                }
+                references.AddRange(sPDFs_Ref.Select(r => (object)r.sReport ?? r.sGenM).Where(r => r != null));
             }
-            if (refEls.Count == 0) return;
-
-            // Points closer than 10 mm (0.5 in) are the same point.
-            double tol = EL_PRITERO.UNIT_L == Unit_Ls.inch || EL_PRITERO.UNIT_L == Unit_Ls.ft ? 0.5 : 10;
-            var workCoors = sGen_3D.CII_COOR_TBLs;
-            CII_COOR_TBL Near(IEnumerable<CII_COOR_TBL> coors, CII_COOR_TBL c) =>
-                coors.FirstOrDefault(r => Math.Abs(r.COOR_X - c.COOR_X) < tol && Math.Abs(r.COOR_Y - c.COOR_Y) < tol && Math.Abs(r.COOR_Z - c.COOR_Z) < tol);
-            string Types(IEnumerable<int> types) => string.Join(",", types.Distinct().OrderBy(t => t).Select(t => CII_REST_TBL.C2SuppTypes.ContainsKey(t) ? CII_REST_TBL.C2SuppTypes[t] : t.ToString()));
-
-            int id = 0;
-            void Add(CII_COOR_TBL c, int node, string layout, string support, string oldTypes, string newTypes)
+            var working = new SReport(NorthDir)
             {
-                CNG_POINT_TBLs.Add(new CNG_POINT_TBL
-                {
-                    CNG_ID = ++id,
-                    CNG_NODE2 = node,
-                    CNG_NODE_SHOW = node.ToString(),
-                    CNG_CII_COOR_TBL = c,
-                    CNG_CII_EL_TBLs = refEls.Where(r => r.EL_FROM == node || r.EL_TO == node).ToList(),
-                    CNG_EAST = NorthDir == "-Z" ? c.COOR_X : -c.COOR_Z,
-                    CNG_NORTH = NorthDir == "-Z" ? -c.COOR_Z : -c.COOR_X,
-                    CNG_EL = c.COOR_Y,
-                    CNG_NOTES_LAYOUT = layout,
-                    CNG_NOTES_SUPPORT = support,
-                    CNG_OLD_TYPEs = oldTypes,
-                    CNG_NEW_TYPEs = newTypes
-                });
-            }
-
-            var refNodes = new HashSet<int>(refEls.Select(r => r.EL_FROM).Concat(refEls.Select(r => r.EL_TO)));
-            var workSupportNodes = sGen_3D.CII_REST_TBLs.Where(r => r.REST_NODE > 0).Select(r => r.REST_NODE).Distinct().ToList();
-            var matchedWorkNodes = new HashSet<int>();
-            foreach (CII_COOR_TBL c in refCoors.Where(r => refNodes.Contains(r.COOR_NODE)).OrderBy(r => r.COOR_NODE))
-            {
-                CII_COOR_TBL w = Near(workCoors, c);
-                var refTypes = refRests.Where(r => r.REST_NODE == c.COOR_NODE && r.REST_TYPE > 0).Select(r => r.REST_TYPE).ToList();
-                if (w == null)
-                {
-                    Add(c, c.COOR_NODE, "Layout changed", refTypes.Count > 0 ? "Support removed" : "", Types(refTypes), "");
-                    continue;
-                }
-                if (refTypes.Count == 0) continue;
-                matchedWorkNodes.Add(w.COOR_NODE);
-                var workTypes = sGen_3D.CII_REST_TBLs.Where(r => r.REST_NODE == w.COOR_NODE && r.REST_TYPE > 0).Select(r => r.REST_TYPE).ToList();
-                if (workTypes.Count == 0) Add(c, c.COOR_NODE, "", "Support removed", Types(refTypes), "");
-                else if (Types(refTypes) != Types(workTypes)) Add(c, c.COOR_NODE, "", "Support changed", Types(refTypes), Types(workTypes));
-            }
-            foreach (int node in workSupportNodes.Where(r => !matchedWorkNodes.Contains(r)))
-            {
-                CII_COOR_TBL w = workCoors.FirstOrDefault(r => r.COOR_NODE == node);
-                if (w == null) continue;
-                CII_COOR_TBL c = Near(refCoors, w);
-                if (c != null && refRests.Any(r => r.REST_NODE == c.COOR_NODE && r.REST_TYPE > 0)) continue;
-                var workTypes = sGen_3D.CII_REST_TBLs.Where(r => r.REST_NODE == node && r.REST_TYPE > 0).Select(r => r.REST_TYPE).ToList();
-                Add(c ?? w, c != null ? c.COOR_NODE : 0, "", "Support added", "", Types(workTypes));
-            }
+                CII_COOR_TBLs = sGen_3D.CII_COOR_TBLs,
+                CII_EL_TBLs = sGen_3D.CII_EL_TBLs,
+                CII_REST_TBLs = sGen_3D.REF_REST_TBLs.Select(r => new CII_REST_TBL { REST_NODE = r.REST_NODE, REST_TYPE = r.REST_TYPE }).ToList()
+            };
+            ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.DesignVSStress, "", NorthDir, EL_PRITERO.UNIT_L, references, working, CNG_POINT_TBLs, out _, out _);
         }
 
         /// <summary>
@@ -985,6 +950,8 @@ namespace S_Gen
             foreach (string path in paths)
             {
                 var spdf = new SPDF(path) { FILE_ID = ++fileId, NorthDir = NorthDir };
+                // An ISO source picked as reference is its own ISO source (no sPDF holds it).
+                if (!path.ToUpper().EndsWith(".SPDF")) spdf.Path_ISOSource = path;
                 sPDFs_Ref.Add(spdf);
             }
             // sPDFs holding stress reports are compared as stress models, others as 3D models.

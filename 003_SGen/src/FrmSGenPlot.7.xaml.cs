@@ -146,7 +146,7 @@ namespace S_Gen
             frmCoordShift_SGen.ShowDialog();
             if (frmCoordShift_SGen.IsDataChanged)
             {
-                if(sGen_3D.ReferenceFileType == FileTypes.OUT)
+                if(sGen_3D.ReferenceFileType == FileTypes.OUT || sGen_3D.ReferenceFileType == FileTypes.CII)
                 {
                     foreach (var c in sGen_CII.CII_COOR_TBLs)
                     {
