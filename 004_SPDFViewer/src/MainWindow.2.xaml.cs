@@ -339,6 +339,11 @@ namespace SPDFViewer
             txtSupportNotes = new System.Windows.Controls.TextBlock(); grpDisplacements = new GroupBox(); grdDisplacements = new System.Windows.Controls.DataGrid();
             grpSupports = new GroupBox(); txtSupport = new System.Windows.Controls.TextBlock(); grdLoads = new System.Windows.Controls.DataGrid();
             grpCoordinates = new GroupBox(); txtCoordinates = new System.Windows.Controls.TextBlock(); grdCoordinates = new System.Windows.Controls.DataGrid();
+
+            // Each control takes its field's name, as x:Name gives it in a XAML view; handlers
+            // tell their senders apart by these names.
+            foreach (var f in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                if (f.GetValue(this) is FrameworkElement fe && fe.Name == "") fe.Name = f.Name;
         }
 
         /// <summary>Sets a menu item's header (and command) and adds its sub-items.</summary>
@@ -420,7 +425,9 @@ namespace SPDFViewer
                 Item(mnuDB, "_Update DB"),
                 mnuRereadDB,
                 Item(mnuRecreateDB, "_Re-Create DB"));
-            mnuDB.IsEnabled = false;
+            // The items that a read of sPDFs enables (UpdateCompanynNorthDirnETC) start disabled.
+            foreach (var m in new[] { mnuDB, mnuExtractC2ISOs, mnuStructure, mnuSystem, mnuView_IncludeOld, mnuView_DesignvsStress, mnuView_DesignvsDesign, mnuView_StressvsStress })
+                m.IsEnabled = false;
             foreach (var m in new[] { mnuView_DesignvsStress, mnuView_StressvsStress, mnuView_DesignvsDesign, mnuView_StressvsNEW,
                                       mnuView_DesignvsNEW, mnuView_IFCvsStress, mnuView_IncludeOld, mnuView_SGenM, mnuView_Dim, mnuView_ISOConnector })
                 m.IsCheckable = true;
