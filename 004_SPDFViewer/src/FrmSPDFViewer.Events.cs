@@ -31,7 +31,10 @@ namespace SPDFViewer
                 colWidth_List1.Width = new GridLength(sVal.ToDouble());
                 colWidth_List2.Width = colWidth_List1.Width;
             }
-            this.sPDFViewMode = sPDFViewModes.DesignVSStress;
+            // The view mode starts as the mode setter last saved it.
+            sVal = "";
+            ConfigRead(nameof(sPDFViewMode).ToUpper(), ref sVal);
+            this.sPDFViewMode = Enum.TryParse(sVal, out sPDFViewModes savedMode) ? savedMode : sPDFViewModes.DesignVSStress;
         }
 
         /// <summary>
