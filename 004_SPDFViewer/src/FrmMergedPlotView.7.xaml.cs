@@ -258,11 +258,6 @@ namespace SPDFViewer
             if (grdDisplacements.Items.Count == 0) grpDisplacements.Visibility = Visibility.Collapsed;
             else grpDisplacements.Visibility = Visibility.Visible;
         }
-        private async void cmbPlotGroup_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            await Task.Delay(100);
-            pbProgress.Value = 0;
-        }
         private void SetComboBoxBackground(ComboBox comboBox, System.Windows.Media.Brush brush)
         {
             // Templates are applied first so the visual children exist even before the combo box

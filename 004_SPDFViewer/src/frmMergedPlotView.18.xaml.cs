@@ -1,4 +1,4 @@
-using RalleTro;
+﻿using RalleTro;
 using RalleTro.Extensions;
 using RalleTro.OpenSTAAD;
 using RalleTro.Steel;
@@ -25,8 +25,9 @@ namespace SPDFViewer
         /// Structure3D mode, otherwise a stress file ID. It is async void, so an exception after an
         /// await is not returned to the caller.
         /// </summary>
-        private async void CmdApplyCutPlances_Click(object sender, RoutedEventArgs e)
+        private async void cmbPlotGroup_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            await System.Threading.Tasks.Task.Delay(100);
             // Holds the filter text sent to the main viewer at the end; it is compared with
             // txtSearch there, so the format must stay the same.
             string SPDFInfo = "";
@@ -156,12 +157,11 @@ namespace SPDFViewer
                 if (moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD)
                 {
                     SteelMember3Ds.Clear();
-                    MemberStandards strSection = null;
+                    MemberStandards strSection = default;
                     foreach (var strMem in STAAD.Members)
                     {
-                        // strSection is passed by ref, so the section found while building each
-                        // visual is kept on that member.
-                        strMem.CreateVisual3D(ref strSection);
+                        // The section found while building each visual is kept on that member.
+                        strMem.CreateVisual3D(out strSection);
                         strMem.MemberStandard = strSection;
                     };
 
@@ -173,12 +173,9 @@ namespace SPDFViewer
                 };
 
                 //-------------------------------------------------------------
-                // Create Levels and Sections.
-                double MinX = sPDFs.Count() > 0 ? sPDFs.Min(r => r.VBox.Y1) : 0;
-                double MaxX = sPDFs.Count() > 0 ? sPDFs.Max(r => r.VBox.Y2) : 0;
-
-                moduleDefineTable.Create_LevelsnSections(SteelMember3Ds, MinX, MaxX,        // ACTUAL  LENGTH
-                                                         levels, vSections);
+                // Create Levels and Sections: elevations from the zone's sPDFs, section lines
+                // between the zone's columns.
+                moduleDefineTable.Create_LevelsnSections(levels, vSections, SelsPDFs, strSel.Where(r => r.IsColumn).ToList(), null);
 
                 // Levels are sorted by lower elevation, and equal lower levels by the higher upper
                 // one first.
