@@ -177,6 +177,9 @@ namespace SPDFViewer
             // running this again does not reprocess them.
             int num_sPDFs = this.SelsPDFs.Where(r => r.sGenM == null).Count();
             int ii = 0;
+            // The stress reports (loads, supports, displacements) of the selected sPDFs are read
+            // with the main window's own step.
+            await Task.Run(() => frmSPDFViewer.ProcessStressReports(this.SelsPDFs.Where(r => r.LEVEL.ToInt32() > 2).ToList()));
             //UPDATE STEEL DATA TO SREPORT
             List<StrSteel>? strColumns = null;
             // Columns and beams are kept separate. Beams exclude both columns and braces. A list
@@ -193,9 +196,8 @@ namespace SPDFViewer
 
             if (strColumns != null)
             {
-                // This reads sReport tables for every record without an sGenM, so each such record
-                // is expected to carry an sReport.
-                foreach (SPDF _sPDF in this.SelsPDFs.Where(r => r.sGenM == null))
+                // This reads the sReport tables of every record without an sGenM that has a report.
+                foreach (SPDF _sPDF in this.SelsPDFs.Where(r => r.sGenM == null && r.sReport != null))
                 {
                     StrSteel.UpdateSteelDataforLoadTable(_sPDF.sReport.LOADS_TBLs, _sPDF.sReport.CII_COOR_TBLs, strColumns, strBeams, false);
                 }
