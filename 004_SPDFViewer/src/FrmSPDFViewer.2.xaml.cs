@@ -50,6 +50,7 @@ namespace SPDFViewer
                     case "HWENC":
                         MyLicense.SetCompany(Companies.HWENC); break;
                     case "HITECHENG":
+                    case "CYDENIX":
                         MyLicense.SetCompany(Companies.CYDENIX); break;
                     case "SGC":
                         MyLicense.SetCompany(Companies.SGC); break;
