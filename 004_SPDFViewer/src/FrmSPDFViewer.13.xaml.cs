@@ -450,30 +450,29 @@ namespace SPDFViewer
                     timer.Tick += delegatefordeleting;
                     void delegatefordeleting(object sender2, EventArgs e2)
                     {
+                        timer.Stop();
+                        foreach (var r in selPDFs)
+                        {
+                            // Each deleted document is removed from sPDFs, matching by path in
+                            // the backing list.
+                            sPDFs.Remove(sPDFs.Where(r1 => r1.Path_sPDF == r.Path_sPDF).FirstOrDefault());
+                            File.Delete(r.Path_sPDF);
+                        }
+                        // The list is bound through ItemsSource, so it is bound again without the
+                        // deleted documents.
+                        lstsPDFs_NEW.ItemsSource = lstsPDFs_NEW.Items.Cast<SPDF>().Where(r => !selPDFs.Contains(r)).ToList();
                         foreach (var r in lstsPDFs_NEW.Items)
                         {
                             int Index = lstsPDFs_NEW.Items.IndexOf(r);
                             // Items are matched by Name_sPDF2 because the object that comes after
-                            // the deleted ones may not keep the same index once they are removed.
+                            // the deleted ones does not keep the same index once they are removed.
                             if ((r as SPDF).Name_sPDF2 == sPDFName2forSelection)
                             {
+                                // The row gets the focus once its container is generated.
+                                lstsPDFs_NEW.ItemContainerGenerator.StatusChanged += icg_StatusChanged;
                                 lstsPDFs_NEW.SelectedIndex = Index;
-                                ListViewItem Item = (ListViewItem)lstsPDFs_NEW.ItemContainerGenerator.ContainerFromIndex(Index);
-                                // ContainerFromIndex returns a container only for items that are
-                                // realised, so this relies on the target row having been
-                                // generated.
-                                Item.Focus();
                                 break;
                             }
-                        }
-                        timer.Stop();
-                        foreach (var r in selPDFs)
-                        {
-                            // Each deleted document is removed from both sPDFs and the
-                            // visible list, matching by path in the backing list.
-                            sPDFs.Remove(sPDFs.Where(r1 => r1.Path_sPDF == r.Path_sPDF).FirstOrDefault());
-                            lstsPDFs_NEW.Items.Remove(r);
-                            File.Delete(r.Path_sPDF);
                         }
 
                         grdMsg.Visibility = System.Windows.Visibility.Hidden;
