@@ -39,7 +39,7 @@ namespace SPDFViewer
             // stages.
             Progress<RalleTro.ProgressReportModel> progress = new Progress<RalleTro.ProgressReportModel>();
             progress.ProgressChanged += ReportProgress;
-            await frmSPDFViewer.ProcessforSelectedNEWISOsvsStress(sPDFs_NEW);
+            await frmSPDFViewer.ProcessforSelectedNEWISOsvsStress(sPDFs_NEW, progress);
             progress.ProgressChanged -= ReportProgress;
 
             int yy = 0;

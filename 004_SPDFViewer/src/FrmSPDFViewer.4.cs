@@ -53,7 +53,7 @@ public partial class FrmSPDFViewer : Window {
   /// reprocesses those stress reports, then compares the new drawings against them. Returns at once
   /// on an empty list. The hourglass is shown for the whole run and hidden on both exit paths.
   /// </summary>
-  internal async Task ProcessforSelectedNEWISOsvsStress(List<SPDF> sPDFs_NEW, bool isSaveISOSource = false) {
+  internal async Task ProcessforSelectedNEWISOsvsStress(List<SPDF> sPDFs_NEW, IProgress<ProgressReportModel> progress = null, bool isSaveISOSource = false) {
     if (sPDFs_NEW.Count() == 0) return;
     ShowHourGlass();
 
@@ -66,6 +66,7 @@ public partial class FrmSPDFViewer : Window {
     foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.sGenM != null)) {
       _sPDF_NEW.VBox.Update(_sPDF_NEW.sGenM.VBox);
     }
+    progress?.Report(new ProgressReportModel() { PercentageComplete = 30 });
 
     // Files are gathered per new drawing and then de-duplicated, since one stress file can overlap
     // several new drawings and should be processed once.
@@ -80,6 +81,7 @@ public partial class FrmSPDFViewer : Window {
 
     // Each overlapping stress report is processed once, so the comparison below sees all of them.
     await Task.Run(() => ProcessStressReports(sPDFsforSReport));
+    progress?.Report(new ProgressReportModel() { PercentageComplete = 60 });
 
     // The change table and the per-drawing change flags are reset before comparison, so results
     // from an earlier run do not carry over.
@@ -91,8 +93,12 @@ public partial class FrmSPDFViewer : Window {
     // Each NEW model is compared by coordinates with the reports of the stress ISOs it overlaps.
     await Task.Run(() => {
       foreach (SPDF _sPDF_NEW in sPDFs_NEW.Where(r => r.sGenM != null)) {
-        List<object> _sReports = SPDF.GetOverwrappedsPDFs(sPDFsforSReport, _sPDF_NEW, true).Where(r => r.sReport != null).Select(r => (object)r.sReport).ToList();
-        if (_sReports.Count == 0) continue;
+        List<SPDF> overwrapped = SPDF.GetOverwrappedsPDFs(sPDFsforSReport, _sPDF_NEW, true).Where(r => r.sReport != null).ToList();
+        if (overwrapped.Count == 0) continue;
+        // The overlapped stress ISOs are kept on the NEW sPDF, as for an IFC ISO; the system
+        // assignment of the NEW sPDFs joins on them.
+        _sPDF_NEW.StressISOIDs = overwrapped.Select(r => r.FILE_ID).ToList();
+        List<object> _sReports = overwrapped.Select(r => (object)r.sReport).ToList();
         ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.StressVSNEW, _sPDF_NEW.Name_sPDF2, NorthDir, EL_PRITERO.UNIT_L, _sReports, _sPDF_NEW.sGenM, CNG_POINT_TBLs_NEWvsStress, out bool _isLayoutChanged, out bool _isSupportChanged);
         _sPDF_NEW.IsLayoutChanged = _isLayoutChanged;
         _sPDF_NEW.IsSupportChanged = _isSupportChanged;
@@ -101,6 +107,7 @@ public partial class FrmSPDFViewer : Window {
     // The comparison can record the same change point more than once; duplicates are removed
     // before the list is refreshed.
     RalleTro.ModelComparison.TableUpdate_CNG_POINT_TBLs_Delete_Dupleciate(CNG_POINT_TBLs_NEWvsStress);
+    progress?.Report(new ProgressReportModel() { PercentageComplete = 100 });
 
     // Missing files are reported, and the DB menu is enabled and shown in red so the user is
     // prompted to rebuild; the list refresh is then skipped.
