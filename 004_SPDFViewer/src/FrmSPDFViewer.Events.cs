@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using Microsoft.Win32;
 
@@ -493,21 +494,52 @@ namespace SPDFViewer
             var dlg = new SaveFileDialog { Filter = "PDF File (*.pdf)|*.pdf", FileName = "CheckPrint.pdf" };
             if (dlg.ShowDialog() != true) return;
             string folder = Path.GetDirectoryName(dlg.FileName);
-            List<string> paths_ImgFile = Directory.GetFiles(folder, "_*_*.png", SearchOption.TopDirectoryOnly).ToList();
             ShowHourGlass();
-            bool isCPCreated;
+            bool isCPCreated = false;
             try
             {
-                ModelComparison.CreateCheckPrints(EL_PRITERO.UNIT_L, sPDFs_IFC, sPDFs, CNG_POINT_TBLs_IFC, dlg.FileName, paths_ImgFile, out isCPCreated);
+                // Each IFC ISO is drawn with each stress ISO it overlaps, paired as the check print
+                // pairs them, and the view is saved beside the check print as the page's plot
+                // image, _{IFC FILE_ID}_{stress FILE_ID}.png.
+                List<string> paths_ImgFile = new List<string>();
+                foreach (SPDF ifc in sPDFs_IFC)
+                {
+                    foreach (SPDF stress in SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest).ToList(), ifc, true))
+                    {
+                        sPDF_IFC = ifc; sGenM = ifc.sGenM; sPDF_Stress = stress; sReport = stress.sReport;
+                        ShowPlot();
+                        ZoomAll(1);
+                        paths_ImgFile.Add(Path.Combine(folder, $"_{ifc.FILE_ID}_{stress.FILE_ID}.png"));
+                        SaveViewPortImage(paths_ImgFile.Last());
+                    }
+                }
+                if (paths_ImgFile.Count > 0)
+                    ModelComparison.CreateCheckPrints(EL_PRITERO.UNIT_L, sPDFs_IFC, sPDFs, CNG_POINT_TBLs_IFC, dlg.FileName, paths_ImgFile, out isCPCreated);
             }
             finally
             {
                 HideHourGlass();
+                // The IFC ISO selected in the list is drawn again.
+                lstsPDFs_IFC_SelectionChanged(null, null);
             }
             if (isCPCreated)
                 MessageBox.Show("Check print has been created.\r\n" + dlg.FileName, "Information", MessageBoxButton.OK, MessageBoxImage.Information);
             else
                 MessageBox.Show("No check print was created.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+
+        /// <summary>
+        /// Saves the 3D view as a PNG 960 pixels wide, which the check print draws at half size in
+        /// its 170 mm frame; the viewport is rendered as the merged plot view prints it.
+        /// </summary>
+        private void SaveViewPortImage(string path_img)
+        {
+            double resolutionf = 960 / MainViewPort.ActualWidth;
+            var BmpRender = new RenderTargetBitmap(960, (MainViewPort.ActualHeight * resolutionf).ToInt32(), 96 * resolutionf, 96 * resolutionf, PixelFormats.Pbgra32);
+            BmpRender.Render(MainViewPort);
+            var pngEncoder = new PngBitmapEncoder();
+            pngEncoder.Frames.Add(BitmapFrame.Create(BmpRender));
+            using (FileStream file = File.Create(path_img)) pngEncoder.Save(file);
         }
         #endregion
     }
