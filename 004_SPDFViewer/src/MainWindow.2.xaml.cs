@@ -418,15 +418,17 @@ namespace SPDFViewer
                 new System.Windows.Controls.Separator(),
                 Item(mnuTest, "Test"),
                 Item(new System.Windows.Controls.MenuItem(), "E_xit", RalleTro.Tools.MyCommands.Exit));
-            // Re-reading the database has a handler but no named item, so its item is wired here.
+            // Re-reading the database has a handler but no named item, so its item is wired here;
+            // like Re-Create DB it is enabled with the DB menu, once a folder has been read.
             var mnuRereadDB = Item(new System.Windows.Controls.MenuItem(), "Re-R_ead DB");
             mnuRereadDB.Click += MnuRereadDB_Click;
+            mnuRereadDB.SetBinding(UIElement.IsEnabledProperty, new System.Windows.Data.Binding(nameof(IsEnabled)) { Source = mnuDB });
             var mnuDatabase = Item(new System.Windows.Controls.MenuItem(), "_Database",
                 Item(mnuDB, "_Update DB"),
                 mnuRereadDB,
                 Item(mnuRecreateDB, "_Re-Create DB"));
             // The items that a read of sPDFs enables (UpdateCompanynNorthDirnETC) start disabled.
-            foreach (var m in new[] { mnuDB, mnuExtractC2ISOs, mnuStructure, mnuSystem, mnuView_IncludeOld, mnuView_DesignvsStress, mnuView_DesignvsDesign, mnuView_StressvsStress })
+            foreach (var m in new[] { mnuDB, mnuRecreateDB, mnuExtractC2ISOs, mnuStructure, mnuSystem, mnuView_IncludeOld, mnuView_DesignvsStress, mnuView_DesignvsDesign, mnuView_StressvsStress })
                 m.IsEnabled = false;
             foreach (var m in new[] { mnuView_DesignvsStress, mnuView_StressvsStress, mnuView_DesignvsDesign, mnuView_StressvsNEW,
                                       mnuView_DesignvsNEW, mnuView_IFCvsStress, mnuView_IncludeOld, mnuView_SGenM, mnuView_Dim, mnuView_ISOConnector })
