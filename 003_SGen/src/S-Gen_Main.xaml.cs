@@ -325,6 +325,64 @@ namespace S_Gen
             {
                 if (field.GetValue(this) is FrameworkElement element && element != this) element.Name = field.Name;
             }
+
+            // Captions. The source and save buttons show "_Cancel" while their worker runs and
+            // get these captions back when it ends.
+            mnuFile.Header = "_File"; mnuAppendRef.Header = "Append Reference"; mnuImportSuppMap.Header = "Import Support Mapping Rules";
+            mnuExportSuppMap.Header = "Export Support Mapping Rules"; mnuExportIFC.Header = "Export IFC";
+            mnuCreatesPDFsforOpendISOSources.Header = "Create sPDFs for Opened ISO Sources"; mnuMergeISOs.Header = "Merge ISOs";
+            menuConvert.Header = "Convert / Save"; mnuLaunchHSGen.Header = "Launch H-Gen"; menuExit.Header = "Exit";
+            mnuTools.Header = "_Tools"; mnuChangeToRevisionModel.Header = "Change to Revision Model"; mnuCreatesPDFs.Header = "Create sPDFs";
+            mnuSupportMappTbl.Header = "Support Mapping Rules"; mnuLaunchSReport.Header = "Launch S-Report";
+            mnuLaunchsPDFViewer.Header = "Launch sPDF Viewer"; mnuLaunchsSSol.Header = "Launch sSol";
+
+            tbHome.Header = "Home"; tbDrawing.Header = "Drawing"; tbSource.Header = "Source"; tbPlot.Header = "Plot";
+            tbGroup.Header = "Group"; tbSegment.Header = "Segment"; tbElement.Header = "Element"; tbLine.Header = "Line";
+            tbEquipment.Header = "Equipment"; tbPMatl.Header = "Pipe Matl"; tbLCond.Header = "Line Cond"; tbRB.Header = "Rigid";
+            tbPSupp.Header = "Pipe Supp"; tbFlange.Header = "Flange"; tbOption.Header = "Options"; tbGeneral.Header = "General";
+            tbPCF.Header = "PCF"; tbIDF.Header = "IDF"; tbSupport.Header = "Support"; tbCII.Header = "CAESAR II";
+            tbNTL.Header = "Neutral File"; tbPrjSpecDB.Header = "Project DB"; tbNavis.Header = "IFC"; tbLicense.Header = "License";
+
+            grpCutOffOptions.Header = "Cut-off"; fmVessel.Header = "Equipment"; fmAnchor.Header = "Anchor";
+            fmAtFlange.Header = "Nozzle End"; fmEachNozzle.Header = "Nozzles";
+
+            cmdAppendReference.Content = "Append Reference"; cmdSourceFile.Content = "_Open Files";
+            cmdWF.Content = "Working Folder..."; cmdSave.Content = "_Convert / Save";
+            cmdGrUpUp.Content = cmdSEGMUpUp.Content = "Top"; cmdGrUp.Content = cmdSEGMUp.Content = "Up";
+            cmdGrDown.Content = cmdSEGMDown.Content = "Down"; cmdGrDownDown.Content = cmdSEGMDownDown.Content = "Bottom";
+            cmdGroup_Reorder.Content = cmdSEGM_Reorder.Content = "Renumber"; cmdSpecialSort.Content = "Special Sort...";
+            cmdReverse.Content = "Reverse"; cmdSplit.Content = "Split..."; cmdMerge.Content = "Merge";
+            cmdForcedConnection.Content = "Forced Connection..."; cmdRemove.Content = "Remove";
+            cmdEqAddNew.Content = "Add New..."; cmdEqRemove.Content = "Remove"; cmdEQApply.Content = "Apply"; cmdShowPlot.Content = "Show Plot";
+            cmdGetGPIMs.Content = "Get GPIMs Cases..."; cmdExportGPIMsLDT.Content = "Export GPIMs LDT";
+            cmdSupportApply.Content = "Apply"; cmdSuppMappingRules.Content = "Support Mapping Rules...";
+            cmdConfigNew.Content = "New"; cmdConfigDelete.Content = "Delete"; cmdConfigRename.Content = "Rename";
+            cmdConfigImport.Content = "Import..."; cmdConfigExport.Content = "Export...";
+            cmdFind.Content = cmdFind_Server.Content = cmdFind_LDT.Content = "Find..."; cmdResetUserData.Content = "Reset User Data";
+            cmdColor1.Content = cmdColor2.Content = cmdColor3.Content = "Color..."; cmdResetIFCColors.Content = "Reset Colors";
+            cmdNewLicense.Content = "New License..."; cmdLatestVersion.Content = "Latest Version";
+
+            chkSortperNode.Content = "Sort per Node"; chkSmartSSUpdate.Content = "Smart Update"; chkAutoZoomforFileList.Content = "Auto Zoom";
+            chkCutOff.Content = "Smart Cut-off"; chkCutOff2.Content = "Cut off Sizes up to"; chkViewC2ISO.Content = "View C2 ISO";
+            chkEQ_NOZ_ELBOW.Content = "Elbow at Nozzle"; chkAutoZoom.Content = "Auto Zoom"; chkZAxisVertical.Content = "Z Axis Vertical";
+            chkEquipAnchor.Content = "Anchor at Equipment"; chkKeepISOBreakNodes.Content = "Keep ISO Break Nodes";
+            chkServer.Content = "Server Folder"; chk_PCF_AREA.Content = chk_IDF_AREA.Content = "Area";
+            chk_PCF_PIPESPEC.Content = chk_IDF_PIPESPEC.Content = "Pipe Spec";
+            chkForBaseSupp.Content = "Base Support Offset (Half OD)"; chkLIMGUIPreferred.Content = "LIM/GUIDE Preferred";
+            chkBendType.Content = "Bend Type"; chkDensityUnitKgPerCuM.Content = "Density in kg/m3"; chkLiberal.Content = "Liberal Allowable";
+            chkIgnoreSlope.Content = "Ignore Slope up to (deg)"; chkNC3658.Content = "Flange Check (NC-3658)";
+            chkSplitEL.Content = "Split Elements Longer than"; chkIncludeSupportTags.Content = "Include Support Tags";
+            chkInsulT.Content = "Include Insulation Thickness";
+
+            optAtFlange.Content = "At Flange"; optAtWelding.Content = "At Welding";
+            optRB_3D.Content = "3D"; optRB_C2.Content = "CAESAR II"; optRB_AP.Content = "AutoPIPE";
+            optLINEID_PR.Content = "Pipeline Reference"; optLINEID_PCFATT.Content = "Attribute";
+            optLINEID_PCFFN.Content = optLINEID_IDFFN.Content = "File Name"; optLINEID_CA.Content = "Component Attributes";
+            optLINEID_6.Content = "Record -6"; optLINEID_7.Content = "Record -7"; optLINEID_COMP.Content = "Component Records";
+            optNewton.Content = "N"; optKG.Content = "kg"; optNTL_Prop1.Content = "Property 1"; optNTL_Prop2.Content = "Property 2";
+            optLDT_Local.Content = "Project DB"; optNODB.Content = "No DB";
+            optCircular.Content = "Circular"; optRectangular.Content = "Rectangular"; optPentagonal.Content = "Pentagonal";
+            optHexagonal.Content = "Hexagonal"; optOctagonal.Content = "Octagonal";
         }
 
         /// <summary>
@@ -584,7 +642,7 @@ namespace S_Gen
         private void BuildLayout()
         {
             // Menus
-            MenuItem mnuSourceFile = new MenuItem();
+            MenuItem mnuSourceFile = new MenuItem { Header = "Open Files" };
             // This File menu item has no field. It reuses the Home tab's source-file handler, so
             // the menu and the button act the same.
             mnuSourceFile.Click += cmdSourceFile_Click;
