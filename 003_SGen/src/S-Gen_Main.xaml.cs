@@ -315,6 +315,8 @@ namespace S_Gen
             grdSupp = new DataGrid(); grdFlange = new DataGrid(); grdBolt = new DataGrid();
             // Pasting, clearing and Grid_SGen.SelectCellByIndex work on cells of these four.
             foreach (DataGrid grid in new[] { grdPipe, grdLine, grdRB, grdSupp }) grid.SelectionUnit = DataGridSelectionUnit.Cell;
+            // Grid_SGen builds every column of the six grids.
+            foreach (DataGrid grid in new[] { grdPipe, grdLine, grdRB, grdSupp, grdFlange, grdBolt }) grid.AutoGenerateColumns = false;
 
             fdLicense = new FlowDocumentScrollViewer();
 
