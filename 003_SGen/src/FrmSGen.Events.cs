@@ -539,7 +539,7 @@ namespace S_Gen
             if (frmSGenPlot != null) frmSGenPlot.ShowPlot_Update();
         }
 
-        private void grdSupp_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void grdSupp_SelectionChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             // The supports picked in the grid are picked in the plot as well.
             if (frmSGenPlot == null || sGen_3D.SUPP_3Ds == null) return;

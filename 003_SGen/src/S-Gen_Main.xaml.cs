@@ -564,7 +564,8 @@ namespace S_Gen
             grdSupp.CellEditEnding += grdSupp_CellEditEnding;
             grdSupp.KeyDown += grdSupp_KeyDown;
             grdSupp.PreviewKeyDown += grdSupp_PreviewKeyDown;
-            grdSupp.SelectionChanged += grdSupp_SelectionChanged;
+            // A grid that selects cells raises SelectedCellsChanged, not SelectionChanged.
+            grdSupp.SelectedCellsChanged += grdSupp_SelectionChanged;
 
             tbFlange.AddHandler(Selector.SelectedEvent, tabChanged);
             tbFlange.GotFocus += tbFlange_GotFocus;
