@@ -943,7 +943,7 @@ namespace S_Gen
         /// Reads sPDFs (or the ISO sources and reports they stand for) as the reference model:
         /// each is opened here and bworker2 builds its report or 3D model.
         /// </summary>
-        private void proceedsPDFsAsync(List<string> paths)
+        private async void proceedsPDFsAsync(List<string> paths)
         {
             sPDFs_Ref = new List<SPDF>();
             int fileId = 0;
@@ -954,6 +954,8 @@ namespace S_Gen
                 if (!path.ToUpper().EndsWith(".SPDF")) spdf.Path_ISOSource = path;
                 sPDFs_Ref.Add(spdf);
             }
+            // The sPDFs' attributes give their ISO source, stress report and original supports.
+            await SPDF.ReadsPDFsAsync(sPDFs_Ref.Where(r => r.Path_ISOSource == "").ToList());
             // sPDFs holding stress reports are compared as stress models, others as 3D models.
             if (sPDFs_Ref.Any(r => r.StrSReport != null && r.StrSReport != ""))
             {
