@@ -333,7 +333,7 @@ namespace S_Gen
         private void StartReading(SGen sGen, string sourceType)
         {
             // The readers take the cut-off choices from the config.
-            chkCutOff_Click(null, null);
+            chkCutOff_Click(sGen, null);
             cmdSourceFile.Content = "_Cancel";
             cmdSave.IsEnabled = false;
             sGen.SGenStatus_Pre = sGen.SGenStatus;
@@ -449,6 +449,17 @@ namespace S_Gen
             Config_SGen.CHKCUTOFF2 = chkCutOff2.IsChecked.GetValueOrDefault().ToString().ToUpper();
             // The size applies to the size cut-off only.
             cmbCutoffSize.IsEnabled = chkCutOff2.IsChecked.GetValueOrDefault();
+            // A loaded model takes the cut-offs as the readers apply them, from every segment
+            // available, so segments removed by hand come back (the plot's Cancel Removal). A read
+            // about to start (sender: the model it fills) takes them from the config only.
+            if (sender is SGen || frmSGenPlot == null || sGen_3D.REF_SEGM_TBLs.Count == 0) return;
+            foreach (var r in sGen_3D.REF_SEGM_TBLs) r.SEGM_REF_AVAIL = true;
+            if (chkCutOff.IsChecked == true) sGen_3D.Segments_Cutoff("2".PSize());
+            if (chkCutOff2.IsChecked == true) sGen_3D.Segments_Cutoff2(Config_SGen.CMBCUTOFFSIZE.PSize());
+            string err = ""; sGen_3D.Segments_NewNodeNumbers(ref err);
+            if (err != "") { MessageBox.Show(err, "Error", MessageBoxButton.OK, MessageBoxImage.Error); return; }
+            frmSGenPlot.ShowPlot_Update();
+            Lists_Update();
         }
 
         private void cmbCutoffSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
