@@ -281,12 +281,12 @@ namespace S_Gen
                     }
                 }
             }
-            // The 3D reference tables are released once loading ends. Later code must not expect
-            // REF_SEGM_TBLs or EL_3Ds to be non-null.
+            // The 3D reference tables are released once loading ends: REF_SEGM_TBLs is null and
+            // EL_3Ds empty (the plot lists the revision model's elements from it).
             if (sGen_CII != null)
             {
                 //we don't need 3D tables anymore
-                sGen_CII.REF_SEGM_TBLs = null; sGen_CII.EL_3Ds = null; //no need now
+                sGen_CII.REF_SEGM_TBLs = null; sGen_CII.EL_3Ds = new List<EL_3D>(); //no need now
 
                 //numbering for CII file (cii loads numbers can be huge, large numbers create heaviness, especially in PCF!)
                 if (sGen_CII.CII_EL_TBLs.Count() > 0)
