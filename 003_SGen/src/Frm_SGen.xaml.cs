@@ -159,8 +159,9 @@ namespace S_Gen
                 CII_COOR_TBL.ShiftToFaciliteteGraphic(sGen_3D.CII_COOR_TBLs);
                 ResetfrmSGenPlot();
                 // Clearing sGen_CII, hiding the comparison list and zeroing columns 2 and 3 leave
-                // the plot with the 3D model only.
+                // the plot with the 3D model only; a revision of the reference model ends with it.
                 sGen_CII = null;
+                if (SGenRunMode == SGenRunModes.Revise_CII) SGenRunMode = SGenRunModes.Normal;
                 frmSGenPlot.lstComparison.Visibility = Visibility.Collapsed;
                 frmSGenPlot.colWidht2.Width = new GridLength(0, GridUnitType.Pixel);
                 frmSGenPlot.colWidht3.Width = new GridLength(0, GridUnitType.Pixel);
