@@ -78,16 +78,15 @@
     }
 
     /// <summary>
-    /// Segment header types (REF_SEGM_TBL.SEGM_HEADERTYPE) of the parts S-Gen's plot groups: an
-    /// equipment part is 100, as Equipment.3 writes its segments. The two nozzle parts (a CP-scale
-    /// and an RCP nozzle part) are written by no reader in this build, so the plot's nozzle groups
-    /// stay empty; their codes only keep them apart from the codes the readers do write (0-21, 100).
+    /// Segment header types (REF_SEGM_TBL.SEGM_HEADERTYPE) of the parts S-Gen's plot groups: the
+    /// piping between nozzles is header types 0 and 1 (the types the group summary of
+    /// FrmSGen.3 takes), an equipment part is 100, as Equipment.3 writes its segments.
     /// </summary>
     public static class SEGM_HTYPES
     {
         public const int EQUIPMENT_PART = 100;
-        public const int CP_SCALE_NZZLE_PART = 101;
-        public const int RCP_NZZLE_PART = 102;
+        public const int CP_SCALE_NZZLE_PART = 0;
+        public const int RCP_NZZLE_PART = 1;
     }
 
     /// <summary>
