@@ -666,6 +666,8 @@ namespace S_Gen
                 frmSGenPlot.LstLINE = lstLINE;
                 frmSGenPlot.LstFILE = lstFILE;
                 frmSGenPlot.LstEL = lstEL;
+                // The equipment list shows the model the plot is opened on.
+                lstEquipment.ItemsSource = sGen_3D.Equipments;
 
                 // The plot opens at the top-left of the second screen when there is one, otherwise
                 // on the first screen.

@@ -276,6 +276,7 @@ namespace S_Gen
             AddItems(cmbEQ_TYPE, "Ver. Vessel", "Hor. Vessel", "Pump");
             AddItems(cmbEQ_DIR, "East(Fixed)-West(Sliding)", "West(Fixed)-East(Sliding)", "North(Fixed)-South(Sliding)",
                 "South(Fixed)-North(Sliding)");
+            cmbEQ_MATCODE.DisplayMemberPath = "MATL_C2_DESC";
 
             grpCutOffOptions = new GroupBox(); fmVessel = new GroupBox(); fmAnchor = new GroupBox();
             fmAtFlange = new GroupBox(); fmEachNozzle = new GroupBox();
