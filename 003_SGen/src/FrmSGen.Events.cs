@@ -193,7 +193,18 @@ namespace S_Gen
 
         private void CmdSuppMappingRules_Click(object sender, RoutedEventArgs e)
         {
-            var frm = new FrmSuppMappingRules(MyLicense.Company, Config_SGen.JOBNO, sGen_3D) { Owner = this, frmSGen = this };
+            // The window edits the model's lists of the job's rules and special supports, read from
+            // the user DB when none are loaded.
+            if (!sGen_3D.PRJ_REST_MAPP_TBLs.Any(r => r.JOBNO == Config_SGen.JOBNO))
+            {
+                sGen_3D.Support_Mapping_Table_Project_Retrieve(Config_SGen.JOBNO);
+                sGen_3D.Support_User_Table_Project_Retrieve(Config_SGen.JOBNO);
+            }
+            var frm = new FrmSuppMappingRules(MyLicense.Company, Config_SGen.JOBNO, sGen_3D)
+            {
+                Owner = this, frmSGen = this, PRJ_REST_MAPP_TBLs = sGen_3D.PRJ_REST_MAPP_TBLs,
+                STD_REST_MAPP_TBLs = sGen_3D.STD_REST_MAPP_TBLs, PRJ_USER_REST_TBLs = sGen_3D.PRJ_USER_REST_TBLs
+            };
             frm.ShowDialog();
         }
 
