@@ -193,7 +193,18 @@ namespace S_Gen
 
         private void CmdSuppMappingRules_Click(object sender, RoutedEventArgs e)
         {
-            var frm = new FrmSuppMappingRules(MyLicense.Company, Config_SGen.JOBNO, sGen_3D) { Owner = this, frmSGen = this };
+            // The window edits the model's lists of the job's rules and special supports, read from
+            // the user DB when none are loaded.
+            if (!sGen_3D.PRJ_REST_MAPP_TBLs.Any(r => r.JOBNO == Config_SGen.JOBNO))
+            {
+                sGen_3D.Support_Mapping_Table_Project_Retrieve(Config_SGen.JOBNO);
+                sGen_3D.Support_User_Table_Project_Retrieve(Config_SGen.JOBNO);
+            }
+            var frm = new FrmSuppMappingRules(MyLicense.Company, Config_SGen.JOBNO, sGen_3D)
+            {
+                Owner = this, frmSGen = this, PRJ_REST_MAPP_TBLs = sGen_3D.PRJ_REST_MAPP_TBLs,
+                STD_REST_MAPP_TBLs = sGen_3D.STD_REST_MAPP_TBLs, PRJ_USER_REST_TBLs = sGen_3D.PRJ_USER_REST_TBLs
+            };
             frm.ShowDialog();
         }
 
@@ -333,7 +344,7 @@ namespace S_Gen
         private void StartReading(SGen sGen, string sourceType)
         {
             // The readers take the cut-off choices from the config.
-            chkCutOff_Click(null, null);
+            chkCutOff_Click(sGen, null);
             cmdSourceFile.Content = "_Cancel";
             cmdSave.IsEnabled = false;
             sGen.SGenStatus_Pre = sGen.SGenStatus;
@@ -449,6 +460,17 @@ namespace S_Gen
             Config_SGen.CHKCUTOFF2 = chkCutOff2.IsChecked.GetValueOrDefault().ToString().ToUpper();
             // The size applies to the size cut-off only.
             cmbCutoffSize.IsEnabled = chkCutOff2.IsChecked.GetValueOrDefault();
+            // A loaded model takes the cut-offs as the readers apply them, from every segment
+            // available, so segments removed by hand come back (the plot's Cancel Removal). A read
+            // about to start (sender: the model it fills) takes them from the config only.
+            if (sender is SGen || frmSGenPlot == null || sGen_3D.REF_SEGM_TBLs.Count == 0) return;
+            foreach (var r in sGen_3D.REF_SEGM_TBLs) r.SEGM_REF_AVAIL = true;
+            if (chkCutOff.IsChecked == true) sGen_3D.Segments_Cutoff("2".PSize());
+            if (chkCutOff2.IsChecked == true) sGen_3D.Segments_Cutoff2(Config_SGen.CMBCUTOFFSIZE.PSize());
+            string err = ""; sGen_3D.Segments_NewNodeNumbers(ref err);
+            if (err != "") { MessageBox.Show(err, "Error", MessageBoxButton.OK, MessageBoxImage.Error); return; }
+            frmSGenPlot.ShowPlot_Update();
+            Lists_Update();
         }
 
         private void cmbCutoffSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -539,7 +561,7 @@ namespace S_Gen
             if (frmSGenPlot != null) frmSGenPlot.ShowPlot_Update();
         }
 
-        private void grdSupp_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void grdSupp_SelectionChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             // The supports picked in the grid are picked in the plot as well.
             if (frmSGenPlot == null || sGen_3D.SUPP_3Ds == null) return;
@@ -943,7 +965,7 @@ namespace S_Gen
         /// Reads sPDFs (or the ISO sources and reports they stand for) as the reference model:
         /// each is opened here and bworker2 builds its report or 3D model.
         /// </summary>
-        private void proceedsPDFsAsync(List<string> paths)
+        private async void proceedsPDFsAsync(List<string> paths)
         {
             sPDFs_Ref = new List<SPDF>();
             int fileId = 0;
@@ -954,6 +976,8 @@ namespace S_Gen
                 if (!path.ToUpper().EndsWith(".SPDF")) spdf.Path_ISOSource = path;
                 sPDFs_Ref.Add(spdf);
             }
+            // The sPDFs' attributes give their ISO source, stress report and original supports.
+            await SPDF.ReadsPDFsAsync(sPDFs_Ref.Where(r => r.Path_ISOSource == "").ToList());
             // sPDFs holding stress reports are compared as stress models, others as 3D models.
             if (sPDFs_Ref.Any(r => r.StrSReport != null && r.StrSReport != ""))
             {
