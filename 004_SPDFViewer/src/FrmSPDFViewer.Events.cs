@@ -32,10 +32,12 @@ namespace SPDFViewer
                 colWidth_List1.Width = new GridLength(sVal.ToDouble());
                 colWidth_List2.Width = colWidth_List1.Width;
             }
-            // The view mode starts as the mode setter last saved it.
+            // The view mode starts as the mode setter last saved it; a comparison with IFC or NEW
+            // ISOs needs them read first (CheckIfIFCorNEWComparisonReady), so it starts in Design
+            // vs Stress.
             sVal = "";
             ConfigRead(nameof(sPDFViewMode).ToUpper(), ref sVal);
-            this.sPDFViewMode = Enum.TryParse(sVal, out sPDFViewModes savedMode) ? savedMode : sPDFViewModes.DesignVSStress;
+            this.sPDFViewMode = Enum.TryParse(sVal, out sPDFViewModes savedMode) && savedMode <= sPDFViewModes.StressVSStress ? savedMode : sPDFViewModes.DesignVSStress;
         }
 
         /// <summary>
