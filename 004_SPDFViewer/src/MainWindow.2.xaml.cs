@@ -655,7 +655,7 @@ namespace SPDFViewer
             grpDisplacements.Content = grdDisplacements;
             grpCoordinates.Header = "Coordinates";
             grpCoordinates.Content = Stack(txtCoordinates, grdCoordinates);
-            foreach (var grid in new[] { grdLoads, grdDisplacements, grdCoordinates }) grid.IsReadOnly = true;
+            foreach (var grid in new[] { grdLoads, grdDisplacements, grdCoordinates }) { grid.IsReadOnly = true; grid.AutoGenerateColumns = false; }
 
             // Comparison
             lstComparison.View = gvComparison;
