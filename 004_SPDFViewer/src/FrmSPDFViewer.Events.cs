@@ -409,8 +409,15 @@ namespace SPDFViewer
                 MessageBox.Show("No sPDF is available.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
-            if (frmMergedPlotView != null) frmMergedPlotView.Close();
-            frmMergedPlotView = new FrmMergedPlotView(reviewMode, latest, ModuleBreakOption, ModuleDefineTables, strSteels) { Owner = this, frmSPDFViewer = this, NorthDir = NorthDir };
+            // The window hides itself when closed, so the same one is shown again on the new list.
+            if (frmMergedPlotView == null)
+                frmMergedPlotView = new FrmMergedPlotView(reviewMode, latest, ModuleBreakOption, ModuleDefineTables, strSteels) { Owner = this, frmSPDFViewer = this, NorthDir = NorthDir };
+            else
+            {
+                frmMergedPlotView.sPDFReviewMode = reviewMode;
+                frmMergedPlotView.NorthDir = NorthDir;
+                frmMergedPlotView.Reset(latest);
+            }
             frmMergedPlotView.Show();
         }
 
@@ -422,8 +429,13 @@ namespace SPDFViewer
                 MessageBox.Show("No sPDF is available.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
-            if (frmMangeTower != null) frmMangeTower.Close();
-            frmMangeTower = new FrmMangeTower(latest) { Owner = this, frmSPDFViewer = this, NorthDir = NorthDir };
+            if (frmMangeTower == null)
+                frmMangeTower = new FrmMangeTower(latest) { Owner = this, frmSPDFViewer = this, NorthDir = NorthDir };
+            else
+            {
+                frmMangeTower.NorthDir = NorthDir;
+                frmMangeTower.Reset(latest);
+            }
             frmMangeTower.Show();
         }
 
