@@ -202,7 +202,7 @@ namespace RalleTro.Tools
 
             var cmd = new OleDbCommand(sql, ConnDB_User);
             cmd.Parameters.AddWithValue("@JOBNO", jOBNO ?? "_");
-            var reader = cmd.ExecuteReader();
+            using var reader = cmd.ExecuteReader();
             while (reader.Read())
             {
                 PRJ_REST_MAPP_TBLs.Add(new REST_MAPP_TBL());

@@ -306,7 +306,7 @@ namespace RalleTro.Tools
             var cmd = new OleDbCommand(sql, ConnDB_User);
             // A null job number is sent as "_".
             cmd.Parameters.AddWithValue("@JOBNO", jOBNO ?? "_");
-            var reader = cmd.ExecuteReader();
+            using var reader = cmd.ExecuteReader();
             while (reader.Read())
             {
                 PRJ_USER_REST_TBLs.Add(new USER_REST_TBL()
