@@ -28,9 +28,9 @@ namespace S_Gen
 
         public void TableUpdate_for_SlipOn_Flanges()
         {
-            // The catalogue length is scaled by 1/25.4 when the model unit is mm. Otherwise it is
-            // used unchanged.
-            double R1 = UNIT_L == Unit_Ls.mm ? 0.03937007874015748 : 1.0;
+            // The catalogue length (mm) is scaled by 1/25.4 when the model unit is inch. Otherwise
+            // it is used unchanged.
+            double R1 = UNIT_L == Unit_Ls.inch ? 0.03937007874015748 : 1.0;
 
             var query = CII_RIGID_TBLs
                 .Where(r => r.RIGI_REF_TAG == "FLG" && r.RIGI_REF_CONN == "SO")
