@@ -141,12 +141,12 @@ namespace S_Gen
 
                     eL_3D.DColor = eL_3D.SEGM_ID == equipment.SEGM_ID ? Brushes.Gray : Brushes.Green;
                     
-                    // Flange size comes from a weld-neck ("FLWN") flange library row matched by
-                    // the rigid text at this element's EL_TO node. Without a match the element is
+                    // Flange size comes from a weld-neck (W) flange library row matched by the size
+                    // of the rigid at this element's EL_TO node. Without a match the element is
                     // drawn as a valve.
                     var rIG = (from CII_RIGID_TBL in CII_RIGID_TBLs
                                where CII_RIGID_TBL.RIGI_REF_NODE == eL_3D.EL_TO
-                               join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.RB_TAG == "FLG" && xr.RB_CONN =="FLWN" select xr) on CII_RIGID_TBL.RIGI_REF_PSIZE equals bData.RB_PSIZE
+                               join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.RB_TAG == "FLG" && xr.RB_CONN == "W" select xr) on CII_RIGID_TBL.RIGI_REF_PSIZE equals bData.RB_PSIZE
                                select new {CII_RIGID_TBL.RIGI_REF_CONN, CII_RIGID_TBL.RIGI_REF_NODE, FThk = (bData.RB_REF2 ?? 0) * conv_to_mm, DIA3 = bData.RB_OD * conv_to_mm }).FirstOrDefault();
 
                     if (rIG != null)
