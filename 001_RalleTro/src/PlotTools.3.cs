@@ -204,8 +204,8 @@ namespace RalleTro
                                 {
                                     f1 = r1.RIGI_REF_CONN,
                                     f2 = r1.RIGI_REF_NODE,
-                                    f3 = (double)r2.RB_REF1.Value * conv_to_mm,
-                                    f4 = (double)r2.RB_REF3.Value * conv_to_mm
+                                    f3 = (double)r2.RB_REF3.Value * conv_to_mm,
+                                    f4 = (double)r2.RB_REF1.Value * conv_to_mm
                                 };
 
                             var result = joins.FirstOrDefault();

@@ -186,7 +186,7 @@ namespace S_Gen
                             RIGI_REF_CONN = y.RB_CONN,
                             x.RIGI_REF_NODE,
                             DIA3 = y.RB_OD * conv_to_mm,
-                            FThk = (y.RB_REF2 ?? 0) * conv_to_mm,
+                            FThk = (y.RB_REF3 ?? 0) * conv_to_mm,
                         })
                         .FirstOrDefault();
                         if (tt != null)

@@ -147,7 +147,7 @@ namespace S_Gen
                     var rIG = (from CII_RIGID_TBL in CII_RIGID_TBLs
                                where CII_RIGID_TBL.RIGI_REF_NODE == eL_3D.EL_TO
                                join bData in (from xr in LIB_RB_TBL.DB_RB_TBLs where xr.RB_TAG == "FLG" && xr.RB_CONN == "W" select xr) on CII_RIGID_TBL.RIGI_REF_PSIZE equals bData.RB_PSIZE
-                               select new {CII_RIGID_TBL.RIGI_REF_CONN, CII_RIGID_TBL.RIGI_REF_NODE, FThk = (bData.RB_REF2 ?? 0) * conv_to_mm, DIA3 = bData.RB_OD * conv_to_mm }).FirstOrDefault();
+                               select new {CII_RIGID_TBL.RIGI_REF_CONN, CII_RIGID_TBL.RIGI_REF_NODE, FThk = (bData.RB_REF3 ?? 0) * conv_to_mm, DIA3 = bData.RB_OD * conv_to_mm }).FirstOrDefault();
 
                     if (rIG != null)
                     {
