@@ -698,7 +698,7 @@ namespace S_Gen
                     GetRating(items.MATL_DESC, ref ratingcalc);
                     if (ratingcalc > 0) rating = ratingcalc;
                 }
-                // Tee flanges are looked up by file id and size only, without the element length.
+                // Tee flanges are looked up by size only, without the element length.
                 var rbs = LIB_RB_TBL.DB_RB_TBLs.Where(LIB_RB_TBL.EL_INFO(items.EL_REF_FID, items.PSIZEN_A))
                    .Select(r => new
                    {

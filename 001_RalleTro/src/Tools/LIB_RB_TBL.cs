@@ -52,10 +52,11 @@ namespace RalleTro.Tools
         }
 
         /// <summary>
-        /// Selects the flange entries of an element's reference file (RB_REF_FILE) for its pipe
-        /// size (psizen, the NPS, as the size code RB_PSIZE that the rigids' RIGI_REF_PSIZE is
-        /// joined on) whose flange length RB_REF2, in the model's length unit (catalogue
-        /// millimetres scaled to inches for inch models), fits within length.
+        /// Selects the slip-on flange entries for an element's pipe size (psizen, the NPS, as the
+        /// size code RB_PSIZE that the rigids' RIGI_REF_PSIZE is joined on) whose flange length
+        /// RB_REF2, in the model's length unit (catalogue millimetres scaled to inches for inch
+        /// models), fits within length. The catalogue is one for every file, so the element's
+        /// reference file (refFid) selects nothing.
         /// </summary>
         public static Func<DB_RB_TBL, bool> EL_INFO(int refFid, double length, double psizen)
         {
@@ -65,13 +66,14 @@ namespace RalleTro.Tools
         }
 
         /// <summary>
-        /// Selects the flange entries of an element's reference file (RB_REF_FILE) for its pipe
-        /// size (RB_PSIZE) that carry a flange length RB_REF2; the caller checks the fit.
+        /// Selects the slip-on flange entries (RB_CONN SO, the flanges the callers add) for an
+        /// element's pipe size (RB_PSIZE) that carry a flange length RB_REF2; the caller checks
+        /// the fit.
         /// </summary>
         public static Func<DB_RB_TBL, bool> EL_INFO(int refFid, double psizen)
         {
             var pSIZE = psizen.ToString().PSize();
-            return r => r.RB_TAG == "FLG" && r.RB_REF_FILE == refFid.ToString() && r.RB_PSIZE == pSIZE && r.RB_REF2.HasValue;
+            return r => r.RB_TAG == "FLG" && r.RB_CONN == "SO" && r.RB_PSIZE == pSIZE && r.RB_REF2.HasValue;
         }
     }
 }
