@@ -265,7 +265,7 @@ namespace S_Gen
             // cmbStandard_SelectionChanged reads an item's ": JIS").
             AddItems(cmbNorth, "-X", "-Z");
             AddItems(cmbCode, "B31.3", "B31.1");
-            AddItems(cmbStandard, new ComboBoxItem { Content = "ASME" }, new ComboBoxItem { Content = "JIS" });
+            AddItems(cmbStandard, new ComboBoxItem { Content = "ANSI" }, new ComboBoxItem { Content = "JIS" });
             AddItems(cmbNodeIncreasement1, "1", "5", "10");
             string[] pcfAttributes = Enumerable.Range(1, 10).Select(i => "COMPONENT-ATTRIBUTE" + i).ToArray();
             string[] idfRecords = Enumerable.Range(80, 10).Select(i => (-i).ToString()).ToArray();
