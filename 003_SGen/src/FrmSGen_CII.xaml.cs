@@ -281,12 +281,13 @@ namespace S_Gen
                     }
                 }
             }
-            // The 3D reference tables are released once loading ends: REF_SEGM_TBLs is null and
-            // EL_3Ds empty (the plot lists the revision model's elements from it).
+            // The 3D reference tables are released once loading ends: REF_SEGM_TBLs and EL_3Ds
+            // are left empty (the revision save partitions REF_SEGM_TBLs, the plot lists the
+            // revision model's elements from EL_3Ds).
             if (sGen_CII != null)
             {
                 //we don't need 3D tables anymore
-                sGen_CII.REF_SEGM_TBLs = null; sGen_CII.EL_3Ds = new List<EL_3D>(); //no need now
+                sGen_CII.REF_SEGM_TBLs = new List<REF_SEGM_TBL>(); sGen_CII.EL_3Ds = new List<EL_3D>(); //no need now
 
                 //numbering for CII file (cii loads numbers can be huge, large numbers create heaviness, especially in PCF!)
                 if (sGen_CII.CII_EL_TBLs.Count() > 0)
