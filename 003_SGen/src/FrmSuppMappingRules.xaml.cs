@@ -189,6 +189,16 @@ namespace S_Gen
             cmbDummyClassOption_S.Items.Clear();
             cmbDummyClassOption_S.ItemsSource = new string[] { "SAME AS RUN PIPE", "[DUM]" };
 
+            // A rule stores its keyword, dummy size, length and class options by index and the
+            // tag positions (1 to 9) by text, as Apply_Support_Mapping_Table reads them.
+            cmbRule1.ItemsSource = new string[] { "contains", "NOT contains" };
+            cmbRule2.ItemsSource = new string[] { "contains", "NOT contains" };
+            cmbDummySizeOption.ItemsSource = new string[] { "GIVEN", "FROM TAG", "RUN SIZE IN TAG", "RUN SIZE FROM TABLE" };
+            cmbDummySizeComp.ItemsSource = Enumerable.Range(1, 9).Select(i => i.ToString()).ToArray();
+            cmbDummyLenOption.ItemsSource = new string[] { "FROM TAG", "AFTER KEYWORD" };
+            cmbDummyLengthComp.ItemsSource = Enumerable.Range(1, 9).Select(i => i.ToString()).ToArray();
+            cmbDummyClassOption.ItemsSource = new string[] { "SAME AS RUN PIPE", "[DUM]" };
+
         }
 
         /// <summary>
