@@ -143,8 +143,8 @@ namespace S_Gen
         public string UNITS_PXF = "MMETRIC";
         public string UNITS_PXF_WEIGHT = "KGS";
 
-        public string CHKCUTOFF = "TURE";
-        public string CHKCUTOFF2 = "TURE";
+        public string CHKCUTOFF = "TRUE";
+        public string CHKCUTOFF2 = "TRUE";
         public string CMBCUTOFFSIZE = "3/4\"";
         private string oUTPUTFILE = "2";
         /// <summary>
