@@ -51,7 +51,7 @@ namespace S_Gen
             Config_SGen.AMB_TEMP = txtAMB_TEMP.Text;
             Config_SGen.CODE = cmbCode.Text;
             Config_SGen.STANDARD = cmbStandard.Text;
-            // Any standard other than "JIS" falls back to ams.
+            // Any standard other than "JIS" falls back to ANSI.
             if (Config_SGen.STANDARD == "JIS") EL_PRITERO.GSTD = GSTDs.JIS; else EL_PRITERO.GSTD = GSTDs.ANSI;
             Config_SGen.DFOLDER_MDB = txtDFolder_MDB.Text;
             Config_SGen.DFOLDER_SERVER = txtDFolder_SERVER.Text;
