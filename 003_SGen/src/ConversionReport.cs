@@ -88,7 +88,7 @@ namespace S_Gen
 
             var warnings = sGen.ISO_ERRWARN_TBLs.OrderBy(r => r.F_ID).ThenBy(r => r.CODE)
                 .Select(r => new[] { FileName(r.F_ID), r.NODE.ToString(), r.CODE.ToString(), sGen.ErrWarnDesc.ContainsKey(r.CODE) ? sGen.ErrWarnDesc[r.CODE] : "" }).ToList();
-            AddSheet(excel, "Warnings", new[] { "File Name", "Node", "Code", "Description (" + sGenRunMode.ToString() + ")" }, warnings);
+            AddSheet(excel, "Warnings", new[] { "File Name", "Node", "Code", "Description (" + (sGenRunMode == SGenRunModes.Revise_CII ? nameof(SGenRunModes.Revise_CII) : nameof(SGenRunModes.Normal)) + ")" }, warnings);
 
             excel.Close();
         }

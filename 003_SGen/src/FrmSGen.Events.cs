@@ -78,7 +78,8 @@ namespace S_Gen
                 if (Config_SGen.JOBNO != "" && Config_SGen.JOBNO != "_") title += " [Project: " + Config_SGen.JOBNO + "]";
                 if (Config_SGen.CUSTOMCONFIG != "" && Config_SGen.CUSTOMCONFIG != "[DEFAULT]") title += " [Config: " + Config_SGen.CUSTOMCONFIG + "]";
             }
-            if (sGenRunMode != SGenRunModes.Normal) title += " - " + sGenRunMode.ToString();
+            // A mode has several names of one value; the title shows the revision mode by its own name.
+            if (sGenRunMode != SGenRunModes.Normal) title += " - " + (sGenRunMode == SGenRunModes.Revise_CII ? nameof(SGenRunModes.Revise_CII) : sGenRunMode.ToString());
             if (isTestMode) title += " (Test Mode)";
             Title = title;
         }
