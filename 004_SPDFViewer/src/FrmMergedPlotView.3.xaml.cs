@@ -230,6 +230,13 @@ namespace SPDFViewer {
 			if (SelsPDFs != null) SelsPDFs.Clear();
 			sPDFs = _sPDFs;
 			PlotTools.ViewPortReset(MainViewPort);
+			// The lists of the last group go, so the new group list's first entry is processed
+			// once and the Plan group waits for its levels.
+			cmbPlotGroup.SelectionChanged -= cmbPlotGroup_SelectionChanged;
+			cmbPlotGroup.ItemsSource = null;
+			cmbPlotGroup.SelectionChanged += cmbPlotGroup_SelectionChanged;
+			cmbPlotLevel.ItemsSource = null;
+			cmbPlotSection.ItemsSource = null;
 			// Re-runs the first-render setup for the new report list.
 			Window_ContentRendered(null, null);
 

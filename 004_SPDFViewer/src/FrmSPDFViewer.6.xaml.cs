@@ -116,7 +116,7 @@ namespace SPDFViewer
             nodes.AddRange(sReport.SUPP_3DMs.Where(r => r.IsSelected).Select(r => r.NODE).ToList());
             // Rows are filtered on COOR_NODE but display NODE_P as the node.
             var list = sReport.CII_COOR_TBLs.Where(r => nodes.Contains(r.COOR_NODE)).OrderBy(r => r.COOR_NODE)
-                     .Select(r => new { NODE = r.NODE_P, PSIZE = r.COOR_REF_PSIZEN.ToString().PSize().PSize_NPS(), E = r.COOR_EAST, N = r.COOR_NORTH, EL = r.COOR_EL });
+                     .Select(r => new { r.NODE_P, NPS_S = r.COOR_REF_PSIZEN.ToString().PSize().PSize_NPS(), r.COOR_EAST, r.COOR_NORTH, r.COOR_EL });
 
             grdCoordinates.ItemsSource = list;
             SUPP_PRITERO supp = sReport.SUPP_3DMs.Where(r => r.IsSelected).FirstOrDefault();

@@ -42,6 +42,7 @@ namespace SPDFViewer
                 if (moduleDefineTable == null)
                 {
                     cmdApplyCutPlances.IsEnabled = false;
+                    cmbPlotLevel.ItemsSource = null;
                     return;
                 };
                 // STAAD groups are listed under the file name with " (STAAD)" added, so the match
