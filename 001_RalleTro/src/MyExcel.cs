@@ -273,7 +273,8 @@ namespace RalleTro.Tools
         }
 
         /// <summary>
-        /// Sets a cell of an existing worksheet, adding its row and cell in order when missing.
+        /// Sets a cell of an existing worksheet, adding its row and cell in order when missing; null
+        /// and a number that is not finite (a NaN stress ratio) leave the cell empty.
         /// </summary>
         private static void SetCellValue(WorkbookPart workbookPart, Worksheet worksheet, string address, object value)
         {
@@ -298,6 +299,7 @@ namespace RalleTro.Tools
             switch (value)
             {
                 case null:
+                case double nonFinite when double.IsNaN(nonFinite) || double.IsInfinity(nonFinite):
                     cell.CellValue = null;
                     cell.DataType = null;
                     break;
