@@ -247,6 +247,7 @@ namespace S_Report
                         {
                             element.IsSelected = false;
                         }
+                        frmSReportPlotView.LstEL.SelectedItems.Clear();
                         flange.IsSelected = true;
                         // IsViewDim is saved and turned off while the element, displacement and
                         // coordinate panels are filled, then put back, so the user's setting
@@ -258,7 +259,6 @@ namespace S_Report
                         frmSReportPlotView.Show_Coordinates_Data();
                         frmSReportPlotView.IsViewDim = isViewDim;
                         flange.IsSelected = false;
-                        frmSReportPlotView.LstEL.SelectedItems.Clear();
                     }
                     break;
                 }

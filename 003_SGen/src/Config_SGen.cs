@@ -22,7 +22,7 @@ namespace S_Gen
         /// </summary>
         public string AMB_TEMP = "21.1";
         public string CODE = "B31.3";
-        public string STANDARD = GSTDs.CII.ToString();
+        public string STANDARD = GSTDs.ANSI.ToString();
         public string DEFAULT_GAP_GUIDE = "0";
         public string DEFAULT_GAP_LIM = "0";
         public string DEFAULT_MU = "0.3";
