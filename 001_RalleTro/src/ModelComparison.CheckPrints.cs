@@ -33,11 +33,14 @@ namespace RalleTro
 			_width = 222; _height = 130;
 			width_IFC = 222; height_IFC = 130;
 
+			// The icons ship beside the program (a Debug run reads the project's images), so they
+			// are found whatever the current folder is.
 			string dirImage = "";
-			if (Et.StringExtensions.InStr(Environment.CurrentDirectory, "bin\\Debug") > 0)
-				dirImage = "../../images";
+			string dirApp = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\').Replace('\\', '/');
+			if (Et.StringExtensions.InStr(dirApp, "bin/Debug") > 0)
+				dirImage = dirApp + "/../../images";
 			else
-				dirImage = Environment.CurrentDirectory.Replace('\\', '/');
+				dirImage = dirApp;
 
 			XImage imgIconCircle1Green = XImage.FromFile(dirImage + "/GreenCircle.jpg");
 			XImage imgIconCircle2Red = XImage.FromFile(dirImage + "/RedCircle.jpg");

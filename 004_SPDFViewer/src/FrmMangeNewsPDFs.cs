@@ -81,7 +81,7 @@ namespace SPDFViewer
                 Dictionary<string, Point3D> ends_Confirmed = new Dictionary<string, Point3D>();
                 Dictionary<string, Point3D> ends_NotConfirmed = new Dictionary<string, Point3D>();
 
-                double distanceLimit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.inch ? 0 : 3;
+                double distanceLimit = RalleTro.Tools.EL_PRITERO.UNIT_L == RalleTro.Tools.Unit_Ls.mm ? 0 : 3;
 
                 foreach (var r2 in sPDFs_STRESSED.Where(r => r.StressFileID != "" && r.sReport != null))
                 {

@@ -237,7 +237,7 @@ namespace SPDFViewer
             frmSPDFViewer.ConfigSave("IFC_ISINCLUDEHOTCASE", result);
 
             result = chkISOLink.IsChecked.ToString();
-            Options_IFC.IsIncludeInsulT = chkISOLink.IsChecked.Value;
+            Options_IFC.IsISOLink = chkISOLink.IsChecked.Value;
             frmSPDFViewer.ConfigSave("IFC_ISINCLUDEISOLINK", result);
 
             // IFC Section

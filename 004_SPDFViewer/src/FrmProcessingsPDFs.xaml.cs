@@ -119,12 +119,12 @@ namespace SPDFViewer
                     string ISOSource = "";
                     string ISOTYPE = "";
                     string NSORIREST = "";
-                    string NSNOTE = "";
+                    string NSSREPORT = "";
                     bool IsC2ISO = false;
                     bool IsSystemsPDF = false;
                     bool IsISOSourceforMultiple = false;
 
-                    sPDF.GetAttributsforsPDFViewer(ref ISOSource, ref ISOTYPE, ref NSORIREST, ref NSNOTE, ref IsC2ISO, ref IsSystemsPDF, ref IsISOSourceforMultiple);
+                    sPDF.GetAttributsforsPDFViewer(ref ISOSource, ref ISOTYPE, ref NSSREPORT, ref NSORIREST, ref IsC2ISO, ref IsSystemsPDF, ref IsISOSourceforMultiple);
                     sPDF.IsC2ISO = IsC2ISO;
                     sPDF.IsSystemsPDF = IsSystemsPDF;
                     sPDF.ORIREST = NSORIREST;
@@ -140,7 +140,7 @@ namespace SPDFViewer
                         sPDF.sReport.PUNITS = sPDF.Unit_P;
 
                         bool IsProcessed = false;
-                        sPDF.sReport.Process(NSORIREST, sPDF.Name_sPDF2, (int)sPDF.FILE_ID, ref IsProcessed, false);
+                        sPDF.sReport.Process(NSSREPORT, sPDF.Name_sPDF2, (int)sPDF.FILE_ID, ref IsProcessed, false);
                         sPDF.sReport.NODES_Continued = sPDF.NODES_Continued;
 
                         // A report that fails to parse downgrades the file, and it still counts

@@ -109,6 +109,13 @@ namespace SPDFViewer
             sPDF = (SPDF)lstsPDFs.SelectedItem;
             sReport = null;
             sGenM = null;
+            // The old list holds the older revisions of the selected sPDF (stressed ones for Stress
+            // vs Stress), newest first, and the newest is selected.
+            if (sPDFViewMode == sPDFViewModes.DesignVSDesign || sPDFViewMode == sPDFViewModes.StressVSStress)
+            {
+                lstsPDFs_Old.ItemsSource = sPDF == null ? null : sPDFs.Where(r => !r.IsLatest && r.Name_sPDFID == sPDF.Name_sPDFID && (r.IsStressed || sPDFViewMode == sPDFViewModes.DesignVSDesign)).OrderByDescending(r => r.Date_Stress).ToList();
+                lstsPDFs_Old.SelectedIndex = 0;
+            }
             if (sPDF == null || (sPDF.Path_sPDF != "" && !File.Exists(sPDF.Path_sPDF)))
             {
                 imgPDF.Source = null;
@@ -125,8 +132,9 @@ namespace SPDFViewer
                 sPDF.IsC2ISO = isC2ISO; sPDF.IsSystemsPDF = isSYSTEM; sPDF.ORIREST = oriRest; sPDF.IsISOSourceforMultiple = isMulti;
 
                 // A stressed sPDF shows its stress report; one with an ISO source only shows the
-                // model built from it.
-                if (filepdf != "" && sPDF.LEVEL.ToInt32() > 2)
+                // model built from it, and so does every sPDF in Design vs Design, which compares
+                // the models of two revisions.
+                if (filepdf != "" && sPDF.LEVEL.ToInt32() > 2 && sPDFViewMode != sPDFViewModes.DesignVSDesign)
                 {
                     if (sPDF.sReport == null)
                     {
@@ -138,7 +146,7 @@ namespace SPDFViewer
                     }
                     sReport = sPDF.sReport;
                 }
-                else if (sPDF.IsWithISOSource && IsViewSGenM)
+                else if (sPDF.IsWithISOSource && (IsViewSGenM || sPDFViewMode == sPDFViewModes.DesignVSDesign))
                 {
                     if (sPDF.sGenM == null)
                     {

@@ -456,9 +456,6 @@ namespace SPDFViewer
                     Item(mnuViewOption_Smart_Dim, "Show Dims", RalleTro.Tools.MyCommands.ShowDimsforChanges),
                     Item(mnuViewOption_Smart_HotDeformed, "Show Deformed Piping", RalleTro.Tools.MyCommands.ShowHotDeformed)),
                 Item(mnuView_Reset, "_Reset View"));
-            // The S-Box editor has a handler but no named item, so its item is wired here.
-            var mnuSBoxEditor = Item(new System.Windows.Controls.MenuItem(), "S-_Box Editor...");
-            mnuSBoxEditor.Click += mnuSBoxEditor_Click;
             Item(mnuTools, "_Tools",
                 Item(mnuOptions, "_Options..."),
                 Item(mnusPDFCreate, "_Create sPDFs..."),
@@ -469,7 +466,6 @@ namespace SPDFViewer
                 Item(mnuMangeTower, "Manage _Tower..."),
                 new System.Windows.Controls.Separator(),
                 Item(mnuSuppLoadPlan, "Support _Load Plan..."),
-                mnuSBoxEditor,
                 Item(mnuShowStatistics, "_Statistics..."),
                 Item(mnuGARNEMEX_SACE2, "SACE2..."),
                 new System.Windows.Controls.Separator(),
@@ -490,8 +486,9 @@ namespace SPDFViewer
             lstsPDFs.AllowDrop = true;
             lstsPDFs.SelectionMode = System.Windows.Controls.SelectionMode.Extended;
             lstsPDFs_NEW.SelectionMode = System.Windows.Controls.SelectionMode.Extended;
-            foreach (var list in new[] { lstsPDFs, lstsPDFs_NEW, lstsPDFs_IFC, lstsPDFs_Old, lstsPDFs_Stress, lstsPDFs_Design })
+            foreach (var list in new[] { lstsPDFs, lstsPDFs_NEW, lstsPDFs_Old, lstsPDFs_Stress, lstsPDFs_Design })
                 list.DisplayMemberPath = "Name_sPDF2";
+            lstsPDFs_IFC.DisplayMemberPath = "Name_PDF2";
             lstsPDFs_NEW.Visibility = Visibility.Hidden;
             lstsPDFs_IFC.Visibility = Visibility.Hidden;
             lstsPDFs_Stress.Visibility = Visibility.Hidden;
