@@ -24,8 +24,7 @@ namespace RalleTro
         }
 
         /// <summary>
-        /// REF_SEGM_TBL.SEGM_HEADERTYPE numbers of the non-piping segments (the set 9, 10, 11, 19,
-        /// 20, 21 of the earlier conversion).
+        /// REF_SEGM_TBL.SEGM_HEADERTYPE numbers of the non-piping segments.
         /// </summary>
         public enum ENUM_SEGMENT_TYPES_TBL
         {

@@ -11,7 +11,7 @@ namespace S_Report
     {
         public static readonly string[] TemplateNames = { "TEN PCF.C2", "TEN PCF_X.C2", "TEN PCF_Z.C2" };
 
-        public static string SourceFolder { get; set; } = AppDomain.CurrentDomain.BaseDirectory;
+        public static string SourceFolder { get; } = AppDomain.CurrentDomain.BaseDirectory;
 
         public static string TargetFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "S-Report", "Templates");
 

@@ -18,8 +18,7 @@ namespace S_Gen
         {
             _sReport.ReportFileFullPath = OutFN;
 
-            // Every element is copied. (The elements carry no record type: the additional-structure
-            // rows an older layout marked "#ADDI_STRUCT" and left out are not written by any reader.)
+            // Every element is copied.
             foreach (var _cii_el in CII_EL_TBLs)
             {
                 _sReport.CII_EL_TBLs.Add(new CII_EL_TBL());

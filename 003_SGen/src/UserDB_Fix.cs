@@ -87,7 +87,7 @@ namespace S_Gen
 				//// Add new fields RULE_ISINCLUDESPAD and RULE_MUFORSPAD
 				if (bERROR && connection != null)
 				{
-					// The ADOX stand-in's catalog works over the open connection.
+					// The catalog adds the columns over the open connection.
 					Catalog catalog = new Catalog();
 
 					catalog.ActiveConnection = connection;

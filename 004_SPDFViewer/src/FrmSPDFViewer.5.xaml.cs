@@ -215,7 +215,7 @@ namespace SPDFViewer
                         p1 = p1 + (p1 == "" ? "" : ",") + "Fz= " + r1.FZ3_;
                 }
                 // Finds the steel member whose end point (PT2) is nearest the support's plan position
-                // (Y forced to 0); the connection test and plan point it was written with exist in no part.
+                // (Y forced to 0).
                 SteelMember3D p1E_STEEL = colBEAM_3Ds.
                      OrderBy(r => (new Point3D(r.PT2.X, 0, r.PT2.Z) - new Point3D(r1.COOR_TBL.COOR_X9 * EL_PRITERO.GPS, 0, r1.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS)).Length).FirstOrDefault();
                 Vector3D sTU_V1 = new Vector3D(0, 0, 0);

@@ -418,8 +418,7 @@ namespace SPDFViewer
                 new System.Windows.Controls.Separator(),
                 Item(mnuTest, "Test"),
                 Item(new System.Windows.Controls.MenuItem(), "E_xit", RalleTro.Tools.MyCommands.Exit));
-            // Re-reading the database has a handler but no named item, so its item is wired here;
-            // like Re-Create DB it is enabled with the DB menu, once a folder has been read.
+            // Re-Read DB, like Re-Create DB, is enabled with the DB menu, once a folder has been read.
             var mnuRereadDB = Item(new System.Windows.Controls.MenuItem(), "Re-R_ead DB");
             mnuRereadDB.Click += MnuRereadDB_Click;
             mnuRereadDB.SetBinding(UIElement.IsEnabledProperty, new System.Windows.Data.Binding(nameof(IsEnabled)) { Source = mnuDB });

@@ -9,8 +9,8 @@ using System.Linq;
 namespace ADODB
 {
     public enum ObjectStateEnum { adStateClosed, adStateOpen }
-    public enum CursorTypeEnum { adOpenForwardOnly, adOpenKeyset, adOpenDynamic, adOpenStatic }
-    public enum LockTypeEnum { adLockReadOnly = 1, adLockPessimistic, adLockOptimistic, adLockBatchOptimistic }
+    public enum CursorTypeEnum { adOpenStatic = 3 }
+    public enum LockTypeEnum { adLockReadOnly = 1, adLockOptimistic = 3 }
 
     public class Connection
     {

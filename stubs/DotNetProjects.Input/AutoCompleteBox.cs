@@ -3,7 +3,7 @@ using System.Windows.Controls.Primitives;
 
 namespace System.Windows.Controls
 {
-    public enum AutoCompleteFilterMode { None, StartsWith, Contains }
+    public enum AutoCompleteFilterMode { Contains }
 
     public class AutoCompleteBox : ComboBox
     {
@@ -15,17 +15,13 @@ namespace System.Windows.Controls
             AddHandler(TextBoxBase.TextChangedEvent, new TextChangedEventHandler((s, e) => Refilter()));
         }
 
-        public AutoCompleteFilterMode FilterMode { get; set; } = AutoCompleteFilterMode.StartsWith;
+        public AutoCompleteFilterMode FilterMode { get; set; }
 
-        // Items are matched to the text without regard to case; the list opens while the box has the focus and something matches.
+        // The items containing the text, without regard to case, are listed; the list opens while the box has the focus and something matches.
         private void Refilter()
         {
             var text = Text ?? "";
-            Items.Filter = text == "" || FilterMode == AutoCompleteFilterMode.None ? null : new Predicate<object>(o =>
-            {
-                var s = o?.ToString() ?? "";
-                return FilterMode == AutoCompleteFilterMode.Contains ? s.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0 : s.StartsWith(text, StringComparison.OrdinalIgnoreCase);
-            });
+            Items.Filter = text == "" ? null : new Predicate<object>(o => (o?.ToString() ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
             IsDropDownOpen = IsKeyboardFocusWithin && text != "" && !Items.IsEmpty;
         }
     }

@@ -36,7 +36,7 @@ namespace Xbim.Ifc4.Kernel
     public abstract class IfcRoot : StepEntity
     {
         [A] public IfcGloballyUniqueId GlobalId { get; set; } = IfcGloballyUniqueId.New();
-        /// <summary>Not kept by the stand-in: written as $ (optional in IFC4).</summary>
+        /// <summary>Not kept: written as $ (optional in IFC4).</summary>
         [A] public IPersistEntity OwnerHistory => null;
         [A] public IfcLabel? Name { get; set; }
         [A] public IfcText? Description { get; set; }
@@ -217,11 +217,6 @@ namespace Xbim.Ifc4.GeometryResource
     }
     public abstract class IfcConic : IfcCurve { [A] public IfcAxis2Placement Position { get; set; } }
     public class IfcCircle : IfcConic { [A] public IfcPositiveLengthMeasure Radius { get; set; } }
-    public class IfcEllipse : IfcConic
-    {
-        [A] public IfcPositiveLengthMeasure SemiAxis1 { get; set; }
-        [A] public IfcPositiveLengthMeasure SemiAxis2 { get; set; }
-    }
     public class IfcLine : IfcCurve
     {
         [A] public IfcCartesianPoint Pnt { get; set; }

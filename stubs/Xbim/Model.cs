@@ -56,13 +56,13 @@ namespace Xbim.Common
 
 namespace Xbim.Common.Step21
 {
-    public enum XbimSchemaVersion { Ifc2X3, Ifc4 }
+    public enum XbimSchemaVersion { Ifc4 }
 }
 
 namespace Xbim.IO
 {
     public enum XbimStoreType { InMemoryModel }
-    public enum StorageType { Ifc, IfcXml, IfcZip }
+    public enum StorageType { Ifc }
 }
 
 namespace Xbim.Ifc
@@ -90,7 +90,6 @@ namespace Xbim.Ifc
         private IfcStore(XbimEditorCredentials editor) { instances = new EntityCollection(this); this.editor = editor; }
         public static IfcStore Create(XbimEditorCredentials editorDetails, XbimSchemaVersion schema, XbimStoreType storageType)
         {
-            if (schema != XbimSchemaVersion.Ifc4) throw new NotSupportedException("Only IFC4 models can be created.");
             return new IfcStore(editorDetails);
         }
         public ITransaction BeginTransaction(string name = null) => new Transaction(instances);

@@ -128,15 +128,8 @@ namespace Xbim.Ifc4.ExternalReferenceResource
     public class IfcDocumentReference : IfcExternalReference
     {
         [A] public IfcText? Description { get; set; }
-        /// <summary>Not kept by the stand-in: written as $ (optional in IFC4).</summary>
+        /// <summary>Not kept: written as $ (optional in IFC4).</summary>
         [A] public IPersistEntity ReferencedDocument => null;
-    }
-    /// <summary>Only named by the callers (a parameter whose Description they read); not an entity of this stand-in's model.</summary>
-    public class IfcDocumentInformation
-    {
-        public IfcIdentifier Identification { get; set; }
-        public IfcLabel Name { get; set; }
-        public IfcText? Description { get; set; }
     }
 }
 

@@ -72,15 +72,6 @@ namespace Xbim.Ifc4.MeasureResource
         public static implicit operator IfcBoolean(bool v) => new IfcBoolean(v);
         public static implicit operator bool(IfcBoolean x) => x.v;
     }
-    public readonly struct IfcMassMeasure : IfcValue, IStepValue
-    {
-        private readonly double v;
-        public IfcMassMeasure(double v) { this.v = v; }
-        public object Value => v;
-        public override string ToString() => Convert.ToString(v, CultureInfo.InvariantCulture);
-        public static implicit operator IfcMassMeasure(double v) => new IfcMassMeasure(v);
-        public static implicit operator double(IfcMassMeasure x) => x.v;
-    }
     public readonly struct IfcTimeMeasure : IfcValue, IStepValue
     {
         private readonly double v;

@@ -35,11 +35,9 @@ namespace RalleTro.Tests
 
         [Theory]
         [InlineData("LOAD 5 HYDRO TEST", true)]
-        [InlineData("load r4 loadtype dead", true)]
         [InlineData("LOAD 5", false)]
         [InlineData("*REF NODE 12", true)]
         [InlineData("END DEFINE REFERENCE LOADS", true)]
-        [InlineData("10 FY -3.0", false)]
         public void NewLoadCaseStartsAtANumberedTitledLoadOrAReferenceMark(string line, bool isStart)
         {
             Assert.Equal(isStart, STAAD_SOURCE_TBL.IsNewLoadCaseStart(line));

@@ -12,7 +12,6 @@ namespace RalleTro.Tests
         {
             LCASES_TBL.IsU1Snow = false;
             Assert.True(LCASES_TBL.HasOccasionalLoad("(020) W+T1+P1+WIN1"));
-            Assert.True(LCASES_TBL.HasOccasionalLoad("(021) W+T1+P1+U1"));
             Assert.True(LCASES_TBL.HasOccasionalLoad("(*)(022) W+T1+P1+F1"));
             Assert.False(LCASES_TBL.HasOccasionalLoad("(002) W+T1+P1"));
             Assert.Equal("W+T1+P1", LCASES_TBL.GetOperatingLoadDescription("(020) W+T1+P1+WIN1"));

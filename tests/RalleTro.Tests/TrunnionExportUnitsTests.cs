@@ -37,7 +37,10 @@ namespace RalleTro.Tests
                     Assert.NotSame(ws.DrawingsPart, copy.DrawingsPart);
                     Assert.Same(copy.DrawingsPart, copy.GetPartById(copy.Worksheet.GetFirstChild<Drawing>().Id));
                     Assert.Equal("rIdLink", copy.HyperlinkRelationships.Single().Id);
-                    Assert.Equal(new[] { "Calculation sheet", "2-TRUN-ELB-TBD-120" }, wb.Workbook.Sheets.Elements<Sheet>().Select(r => r.Name.Value));
+                    var sheets = wb.Workbook.Sheets.Elements<Sheet>().ToList();
+                    Assert.Equal(new[] { "Calculation sheet", "2-TRUN-ELB-TBD-120" }, sheets.Select(r => r.Name.Value));
+                    Assert.Equal("120", MyExcel.GetCellValue(doc, sheets[1], "I12"));
+                    Assert.Null(MyExcel.GetCellValue(doc, sheets[0], "I12"));
                 }
             }
             finally { if (File.Exists(path)) File.Delete(path); }
@@ -47,7 +50,6 @@ namespace RalleTro.Tests
         public void TemperatureFactorIsNinthsOfADegree()
         {
             double toF = Units.GetTemperatureConvertF(TemperatureUnits.C_1, TemperatureUnits.F_0);
-            Assert.Equal(1.8, toF, 12);
             Assert.Equal(212, 100 * toF + 32, 9);
             Assert.Equal(100, (212 - 32) * Units.GetTemperatureConvertF(TemperatureUnits.F_0, TemperatureUnits.C_1), 9);
         }

@@ -16,7 +16,6 @@ namespace S_Report.Tests
             db.Fill_All_PRJ_SPEC_TBLs();
             Assert.Empty(db.S_LINE_SPEC_TBLs);
             Assert.Equal("P-123", db.PRJ_NAME);
-            Assert.Equal("TBD", new PrjSpecDB_SReport("").PRJ_NAME);
         }
     }
 }

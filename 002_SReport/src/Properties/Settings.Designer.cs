@@ -1,4 +1,4 @@
-// Plainest user settings store: one string setting for each value Config_SReport reads and writes by name.
+// The user settings: one string setting for each value Config_SReport reads and writes by name.
 namespace S_Report.Properties
 {
     internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
