@@ -97,6 +97,11 @@ namespace S_Gen
         {
             // Command execution also calls this handler, so the enabled check applies there too.
             if (!chkShowReference.IsEnabled) return;
+            // A command sender (Ctrl+R, R) flips the checkbox first, as a click on it does.
+            if (sender != null && sender.GetType() == typeof(RoutedUICommand))
+            {
+                chkShowReference.IsChecked = !chkShowReference.IsChecked.Value;
+            }
             Hide_Refernece();
             if (chkShowReference.IsChecked == true)
             {

@@ -119,8 +119,8 @@ namespace S_Gen
         #endregion
 
         /// <summary>
-        /// Splits the selected element and can add a support. The starting distance is derived from
-        /// the nearest restraint that lies behind the element's start along the same run.
+        /// Splits the selected element and can add a support. The dialog proposes a starting distance
+        /// derived from the nearest restraint that lies behind the element's start along the same run.
         /// </summary>
         private void cmforMainViewPort_BreakElement_Click(object sender, RoutedEventArgs e)
         {
@@ -173,8 +173,9 @@ namespace S_Gen
             FrmBreakElement frmBreakElement = new FrmBreakElement(NewMinimumLength, otherLengths, isAddRest);
             if (frmBreakElement.ShowDialog() == true)
             {
-                // The dialog values are saved back to the configuration. NewMinimumLength is not
-                // recomputed from the edited spacing.
+                // The distance typed in the dialog is the one split at; the spacing and the
+                // add-support choice are saved back to the configuration.
+                NewMinimumLength = frmBreakElement.FirstDistance;
                 otherLengths = frmBreakElement.OtherLengths;
                 isAddRest = frmBreakElement.IsAddRest;
                 frmSGen.Config_SGen.OTHERLENGTHS = otherLengths.ToString();

@@ -169,24 +169,21 @@ namespace S_Gen
 
         public void TableUpdate_PCF_CII_REF_REST_TBL_AtFlangeFace(string uNITS_CO_ORDS)
         {
-            List<int> nODEsAll = CII_EL_TBLs.Select((CII_EL_TBL r) => r.EL_FROM).Union(CII_EL_TBLs.Select((CII_EL_TBL r) => r.EL_FROM)).Union(CII_BEND_TBLs.Where((CII_BEND_TBL r) => r.BEND_NODE1 != 0).Select((CII_BEND_TBL r) => r.BEND_NODE1))
+            List<int> nODEsAll = CII_EL_TBLs.Select((CII_EL_TBL r) => r.EL_FROM).Union(CII_EL_TBLs.Select((CII_EL_TBL r) => r.EL_TO)).Union(CII_BEND_TBLs.Where((CII_BEND_TBL r) => r.BEND_NODE1 != 0).Select((CII_BEND_TBL r) => r.BEND_NODE1))
                 .Union(CII_BEND_TBLs.Where((CII_BEND_TBL r) => r.BEND_NODE2 != 0).Select((CII_BEND_TBL r) => r.BEND_NODE2))
                 .Union(CII_BEND_TBLs.Where((CII_BEND_TBL r) => r.BEND_NODE3 != 0).Select((CII_BEND_TBL r) => r.BEND_NODE3))
                 .ToList();
             IEnumerable<int> nODEsFLFace = CII_RIGID_TBLs.Where((CII_RIGID_TBL r) => r.RIGI_REF_NODE != 0).Select((CII_RIGID_TBL r) => r.RIGI_REF_NODE).Distinct();
-            // Only restraints whose node exists in CII_COOR_TBLs are taken. The list is copied
-            // with ToList before the loop, which rewrites REST_NODE.
-            var source = from r1 in REF_REST_TBLs.Where((REF_REST_TBL r1) => (from r2 in CII_COOR_TBLs
-                    where r2.COOR_NODE == r1.REST_NODE
-                    select r2).Count() > 0)
+            // Only restraints at a flange face node (an element or bend node that is a rigid's
+            // RIGI_REF_NODE) are taken. The list is copied with ToList before the loop, which
+            // rewrites REST_NODE.
+            var source = from r1 in REF_REST_TBLs.Where((REF_REST_TBL r1) => nODEsAll.Contains(r1.REST_NODE) && nODEsFLFace.Contains(r1.REST_NODE))
                 join r2 in CII_COOR_TBLs on r1.REST_NODE equals r2.COOR_NODE
-                select new { REST_TBL = r1, r1.REST_NODE, k1 = r2.COOR_X, k2 = r2.COOR_Y, k3 = r2.COOR_Z, k4 = r2.COOR_REF_PSIZEN };
+                select new { REST_TBL = r1, r1.REST_NODE, k1 = r2.COOR_X, k2 = r2.COOR_Y, k3 = r2.COOR_Z };
             foreach (var r1l in source.ToList())
             {
-                // Any single match on X, Y, Z or size is enough to make a flange face node (a rigid's
-                // RIGI_REF_NODE, nODEsFLFace above) a candidate,
-                // so candidates can lie far off. Choosing the nearest one below narrows this down.
-                IEnumerable<CII_COOR_TBL> source2 = CII_COOR_TBLs.Where((CII_COOR_TBL r2) => nODEsFLFace.Contains(r2.COOR_NODE) && (r1l.k1 == r2.COOR_X || r1l.k2 == r2.COOR_Y || r1l.k3 == r2.COOR_Z || r1l.k4 == r2.COOR_REF_PSIZEN));
+                // A candidate is another node within 1.1 times its own size / 2 of the restraint.
+                IEnumerable<CII_COOR_TBL> source2 = CII_COOR_TBLs.Where((CII_COOR_TBL r2) => r2.COOR_NODE != r1l.REST_NODE && HelixToolkit.Wpf.Point3DExtensions.DistanceTo(new Point3D(r1l.k1, r1l.k2, r1l.k3), new Point3D(r2.COOR_X, r2.COOR_Y, r2.COOR_Z)) <= 1.1 * r2.COOR_REF_PSIZEN / 2);
                 if (source2.Count() <= 0)
                 {
                     continue;

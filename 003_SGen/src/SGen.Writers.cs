@@ -76,11 +76,11 @@ namespace S_Gen
 
         /// <summary>
         /// The restraints of the model in the CAESAR II table: a CAESAR II source keeps the table
-        /// it read; for a 3D source each support (other than hangers, type -1000) becomes a
-        /// restraint row of a group of at most four (six above version 8) on an available element:
-        /// a group with room of an element at the node (ending there, else starting there), else a
-        /// new group on such an element, else on another element, each row naming its own node.
-        /// TableUpdate_CII_RESTRANT then numbers and completes the groups.
+        /// it read; for a 3D source each support (hangers, type -1000, aside) becomes the restraint
+        /// rows of its C2RestTypes, each in a group of at most four (six above version 8) on an
+        /// available element: a group with room of an element at the node (ending there, else
+        /// starting there), else a new group on such an element, else on another element, each row
+        /// naming its own node. TableUpdate_CII_RESTRANT then numbers and completes the groups.
         /// </summary>
         public void TableFill_CII_RESTRANT(string sOURCE_VER, double c2_TARGET_VER)
         {
@@ -92,10 +92,10 @@ namespace S_Gen
 
                 int rEST_ID = 0;
                 var els = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL).OrderBy(r => r.EL_REF_SORT).ToList();
-                foreach (var node in REF_REST_TBLs.Where(r => r.REST_TYPE > 0 && r.REST_NODE > 0).GroupBy(r => r.REST_NODE))
+                foreach (var node in REF_REST_TBLs.Where(r => r.REST_NODE > 0).SelectMany(r => C2RestTypes(r.REST_TYPE), (rest, type) => (rest, type)).GroupBy(r => r.rest.REST_NODE))
                 {
                     var atNode = els.Where(r => r.EL_TO == node.Key).Concat(els.Where(r => r.EL_FROM == node.Key)).ToList();
-                    foreach (REF_REST_TBL rest in node)
+                    foreach (var (rest, type) in node)
                     {
                         CII_EL_TBL carrier = atNode.FirstOrDefault(r => r.EL_RESAUX > 0 && CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) < max_Input)
                             ?? atNode.Concat(els).FirstOrDefault(r => r.EL_RESAUX == 0)
@@ -107,8 +107,10 @@ namespace S_Gen
                             REST_ID = carrier.EL_RESAUX,
                             REST_ID_SUB = CII_REST_TBLs.Count(g => g.REST_ID == carrier.EL_RESAUX) + 1,
                             REST_NODE = rest.REST_NODE,
-                            REST_TYPE = rest.REST_TYPE,
-                            REST_GAP = rest.REST_GAP,
+                            REST_TYPE = type,
+                            // The vertical rest of a composite support takes its friction only; the
+                            // gap is its guide's, stop's or X/Z restraint's.
+                            REST_GAP = rest.REST_TYPE < 0 && type == (EL_PRITERO.IsZUp ? 15 : 14) ? 0 : rest.REST_GAP,
                             REST_MU = rest.REST_MU,
                             REST_TAG = rest.REST_TAG ?? ""
                         });
@@ -117,6 +119,33 @@ namespace S_Gen
                 if (CII_REST_TBLs.Count == 0) return;
             }
             TableUpdate_CII_RESTRANT(sOURCE_VER, c2_TARGET_VER);
+        }
+
+        /// <summary>
+        /// The CAESAR II restraint types a support of type tYPE is written as: a CAESAR II type as
+        /// itself; a composite S-Gen type as the rows its name lists, the vertical rest as +Y (+Z
+        /// when Z is up); none for a hanger (-1000, written as a hanger), -100 and -10.
+        /// </summary>
+        private static int[] C2RestTypes(int tYPE)
+        {
+            int up = EL_PRITERO.IsZUp ? 15 : 14;
+            switch (tYPE)
+            {
+                case -1:    // SLIDING PAD
+                case -108:  // SLIDING PAD FOR GUIDE
+                case -109:  // SLIDING PAD FOR LIM
+                case -114:  // RESTING(+Y)/(+Z) FOR RISER
+                    return new[] { up };
+                case -8:    // U-BOLT/HOLD-DOWN(GUIDE)
+                    return new[] { up, 8 };
+                case -9:    // U-BOLT/HOLD-DOWN(GUIDE & LIM)
+                case -3:    // 3-WAY(GUIDE & LIM)
+                    return new[] { up, 8, 9 };
+                case -2:    // 3-WAY(X & Z), 3-WAY(X & Y) when Z is up
+                    return new[] { up, 2, EL_PRITERO.IsZUp ? 3 : 4 };
+                default:
+                    return tYPE > 0 ? new[] { tYPE } : new int[0];
+            }
         }
 
         /// <summary>
