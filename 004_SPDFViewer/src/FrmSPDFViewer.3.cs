@@ -258,7 +258,7 @@ namespace SPDFViewer
                             }
                         }
 
-                        if (sPDF_Old != null)
+                        if (sPDF_Old != null && sPDF_Old.IsWithISOSource)
                         {
                             foreach (SUPP_PRITERO item in sPDF_Old.sGenM.SUPP_3DMs)
                             {

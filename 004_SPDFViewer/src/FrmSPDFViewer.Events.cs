@@ -113,6 +113,7 @@ namespace SPDFViewer
             // vs Stress), newest first, and the newest is selected.
             if (sPDFViewMode == sPDFViewModes.DesignVSDesign || sPDFViewMode == sPDFViewModes.StressVSStress)
             {
+                lstsPDFs_Old.SelectedItem = null;
                 lstsPDFs_Old.ItemsSource = sPDF == null ? null : sPDFs.Where(r => !r.IsLatest && r.Name_sPDFID == sPDF.Name_sPDFID && (r.IsStressed || sPDFViewMode == sPDFViewModes.DesignVSDesign)).OrderByDescending(r => r.Date_Stress).ToList();
                 lstsPDFs_Old.SelectedIndex = 0;
             }
@@ -132,8 +133,8 @@ namespace SPDFViewer
                 sPDF.IsC2ISO = isC2ISO; sPDF.IsSystemsPDF = isSYSTEM; sPDF.ORIREST = oriRest; sPDF.IsISOSourceforMultiple = isMulti;
 
                 // A stressed sPDF shows its stress report; one with an ISO source only shows the
-                // model built from it, and so does every sPDF in Design vs Design, which compares
-                // the models of two revisions.
+                // model built from it, and so does every sPDF with an ISO source in Design vs
+                // Design, which compares the models of two revisions.
                 if (filepdf != "" && sPDF.LEVEL.ToInt32() > 2 && sPDFViewMode != sPDFViewModes.DesignVSDesign)
                 {
                     if (sPDF.sReport == null)
