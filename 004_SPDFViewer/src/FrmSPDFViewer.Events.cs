@@ -132,9 +132,9 @@ namespace SPDFViewer
                 sPDF.GetAttributsforsPDFViewer(ref ISOSource, ref ISOType, ref filepdf, ref oriRest, ref isC2ISO, ref isSYSTEM, ref isMulti);
                 sPDF.IsC2ISO = isC2ISO; sPDF.IsSystemsPDF = isSYSTEM; sPDF.ORIREST = oriRest; sPDF.IsISOSourceforMultiple = isMulti;
 
-                // A stressed sPDF shows its stress report; one with an ISO source only shows the
-                // model built from it, and so does every sPDF with an ISO source in Design vs
-                // Design, which compares the models of two revisions.
+                // A stressed sPDF shows its stress report, except in Design vs Design, which
+                // compares the models of two revisions; an sPDF with an ISO source gets the model
+                // built from it, except in Stress vs Stress, which compares two reports.
                 if (filepdf != "" && sPDF.LEVEL.ToInt32() > 2 && sPDFViewMode != sPDFViewModes.DesignVSDesign)
                 {
                     if (sPDF.sReport == null)
@@ -147,7 +147,7 @@ namespace SPDFViewer
                     }
                     sReport = sPDF.sReport;
                 }
-                else if (sPDF.IsWithISOSource && (IsViewSGenM || sPDFViewMode == sPDFViewModes.DesignVSDesign))
+                if (sPDF.IsWithISOSource && sPDFViewMode != sPDFViewModes.StressVSStress)
                 {
                     if (sPDF.sGenM == null)
                     {
