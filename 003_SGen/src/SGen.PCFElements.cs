@@ -14,6 +14,13 @@ namespace S_Gen
     public partial class SGen
     {
         /// <summary>
+        /// Highest coordinate node of the PCF's own points, supports and splits; the nodes above it
+        /// are the ones added at flange faces (reducing elbows, lined piping), onto which
+        /// TableUpdate_PCF_CII_REF_REST_TBL_AtFlangeFace moves the restraints of a flange face.
+        /// </summary>
+        int Node_CTB_Begin_At = 0;
+
+        /// <summary>
         /// Builds the elements of the PCF components that SaveTextFileToDB_PCF put in SOURCE_TBLs
         /// (node types: 1 end point 1, 2 end point 2, 3 centre point, 4 branch point): a two-end
         /// component gives one element; an elbow or bend two, meeting at its centre, where the
@@ -55,6 +62,7 @@ namespace S_Gen
             Status = "Filling Elements (Step-4/4)...";
             worker.ReportProgress(Progress, Status);
             if (worker.CancellationPending) { SGenStatus = SGenStatuses.CANC_DONE; return; }
+            Node_CTB_Begin_At = CII_COOR_TBLs.Count == 0 ? mAXNODE : Math.Max(mAXNODE, CII_COOR_TBLs.Max(r => r.COOR_NODE));
             ProcessforReducingElbow_PCF(ref eL_ID);
             ProcessforLinedPiping_PCF(ref eL_ID, uNITS_WEIGHT);
         }
