@@ -226,7 +226,7 @@ namespace S_Gen
                 foreach (var r2_1 in queryaxx)
                 {
                     CII_EL_TBL el_ras = CII_EL_TBLs.First(r => r.EL_RESAUX == r2_1.r2_REST_ID);
-                    CII_EL_TBL el_rss = CII_EL_TBLs.First(r => r.EL_RESAUX == r2_1.REST_ID);
+                    CII_EL_TBL el_rss = CII_EL_TBLs.First(r => r.EL_ID == r2_1.REST_NODE);
                     // Pairs whose elements are not near parallel are left unmerged.
                     if (Math.Abs(el_ras.EL_REF_VX * el_rss.EL_REF_VX + el_ras.EL_REF_VY * el_rss.EL_REF_VY + el_ras.EL_REF_VZ * el_rss.EL_REF_VZ) < 0.99)
                         continue;

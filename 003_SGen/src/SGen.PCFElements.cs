@@ -15,8 +15,9 @@ namespace S_Gen
     {
         /// <summary>
         /// Highest coordinate node of the PCF's own points, supports and splits; the nodes above it
-        /// are the ones added at flange faces (reducing elbows, lined piping), onto which
-        /// TableUpdate_PCF_CII_REF_REST_TBL_AtFlangeFace moves the restraints of a flange face.
+        /// are added after them, among them those at flange faces (reducing elbows, lined piping),
+        /// onto which TableUpdate_PCF_CII_REF_REST_TBL_AtFlangeFace moves the restraints of a
+        /// flange face.
         /// </summary>
         int Node_CTB_Begin_At = 0;
 

@@ -78,9 +78,10 @@ namespace S_Gen
         /// The restraints of the model in the CAESAR II table: a CAESAR II source keeps the table
         /// it read; for a 3D source each support (hangers, type -1000, aside) becomes the restraint
         /// rows of its C2RestTypes, each in a group of at most four (six above version 8) on an
-        /// available element: a group with room of an element at the node (ending there, else
-        /// starting there), else a new group on such an element, else on another element, each row
-        /// naming its own node. TableUpdate_CII_RESTRANT then numbers and completes the groups.
+        /// available element: a group with room for the node's remaining rows of an element at the
+        /// node (ending there, else starting there), else a new group on such an element, else on
+        /// another element, each row naming its own node. TableUpdate_CII_RESTRANT then numbers and
+        /// completes the groups.
         /// </summary>
         public void TableFill_CII_RESTRANT(string sOURCE_VER, double c2_TARGET_VER)
         {
@@ -95,9 +96,10 @@ namespace S_Gen
                 foreach (var node in REF_REST_TBLs.Where(r => r.REST_NODE > 0).SelectMany(r => C2RestTypes(r.REST_TYPE), (rest, type) => (rest, type)).GroupBy(r => r.rest.REST_NODE))
                 {
                     var atNode = els.Where(r => r.EL_TO == node.Key).Concat(els.Where(r => r.EL_FROM == node.Key)).ToList();
+                    int need = node.Count();
                     foreach (var (rest, type) in node)
                     {
-                        CII_EL_TBL carrier = atNode.FirstOrDefault(r => r.EL_RESAUX > 0 && CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) < max_Input)
+                        CII_EL_TBL carrier = atNode.FirstOrDefault(r => r.EL_RESAUX > 0 && CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) <= max_Input - need)
                             ?? atNode.Concat(els).FirstOrDefault(r => r.EL_RESAUX == 0)
                             ?? els.FirstOrDefault(r => CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) < max_Input);
                         if (carrier == null) break;
@@ -109,11 +111,12 @@ namespace S_Gen
                             REST_NODE = rest.REST_NODE,
                             REST_TYPE = type,
                             // The vertical rest of a composite support takes its friction only; the
-                            // gap is its guide's, stop's or X/Z restraint's.
+                            // gap is its guide's, stop's or horizontal restraints'.
                             REST_GAP = rest.REST_TYPE < 0 && type == (EL_PRITERO.IsZUp ? 15 : 14) ? 0 : rest.REST_GAP,
                             REST_MU = rest.REST_MU,
                             REST_TAG = rest.REST_TAG ?? ""
                         });
+                        need--;
                     }
                 }
                 if (CII_REST_TBLs.Count == 0) return;
