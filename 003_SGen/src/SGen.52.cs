@@ -182,7 +182,7 @@ namespace S_Gen
                 select new { REST_TBL = r1, r1.REST_NODE, k1 = r2.COOR_X, k2 = r2.COOR_Y, k3 = r2.COOR_Z };
             foreach (var r1l in source.ToList())
             {
-                // A candidate is a node added at a flange face (above Node_CTB_Begin_At) within 1.1
+                // A candidate is a node added after the fill (above Node_CTB_Begin_At) within 1.1
                 // times its own size / 2 of the restraint.
                 IEnumerable<CII_COOR_TBL> source2 = CII_COOR_TBLs.Where((CII_COOR_TBL r2) => r2.COOR_NODE > Node_CTB_Begin_At && r2.COOR_NODE != r1l.REST_NODE && HelixToolkit.Wpf.Point3DExtensions.DistanceTo(new Point3D(r1l.k1, r1l.k2, r1l.k3), new Point3D(r2.COOR_X, r2.COOR_Y, r2.COOR_Z)) <= 1.1 * r2.COOR_REF_PSIZEN / 2);
                 if (source2.Count() <= 0)

@@ -78,10 +78,10 @@ namespace S_Gen
         /// The restraints of the model in the CAESAR II table: a CAESAR II source keeps the table
         /// it read; for a 3D source each support (hangers, type -1000, aside) becomes the restraint
         /// rows of its C2RestTypes, each in a group of at most four (six above version 8) on an
-        /// available element: a group with room for the node's remaining rows of an element at the
-        /// node (ending there, else starting there), else a new group on such an element, else on
-        /// another element, each row naming its own node. TableUpdate_CII_RESTRANT then numbers and
-        /// completes the groups.
+        /// available element: the node's rows stay in one group until it is full, taken as a group
+        /// with room for the node's remaining rows of an element at the node (ending there, else
+        /// starting there), else a new group on such an element, else on another element, each row
+        /// naming its own node. TableUpdate_CII_RESTRANT then numbers and completes the groups.
         /// </summary>
         public void TableFill_CII_RESTRANT(string sOURCE_VER, double c2_TARGET_VER)
         {
@@ -97,11 +97,13 @@ namespace S_Gen
                 {
                     var atNode = els.Where(r => r.EL_TO == node.Key).Concat(els.Where(r => r.EL_FROM == node.Key)).ToList();
                     int need = node.Count();
+                    CII_EL_TBL carrier = null;
                     foreach (var (rest, type) in node)
                     {
-                        CII_EL_TBL carrier = atNode.FirstOrDefault(r => r.EL_RESAUX > 0 && CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) <= max_Input - need)
-                            ?? atNode.Concat(els).FirstOrDefault(r => r.EL_RESAUX == 0)
-                            ?? els.FirstOrDefault(r => CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) < max_Input);
+                        if (carrier == null || CII_REST_TBLs.Count(g => g.REST_ID == carrier.EL_RESAUX) == max_Input)
+                            carrier = atNode.FirstOrDefault(r => r.EL_RESAUX > 0 && CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) <= max_Input - need)
+                                ?? atNode.Concat(els).FirstOrDefault(r => r.EL_RESAUX == 0)
+                                ?? els.FirstOrDefault(r => CII_REST_TBLs.Count(g => g.REST_ID == r.EL_RESAUX) < max_Input);
                         if (carrier == null) break;
                         if (carrier.EL_RESAUX == 0) carrier.EL_RESAUX = ++rEST_ID;
                         CII_REST_TBLs.Add(new CII_REST_TBL
@@ -110,9 +112,9 @@ namespace S_Gen
                             REST_ID_SUB = CII_REST_TBLs.Count(g => g.REST_ID == carrier.EL_RESAUX) + 1,
                             REST_NODE = rest.REST_NODE,
                             REST_TYPE = type,
-                            // The vertical rest of a composite support takes its friction only; the
-                            // gap is its guide's, stop's or horizontal restraints'.
-                            REST_GAP = rest.REST_TYPE < 0 && type == (EL_PRITERO.IsZUp ? 15 : 14) ? 0 : rest.REST_GAP,
+                            // The vertical rest of a composite support of several rows takes its
+                            // friction only; the gap is its guide's, stop's or horizontal restraints'.
+                            REST_GAP = type == (EL_PRITERO.IsZUp ? 15 : 14) && C2RestTypes(rest.REST_TYPE).Length > 1 ? 0 : rest.REST_GAP,
                             REST_MU = rest.REST_MU,
                             REST_TAG = rest.REST_TAG ?? ""
                         });
