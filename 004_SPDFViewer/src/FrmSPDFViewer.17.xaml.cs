@@ -167,7 +167,7 @@ namespace SPDFViewer
                     // The comparison fills a fresh list by coordinates. Each non-null row is
                     // copied field by field into the issued drawing's table, so the two lists do
                     // not share entries.
-                    ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.StressVSIFC, _sPDF_IFC.Name_sPDF2, NorthDir, EL_PRITERO.UNIT_L, _sReports, _sPDF_IFC.sGenM, _CNG_POINT_TBLs, out _IsLayoutChanged, out _IsSupportChanged);
+                    ModelComparison.TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes.StressVSIFC, _sPDF_IFC.Name_PDF2, NorthDir, EL_PRITERO.UNIT_L, _sReports, _sPDF_IFC.sGenM, _CNG_POINT_TBLs, out _IsLayoutChanged, out _IsSupportChanged);
                     foreach (CNG_POINT_TBL r in _CNG_POINT_TBLs.Where(r => r != null))
                     {
                         CNG_POINT_TBLs_IFC.Add(new CNG_POINT_TBL()
