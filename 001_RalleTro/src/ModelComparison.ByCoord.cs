@@ -21,7 +21,9 @@ namespace RalleTro
         /// the matching tolerance in the model's length unit; otherwise 10 mm or 0.5 in. With
         /// IsISOSourceforMultiple only nodes of elements whose reference file is the drawing's
         /// (EL_REF_FID of the target's elements) are compared, since the source then holds several
-        /// drawings.
+        /// drawings. The points are added at the end, in the order found, under a lock on
+        /// cNG_POINT_TBLs and numbered on from its highest CNG_ID (from 1 when it is empty), so
+        /// parallel callers may share one list.
         /// </summary>
         public static void TableUpdate_CNG_POINT_TBLs_byCoord(sPDFViewModes sPDFViewMode, string name_sPDF2, string northDir, Unit_Ls unitL,
             IEnumerable<object> opponents, object target, List<CNG_POINT_TBL> cNG_POINT_TBLs,
@@ -45,7 +47,7 @@ namespace RalleTro
                 elsToCompare = els.Where(r => r.EL_REF_FID == fid).ToList();
             }
             var nodes = elsToCompare.SelectMany(r => new[] { r.EL_FROM, r.EL_TO }).Distinct().ToList();
-            int nextID = cNG_POINT_TBLs.Count > 0 ? cNG_POINT_TBLs.Max(r => r.CNG_ID) + 1 : 1;
+            var found = new List<CNG_POINT_TBL>();
 
             foreach (int node in nodes)
             {
@@ -76,15 +78,21 @@ namespace RalleTro
                     if (kind == "" && supportNote == "") continue;
                     if (kind != "") isLayoutChanged = true;
                     if (supportNote != "") isSupportChanged = true;
-                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, 0, els, kind == "" ? "" : kind + " changed.", supportNote, "", newTypes));
+                    found.Add(NewPoint(0, name_sPDF2, northDir, coor, node, 0, els, kind == "" ? "" : kind + " changed.", supportNote, "", newTypes));
                     continue;
                 }
                 string oldTypes = RestTypes(matchRests, match.COOR_NODE);
                 if (oldTypes != newTypes)
                 {
                     isSupportChanged = true;
-                    cNG_POINT_TBLs.Add(NewPoint(nextID++, name_sPDF2, northDir, coor, node, match.COOR_NODE, els, "", SupportNote(oldTypes, newTypes), oldTypes, newTypes));
+                    found.Add(NewPoint(0, name_sPDF2, northDir, coor, node, match.COOR_NODE, els, "", SupportNote(oldTypes, newTypes), oldTypes, newTypes));
                 }
+            }
+            lock (cNG_POINT_TBLs)
+            {
+                int nextID = cNG_POINT_TBLs.Count > 0 ? cNG_POINT_TBLs.Max(r => r.CNG_ID) + 1 : 1;
+                foreach (CNG_POINT_TBL point in found) point.CNG_ID = nextID++;
+                cNG_POINT_TBLs.AddRange(found);
             }
         }
 

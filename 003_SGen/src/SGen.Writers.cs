@@ -76,8 +76,9 @@ namespace S_Gen
 
         /// <summary>
         /// The restraints of the model in the CAESAR II table: a CAESAR II source keeps the table
-        /// it read; for a 3D source each support (hangers, type -1000, aside) becomes the restraint
-        /// rows of its C2RestTypes, each in a group of at most four (six above version 8) on an
+        /// it read; for a 3D source each support (hangers, type -1000, aside) at a node of an
+        /// available element or of its bend (BEND_NODE1..3 of the bend row its EL_BENDAUX names)
+        /// becomes the restraint rows of its C2RestTypes, each in a group of at most four (six above version 8) on an
         /// available element: the node's rows stay in one group until it is full, taken as a group
         /// with room for the node's remaining rows of an element at the node (ending there, else
         /// starting there), else a new group on such an element, else on another element, each row
@@ -93,7 +94,10 @@ namespace S_Gen
 
                 int rEST_ID = 0;
                 var els = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL).OrderBy(r => r.EL_REF_SORT).ToList();
-                foreach (var node in REF_REST_TBLs.Where(r => r.REST_NODE > 0).SelectMany(r => C2RestTypes(r.REST_TYPE), (rest, type) => (rest, type)).GroupBy(r => r.rest.REST_NODE))
+                var nodes = els.Select(r => r.EL_FROM).Union(els.Select(r => r.EL_TO))
+                    .Union(els.Where(r => r.EL_BENDAUX > 0).Join(CII_BEND_TBLs, r1 => r1.EL_BENDAUX, r2 => r2.BEND_ID, (r1, r2) => r2)
+                    .SelectMany(r => new[] { r.BEND_NODE1, r.BEND_NODE2, r.BEND_NODE3 }).Where(n => n != 0)).ToList();
+                foreach (var node in REF_REST_TBLs.Where(r => r.REST_NODE > 0 && nodes.Contains(r.REST_NODE)).SelectMany(r => C2RestTypes(r.REST_TYPE), (rest, type) => (rest, type)).GroupBy(r => r.rest.REST_NODE))
                 {
                     var atNode = els.Where(r => r.EL_TO == node.Key).Concat(els.Where(r => r.EL_FROM == node.Key)).ToList();
                     int need = node.Count();

@@ -108,7 +108,7 @@ namespace SPDFViewer
                 sPDF_Design.IsC2ISO = bIsC2ISO;
                 sPDF_Design.IsSystemsPDF = bIsSysPDF;
                 sPDF_Design.ORIREST = ORIREST;
-                sPDF.IsISOSourceforMultiple = isISOSourceforMultiple;
+                sPDF_Design.IsISOSourceforMultiple = isISOSourceforMultiple;
                 sPDF_Design.sGenM = new RalleTro.S_GenM.SGenM(NorthDir) { ISOSource = ISOSource, ISOTYPE = ISOType, FILE_ID = sPDF_Design.FILE_ID
                     , REST_MAPP_TBLs = REST_MAPP_TBLs, USER_REST_TBLs = USER_REST_TBLs };
                 // Processing runs only after ISOSource, ISOTYPE, FILE_ID and the restraint tables
