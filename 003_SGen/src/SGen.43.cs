@@ -149,11 +149,11 @@ namespace S_Gen
                     var query3a = CII_REST_TBLs
                      .Where(r => r.REST_ID == item.REST_ID)
                      .ToList();
-                    // Picks the lowest EL_ID element that has no restraint and whose reference
+                    // Picks the lowest EL_ID available element that has no restraint and whose reference
                     // vector is within about 8 degrees of this one, parallel or opposite, since
                     // |dot| > 0.99 holds for unit vectors.
                     var query3 = CII_EL_TBLs
-                                    .Where(r => r.EL_RESAUX == 0)
+                                    .Where(r => r.EL_RESAUX == 0 && r.EL_REF_AVAIL)
                                     .Where(r => Math.Abs(r.EL_REF_VX * item.EL_REF_VX + r.EL_REF_VY * item.EL_REF_VY + r.EL_REF_VZ * item.EL_REF_VZ) > 0.99)
                                     .Where(r => ((r.EL_REF_VX == 1) && (item.EL_REF_VX == 0 || item.EL_REF_VX == 1)) ||
                                                 ((r.EL_REF_VY == 1) && (item.EL_REF_VY == 0 || item.EL_REF_VY == 1)) ||
