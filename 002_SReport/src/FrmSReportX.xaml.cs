@@ -36,7 +36,7 @@ namespace S_Report
         {
             SPDF thisSPDF = (SPDF)this.lstsPDFs.SelectedItem;
             #region boundary setup
-            if (thisSPDF == null) return;
+            if (thisSPDF == null || (thisSPDF.sGenM != null && (!thisSPDF.sGenM.CII_EL_TBLs.Any() || !thisSPDF.sGenM.CII_COOR_TBLs.Any()))) return;
 
             // The box is widened by half the largest OD on every side so a pipe whose centreline
             // sits just outside the drawing's node extent still counts as inside. Example: nodes
@@ -99,10 +99,10 @@ namespace S_Report
                 foreach (var _item in sReport.CII_EL_TBLs.Where(r => r.EL_REF_FID == fID))
                 {
                     var V_ARRAY = sReport.VBoxes.Where(r => r.EL_ID == _item.EL_ID).ToList();
-                    // Elements that passed the box test can still be added here, so the same ID
-                    // may appear twice in EL_IDs_Ref; the reported count includes such duplicates.
+                    // Elements that passed the box test can still be added here; IDs already in
+                    // EL_IDs_Ref are not added again.
                     var percentage = VBOX.GetOverWrappedVolPercentage(V_ARRAY, thisSPDF.sGenM.VBoxes, false);
-                    if (percentage < 25)
+                    if (percentage < 25 && !EL_IDs_Ref.Contains(_item.EL_ID))
                     {
                         elids.Add(_item.EL_ID);
                     }
@@ -178,7 +178,7 @@ namespace S_Report
             var join_F_REST_T = this.sReport.PCF_SEGM_TBLs.Where(r => dummyTypes.Contains(r.SEGM_HEADERTYPE)).Join(this.sReport.PCF_EL_TBLs.Where(r => EL_IDs_Ref.Contains(r.EL_ID)), r1 => r1.SEGM_ELIDs.First(), r2 => r2.EL_ID, (r1, r2) => new { SEGM_ID = r1.SEGM_ID, SEGM_SNODE = r1.SEGM_SNODE, SEGM_HEADERTYPE = r1.SEGM_HEADERTYPE, EL_FROM = r2.EL_FROM, EL_ID = r2.EL_ID });
             foreach (var i in join_F_REST_T.ToList())
             {
-                var connected = this.sReport.PCF_EL_TBLs.Where(r1 => (r1.EL_ID == i.EL_FROM || r1.EL_TO == i.EL_FROM) && r1.EL_REF_SEGNO == i.SEGM_ID);
+                var connected = this.sReport.PCF_EL_TBLs.Where(r1 => (r1.EL_FROM == i.EL_FROM || r1.EL_TO == i.EL_FROM) && r1.EL_REF_SEGNO == i.SEGM_ID && !EL_IDs_Ref.Contains(r1.EL_ID));
 
                 if (connected.Count() > 0)
                 {
