@@ -155,7 +155,8 @@ namespace S_Report
                     // below.
                     if (Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, directn) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D)
                     {
-                        TEXT_RELO_TBL.SelectedText.Position = Point3D.Add(new Point3D(pointAtPlane.X, pointAtPlane.Y, pointAtPlane.Z), TEXT_RELO_TBL.SelectedText.Width * TEXT_RELO_TBL.SelectedText.TextDirection);
+                        pointAtPlane = Point3D.Add(new Point3D(pointAtPlane.X, pointAtPlane.Y, pointAtPlane.Z), TEXT_RELO_TBL.SelectedText.Width * TEXT_RELO_TBL.SelectedText.TextDirection);
+                        TEXT_RELO_TBL.SelectedText.Position = pointAtPlane;
 
                         TEXT_RELO_TBL.SelectedText.TextDirection = new Vector3D(-TEXT_RELO_TBL.SelectedText.TextDirection.X, -TEXT_RELO_TBL.SelectedText.TextDirection.Y, -TEXT_RELO_TBL.SelectedText.TextDirection.Z);
 
@@ -173,9 +174,9 @@ namespace S_Report
                     }
                 }
 
-                // The position is set after the leader-line logic on purpose; the flip above sets
-                // Position from the same plane point, and this line then overwrites it with the
-                // raw cursor point.
+                // The position is set after the leader-line logic on purpose; the flip above
+                // shifts the plane point by the label width, and this line then applies that
+                // point.
                 TEXT_RELO_TBL.SelectedText.Position = pointAtPlane;
                 if (TEXT_RELO_TBL.SelectedText.Text_3D_Type == Text_3D_Types.DISPL_3D)
                 {
