@@ -58,6 +58,8 @@ namespace S_Report
 		private void bworker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			// Closes when the worker ends, whether the save finished or threw.
+			if (e.Error != null)
+				MessageBox.Show(this, e.Error.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
 			this.Close();
 		}
     }
