@@ -175,9 +175,7 @@ namespace S_Report
                                          .FirstOrDefault();
                     // FirstOrDefault yields 0 when no key node precedes this one, so node number 0
                     // doubles as "none found" and the backward dimension is skipped.
-                    if (_r1_2 == 0) continue;
-
-                    var _coor1 = sPDF.sReport.CII_COOR_TBLs.Where(_ => _.COOR_NODE == _r1_2).First();
+                    var _coor1 = sPDF.sReport.CII_COOR_TBLs.Where(_ => _.COOR_NODE == _r1_2).FirstOrDefault();
 
                     nODE1 = _r1_2;
                     nODE2 = node;
@@ -186,7 +184,7 @@ namespace S_Report
                     // the backward one of the next; IsSameNodePair avoids drawing it twice.
                     var _dimExist = dIM_3Ds.Where(_ => _.IsSameNodePair(nODE1, nODE2)).FirstOrDefault();
                     bool isParallel = false;
-                    if (_dimExist == null)
+                    if (_r1_2 != 0 && _dimExist == null)
                     {
                         var _segEls = sPDF.sReport.PCF_EL_TBLs.Where(_ => sEGM_TBL.SEGM_MEMO.InStr("-" + _.EL_FROM.ToString() + "-") > 0 && sEGM_TBL.SEGM_MEMO.InStr("-" + _.EL_TO.ToString() + "-") > 0);
                         var _sizedEls = _segEls.Where(_ => !string.IsNullOrEmpty(_.EL_REF_PSIZE));
