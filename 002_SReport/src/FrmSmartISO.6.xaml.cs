@@ -191,11 +191,13 @@ namespace S_Report
                 }
             }
 
-            // The table steps run after the support rebuild, and they dereference sReport without
-            // the null check used above. This method therefore expects sReport to be set.
-            sPDF.sReport.CopyPCFTables(false);
-            CII_EL_TBL.RemoveRBElementsforCNodeSupport(true, sPDF.sReport.PCF_EL_TBLs, sPDF.sReport.CII_EL_TBLs,sPDF.sReport.CII_REST_TBLs,sPDF.sReport.PCF_BEND_TBLs, sPDF.sReport.PCF_COOR_TBLs, sPDF.sReport.RBwithZeroWgtNodes, sPDF.sReport.RBIDswZeroWgt, sPDF.sReport.EndNodes );
-            sPDF.sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(sPDF.sReport.JunctionNodes_PCF, null);
+            // The table steps run after the support rebuild, and only when sReport is set.
+            if (sPDF.sReport != null)
+            {
+                sPDF.sReport.CopyPCFTables(false);
+                CII_EL_TBL.RemoveRBElementsforCNodeSupport(true, sPDF.sReport.PCF_EL_TBLs, sPDF.sReport.CII_EL_TBLs,sPDF.sReport.CII_REST_TBLs,sPDF.sReport.PCF_BEND_TBLs, sPDF.sReport.PCF_COOR_TBLs, sPDF.sReport.RBwithZeroWgtNodes, sPDF.sReport.RBIDswZeroWgt, sPDF.sReport.EndNodes );
+                sPDF.sReport.TableFill_ELEMENTS_NEWSEGMENTS_C2PCF(sPDF.sReport.JunctionNodes_PCF, null);
+            }
 
             // Systems PDFs get supports only. Node numbers, dims, loads, coordinates, notes and
             // continuation labels are drawn only for the other PDFs.
