@@ -86,6 +86,7 @@ private void MainViewPort_MouseMove(object sender, System.Windows.Input.MouseEve
                 // Keeps the leader ending at the shifted anchor rather than at the raw
                 // intersection.
                 TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new Point3D(TEXT_RELO_TBL.SelectedText.Position.X, TEXT_RELO_TBL.SelectedText.Position.Y, TEXT_RELO_TBL.SelectedText.Position.Z);
+                ptIntersectionPOI = new Point3D(TEXT_RELO_TBL.SelectedText.Position.X, TEXT_RELO_TBL.SelectedText.Position.Y, TEXT_RELO_TBL.SelectedText.Position.Z);
 
             }
 
