@@ -169,10 +169,10 @@ namespace S_Report {
             lblDgnTemp.Text = "Temp. [" + sPDF.Unit_T + "]";
             lblInsulTypeThk.Text = "Type/Thk.[" + sPDF.Unit_L.ToString().ToLower() + "]";
             lblInsulD.Text = "Dens. [" + sPDF.Unit_D + "]";
-            // LINE_NOs is indexed at 0 without a check, so the sheet needs at least one line
-            // number. Every split array has at least one entry, because String.Split returns the
+            // A sheet with no line numbers shows "TBD" for line 1, as the title block does. Every
+            // split array has at least one entry, because String.Split returns the
             // whole string when no '|' is present. '^' in a line number is shown as '-'.
-            if (isAreaUsed && LINE_AREAs[0] != "N/A") lblLineNO1.Text = LINE_AREAs[0] + "-" + LINE_NOs[0].Replace('^', '-'); else lblLineNO1.Text = LINE_NOs[0].Replace('^', '-');
+            if (LINE_NOs.Length == 0) lblLineNO1.Text = "TBD"; else if (isAreaUsed && LINE_AREAs[0] != "N/A") lblLineNO1.Text = LINE_AREAs[0] + "-" + LINE_NOs[0].Replace('^', '-'); else lblLineNO1.Text = LINE_NOs[0].Replace('^', '-');
             lblTestPress1.Text = TEST_PRESS[0];
             lblPhase1.Text = LINE_PHASE[0];
             lblSG1.Text = LINE_SG[0];
