@@ -112,7 +112,7 @@ namespace S_Report
                 OleDbConnection Conn = new OleDbConnection();
                 Conn.ConnectionString = connection_string;
                 Conn.Open();
-                string query = "Select Distinct JOBNO From LINE_SPEC_TBL Order by JOBNO";
+                string query = "Select Distinct JOBNO From LINE_SPEC_TBL";
                 // Union merges job numbers found in either table and drops duplicates.
                 query += " Union Select Distinct JOBNO From PIPE_SPEC_TBL Order by JOBNO";
 
@@ -358,10 +358,10 @@ namespace S_Report
                     double OPER_INSUL_CORROSION = 0;
 
                     S_INSUL_SPEC_TBL.ReturnInsulMatlnThk(S_INSUL_SPEC_TBLs, r1.PSIZE, r1.ITCODE, r1.OPER_TEMP_MAX, r1.OPER_TEMP_MIN, r1.HOLD_TEMP, ref OPER_INSUL_MATL, ref OPER_INSUL_THCK, ref OPER_INSUL_CORROSION);
-                    // The result is written to every line with the same size, code, and maximum
-                    // and minimum operating temperatures. The insulation density goes into
+                    // The result is written to every line with the same size, code, maximum and minimum
+                    // operating temperatures, and hold temperature. The insulation density goes into
                     // LINE_INSUL_D.
-                    foreach (var r2 in S_LINE_SPEC_TBLs.Where(r => r.PSIZE == r1.PSIZE && r.ITCODE == r1.ITCODE && r.OPER_TEMP_MAX == r1.OPER_TEMP_MAX && r.OPER_TEMP_MIN == r1.OPER_TEMP_MIN))
+                    foreach (var r2 in S_LINE_SPEC_TBLs.Where(r => r.PSIZE == r1.PSIZE && r.ITCODE == r1.ITCODE && r.OPER_TEMP_MAX == r1.OPER_TEMP_MAX && r.OPER_TEMP_MIN == r1.OPER_TEMP_MIN && r.HOLD_TEMP == r1.HOLD_TEMP))
                     {
                         r2.ITHICK = OPER_INSUL_THCK;
                         r2.LINE_INSUL_D = OPER_INSUL_CORROSION;
