@@ -277,14 +277,16 @@ namespace S_Report
                     awaiter.GetResult();
                     form.lstsPDFs.Items.Refresh();
                     form.frmSReportPlotView.lstsPDFs.Items.Refresh();
-                    // Files still pending after the save are only reported. Unlike the other
-                    // checks, this does not stop the run.
+                    // Files still pending after the save are reported, and, like the other
+                    // checks, this stops the run.
                     unsavedSPDFs = System.Linq.Enumerable.Where(form.sPDFs, closure.fmp);
                     if (System.Linq.Enumerable.Count(unsavedSPDFs) > 0)
                     {
                         saveMessage = "Following sPDFs could not be saved.\r\nTry again after saving them.";
                         saveMessage = saveMessage + "\r\n" + System.String.Join("\r\n", unsavedSPDFs);
                         System.Windows.MessageBox.Show(saveMessage, "Information", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+                        unsavedSPDFs = null;
+                        goto L5;
                     }
                     unsavedSPDFs = null;
                     goto L3;
