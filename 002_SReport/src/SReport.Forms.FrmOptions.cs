@@ -720,8 +720,8 @@ public partial class FrmOptions
         {
             if (OldCustomConfig == "[DEFAULT]")
             {
-                var frm = new FrmSavingConfigs(config_SReport);
-                frm.ShowDialog();
+                config_SReport.ConfigsRead(this);
+                config_SReport.CUSTOMCONFIG = OldCustomConfig;
             }
             else
             {
@@ -1344,6 +1344,14 @@ public partial class FrmOptions
         frm.ShowDialog();
         if (frm.IsOK)
         {
+            newCon = config_SReport.Custom_Configs.Where(r => r.Name.ToUpper() == frm.UserInput.ToUpper()).FirstOrDefault();
+            if (newCon != null)
+            {
+                MessageBox.Show("The config name, " + frm.UserInput + " already exists.", "Warning", MessageBoxButton.OK,
+                    MessageBoxImage.Warning);
+                return;
+            }
+
             // The new file is written before the old one is deleted, so a failed save leaves the
             // old set intact.
             config_SReport.ConfigsSave(frm.UserInput);
@@ -1390,7 +1398,7 @@ public partial class FrmOptions
                 }
                 else if (res == MessageBoxResult.No)
                 {
-                    if (config_SReport.Custom_Configs.Where(r => r.Name == curConfig).FirstOrDefault() != null)
+                    if (config_SReport.Custom_Configs.Where(r => r.Name.ToUpper() == curConfig).FirstOrDefault() != null)
                         curConfig = curConfig + "_" + DateTime.Now.ToString("yyyy-MM-dd hhmmss");
                     File.Copy(fileName, Path.Combine(config_SReport.DFOLDER_MDB, curConfig + ".config"), true);
                 }
@@ -1417,7 +1425,7 @@ public partial class FrmOptions
                 }
                 else if (res == MessageBoxResult.No)
                 {
-                    if (config_SReport.Custom_Configs.Where(r => r.Name == curConfig).FirstOrDefault() != null ||
+                    if (config_SReport.Custom_Configs.Where(r => r.Name.ToUpper() == curConfig).FirstOrDefault() != null ||
                         curConfig.ToUpper() == "DEFAULT")
                         curConfig = curConfig + "_" + DateTime.Now.ToString("yyyy-MM-dd hhmmss");
                     File.Copy(fileName, Path.Combine(config_SReport.DFOLDER_MDB, curConfig + ".config"), true);
