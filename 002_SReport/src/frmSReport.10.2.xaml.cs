@@ -99,9 +99,12 @@ namespace S_Report
 				         item.VBox.Update(item.sGenM.VBox);
 			         }
 			         item.SavesPDFwithPropertiesforSReport(ref IsSaved);
-			         // These flags are cleared whatever value IsSaved ends up with.
-			         item.IsTobeUpdated = false;
-			         item.IsAnnotationChanged = false;
+			         // These flags are cleared only when the save succeeded.
+			         if (IsSaved)
+			         {
+				         item.IsTobeUpdated = false;
+				         item.IsAnnotationChanged = false;
+			         }
 		         }
 		         else
 		         {
