@@ -82,7 +82,7 @@ namespace S_Report {
             // 3000, and MaxNode 3000 gives 4000. With no nodes at all, Extent is 1000.
             int Extent = (MaxNode / 1000 + 1) * 1000;
 
-            foreach (SPDF sPDF_temp in sPDFs) {
+            foreach (SPDF sPDF_temp in sPDFs.Where(r => r.sGenM != null)) {
                 foreach (CII_EL_TBL el in sPDF_temp.sGenM.CII_EL_TBLs) {
                     sReport.CII_EL_TBLs.Add(el.Clone());
                     sReport.CII_EL_TBLs.Last().EL_REF_FID = sPDF_temp.FILE_ID;
