@@ -521,10 +521,10 @@ namespace S_Gen
                 tbl.FILE_NODE_FROM = dr["FILE_NODE_FROM"].ToString().ToInt32();
                 tbl.FILE_NODE_TO = dr["FILE_NODE_TO"].ToString().ToInt32();
 
-                // The timestamp comes from the file named by tbl.FILE_NAME inside this fixed
-                // folder. GetLastWriteTime does not throw for an absent file; it returns its fixed
-                // no-file time, so FILE_MODIFIED is always set.
-                string path = "E:\\28. Cii Maker\\Samples\\IDF\\1. Dummy By 3D & Pump\\" + tbl.FILE_NAME;
+                // The timestamp comes from the file at tbl.FILE_PATH. GetLastWriteTime does not
+                // throw for an absent file; it returns its fixed no-file time, so FILE_MODIFIED is
+                // always set.
+                string path = tbl.FILE_PATH;
                 DateTime ddtt = File.GetLastWriteTime(path);
                 tbl.FILE_MODIFIED = ddtt;
             }
