@@ -282,9 +282,9 @@ namespace S_Gen
 
                 if (isSelected)
                 {
-                    // Selection reads EL_REF_AVAIL, while deselection goes through IsValid. On
-                    // EL_3DT these differ because IsValid is overridden there.
-                    if (EL_TBL.EL_REF_AVAIL)
+                    // Selection and deselection both go through IsValid, which EL_3DT overrides
+                    // because it has no row.
+                    if (IsValid)
                         V3D.Fill = Brushes.Yellow;
                     else
                         V3D.Fill = V3D.Fill =Brushes.Yellow.ApplyTranspancy(75);
