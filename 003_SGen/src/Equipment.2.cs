@@ -61,8 +61,8 @@ namespace S_Gen
             var r22 = sGen.CII_EL_TBLs.Where(r => (r.EL_REF_FID == -10) && (r.EL_REF_CLASS == EQ_NAME));
             foreach (var r7 in r22)
             {
-                var gr = sGen.REF_NODENAME_TBLs.Where(r => r.NNAM_NODE_ORG == r7.EL_FROM || r.NNAM_NODE_ORG == r7.EL_TO).FirstOrDefault();
-                if (gr != null) gr.NNAM_NODE = gr.NNAM_NODE_ORG;
+                foreach (var gr in sGen.REF_NODENAME_TBLs.Where(r => r.NNAM_NODE_ORG == r7.EL_FROM || r.NNAM_NODE_ORG == r7.EL_TO))
+                    gr.NNAM_NODE = gr.NNAM_NODE_ORG;
             }
             sGen.REF_REST_TBLs.RemoveAll(r => del_Nodes.Contains(r.REST_NODE));
             // Elements are removed only here because rs2_1, r12 and r22 are lazy queries that
