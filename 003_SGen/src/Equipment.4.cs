@@ -100,7 +100,7 @@ namespace S_Gen
                         Nozzle.NOZ_TBL.EQ_NOZ_Y2 = EQ_TBL.EQ_NOZ_Y0;
                         Nozzle.NOZ_TBL.EQ_NOZ_X2 = Nozzle.NOZ_TBL.EQ_NOZ_X0;
                         Nozzle.NOZ_TBL.EQ_NOZ_Z2 = Nozzle.NOZ_TBL.EQ_NOZ_Z0;
-                        sGen.CII_COOR_TBLs.Add(new CII_COOR_TBL() { COOR_NODE = cOOR_NODE, COOR_X = Nozzle.NOZ_TBL.EQ_NOZ_X0, COOR_Y = Nozzle.NOZ_TBL.EQ_NOZ_Y0, COOR_Z = Nozzle.NOZ_TBL.EQ_NOZ_Z0, COOR_UNIT_L = EL_PRITERO.UNIT_L.ToString().ToUpper() });
+                        sGen.CII_COOR_TBLs.Add(new CII_COOR_TBL() { COOR_NODE = cOOR_NODE, COOR_X = Nozzle.NOZ_TBL.EQ_NOZ_X0, COOR_Y = Nozzle.NOZ_TBL.EQ_NOZ_Y2, COOR_Z = Nozzle.NOZ_TBL.EQ_NOZ_Z0, COOR_UNIT_L = EL_PRITERO.UNIT_L.ToString().ToUpper() });
                     }
 
                     // First() throws unless the nozzle's NODE3 already has a coordinate row. The
@@ -127,6 +127,7 @@ namespace S_Gen
                             nODE_A = Nozzle.NOZ_TBL.EQ_NOZ_NODE3;
                             EQ_TBL.EQ_NOZ_NODE = Nozzle.NOZ_TBL.EQ_NOZ_NODE3;
 
+                            Y_List.Add(EQ_TBL.EQ_NOZ_Y0);
                             sEGM_MEMO = "-" + Nozzle.NOZ_TBL.EQ_NOZ_NODE3.ToString() + "-";
                             num = Nozzle.NOZ_TBL.EQ_NOZ_NODE3;
                         }
