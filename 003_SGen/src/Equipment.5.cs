@@ -356,7 +356,7 @@ namespace S_Gen
 
                                     cOOR_NODE += 10;
                                     nODE_A = cOOR_NODE;
-                                    Add_Hor_Vessel_Anchor(true, fus_start, nODE_A, 0, ref sEGM_MEMO, ref (lineMemos));
+                                    Add_Hor_Vessel_Anchor(false, fus_start, nODE_A, 0, ref sEGM_MEMO, ref (lineMemos));
 
                                 }
                                 else
@@ -575,6 +575,7 @@ namespace S_Gen
                                 if (Math.Abs(z1.Last() - r.NOZ_TBL.EQ_NOZ_Z3) < sAME_RECON_VAL)
                                 {
                                     r.NOZ_TBL.EQ_NOZ_NODE3 = fus_end;
+                                    fus_start = fus_end;
                                 }
                                 else
                                 {
