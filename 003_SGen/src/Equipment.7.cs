@@ -379,6 +379,10 @@ namespace S_Gen
                     }
                   }
                 }
+                else
+                {
+                  coorus.Add(coorus[ii - 1]);
+                }
 
                 var row3 = (from r1 in sGen.REF_EQ_TBLs.Where(r => r.EQ_NOZ_NODE4 == eNODEs[ii])
                             from r2 in sGen.CII_EL_TBLs.Where(r => r.EL_REF_AVAIL == true)
