@@ -37,6 +37,7 @@ namespace S_Gen
         }
         private void cmdOK_Click(object sender, RoutedEventArgs e)
         {
+            IsFromEachsPDFSReport = false;
             if (opt3DCAD.IsChecked == true)
             {
                 IsFrom3DCAD = true;
@@ -45,6 +46,7 @@ namespace S_Gen
             else if (optSplittedSReport.IsChecked == true)
             {
                 IsFrom3DCAD = true;
+                IsFromEachsPDFSReport = true;
                 sPDFforInputEcho = null;
             }
             else
