@@ -163,6 +163,7 @@ namespace S_Gen
                 {
                     string sPath = (refTbl.sPDF as SPDF).Path_sPDF;
                     string oPath = Path.Combine(Path.GetDirectoryName(sPath), refTbl.FILE_NAME.GetOriginalISOName());
+                    bool isRenamed = sPath.ToUpper() == oPath.ToUpper();
 
                     // The comparison is case-insensitive, so a name that differs only in case is
                     // not moved.
@@ -176,7 +177,7 @@ namespace S_Gen
                                 try
                                 {
                                     // If the delete fails, oPath still exists, so the move below
-                                    // is skipped. The sPDF object is still renamed to oPath.
+                                    // is skipped. The sPDF object then keeps its current name.
                                     File.Delete(oPath);
                                 }
                                 catch
@@ -187,14 +188,24 @@ namespace S_Gen
                         }
                         if (!File.Exists(oPath))
                         {
-                            // This move has no try/catch, unlike the others, so an exception here
-                            // ends the loop.
-                            File.Move(sPath, oPath);
-                            refTbl.FILE_PATH = oPath;
+                            // A failed move leaves the sPDF object under its current name.
+                            try
+                            {
+                                File.Move(sPath, oPath);
+                                refTbl.FILE_PATH = oPath;
+                                isRenamed = true;
+                            }
+                            catch
+                            {
+                                MessageBox.Show("[" + Path.GetFileName(sPath) + "] could not be renamed to " + Path.GetFileName(oPath) + ".\rThe File may be used by other program.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            }
                         }
                     }
-                    (refTbl.sPDF as SPDF).ReNameTo(oPath);
-                    refTbl.SKETCH_CURRENT_PATH = oPath;
+                    if (isRenamed)
+                    {
+                        (refTbl.sPDF as SPDF).ReNameTo(oPath);
+                        refTbl.SKETCH_CURRENT_PATH = oPath;
+                    }
                 }
             }
             else
