@@ -25,8 +25,9 @@ namespace S_Gen
             // Files that another program still holds open would fail to be overwritten. The whole
             // run stops before any file is written if any of them is locked.
             var cfps  = from r in sGen_3D.REF_FILES_TBLs
-                        where MyFunctions.IsFileExistsAndInUsebyOther(Path.Combine(folder_sPDF, Path.GetFileNameWithoutExtension(r.SKETCH_CURRENT_NAME) + ".sPDF"))
-                        select Path.GetFileNameWithoutExtension(r.SKETCH_CURRENT_NAME) + ".sPDF";
+                        let nm = (r.SKETCH_CURRENT_PATH != "" ? Path.GetFileNameWithoutExtension(r.SKETCH_CURRENT_NAME) : r.FILE_NAME2) + ".sPDF"
+                        where MyFunctions.IsFileExistsAndInUsebyOther(Path.Combine(folder_sPDF, nm))
+                        select nm;
 			if (cfps.Count() > 0)
             {
                 string msg = "Please close following files from other progam.\r\n" +
