@@ -123,16 +123,15 @@ namespace S_Gen
                 ((SegGroup)this.lstGRP.SelectedItems[ii]).IsSelected = true;
             }
 
-            if (this.lstGRP.SelectedItems.Count > 0)
+            if (this.lstGRP.SelectedItems.Count > 0 && this.frmSGenPlot != null)
             {
-                // frmSGenPlot is used without a null check, so this handler assumes the plot
-                // window has been opened.
+                // The plot window mode is updated only once the plot window has been opened.
                 this.frmSGenPlot.optGRP.IsChecked = true;
                 this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.Group;
             }
 
             // Zoom
-            if (this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
+            if (this.frmSGenPlot != null && this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
 
             // LDT
             ShowLDT();
@@ -155,14 +154,14 @@ namespace S_Gen
                 rr.IsSelected = true;
             }
 
-            if (this.lstSEGM.SelectedItems.Count > 0)
+            if (this.lstSEGM.SelectedItems.Count > 0 && this.frmSGenPlot != null)
             {
                 this.frmSGenPlot.optSEGM.IsChecked = true;
                 this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.Segment;
             }
 
             // Zoom
-            if (this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
+            if (this.frmSGenPlot != null && this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
 
             // LDT
             ShowLDT();
@@ -194,8 +193,11 @@ namespace S_Gen
             // with a null sender keep the current plot mode.
             if ((sender != null) && ((sender as Control).Name == "lstEL"))
             {
-                this.frmSGenPlot.optEL.IsChecked = true;
-                this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.Default;
+                if (this.frmSGenPlot != null)
+                {
+                    this.frmSGenPlot.optEL.IsChecked = true;
+                    this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.Default;
+                }
 
                 // Support
                 foreach (var rr in this.sGen_3D.SUPP_3Ds.Where(r => r.IsSelected).ToList())
@@ -203,7 +205,7 @@ namespace S_Gen
             }
 
             // Zoom
-            if (this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
+            if (this.frmSGenPlot != null && this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
 
             // LDT
             ShowLDT();
@@ -233,8 +235,11 @@ namespace S_Gen
 
             if (this.lstLINE.SelectedItems.Count > 0)
             {
-                this.frmSGenPlot.optLINE.IsChecked = true;
-                this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.Line;
+                if (this.frmSGenPlot != null)
+                {
+                    this.frmSGenPlot.optLINE.IsChecked = true;
+                    this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.Line;
+                }
 
                 // Each segment is taken once, so at most one streamline per segment is
                 // highlighted. FirstOrDefault picks the first matching flow entry.
@@ -246,7 +251,7 @@ namespace S_Gen
             }
 
             // Zoom
-            if (this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
+            if (this.frmSGenPlot != null && this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
             
             // LDT
             ShowLDT();
@@ -298,8 +303,11 @@ namespace S_Gen
 
                 if (this.lstFILE.SelectedItems.Count > 0)
                 {
-                    this.frmSGenPlot.optFILE.IsChecked = true;
-                    this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.File;
+                    if (this.frmSGenPlot != null)
+                    {
+                        this.frmSGenPlot.optFILE.IsChecked = true;
+                        this.frmSGenPlot.SelectionMode = FrmSGenPlot.SelectionModes.File;
+                    }
 
                     foreach (var s in this.sGen_3D.EL_3Ds.Where(r => r.IsSelected).Select(r => new { r.SEGM_ID }).Distinct())
                     {
@@ -310,7 +318,7 @@ namespace S_Gen
             }
 
             // Zoom
-            if (this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
+            if (this.frmSGenPlot != null && this.frmSGenPlot.IsAutoZoom) this.frmSGenPlot.ZoomSelected();
 
             // LDT
             ShowLDT();

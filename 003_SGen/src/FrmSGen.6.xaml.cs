@@ -33,8 +33,8 @@ namespace S_Gen
 
             // Only the list that matches the current selection mode is treated as the source. Each
             // other list is cleared and rebuilt from it, and the source list itself is left
-            // untouched.
-            switch (frmSGenPlot.SelectionMode)
+            // untouched. Before the plot window is opened there is no mode, so no list changes.
+            switch (frmSGenPlot?.SelectionMode)
             {
                 case FrmSGenPlot.SelectionModes.Group:
                     // A group is selected when its segment group record is flagged IsSelected.
