@@ -26,15 +26,15 @@ namespace S_Gen
             maxSORT = lstSEGM.Items.Count; ii = 0;
             foreach (Segment aa in lstSEGM.Items)
             {
-                // maxSORT becomes the count of leading type 0/1 segments. Entries from this index
-                // on keep afterSEGMs slots that the second pass fills.
+                // maxSORT becomes the count of leading type 0/1 segments. The first pass keeps
+                // selected entries from this index on in place; the second pass fills the rest.
                 if (aa.SEGM_TYPE != 0 && aa.SEGM_TYPE != 1) { maxSORT = ii; break; }
                 ii++;
             }
             // Walking from the end lets a selected item claim the slot below it only when that
             // slot is still free (0). A selected block already at the bottom therefore stays put
             // instead of overtaking itself.
-            for (ii = (maxSORT - 1); ii >= 0; ii--)
+            for (ii = (lstSEGM.Items.Count - 1); ii >= 0; ii--)
             {
                 Segment aa = (Segment)lstSEGM.Items[ii];
                 if (aa.IsSelected)
@@ -44,7 +44,7 @@ namespace S_Gen
                     if (aa.SEGM_TYPE == 2) { aa.IsSelected = false; isValve = true; }
                     else
                     {
-                        if (ii == (maxSORT - 1)) { afterSEGMs[ii] = aa.SEGM_ID; }
+                        if (ii >= (maxSORT - 1)) { afterSEGMs[ii] = aa.SEGM_ID; }
                         else
                         {
                             // Slot ii+1 is free when the item below was not selected. The selected
@@ -272,9 +272,10 @@ namespace S_Gen
                 // always has at least three parts for it.
                 if (lines[ii] == null) { lines[ii] = "X-X-X"; }
                 var sp = lines[ii].Split(new char[] { '-' });
+                if (sp.Length < 3) { continue; }
                 string area = "_", fluid = "", serial = "", lineClass = "";
                 // Four parts are read as area-fluid-serial-class and any other count as
-                // fluid-serial-class. A value with fewer than three parts would throw on sp[2].
+                // fluid-serial-class. A value with fewer than three parts is skipped.
                 if (sp.Length == 4) { area = sp[0]; fluid = sp[1]; serial = sp[2]; lineClass = sp[3]; }
                 else { fluid = sp[0]; serial = sp[1]; lineClass = sp[2]; }
                 // The area (UNIT) is matched only when CHK_AREA is set. For three-part lines, area
