@@ -215,7 +215,7 @@ namespace S_Gen
                     // this loop stay reversed.
                     if (isCancelled)
                     {
-                        return;
+                        break;
                     }
 
 
