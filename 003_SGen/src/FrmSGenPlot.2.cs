@@ -350,9 +350,9 @@ namespace S_Gen
                   }
                 else
                   {
-                  // Falls back to the O-type neighbour: rows at or after its sort are pushed up
+                  // Falls back to the O-type neighbour: rows after its sort are pushed up
                   // and the segment is placed one after it.
-                  var A3 = this. sGen_3D. REF_SEGM_TBLs. Where(r => r. SEGM_SORT >= r1_2A. SORT);
+                  var A3 = this. sGen_3D. REF_SEGM_TBLs. Where(r => r. SEGM_SORT > r1_2A. SORT);
 
                   foreach (var v3 in A3. ToList()) v3. SEGM_SORT++;
 
