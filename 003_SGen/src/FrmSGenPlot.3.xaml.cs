@@ -212,6 +212,10 @@ namespace S_Gen
                             {
                                 cII_COOR_TBLs.Add(c2II_COOR_TBL);
                             }
+                            else
+                            {
+                                e1I_3D_ELTBL = null;
+                            }
 
                         }
                         else
