@@ -69,11 +69,10 @@ namespace S_Gen
                 // Sort using streamline order
                 foreach (var ff in this.sGen_3D.REF_FILES_TBLs.Where(r => !r.IsEquipment))
                 {
-                    // SORT copies NODEORDER_INT for pipe files. ii ends at the last value copied,
-                    // which is the highest only if that file came last in the table, so equipment
-                    // numbers can overlap pipe numbers.
-                    ii = ff.NODEORDER_INT;
-                    ff.SORT = ii;
+                    // SORT copies NODEORDER_INT for pipe files. ii tracks the highest value copied,
+                    // so equipment numbers follow every pipe number.
+                    ff.SORT = ff.NODEORDER_INT;
+                    ii = System.Math.Max(ii, ff.SORT);
                 }
 
                 // Sort equipment files last
