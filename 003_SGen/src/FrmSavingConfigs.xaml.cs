@@ -71,6 +71,7 @@ namespace S_Gen
         /// </summary>
         private void bworker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {          
+            if (e.Error != null) { MessageBox.Show(e.Error.Message); }
             Close();
 
         }
