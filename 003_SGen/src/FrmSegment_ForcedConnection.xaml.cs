@@ -127,9 +127,9 @@ namespace S_Gen
             // this is zero, so no snapping happens in this branch.
             double d_near = (EL_PRITERO.UNIT_L == Unit_Ls.mm) ? 3.2 : 0;
 
-            // Clears the list before rebuilding it; the preview meshes from earlier entries are
-            // removed only in Window_Closing.
-            eL_3DTs.Clear();
+            // Removes the preview meshes from earlier entries and clears the list before
+            // rebuilding it.
+            Window_Closing(this, null);
             // Free (type 0) start and end nodes of other segments whose SEGM_TYPE is 0 or 1,
             // joined to the elements that touch that node on the same segment. Union keeps one row
             // per distinct node and element pair, so a node shared by two elements appears twice.
@@ -917,7 +917,7 @@ namespace S_Gen
                 if (lstPoints.HasItems)
                 {
                     lstPoints.SelectedItem = el3d;
-                    cmdConnect.IsEnabled = true;
+                    cmdConnect.IsEnabled = lstPoints.SelectedIndex > -1;
                 }
                 else
                 {
@@ -929,7 +929,7 @@ namespace S_Gen
                 if (lstPoints2.HasItems)
                 {
                     lstPoints2.SelectedItem = el3d;
-                    cmdConnect.IsEnabled = true;
+                    cmdConnect.IsEnabled = lstPoints2.SelectedIndex > -1;
                 }
                 else
                 {
