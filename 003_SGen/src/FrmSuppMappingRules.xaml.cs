@@ -1793,6 +1793,8 @@ namespace S_Gen
                     PRJ_USER_REST_TBLs.RemoveAll(r => r.REST_ISSPECIAL);
                     PRJ_USER_REST_TBLs.AddRange(specialSups);
                     lstSpecialSupports.Items.Refresh();
+                    IsDataChanged = true;
+                    cmdApply.IsEnabled = true;
                     System.Windows.MessageBox.Show("Completed", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
