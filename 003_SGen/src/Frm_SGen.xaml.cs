@@ -263,8 +263,8 @@ namespace S_Gen
 
         void bworker3_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // A finished conversion does nothing here; all the work after it is shared with the
-            // cancelled case.
+            // A finished conversion does nothing here; the work after this if/else runs only
+            // when the conversion was not cancelled.
             if (e.Cancelled != true)
             {
             }
@@ -304,6 +304,7 @@ namespace S_Gen
                 }
                 this.pbProgress.Value = 0;
                 dtimer.Stop(); dtimer.Tag = "";
+                return;
             }
 
             // The new SGen is always replaced by sGen_3D or sGen_CII right away; the object that
@@ -312,8 +313,7 @@ namespace S_Gen
             if (SGenRunMode == SGenRunModes.SPDF_2_CII) q1=sGen_3D;
             else q1=sGen_CII;
 
-            // The selection dialog opens even after a cancel, because this code sits outside the
-            // cancel branch.
+            // The selection dialog opens only after a conversion that was not cancelled.
             FrmC2SEL frmC2SEL = new FrmC2SEL(q1, q1.OutFN);
             frmC2SEL.FindC2Versions();
             frmC2SEL.ShowDialog();
@@ -355,8 +355,8 @@ namespace S_Gen
                 #endregion
             }
 
-            // Both statuses are set to Converted, including after a cancel, so a later restore
-            // from SGenStatus_Pre also gives Converted.
+            // Both statuses are set to Converted, so a later restore from SGenStatus_Pre also
+            // gives Converted.
             q1.SGenStatus = SGenStatuses.Converted;
             q1.SGenStatus_Pre = SGenStatuses.Converted;
 
