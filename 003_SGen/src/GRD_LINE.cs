@@ -25,8 +25,8 @@ namespace S_Gen
             }
         }
         /// <summary>
-        /// No default here, unlike the other text fields, so reading LINENO before it is set throws
-        /// on the null.
+        /// No default here, unlike the other text fields, so reading LINENO before it is set returns
+        /// null.
         /// </summary>
         private string lINENO;
         public string LINENO
@@ -35,7 +35,7 @@ namespace S_Gen
             {
                 // Caret is stored but every read shows a hyphen, so "A^101" reads back as "A-101";
                 // the stored value keeps the caret.
-                return lINENO.Replace('^', '-');
+                return lINENO?.Replace('^', '-');
             }
             set
             {
@@ -299,9 +299,9 @@ namespace S_Gen
             System.Type t11 = typeof(GRD_LINE);
 
             // An unknown name gives a null property and the next line throws; a null value, as in
-            // an unset PIPESPEC, also throws on ToString.
+            // an unset PIPESPEC, comes back as empty text.
             PropertyInfo objProperty = t11.GetProperty(fldName);
-            xRetVal = objProperty.GetValue(this).ToString();
+            xRetVal = objProperty.GetValue(this)?.ToString() ?? "";
 
             return xRetVal;
         }
