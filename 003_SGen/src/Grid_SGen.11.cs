@@ -198,14 +198,14 @@ namespace S_Gen
 
 
             // Overrides for the current job are deleted first and then inserted again, so the
-            // saved set always mirrors the current grid. A null JOBNO is bound as "" for the
-            // delete, but the inserted rows take JOBNO as it is.
+            // saved set always mirrors the current grid. A null JOBNO deletes rows whose JOBNO is
+            // "" or null, and the inserted rows take JOBNO as it is.
             if (sGen.ConnDB_User != null)
             {
 
                 string sSql = "";
 
-                sSql = "Delete * From USER_PIPE_TBL Where JOBNO = ?";
+                sSql = sGen.config_SGen.JOBNO == null ? "Delete * From USER_PIPE_TBL Where JOBNO = ? Or JOBNO Is Null" : "Delete * From USER_PIPE_TBL Where JOBNO = ?";
                 OleDbCommand objCmd = new OleDbCommand(sSql, sGen.ConnDB_User);
                 objCmd.Parameters.AddWithValue("@JOBNO", sGen.config_SGen.JOBNO ?? "");
                 objCmd.ExecuteNonQuery();
@@ -404,7 +404,7 @@ namespace S_Gen
 
                 string sSql = "";
 
-                sSql = "Delete * From USER_RB_TBL Where JOBNO = ?";
+                sSql = sGen.config_SGen.JOBNO == null ? "Delete * From USER_RB_TBL Where JOBNO = ? Or JOBNO Is Null" : "Delete * From USER_RB_TBL Where JOBNO = ?";
                 OleDbCommand objCmd = new OleDbCommand(sSql, sGen.ConnDB_User);
                 objCmd.Parameters.AddWithValue("@JOBNO", sGen.config_SGen.JOBNO ?? "");
                 objCmd.ExecuteNonQuery();
