@@ -311,7 +311,7 @@ namespace S_Gen
                 foreach (var r in rs)
                 {
                     r.PIPE_PTHK = r3.PTHK1;
-                    if (Sch_Str != "") r.PIPE_PSCH = Sch_Str;
+                    if (!string.IsNullOrEmpty(Sch_Str)) r.PIPE_PSCH = Sch_Str;
                 }
             }
 
