@@ -40,7 +40,7 @@ namespace S_Gen
                 (EL_PRITERO.IsZUp? "+Z" : "+Y"), "GUIDE", "LIM", "X", "Y", "Z", "U-BOLT/HOLD-DOWN(GUIDE)", "U-BOLT/HOLD-DOWN(GUIDE & LIM)", "3-WAY(GUIDE & LIM)",
                 (EL_PRITERO.IsZUp? "3-WAY(X & Y)" : "3-WAY(X & Z)"), "SLIDING PAD", "SLIDING PAD FOR GUIDE", "SLIDING PAD FOR LIM",
                 "BASE SUPPORT", "HORIZONTAL DUMMY", "HORIZONTAL TWO DUMMIES", "SPRING HANGER", "FULL ANCHOR",
-                (EL_PRITERO.IsZUp? "RESTING(+Z) FOR RISER" : "RESTING(+Y) FOR RISER"), "PICK-UP FOR OTHER", "XSNB", "YSNB", "ZSNB", "+X","+Z","-X","-Y","-Z",
+                (EL_PRITERO.IsZUp? "RESTING(+Z) FOR RISER" : "RESTING(+Y) FOR RISER"), "PICK-UP FOR OTHER", "XSNB", "YSNB", "ZSNB", "+X",(EL_PRITERO.IsZUp? "+Y" : "+Z"),"-X","-Y","-Z",
                 "+XROD", "+YROD", "+ZROD", "-XROD", "-YROD", "-ZROD", "YROD", "NOT VALID" };
 
             // The two sliding pad variants are offered only for one license value. The grid
