@@ -384,6 +384,10 @@ namespace S_Gen
                                         // overwrite every pipe of the class.
                                         _gRD_PIPE_rows = _gRD_PIPE_rows.Where(r => r.LINENO == is_LINENO);
                                     }
+                                    else
+                                    {
+                                        _gRD_PIPE_rows = _gRD_PIPE_rows.Where(r => r.LINENO != "_DUM-DUM");
+                                    }
 
                                     foreach (GRD_PIPE x1 in _gRD_PIPE_rows)
                                     {
@@ -554,10 +558,10 @@ namespace S_Gen
                                 {
                                     if (gRD_PIPE_NOW[x.ID].AVAIL_PSIZES.InStr(i.ToString("000")) > 0)
                                     {
-                                        // The prompt needs a different size on another row or
-                                        // spec. Only the edited size is written below, so the
+                                        // The prompt needs the edited size on another row. Only
+                                        // the edited size is written below, so the
                                         // candidates are other pipes sharing that size.
-                                        if (i.ToString("000") != ip_Size && (x.ID != rowN || x.PIPESPEC != ig_PIPESPEC))
+                                        if (i.ToString("000") == ip_Size && x.ID != rowN)
                                         {
                                             ok = true;
                                             break;
