@@ -174,7 +174,7 @@ namespace S_Gen
             {
                 r.NOZZ_FID = numAdd;
                 r.NOZZ_NODE += numAdd;
-                r.NOZZ_CNODE += numAdd;
+                if (r.NOZZ_CNODE != 0) r.NOZZ_CNODE += numAdd;
             }
             foreach (var r in CII_ALLO_TBLs)
             {
