@@ -49,7 +49,7 @@ namespace S_Gen
                     if (fromBool) { tmpStr = "-" + refDEl.DUM_NODE.ToString() + "-" + refDEl.DUM_NODE_REF.ToString() + "-"; }
                     else { tmpStr = "-" + refDEl.DUM_NODE_REF.ToString() + "-" + refDEl.DUM_NODE.ToString() + "-"; }
                     var rg1 = rg.Where(r => r.SEGM_MEMO.Contains(tmpStr)).FirstOrDefault();
-                    if (rg1 != null) { rg1.SEGM_MEMO = rg1.SEGM_MEMO.Replace(tmpStr, " -" + refDEl.DUM_NODE_REF.ToString() + "-"); }
+                    if (rg1 != null) { rg1.SEGM_MEMO = rg1.SEGM_MEMO.Replace(tmpStr, "-" + refDEl.DUM_NODE_REF.ToString() + "-"); }
                     var rgn = REF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 19 && r.SEGM_SNODE == refDEl.DUM_NODE).FirstOrDefault();
                     if (rgn != null)
                     {
@@ -154,6 +154,7 @@ namespace S_Gen
                         CEL[CEL.Count - 1].EL_REF_PSIZE = qel.EL_REF_PSIZE; CEL[CEL.Count - 1].EL_REF_PSCH = qel.EL_REF_PSCH;
                         CEL[CEL.Count - 1].EL_REF_LINENO = qel.EL_REF_LINENO; CEL[CEL.Count - 1].EL_REF_AREA = qel.EL_REF_AREA;
                         CEL[CEL.Count - 1].EL_REF_BRAN = qel.EL_REF_BRAN;
+                        CEL[CEL.Count - 1].EL_REF_SEGNO = qel.EL_REF_SEGNO;
                         CEL[CEL.Count - 1].EL_REF_VX = qel.EL_REF_VX;
                         CEL[CEL.Count - 1].EL_REF_VY = qel.EL_REF_VY; CEL[CEL.Count - 1].EL_REF_VZ = qel.EL_REF_VZ;
                         CEL[CEL.Count - 1].EL_UNIT_L = qel.EL_UNIT_L;
