@@ -132,9 +132,9 @@ namespace S_Gen
 
                 if (CII_n != null)
                 {
-                    // All segments whose part equals this segment's ID are marked.
+                    // The segment with this segment's ID is marked.
                     var Segm5 = from r in REF_SEGM_TBLs
-                                where Equals(r.SEGM_PART, r5.S_ID)
+                                where r.SEGM_ID == r5.S_ID
                                 select r;
 
                     foreach (var r in Segm5)
