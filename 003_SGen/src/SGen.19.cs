@@ -417,6 +417,7 @@ namespace S_Gen
 						if (idx2 != null)
 						{
 							idx2.SEGM_MEMO = idx2.SEGM_MEMO.Replace("-" + dum_node_ref.ToString() + "-", "-" + nd1.ToString() + "-" + dum_node_ref.ToString() + "-");
+							idx2.SEGM_NUMEL = idx2.SEGM_NUMEL + 1;
 						}
 
 						ints = new int[] { 10, 11, 20, 21 };
