@@ -50,7 +50,7 @@ namespace S_Gen
                               r2 => r2.EL_FROM,
                               (r1, r2) => new { r1, r2 })
                         .Where(a => a.r2.EL_OD < a.r1.EL_OD)
-                        .Select(a => a.r1.EL_TO))
+                        .Select(a => a.r1.EL_FROM))
                     .Union((from r in CII_EL_TBLs
                             where r.EL_RBAUX > 0
                               && blindFlanges.Contains(r.EL_REF_CLASS)
