@@ -86,9 +86,9 @@ namespace S_Gen
             {
                 l_sSIF_ID = 0;
 
-                // Existing line-keyed rows are blanked and given id 0, which puts them among the
+                // Existing rows past line 1 are blanked and given id 0, which puts them among the
                 // rows removed below.
-                foreach (var CII_SIFS_TBL in CII_SIFS_TBLs.Where(x => x.SIFS_LN_KEY > 0))
+                foreach (var CII_SIFS_TBL in CII_SIFS_TBLs.Where(x => x.SIFS_LN_KEY > 1))
                 {
                     CII_SIFS_TBL.SIFS_ID = 0;
                     CII_SIFS_TBL.SIFS_LN_KEY = null;
@@ -263,10 +263,10 @@ namespace S_Gen
 
                 var CII_EL_TBL2 = (CII_EL_TBLs.Where(x => x.EL_INTERSAUX > 0).OrderBy(x => x.EL_INTERSAUX));
                 int pos = 0;
-                // The array is sized by the number of linked elements, plus one. Indexing by
-                // EL_INTERSAUX only works because every SIF id is at most the count of linked
-                // elements: ids are handed out one per linked element, starting at 1.
-                var overwrites = new int[CII_EL_TBL2.Count() + 1];
+                // The array is sized by the highest SIF id handed out, plus one. Indexing by
+                // EL_INTERSAUX works because every linked element holds one of those ids,
+                // even when several tees share one element.
+                var overwrites = new int[l_sSIF_ID + 1];
                 foreach (var tmp in CII_EL_TBL2)
                 {
                     pos = pos + 1;
@@ -288,7 +288,7 @@ namespace S_Gen
                         // A row whose old id got no element link maps to 0, since unassigned slots
                         // in overwrites stay 0. For example, with links at ids 2 and 5,
                         // overwrites[2]=1 and overwrites[5]=2, and a row with id 3 becomes 0.
-                        tmp3.SIFS_ID = overwrites[tmp3.SIFS_ID * -1];
+                        tmp3.SIFS_ID = (tmp3.SIFS_ID * -1) < overwrites.Length ? overwrites[tmp3.SIFS_ID * -1] : 0;
                     }
                 }
 
