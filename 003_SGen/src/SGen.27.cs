@@ -77,9 +77,9 @@ namespace S_Gen
                 else
                     nODE_W = v.EL_FROM;
 
-                var r2 = CII_EL_TBLs.Where(r => (r.EL_FROM == v.RIGI_REF_NODE && r.EL_TO == nODE_W) || (r.EL_TO == v.RIGI_REF_NODE && r.EL_FROM == nODE_W));
+                var r2 = CII_EL_TBLs.Where(r => r.EL_ID != v.EL_ID && (r.EL_FROM == nODE_W || r.EL_TO == nODE_W));
 
-                // Unless exactly one element joins the reference node and nODE_W, the flange is
+                // Unless exactly one other element meets nODE_W, the flange is
                 // left as it is.
                 if (r2.Count() != 1) 
                     continue; 
@@ -94,8 +94,9 @@ namespace S_Gen
                 if(lex < len1) continue; 
 
 
-                // The moved node is shifted by (len1 - lex), a negative amount, along the flange
-                // direction. The neighbour's delta is then rebuilt from the moved coordinate.
+                // With a neighbour that runs the same way as the flange, the free end nODE_W is
+                // moved outward by (lex - len1) along the flange direction. The neighbour's delta
+                // is then rebuilt from the moved coordinate.
                 if (el2.EL_TO == nODE_W)
                 {
                     var coor = CII_COOR_TBLs.Where(r => r.COOR_NODE == elTbl.EL_FROM).First();
@@ -109,11 +110,11 @@ namespace S_Gen
                 }
                 else
                 {
-                    var coor = CII_COOR_TBLs.Where(r => r.COOR_NODE == el2.EL_TO).First();
+                    var coor = CII_COOR_TBLs.Where(r => r.COOR_NODE == el2.EL_FROM).First();
                     coor.COOR_X -= (len1 - lex) * elTbl.EL_REF_VX;
                     coor.COOR_Y -= (len1 - lex) * elTbl.EL_REF_VY;
                     coor.COOR_Z -= (len1 - lex) * elTbl.EL_REF_VZ;
-                    var scoor = CII_COOR_TBLs.Where(r => r.COOR_NODE == el2.EL_FROM).First();
+                    var scoor = CII_COOR_TBLs.Where(r => r.COOR_NODE == el2.EL_TO).First();
                     el2.EL_DX = scoor.COOR_X - coor.COOR_X;
                     el2.EL_DY = scoor.COOR_Y - coor.COOR_Y;
                     el2.EL_DZ = scoor.COOR_Z - coor.COOR_Z;
