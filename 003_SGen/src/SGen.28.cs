@@ -97,7 +97,7 @@ namespace S_Gen
 
             foreach (var item in CII_SIFS_TBLs)
             {
-                item.SIFS_FID = numAdd;
+                item.SIFS_ID += numAdd;
                 item.SIFS_REF_NODE += numAdd;
             }
 
@@ -133,7 +133,7 @@ namespace S_Gen
             {
                 item.NOZZ_ID += numAdd;
                 item.NOZZ_NODE += numAdd;
-                item.NOZZ_CNODE += numAdd;
+                if (item.NOZZ_CNODE != 0) item.NOZZ_CNODE += numAdd;
             }
             foreach (var item in CII_ALLO_TBLs)
             {
