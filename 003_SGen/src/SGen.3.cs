@@ -202,8 +202,8 @@ namespace S_Gen
                 }
                 else
                 {
-                    eL_FROM = rw.NODE2;
-                    eL_TO = rw.NODE;
+                    eL_FROM = rw.NODE;
+                    eL_TO = rw.NODE2;
                     ReverseElement_C2PCF(rw.EL_ID, 0);
                 }
 
@@ -307,6 +307,13 @@ namespace S_Gen
                 var query = PCF_EL_TBLs.Where(r => r.EL_REF_SEGNO == 0 && (r.EL_FROM == nextNODE || r.EL_TO == nextNODE) && r.EL_ID != eL_ID);
                 {
 
+
+                    if (query.Count<CII_EL_TBL>() == 0)
+                    {
+                        tocount = nextNODE;
+                        nextNODE = 0;
+                        foundit = 0;
+                    }
 
                     foreach (CII_EL_TBL rw in query)
                     {
