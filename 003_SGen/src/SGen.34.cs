@@ -225,13 +225,7 @@ namespace S_Gen
                         q.EL_REF_SORT = el;
                     else
                     {
-                        var q1 = from r1 in SOURCE_TBLs
-                                 join r2 in REF_FILES_TBLs on r1.SOUR_FID equals r2.FILE_ID
-                                 where r1.SOUR_NODE == vNodes[i].ToInt32() || r1.SOUR_NODE == vNodes[i + 1].ToInt32()
-                                 || r1.SOUR_NODE2 == vNodes[i].ToInt32() || r1.SOUR_NODE2 == vNodes[i + 1].ToInt32()
-                                 select r2.FILE_NAME;
-                        errMsg = "Following ISOs seem to have some errors.";
-                        errMsg = errMsg + "\r\n" + string.Join(Environment.NewLine, q1.Distinct());
+                        errMsg = ISOsWithErrors(vNodes[i].ToInt32(), vNodes[i + 1].ToInt32());
                         return;
 
                     }
@@ -325,9 +319,14 @@ namespace S_Gen
                 for (i = 0; i < vNodes.Length - 1; i++)
                 {
                     el = el + 1;
-                    // First() throws if no element runs from vNodes[i] to vNodes[i + 1] in that
-                    // direction. Here there is no file report as in the run loop.
-                    var rr = CII_EL_TBLs.Where(r => r.EL_FROM == vNodes[i].ToInt32() && r.EL_TO == vNodes[i + 1].ToInt32()).First();
+                    // If no element runs from vNodes[i] to vNodes[i + 1] in that direction, the
+                    // files are reported and the method returns, as in the run loop.
+                    var rr = CII_EL_TBLs.Where(r => r.EL_FROM == vNodes[i].ToInt32() && r.EL_TO == vNodes[i + 1].ToInt32()).FirstOrDefault();
+                    if (rr == null)
+                    {
+                        errMsg = ISOsWithErrors(vNodes[i].ToInt32(), vNodes[i + 1].ToInt32());
+                        return;
+                    }
                     rr.EL_REF_SORT = el;
                 }
                 if (r3.SEGM_MEMO2 != null)
@@ -506,6 +505,18 @@ namespace S_Gen
             {
                 r.EL_REF_AVAIL = false;
             }
+        }
+
+        /// <summary>
+        /// The error message that names the ISO files whose source rows touch either node.
+        /// </summary>
+        string ISOsWithErrors(int node1, int node2)
+        {
+            var q1 = from r1 in SOURCE_TBLs
+                     join r2 in REF_FILES_TBLs on r1.SOUR_FID equals r2.FILE_ID
+                     where r1.SOUR_NODE == node1 || r1.SOUR_NODE == node2 || r1.SOUR_NODE2 == node1 || r1.SOUR_NODE2 == node2
+                     select r2.FILE_NAME;
+            return "Following ISOs seem to have some errors.\r\n" + string.Join(Environment.NewLine, q1.Distinct());
         }
     }
 }
