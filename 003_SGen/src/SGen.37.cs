@@ -173,7 +173,7 @@ namespace S_Gen
             bool IsSaved = false;
             string[] LineNoGroups = sPDF.LINE_NO.Split(new char[] { '-' });
             string str_LINENO1 = LineNoGroups[0];
-            string str_LINENO2 = LineNoGroups[1];
+            string str_LINENO2 = LineNoGroups.Length > 1 ? LineNoGroups[1] : "";
             string lINE_PSIZE = sPDF.LINE_NPS.PSize();
 
             sPDF.SetAttribute(doc, SPDF.KeyValues.COMPANY.ToString(), sPDF.Company, ref IsSaved);
