@@ -1156,8 +1156,8 @@ namespace S_Gen
                         .Where(r => r.REST_NODE == Convert.ToInt32(divStr[divStr.Length - 3]));
                     if (rr1.ToList().Count() > 0)
                     {
-                        var r2 = rr1.FirstOrDefault();
-                        r2.REST_NODE = Convert.ToInt32(divStr[divStr.Length - 2]);
+                        foreach (var r2 in rr1.ToList())
+                            r2.REST_NODE = Convert.ToInt32(divStr[divStr.Length - 2]);
                         // For example, "-10-11-12-" becomes "-10-12-".
                         segE.SEGM_MEMO = segE.SEGM_MEMO.Replace("-" + divStr[divStr.Length - 3] + "-", "-");
                         segE.SEGM_NUMEL = segE.SEGM_NUMEL - 1;
