@@ -63,7 +63,7 @@ namespace RalleTro.Tools
                     r5.SEGM_HEADERTYPE = 9;
                     Segment_Reverse_C2PCF(r5.SEGM_ID);
                 }
-                else if (r5.SEGM_STYPE == 1 && r5.SEGM_STYPE == 0 && restNodes.Contains(r5.SEGM_ENODE)) //first segment w const
+                else if (r5.SEGM_STYPE == 1 && r5.SEGM_ETYPE == 0 && restNodes.Contains(r5.SEGM_ENODE)) //first segment w const
                     r5.SEGM_HEADERTYPE = 10;
 
             }
@@ -389,10 +389,10 @@ namespace RalleTro.Tools
                                     {
                                         ws = addConnConnsMEMO[j].InStr("-" + addConnSNODES[i] + "-");
                                         tmp_conn = addConnConns[i] + "_" + ws.ToString("0000");
-                                        for (hh = 1; hh < addConnSEGM_IDs.Count(); hh++)
+                                        for (hh = 0; hh < addConnSEGM_IDs.Count(); hh++)
                                         {
-                                            if (addConnConnsMEMO[hh].InStr(addConnConns[i]) == 1)
-                                                addConnConnsMEMO[hh] = tmp_conn + "_" + addConnConnsMEMO[hh].Right(addConnConnsMEMO[hh].Length - 4);
+                                            if (addConnConns[hh].InStr(addConnConns[i].Left(4)) == 1)
+                                                addConnConns[hh] = tmp_conn + addConnConns[hh].Right(addConnConns[hh].Length - 4);
                                         }
                                         // A bare four-digit key means the parent opens a run, and
                                         // the child takes over that run key.
@@ -426,7 +426,7 @@ namespace RalleTro.Tools
                                     {
                                         if (CONNECT_Compare_conn1_Bigger_conn2_C2PCF(addConnConns[i], addConnConns[j] + "_" + we.ToString("0000")))
                                         {
-                                            addConnConns[i] = addConnConns[i] + "_" + we.ToString("0000");
+                                            addConnConns[i] = addConnConns[j] + "_" + we.ToString("0000");
                                             addConnConnRev[i] = true;
                                             string[] memoNodes = addConnConnsMEMO[i].Split('-');
                                             addConnConnsMEMO[i] = "-" + memoNodes[memoNodes.Length - 2] + "-";
@@ -463,10 +463,10 @@ namespace RalleTro.Tools
                                     {
                                         ws = addConnConnsMEMO[i].InStr("-" + addConnSNODES[j] + "-");
                                         tmp_conn = addConnConns[j] + "_" + ws.ToString("0000");
-                                        for (hh = 1; hh < addConnSEGM_IDs.Count(); hh++)
+                                        for (hh = 0; hh < addConnSEGM_IDs.Count(); hh++)
                                         {
-                                            if (addConnConnsMEMO[hh].InStr(addConnConns[j]) == 1)
-                                                addConnConnsMEMO[hh] = tmp_conn + "_" + addConnConnsMEMO[hh].Right(addConnConnsMEMO[hh].Length - 4);
+                                            if (addConnConns[hh].InStr(addConnConns[j].Left(4)) == 1)
+                                                addConnConns[hh] = tmp_conn + addConnConns[hh].Right(addConnConns[hh].Length - 4);
                                         }
                                         addConnConns[i] = addConnConns[j].Left(4);
                                     }
@@ -574,7 +574,7 @@ namespace RalleTro.Tools
             // Max throws on an empty table. Bends are offset past every sort assigned so far, so
             // they come last, grouped the same way.
             int PCF_SEGM_TOPSORT1 = PCF_SEGM_TBLs.Max(r => r.SEGM_SORT);
-            var rs19 = PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 9 || r.SEGM_HEADERTYPE == 9);
+            var rs19 = PCF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 9 || r.SEGM_HEADERTYPE == 10);
             foreach (var r19 in rs19)
             {
                 for (i = 0; i < addConnSEGM_IDs.Count; i++)
