@@ -607,16 +607,16 @@ namespace S_Gen
 						REST_GAP = guideGap,
 						REST_VHH = match.REST_VHH
 					});
-					// Letters are searched in the whole tag, not only in the direction parts.
-					if (match.REST_TAG.Contains("E") && match.REST_TAG.Contains("W"))
+					// Letters are searched only in the direction parts, not in the whole tag.
+					if (direction.Contains("E") && direction.Contains("W"))
 					{
 						newRests.Last().REST_TYPE = -2;
 					}
-					else if ((config_SGen.NORTH_DIR == "-X" && match.REST_TAG.Contains("E")) || (config_SGen.NORTH_DIR == "-Z" && match.REST_TAG.Contains("N")))
+					else if ((config_SGen.NORTH_DIR == "-X" && direction.Contains("E")) || (config_SGen.NORTH_DIR == "-Z" && direction.Contains("N")))
 					{
 						newRests.Last().REST_TYPE = 4;
 					}
-					else if ((config_SGen.NORTH_DIR == "-X" && match.REST_TAG.Contains("N")) || (config_SGen.NORTH_DIR == "-Z" && match.REST_TAG.Contains("E")))
+					else if ((config_SGen.NORTH_DIR == "-X" && direction.Contains("N")) || (config_SGen.NORTH_DIR == "-Z" && direction.Contains("E")))
 					{
 						newRests.Last().REST_TYPE = 2;
 					}
