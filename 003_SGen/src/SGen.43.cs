@@ -132,7 +132,7 @@ namespace S_Gen
             // sub at zero are dropped.
             CII_REST_TBLs.RemoveAll(r => r.REST_ID == 0 && r.REST_ID_SUB == 0);
             // REST_SEQ_NUM speacial count
-            int rest_seq = CII_REST_TBLs.Max(r => r.REST_ID);
+            int rest_seq = CII_REST_TBLs.Count > 0 ? CII_REST_TBLs.Max(r => r.REST_ID) : 0;
 
             // Yields one row per element whose EL_RESAUX points at a full group.
             var query2 = CII_REST_TBLs
@@ -209,7 +209,7 @@ namespace S_Gen
 
             }
             // Only for six-row groups. Where a node has a four-row group and a group of at most
-            // two rows, the four rows move into sub slots 5 and up of the smaller group, then the
+            // two rows, the four rows move into sub slots 3 and up of the smaller group, then the
             // four-row group is deleted.
             if (max_Input == 6) // NOT for C2 Add Extra Support Records
             {
@@ -231,13 +231,13 @@ namespace S_Gen
                     if (Math.Abs(el_ras.EL_REF_VX * el_rss.EL_REF_VX + el_ras.EL_REF_VY * el_rss.EL_REF_VY + el_ras.EL_REF_VZ * el_rss.EL_REF_VZ) < 0.99)
                         continue;
 
-                    var mrst = CII_REST_TBLs.Where(r3 => r3.REST_ID == r2_1.REST_ID).OrderBy(r => r.REST_ID_SUB);
-                    int rid = 4;
+                    var mrst = CII_REST_TBLs.Where(r3 => r3.REST_ID == r2_1.REST_ID && r3.REST_NODE > 0).OrderBy(r => r.REST_ID_SUB);
+                    int rid = 2;
                     foreach (var mr in mrst)
                     {
                         rid++;
                         CII_REST_TBL row = CII_REST_TBLs.First(r2 => r2.REST_ID == r2_1.r2_REST_ID && r2.REST_ID_SUB == rid);
-                        row.REST_ID = r2_1.REST_ID;
+                        row.REST_ID = r2_1.r2_REST_ID;
                         row.REST_NODE = mr.REST_NODE;
                         row.REST_CNODE = mr.REST_CNODE;
                         row.REST_TYPE = mr.REST_TYPE;
