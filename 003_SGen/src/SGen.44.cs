@@ -697,9 +697,9 @@ namespace S_Gen
                                       select new { r1.SOUR_FID, r1.SOUR_LN })
                 {
                     SOURCE_TBLs.Where(r => r.SOUR_FID == r1_1A.SOUR_FID & r.SOUR_LN == r1_1A.SOUR_LN).First().SOUR_CATE = "TEFL";
-                    // OrderBy SOUR_LN ascending followed by FirstOrDefault picks the first row of
-                    // the file before this one, not the row directly before it.
-                    var oR1 = SOURCE_TBLs.Where(r => r.SOUR_FID == r1_1A.SOUR_FID & r.SOUR_LN < r1_1A.SOUR_LN).OrderBy(r => r.SOUR_FID).ThenBy(r => r.SOUR_LN).FirstOrDefault();
+                    // Ordering by SOUR_LN descending followed by FirstOrDefault picks the row
+                    // directly before this one.
+                    var oR1 = SOURCE_TBLs.Where(r => r.SOUR_FID == r1_1A.SOUR_FID & r.SOUR_LN < r1_1A.SOUR_LN).OrderBy(r => r.SOUR_FID).ThenByDescending(r => r.SOUR_LN).FirstOrDefault();
                     if (oR1 is not null) oR1.SOUR_CATE = "TEFL";
                     oR1 = SOURCE_TBLs.Where(r => r.SOUR_FID == r1_1A.SOUR_FID & r.SOUR_LN > r1_1A.SOUR_LN).OrderBy(r => r.SOUR_FID).ThenBy(r => r.SOUR_LN).FirstOrDefault();
                     if (oR1 is not null) oR1.SOUR_CATE = "TEFL";
@@ -832,7 +832,7 @@ namespace S_Gen
                 {
                     // Both the fluid option and the line option must be in -89..-80. For example,
                     // -83 maps to arr1[3], which is MATL_COMP_83.
-                    if (Convert.ToInt32(config_SGen.COMP_IDF_FLUID) >= -89 & Convert.ToInt32(config_SGen.COMP_IDF_FLUID) <= -80 & Convert.ToInt32(config_SGen.COMP_IDF_LINE) >= -89 & Convert.ToInt32(config_SGen.COMP_IDF_LINE) <= -80)
+                    if (config_SGen.COMP_IDF_FLUID.IsNumeric() && config_SGen.COMP_IDF_LINE.IsNumeric() && Convert.ToInt32(config_SGen.COMP_IDF_FLUID) >= -89 & Convert.ToInt32(config_SGen.COMP_IDF_FLUID) <= -80 & Convert.ToInt32(config_SGen.COMP_IDF_LINE) >= -89 & Convert.ToInt32(config_SGen.COMP_IDF_LINE) <= -80)
                     {
 
                         // A trailing run of asterisks after "%" is stripped from attribute 89
@@ -1681,7 +1681,7 @@ namespace S_Gen
                                                     r32.SOUR_PIPESPEC = save_PIPESPEC;
                                                 }
                                             }
-                                            bRepeat = true;
+                                            bRepeat = r112.SOUR_PIPESPEC is not null;
                                             break;
                                         }
 
@@ -1841,7 +1841,7 @@ namespace S_Gen
                             int IEach = (query113 > 0) ? query113 : (from r in SOURCE_TBLs where r.SOUR_FID == r125.SOUR_FID && r.SOUR_LN > r125.SOUR_LN && r.SOUR_LINENO != r125.SOUR_LINENO select r.SOUR_LN).Max();
 
                             var query115 = from r in SOURCE_TBLs
-                                           where r.SOUR_FID == r125.SOUR_FID && r.SOUR_LN == IEach
+                                           where r.SOUR_FID == r125.SOUR_FID && (r.SOUR_LN == IEach || r.SOUR_LN == r125.SOUR_LN)
                                            select r;
 
                             foreach (var r126 in query115)
