@@ -163,7 +163,7 @@ namespace S_Gen
                             // under this header are stored with the category "PIPELINE-REFERENCE"
                             // and not with the full line.
                             s1_1 = "PIPELINE-REFERENCE";
-                            if (ActID.ToInt32() == 1)
+                            if (ActID.ToInt32() == 1 || ActID.ToInt32() == 0)
                             {
                                 mLINEID[iD3] = l1_1A;
                             }
@@ -459,7 +459,7 @@ namespace S_Gen
 
                 // Every row of a component whose ITEM-CODE and quote-stripped ITEM-DESCRIPTION
                 // both match this pair gets the same SOUR_MATL_ID as the material entry.
-                var colz3 = from r1 in SOURCE_TBLs.Where(r => r.SOUR_CONTENTS.StartsWith("ITEM-CODE ") && r.SOUR_CONTENTS.Replace("ITEM-CODE ", "").Trim() == r4.MATL_ITEM_CODE)
+                var colz3 = from r1 in SOURCE_TBLs.Where(r => r.SOUR_FID == r4.MATL_FID && r.SOUR_CONTENTS.StartsWith("ITEM-CODE ") && r.SOUR_CONTENTS.Replace("ITEM-CODE ", "").Trim() == r4.MATL_ITEM_CODE)
                             join r2 in SOURCE_TBLs.Where(r => r.SOUR_CONTENTS.StartsWith("ITEM-DESCRIPTION") && r.SOUR_CONTENTS.Replace("ITEM-DESCRIPTION", "").Trim().Replace("'", "") == r4.MATL_DESC)
                             on new { r1.SOUR_FID, r1.SOUR_COMP_NO } equals new { r2.SOUR_FID, r2.SOUR_COMP_NO }
                             select new { r1.SOUR_FID, r1.SOUR_COMP_NO };
@@ -1310,13 +1310,13 @@ namespace S_Gen
                 {
                     iD3 = r1.FILE_ID;
                     // Splits each file's line ID into fields with the delimiter. A fluid or serial
-                    // index past the end falls back to the last field. The area index is not
-                    // bounds-checked. A file with no line ID leaves a null entry here.
+                    // index past the end falls back to the last field, and so does an area index
+                    // past the end. A file with no line ID leaves a null entry here.
                     z = mLINEID[iD3].Split2(selDelim);
 
                     r1.FLUID = flu.ToInt32() < z.Count() ? z[flu.ToInt32()] : z.Last();
                     r1.SERIAL = ser.ToInt32() < z.Count() ? z[ser.ToInt32()] : z.Last();
-                    if (IsAreaUsedAsKey) r1.AREA = z[are.ToInt32()];
+                    if (IsAreaUsedAsKey) r1.AREA = are.ToInt32() < z.Count() ? z[are.ToInt32()] : z.Last();
 
                     // When fluid and serial share one field and splitting is on, that field is cut
                     // by start and length positions, together with the area when the area uses the
