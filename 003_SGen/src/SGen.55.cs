@@ -254,7 +254,7 @@ namespace S_Gen
 
 				if (q91.Count() == 1)
 				{
-					var seg = REF_REST_TBLs.Where(r => r.REST_NODE == grp.REST_NODE && r.REST_CCOMP_NO == grp.REST_REF_FID && r.REST_MCOMP_TYPE == 0);
+					var seg = REF_REST_TBLs.Where(r => r.REST_NODE == grp.REST_NODE && r.REST_REF_FID == grp.REST_REF_FID && r.REST_MCOMP_TYPE == 0);
 					foreach (var r in seg)
 					{
 						r.REST_MCOMP_NO = q91.First().EL_REF_COMP_NO.Value;
@@ -285,7 +285,7 @@ namespace S_Gen
 
 				if (q91.Count() == 1)
 				{
-					var seg = REF_REST_TBLs.Where(r => r.REST_NODE == grp.REST_NODE && r.REST_CCOMP_NO == grp.REST_REF_FID && r.REST_MCOMP_TYPE == 0);
+					var seg = REF_REST_TBLs.Where(r => r.REST_NODE == grp.REST_NODE && r.REST_REF_FID == grp.REST_REF_FID && r.REST_MCOMP_TYPE == 0);
 					foreach (var r in seg)
 					{
 						r.REST_MCOMP_NO = q91.First().EL_REF_COMP_NO.Value;
@@ -316,7 +316,7 @@ namespace S_Gen
 			{
 				num++;
 
-				var seg = REF_REST_TBLs.Where(r => r.REST_MCOMP_NO == r4.NODE1 || r.REST_MCOMP_NO == r4.NODE2).Select(r => r);
+				var seg = REF_REST_TBLs.Where(r => r.REST_NODE == r4.NODE1 || r.REST_NODE == r4.NODE2).Select(r => r);
 
 				foreach (var r in seg)
 				{
