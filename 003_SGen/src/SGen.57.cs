@@ -149,7 +149,7 @@ namespace S_Gen
                             var elem = CII_EL_TBLs.Where(c => c.EL_FROM == nODE1).FirstOrDefault();
                             if (elem != null)
                             {
-                                elem.EL_FROM = nODE1;
+                                elem.EL_FROM = nODE0;
                             }
                         }
                         else if (MyFunctions.Dis(r.X3, r.Y3, r.Z3, x, y, z) < 0.5 * olet.EL_OD)
@@ -163,10 +163,10 @@ namespace S_Gen
                                 coor.COOR_Y = y;
                                 coor.COOR_Z = z;
                             }
-                            var elem = CII_EL_TBLs.Where(c => c.EL_TO == nODE0).FirstOrDefault();
+                            var elem = CII_EL_TBLs.Where(c => c.EL_FROM == nODE1).FirstOrDefault();
                             if (elem != null)
                             {
-                                elem.EL_FROM = nODE3;
+                                elem.EL_FROM = nODE0;
                             }
                         }
                         else
@@ -205,7 +205,7 @@ namespace S_Gen
                         else
                         {
                             // First half: the run now ends at the junction.
-                            var eles = CII_EL_TBLs.Where(r1 => r1.EL_FROM == r.EL_FROM);
+                            var eles = CII_EL_TBLs.Where(r1 => r1.EL_ID == r.EL_ID);
                             foreach (var r1 in eles)
                             {
                                 r1.EL_TO = nODE0;
