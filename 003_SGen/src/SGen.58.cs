@@ -17,6 +17,7 @@ namespace S_Gen
             var units_co_ords = config_SGen.UNITS_PCF_CO_ORDS.ToUpper();
 
             int E = 0;
+            object prevEL_ID = null;
             string reftYPE = "";
 
             string rREF_TAG = "";
@@ -45,6 +46,10 @@ namespace S_Gen
                                orderby r1.EL_ID
                                select new { r1.EL_ID, r1.EL_REF_CLASS, r1.EL_REF_COMP_NO, r1.EL_REF_PSIZE, r1.EL_REF_RBL, r1.EL_REF_AVAIL, WEIGHT = r3 != null ? r3.SOUR_CONTENTS : "0", ITEM_CODE = r4 != null ? r4.ITEM_CODE : r4B != null ? r4B.ITEM_CODE : "", SKEY = r5?.SOUR_CONTENTS, TAG = r6?.SOUR_CONTENTS, MATL_DESC2 = r7?.MATL_DESC, MATL_RATI = r7 != null ? r7.MATL_RATI : 0, RIGI_TBL = r8 }))
             {
+                // Only the first combination of an element is used.
+                if (prevEL_ID != null && prevEL_ID.Equals(r.EL_ID)) continue;
+                prevEL_ID = r.EL_ID;
+
                 reftYPE = r.EL_REF_CLASS;
                 string rREF_DESC = (r.MATL_DESC2 ?? "");
                 string rREF_TAGNO = (r.TAG ?? "").Replace("TAG ", "").Replace("$", "-").Trim();
