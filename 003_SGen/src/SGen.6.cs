@@ -286,7 +286,7 @@ namespace S_Gen
                 // the pipe run.
                 foreach (var rec in CII_EL_TBLs.OrderBy(r => r.EL_ID))
                 {
-                    if (rec.EL_REF_LINENO != null && rec.EL_REF_LINENO != "")
+                    if (rec.EL_REF_LINENO != null && rec.EL_REF_LINENO != "" && rec.EL_REF_LINENO != "UNKNOWN")
                     {
                         Rec_EL_REF_LINENO = rec.EL_REF_LINENO;
                         Rec_EL_REF_AREA = rec.EL_REF_AREA;
