@@ -284,10 +284,10 @@ namespace S_Gen
                     dFLAN_CONTENTS[11] = r1_1.FLAN_SY5;
                     dFLAN_CONTENTS[12] = r1_1.FLAN_SY6;
                     dFLAN_CONTENTS[13] = r1_1.FLAN_SY7;
-                    // Cells 13 and 14 both take FLAN_SY7, so the third line repeats that value and
-                    // then prints SY8 and SY9.
-                    dFLAN_CONTENTS[14] = r1_1.FLAN_SY7;
-                    dFLAN_CONTENTS[15] = r1_1.FLAN_SY8;
+                    // Cells 13 to 15 take FLAN_SY7 to FLAN_SY9, and the third line prints them in
+                    // that order.
+                    dFLAN_CONTENTS[14] = r1_1.FLAN_SY8;
+                    dFLAN_CONTENTS[15] = r1_1.FLAN_SY9;
                     dFLAN_CONTENTS[16] = r1_1.FLAN_SY9;
                     // Cell 6 is skipped; the first line carries five values and the second starts
                     // from cell 7.
