@@ -35,7 +35,7 @@ namespace S_Gen
             else
             {
 
-                foreach (var r1 in CII_EQNL_TBLs.OrderBy(r => r.EQNL_ID).Select(r => r.EQNL_ID))
+                foreach (var r1 in CII_EQNL_TBLs.Select(r => r.EQNL_ID).Distinct().OrderBy(id => id))
                 {
                     // The loop runs only twice, for line keys 1 and 4. When no row has that key, s
                     // stays all zero and three lines of zeros are still written. So each EQNL_ID
