@@ -421,7 +421,7 @@ namespace S_Gen
                             boolSearch = true;
                         }
 
-                        break;
+                        return boolSearch;
 
                     default:
                         strConnect_LDT = "";
