@@ -131,9 +131,9 @@ namespace S_Gen
                             double oThk = MyFunctions.PipeThk_mm_JIS(s.PIPE_PSIZE.PSize_NPS(), s.PIPE_PSCH);
                             if (oThk > 0)
                             {
-                                // The JIS table returns mm. Only PIPE_UNIT_L equal to IN (any
-                                // case) is converted, e.g. 6.02 mm becomes 0.237 in.
-                                if (s.PIPE_UNIT_L.ToUpper() == "IN") oThk = oThk / 25.4;
+                                // The JIS table returns mm. Only PIPE_UNIT_L equal to IN or INCH
+                                // (any case) is converted, e.g. 6.02 mm becomes 0.237 in.
+                                if (s.PIPE_UNIT_L.ToUpper() == "IN" || s.PIPE_UNIT_L.ToUpper() == "INCH") oThk = oThk / 25.4;
                                 s.PIPE_PTHK = oThk;
                             }
                         }
