@@ -116,6 +116,7 @@ namespace S_Gen
                         pREdir.COOR_X = item.COOR_X + item.EL_DX;
                         pREdir.COOR_Y = item.COOR_Y + item.EL_DY;
                         pREdir.COOR_Z = item.COOR_Z + item.EL_DZ;
+                        if (pREdir.COOR_X == 0 && pREdir.COOR_Y == 0 && pREdir.COOR_Z == 0) pREdir.COOR_X = 0.0000000001;
                         // Near-vertical elements (|VY| >= 0.99) are skipped because their
                         // horizontal projection is close to zero and would not normalize into a
                         // usable direction.
@@ -138,6 +139,7 @@ namespace S_Gen
                         pREdir.COOR_X = item.COOR_X - item.EL_DX;
                         pREdir.COOR_Y = item.COOR_Y - item.EL_DY;
                         pREdir.COOR_Z = item.COOR_Z - item.EL_DZ;
+                        if (pREdir.COOR_X == 0 && pREdir.COOR_Y == 0 && pREdir.COOR_Z == 0) pREdir.COOR_X = 0.0000000001;
                         if (item.EL_REF_VY.Abs() < 0.99)
                         {
                             pREdir.COOR_VH = new System.Windows.Media.Media3D.Vector3D(item.EL_REF_VX, 0, item.EL_REF_VZ);
