@@ -403,11 +403,12 @@ namespace S_Gen
 
         /// <summary>
         /// Rebuilds CII_NOZZ_TBLs from the nozzle blocks that follow the material code lines in "#$
-        /// MISCEL_1". With no nozzles it returns before clearing, so rows from an earlier call
-        /// remain.
+        /// MISCEL_1". With no nozzles the list is cleared and it returns, so no rows from an
+        /// earlier call remain.
         /// </summary>
         public void TableFill_CII_NOZZLE_FROM_CII (double SOURCE_VER, int nUMELT, int nUMNOZ)
         {
+            CII_NOZZ_TBLs.Clear ();
             if (nUMNOZ == 0)
                 return;
 
