@@ -18,8 +18,9 @@ namespace S_Gen
         /// </summary>
         public void TableFill_CII_HGRDATA_FROM_CII(double sOURCE_VER, int nUMELT, int nUMNOZ, int nOHGRS)
         {
-            // Returns before Clear, so with no hangers the rows from a previous call stay in
-            // place.
+            // Rows from a previous call are cleared first, so with no hangers the table ends
+            // empty.
+            CII_HGRD_TBLs.Clear();
             if (nOHGRS == 0) return;
 
             // Rows are rebuilt on every call. All later blocks write by index into the rows
@@ -456,13 +457,15 @@ namespace S_Gen
                             // layout.
                             string sQL = "Select Count(*) from LINE_SPEC_TBL Where PSIZE <> '-1' And Len(PSIZE) = 2";
                             OleDbCommand oleDbCommand = new OleDbCommand(sQL, connDB_PrjSpecDB);
-                            // The warning is shown, but the open connection is still returned.
+                            // The warning is shown, the connection is closed and null is returned.
                             if ((int)oleDbCommand.ExecuteScalar() > 0)
                             {
                                 string msg = "Project Spec DB, [" + System.IO.Path.GetFileName(config_SGen.PRJSPEC_MDB_PATH) + "] is superseded format.";
                                 msg += "\rSo, it cannot be used.";
                                 msg += "\r\rConsult lead stress engineer.";
                                 System.Windows.Forms.MessageBox.Show(msg, "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+                                connDB_PrjSpecDB.Close();
+                                connDB_PrjSpecDB = null;
                             }
                         }
                         catch (Exception)
