@@ -65,7 +65,7 @@ namespace S_Gen
                     // existing node instead of adding one.
                     if (Math.Abs(EQ_TBL.EQ_NOZ_Y0 - noz.NOZ_TBL.EQ_NOZ_Y3) < dis)
                     {
-                        EQ_TBL.EQ_NOZ_NODE = EQ_TBL.EQ_NOZ_NODE3;
+                        EQ_TBL.EQ_NOZ_NODE = noz.NOZ_TBL.EQ_NOZ_NODE3;
                         nODE_A = EQ_TBL.EQ_NOZ_NODE;
 
                         sEGM_MEMO = "-" + noz.NOZ_TBL.EQ_NOZ_NODE3.ToString() + "-";
@@ -213,10 +213,11 @@ namespace S_Gen
                     }
                     else if (EQ_TBL.EQ_NOZ_Y0 > noz.NOZ_TBL.EQ_NOZ_Y3)
                     {
-                        if (EQ_TBL.EQ_NOZ_NODE != 0)
+                        if (EQ_TBL.EQ_NOZ_NODE == 0)
                         {
                             cOOR_NODE += 10;
                             EQ_TBL.EQ_NOZ_NODE = cOOR_NODE;
+                            nODE_A = EQ_TBL.EQ_NOZ_NODE;
                             sGen.CII_COOR_TBLs.Add(new CII_COOR_TBL
                             {
                                 COOR_NODE = cOOR_NODE,
