@@ -177,7 +177,8 @@ namespace S_Gen
             // 3.2 Fill missing node names into CII_NODENAME_TBL
             foreach (var r2_1C in rs3.Where(r => r.NODE_FROM1 != r.NODE_FROM2 || r.NODE_TO1 != r.NODE_TO2).ToList())
             {
-                if (r2_1C.EL_NNAMEAUX == 0)
+                var rEL = CII_EL_TBLs.First(r1 => r1.EL_ID == r2_1C.EL_ID);
+                if (rEL.EL_NNAMEAUX == 0)
                 {
                     i++;
                     CII_NODENAME_TBLs.Add(new CII_NODENAME_TBL());
@@ -192,19 +193,18 @@ namespace S_Gen
                         CII_NODENAME_TBLs.Last().NNAM_NODE_TO = r2_1C.NODE_TO2;
                         CII_NODENAME_TBLs.Last().NNAM_TO = r2_1C.NAME_NAME_TO;
                     }
-                    var rEL = CII_EL_TBLs.First(r1 => r1.EL_ID == r2_1C.EL_ID);
                     rEL.EL_NNAMEAUX = i;
                 }
                 else
                 {
-                    var rNN = CII_NODENAME_TBLs.First(rx => rx.NNAM_ID == r2_1C.EL_NNAMEAUX);
+                    var rNN = CII_NODENAME_TBLs.First(rx => rx.NNAM_ID == rEL.EL_NNAMEAUX);
                     // Only blank ends are filled, so names already set are never overwritten.
-                    if (r2_1C.NODE_FROM1 == 0 && r2_1C.NODE_FROM2 != 0)
+                    if (rNN.NNAM_NODE_FROM == 0 && r2_1C.NODE_FROM2 != 0)
                     {
                         rNN.NNAM_NODE_FROM = r2_1C.NODE_FROM2;
                         rNN.NNAM_FROM = r2_1C.NAME_NAME_FROM;
                     }
-                    if (r2_1C.NODE_TO1 == 0 && r2_1C.NODE_TO2 != 0)
+                    if (rNN.NNAM_NODE_TO == 0 && r2_1C.NODE_TO2 != 0)
                     {
                         rNN.NNAM_NODE_TO = r2_1C.NODE_TO2;
                         rNN.NNAM_TO = r2_1C.NAME_NAME_TO;
