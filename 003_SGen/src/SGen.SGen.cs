@@ -73,11 +73,11 @@ namespace S_Gen
                 else
                 {
                     // Without an ITEM-DESCRIPTION, the rating comes from the material reference
-                    // table: the first row whose file id and item code match any ITEM-CODE or
-                    // MATERIAL-IDENTIFIER line. The match is not limited to this pipe's component
+                    // table: the first row whose file id and item code match an ITEM-CODE or
+                    // MATERIAL-IDENTIFIER line. The match is limited to this pipe's component
                     // number.
-                    var cat = SOURCE_TBLs.Where(r => r.SOUR_CONTENTS.StartsWith("ITEM-CODE ")).Select(r => new { SOUR_COMP_NO = r.SOUR_COMP_NO, SOUR_FID = r.SOUR_FID, SOUR_MATL_ID = r.SOUR_MATL_ID, ITEM_CODE = r.SOUR_CONTENTS.Replace("ITEM-CODE ", "").Trim() });
-                    var matdesc = SOURCE_TBLs.Where(r => r.SOUR_CONTENTS.StartsWith("MATERIAL-IDENTIFIER ")).Select(r => new { SOUR_COMP_NO = r.SOUR_COMP_NO, SOUR_FID = r.SOUR_FID, SOUR_MATL_ID = r.SOUR_MATL_ID, ITEM_CODE = r.SOUR_CONTENTS.Replace("MATERIAL-IDENTIFIER ", "").Trim() });
+                    var cat = SOURCE_TBLs.Where(r => r.SOUR_CONTENTS.StartsWith("ITEM-CODE ") && r.SOUR_COMP_NO == item.EL_REF_COMP_NO).Select(r => new { SOUR_COMP_NO = r.SOUR_COMP_NO, SOUR_FID = r.SOUR_FID, SOUR_MATL_ID = r.SOUR_MATL_ID, ITEM_CODE = r.SOUR_CONTENTS.Replace("ITEM-CODE ", "").Trim() });
+                    var matdesc = SOURCE_TBLs.Where(r => r.SOUR_CONTENTS.StartsWith("MATERIAL-IDENTIFIER ") && r.SOUR_COMP_NO == item.EL_REF_COMP_NO).Select(r => new { SOUR_COMP_NO = r.SOUR_COMP_NO, SOUR_FID = r.SOUR_FID, SOUR_MATL_ID = r.SOUR_MATL_ID, ITEM_CODE = r.SOUR_CONTENTS.Replace("MATERIAL-IDENTIFIER ", "").Trim() });
                     var rstd =
                         (from r1 in REF_MATL_TBLs
                          join r2A in cat on new { MATL_FID = r1.MATL_FID, ITEM_CODE = r1.MATL_ITEM_CODE } equals new { MATL_FID = r2A.SOUR_FID, ITEM_CODE = r2A.ITEM_CODE } into r2AD
@@ -646,9 +646,9 @@ namespace S_Gen
                 from r1A in SOURCE_TBLs.Where(r => r.SOUR_NODE_TYPE == 1 && flanged_TEE_CompNos.Contains(r.SOUR_COMP_NO))
                 join r1B in SOURCE_TBLs.Where(r => r.SOUR_NODE_TYPE == 2) on r1A.SOUR_COMP_NO equals r1B.SOUR_COMP_NO
                 join r1C in SOURCE_TBLs.Where(r => r.SOUR_NODE_TYPE == 4) on r1A.SOUR_COMP_NO equals r1C.SOUR_COMP_NO
-                join r2A in CII_EL_TBLs on new { COMP_NO = r1A.SOUR_COMP_NO, NODE = r1A.SOUR_NODE.Value } equals new { COMP_NO = r2A.EL_REF_COMP_NO.Value, NODE = r2A.EL_FROM }
-                join r2B in CII_EL_TBLs on new { COMP_NO = r1B.SOUR_COMP_NO, NODE = r1B.SOUR_NODE.Value } equals new { COMP_NO = r2B.EL_REF_COMP_NO.Value, NODE = r2B.EL_TO }
-                join r2C in CII_EL_TBLs on new { COMP_NO = r1C.SOUR_COMP_NO, NODE = r1C.SOUR_NODE.Value } equals new { COMP_NO = r2C.EL_REF_COMP_NO.Value, NODE = r2C.EL_TO }
+                join r2A in CII_EL_TBLs.Where(r => r.EL_REF_COMP_NO.HasValue) on new { COMP_NO = r1A.SOUR_COMP_NO, NODE = r1A.SOUR_NODE.Value } equals new { COMP_NO = r2A.EL_REF_COMP_NO.Value, NODE = r2A.EL_FROM }
+                join r2B in CII_EL_TBLs.Where(r => r.EL_REF_COMP_NO.HasValue) on new { COMP_NO = r1B.SOUR_COMP_NO, NODE = r1B.SOUR_NODE.Value } equals new { COMP_NO = r2B.EL_REF_COMP_NO.Value, NODE = r2B.EL_TO }
+                join r2C in CII_EL_TBLs.Where(r => r.EL_REF_COMP_NO.HasValue) on new { COMP_NO = r1C.SOUR_COMP_NO, NODE = r1C.SOUR_NODE.Value } equals new { COMP_NO = r2C.EL_REF_COMP_NO.Value, NODE = r2C.EL_TO }
                 join r3A in CII_COOR_TBLs on r1A.SOUR_NODE equals (int?)r3A.COOR_NODE
                 join r3B in CII_COOR_TBLs on r1B.SOUR_NODE equals (int?)r3B.COOR_NODE
                 join r3C in CII_COOR_TBLs on r1C.SOUR_NODE equals (int?)r3C.COOR_NODE
