@@ -241,7 +241,7 @@ namespace S_Gen
                             RULE_D_LEN_OPT = items[11].Trim(),
                             RULE_D_LEN_COMP = items[12].Trim(),
                             RULE_D_CLASSOPT = items[13].Trim(),
-                            RULE_RUN_VS_DUMMY = items[EL_PRITERO.IsZUp ? 15 : 14].Replace("\"", "").Trim(),
+                            RULE_RUN_VS_DUMMY = items[14].Replace("\"", "").Trim(),
                             RULE_ISINCLUDESPAD = items[15].Trim().ToBool(),
                             RULE_MUFORSPAD = items[16].Trim().ToDouble()
                         });
@@ -363,11 +363,11 @@ namespace S_Gen
                     dataAdopter.UpdateCommand = commandBuilder.GetUpdateCommand();
                     dataAdopter.Update(dataTable);
                 }
-                catch
+                catch (Exception ex)
                 {
                     // Only a RULE_TYPE_DESC or RULE_TYPE over 40 characters, or a
-                    // RULE_RUN_VS_DUMMY over 255, produces a message. Any other failure leaves
-                    // errMsg empty.
+                    // RULE_RUN_VS_DUMMY over 255, produces this message. Any other failure
+                    // reports the exception message.
                     if (PRJ_REST_MAPP_TBLs.Where(r => (r.JOBNO == jobno && r.RULE_TYPE_DESC.Length > 40) || r.RULE_TYPE.Length > 40 || r.RULE_RUN_VS_DUMMY.Length > 255).Count() > 0)
                     {
                         errMsg = "Sorry! the database format for user data saving has been changed.";
@@ -377,6 +377,10 @@ namespace S_Gen
                         errMsg += "\r\n(Step-3) Restart S-Gen# and try again.";
                         errMsg += "\r\n\r\nIf you see this message again, please consult S-Gen# admin.";
                         System.Diagnostics.Process.Start(config_SGen.DFOLDER_MDB);
+                    }
+                    else
+                    {
+                        errMsg = ex.Message;
                     }
                 }
             }
@@ -441,8 +445,9 @@ namespace S_Gen
                    dataAdopter.UpdateCommand = commandBuilder.GetUpdateCommand();
                     dataAdopter.Update(dataTable);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    errMsg = ex.Message;
                 }
             }
         }
