@@ -141,7 +141,7 @@ namespace S_Gen
 
                 var lts1 = CII_EL_TBLs.Where(r => r.EL_ID != r2.EL_ID && r.EL_RBAUX == 0 && r.EL_FROM == r2.EL_TO);
 
-                if (lts1.Count() == 1)
+                if (lts1.Count() == 1 && !list.Contains(r2))
                 {
                     list.Add(r2);
                 }
