@@ -210,6 +210,7 @@ namespace S_Gen
                         case "300":
                         case "600":
                         case "800":
+                        case "900":
                         case "1500":
                         case "2500":
                         case "4500":
@@ -258,13 +259,14 @@ namespace S_Gen
                 }
                 else if (D31[i].InStr("LB") != 0)//NumberLB
                 {
-                    B31 = D31[i].Replace("LB", "");
+                    B31 = D31[i].Replace("LB", "").Trim();
                     switch (B31)
                     {
                         case "150":
                         case "300":
                         case "600":
                         case "800":
+                        case "900":
                         case "1500":
                         case "2500":
                         case "4500":
