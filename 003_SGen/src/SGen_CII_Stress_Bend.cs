@@ -33,14 +33,16 @@ namespace S_Gen
 
                     // Skips the category header row itself and keeps source line order, so BEND_ID
                     // runs 1..n in file order.
-                    foreach (var row in SOURCE_TBLs.Where(r => r.SOUR_CATE == cATE && !r.SOUR_CONTENTS.EndsWith(cATE)).OrderBy(r => r.SOUR_LN))
+                    // Each bend spans 3 source lines, or 2 for version 5.2 and earlier.
+                    var bendRows = SOURCE_TBLs.Where(r => r.SOUR_CATE == cATE && !r.SOUR_CONTENTS.EndsWith(cATE)).OrderBy(r => r.SOUR_LN).ToList();
+                    foreach (var row in bendRows.Where((r, k) => k % (CII_SOURCE_VER <= 5.2 ? 2 : 3) == 0))
                     {
                         nr++;
                         CII_BEND_TBLs.Add(new CII_BEND_TBL());
                         var rowB = CII_BEND_TBLs[CII_BEND_TBLs.Count - 1];
                         for (var i = 1; i <= 2; i++)
                         {
-                            unit = row.SOUR_CONTENTS;
+                            unit = bendRows[bendRows.IndexOf(row) + i - 1].SOUR_CONTENTS;
                             rowB.BEND_ID = nr;
                             SGen_Functions.Get6Val(unit, ref dataValue, ref dataType, ref dataAngle1, ref dataNode1, ref dataAngle2, ref dataNode2);
                             switch (i)
@@ -181,6 +183,7 @@ namespace S_Gen
                                                           BEND_NODE = a.a.a.r1.EL_TO,
                                                           a.a.a.r1.EL_OD,
                                                           SEGM_MEMO = a.a.r3.SEGM_MEMO,
+                                                          a.r4.BEND_ID,
                                                           a.r4.BEND_DEG,
                                                           a.r4.BEND_R,
                                                           P0 = new System.Windows.Media.Media3D.Point3D(a.a.a.r2.COOR_X, a.a.a.r2.COOR_Y, a.a.a.r2.COOR_Z),
@@ -240,7 +243,7 @@ namespace S_Gen
 
                         if (at > 0)
                         {
-                            var bendsMatch = CII_BEND_TBLs.Where(r => r.BEND_CONN == "W" && r.BEND_ID == seg.BEND_NODE).FirstOrDefault();
+                            var bendsMatch = CII_BEND_TBLs.Where(r => r.BEND_CONN == "W" && r.BEND_ID == seg.BEND_ID).FirstOrDefault();
                             if (bendsMatch is not null)
                             {
                                 bendsMatch.BEND_TYPE = at;
