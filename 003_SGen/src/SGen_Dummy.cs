@@ -265,6 +265,9 @@ namespace S_Gen
                         case "+X":
                             varREST_TYPE = 13;
                             break;
+                        case "+Y":
+                            varREST_TYPE = 14;
+                            break;
                         case "+Z":
                             varREST_TYPE = 15;
                             break;
@@ -277,8 +280,14 @@ namespace S_Gen
                         case "-Z":
                             varREST_TYPE = 18;
                             break;
+                        case "XROD":
+                            varREST_TYPE = 27;
+                            break;
                         case "YROD":
                             varREST_TYPE = 28;
+                            break;
+                        case "ZROD":
+                            varREST_TYPE = 29;
                             break;
                         case "+XROD":
                             varREST_TYPE = 30;
