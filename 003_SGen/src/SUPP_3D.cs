@@ -133,10 +133,10 @@ namespace S_Gen
 				double x = V1.X;
 				double y = V1.Y;
 				double z = V1.Z;
-				angleX = Math.Acos(Vector3D.DotProduct(zAxis, new Vector3D(0.0, y, Math.Pow(Math.Pow(x, 2.0) + Math.Pow(z, 2.0), 0.5)))) * 180.0 / Math.PI;
+				angleX = -Math.Atan2(y, Math.Pow(Math.Pow(x, 2.0) + Math.Pow(z, 2.0), 0.5)) * 180.0 / Math.PI;
 				Vector3D horizontal = new Vector3D(V1.X, 0.0, V1.Z);
 				horizontal.Normalize();
-				angleY = Math.Acos(Vector3D.DotProduct(zAxis, horizontal)) * 180.0 / Math.PI;
+				angleY = Math.Atan2(horizontal.X, horizontal.Z) * 180.0 / Math.PI;
 			}
 			// With both angles zero, any earlier Transform on the box stays.
 			if (angleX != 0.0 || !(angleY == 0.0))
