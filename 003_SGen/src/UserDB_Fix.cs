@@ -168,7 +168,8 @@ namespace S_Gen
 				// Only a 30-character column is widened, so a second run changes nothing.
 				if (col.DefinedSize == 30)
 				{
-					col.DefinedSize = 255;
+					object recordsAffected;
+					connection.Execute("ALTER TABLE USER_REST_TBL ALTER COLUMN REST_TYPE_STR TEXT(255)", out recordsAffected);
 				}
 
 				connection.Close();
