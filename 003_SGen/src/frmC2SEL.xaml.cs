@@ -156,9 +156,9 @@ namespace S_Gen
 
             //2nd priority in checking folder : COADE CAESAR II Settings key
 
-            _keyPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\COADE, Inc.\CAESAR II\Settings";
-            // This full hive path is opened under CurrentUser, not LocalMachine.
-            key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(_keyPath);
+            _keyPath = @"SOFTWARE\COADE, Inc.\CAESAR II\Settings";
+            // This path is opened under LocalMachine.
+            key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(_keyPath);
             if (key != null)
             {
                 var valueObj = key.GetValue("InstallDirPath");
@@ -332,10 +332,12 @@ namespace S_Gen
                     }
                     if (sameExist == false)
                     {
-                        // Added to the list, but lstC2 shows a projection built in FindC2Versions.
-                        // Refresh re-reads that projection, so the new entry may not appear or be
-                        // selectable.
+                        // Added to the list, and lstC2 is given a fresh projection of it so the
+                        // new entry appears and is selected.
                         iecho_Paths_Vers.Add((tmpPath, tmpArr[tmpArr.Length - 2]));
+                        lstC2.ItemsSource = iecho_Paths_Vers.Select(r => r.Item2).ToList();
+                        lstC2.SelectedIndex = iecho_Paths_Vers.Count - 1;
+                        cmdYes.IsEnabled = true;
                         lstC2.Items.Refresh();
                         sGen.config_SGen.IECHO_PATH = tmpPath;
                     }
