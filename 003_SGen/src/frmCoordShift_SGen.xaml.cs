@@ -249,7 +249,21 @@ namespace S_Gen
 
             // OK is enabled only when every field parses and at least one new value differs from
             // its current value.
-            if (lblEast.Text.IsNumeric() && lblNorth.Text.IsNumeric() && lblEL.Text.IsNumeric() && txtEast.Text.IsNumeric() && txtNorth.Text.IsNumeric() && txtEL.Text.IsNumeric())
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch)
+            {
+                try
+                {
+                    cmdOK.IsEnabled = txtEast.Text.Trim() != "" && txtNorth.Text.Trim() != "" && txtEL.Text.Trim() != "" &&
+                        (Math.Abs(lblEast.Text.ToInch2() - txtEast.Text.ToInch2()) +
+                        Math.Abs(lblNorth.Text.ToInch2() - txtNorth.Text.ToInch2()) +
+                        Math.Abs(lblEL.Text.ToInch2() - txtEL.Text.ToInch2())) > (0);
+                }
+                catch (Exception)
+                {
+                    cmdOK.IsEnabled = false;
+                }
+            }
+            else if (lblEast.Text.IsNumeric() && lblNorth.Text.IsNumeric() && lblEL.Text.IsNumeric() && txtEast.Text.IsNumeric() && txtNorth.Text.IsNumeric() && txtEL.Text.IsNumeric())
             {
 
                 if (
