@@ -42,6 +42,14 @@ namespace S_Gen
             Close();
         }
 
+        private string EquipmentFolder()
+        {
+            string tDir = sGen.DFolder_MDB;
+            if (sGen.config_SGen.DFOLDER_SERVER_AVAIL.ToBool() && Directory.Exists(sGen.config_SGen.DFOLDER_SERVER))
+                tDir = sGen.config_SGen.DFOLDER_SERVER;
+            return tDir + @"\" + sGen.JOBNO;
+        }
+
         /// <summary>
         /// Index 0 is "New Equipment". Any other entry is a saved .EQ file whose type and direction
         /// are pre-filled into the combos.
@@ -51,7 +59,7 @@ namespace S_Gen
             if (cmbEQ_NAME.SelectedIndex > 0)
             {
                 string fileName = cmbEQ_NAME.SelectedItem as string;
-                string eqFile = sGen.DFolder_MDB + @"\" + sGen.JOBNO + @"\" + fileName + ".EQ";
+                string eqFile = EquipmentFolder() + @"\" + fileName + ".EQ";
                 string[] Lines = File.ReadAllLines(eqFile, System.Text.Encoding.UTF8);
                 string LTAG = "";
                 string LvAL = "";
@@ -146,7 +154,7 @@ namespace S_Gen
             }
             else
             {
-                if (cmbEQ_TYPE.SelectedIndex == 1 && cmbEQ_DIR.SelectedIndex == -1)
+                if (cmbEQ_TYPE.SelectedIndex > 0 && cmbEQ_DIR.SelectedIndex == -1)
                 {
                     MessageBox.Show("Equipment direction for horizontal vessel to be designated.", "Confirmation", MessageBoxButton.OK, MessageBoxImage.Warning);
                     cmbEQ_DIR.Focus();
@@ -154,7 +162,7 @@ namespace S_Gen
                 }
             }
 
-            string eqFile = sGen.DFolder_MDB + @"\" + sGen.JOBNO + @"\" + EQ_NAME + ".EQ";
+            string eqFile = EquipmentFolder() + @"\" + EQ_NAME + ".EQ";
 
             bool wasCoordinate = false;
 
@@ -533,8 +541,8 @@ namespace S_Gen
                         }
                         else
                         {
-                            // A new nozzle gets no EQ_NOZ_NO here, so it keeps the default. The
-                            // positional renumbering below assigns its number.
+                            // A new nozzle gets a temporary EQ_NOZ_NO here. The positional
+                            // renumbering below assigns its final number.
                             newNozzle++;
 
                             sGen.REF_EQ_TBLs.Add(new REF_EQ_TBL());
@@ -542,6 +550,7 @@ namespace S_Gen
                             var idx = sGen.REF_EQ_TBLs.Last();
 
                             idx.EQ_NAME = EQ_NAME;
+                            idx.EQ_NOZ_NO = i + 1;
                             idx.EQ_NOZ_DESC = eQ_NOZ_DESC;
 
                             idx.EQ_NOZ_NODE = grp.NNAM_NODE;
@@ -621,15 +630,14 @@ namespace S_Gen
                 rr.EQ_NOZ_NO = nozzleIndex;
             }
 
-            // This collects the numbers of unavailable rows whose description matches an available
-            // row, so stale duplicates from a loaded file are dropped. The removal is by number
-            // alone, so every equipment's row with that number, including an anchor when the
-            // number is 0, is removed too.
-            var rs5 = sGen.REF_EQ_TBLs.Where(r => r.EQ_NOZ_AVAIL == true).Join(sGen.REF_EQ_TBLs.Where(r => r.EQ_NOZ_AVAIL == false), r1 => r1.EQ_NOZ_DESC, r2 => r2.EQ_NOZ_DESC, (r1, r2) => r2.EQ_NOZ_NO).ToList();
+            // This collects the unavailable rows whose description matches an available
+            // row, so stale duplicates from a loaded file are dropped. Only those rows
+            // themselves are removed.
+            var rs5 = sGen.REF_EQ_TBLs.Where(r => r.EQ_NOZ_AVAIL == true).Join(sGen.REF_EQ_TBLs.Where(r => r.EQ_NOZ_AVAIL == false), r1 => r1.EQ_NOZ_DESC, r2 => r2.EQ_NOZ_DESC, (r1, r2) => r2).ToList();
 
 
             // Remove 'NOT IN' units
-            sGen.REF_EQ_TBLs.RemoveAll(r => rs5.Contains(r.EQ_NOZ_NO));
+            sGen.REF_EQ_TBLs.RemoveAll(r => rs5.Contains(r));
 
             var eqAc = sGen.REF_EQ_TBLs.Where(r => r.EQ_NOZ_NO == 0 && r.EQ_NOZ_AVAIL && r.EQ_NAME == EQ_NAME)
                                        .Select(r => new { r.EQ_NAME, r.EQ_TYPE, r.EQ_TYPE_NO, r.EQ_DIR, r.EQ_NOZ_X0, r.EQ_NOZ_Y0, r.EQ_NOZ_Z0 })
