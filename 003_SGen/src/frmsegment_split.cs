@@ -68,6 +68,9 @@ namespace S_Gen
             var segm = sGen.Segments.Where(r => r.SEGM_ID == SEGM_ID).First();
             if (!segm.IsSelected)
                 segm.IsSelected = true;
+            // The tees are built once; later activations keep the existing list and meshes.
+            if (tEE_3Ds.Count > 0)
+                return;
             var nodes = segm.ReturnTEENodes();
             // List the tees in the order their nodes appear along the segment, not the order
             // ReturnTEENodes gives them.
