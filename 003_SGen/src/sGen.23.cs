@@ -98,7 +98,7 @@ namespace S_Gen
             int count6 = 0;
 
             // This compares the highest support number in each table, not the row counts.
-            i1 = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL || new int[] { -100, -101,-10 }.Contains( r.EL_REF_FID )).Max(r => r.EL_RESAUX); //Equipment elements are included when counting supports
+            i1 = CII_EL_TBLs.Where(r => r.EL_REF_AVAIL || new int[] { -100, -101,-10 }.Contains( r.EL_REF_FID )).Select(r => r.EL_RESAUX).DefaultIfEmpty().Max(); //Equipment elements are included when counting supports
             // Max throws on an empty sequence, so an empty restraint table counts as 0.
             if (CII_REST_TBLs.Count > 0)
             {
