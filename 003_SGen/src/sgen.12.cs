@@ -231,6 +231,7 @@ namespace S_Gen
                         nVY = aaa.EL_REF_VY * -1;
                         nVZ = aaa.EL_REF_VZ * -1;
                         ReverseElement(aaa.EL_ID);
+                        aaa.EL_REF_SEGNO = sEGM_ID;
                         break;
                     }
                     else
