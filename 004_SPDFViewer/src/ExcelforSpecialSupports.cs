@@ -170,9 +170,8 @@ namespace SPDFViewer
                 int indDlength = -1;
                 int indDClassOption = -1;
                 // The column count comes from the cells present in the first row, and each cell
-                // fills the next slot in its row, so the layout assumes every row has the same
-                // cells in the same order as the header; a row with more cells than the header
-                // overflows the array.
+                // fills the slot of the column named in its cell reference; a cell beyond the
+                // header's columns overflows the array.
                 string[,] strall = new string[rows.Count(), rows.First().Elements<Cell>().Count()];
                 int r = -1;
                 int c = -1;
@@ -182,10 +181,14 @@ namespace SPDFViewer
                     r++;
                     foreach (Cell cell in row.Elements<Cell>())
                     {
-                        // The column index comes from the cell's position in the row, not from its
-                        // cell reference, so a skipped blank cell shifts later values one column
-                        // left.
+                        // The column index comes from the cell reference when present, so a
+                        // skipped blank cell leaves its slot empty; otherwise the next slot is used.
                         c++;
+                        if (cell.CellReference != null && cell.CellReference.HasValue)
+                        {
+                            int refIndex = ColumnIndexOf(cell.CellReference.Value);
+                            if (refIndex >= 0) c = refIndex;
+                        }
                         if (cell.DataType != null)
                         {
                             if (cell.DataType.Value == CellValues.SharedString)
@@ -280,6 +283,17 @@ namespace SPDFViewer
                     }
                 }
             }
+        }
+
+        private static int ColumnIndexOf(string cellReference)
+        {
+            int index = 0;
+            foreach (char ch in cellReference)
+            {
+                if (!char.IsLetter(ch)) break;
+                index = index * 26 + (char.ToUpperInvariant(ch) - 'A' + 1);
+            }
+            return index - 1;
         }
     }
 }
