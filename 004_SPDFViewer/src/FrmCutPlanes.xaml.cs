@@ -219,9 +219,9 @@ namespace SPDFViewer
 
             first = moduleDefineTable.ELs.First();
             last = moduleDefineTable.ELs.Last();
-            moduleDefineTable.Ys.Clear();
-            moduleDefineTable.Ys.Add(first);
-            moduleDefineTable.Ys.Add(last);
+            moduleDefineTable.ELs.Clear();
+            moduleDefineTable.ELs.Add(first);
+            moduleDefineTable.ELs.Add(last);
             // Items come from the sorted view, so values are added in ascending order.
             foreach (var item in lstElevations.Items)
             {
