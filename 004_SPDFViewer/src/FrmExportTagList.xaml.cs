@@ -48,11 +48,13 @@ namespace SPDFViewer
             progress.ProgressChanged += ReportProgress;
             await SReportProcessAsync(progress);
             progress.ProgressChanged -= ReportProgress;
+            if (cts.IsCancellationRequested) return;
             pbProgress.Value = 100;
 
             ExportsPDFListtoExcel exportsPDFListtoExcel = new ExportsPDFListtoExcel();
             // Only tagged entries that now have a report are exported.
             var _sPDFs = sPDFs.Where(r => r.ENG_TAGNOs != "" && r.sReport != null).ToList();
+            if (_sPDFs.Count == 0) { this.Close(); return; }
 
             string targetFolder = Path.GetDirectoryName(saveFileDialog.FileName);
             // The trailing backslash makes the prefix test match whole folders: "C:\Out\" does not
@@ -121,8 +123,9 @@ namespace SPDFViewer
                 countsPDFs = _sPDFs.Count();
 
                 // Parallel foreach
-                Parallel.ForEach(_sPDFs, sPDF =>
+                Parallel.ForEach(_sPDFs, (sPDF, state) =>
                 {
+                    if (cts.IsCancellationRequested) { state.Stop(); return; }
                     string USITE = ""; string SQLDB = "";
                     string _CPE = ""; string ISO_SourcefromAgent = "";
 
