@@ -316,7 +316,7 @@ namespace SPDFViewer
                 }
             }
 
-            foreach (SPDF item in SelsPDFs_NEW.Where(r => r.IsWithISOSource && !r.IsISOSourceforMultiple))
+            foreach (SPDF item in SelsPDFs_NEW.Where(r => r.IsWithISOSource && !r.IsISOSourceforMultiple && r.sGenM != null))
             {
                 var _pdfIndex = 1;
                 PlotTools.Create_Supports3D_sGenM(item.sGenM, item, item.IsLatest, item.IsStressed, _pdfIndex);
