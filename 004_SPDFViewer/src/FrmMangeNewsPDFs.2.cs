@@ -55,18 +55,17 @@ namespace SPDFViewer
                 List<int> changedBends = s3d.CII_EL_TBLs.Where(r => r.EL_BENDAUX > 0).Select(r => r.EL_FROM).ToList();
                 List<int> changedBends_real = SPDF.GetChangedBends(s3d.COOR_UNIT_L, changedBends, s3d.CII_COOR_TBLs, s3d.CII_EL_TBLs, spdf);
                 List<int> nODEs = s3d.CII_COOR_TBLs.Select(r => r.COOR_NODE).Distinct().ToList();
-                // Nodes in this set are never dimensioned. It joins the candidate bends with
-                // restraint, junction and end nodes, deduplicated.
+                // Nodes in this set are never dimensioned. It joins the candidate bends that did
+                // not change with restraint, junction and end nodes, deduplicated.
                 List<int> EXCEPTION_NODEs = new List<int>();
-                EXCEPTION_NODEs.AddRange(changedBends);
+                EXCEPTION_NODEs.AddRange(changedBends.Except(changedBends_real));
                 EXCEPTION_NODEs.AddRange(s3d.RestNodes);
                 EXCEPTION_NODEs.AddRange(s3d.JunctionNodes);
                 EXCEPTION_NODEs.AddRange(s3d.EndNodes);
                 EXCEPTION_NODEs = EXCEPTION_NODEs.Distinct().ToList();
 
-                // A real changed bend is skipped when it also appears in the exception set. Since
-                // every candidate is in that set, only bends that GetChangedBends adds beyond the
-                // candidates can pass.
+                // A real changed bend is skipped when it also appears in the exception set, that
+                // is, when it is also a restraint, junction or end node.
                 foreach (var changedBend in changedBends_real.Where(r => EXCEPTION_NODEs.Contains(r) == false))
                 {
                     // First() throws if no element starts at this node, so each remaining bend
@@ -75,10 +74,10 @@ namespace SPDFViewer
                     double OD = elTBL.EL_OD * EL_PRITERO.GPS;
                     int I_ID = elTBL.EL_ID;
                     var coor = s3d.CII_COOR_TBLs.Where(r => r.COOR_NODE == changedBend).Select(r => new { X1 = r.COOR_X, Y1 = r.COOR_Y, Z1 = r.COOR_Z }).First();
-                    // Walks element ids downward from the bend's element and stops at the first id
-                    // whose from-node has coordinates. Ids with no element or no coordinate row
-                    // are skipped.
-                    for (int i = I_ID; i >= s3d.CII_EL_TBLs.Min(r => r.EL_ID); i--)
+                    // Walks element ids downward from the element before the bend's element and
+                    // stops at the first id whose from-node has coordinates. Ids with no element or
+                    // no coordinate row are skipped.
+                    for (int i = I_ID - 1; i >= s3d.CII_EL_TBLs.Min(r => r.EL_ID); i--)
                     {
                         var v = s3d.CII_EL_TBLs.Where(r => r.EL_ID == i).Join(s3d.CII_COOR_TBLs, r => r.EL_FROM, r => r.COOR_NODE, (r1, r2) => new
                         {
