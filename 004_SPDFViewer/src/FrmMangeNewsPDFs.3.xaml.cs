@@ -82,9 +82,9 @@ namespace SPDFViewer
                 foreach (var e in el_Prevs)
                 {
                     double diameter = e.OD;
-                    // The gap is 1 in mm units or 25.4 otherwise. The skipped bend still updates
+                    // The gap is 25.4 in mm units or 1 otherwise. The skipped bend still updates
                     // drclsPrevY, so a slow climb of small steps never gets another marker.
-                    if (Math.Abs(e.Y29 - drclsPrevY) > (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 25.4))
+                    if (Math.Abs(e.Y29 - drclsPrevY) > (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 25.4 : 1))
                     {
                         Vector3D direction;
                         // When the incoming element runs mostly vertical (|Y| > 0.5), the marker
