@@ -190,7 +190,7 @@ namespace SPDFViewer
                     // This is a full cross product of confirmed and unconfirmed ends, so its cost
                     // grows with the product of the two dictionary sizes.
                     var rs3_1 = (from pair in ends_Confirmed.SelectMany(r1 => ends_NotConfirmed, (r1, r2) => new { r1, r2 })
-                                 where pair.r1.Value.DistanceTo(pair.r2.Value) < distanceLimit
+                                 where pair.r1.Value.DistanceTo(pair.r2.Value) <= distanceLimit
                                  select new { Node_StressID = pair.r1.Key, Node_sPDFID = pair.r2.Key }).ToList();
 
                     if (rs3_1.ToList().Count() > 0)
