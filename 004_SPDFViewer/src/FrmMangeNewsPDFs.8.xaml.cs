@@ -243,10 +243,14 @@ namespace SPDFViewer
                 {
                     System.Threading.Tasks.Parallel.ForEach(sPDFs_NEW_Ps, sPDF =>
                     {
-                        // A file missing on disk is skipped silently and does not advance the
+                        // A file missing on disk is recorded and skipped, and does not advance the
                         // counter.
                         if (!File.Exists(sPDF.AttachmentName))
+                        {
+                            lock (missingFiles)
+                                missingFiles.Add(sPDF.AttachmentName);
                             return;
+                        }
                         sPDF.AnalyzePDF();
                         // A boundary box row is added to the shared list only when none exists for
                         // this file path, and only after it was saved.
@@ -369,7 +373,7 @@ namespace SPDFViewer
             // Entries can be added more than once across the two comparison passes, so duplicates
             // are removed after all parallel work has finished.
             ModelComparison.TableUpdate_CNG_POINT_TBLs_Delete_Dupleciate(frmSPDFViewer.CNG_POINT_TBLs_NEWvsStress);
-            // Nothing in this method adds to missingFiles, so the list is empty when it is checked
+            // Files found missing while the ISOs were read are listed in missingFiles and reported
             // here.
             if (missingFiles.Count > 0)
             {
