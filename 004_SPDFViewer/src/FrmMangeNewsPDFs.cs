@@ -168,8 +168,8 @@ namespace SPDFViewer
                 while (sPDFs_NEW.Where(r => r.StressFileID == "").Count() > 0)
                 {
                     // Every anchor is paired with every open end, so the cost grows with the
-                    // product of the two counts. The distance test is strict.
-                    var rs3 = ends_Confirmed.SelectMany(r1 => ends_NotConfirmed, (r1, r2) => new { r1 = r1, r2 = r2 }).Where(pair => pair.r1.Value.DistanceTo(pair.r2.Value) < distanceLimit).Select(pair => new { Node_StressID = pair.r1.Key, Node_sPDFID = pair.r2.Key });
+                    // product of the two counts. The distance test includes the limit itself.
+                    var rs3 = ends_Confirmed.SelectMany(r1 => ends_NotConfirmed, (r1, r2) => new { r1 = r1, r2 = r2 }).Where(pair => pair.r1.Value.DistanceTo(pair.r2.Value) <= distanceLimit).Select(pair => new { Node_StressID = pair.r1.Key, Node_sPDFID = pair.r2.Key });
 
                     if (rs3.Count() > 0)
                     {
