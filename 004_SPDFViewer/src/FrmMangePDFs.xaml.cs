@@ -56,7 +56,7 @@ namespace SPDFViewer
             // Dimensions that have visuals stay in the list. The duplicate checks below then find
             // them and skip them, so they are not built again and are only re-added to the view.
             dIM_3Ds.RemoveAll(r => r.V3Ds.Count == 0);
-            foreach (var ss in SelsPDFs_STRESSED.Where(ss => ss.IsCYVIFEN == false))
+            foreach (var ss in SelsPDFs_STRESSED.Where(ss => ss.IsCYVIFEN == false && ss.sReport != null))
             {
                 int nODE1 = 0;
                 int nODE2 = 0;
