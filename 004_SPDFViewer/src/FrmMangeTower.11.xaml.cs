@@ -94,10 +94,10 @@ namespace SPDFViewer
             }
 
             // Branch elements continue numbering after the tower. If the table has fewer than two
-            // rows, no elements exist and Max throws.
-            i = this.sReport_Tower.CII_EL_TBLs.Max(r => r.EL_ID);
-            nOut = Math.Max(this.sReport_Tower.CII_EL_TBLs.Max(r => r.EL_FROM),
-                                this.sReport_Tower.CII_EL_TBLs.Max(r => r.EL_TO));
+            // rows, no elements exist and the counters from the loop above are kept.
+            i = this.sReport_Tower.CII_EL_TBLs.Select(r => r.EL_ID).DefaultIfEmpty(i).Max();
+            nOut = Math.Max(this.sReport_Tower.CII_EL_TBLs.Select(r => r.EL_FROM).DefaultIfEmpty(nOut).Max(),
+                                this.sReport_Tower.CII_EL_TBLs.Select(r => r.EL_TO).DefaultIfEmpty(nOut).Max());
 
             foreach (var r1 in this.SelsPDFs.Where(r => r.sReport != null))
             {
