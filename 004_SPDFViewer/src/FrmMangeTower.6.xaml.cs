@@ -32,8 +32,9 @@ namespace SPDFViewer
             double MaxNorth = towerDefineTable.North + towerDefineTable.EnvelopeWidth * 0.5;
      
             // A report is taken when a corner of its box lies strictly inside the square envelope,
-            // or when one edge spans the envelope fully while the other coordinate lies inside;
-            // the four corner queries cover the first case, the last four the spanning cases.
+            // when one edge spans the envelope fully while the other coordinate lies inside,
+            // or when the box encloses the envelope on both axes; the four corner queries cover
+            // the first case, the next four the spanning cases and the last one the enclosing case.
             var r1 = sPDFs.Where(r=>r.IsLatest &&(r.VBox.EAST1 > MinEast&&r.VBox.EAST1 < MaxEast)&&(r.VBox.NORTH1 > MinNorth && r.VBox.NORTH1 < MaxNorth));
             _sPDFs.AddRange(r1);
             var r2 = sPDFs.Where(r => r.IsLatest && (r.VBox.EAST1 > MinEast && r.VBox.EAST1 < MaxEast) && (r.VBox.NORTH2 > MinNorth && r.VBox.NORTH2 < MaxNorth));
@@ -51,6 +52,8 @@ namespace SPDFViewer
             _sPDFs.AddRange(r7);
             var r8 = sPDFs.Where(r => r.IsLatest && (r.VBox.EAST1 < MinEast && r.VBox.EAST2 > MaxEast) && (r.VBox.NORTH2 > MinNorth && r.VBox.NORTH2 < MaxNorth));
             _sPDFs.AddRange(r8);
+            var r9 = sPDFs.Where(r => r.IsLatest && (r.VBox.EAST1 < MinEast && r.VBox.EAST2 > MaxEast) && (r.VBox.NORTH1 < MinNorth && r.VBox.NORTH2 > MaxNorth));
+            _sPDFs.AddRange(r9);
 
             // A report matching several of the queries was added once per query, so duplicates are
             // dropped here before the level swap.
