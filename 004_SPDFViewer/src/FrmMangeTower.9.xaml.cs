@@ -77,10 +77,10 @@ namespace SPDFViewer
                     int EL_ID = cII_EL_TBL.EL_ID;
                     var EL_coor = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE == change_Bend)
                      .Select(r => new { X1 = r.COOR_X, Y1 = r.COOR_Y, Z1 = r.COOR_Z, EL_OD = r.COOR_VH.Length }).First();
-                    // Walks element IDs backwards from the bend's element and joins on each
-                    // element's FROM node. The first node of interest found becomes the other end
+                    // Walks element IDs backwards from the element before the bend's element and
+                    // joins on each element's FROM node. The first node of interest found becomes the other end
                     // of the dimension, and the break keeps it to one dimension in this direction.
-                    for (int i = EL_ID; i >= sReport.CII_EL_TBLs.Min(r => r.EL_ID); i--)
+                    for (int i = EL_ID - 1; i >= sReport.CII_EL_TBLs.Min(r => r.EL_ID); i--)
                     {
                         var coor = sReport.CII_EL_TBLs.Where(r => r.EL_ID == i && r.EL_FROM > 0 && r.EL_TO > 0).Join(
                             sReport.CII_COOR_TBLs,
