@@ -84,13 +84,13 @@ namespace SPDFViewer
 
 
                 // Left join of displacement rows to coordinates; a node with no coordinate row
-                // yields a null r3D, so reading COOR_VH there would throw rather than skip the
-                // node.
+                // yields a null r3D, and that node is skipped before COOR_VH is read.
                 var n3s2 = from r1 in sReport.DISPLACEMENTS_TBLs
                                 .Where(r => lst2.Contains(r.NODE))
                            join r3D in sReport.CII_COOR_TBLs on
                                 r1.NODE equals r3D.COOR_NODE into r3DJoin
                            from r3D in r3DJoin.DefaultIfEmpty()
+                           where r3D != null
                            select new { r1, VH = r3D.COOR_VH };
 
                 foreach (var n2sd in n3s2)
