@@ -281,6 +281,7 @@ namespace SPDFViewer
 
         public async Task PlotPt(int changedBend = -3000) //框式桁架變桁架 : change bend node -3000 to 4000 to create chord-type truss 
         {
+            bool finishUsingAngles = this.CheckFinishusingAngles.IsChecked == true;
             await Task.Run(() =>//use multi-thread for it will take a time, UI should be locked中
             {
                 var BodyConnectors = new BodyConnectors();
@@ -499,9 +500,9 @@ namespace SPDFViewer
                             var beamStrSteels = this.frmStAAD.StrSteel_3DMs.Where(r => r.BeamType == BeamTypes.LongiBeam && MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, r1_1.COOR_TBL.COOR_X9 * EL_PRITERO.GPS, 0, r1_1.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS) < len1);
                             if (beamStrSteels is null) continue;
 
-                            // The ordering distance uses unscaled coordinates, while the filter
-                            // above used coordinates scaled by GPS.
-                            var beamStrSteel = beamStrSteels.OrderBy(r => MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, r1_1.COOR_TBL.COOR_X9, 0, r1_1.COOR_TBL.COOR_Z9)).FirstOrDefault();
+                            // The ordering distance uses the same coordinates scaled by GPS as
+                            // the filter above.
+                            var beamStrSteel = beamStrSteels.OrderBy(r => MyFunctions.Dis(r.PT1.X, 0, r.PT1.Z, r1_1.COOR_TBL.COOR_X9 * EL_PRITERO.GPS, 0, r1_1.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS)).FirstOrDefault();
                             if (beamStrSteel is null) continue;
                             BodyConnectors.Add(BodyConnectorShapes.MERGED, beamStrSteel.PT1);
                             BodyConnectors.Add(BodyConnectorShapes.MERGED, beamStrSteel.PT2);
@@ -543,7 +544,7 @@ namespace SPDFViewer
                             }
                         }
                     }
-                    if (this.CheckFinishusingAngles.IsChecked == true && sPDF.sReport.CII_SECT_TBLs.Select(r => r.SECTTYPE).Contains("L") == true)
+                    if (finishUsingAngles && sPDF.sReport.CII_SECT_TBLs.Select(r => r.SECTTYPE).Contains("L") == true)
                     {
 
                         if (sPDF.sGenM is not null && sPDF.sGenM.CONNECTs.Count(r => r.ITERM == "90.0    DEGREE") > 0)
@@ -552,20 +553,23 @@ namespace SPDFViewer
                             // is taken.
                             var connect = sPDF.sGenM.CONNECTs.Where(r => r.ITERM == "90.0    DEGREE").OrderByDescending(r => r.STIFF_ORIG.Z).FirstOrDefault(); //stares: 有3個在不同的Y
                             // First() throws when no angle ends at the connection's last node;
-                            // FirstOrDefault on the next line can give null, and COOR_PRITERO.PT would
-                            // then throw.
+                            // FirstOrDefault on the next line can give null, and then no angle
+                            // connector is drawn.
                             var r1 = sPDF.sGenM.Angles.First(r => r.J_NODE == connect.NODE_ARRAY.Last());
 
                             var COOR_PRITERO = sPDF.COOR_3DMs.FirstOrDefault(r => r.Node == r1.J_NODE);
-                            var pEnd = COOR_PRITERO.PT;
-                            var r2_1 = sPDF.sGenM.COORDs.First(r => r.NODE == r1.J_NODE);
-                            // The Y and Z positions are swapped here to move the sGenM coordinates
-                            // into the view's axes.
-                            var pStart = new Point3D(r2_1.X1, r2_1.Z1, r2_1.Y1); ;
-                            var pStart_removeOffset = MyFunctions.ModifyXYZforOffset(false, pStart, r1.OFFSET, pEnd, sPDF.NorthDir);
-                            var tuple = new Tuple<int, int>(0, r1.J_NODE); ;
+                            if (COOR_PRITERO is not null)
+                            {
+                                var pEnd = COOR_PRITERO.PT;
+                                var r2_1 = sPDF.sGenM.COORDs.First(r => r.NODE == r1.J_NODE);
+                                // The Y and Z positions are swapped here to move the sGenM coordinates
+                                // into the view's axes.
+                                var pStart = new Point3D(r2_1.X1, r2_1.Z1, r2_1.Y1); ;
+                                var pStart_removeOffset = MyFunctions.ModifyXYZforOffset(false, pStart, r1.OFFSET, pEnd, sPDF.NorthDir);
+                                var tuple = new Tuple<int, int>(0, r1.J_NODE); ;
 
-                            BodyConnectors.Add(BodyConnectorShapes.FINISHUSINGANGLES, pStart_removeOffset, pEnd, tuple);
+                                BodyConnectors.Add(BodyConnectorShapes.FINISHUSINGANGLES, pStart_removeOffset, pEnd, tuple);
+                            }
                         }
                         else
                         {
@@ -935,7 +939,7 @@ namespace SPDFViewer
                 var tpls = from e1 in queryDISPLACEMENTperNodes
                            from r2 in e1.r_
                            let r2_1 = this.BodyConnectorss.Where(r => r.Key == "SUPPORTSTATE").ElementAtOrDefault(0)
-                           where r2_1.Value.OriginPoint.DistanceTo(new Point3D(r2.VH4, r2.VH5, r2.VH6)) < 50
+                           where r2_1.Value is not null && r2_1.Value.OriginPoint.DistanceTo(new Point3D(r2.VH4, r2.VH5, r2.VH6)) < 50
                            select new { r2_1, r2 };
 
 
@@ -950,7 +954,7 @@ namespace SPDFViewer
                 var tpls2 = from e1 in queryDISPLACEMENTperNodes
                             from r2 in e1.r_
                             let r2_1 = this.BodyConnectorss.Where(r => r.Key == "SUPPORTMOVEMENT").ElementAtOrDefault(0)
-                            where r2_1.Value.OriginPoint.DistanceTo(new Point3D(r2.VH4, r2.VH5, r2.VH6)) < 50
+                            where r2_1.Value is not null && r2_1.Value.OriginPoint.DistanceTo(new Point3D(r2.VH4, r2.VH5, r2.VH6)) < 50
                             select new { r2_1, r2 };
 
                 //改變支撑的外觀
