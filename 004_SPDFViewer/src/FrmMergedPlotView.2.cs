@@ -51,6 +51,7 @@ namespace SPDFViewer
                 // instead.
                 BEAMID = pLOADS_TBL.BEAMNAME.Replace("Beam-", "").ToInt32();
                 var member = STAAD.Members.FirstOrDefault(r => BEAMID != 0 && r.ID == BEAMID);
+                if (member == null) BEAMID = 0;
                 if (member != null)
                 {
                     var node = member.SteelNode1;
