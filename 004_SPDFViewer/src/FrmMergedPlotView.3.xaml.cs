@@ -122,6 +122,7 @@ namespace SPDFViewer {
 			else beamDir = "Z";
 
 			Parallel.ForEach(SelsPDFs, sPDF => {
+				if (sPDF.sReport == null) return;
 				List<CII_COOR_TBL> cBEAMxy_COOR_TBLs = new List<CII_COOR_TBL>();
 
 				if (beamDir == "X") {
@@ -140,7 +141,9 @@ namespace SPDFViewer {
 						select r2;
 
 				foreach (CII_COOR_TBL _CII_COOR_TBL in q) {
-					point3Ds.Add(new Point3D(_CII_COOR_TBL.COOR_X, level.UpperEL - len1, _CII_COOR_TBL.COOR_Z));
+					lock (point3Ds) {
+						point3Ds.Add(new Point3D(_CII_COOR_TBL.COOR_X, level.UpperEL - len1, _CII_COOR_TBL.COOR_Z));
+					}
 				}
 
 			});
