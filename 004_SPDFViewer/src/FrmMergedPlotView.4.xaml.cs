@@ -327,12 +327,13 @@ namespace SPDFViewer
                             else //Select alone if not Left shift 
                             {
                                 // Without Shift, clicking an already selected support among
-                                // several clears all supports and selects none.
+                                // several clears all supports and then selects the clicked one.
                                 foreach (var r in SUPP_3DMs.Where(r => r.IsSelected))
                                 {
                                     //Deselect all other Supports, set color of all Supports to their origin color
                                     r.IsSelected = false;
                                 }
+                                sUPP_3D.IsSelected = true;
                             }
                         }
                     }
