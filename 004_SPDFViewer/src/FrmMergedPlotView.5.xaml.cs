@@ -155,6 +155,7 @@ namespace SPDFViewer
             }
             else
             {
+                grdViewISO.Visibility = Visibility.Visible;
                 // Reloads the embedded page only when the report differs from the one last shown.
                 // Reopening the same report keeps the page that is already there.
                 if (sPDF != null && path_sPDF != sPDF.Path_sPDF)
