@@ -25,8 +25,9 @@ namespace SPDFViewer
             saveFileDialog.Filter = "PDF File (*.pdf)|*.pdf";
             saveFileDialog.FileName = Path.GetFileName(path_file);
             // path_file is passed by ref so the caller sees the chosen path, or an empty string
-            // when the file is locked.
+            // when the dialog is cancelled or the file is locked.
             if ((bool)saveFileDialog.ShowDialog()) path_file = saveFileDialog.FileNames[0];
+            else path_file = "";
             if (path_file == "") return;
             // A PDF held open elsewhere would make the save fail, so the user is asked to close it
             // first.
@@ -247,10 +248,9 @@ namespace SPDFViewer
             var supps = SUPP_3DMs.Where(r => r.IsSelected).Select(r => new { r1 = (object)r.sPDF, r2 = r.NODE }).Distinct();
             foreach (var r2 in supps)
             {
-                // Unlike elements, every selected support must have its sPDF in SelsPDFs, or First
-                // throws.
-                var sPDF = SelsPDFs.First(r => r.Equals(r2.r1));
-                strs.AddRange(sPDF.sReport.DISPLACEMENTS_TBLs.Where(r => r.NODE == r2.r2));
+                // Like elements, supports whose sPDF is not in SelsPDFs add nothing to the list.
+                var sPDF = SelsPDFs.FirstOrDefault(r => r.Equals(r2.r1));
+                if (sPDF != null) strs.AddRange(sPDF.sReport.DISPLACEMENTS_TBLs.Where(r => r.NODE == r2.r2));
             }
             // Rows found from both an element end and a support at the same node appear once after
             // Distinct.
