@@ -232,6 +232,7 @@ namespace SPDFViewer
                     using (Stream fileStream = File.Create(path_img))
                     {
                         pngImage.Save(fileStream);
+                        fileStream.Position = 0;
                         PdfSharp.Pdf.PdfPage page = document.AddPage();
                         using (PdfSharp.Drawing.XImage img = PdfSharp.Drawing.XImage.FromStream(fileStream))
                         {
