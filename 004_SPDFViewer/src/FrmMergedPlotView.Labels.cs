@@ -179,7 +179,7 @@ namespace SPDFViewer
                         leaderDir = new Vector3D(nearest.PT1.X - coor.COOR_X9 * EL_PRITERO.GPS, 0d, nearest.PT1.Z - coor.COOR_Z9 * EL_PRITERO.GPS);
                         // The vector is nonzero only if PT1 differs in plan from the node; a
                         // column directly above or below would give a zero-length vector here.
-                        leaderDir.Normalize();
+                        if (leaderDir.LengthSquared > 0d) leaderDir.Normalize();
                     }
 
                     NODE_3D node3D = new NODE_3D(report.NorthDir, coor.COOR_NODE, coor.COOR_X9 * EL_PRITERO.GPS, coor.COOR_Y9 * EL_PRITERO.GPS, coor.COOR_Z9 * EL_PRITERO.GPS, od * EL_PRITERO.GPS, coor.COOR_VH, leaderDir, false, 1d, report.BendNodes, report, false, false);
