@@ -225,8 +225,10 @@ namespace SPDFViewer
                     else
                     {
                         // The fallback building is only made when some element's stress file is
-                        // blank.
-                        if (eL_3DMs.Select(r => r.sPDF as SPDF).Where(r => r != null && r.STRESSFILE == "").Count() > 0)
+                        // blank, or some exported element or support has no SPDF.
+                        if (eL_3DMs.Select(r => r.sPDF as SPDF).Where(r => r != null && r.STRESSFILE == "").Count() > 0
+                            || eL_3DMs.Any(r => !r.IsEquipment && !(r.sPDF is SPDF))
+                            || sUPP_3DMs.Any(r => !r.IsEquipment && !r.IsJacketSupport && !r.IsCNodeAnchor && !(r.sPDF is SPDF)))
                         {
                             buildings.Add("000-NoSystemName", MyIFC.CreateBuilding(model, "000-NoSystemName"));
                             elements.Add("000-NoSystemName", new List<Xbim.Ifc4.ProductExtension.IfcElement>());
@@ -272,7 +274,7 @@ namespace SPDFViewer
                     }
                     else
                     {
-                        gEL_3DMs = gEL_3DMs.OrderBy(r => (r.sPDF as SPDF).StressFileID);
+                        gEL_3DMs = gEL_3DMs.OrderBy(r => (r.sPDF as SPDF)?.StressFileID);
                     }
 
                     for (int i = 0; i < gEL_3DMs.Count(); i++)
@@ -351,7 +353,8 @@ namespace SPDFViewer
                         }
                         else
                         {
-                            displacements = dISPLACEMENTS_TBLs.Where(r => r.FID == spdf.FILE_ID && (r.NODE == eL_3D.EL_FROM || r.NODE == eL_3D.EL_TO)).ToList();
+                            displacements = spdf == null ? new List<DISPLACEMENTS_TBL>() :
+                                dISPLACEMENTS_TBLs.Where(r => r.FID == spdf.FILE_ID && (r.NODE == eL_3D.EL_FROM || r.NODE == eL_3D.EL_TO)).ToList();
                         }
 
                         // Reset for each element so values from the previous element do not leak
@@ -391,7 +394,7 @@ namespace SPDFViewer
 
 
                         // Hot copies go to the matching "-HOT" building created above.
-                        if (eL_3D.IsforHot)
+                        if (eL_3D.IsforHot && stressfile_ID != "")
                         {
                             stressfile_ID += "-HOT";
                         }
@@ -652,7 +655,7 @@ namespace SPDFViewer
                     else
                     {
                         // Grouped by stress file, then by restraint ID inside each file.
-                        gSUPP_3DMs = gSUPP_3DMs.OrderBy(r => (r.sPDF as SPDF).StressFileID).ThenBy(r => r.REST_ID);
+                        gSUPP_3DMs = gSUPP_3DMs.OrderBy(r => (r.sPDF as SPDF)?.StressFileID).ThenBy(r => r.REST_ID);
                     }
 
                     SUPP_PRITERO supp_3D;
@@ -688,11 +691,12 @@ namespace SPDFViewer
                         }
                         else
                         {
-                            displacement = dISPLACEMENTS_TBLs.Where(r => r.FID == spdf.FILE_ID && r.NODE == supp_3D.NODE).FirstOrDefault();
-                            stressfile_ID = spdf.StressFileID;
+                            displacement = spdf == null ? null :
+                                dISPLACEMENTS_TBLs.Where(r => r.FID == spdf.FILE_ID && r.NODE == supp_3D.NODE).FirstOrDefault();
+                            stressfile_ID = spdf?.StressFileID ?? "";
                         }
 
-                        if (supp_3D.IsforHot)
+                        if (supp_3D.IsforHot && stressfile_ID != "")
                         {
                             stressfile_ID += "-HOT";
                         }
@@ -776,8 +780,8 @@ namespace SPDFViewer
                     if (elements.First().Value.Count() > 0
                         || elements.Last().Value.Count() > 0)
                     {
-                        // Exceptions from SaveAs are caught here and not reported, so the window
-                        // still closes normally.
+                        // Exceptions from SaveAs are passed on to the completion handler, which
+                        // sets IsError; the window still closes.
                         try
                         {
                             if (filepath == "")
@@ -791,7 +795,7 @@ namespace SPDFViewer
                         }
                         catch (Exception)
                         {
-
+                            throw;
                         }
                     }
                 }
