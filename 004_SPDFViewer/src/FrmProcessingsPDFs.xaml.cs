@@ -201,10 +201,9 @@ namespace SPDFViewer
                     }
 
                     #region "Data process for support loads calculation"
-                    if (StrColumns != null)
+                    if (StrColumns != null && sPDF.sReport != null)
                     {
-                        // This reads sPDF.sReport without a null check, and the report is only
-                        // created for LEVEL above 2.
+                        // The report is only created for LEVEL above 2.
                         StrSteel.UpdateSteelDataforLoadTable(sPDF.sReport.LOADS_TBLs, sPDF.sReport.CII_COOR_TBLs, StrColumns, StrHoriBeams, false);
                     }
                     #endregion
@@ -263,7 +262,17 @@ namespace SPDFViewer
             startTime = DateTime.Now;
             // Cancellation makes this await throw an OperationCanceledException, so the lines
             // after it are skipped and IsOK stays false.
-            await DataProcessnCreate3DsAsync(progress, cts);
+            try
+            {
+                await DataProcessnCreate3DsAsync(progress, cts);
+            }
+            catch (Exception ex)
+            {
+                progress.ProgressChanged -= ReportProgress;
+                // A cancel closes the window itself; an error is shown before the window closes.
+                if (!cts.IsCancellationRequested) { MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error); Close(); }
+                return;
+            }
 
             progress.ProgressChanged -= ReportProgress;
 
