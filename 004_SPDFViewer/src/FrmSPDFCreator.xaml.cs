@@ -108,10 +108,11 @@ namespace SPDFViewer
                     if (tmpStr.Mid(4, 1) == "_" && tmpStr.Left(3).IsNumeric() && ans == MessageBoxResult.Yes)
                     {
                         // Drops the first four characters of the file name. For example,
-                        // "123_AB-100.pdf" is renamed in place to "AB-100.pdf". File.Move throws
-                        // if a file with the new name already exists in that folder.
+                        // "123_AB-100.pdf" is renamed in place to "AB-100.pdf". If a file with the
+                        // new name already exists in that folder, the original name is kept.
                         newPath = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileName(filename).Right(Path.GetFileName(filename).Length - 4));
-                        File.Move(filename, newPath);
+                        if (File.Exists(newPath)) newPath = filename;
+                        else File.Move(filename, newPath);
                     }
                     else
                     {
@@ -832,7 +833,7 @@ namespace SPDFViewer
         {
             cmdFolder_sPDF.IsEnabled = !chkFolder_sPDF.IsChecked.Value;
 
-            ConfigSave("CHKFOLDER_SPDF", cmdFolder_sPDF.IsEnabled.ToString());
+            ConfigSave("CHKFOLDER_SPDF", chkFolder_sPDF.IsChecked.Value.ToString());
 
             if (chkFolder_sPDF.IsChecked.Value == true)
             {
