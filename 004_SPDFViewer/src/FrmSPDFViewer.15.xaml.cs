@@ -131,6 +131,10 @@ namespace SPDFViewer
 				{
 					companies = Companies.HWENC;
 				}
+				else if (ci.Key == Companies.SP3D.ToString())
+				{
+					companies = Companies.SP3D;
+				}
 			}
 			List<LOADS_TBL> list2 = new List<LOADS_TBL>();
 			List<REST_NOTE_TBL> list3 = new List<REST_NOTE_TBL>();
@@ -222,11 +226,11 @@ namespace SPDFViewer
 				}
 				Dictionary<string, string> dictionary = new Dictionary<string, string>();
 				// Duplicate name/path pairs are removed first. The same name with two different
-				// paths would make Add throw.
+				// paths keeps the last path.
 				foreach (var item6 in (from r in sPDFs.Where((SPDF r) => r.IsStressed && r.IsLatest)
 													  select new { r.Name_sPDF2, r.Path_sPDF }).Distinct())
 				{
-					dictionary.Add(item6.Name_sPDF2, flag ? item6.Path_sPDF.Replace(text3, "") : item6.Path_sPDF);
+					dictionary[item6.Name_sPDF2] = flag ? item6.Path_sPDF.Replace(text3, "") : item6.Path_sPDF;
 				}
 				// Both joins are identical: restraint notes paired with MAX load rows on file id
 				// and node. They are self-joined on calc and node to find notes repeated across
@@ -259,9 +263,9 @@ namespace SPDFViewer
 					System.Windows.MessageBox.Show("There are various length units for digital stress ISOs.\r\n" + string.Join(", ", enumerable7), "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
 					return;
 				}
-				// First() is safe here only when at least one stressed latest document has a
-				// report. If there is none, this throws.
-				Unit_Ls title = enumerable7.First();
+				// First() is used when at least one stressed latest document has a report. If
+				// there is none, the unit of the first document with a report is used.
+				Unit_Ls title = enumerable7.Any() ? enumerable7.First() : sPDFs.Where((SPDF r) => r.sReport != null).First().sReport.COOR_UNIT_L;
 				string title2 = PRJ_NAME;
 				List<string> list5 = (from gr in list2.GroupBy((LOADS_TBL r) => r.FUNITS)
 									  select gr.Key).ToList();
