@@ -339,6 +339,7 @@ namespace SPDFViewer
                     if (Vector3D.DotProduct(TEXT_RELO_TBL.SelectedText.TextDirection, _Vec) < 0 && TEXT_RELO_TBL.SelectedText.Text_3D_Type != Text_3D_Types.DISPL_3D) // displ could be created
                     {
                         TEXT_RELO_TBL.SelectedText.Position = Point3D.Add(new Point3D(_Point3D.X, _Point3D.Y, _Point3D.Z), TEXT_RELO_TBL.SelectedText.Width * TEXT_RELO_TBL.SelectedText.TextDirection);
+                        _Point3D = TEXT_RELO_TBL.SelectedText.Position;
                         TEXT_RELO_TBL.SelectedText.TextDirection = new Vector3D(-TEXT_RELO_TBL.SelectedText.TextDirection.X, -TEXT_RELO_TBL.SelectedText.TextDirection.Y, -TEXT_RELO_TBL.SelectedText.TextDirection.Z);
                         TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new System.Windows.Media.Media3D.Point3D(TEXT_RELO_TBL.SelectedText.Position.X, TEXT_RELO_TBL.SelectedText.Position.Y, TEXT_RELO_TBL.SelectedText.Position.Z);
                     }
