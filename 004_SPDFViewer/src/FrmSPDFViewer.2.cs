@@ -53,7 +53,7 @@ namespace SPDFViewer
                     {
                         List<int> eL_IDs;
 
-                        if (IsViewOverwrappedELsOnly)
+                        if (IsViewOverwrappedELsOnly && sPDF_IFC != null)
                         {
                             eL_IDs = new List<int>();
                             if (isExtendedVBoxforIFC)
@@ -229,7 +229,7 @@ namespace SPDFViewer
                         // The stress model sets the frame only when the IFC model drew nothing or
                         // the overlap filter is on. With the filter on, the camera also covers the
                         // retained stress subset.
-                        if (sPDF_IFC.sGenM.EL_3DMs.Count() == 0 || IsViewOverwrappedELsOnly)
+                        if (sPDF_IFC == null || sPDF_IFC.sGenM == null || sPDF_IFC.sGenM.EL_3DMs.Count() == 0 || IsViewOverwrappedELsOnly)
                             EL_PRITERO.ReturnBoundary(sPDF_Stress.sReport.EL_3DMs, ref MinX, ref MinY, ref MinZ, ref MaxX, ref MaxY, ref MaxZ);
 
                     }
@@ -253,10 +253,10 @@ namespace SPDFViewer
                     {
                         List<int> eL_IDs;
 
-                        if (IsViewOverwrappedELsOnly)
+                        if (IsViewOverwrappedELsOnly && sPDF_NEW != null)
                         {
                             eL_IDs = new List<int>();
-                            if (isExtendedVBoxforIFC)
+                            if (isExtendedVBoxforNEW)
                             {
                                 eL_IDs = sPDF_Stress.sReport.GetOverwrappedELIDs(sPDF_NEW.VBox, isExtendedVBoxforNEW);
                             }
@@ -393,7 +393,7 @@ namespace SPDFViewer
                         }
                         // sGenM is checked for null first, because this mode allows sPDF_NEW
                         // without a generated model.
-                        if (sPDF_NEW.sGenM == null || sPDF_NEW.sGenM.EL_3DMs.Count() == 0 || IsViewOverwrappedELsOnly)
+                        if (sPDF_NEW == null || sPDF_NEW.sGenM == null || sPDF_NEW.sGenM.EL_3DMs.Count() == 0 || IsViewOverwrappedELsOnly)
                             EL_PRITERO.ReturnBoundary(sPDF_Stress.sReport.EL_3DMs, ref MinX, ref MinY, ref MinZ, ref MaxX, ref MaxY, ref MaxZ);
 
                     }
