@@ -154,7 +154,7 @@ namespace SPDFViewer
             if (sPDFViewMode == sPDFViewModes.StressVSNEW)
             {
                 // A source shared by several sPDFs gets no stress match, so the right pane stays
-                // empty and its list is left as it was.
+                // empty and its list is cleared.
                 if (!sPDF_NEW.IsISOSourceforMultiple)
                     sPDFs_Stress = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed).ToList(), sPDF_NEW, false);
                 else
@@ -175,7 +175,7 @@ namespace SPDFViewer
                     sPDFs_Stress = SPDF.GetOverwrappedsPDFs(sPDFs.Where(r => r.IsLatest && r.IsStressed).ToList(), sPDF_NEW, false, isExtendedVBoxforNEW, without_OneForAll);
                 }
 
-                if (sPDFs_Stress.Count() == 0 && !sPDF_NEW.IsISOSourceforMultiple)
+                if (sPDFs_Stress.Count() == 0)
                 {
                     lstsPDFs_Stress.ItemsSource = null;
                     lstsPDFs_Stress.Visibility = Visibility.Hidden;
@@ -339,9 +339,16 @@ namespace SPDFViewer
                                 REST_MAPP_TBLs = REST_MAPP_TBLs,
                                 USER_REST_TBLs = USER_REST_TBLs
                             };
-                            // Unlike the NEW model, an exception here is not caught and leaves the
-                            // handler with the hourglass still shown.
-                            sPDF_Design.sGenM.Process(sPDF_Design.ORIREST, sPDF_Design.FILE_ID);
+                            // As for the NEW model, an exception here only shows a warning and the
+                            // viewer continues.
+                            try
+                            {
+                                sPDF_Design.sGenM.Process(sPDF_Design.ORIREST, sPDF_Design.FILE_ID);
+                            }
+                            catch
+                            {
+                                MessageBox.Show($"There seems an error in ISO Source (IDF/PCF) of [{sPDF_Design.Name_sPDF}]", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            }
                         }
 
                         ISOSource_Design = null;
