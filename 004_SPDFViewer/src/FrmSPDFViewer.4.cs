@@ -501,6 +501,7 @@ public partial class FrmSPDFViewer : Window {
 
   private void cmforMainViewPort_ReCenter_Click(object sender, RoutedEventArgs e) {
     // Re-centres the camera using the report coordinates; this needs sReport to be loaded.
+    if (sReport == null) return;
     PlotTools.CameraResetforCursorPosition(MainViewPort, sReport.CII_COOR_TBLs);
   }
 }
