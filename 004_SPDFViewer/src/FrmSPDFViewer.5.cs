@@ -38,10 +38,9 @@ namespace SPDFViewer
 
                 sPDFs.Where(r=>r.IsStressed).ToList();
 
-                FrmMangeNewsPDFs frmMangeNewsPDFs = new FrmMangeNewsPDFs(sPDFs_NEW,sPDFs.Where(r=>r.IsStressed).ToList(), this, sPDFListDB, CNG_POINT_TBLs_NEWvsStress);  frmMangeNewsPDFs.Show();
+                FrmMangeNewsPDFs frmMangeNewsPDFs = new FrmMangeNewsPDFs(sPDFs_NEW,sPDFs.Where(r=>r.IsStressed).ToList(), this, sPDFListDB, CNG_POINT_TBLs_NEWvsStress);  frmMangeNewsPDFs.ShowDialog();
 
-                // Show does not block, so this check runs right after the form opens, not after it
-                // closes.
+                // ShowDialog blocks, so this check runs after the form closes.
                 if (sPDFs_NEW.Count() > 0)
                 {
                     IEnumerable<SPDF> rs = sPDFs_NEW.Where(r => r.sGenM!=null &&  r.sGenM.ErrReports.Where(x=>x.ErrCode== 101).Count()>0);
@@ -108,6 +107,11 @@ namespace SPDFViewer
             {
                 FrmProcessingsPDFs frmIsNozzlefProcessingsPDFs = new FrmProcessingsPDFs(ssPDFs1.Where(r => r.sReport == null).ToList(), null, 100);
                 frmIsNozzlefProcessingsPDFs.ShowDialog();
+                if (!frmIsNozzlefProcessingsPDFs.IsOK || ssPDFs1.Where(r => r.sReport == null).Count() > 0)
+                {
+                    MessageBox.Show("Unexpected error happened.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
             }
 
             if (ssPDFs1.Count() == 0)
@@ -262,14 +266,14 @@ namespace SPDFViewer
 
                 Dictionary<string, string> sPDFHpDic = new Dictionary<string, string>();
                 // Distinct on the anonymous pair compares both the name and the path. Two reports
-                // with the same name but different paths would make Add throw on the duplicate
-                // key.
+                // with the same name but different paths share one key, and the last path is
+                // kept.
                 foreach (var gr in ssPDFs1.Select(r => new { Name_sPDF2 = r.Name_sPDF2, Path_sPDF = r.Path_sPDF }).Distinct())
                 {
                     // With a relative link, the report directory (ending in a backslash) is cut
                     // from the full path. For example, "D:\Job\" taken from "D:\Job\sPDF\A.pdf"
                     // leaves "sPDF\A.pdf", which resolves next to the workbook.
-                    sPDFHpDic.Add(gr.Name_sPDF2, IsRelativePath ? gr.Path_sPDF.Replace(reportDirectory, "") : gr.Path_sPDF);
+                    sPDFHpDic[gr.Name_sPDF2] = IsRelativePath ? gr.Path_sPDF.Replace(reportDirectory, "") : gr.Path_sPDF;
                 }
 
                 bool Is_VALVE = true;
