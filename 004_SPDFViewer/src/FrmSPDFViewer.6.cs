@@ -298,9 +298,13 @@ namespace SPDFViewer
             frm.Owner = this;
             bool res = frm.ShowDialog().GetValueOrDefault();
             // If the copy dialog is cancelled, the pending lists stay untouched and the watchers
-            // are not restarted here.
+            // are restarted here.
             if (!res)
             {
+                watch1_Start(sPDFListDB.DBFolderPath);
+                watch2_Start(Path.Combine(sPDFListDB.DBFolderPath, "OLD"));
+                watch3_Start(Path.Combine(sPDFListDB.DBFolderPath, "NEW"));
+                if (sPDFs_Pending1.Count + sPDFs_Pending2.Count + sPDFs_Pending3.Count > 0) timerforsPDFPendingCheck.Start();
                 Mouse.OverrideCursor = null;
                 return;
             }
