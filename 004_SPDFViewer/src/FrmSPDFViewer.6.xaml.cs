@@ -62,9 +62,8 @@ namespace SPDFViewer
                 // is not reflected in the text.
                 txtEL_NODES.Text = string.Format("{0} ~ ", sReport.EL_3DMs.Where(r => r.EL_ID == MIN_ID).First().EL_FROM)
                                  + string.Format("{0}", sReport.EL_3DMs.Where(r => r.EL_ID == MAX_ID).First().EL_TO);
-                // The tag list is built from every element with a non-empty tag, not only the
-                // selected ones.
-                SPDFSearch.ShowFieldData(sPDFSearch, txtEL_TAG, string.Join(", ", sReport.EL_3DMs.Where(r => r.ENG_TAG != "").Select(r => r.ENG_TAG)));
+                // The tag list is built from the selected elements with a non-empty tag.
+                SPDFSearch.ShowFieldData(sPDFSearch, txtEL_TAG, string.Join(", ", sReport.EL_3DMs.Where(r => r.IsSelected && r.ENG_TAG != "").Select(r => r.ENG_TAG)));
                 // The offset is the vector from the start point of the lowest-id element to the
                 // end point of the highest-id element. For example, from (0,0,0) to (2.5,0,1) it
                 // shows 2.500 / 0.000 / 1.000 in metres.
