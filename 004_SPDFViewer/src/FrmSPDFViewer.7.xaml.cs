@@ -72,14 +72,14 @@ namespace SPDFViewer {
 					maxX = (sPDF.VBox.X2 + CII_COOR_TBL.Shift_X) * EL_PRITERO.GPS; maxY = (sPDF.VBox.Y2 + CII_COOR_TBL.Shift_Y) * EL_PRITERO.GPS; maxZ = (sPDF.VBox.Z2 + CII_COOR_TBL.Shift_Z) * EL_PRITERO.GPS;
 				}
 			} else if (sPDFViewMode == sPDFViewModes.StressVSStress) {
-				if (sPDF.sReport != null) {
+				if (sPDF.sReport != null && sPDF.sReport.CII_COOR_TBLs.Count() > 0) {
 					minX = sPDF.sReport.CII_COOR_TBLs.Min(r => r.COOR_X9) * EL_PRITERO.GPS;
 					maxX = sPDF.sReport.CII_COOR_TBLs.Max(r => r.COOR_X9) * EL_PRITERO.GPS;
 					minY = sPDF.sReport.CII_COOR_TBLs.Min(r => r.COOR_Y9) * EL_PRITERO.GPS;
 					maxY = sPDF.sReport.CII_COOR_TBLs.Max(r => r.COOR_Y9) * EL_PRITERO.GPS;
 					minZ = sPDF.sReport.CII_COOR_TBLs.Min(r => r.COOR_Z9) * EL_PRITERO.GPS;
 					maxZ = sPDF.sReport.CII_COOR_TBLs.Max(r => r.COOR_Z9) * EL_PRITERO.GPS;
-				} if (sPDF_Old != null && sPDF_Old.sReport != null) {
+				} if (sPDF_Old != null && sPDF_Old.sReport != null && sPDF_Old.sReport.CII_COOR_TBLs.Count() > 0) {
 					var minXTemp = sPDF_Old.sReport.CII_COOR_TBLs.Min(r => r.COOR_X9) * EL_PRITERO.GPS; if (minXTemp < minX) minX = minXTemp;
 					var maxXTemp = sPDF_Old.sReport.CII_COOR_TBLs.Max(r => r.COOR_X9) * EL_PRITERO.GPS; if (maxXTemp > maxX) maxX = maxXTemp;
 					var minYTemp = sPDF_Old.sReport.CII_COOR_TBLs.Min(r => r.COOR_Y9) * EL_PRITERO.GPS; if (minYTemp < minY) minY = minYTemp;
@@ -93,7 +93,7 @@ namespace SPDFViewer {
 				} if (sPDF_Stress != null && sPDF_Stress.sReport != null) {
 					// The stress model is added only when there is no new model geometry or only
 					// overlapping elements are shown.
-					if (sPDF_NEW.sGenM == null || sPDF_NEW.sGenM.EL_3DMs.Count() == 0 || IsViewOverwrappedELsOnly) {
+					if (sPDF_NEW == null || sPDF_NEW.sGenM == null || sPDF_NEW.sGenM.EL_3DMs.Count() == 0 || IsViewOverwrappedELsOnly) {
 						EL_PRITERO.ReturnBoundary(sPDF_Stress.sReport.EL_3DMs, ref minX, ref minY, ref minZ, ref maxX, ref maxY, ref maxZ);
 					}
 				}
