@@ -103,10 +103,9 @@ namespace SPDFViewer
                         {
                             this.txtHL_OCCNSforSupportLoads.Text = ((-sLoadMax.FN_OO)).ToString(__);
                         }
-                        // The east-west occasional field is tested against FN_OO, the north-south
-                        // value, not FE_OO. So it shows "N/A" exactly when the north-south field
-                        // does.
-                        if (sPDF.IsIncludeOCCOnlyLoads == false && sLoadMax.FN_OO == 0)
+                        // The east-west occasional field is tested against its own value, FE_OO,
+                        // so it shows "N/A" independently of the north-south field.
+                        if (sPDF.IsIncludeOCCOnlyLoads == false && sLoadMax.FE_OO == 0)
                         {
                             this.txtHL_OCCEWforSupportLoads.Text = "N/A";
                         }
