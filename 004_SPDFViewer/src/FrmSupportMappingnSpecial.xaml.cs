@@ -157,11 +157,13 @@ namespace SPDFViewer
         private void Window_Activated(object sender, EventArgs e)
         {
             if (JOBNO == null) JOBNO = "_";
-            // Rebuilt on every activation, so rules added, removed or reset elsewhere show up when
-            // the dialog regains focus. A null JOBNO is mapped to "_" first so the filter has a
+            // Built on the first activation only; the handlers that add, remove or reset rules
+            // reassign ItemsSource themselves. A null JOBNO is mapped to "_" first so the filter has a
             // key to match; "_" is also what CmdReset_Click treats as the no-job case.
-            lstSuppMappingRules.ItemsSource = PRJ_REST_MAPP_TBLs.Where(r => r.JOBNO == JOBNO).OrderBy(r => r.RULE_ID);
+            if (lstSuppMappingRules.ItemsSource == null)
+                lstSuppMappingRules.ItemsSource = PRJ_REST_MAPP_TBLs.Where(r => r.JOBNO == JOBNO).OrderBy(r => r.RULE_ID);
 
+            if (cmbDummySize.Items.Count > 0) return;
             cmbDummySize.Items.Clear();
             for (int i = 1; i <= 99; i++)
             {
@@ -358,7 +360,7 @@ namespace SPDFViewer
                 // Swaps RULE_ID with the rule just above. This relies on RULE_IDs among the listed
                 // rules being exactly 0..n-1 matching list position, so the rule at index ii-1 has
                 // RULE_ID ii-1. If that numbering has gaps, First() throws.
-                PRJ_REST_MAPP_TBLs.Where(r => r.RULE_ID == ii - 1).First().RULE_ID = ii;
+                PRJ_REST_MAPP_TBLs.Where(r => r.JOBNO == JOBNO && r.RULE_ID == ii - 1).First().RULE_ID = ii;
 
                 (lstSuppMappingRules.SelectedItem as REST_MAPP_TBL).RULE_ID = ii - 1;
 
@@ -391,7 +393,7 @@ namespace SPDFViewer
 
                 // Mirror of the move-up swap: the rule below (RULE_ID ii+1) takes ii and the
                 // selected rule takes ii+1. The same contiguous-ID assumption applies.
-                PRJ_REST_MAPP_TBLs.Where(r => r.RULE_ID == ii + 1).First().RULE_ID = ii;
+                PRJ_REST_MAPP_TBLs.Where(r => r.JOBNO == JOBNO && r.RULE_ID == ii + 1).First().RULE_ID = ii;
 
                 (lstSuppMappingRules.SelectedItem as REST_MAPP_TBL).RULE_ID = ii + 1;
 
@@ -875,10 +877,9 @@ namespace SPDFViewer
                 PRJ_REST_MAPP_TBLs.Remove(selItem);
 
                 int xx = -1;
-                // Renumbers every rule in PRJ_REST_MAPP_TBLs by ascending RULE_ID, across all
-                // JOBNOs and not only the listed ones. Example: IDs 0,1,3 become 0,1,2 after
-                // removing ID 2.
-                foreach (var item in PRJ_REST_MAPP_TBLs.OrderBy(r => r.RULE_ID))
+                // Renumbers the listed rules of this JOBNO by ascending RULE_ID. Example: IDs 0,1,3
+                // become 0,1,2 after removing ID 2.
+                foreach (var item in PRJ_REST_MAPP_TBLs.Where(r => r.JOBNO == JOBNO).OrderBy(r => r.RULE_ID))
                 {
                     xx += 1;
                     item.RULE_ID = xx;
