@@ -45,22 +45,23 @@ namespace SPDFViewer
         {
             // An empty confirmMessage skips the prompt. Choosing Cancel in the prompt leaves this
             // window open with IsOK unchanged.
+            // Without new names, an existing entry is returned as the list writes it; any other
+            // name is returned upper-cased.
+            string chosen = (IsNewAllowed ? null : StressFiles.FirstOrDefault(r => r.ToUpper() == cmbStressFiles.Text.ToUpper())) ?? cmbStressFiles.Text.ToUpper();
             if (confirmMessage != "")
             {
                 string message = confirmMessage + "\r\n" + cmbStressFiles.Text;
                 MessageBoxResult result = MessageBox.Show(message, "Confirmation", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (result == MessageBoxResult.OK)
                 {
-                    // Callers always get the chosen name upper-cased, whichever path closes the
-                    // window.
-                    UserInput = cmbStressFiles.Text.ToUpper();
+                    UserInput = chosen;
                     IsOK = true;
                     this.Close();
                 }
             }
             else
             {
-                UserInput = cmbStressFiles.Text.ToUpper();
+                UserInput = chosen;
                 IsOK = true;
                 this.Close();
             }
@@ -77,9 +78,8 @@ namespace SPDFViewer
         {
             if (IsNewAllowed == false)
             {
-                // Only the typed text is upper-cased, so a list entry with lowercase letters never
-                // matches and OK stays disabled.
-                if (StressFiles.Where(r => r == cmbStressFiles.Text.ToUpper()).Count() > 0)
+                // Both the list entry and the typed text are upper-cased, so matching ignores case.
+                if (StressFiles.Where(r => r.ToUpper() == cmbStressFiles.Text.ToUpper()).Count() > 0)
                     cmdOK.IsEnabled = true;
                 else
                     cmdOK.IsEnabled = false;
