@@ -152,7 +152,7 @@ namespace SPDFViewer
                     }
                 }
 
-                if (((MenuItem)sender).Name == "mnuView_DesignvsDesign")
+                else if (((MenuItem)sender).Name == "mnuView_DesignvsDesign")
                 {
                     if (mnuView_DesignvsDesign.IsChecked)
                     {
