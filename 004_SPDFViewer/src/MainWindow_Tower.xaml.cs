@@ -153,7 +153,7 @@ namespace SPDFViewer
         {
             // F10 reports through SystemKey because Windows treats it as a menu key, so checking
             // e.Key would not catch it.
-            if (e.SystemKey == Key.F10)
+            if (towerDefineTable != null && e.SystemKey == Key.F10)
             {
                 MainViewPort.SetView(cameraDefaultPosition, new Vector3D(-1, -1, -1), new Vector3D(0, 1, 0));
                 // F10 zooms out to 1.5 times the tower box, while the axis views fit it at 1.0.
@@ -176,7 +176,7 @@ namespace SPDFViewer
                               ZMax = r.VBox.Z2,
                           };
             }
-            else if (e.Key == Key.X)
+            else if (towerDefineTable != null && e.Key == Key.X)
             {
                 MainViewPort.SetView(MainViewPort.Camera.Position, new Vector3D(-1, 0, 0), new Vector3D(0, 1, 0));
                 PlotTools.ZoomAll_sReports(
@@ -184,7 +184,7 @@ namespace SPDFViewer
                 towerDefineTable.X9_2 * EL_PRITERO.GPS, towerDefineTable.Y9_2 * EL_PRITERO.GPS, towerDefineTable.Z9_2 * EL_PRITERO.GPS,
                 zoomFactor: 1.0, mainViewPort: MainViewPort);
             }
-            else if (e.Key == Key.Y)
+            else if (towerDefineTable != null && e.Key == Key.Y)
             {
                 // The small X component keeps the look direction from being exactly parallel to
                 // the up vector (0,1,0), which would leave the camera orientation undefined.
@@ -194,7 +194,7 @@ namespace SPDFViewer
                 towerDefineTable.X9_2 * EL_PRITERO.GPS, towerDefineTable.Y9_2 * EL_PRITERO.GPS, towerDefineTable.Z9_2 * EL_PRITERO.GPS,
                 zoomFactor: 1.0, mainViewPort: MainViewPort);
             }
-            else if (e.Key == Key.Z)
+            else if (towerDefineTable != null && e.Key == Key.Z)
             {
                 MainViewPort.SetView(MainViewPort.Camera.Position, new Vector3D(0, 0, -1), new Vector3D(0, 1, 0));
                 PlotTools.ZoomAll_sReports(
