@@ -196,8 +196,10 @@ namespace SPDFViewer
                         // The saved name begins with "_Modules", so the next import finds and
                         // replaces it.
                         string sFullPath = Path.Combine( WFolder,   "_Modules" + " (" + PRJ_NAME + ")" + ".xlsx");
-                        ModuleDefineTable.SaveModuleDefineTable_Default(sFullPath, ModuleDefineTables);
-                        System.Windows.MessageBox.Show("File, [" + Path.GetFileName(sFullPath) + "] saved.", "Warning", MessageBoxButton.OK);
+                        if (ModuleDefineTable.SaveModuleDefineTable_Default(sFullPath, ModuleDefineTables))
+                            System.Windows.MessageBox.Show("File, [" + Path.GetFileName(sFullPath) + "] saved.", "Warning", MessageBoxButton.OK);
+                        else
+                            System.Windows.MessageBox.Show("Unexpected error in creating Excel file, [" + Path.GetFileName(sFullPath) + "].", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                 }
             }
@@ -352,9 +354,11 @@ namespace SPDFViewer
                         }
 
                         string sFullPath = Path.Combine(WFolder, "_Steels" + " (" + PRJ_NAME + ")" + ".xlsx");
-                        StrSteel.SaveSteelDefineTable_Default(sFullPath, strSteels);
+                        if (StrSteel.SaveSteelDefineTable_Default(sFullPath, strSteels))
 
-                        System.Windows.MessageBox.Show("File, [" + Path.GetFileName(sFullPath) + "] saved.", "Warning", MessageBoxButton.OK);
+                            System.Windows.MessageBox.Show("File, [" + Path.GetFileName(sFullPath) + "] saved.", "Warning", MessageBoxButton.OK);
+                        else
+                            System.Windows.MessageBox.Show("Unexpected error in creating Excel file, [" + Path.GetFileName(sFullPath) + "].", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
 
                     }
                 }
@@ -615,14 +619,13 @@ namespace SPDFViewer
                         string[] ISONAMEs = sPDF.Name_sPDF2.Split2("_");
                         if (ISONAMEs.Length == 2)
                         {
-                            // Here the derived letter is used when the name does split in two, and
-                            // the raw name otherwise, which is the reverse of the branches for
-                            // REV1 and REV2; a group of 3 gives Rev A.
-                            iSO_LAST.REV3 = "Rev " + string.Format("{0}", (char)(64 + iSO.Count - 2));
+                            // As for REV1 and REV2, the suffix is used when the name splits in
+                            // two, and the derived letter otherwise; a group of 3 gives Rev A.
+                            iSO_LAST.REV3 = "Rev " + ISONAMEs[1];
                         }
                         else
                         {
-                            iSO_LAST.REV3 = sPDF.Name_sPDF2;
+                            iSO_LAST.REV3 = "Rev " + string.Format("{0}", (char)(64 + iSO.Count - 2));
                         }
 
                         iSO_LAST.Path_sPDF3 = sPDF.Path_sPDF;
