@@ -26,7 +26,7 @@ namespace SPDFViewer
 		//သက်ဆိုင်ရာ ဖိုင်တွဲပေါ်မှာ Check Print ဖိုင်တင်ခြင်း
 		public static void CreateCheckPrints(Unit_Ls uNITL, List<SPDF> sPDFs_IFC, List<SPDF> sPDFs, List<CNG_POINT_TBL> cNG_POINT_TBLs, string outFilePath, List<string> paths_ImgFile, out bool isCPCreated)
 		{
-			string path_imgDir = System.IO.Path.GetDirectoryName(paths_ImgFile.First());
+			string path_imgDir = System.IO.Path.GetDirectoryName(paths_ImgFile.FirstOrDefault());
 			List<string> filesCP = paths_ImgFile.Select(r => System.IO.Path.GetFileName(r)).ToList();
 			isCPCreated = false;
 
