@@ -79,7 +79,17 @@ namespace SPDFViewer
             using (var page = pdfDoc.GetPage(0))
             {
                 var bitmap = new System.Windows.Media.Imaging.BitmapImage();
-                _img = await PageToBitmapAsync(page);
+                using (var stream = new Windows.Storage.Streams.InMemoryRandomAccessStream())
+                {
+                    var pdfPageRenderOptions = new Windows.Data.Pdf.PdfPageRenderOptions();
+                    pdfPageRenderOptions.DestinationWidth = 1920;
+                    await page.RenderToStreamAsync(stream, pdfPageRenderOptions);
+                    // The page is decoded into the caller's image so the result is visible to it.
+                    _img.BeginInit();
+                    _img.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                    _img.StreamSource = stream.AsStream();
+                    _img.EndInit();
+                }
             }
         }
 
