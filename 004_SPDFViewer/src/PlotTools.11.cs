@@ -11,7 +11,7 @@ namespace SPDFViewer
     /// Builds size-and-line-number labels for runs that cross a section line within a floor level
     /// and module range, on plans of stress models.
     /// </summary>
-    public static class PlotTools
+    public static partial class PlotTools
     {
         /// <summary>
         /// 从谱图的 sReport 中抽取所有与 Plan 设置（level, vSection, mdTbl）匹配的管线，生成立线编号列表
