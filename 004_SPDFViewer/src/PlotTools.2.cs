@@ -477,7 +477,7 @@ namespace SPDFViewer
             // unit.
             foreach (double oD in sGenM.EL_3DMs.Where(r => r.EL_TBL.EL_REF_PSIZE == "-1" || r.EL_TBL.EL_REF_PSIZE.InStr("(") != 0).Select(r => r.EL_TBL.EL_OD).Distinct())
             {
-                foreach (EL_PRITERO eL in sGenM.EL_3DMs.Where(r => r.EL_TBL.EL_OD == oD))
+                foreach (EL_PRITERO eL in sGenM.EL_3DMs.Where(r => r.EL_TBL.EL_OD == oD && (r.EL_TBL.EL_REF_PSIZE == "-1" || r.EL_TBL.EL_REF_PSIZE.InStr("(") != 0)))
                 {
                     eL.NPS = oD.ToString() + " " + sGenM.COOR_UNIT_L.ToString().ToLower();
                 }
