@@ -26,9 +26,9 @@ namespace SPDFViewer
             // Stays empty when sPDF is null. Continuation rows on the report take priority over
             // the list kept on sPDF.
             var nODES_Continued = new List<int>();
-            // The explicit report wins over the one held by sPDF. If both are null, the Clear call
-            // below throws before the null check further down.
-            var sReport = _sReport != null ? _sReport : sPDF.sReport;
+            // The explicit report wins over the one held by sPDF. If both are null, the method
+            // returns at the null check further down.
+            var sReport = _sReport != null ? _sReport : sPDF?.sReport;
 
             if (sPDF != null)
             {
@@ -47,7 +47,7 @@ namespace SPDFViewer
             double z_offset = 0.0;
             // The list is cleared before the empty-table check, so a report with no elements ends
             // up with no 3D models at all.
-            sReport.EL_3DMs.Clear();
+            sReport?.EL_3DMs.Clear();
 
             if (_sReport != null)
                 EL_PRITERO.UpdateMaxPipeOD(_sReport.CII_EL_TBLs);
@@ -79,10 +79,10 @@ namespace SPDFViewer
                 eL_IDs.RemoveAll(t => eL_IDs_fromBend_atSplit.Contains(t));
             }
 
-            // Bend rows are limited to elements still in the drawing list. Each is paired with an
-            // element of the same EL_ID, so NEXT_EL_ID is the bend's own element id.
+            // Bend rows are limited to elements still in the drawing list. Each is paired with the
+            // element that follows it, so NEXT_EL_ID is the id of the element after the bend.
             var _cII_BEND_TBLs = from b in sReport.CII_BEND_TBLs.Where(t => eL_IDs.Contains(t.EL_ID))
-                                 join el in sReport.CII_EL_TBLs on b.EL_ID equals el.EL_ID
+                                 join el in sReport.CII_EL_TBLs on b.EL_ID + 1 equals el.EL_ID
                                  select new
                                  {
                                      BEND_TBL = b,
@@ -499,14 +499,13 @@ namespace SPDFViewer
                 }
             }
 
-            // The Select assigns to t.Y, rescaling Y by 1/GPS for every model without an ELEV
-            // value, each time this query is enumerated. The inner filter then compares against
-            // values scaled a second time.
-            foreach (var r3_1 in sReport.EL_3DMs.Where(t => t.ELEV == null).Select(t => t.Y = ((t.Y) * 1 / EL_PRITERO.GPS)).Distinct())
+            // ELEV is filled once per distinct Y, rescaled by 1/GPS, for every model without an
+            // ELEV value.
+            foreach (var r3_1 in sReport.EL_3DMs.Where(t => t.ELEV == null).Select(t => t.Y).Distinct())
             {
-                foreach (var eL_3D in sReport.EL_3DMs.Where(t => t.ELEV == null && t.Y == ((r3_1) * 1 / EL_PRITERO.GPS)))
+                foreach (var eL_3D in sReport.EL_3DMs.Where(t => t.ELEV == null && t.Y == r3_1))
                 {
-                    eL_3D.NPS = r3_1.ToString() + " " + sReport.COOR_UNIT_L.ToString().ToLower();
+                    eL_3D.ELEV = ((r3_1) * 1 / EL_PRITERO.GPS).ToString() + " " + sReport.COOR_UNIT_L.ToString().ToLower();
                 }
             }
 
@@ -518,10 +517,10 @@ namespace SPDFViewer
                 NPS = t.NPS,
             }).Distinct())
             {
-                // Schedule is set per element by reference pipe size. A size of "-1" or one
-                // containing a parenthesis gets the raw thickness plus unit instead of a schedule
-                // name.
-                foreach (var eL_3D in sReport.EL_3DMs.Where(t => t.EL_REF_PSCH == null && t.EL_TBL != null && t.EL_TBL.EL_REF_PSIZE == r4_1.EL_REF_PSIZE))
+                // Schedule is set per element by reference pipe size and wall thickness. A size of
+                // "-1" or one containing a parenthesis gets the raw thickness plus unit instead of
+                // a schedule name.
+                foreach (var eL_3D in sReport.EL_3DMs.Where(t => t.EL_REF_PSCH == null && t.EL_TBL != null && t.EL_TBL.EL_REF_PSIZE == r4_1.EL_REF_PSIZE && t.EL_TBL.EL_THK == r4_1.EL_THK))
                 {
                     if (r4_1.EL_REF_PSIZE != "-1" && r4_1.EL_REF_PSIZE.InStr("(") == 0)
                     {
