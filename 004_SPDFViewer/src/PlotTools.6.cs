@@ -307,7 +307,7 @@ namespace SPDFViewer
             foreach (double od in sReport.SUPP_3DMs.Where(r => r.PSIZE == "-1").Select(r => r.OD).Distinct())
             {
                 //2021-08-31: Revised to add consider certain unit of already converted values
-                foreach (SUPP_PRITERO sUPP3DM in sReport.SUPP_3DMs.Where(r => r.OD == od))
+                foreach (SUPP_PRITERO sUPP3DM in sReport.SUPP_3DMs.Where(r => r.PSIZE == "-1" && r.OD == od))
                 {
                     sUPP3DM.NPS = od.ToString() + " " + sReport.COOR_UNIT_L.ToString().ToLower();
                 }
