@@ -14,7 +14,7 @@ namespace SPDFViewer
     #region PlotTools
 
 
-    public static class PlotTools
+    public static partial class PlotTools
     {
         /// <summary>
         /// Rebuilds sGenM.SUPP_3DMs from scratch for the nodes that pass every filter. Each support
