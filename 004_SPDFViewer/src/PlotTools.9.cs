@@ -270,7 +270,7 @@ namespace SPDFViewer
 
 				// A column is kept if its first end lies within 9000 mm, or 355 in inches, of any
 				// coordinate table point.
-				var inColumns = strColumns.Where(a => cII_COOR_TBLs.Where(
+				var inColumns = strColumns.Where(a => a.IsColumn && cII_COOR_TBLs.Where(
 					b => MyFunctions.Dis(a.X1, a.Y1, a.Z1, b.COOR_X, b.COOR_Y, b.COOR_Z) < (EL_PRITERO.UNIT_L == Unit_Ls.M ? 9000 : 355)).Count() > 0);
 
 				foreach (StrSteel p in inColumns)
@@ -347,20 +347,21 @@ namespace SPDFViewer
 
 			Point3D p0 = new Point3D(X0, Y0, Z0);
 			Vector3D v = mainViewPort.CameraController.CameraLookDirection;
+			v.Normalize();
 
 			Point3D p = new Point3D();
-			// The look direction is not normalized here, and r is used as the distance with no
-			// minimum. The fit therefore scales with the length of the current look vector.
-			// CameraController is also used with no null check.
+			// The look direction is normalized, and the distance has the same minimum as the
+			// other zoom methods. CameraController is used with no null check.
 			double r = MyFunctions.Dis(x1, 2 * y1, z1, x2, 2 * y2, z2);
-			p.X = p0.X - v.X * r;
-			p.Y = p0.Y - v.Y * r;
-			p.Z = p0.Z - v.Z * r;
+			double R = Math.Max(r, 20000 * (EL_PRITERO.UNIT_L == Unit_Ls.M ? 1 : 1.0 / 25.4) * EL_PRITERO.GPS);
+			p.X = p0.X - v.X * R;
+			p.Y = p0.Y - v.Y * R;
+			p.Z = p0.Z - v.Z * R;
 
 			mainViewPort.Orthographic = true;
 			(mainViewPort.Camera as OrthographicCamera).Width = r * 1.1;
 			// This uses an animation time of 1000, where the other zoom methods use 500.
-			mainViewPort.SetView(p, new Vector3D(v.X * r, v.Y * r, v.Z * r), new Vector3D(0, 1, 0), 1000.0);
+			mainViewPort.SetView(p, new Vector3D(v.X * R, v.Y * R, v.Z * R), new Vector3D(0, 1, 0), 1000.0);
 		}
     }
     #endregion
