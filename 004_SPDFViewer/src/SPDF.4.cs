@@ -340,7 +340,7 @@ namespace SPDFViewer
             try
             {
                 PdfSharp.Pdf.PdfDocument oPDF1 = PdfReader.Open(path_sPDF);
-                PdfSharp.Pdf.PdfDocument oPDF2 = PdfReader.Open(path_pdf, PdfDocumentOpenMode.ReadOnly);
+                PdfSharp.Pdf.PdfDocument oPDF2 = PdfReader.Open(path_pdf, PdfDocumentOpenMode.Import);
                 //첫번째 페이지만 남기기
 
                 if (oPDF1.Pages.Count > 1)
