@@ -267,7 +267,13 @@ namespace SPDFViewer
                         pipingRef = pipingD.Replace($"PIPELINE-REFERENCE ", "").Trim();
                     }
                 }
-                // If no reference line is found, the empty reference is split all the same.
+                // If no reference line is found, placeholders are returned.
+                if (pipingRef == "")
+                {
+                    lINE_NO = $"_-_";
+                    aREA = "_";
+                    return;
+                }
                 var values = pipingRef.Split2(lINE_ID_DELIMITER);
                 lINE_NO = $"{values[lINE_ID_FLUID.ToInt32()]}-{values[lINE_ID_SERIAL.ToInt32()]}";
                 aREA = "_";
