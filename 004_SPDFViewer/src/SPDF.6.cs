@@ -91,7 +91,7 @@ namespace SPDFViewer
                     string lINE_AREA_NO = lineNosplitted[0];
                     string fLUID = lineNosplitted[1];
                     string lINE = lineNosplitted[2].Replace('^', '-');
-                    string lINE_CLASS = lineNosplitted[3];
+                    string lINE_CLASS = lineNosplitted[3].Replace('^', '-');
                     string lINE_NPS = lineNosplitted[4];
 
                     List<S_LINE_SPEC_TBL> s_LINE_SPEC_TBLs_r = s_LINE_SPEC_TBLs;
