@@ -135,10 +135,13 @@ namespace S_Report
 
                     sPDF.SavesPDFwithPropertiesforSReport(ref removeAnnotationInAnnoSups);
 
-                    // Clearing these flags sends the file down the continued-notes-only path on
-                    // the next run.
-                    sPDF.IsTobeUpdated = false;
-                    sPDF.IsAnnotationChanged = false;
+                    // Clearing these flags after a successful save sends the file down the
+                    // continued-notes-only path on the next run.
+                    if (removeAnnotationInAnnoSups)
+                    {
+                        sPDF.IsTobeUpdated = false;
+                        sPDF.IsAnnotationChanged = false;
+                    }
                 }
 
 

@@ -616,6 +616,7 @@ namespace S_Report
                     msg = "Following sPDFs could not be saved.\r\nTry again after saving them.";
                     msg += "\r\n" + string.Join("\r\n", notSaved);
                     MessageBox.Show(msg, "Information", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    return;
                 }
             }
 
