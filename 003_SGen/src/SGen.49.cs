@@ -118,6 +118,7 @@ namespace S_Gen
                     MERG_TBLs.Add(new RalleTro.Tools.MERG_TBL { MERG_ID = NODST, MERG_FROM1 = r1.COOR_NODE, MERG_FROM2 = r2.COOR_NODE });
 
                 }
+                if (q5.Count() > 0) dislimit = allow;
             }
         }
     }

@@ -51,11 +51,11 @@ namespace S_Gen
                 {
                     var EL_RST_TBL = enumer.Current;
                     COUNT_SPLITTED_AT_SUPPORT_OR_OLET += 1;
-                    // One row for each element with this component number and each support node on
-                    // it. Rows are sorted by distance from the element's FROM node, so the pieces
+                    // One row for this element and each support node on its component number.
+                    // Rows are sorted by distance from the element's FROM node, so the pieces
                     // chain from start to end. Rows whose FROM, TO or support node has no
                     // coordinates drop out.
-                    var qSPLITTEDs = (from r1 in (from r in CII_EL_TBLs where r.EL_REF_COMP_NO == EL_RST_TBL.EL_REF_COMP_NO select r)
+                    var qSPLITTEDs = (from r1 in (from r in CII_EL_TBLs where r.EL_ID == EL_RST_TBL.EL_ID select r)
                                       join r2 in REF_REST_TBLs.Where(r => !node_bend.Contains(r.REST_NODE) && (r.REST_MCOMP_TYPE == 11 || r.REST_MCOMP_TYPE == 13)).Select(r => new { REST_NODE = r.REST_NODE, r.REST_MCOMP_NO }).Distinct() on r1.EL_REF_COMP_NO equals r2.REST_MCOMP_NO
                                       join r3 in CII_COOR_TBLs on r1.EL_FROM equals r3.COOR_NODE
                                       join r4 in CII_COOR_TBLs on r1.EL_TO equals r4.COOR_NODE

@@ -70,7 +70,7 @@ namespace S_Gen {
                 // The projection holds copied values, so the live element row is fetched again to
                 // be edited. Added rows go to the end of the table, so First still returns the
                 // original element.
-                var r1A = CII_EL_TBLs.Where(r => r.EL_REF_FID == r1.EL_REF_FID).First();
+                var r1A = CII_EL_TBLs.Where(r => r.EL_ID == r1.EL_ID).First();
 
                 #region Fixing RBAUX element from SLIP on flange row with unwaele ELEMENT_LENGTH Value
                 //***************************************************************************************************************/
@@ -353,7 +353,7 @@ namespace S_Gen {
 
 
                 // Set the value r1 : row1  :                                               //
-                var r2_1A = CII_EL_TBLs.Where(r => r.EL_REF_FID == r2_1.EL_REF_FID).First();
+                var r2_1A = CII_EL_TBLs.Where(r => r.EL_ID == r2_1.EL_ID).First();
 
                 elID = elID + 1;
                 auxn = auxn + 1;
@@ -512,7 +512,7 @@ namespace S_Gen {
 
 
 
-                var r3_1A = CII_EL_TBLs.Where(r => r.EL_REF_FID == r3_1.EL_REF_FID).First();
+                var r3_1A = CII_EL_TBLs.Where(r => r.EL_ID == r3_1.EL_ID).First();
 
                 ratio = 150;
                 if (r3_1.MATL_DESC != null) {
@@ -801,7 +801,7 @@ namespace S_Gen {
                     raigidlength = dISconv * 10.0;
                 }
 
-                CII_EL_TBL r4_1A = CII_EL_TBLs.Where(r => r.EL_REF_FID == r4_1.EL_REF_FID).First();
+                CII_EL_TBL r4_1A = CII_EL_TBLs.Where(r => r.EL_ID == r4_1.EL_ID).First();
 
                 #region row A portion
                 // Set the value r1 : row1  :                                    //
