@@ -291,7 +291,7 @@ namespace S_Gen
                 string gStrSQL = "";
                 // All of this job's saved rows are deleted first and then written again from
                 // gRD_LINE_USER. If that list is empty, the job is left with no saved rows.
-                gStrSQL = "Delete * From USER_LINE_TBL Where JOBNO = ?";
+                gStrSQL = sGen.config_SGen.JOBNO == null ? "Delete * From USER_LINE_TBL Where JOBNO = ? Or JOBNO Is Null" : "Delete * From USER_LINE_TBL Where JOBNO = ?";
 
                 OleDbCommand gcmdDB_User = new OleDbCommand(gStrSQL, sGen.ConnDB_User);
                 gcmdDB_User.Parameters.AddWithValue("@JOBNO", sGen.config_SGen.JOBNO ?? "");
@@ -321,8 +321,8 @@ namespace S_Gen
                         grstDB_User.Rows.Add();
                         int ii = grstDB_User.Rows.Count - 1;
 
-                        // JOBNO is written as it is here, while the delete above uses an empty
-                        // string when JOBNO is null.
+                        // JOBNO is written as it is here; with a null JOBNO the delete above
+                        // takes the rows whose JOBNO is "" or null.
                         grstDB_User.Rows[ii]["JOBNO"] = sGen.config_SGen.JOBNO;
 
                         grstDB_User.Rows[ii]["LINE_AREA"] = r.AREA.Trim();

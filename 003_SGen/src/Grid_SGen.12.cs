@@ -296,7 +296,7 @@ namespace S_Gen
                 // Clears this job's single-type rows first. Rows whose REST_TYPE_STR holds a comma
                 // are kept, so multi-type entries survive and are not duplicated by the insert
                 // below.
-                sSQL = "Delete * From USER_REST_TBL Where JOBNO = ? And (IsNull(REST_TYPE_STR) Or REST_TYPE_STR Not Like '%,%')";
+                sSQL = sGen.config_SGen.JOBNO == null ? "Delete * From USER_REST_TBL Where (JOBNO = ? Or JOBNO Is Null) And (IsNull(REST_TYPE_STR) Or REST_TYPE_STR Not Like '%,%')" : "Delete * From USER_REST_TBL Where JOBNO = ? And (IsNull(REST_TYPE_STR) Or REST_TYPE_STR Not Like '%,%')";
 
                 OleDbCommand cmd = new OleDbCommand(sSQL, sGen.ConnDB_User);
                 // A null job number is sent as an empty string so the parameter is never DBNull.

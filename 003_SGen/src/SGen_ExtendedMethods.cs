@@ -239,7 +239,7 @@ namespace S_Gen
                 var ConnDB = new OleDbConnection();
                 ConnDB.ConnectionString = strConn;
                 ConnDB.Open();
-                var strSql = "Select Distinct JOBNO From LINE_SPEC_TBL Order by JOBNO";
+                var strSql = "Select Distinct JOBNO From LINE_SPEC_TBL";
                 // UNION lists a job number once even if both tables hold it.
                 strSql += " Union Select Distinct JOBNO From PIPE_SPEC_TBL Order by JOBNO";
 

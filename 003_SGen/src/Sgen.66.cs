@@ -97,7 +97,7 @@ namespace S_Gen
                         {
                             // JIS thickness is in millimetres; inch-unit specs are converted, e.g.
                             // 6.0 mm becomes about 0.236 in. PIPE_UNIT_L must not be null here.
-                            if (rec.PIPE_UNIT_L.ToUpper() == "IN")
+                            if (rec.PIPE_UNIT_L.ToUpper() == "IN" || rec.PIPE_UNIT_L.ToUpper() == "INCH")
                                 thk = thk / 25.4;
                             rec.PIPE_PTHK = thk;
                         }
