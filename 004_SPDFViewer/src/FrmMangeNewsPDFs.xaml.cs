@@ -312,7 +312,7 @@ namespace SPDFViewer
             }
 
             // 3DRoute if Not CII /////////////////////////////
-            foreach (SPDF item2 in SelsPDFs_NEW.Where(r => r.IsWithISOSource && !r.IsISOSourceforMultiple ))
+            foreach (SPDF item2 in SelsPDFs_NEW.Where(r => r.IsWithISOSource && !r.IsISOSourceforMultiple && r.sGenM != null))
             {
                 int mm = 1;
                 PlotTools.Create_Supports3D_sGenM(item2.sGenM, item2, item2.IsLatest, item2.IsStressed, mm, false, null, null, null);

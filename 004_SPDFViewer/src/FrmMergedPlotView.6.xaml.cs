@@ -117,10 +117,10 @@ namespace SPDFViewer {
             }
 
             Dictionary<string, string> sPDFs = new Dictionary<string, string>();
-            // Links come from all stressed, latest reports, not only the selection. Add throws if
-            // two distinct paths share one Name_sPDF2.
+            // Links come from all stressed, latest reports, not only the selection. Two distinct
+            // paths that share one Name_sPDF2 keep the last path.
             foreach (var sPDF in this.sPDFs.Where(r => r.IsStressed && r.IsLatest).Select(r => new { r.Name_sPDF2, r.Path_sPDF }).Distinct()) {
-                sPDFs.Add(sPDF.Name_sPDF2, isRelativePath ? sPDF.Path_sPDF.Replace(dir, "") : sPDF.Path_sPDF);
+                sPDFs[sPDF.Name_sPDF2] = isRelativePath ? sPDF.Path_sPDF.Replace(dir, "") : sPDF.Path_sPDF;
             }
 
             nRow = 0;

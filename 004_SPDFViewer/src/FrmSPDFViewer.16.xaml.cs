@@ -154,7 +154,7 @@ namespace SPDFViewer
             {
                 // The dictionary is keyed by Name_sPDF2, and the writer uses it to build a
                 // hyperlink per report name.
-                dicSpdfPath.Add(v.Name_sPDF2, isRelativePath == true ? v.Path_sPDF.Replace(exportDirectory, "") : v.Path_sPDF);
+                dicSpdfPath[v.Name_sPDF2] = isRelativePath == true ? v.Path_sPDF.Replace(exportDirectory, "") : v.Path_sPDF;
             }
 
             // This flag is always true on this path.

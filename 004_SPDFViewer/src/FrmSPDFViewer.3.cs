@@ -413,10 +413,10 @@ namespace SPDFViewer
                 if (pt1 != null)
                 {
                     // Horizontal direction from the node toward the nearest beam start. It is
-                    // normalized only when a beam was found, because normalizing the zero vector
+                    // normalized only when it is nonzero, because normalizing the zero vector
                     // would give NaN components.
                     vTO = new Vector3D(pt1.PT1.X - item.COOR_X9 * EL_PRITERO.GPS, 0, pt1.PT1.Z - item.COOR_Z9 * EL_PRITERO.GPS);
-                    vTO.Normalize();
+                    if (vTO.Length != 0) vTO.Normalize();
                 }
 
                 // Coordinates and the diameter are scaled by GPS into scene units, and true/false

@@ -238,6 +238,7 @@ namespace SPDFViewer
             {
                 path_file = saveFileDialog.FileNames[0];
             }
+            else path_file = "";
 
             if (path_file == "")
                 return;
