@@ -84,16 +84,16 @@ namespace RalleTro.S_GenM
                 else //< USE THE DEFAULT MATERIAL DESC, IN THIS CASE THE PCF MUST HV THE RATING ANNOTATED
                 {
                     // Without an item description, the material row is the first one whose FID and
-                    // item code match any ITEM-CODE or MATERIAL-IDENTIFIER line. The match is not
-                    // limited to this pipe's component.
+                    // item code match an ITEM-CODE or MATERIAL-IDENTIFIER line of this pipe's
+                    // component.
                     var rMATL = (from r1 in REF_MATL_TBLs
                                  join r2A in (from r1 in SOURCE_TBLs.Where(
-                                                 r1 => r1.SOUR_CONTENTS.StartsWith("ITEM-CODE "))
+                                                 r1 => r1.SOUR_CONTENTS.StartsWith("ITEM-CODE ") && r1.SOUR_COMP_NO == r1_1.EL_REF_COMP_NO)
                                               select new { r1.SOUR_COMP_NO, r1.SOUR_FID, r1.SOUR_MATL_ID, ITEM_CODE = r1.SOUR_CONTENTS.Replace("ITEM-CODE ", "").Trim() })
                                  on new { FID = r1.MATL_FID, ITEM_CODE = r1.MATL_ITEM_CODE } equals new { FID = r2A.SOUR_FID, ITEM_CODE = r2A.ITEM_CODE } into r2_1
                                  from r2A in r2_1.DefaultIfEmpty()
                                  join r2B in (from r1 in SOURCE_TBLs.Where(
-                                                 r1 => r1.SOUR_CONTENTS.StartsWith("MATERIAL-IDENTIFIER "))
+                                                 r1 => r1.SOUR_CONTENTS.StartsWith("MATERIAL-IDENTIFIER ") && r1.SOUR_COMP_NO == r1_1.EL_REF_COMP_NO)
                                               select new { r1.SOUR_COMP_NO, r1.SOUR_FID, r1.SOUR_MATL_ID, ITEM_CODE = r1.SOUR_CONTENTS.Replace("MATERIAL-IDENTIFIER ", "").Trim() })
                                 on new { FID = r1.MATL_FID, ITEM_CODE = r1.MATL_ITEM_CODE } equals new { FID = r2B.SOUR_FID, ITEM_CODE = r2B.ITEM_CODE } into r2_2
                                  from r2B in r2_2.DefaultIfEmpty()

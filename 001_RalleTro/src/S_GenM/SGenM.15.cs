@@ -142,8 +142,8 @@ namespace RalleTro.S_GenM
                     nODE_W = tp1a.EL_TO;
                 else
                     nODE_W = tp1a.EL_FROM;
-                var tp1f = CII_EL_TBLs.Where(tp1g => tp1g.EL_FROM == nODE_W && !(tp1g.EL_BENDAUX + tp1g.EL_ID == 0));
-                // The flange is left alone unless exactly one element starts at that node. Rows
+                var tp1f = CII_EL_TBLs.Where(tp1g => tp1g.EL_ID != tp1a.EL_ID && (tp1g.EL_FROM == nODE_W || tp1g.EL_TO == nODE_W) && !(tp1g.EL_BENDAUX + tp1g.EL_ID == 0));
+                // The flange is left alone unless exactly one other element meets that node. Rows
                 // whose EL_BENDAUX plus EL_ID equals zero are not counted.
                 if (tp1f.Count() != 1)
                     continue;
@@ -158,8 +158,8 @@ namespace RalleTro.S_GenM
                 // unit direction. The outer end stays put, so the total run length is kept.
                 if (r1_2.EL_TO == nODE_W)
                 {
-                    CII_COOR_TBL cII_COOR_TBL0 = CII_COOR_TBLs.Where(r => r.COOR_NODE == nODE_W).First();
-                    CII_COOR_TBL cII_COOR_TBL1 = CII_COOR_TBLs.Where(r => r.COOR_NODE == r1_2.EL_FROM).First();
+                    CII_COOR_TBL cII_COOR_TBL0 = CII_COOR_TBLs.Where(r => r.COOR_NODE == r1_2.EL_FROM).First();
+                    CII_COOR_TBL cII_COOR_TBL1 = CII_COOR_TBLs.Where(r => r.COOR_NODE == nODE_W).First();
                     cII_COOR_TBL1.COOR_X = cII_COOR_TBL0.COOR_X + (y0 + y1 - x) * r1_2.EL_REF_VX;
                     cII_COOR_TBL1.COOR_Y = cII_COOR_TBL0.COOR_Y + (y0 + y1 - x) * r1_2.EL_REF_VY;
                     cII_COOR_TBL1.COOR_Z = cII_COOR_TBL0.COOR_Z + (y0 + y1 - x) * r1_2.EL_REF_VZ;

@@ -1126,10 +1126,10 @@ namespace RalleTro.S_GenM
                     {
                          var midRest = REF_REST_TBLs
                               .Where(r => r.REST_NODE == Convert.ToInt32(divStr[divStr.Length - 3]))
-                              .FirstOrDefault();
-                         if (midRest != null)
+                              .ToList();
+                         if (midRest.Count > 0)
                          {
-                              midRest.REST_NODE = Convert.ToInt32(divStr[divStr.Length - 2]);
+                              foreach (var mr in midRest) mr.REST_NODE = Convert.ToInt32(divStr[divStr.Length - 2]);
                               ms.SEGM_MEMO = ms.SEGM_MEMO.Replace("-" + divStr[divStr.Length - 3] + "-", "-");
                               ms.SEGM_NUMEL = ms.SEGM_NUMEL - 1;
                               var elPair = (from r1 in CII_EL_TBLs.Where(r => r.EL_FROM == Convert.ToInt32(divStr[divStr.Length - 4]) &&

@@ -32,6 +32,7 @@ namespace RalleTro.S_GenM
             string refEndFacess = "";
 
             counter = 0;
+            int prevEL_ID = int.MinValue;
 
             var PCF_EL_VALVEs = (from r in CII_EL_TBLs
                                  where
@@ -77,6 +78,8 @@ namespace RalleTro.S_GenM
                                  });
             foreach (var r1 in PCF_EL_VALVEs)
             {
+                if (r1.EL_ID == prevEL_ID) continue;
+                prevEL_ID = r1.EL_ID;
                 refClasss = r1.EL_REF_CLASS;
 
                 refMatlDesc = r1.RIGI_REF_DESC + "";

@@ -174,6 +174,8 @@ namespace RalleTro.S_GenM
                             break;
                         case "800":
                             break;
+                        case "900":
+                            break;
                         case "1500":
                             break;
                         case "2500":
@@ -242,7 +244,7 @@ namespace RalleTro.S_GenM
                 }
                 else if (SPLITS[I].InStr("LB") != 0)
                 {
-                    SPART = SPLITS[I].Replace("LB", "");
+                    SPART = SPLITS[I].Replace("LB", "").Trim();
                     switch (SPART)
                     {
                         case "150":
@@ -252,6 +254,8 @@ namespace RalleTro.S_GenM
                         case "600":
                             break;
                         case "800":
+                            break;
+                        case "900":
                             break;
                         case "1500":
                             break;

@@ -317,10 +317,9 @@ namespace RalleTro.S_GenM
                         REF_VZ = r1_1.EL_REF_VZ * -1;
 
                         //次要素のコサインが－１の場合　＝＞　＜－の場合
+                        r1_1.EL_REF_SEGNO = sEGM_ID;
                         ReverseElement_M(r1_1.EL_ID, sEGM_ID);
 
-                        // This branch reverses the element but does not set EL_REF_SEGNO here. The
-                        // element is only stamped if ReverseElement_M does it.
                         break;
                     }
                     else

@@ -302,6 +302,10 @@ namespace RalleTro.S_GenM
                             last_Type = 13;
                             break;
 
+                        case "+Y":
+                            last_Type = 14;
+                            break;
+
                         case "+Z":
                             last_Type = 15;
                             break;
@@ -316,6 +320,18 @@ namespace RalleTro.S_GenM
 
                         case "-Z":
                             last_Type = 18;
+                            break;
+
+                        case "XROD":
+                            last_Type = 27;
+                            break;
+
+                        case "YROD":
+                            last_Type = 28;
+                            break;
+
+                        case "ZROD":
+                            last_Type = 29;
                             break;
 
                         case "+XROD":

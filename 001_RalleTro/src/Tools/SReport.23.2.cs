@@ -176,7 +176,7 @@ namespace RalleTro.Tools
             {
                 el_Tbl.NOZZ_FID = el_Tbl.NOZZ_FID + numAdd;
                 el_Tbl.NOZZ_NODE = el_Tbl.NOZZ_NODE + numAdd;
-                el_Tbl.NOZZ_CNODE = el_Tbl.NOZZ_CNODE + numAdd;
+                if (el_Tbl.NOZZ_CNODE != 0) el_Tbl.NOZZ_CNODE = el_Tbl.NOZZ_CNODE + numAdd;
             }
             foreach (CII_ALLO_TBL el_Tbl in CII_ALLO_TBLs)
             {
