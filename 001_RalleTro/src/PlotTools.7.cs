@@ -20,21 +20,23 @@ namespace RalleTro
             var pt = new Point3D(cx, cy, cz);
 
             var cameraDir = mainViewPort.CameraController.CameraLookDirection;
+            cameraDir.Normalize();
             Point3D eye = new Point3D();
             // Doubling the vertical coordinate gives the height of the box twice its weight in the
             // fit size. For example, a box 10 wide and 4 high with Z up gives sqrt(10² + 8²) ≈
             // 12.8 instead of ≈ 10.8.
             double width = EL_PRITERO.IsZUp ? MyFunctions.Dis(x1, y1, 2 * z1, x2, y2, 2 * z2) : MyFunctions.Dis(x1, 2 * y1, z1, x2, 2 * y2, z2);
 
-            // The eye stands back from the centre by one fit size along the current look
-            // direction. The camera keeps its direction and only moves.
-            eye.X = pt.X - cameraDir.X * width;
-            eye.Y = pt.Y - cameraDir.Y * width;
-            eye.Z = pt.Z - cameraDir.Z * width;
+            // The eye stands back from the centre by one fit size, and at least a fixed floor,
+            // along the current look direction. The camera keeps its direction and only moves.
+            double dist = Math.Max(width, 20000 * (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 1.0 / 25.4) * EL_PRITERO.GPS);
+            eye.X = pt.X - cameraDir.X * dist;
+            eye.Y = pt.Y - cameraDir.Y * dist;
+            eye.Z = pt.Z - cameraDir.Z * dist;
 
             mainViewPort.Orthographic = true;
             (mainViewPort.Camera as OrthographicCamera).Width = width * 1.1;
-            mainViewPort.SetView(eye, new Vector3D(cameraDir.X * width, cameraDir.Y * width, cameraDir.Z * width), EL_PRITERO.IsZUp ? new Vector3D(0, 0, 1) : new Vector3D(0, 1, 0), 1000);
+            mainViewPort.SetView(eye, new Vector3D(cameraDir.X * dist, cameraDir.Y * dist, cameraDir.Z * dist), EL_PRITERO.IsZUp ? new Vector3D(0, 0, 1) : new Vector3D(0, 1, 0), 1000);
         }
 
         public static List<SLOADS_3D> ReturnSLOADS_3Ds(List<SPDF> sPDFs, Level level, VSection vSection, ModuleDefineTable mdTbl)

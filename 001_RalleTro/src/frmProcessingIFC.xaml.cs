@@ -385,7 +385,7 @@ namespace RalleTro
 
                         // Hot elements go to the "-HOT" building, which exists only when hot cases
                         // were included.
-                        if (el3d.IsforHot)
+                        if (el3d.IsforHot && _stressfile_ID != "")
                         {
                             _stressfile_ID += "-HOT";
                         }
@@ -642,7 +642,7 @@ namespace RalleTro
 
                         }
 
-                        if (sUPP_3D.IsforHot)
+                        if (sUPP_3D.IsforHot && _stressfile_ID != "")
                         {
                             _stressfile_ID += "-HOT";
                         }

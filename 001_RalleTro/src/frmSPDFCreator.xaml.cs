@@ -1091,7 +1091,8 @@ namespace RalleTro
                     if (tmpStr.Mid(4, 1) == "_" && tmpStr.Left(3).IsNumeric() && ans == MessageBoxResult.Yes)
                     {
                         newPath = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileName(filename).Right(Path.GetFileName(filename).Length - 4));
-                        File.Move(filename, newPath);
+                        if (File.Exists(newPath)) newPath = filename;
+                        else File.Move(filename, newPath);
                     }
                     else
                     {
@@ -1481,7 +1482,8 @@ namespace RalleTro
                     if (tmpStr.Mid(4, 1) == "_" && tmpStr.Left(3).IsNumeric() && ans == MessageBoxResult.Yes)
                     {
                         newPath = Path.Combine(Path.GetDirectoryName(filename), Path.GetFileName(filename).Right(Path.GetFileName(filename).Length - 4));
-                        File.Move(filename, newPath);
+                        if (File.Exists(newPath)) newPath = filename;
+                        else File.Move(filename, newPath);
                     }
                     else
                     {
@@ -1838,7 +1840,8 @@ namespace RalleTro
                 if (tmpStr.Mid(4, 1) == "_" && tmpStr.Left(3).IsNumeric() && ans == MessageBoxResult.Yes)
                 {
                     newPath = Path.Combine(Path.GetDirectoryName(filePath), Path.GetFileName(filePath).Right(Path.GetFileName(filePath).Length - 4));
-                    File.Move(filePath, newPath);
+                    if (File.Exists(newPath)) newPath = filePath;
+                    else File.Move(filePath, newPath);
                 }
                 else
                 {
