@@ -291,7 +291,7 @@ namespace S_Report
                 {
                     // Unit plan direction from the support toward the column base.
                     vn = new Vector3D(beamNear.PT1.X - r1.COOR_X9 * EL_PRITERO.GPS, 0, beamNear.PT1.Z - r1.COOR_Z9 * EL_PRITERO.GPS);
-                    vn.Normalize();
+                    if (vn.Length != 0) vn.Normalize();
                 }
 
                 var tddd = new NODE_3D(sReport.NorthDir,

@@ -106,7 +106,7 @@ namespace S_Report
                         // NODE_3D so the label can be turned away from that beam; with no beam in
                         // range it stays zero.
                         vd = new Vector3D(beams_u.FirstOrDefault().PT1.X - r1.COOR_X9 * GPS, 0, beams_u.FirstOrDefault().PT1.Z - r1.COOR_Z9 * GPS);
-                        vd.Normalize();
+                        if (vd.Length != 0) vd.Normalize();
                     }
                     var n_3 = new NODE_3D(sPDF.sReport.NorthDir, r1.COOR_NODE, r1.COOR_X9 * GPS, r1.COOR_Y9 * GPS, r1.COOR_Z9 * GPS, gr, vx, vd, false, heightforText, masterSReport.BendNodes, masterSReport, false, false);
                     nODE_3Ds.Add(n_3);

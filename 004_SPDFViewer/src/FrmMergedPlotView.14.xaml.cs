@@ -284,6 +284,7 @@ namespace SPDFViewer
                     if (Vector3D.DotProduct(Tools.TEXT_RELO_TBL.SelectedText.TextDirection, v) < 0 && Tools.TEXT_RELO_TBL.SelectedText.Text_3D_Type!=Text_3D_Types.DISPL_3D)
                     {
                         Tools.TEXT_RELO_TBL.SelectedText.Position = Point3D.Add(new Point3D(newpoint.X, newpoint.Y, newpoint.Z), Tools.TEXT_RELO_TBL.SelectedText.Width * Tools.TEXT_RELO_TBL.SelectedText.TextDirection);
+                        newpoint = Tools.TEXT_RELO_TBL.SelectedText.Position;
                         Tools.TEXT_RELO_TBL.SelectedText.TextDirection = new Vector3D(-Tools.TEXT_RELO_TBL.SelectedText.TextDirection.X, -Tools.TEXT_RELO_TBL.SelectedText.TextDirection.Y, -Tools.TEXT_RELO_TBL.SelectedText.TextDirection.Z);
 
                         Tools.TEXT_RELO_TBL.SelectedText.LeaderLine.Point2 = new Point3D(Tools.TEXT_RELO_TBL.SelectedText.Position.X, Tools.TEXT_RELO_TBL.SelectedText.Position.Y, Tools.TEXT_RELO_TBL.SelectedText.Position.Z);
