@@ -12,7 +12,6 @@ namespace RalleTro.S_GenM
         //set EL_REF_SORT
         public void Elements_Sort()
         {
-            string Memo;
             string[] Memo_s;
             int i;
             string ErrMsg;
@@ -28,21 +27,10 @@ namespace RalleTro.S_GenM
                 m.EL_REF_AVAIL = true;
             }
 
-            // Main runs only. Header types 9, 10, 11, 19, 20 and 21 are numbered in the second
-            // pass, type 100 in neither. Runs are taken in SEGM_SORT order, so that order sets the
-            // numbering.
-            var qrySegm = from r in REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL == true && r.SEGM_HEADERTYPE !=100 && r.SEGM_HEADERTYPE != 9 && r.SEGM_HEADERTYPE != 10
-                                                                                         && r.SEGM_HEADERTYPE != 11 && r.SEGM_HEADERTYPE != 19 && r.SEGM_HEADERTYPE != 20
-                                                                                         && r.SEGM_HEADERTYPE != 21)
-                          orderby r.SEGM_SORT 
-                          select r;
-            // One counter spans both passes, so branch and support numbers always follow the last
-            // main-run number.
-            intMaxEl_Ref_Sort = 0;
-            foreach (REF_SEGM_TBL p in qrySegm)
+            // Numbers the elements along one run's memo, continuing the shared counter.
+            void SortAlongMemo(string memo)
             {
-                Memo = p.SEGM_MEMO;
-                Memo_s = Memo.Split2('-');
+                Memo_s = memo.Split2('-');
                 // A memo of n nodes gives n-1 elements. For example, "3-7-9" gives 3→7 and 7→9,
                 // and a single node gives none.
                 for (i = 0; i < (Memo_s.Length - 1); i++)
@@ -65,6 +53,20 @@ namespace RalleTro.S_GenM
                 }
             }
 
+            // Main runs only. Header types 9, 10, 11, 19, 20 and 21 are numbered in the second
+            // pass, type 100 in neither. Runs are taken in SEGM_SORT order, so that order sets the
+            // numbering.
+            var qrySegm = from r in REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL == true && r.SEGM_HEADERTYPE !=100 && r.SEGM_HEADERTYPE != 9 && r.SEGM_HEADERTYPE != 10
+                                                                                         && r.SEGM_HEADERTYPE != 11 && r.SEGM_HEADERTYPE != 19 && r.SEGM_HEADERTYPE != 20
+                                                                                         && r.SEGM_HEADERTYPE != 21)
+                          orderby r.SEGM_SORT 
+                          select r;
+            // One counter spans both passes, so branch and support numbers always follow the last
+            // main-run number.
+            intMaxEl_Ref_Sort = 0;
+            foreach (REF_SEGM_TBL p in qrySegm)
+                SortAlongMemo(p.SEGM_MEMO);
+
             // Left join on start node: each type 9/10/19/20 run is paired with any type 11/21 run
             // starting at the same node. The paired run is numbered directly after it. An unpaired
             // run yields SEGM_MEMO2 null.
@@ -82,42 +84,8 @@ namespace RalleTro.S_GenM
                            };
             foreach (var p in qrySO_SI)
             {
-                Memo = p.SEGM_MEMO;
-                Memo_s = Memo.Split2('-');
-                for (i = 0; i < (Memo_s.Length - 1); i++)
-                {
-                    intMaxEl_Ref_Sort++;
-                    El_tbl = CII_EL_TBLs.Where(r => r.EL_FROM == Memo_s[i].ToInt32() && r.EL_TO == Memo_s[i + 1].ToInt32()).FirstOrDefault();
-                    if (El_tbl == null)
-                    {
-                        ErrMsg = "There seems an error in the ISO Source.";
-                        ErrReports.Add(new ErrReport { ErrCode = 101, ErrMsg = ErrMsg });
-                    }
-                    else
-                    {
-                        El_tbl.EL_REF_SORT = intMaxEl_Ref_Sort;
-                    }
-                }
-                if (p.SEGM_MEMO2 != null)
-                {
-                    Memo = p.SEGM_MEMO2;
-                    Memo_s = Memo.Split2('-');
-                    for (i = 0; i < (Memo_s.Length - 1); i++)
-                    {
-                        intMaxEl_Ref_Sort++;
-                        El_tbl = CII_EL_TBLs.Where(r => r.EL_FROM == Memo_s[i].ToInt32() && r.EL_TO == Memo_s[i + 1].ToInt32()).FirstOrDefault();
-                        if (El_tbl == null)
-                        {
-                            ErrMsg = "There seems an error in the ISO Source.";
-                            ErrReports.Add(new ErrReport { ErrCode = 101, ErrMsg = ErrMsg });
-                        }
-                        else
-                        {
-                            El_tbl.EL_REF_SORT = intMaxEl_Ref_Sort;
-                        }
-                    }
-
-                }
+                SortAlongMemo(p.SEGM_MEMO);
+                if (p.SEGM_MEMO2 != null) SortAlongMemo(p.SEGM_MEMO2);
             }
 
             // EL_REF_SORT was reset to 0 above, so 0 here means no run in either pass reached this
