@@ -24,16 +24,16 @@ namespace SPDFViewer
             VBox_L = new VBOX(sPDF.northDir, sPDF.VBox.EAST1, sPDF.VBox.EAST2, sPDF.VBox.NORTH1, sPDF.VBox.NORTH2, sPDF.VBox.EL1, sPDF.VBox.EL2);
             if (isExtnededVBox)
             {
-                // The box is widened by 3000 on each side when the unit is inch, otherwise by
-                // 3000/25.4 (about 118.1). Only the copy VBox_L is changed, never sPDF.VBox.
+                // The box is widened by 3000/25.4 (about 118.1) on each side when the unit is inch,
+                // otherwise by 3000. Only the copy VBox_L is changed, never sPDF.VBox.
                 double _toler = 3000;
                 var unit = EL_PRITERO.UNIT_L;
-                VBox_L.X1 -= unit == Unit_Ls.Inch ? _toler : _toler / 25.4;
-                VBox_L.X2 += unit == Unit_Ls.Inch ? _toler : _toler / 25.4;
-                VBox_L.Y1 -= unit == Unit_Ls.Inch ? _toler : _toler / 25.4;
-                VBox_L.Y2 += unit == Unit_Ls.Inch ? _toler : _toler / 25.4;
-                VBox_L.Z1 -= unit == Unit_Ls.Inch ? _toler : _toler / 25.4;
-                VBox_L.Z2 += unit == Unit_Ls.Inch ? _toler : _toler / 25.4;
+                VBox_L.X1 -= unit == Unit_Ls.Inch ? _toler / 25.4 : _toler;
+                VBox_L.X2 += unit == Unit_Ls.Inch ? _toler / 25.4 : _toler;
+                VBox_L.Y1 -= unit == Unit_Ls.Inch ? _toler / 25.4 : _toler;
+                VBox_L.Y2 += unit == Unit_Ls.Inch ? _toler / 25.4 : _toler;
+                VBox_L.Z1 -= unit == Unit_Ls.Inch ? _toler / 25.4 : _toler;
+                VBox_L.Z2 += unit == Unit_Ls.Inch ? _toler / 25.4 : _toler;
             }
             // The first filter keeps only sheets that share at least one line number with the
             // given sheet.
@@ -136,16 +136,17 @@ namespace SPDFViewer
         private static double GetOverLappedVol(SPDF sPDFR, SPDF sPDFW)
         {
             double _x, _y, _z;
-            // After sorting the four bounds, the middle two bound the intersection. This is only
-            // true when the ranges overlap; disjoint ranges still give a positive gap. Example:
-            // [0,10] and [20,30] sort to 0,10,20,30, giving 20-10.
+            // The intersection length is the sum of both lengths minus the total span of the four
+            // bounds; it is negative when the ranges are disjoint. Example: [0,10] and [20,30]
+            // give 10+10-30 = -10.
             var temps = new List<double> { sPDFW.VBox.EAST1, sPDFW.VBox.EAST2, sPDFR.VBox.EAST1, sPDFR.VBox.EAST2 }; temps = temps.OrderBy(r => r).ToList();
-            _x = (temps[2] - temps[1]) / 1000;
+            _x = (Math.Abs(sPDFW.VBox.EAST2 - sPDFW.VBox.EAST1) + Math.Abs(sPDFR.VBox.EAST2 - sPDFR.VBox.EAST1) - (temps[3] - temps[0])) / 1000;
             temps = new List<double> { sPDFW.VBox.NORTH1, sPDFW.VBox.NORTH2, sPDFR.VBox.NORTH1, sPDFR.VBox.NORTH2 }; temps = temps.OrderBy(r => r).ToList();
-            _y = (temps[2] - temps[1]) / 1000;
+            _y = (Math.Abs(sPDFW.VBox.NORTH2 - sPDFW.VBox.NORTH1) + Math.Abs(sPDFR.VBox.NORTH2 - sPDFR.VBox.NORTH1) - (temps[3] - temps[0])) / 1000;
             temps = new List<double> { sPDFW.VBox.EL1, sPDFW.VBox.EL2, sPDFR.VBox.EL1, sPDFR.VBox.EL2 }; temps = temps.OrderBy(r => r).ToList();
-            _z = (temps[2] - temps[1]) / 1000;
-            // Each axis is floored at 0.2, so the result is never zero, even for disjoint boxes.
+            _z = (Math.Abs(sPDFW.VBox.EL2 - sPDFW.VBox.EL1) + Math.Abs(sPDFR.VBox.EL2 - sPDFR.VBox.EL1) - (temps[3] - temps[0])) / 1000;
+            // Disjoint boxes give zero; otherwise each axis is floored at 0.2.
+            if (_x < 0 || _y < 0 || _z < 0) return 0;
             return Math.Max(0.2, _x) * Math.Max(0.2, _y) * Math.Max(0.2, _z);
         }
         public static void UpdateLineNoforTest(string file_path, string lineno)
