@@ -484,7 +484,6 @@ namespace SPDFViewer
             if (tmpPath == null || !File.Exists(tmpPath))
             {
                 tmpPath = System.IO.Path.GetTempFileName();
-                tmpPath1 = tmpPath;
                 var ldoc = (Path_sPDF != "" ? new PdfLoadedDocument(Path_sPDF) : new PdfLoadedDocument(Path_PDF));
                 if (ldoc.Pages.Count > 1)
                 {
@@ -515,7 +514,8 @@ namespace SPDFViewer
                         }
                     }
                 }
-                ldoc.Save(tmpPath1);
+                ldoc.Save(tmpPath);
+                tmpPath1 = tmpPath;
                 ldoc.Close(true);
             }
         }
@@ -529,7 +529,6 @@ namespace SPDFViewer
             if (tmpPath == null || !File.Exists(tmpPath))
             {
                 tmpPath = System.IO.Path.GetTempFileName();
-                tmpPath2 = tmpPath;
                 PdfLoadedDocument ldoc = new PdfLoadedDocument(Path_sPDF);
                 if (ldoc.Pages.Count > 1)
                 {
@@ -558,7 +557,8 @@ namespace SPDFViewer
                         }
                     }
                 }
-                ldoc.Save(tmpPath2);
+                ldoc.Save(tmpPath);
+                tmpPath2 = tmpPath;
                 ldoc.Close(true);
             }
         }
