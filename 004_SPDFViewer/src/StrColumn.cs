@@ -30,13 +30,13 @@ namespace SPDFViewer
         public string Size { get { return size; } set {
                 size = value;
                 // Drops a leading non-digit type letter, so "W400X700" becomes "400X700". The
-                // switch below then sees the first character of the stripped text.
+                // switch below sees the first character of the original text.
                 if(!StringExtensions.Left(size, 1).IsNumeric()) size = size.Right(size.Length - 1);
                 // The part before "X" becomes eastLen and the part after becomes northLen.
                 // Example: "400X700" gives EastLen 400 and NorthLen 700. The CSV reader builds
                 // "EastLen X NorthLen", so "700X400" gives EastLen 700.
                 string[] aa = StringExtensions.Split2(size, "X");
-                switch (StringExtensions.Left(size, 1)) { //L3000
+                switch (StringExtensions.Left(value, 1)) { //L3000
                 case "L": eastLen = aa[0].ToDouble(); northLen= aa[0].ToDouble(); break;
                 // A size with no "X" leaves only aa[0], so this index needs a second part to
                 // exist.
@@ -217,10 +217,10 @@ namespace SPDFViewer
                     if (
                         idx_name != -1 && idx_East != -1 && idx_North != -1 && idx_Elev1 != -1 && idx_Elev2 != -1 && idx_EastLen != -1 && idx_NorthLen != -1)
                     {
-                        // Direction letters are stripped only, so "25006.92E" reads as 25006.92.
-                        // With feet, that becomes 300083.04.
-                        string str_east = nos[idx_East].Replace("E", "").Replace("W", "");
-                        string str_north = nos[idx_North].Replace("N", "").Replace("S", "");
+                        // Direction letters are stripped, and W or S makes the value negative, so
+                        // "25006.92E" reads as 25006.92. With feet, that becomes 300083.04.
+                        string str_east = (nos[idx_East].Contains("W") ? "-" : "") + nos[idx_East].Replace("E", "").Replace("W", "").Trim();
+                        string str_north = (nos[idx_North].Contains("S") ? "-" : "") + nos[idx_North].Replace("N", "").Replace("S", "").Trim();
                         string str_elev1 = nos[idx_Elev1].Replace("U", "");
                         string str_elev2 = nos[idx_Elev2].Replace("U", "");
                         string str_size = nos[idx_EastLen] + "X" + nos[idx_NorthLen];
@@ -328,20 +328,20 @@ namespace SPDFViewer
             int idx_row_east2 = -1;
             int idx_row_north2 = -1;
             int idx_row_Elev2 = -1;
-            // The grid width is the cell count of the first row. A later row with more stored
-            // cells would run past it.
-            string[,] value = new string[rowGroup.Count(), rowGroup.First().Elements<Cell>().Count()];
+            // The grid width is the widest column reached in any row.
+            string[,] value = new string[rowGroup.Count(), GridWidth(rowGroup)];
             int row_idx = -1;
             int col_idx = -1;
             SharedStringTablePart stringTablePart = workbookPart.GetPartsOfType<SharedStringTablePart>().FirstOrDefault();
             foreach (Row r in rowGroup)
             {
                 row_idx++;
+                for (int k = 0; k < value.GetLength(1); k++) value[row_idx, k] = "";
                 foreach (Cell c in r.Elements<Cell>())
                 {
-                    // Columns are counted by position among stored cells, not by cell reference.
-                    // An omitted empty cell shifts later values one column left.
-                    col_idx++;
+                    // Columns follow the cell reference, so an omitted empty cell leaves its
+                    // column empty.
+                    col_idx = ColumnIndexOf(c, col_idx);
                     if (c.DataType != null) // Text type cell
                     {
                         if (c.DataType.Value == CellValues.SharedString)
@@ -369,7 +369,7 @@ namespace SPDFViewer
                     }
                     else // Value type cell
                     {
-                        value[row_idx, col_idx] = c.CellValue.InnerText;
+                        value[row_idx, col_idx] = c.CellValue?.InnerText ?? "";
                     }
                 }
                 col_idx = -1;
@@ -405,7 +405,7 @@ namespace SPDFViewer
                 }
                 else if (row_i > 0)
                 {
-                    // ZONE (module) is not required here, but it is indexed below for every row.
+                    // ZONE (module) is not required here; without it members get no module.
                     if (
                         idx_row_steelName != -1 &&
                         idx_row_Size != -1 &&
@@ -419,7 +419,7 @@ namespace SPDFViewer
                         // "=" is removed from names, and "mm" is removed from coordinates, which
                         // are kept in the file's own units.
                         string strName = value[row_i, idx_row_steelName].Replace("=", "");
-                        string strModule = value[row_i, idx_row_Module];
+                        string strModule = idx_row_Module != -1 ? value[row_i, idx_row_Module] : "";
                         string strEast1 = value[row_i, idx_row_east1].Replace("mm", "");
                         string strNorth1 = value[row_i, idx_row_north1].Replace("mm", "");
                         string strElev1 = value[row_i, idx_row_Elev1].Replace("mm", "");
@@ -451,6 +451,30 @@ namespace SPDFViewer
                     }
                 }
             }
+        }
+
+        private static int ColumnIndexOf(Cell c, int prev)
+        {
+            string reference = c.CellReference?.Value;
+            if (string.IsNullOrEmpty(reference)) return prev + 1;
+            int idx = 0;
+            foreach (char ch in reference.ToUpperInvariant())
+            {
+                if (ch < 'A' || ch > 'Z') break;
+                idx = idx * 26 + (ch - 'A' + 1);
+            }
+            return idx > 0 ? idx - 1 : prev + 1;
+        }
+
+        private static int GridWidth(IEnumerable<Row> rows)
+        {
+            int width = 0;
+            foreach (Row r in rows)
+            {
+                int idx = -1;
+                foreach (Cell c in r.Elements<Cell>()) { idx = ColumnIndexOf(c, idx); width = Math.Max(width, idx + 1); }
+            }
+            return width;
         }
 
         private static void ReadPlanData(WorkbookPart workbookPart, Worksheet sheet, List<ModuleDefineTable> moduleDefineTables)
