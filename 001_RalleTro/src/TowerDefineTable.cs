@@ -353,7 +353,7 @@ namespace SPDFViewer
                     }
                     else
                     {
-                        dataArray[lvIdx_Row, lvIdx_Col] = c.CellValue.InnerText;
+                        dataArray[lvIdx_Row, lvIdx_Col] = c.CellValue?.InnerText ?? string.Empty;
                     }
                 }
                 lvIdx_Col = -1;
@@ -478,7 +478,7 @@ namespace SPDFViewer
                     }
                     else
                     {
-                        dataArray[lvIdx_Row, lvIdx_Col] = c.CellValue.InnerText;
+                        dataArray[lvIdx_Row, lvIdx_Col] = c.CellValue?.InnerText ?? string.Empty;
                     }
                 }
                 lvIdx_Col = -1;
