@@ -69,9 +69,9 @@ namespace SPDFViewer
                     }
                     else
                     {
-                        // This branch tests for a positive lower bound, so a lower bound of
-                        // exactly zero falls to the west label.
-                        if (lowerVal > 0) { s = string.Format("{0} [E.{1} ~ E.{2}]", Name, lowerVal, UpperVal); }
+                        // This branch tests for a non-negative lower bound, so a lower bound of
+                        // exactly zero takes the east label.
+                        if (lowerVal >= 0) { s = string.Format("{0} [E.{1} ~ E.{2}]", Name, lowerVal, UpperVal); }
                         else { s = string.Format("{0} [W.{1} ~ W.{2}]", Name, -UpperVal, -LowerVal); }
                     }
                 }
