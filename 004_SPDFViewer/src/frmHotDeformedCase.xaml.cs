@@ -23,6 +23,7 @@ namespace SPDFViewer
         /// button marks the choice as cancelled.
         /// </summary>
         public bool IsCanceled = false;
+        private string tCaseOnOpen = TCase;
         public FrmHotDeformedCase()
         {
             InitializeComponent();
@@ -37,12 +38,13 @@ namespace SPDFViewer
         private void cmdCancel_Click(object sender, RoutedEventArgs e)
         {
             IsCanceled = true;
+            TCase = tCaseOnOpen;
             this.Close();
         }
         private void optTCase_Click(object sender, RoutedEventArgs e)
         {
-            // The static case is updated on every click, so a choice made before pressing Cancel
-            // still stays in effect.
+            // The static case is updated on every click; Cancel restores the case held when the
+            // window was shown.
             TCase = (sender as RadioButton).Content.ToString();
         }
 
@@ -52,6 +54,7 @@ namespace SPDFViewer
         /// </summary>
         private void Window_ContentRendered(object sender, EventArgs e)
         {
+            tCaseOnOpen = TCase;
             wPanelTCase.Children.Clear();
             foreach (string s in TCases)
             {
