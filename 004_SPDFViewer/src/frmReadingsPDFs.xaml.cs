@@ -708,6 +708,10 @@ namespace SPDFViewer
                     {
                         sPDFListDB.CloseDB();
 
+                        SQLiteConnection.ClearAllPools();
+                        GC.Collect();
+                        GC.WaitForPendingFinalizers();
+
                         File.Delete(sPDFListDB.DBFilePath);
                     }
                 }
