@@ -268,13 +268,14 @@ namespace SPDFViewer
                 pngImage.Frames.Add(BitmapFrame.Create(renderTarget));
                 var streamfile = File.Create(pathfilePNG);
                 pngImage.Save(streamfile);
+                streamfile.Position = 0;
 
                 double iw = w;
                 using (PdfDocument document = new PdfDocument())
                 {
                     PdfPage page = document.AddPage();
 
-                    // The image is read back from the same stream the PNG was just written to.
+                    // The image is read back from the start of the stream the PNG was just written to.
                     using (XImage img = XImage.FromStream(streamfile))
                     {
                         // ih keeps the image's aspect ratio at width iw. The image is drawn at 95%
@@ -321,7 +322,7 @@ namespace SPDFViewer
                 SReport report = sPDFs_tmp[0].sReport;                
 
                 // Coordinates are blank when the support's node is not found in the report.
-                CII_COOR_TBL cII_COOR_TBL = report.CII_COOR_TBLs.FirstOrDefault(r => r.COOR_NODE == supp_PRITERO.NODE);
+                CII_COOR_TBL cII_COOR_TBL = (report != null ? (IEnumerable<CII_COOR_TBL>)report.CII_COOR_TBLs : sPDFs_tmp[0].sGenM.CII_COOR_TBLs).FirstOrDefault(r => r.COOR_NODE == supp_PRITERO.NODE);
 
                 txtISO.Text = sPDFs_tmp[0].Name_sPDF;
                 string st = supp_PRITERO.OD.NPSFROMOD(EL_PRITERO.UNIT_L);
