@@ -336,7 +336,7 @@ namespace RalleTro.Tools
             return name;
         }
 
-        private static int ColumnIndex(string reference)
+        internal static int ColumnIndex(string reference)
         {
             int n = 0;
             foreach (char ch in reference.TakeWhile(char.IsLetter))

@@ -309,10 +309,9 @@ namespace SPDFViewer
             int lvIdx_Excel_Col_EL_FromDatum = -1;
             int lvIdx_Excel_Col_Diameter = -1;
             int lvIdx_Excel_Col_THK = -1;
-            // The array width comes from the first row. Cells are stored in the order they appear
-            // in each row, not by cell reference, so an omitted cell shifts the later values one
-            // column left.
-            string[,] dataArray = new string[rows.Count(), rows.First().Elements<Cell>().Count()];
+            // The array width is the widest column reached in any row. Cells are placed by their
+            // cell reference, so an omitted empty cell leaves its column empty.
+            string[,] dataArray = new string[rows.Count(), rows.Max(r => r.Elements<Cell>().Select((c, i) => c.CellReference != null ? MyExcel.ColumnIndex(c.CellReference.Value) : i).DefaultIfEmpty(-1).Max()) + 1];
             int lvIdx_Row = -1;
             int lvIdx_Col = -1;
             SharedStringTablePart sstPart = workbookPart.GetPartsOfType<SharedStringTablePart>().FirstOrDefault();
@@ -320,9 +319,10 @@ namespace SPDFViewer
             foreach (Row r in rows)
             {
                 lvIdx_Row += 1;
+                for (int k = 0; k < dataArray.GetLength(1); k++) dataArray[lvIdx_Row, k] = "";
                 foreach (Cell c in r.Elements<Cell>())
                 {
-                    lvIdx_Col += 1;
+                    lvIdx_Col = c.CellReference != null ? MyExcel.ColumnIndex(c.CellReference.Value) : lvIdx_Col + 1;
                     if (c.DataType != null)
                     {
                         if (c.DataType.Value == CellValues.SharedString)
@@ -365,6 +365,8 @@ namespace SPDFViewer
                 {
                     for (int c = 0; c < dataArray.GetLength(1); c++)
                     {
+                        // A column with no header text, e.g. past a short header row, is skipped.
+                        if (dataArray[r, c] == "") continue;
                         // Headers are matched on the upper-cased text before "[" and then before
                         // "(". "Diameter [mm]" becomes "DIAMETER", so unit suffixes do not affect
                         // matching.
@@ -439,7 +441,7 @@ namespace SPDFViewer
             int lvIdx_Excel_Col_Hight = -1;
             int lvIdx_Excel_Col_Diameter = -1;
             int lvIdx_Excel_Col_EnvelopeWidth = -1;
-            string[,] dataArray = new string[rows.Count(), rows.First().Elements<Cell>().Count()];
+            string[,] dataArray = new string[rows.Count(), rows.Max(r => r.Elements<Cell>().Select((c, i) => c.CellReference != null ? MyExcel.ColumnIndex(c.CellReference.Value) : i).DefaultIfEmpty(-1).Max()) + 1];
             int lvIdx_Row = -1;
             int lvIdx_Col = -1;
             SharedStringTablePart sstPart = workbookPart.GetPartsOfType<SharedStringTablePart>().FirstOrDefault();
@@ -447,9 +449,10 @@ namespace SPDFViewer
             foreach (Row r in rows)
             {
                 lvIdx_Row += 1;
+                for (int k = 0; k < dataArray.GetLength(1); k++) dataArray[lvIdx_Row, k] = "";
                 foreach (Cell c in r.Elements<Cell>())
                 {
-                    lvIdx_Col += 1;
+                    lvIdx_Col = c.CellReference != null ? MyExcel.ColumnIndex(c.CellReference.Value) : lvIdx_Col + 1;
                     if (c.DataType != null)
                     {
                         if (c.DataType.Value == CellValues.SharedString)
@@ -490,6 +493,8 @@ namespace SPDFViewer
                 {
                     for (int c = 0; c < dataArray.GetLength(1); c++)
                     {
+                        // A column with no header text, e.g. past a short header row, is skipped.
+                        if (dataArray[r, c] == "") continue;
                         // The header keys keep the trailing dot: "Ground El. (Global) [m]" becomes
                         // "GROUND EL.".
                         switch (dataArray[r, c].ToUpper().Split2("[")[0].Trim().Split2("(")[0].Trim())

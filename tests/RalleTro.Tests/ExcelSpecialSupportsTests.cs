@@ -1,4 +1,5 @@
 using RalleTro.Tools;
+using SPDFViewer;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +8,8 @@ using Xunit;
 
 namespace RalleTro.Tests
 {
-    // The special-supports list written to Excel and read back (ExcelforSpecialSupports).
+    // Sheets written to Excel and read back: the special-supports list (ExcelforSpecialSupports)
+    // and the tower define table (TowerDefineTable).
     public class ExcelSpecialSupportsTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "RalleTroExcel_" + Guid.NewGuid().ToString("N"));
@@ -67,6 +69,29 @@ namespace RalleTro.Tests
             USER_REST_TBL r = read.Single();
             Assert.Equal(("300", "A1"), (r.REST_D_LENGTH, r.REST_D_CLASSOPT));
             Assert.Null(r.REST_D_PSIZE);
+        }
+
+        // An empty cell is either left out of the sheet or stored with a format and no value.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TowerRowKeepsItsColumnsAroundAnEmptyCell(bool isFormatted)
+        {
+            string path = Path.Combine(folder, "Towers.xlsx");
+            var data = new string[,]
+            {
+                { "No", "Tower Name", "East Coordinate [mm]", "North Coordinate [mm]", "Ground El. (Global) [mm]", "Datum El. (Global) [mm]", "Tower Height [mm]", "Tower Diameter [mm]", "Envelope Width [mm]" },
+                { null, "T-1", "1000", "2000", "100", "102", "30", "3", "5" },
+            };
+            var excel = new MyExcel(ref path);
+            excel.AddWorkSheet("Main", data, isFormatted ? new MyCellFormat[2, 9] : null, new double[9]);
+            excel.Close();
+
+            var towers = new List<TowerDefineTable>();
+            TowerDefineTable.ImportExcel(path, towers, "-X");
+
+            TowerDefineTable tower = towers.Single();
+            Assert.Equal(("T-1", 1000.0, 2000.0, 3.0, 5.0), (tower.Name, tower.East, tower.North, tower.Diameter, tower.EnvelopeWidth));
         }
     }
 }
