@@ -289,22 +289,22 @@ namespace RalleTro
 			double _y = 0;
 			double _z = 0;
 
-			// After sorting the four ends, the two middle values bound the overlap. For example,
-			// 0,10,5,20 sorts to 0,5,10,20, giving 10-5 = 5. When the ranges are disjoint this
-			// gives the gap instead.
+			// The overlap is the sum of both lengths minus the span of the four sorted ends. For
+			// example, 0,10 and 5,20 give 10+15-20 = 5. Disjoint ranges give a negative value.
 			var _o = new List<double>() { sPDFW.VBox.EAST1, sPDFW.VBox.EAST2, sPDFR.VBox.EAST1, sPDFR.VBox.EAST2 };
 			_o = _o.OrderBy(r => r).ToList();
-			_x = (_o[2] - _o[1])/1000;
+			_x = (Math.Abs(sPDFW.VBox.EAST2 - sPDFW.VBox.EAST1) + Math.Abs(sPDFR.VBox.EAST2 - sPDFR.VBox.EAST1) - (_o[3] - _o[0]))/1000;
 
 			_o = new List<double>() { sPDFW.VBox.NORTH1, sPDFW.VBox.NORTH2, sPDFR.VBox.NORTH1, sPDFR.VBox.NORTH2 };
 			_o = _o.OrderBy(r => r).ToList();
-			_y = (_o[2] - _o[1])/1000;
+			_y = (Math.Abs(sPDFW.VBox.NORTH2 - sPDFW.VBox.NORTH1) + Math.Abs(sPDFR.VBox.NORTH2 - sPDFR.VBox.NORTH1) - (_o[3] - _o[0]))/1000;
 
 			_o = new List<double>() { sPDFW.VBox.EL1, sPDFW.VBox.EL2, sPDFR.VBox.EL1, sPDFR.VBox.EL2 };
 			_o = _o.OrderBy(r => r).ToList();
-			_z = (_o[2] - _o[1])/1000;
+			_z = (Math.Abs(sPDFW.VBox.EL2 - sPDFW.VBox.EL1) + Math.Abs(sPDFR.VBox.EL2 - sPDFR.VBox.EL1) - (_o[3] - _o[0]))/1000;
 
-			// Each axis is floored at 0.2, so this never returns zero.
+			// Disjoint boxes give zero; otherwise each axis is floored at 0.2.
+			if (_x < 0 || _y < 0 || _z < 0) return 0;
 			return Math.Max(0.2,_x) * Math.Max(0.2,_y) * Math.Max(0.2,_z);
 		}
 		#endregion

@@ -69,7 +69,8 @@ namespace RalleTro
                             xB = CoordPointB.X;
                         }
 
-                        if (xA > 0)
+                        // Point A's sign picks E or W; when A lies at 0, point B's sign does.
+                        if (xA > 0 || xA == 0 && xB > 0)
                             vSectionDesc = $"{Name} [E.{Math.Min(xA, xB).ToString(fmt)} ~ E.{Math.Max(xA, xB).ToString(fmt)}]";
                         else
                             vSectionDesc = $"{Name} [W.{Math.Min(-xA, -xB).ToString(fmt)} ~ W.{Math.Max(-xA, -xB).ToString(fmt)}]";

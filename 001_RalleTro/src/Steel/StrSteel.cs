@@ -329,10 +329,10 @@ namespace RalleTro.Steel
                     string[] cols = row.Split(',');
                     if (cName != -1 && cEastFr != -1 && cNorthFr != -1 && cElevFr != -1 && cElevTo != -1 && cE_Len != -1 && cN_Len != -1)
                     {
-                        // Direction letters are stripped from the values. The sign is taken from
-                        // the number alone, so "W" does not make a value negative.
-                        string strEast = cols[cEastFr].Replace("E", "").Replace("W", "");
-                        string strNorth = cols[cNorthFr].Replace("N", "").Replace("S", "");
+                        // Direction letters are stripped from the values, and "W" or "S" makes a
+                        // value negative.
+                        string strEast = (cols[cEastFr].Contains("W") ? "-" : "") + cols[cEastFr].Replace("E", "").Replace("W", "").Trim();
+                        string strNorth = (cols[cNorthFr].Contains("S") ? "-" : "") + cols[cNorthFr].Replace("N", "").Replace("S", "").Trim();
                         string strElev1 = cols[cElevFr].Replace("U", "");
                         string strElev2 = cols[cElevTo].Replace("U", "");
                         string strSize = (cols[cE_Len] + "X" + cols[cN_Len]).Trim();
@@ -608,11 +608,12 @@ namespace RalleTro.Steel
                 }
                 else if (r1 > 0)
                 {
-                    // ZONE is not among the required headers checked here.
+                    // ZONE is not among the required headers checked here; without it members
+                    // get no module.
                     if (c_Name != -1 && c_Size != -1 && c_East1 != -1 && c_North1 != -1 && c_Elev1 != -1 && c_East2 != -1 && c_North2 != -1 && c_Elev2 != -1  )
                     {
                         string strName = arrCell[r1, c_Name].Replace("=", "");
-                        string strModule = arrCell[r1, c_ZONE];
+                        string strModule = c_ZONE != -1 ? arrCell[r1, c_ZONE] : "";
                         string strEast1 = arrCell[r1, c_East1].Replace("mm", "");
                         string strNorth1 = arrCell[r1, c_North1].Replace("mm", "");
                         string strElev1 = arrCell[r1, c_Elev1].Replace("mm", "");
