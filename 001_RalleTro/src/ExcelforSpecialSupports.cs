@@ -164,7 +164,7 @@ namespace RalleTro
                         // cells that Excel omits leave their columns empty.
                         cCol++;
                         if (cell.CellReference != null && cell.CellReference.HasValue)
-                            cCol = ColumnIndex(cell.CellReference.Value);
+                            cCol = MyExcel.ColumnIndex(cell.CellReference.Value);
                         if (cCol >= CellInformation.GetLength(1)) continue;
                         if (cell.DataType != null)
                         {
@@ -273,17 +273,6 @@ namespace RalleTro
                     }
                 }
             }
-        }
-
-        private static int ColumnIndex(string cellReference)
-        {
-            int index = 0;
-            foreach (char c in cellReference)
-            {
-                if (!char.IsLetter(c)) break;
-                index = index * 26 + (char.ToUpperInvariant(c) - 'A' + 1);
-            }
-            return index - 1;
         }
     }
 }
