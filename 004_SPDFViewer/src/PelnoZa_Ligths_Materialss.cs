@@ -79,17 +79,8 @@ namespace SPDFViewer
             using (var page = pdfDoc.GetPage(0))
             {
                 var bitmap = new System.Windows.Media.Imaging.BitmapImage();
-                using (var stream = new Windows.Storage.Streams.InMemoryRandomAccessStream())
-                {
-                    var pdfPageRenderOptions = new Windows.Data.Pdf.PdfPageRenderOptions();
-                    pdfPageRenderOptions.DestinationWidth = 1920;
-                    await page.RenderToStreamAsync(stream, pdfPageRenderOptions);
-                    // The page is decoded into the caller's image so the result is visible to it.
-                    _img.BeginInit();
-                    _img.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
-                    _img.StreamSource = stream.AsStream();
-                    _img.EndInit();
-                }
+                // The page is decoded into the caller's image so the result is visible to it.
+                await PageToBitmapAsync(page, _img);
             }
         }
 
@@ -116,9 +107,10 @@ namespace SPDFViewer
         /// Public asynchronous page to BitmapImage rendering method.
         /// </summary>
         /// <param name="page">PDF page to render.</param>
-        public static async Task<System.Windows.Media.Imaging.BitmapImage> PageToBitmapAsync(Windows.Data.Pdf.PdfPage page)
+        /// <param name="bitmapImage">Image to decode into; a new one when null.</param>
+        public static async Task<System.Windows.Media.Imaging.BitmapImage> PageToBitmapAsync(Windows.Data.Pdf.PdfPage page, System.Windows.Media.Imaging.BitmapImage bitmapImage = null)
         {
-            var bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
+            bitmapImage = bitmapImage ?? new System.Windows.Media.Imaging.BitmapImage();
             using (var stream = new Windows.Storage.Streams.InMemoryRandomAccessStream())
             {
                 //  Higher Resolution output.
