@@ -150,8 +150,7 @@ namespace RalleTro.OpenSTAAD
                     {
                         // When the reflective call reports failure, retry through the dynamic
                         // binder, which passes the three slots by ref.
-                        ret = ((dynamic)geometryOrOs).GetNodeCoordinates(n, ref xo, ref yo, ref zo);
-                        ok = ToBool(ret);
+                        ((dynamic)geometryOrOs).GetNodeCoordinates(n, ref xo, ref yo, ref zo);
                     }
                     catch { }
                 }

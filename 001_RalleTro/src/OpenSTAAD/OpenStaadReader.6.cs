@@ -115,7 +115,7 @@ namespace RalleTro.OpenSTAAD
         }
 
         #region Fallback Steel Member from Active Input File
-        private static bool TryPopulateMembersFromActiveInputFile(dynamic os, STAADModel model)
+        private static bool TryPopulateMembersFromActiveInputFile(dynamic os, dynamic geom, STAADModel model)
         {
             try
             {
@@ -188,8 +188,8 @@ namespace RalleTro.OpenSTAAD
 
                     // End nodes are read on demand; a member whose end coordinates cannot be
                     // resolved is skipped.
-                    var Aerr = (SteelNode)GetOrReadNode(model, os.Geometry, os, n1);
-                    var Berr = (SteelNode)GetOrReadNode(model, os.Geometry, os, n2);
+                    var Aerr = (SteelNode)GetOrReadNode(model, geom, os, n1);
+                    var Berr = (SteelNode)GetOrReadNode(model, geom, os, n2);
                     if (Aerr == null || Berr == null) continue;
 
                     model.Members.Add(new SteelMember3D(

@@ -66,7 +66,7 @@ namespace RalleTro.OpenSTAAD
             // Runs only when the ID scan found no members at all; its result is not used further.
             if(model.Members.Count == 0) {
                 // last-resort: query by input file
-                bool okMem = (bool)OpenStaadReader.TryPopulateMembersFromActiveInputFile(os, model);
+                bool okMem = (bool)OpenStaadReader.TryPopulateMembersFromActiveInputFile(os, geom, model);
             }
 
 
@@ -100,29 +100,10 @@ namespace RalleTro.OpenSTAAD
             foreach (var sh in model.Shells) if (sh.Nodes != null) foreach (var nid in sh.Nodes) referencedNodeIds.Add(nid);
 
             // query coordinates from OpenSTAAD
-            foreach (var nid in referencedNodeIds)
-            {
-                // Skips ids already present so each node number appears once.
-                if (model.Nodes.FirstOrDefault(r => r.No == nid) != null) continue;
-                double x, y, z;
-                // Tries the Geometry object first, then the separate X/Y/Z form, then the root
-                // object; a node none of them resolves is left out.
-                if (OpenStaadReader.TryGetNodeXYZ_ObjectRefs(geom, nid, out x, out y, out z) || OpenStaadReader.TryGetNodeXYZ_FallbackXYZ(geom, nid, out x, out y, out z) || OpenStaadReader.TryGetNodeXYZ_ObjectRefs(os, nid, out x, out y, out z))
-                {
-                    model.Nodes.Add(new SteelNode() { No = nid, CoordPoint = new System.Windows.Media.Media3D.Point3D(x, y, z) });
-                }
-            }
+            foreach (var nid in referencedNodeIds) GetOrReadNode(model, geom, os, nid);
 
             // Adds nodes that no member or plate references, using the same lookup order.
-            foreach (var nid in OpenStaadReader.CollectAllNodeIds(os, geom))
-            {
-                if (model.Nodes.FirstOrDefault(r => r.No == nid) != null) continue;
-                double x, y, z;
-                if (OpenStaadReader.TryGetNodeXYZ_ObjectRefs(geom, nid, out x, out y, out z) || OpenStaadReader.TryGetNodeXYZ_FallbackXYZ(geom, nid, out x, out y, out z) || OpenStaadReader.TryGetNodeXYZ_ObjectRefs(os, nid, out x, out y, out z))
-                {
-                    model.Nodes.Add(new SteelNode() { No = nid, CoordPoint = new System.Windows.Media.Media3D.Point3D(x, y, z) });
-                }
-            }
+            foreach (var nid in OpenStaadReader.CollectAllNodeIds(os, geom)) GetOrReadNode(model, geom, os, nid);
 
             // fallback: enumerate all node ids from OpenSTAAD API
             if (model.Nodes.Count == 0 && (model.Members.Count > 0 || model.Shells.Count > 0))
@@ -143,17 +124,9 @@ namespace RalleTro.OpenSTAAD
                     // In that case, keep Nodes empty rather than failing.
                     if (maxNodeId > 0)
                     {
-                        for (int id = 1; id <= maxNodeId; id++)
-                        {
-                            if (model.Nodes.FirstOrDefault(r => r.No == id) != null) continue;
-                            double xx, yy, zz;
-                            if (OpenStaadReader.TryGetNodeXYZ_ObjectRefs(geom, id, out xx, out yy, out zz) || OpenStaadReader.TryGetNodeXYZ_FallbackXYZ(geom, id, out xx, out yy, out zz) || OpenStaadReader.TryGetNodeXYZ_ObjectRefs(os, id, out xx, out yy, out zz))
-                            {
-                                // The catch below turns any failure in this pass, including ones
-                                // from the lookups, into a single message about node coordinates.
-                                model.Nodes.Add(new SteelNode() { No = id, CoordPoint = new System.Windows.Media.Media3D.Point3D(xx, yy, zz) });
-                            }
-                        }
+                        // The catch below turns any failure in this pass, including ones from the
+                        // lookups, into a single message about node coordinates.
+                        for (int id = 1; id <= maxNodeId; id++) GetOrReadNode(model, geom, os, id);
                     }
                 }
                 catch { throw new InvalidOperationException("노드 좌표를 가져오지 못했습니다. STAAD에서 모델을 저장/분석 후 다시 시도하거나 STAAD/Visual Studio를 동일 권한(관리자 권장)으로 실행해 보세요."); }
@@ -163,11 +136,18 @@ namespace RalleTro.OpenSTAAD
             return model;
         }
 
+        /// <summary>
+        /// The model's node of that number, read from OpenSTAAD and added when it is not there
+        /// yet; null when no lookup resolves it.
+        /// </summary>
         private static SteelNode GetOrReadNode(STAADModel model, dynamic geom, dynamic os, int nid)
         {
+            // Skips ids already present so each node number appears once.
             var node = model.Nodes.FirstOrDefault(r => r.No == nid);
             if (node != null) return node;
             double x, y, z;
+            // Tries the Geometry object first, then the separate X/Y/Z form, then the root
+            // object; a node none of them resolves is left out.
             if (OpenStaadReader.TryGetNodeXYZ_ObjectRefs(geom, nid, out x, out y, out z) || OpenStaadReader.TryGetNodeXYZ_FallbackXYZ(geom, nid, out x, out y, out z) || OpenStaadReader.TryGetNodeXYZ_ObjectRefs(os, nid, out x, out y, out z))
             {
                 node = new SteelNode() { No = nid, CoordPoint = new System.Windows.Media.Media3D.Point3D(x, y, z) };
