@@ -732,17 +732,10 @@ namespace RalleTro
                     if (ifcElements.Any(r => r.Value.Count() > 0))
                     {
                         // A save failure is passed on, so the worker ends with an error.
-                        try
-                        {
-                            if (this.filepath == "")
-                                iiifcStore.SaveAs(@"c:\temp\HelloWallIfc4.ifc", null, null);
-                            else
-                                iiifcStore.SaveAs(this.filepath, null, null);
-                        }
-                        catch (Exception)
-                        {
-                            throw;
-                        }
+                        if (this.filepath == "")
+                            iiifcStore.SaveAs(@"c:\temp\HelloWallIfc4.ifc", null, null);
+                        else
+                            iiifcStore.SaveAs(this.filepath, null, null);
                     }
                 }
                 else
