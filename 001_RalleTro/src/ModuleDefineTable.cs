@@ -679,10 +679,10 @@ namespace RalleTro
                         // "=" is removed from names, and "mm" unit suffixes are removed from
                         // numbers. A row with any non-numeric bound is dropped silently.
                         var name = datas[rIdx, i_Name].Replace("=", "");
-                        var sEast1 = (datas[rIdx, i_East1] ?? "").Replace("mm", "");
-                        var sNorth1 = (datas[rIdx, i_North1] ?? "").Replace("mm", "");
-                        var sEast2 = (i_East2 != -1) ? (datas[rIdx, i_East2] ?? "").Replace("mm", "") : sEast1;
-                        var sNorth2 = (i_North2 != -1) ? (datas[rIdx, i_North2] ?? "").Replace("mm", "") : sNorth1;
+                        var sEast1 = datas[rIdx, i_East1].Replace("mm", "");
+                        var sNorth1 = datas[rIdx, i_North1].Replace("mm", "");
+                        var sEast2 = (i_East2 != -1) ? datas[rIdx, i_East2].Replace("mm", "") : sEast1;
+                        var sNorth2 = (i_North2 != -1) ? datas[rIdx, i_North2].Replace("mm", "") : sNorth1;
 
                         if (sEast1.IsNumeric() && sNorth1.IsNumeric() && sEast2.IsNumeric() && sNorth2.IsNumeric())
                         {
