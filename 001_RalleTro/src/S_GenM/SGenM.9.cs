@@ -89,15 +89,10 @@ namespace RalleTro.S_GenM
                 // FROM and TO follow the walk direction in both cases. If the match came from the
                 // flipped copy, the stored element is reversed to match. It is reversed with
                 // segment 0 because no segment has been assigned yet.
-                if (end_r1_1_r2_r3.r1_1.DIR == 0)
+                eL_FROM = end_r1_1_r2_r3.r1_1.NODE;
+                eL_TO = end_r1_1_r2_r3.r1_1.NODE2;
+                if (end_r1_1_r2_r3.r1_1.DIR != 0)
                 {
-                    eL_FROM = end_r1_1_r2_r3.r1_1.NODE;
-                    eL_TO = end_r1_1_r2_r3.r1_1.NODE2;
-                }
-                else
-                {
-                    eL_FROM = end_r1_1_r2_r3.r1_1.NODE;
-                    eL_TO = end_r1_1_r2_r3.r1_1.NODE2;
                     ReverseElement_M(end_r1_1_r2_r3.r1_1.EL_ID, 0);
                 }
             }
