@@ -68,8 +68,8 @@ namespace RalleTro.Tools {
             for (int k1 = 2; k1 < 10; k1++) {
                 var caseP = "EL_P" + k1.ToString();
                 // An empty element list, for example when every element is excluded, skips the
-                // case before Min and Max are read.
-                if (!r__1.Any() || (r__1.Min(r => (double)r.GetType().GetField(caseP).GetValue(r)) == 0 && r__1.Max(r => (double)r.GetType().GetField(caseP).GetValue(r)) == 0)) continue;
+                // case too.
+                if (r__1.All(r => (double)r.GetType().GetField(caseP).GetValue(r) == 0)) continue;
 
                 foreach (var r1 in r__1.Select(r => (double)r.GetType().GetField(caseP).GetValue(r)).Distinct()) {
                     rEVIEW_PRES_TBLs.Add(new REVIEW_PRES_TBL { CASE = caseP.Replace("EL_", ""), PRES = r1 });

@@ -98,9 +98,9 @@ namespace RalleTro.Tools
             {
                 string caseT = "EL_T" + i.ToString();
                 // An all-zero column means the case is unused for every element and gets no rows;
-                // an empty element list skips the case before Min and Max are read, and each field
-                // must be a public double named EL_T2 to EL_T9 or the cast and GetField fail.
-                if (!cII_EL_TBLs.Any() || cII_EL_TBLs.Min(r => (double)r.GetType().GetField(caseT).GetValue(r)) == 0 && cII_EL_TBLs.Max(r => (double)r.GetType().GetField(caseT).GetValue(r)) == 0)
+                // an empty element list skips the case too, and each field must be a public
+                // double named EL_T2 to EL_T9 or the cast and GetField fail.
+                if (cII_EL_TBLs.All(r => (double)r.GetType().GetField(caseT).GetValue(r) == 0))
                 {
                     continue;
                 }
