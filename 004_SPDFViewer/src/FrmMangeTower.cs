@@ -254,9 +254,8 @@ namespace SPDFViewer
                     // The vertical value of a MAX row comes from BigABS applied to the max and min
                     // over the non-hydrotest cases of the same calculation and node, or from its own
                     // FY when there are none. Hydrotest load is kept apart in FLD_H.
-                    r3.FLD = LOADS_VG_TBLs.Any(r => r.CALCNAME == r3.CALCNAME && r.CASE != "MAX" && !r.CASE.Contains("HYD") && r.NODE == r3.NODE)
-                        ? MyFunctions.BigABS(LOADS_VG_TBLs.Where(r => r.CALCNAME == r3.CALCNAME && r.CASE != "MAX" && !r.CASE.Contains("HYD") && r.NODE == r3.NODE).Max(r => r.FLD), LOADS_VG_TBLs.Where(r => r.CALCNAME == r3.CALCNAME && r.CASE != "MAX" && !r.CASE.Contains("HYD") && r.NODE == r3.NODE).Min(r => r.FLD))
-                        : Math.Abs(r3.FY);
+                    var nonHyd = LOADS_VG_TBLs.Where(r => r.CALCNAME == r3.CALCNAME && r.CASE != "MAX" && !r.CASE.Contains("HYD") && r.NODE == r3.NODE).ToList();
+                    r3.FLD = nonHyd.Count > 0 ? MyFunctions.BigABS(nonHyd.Max(r => r.FLD), nonHyd.Min(r => r.FLD)) : Math.Abs(r3.FY);
 
                     var rr7h = LOADS_VG_TBLs.Where(r => r.CALCNAME == r3.CALCNAME && r.CASE.Contains("HYD") && r.NODE == r3.NODE).FirstOrDefault();
                     if (rr7h != null)
