@@ -327,13 +327,16 @@ namespace SPDFViewer
             return (bool)Run(cn =>
             {
                 var columns = new List<string>();
-                using (var reader = new SQLiteCommand("PRAGMA table_info(" + TableName + ")", cn).ExecuteReader())
+                using (var cmd = new SQLiteCommand("PRAGMA table_info(" + TableName + ")", cn))
+                using (var reader = cmd.ExecuteReader())
                     while (reader.Read()) columns.Add(reader["name"].ToString());
                 if (!AllColumns.All(c => columns.Contains(c))) return false;
 
                 var records = new List<SPDF>();
-                int count = Convert.ToInt32(new SQLiteCommand("SELECT COUNT(*) FROM " + TableName, cn).ExecuteScalar());
-                using (var reader = new SQLiteCommand("SELECT * FROM " + TableName + " ORDER BY Name_sPDF", cn).ExecuteReader())
+                int count;
+                using (var cmd = new SQLiteCommand("SELECT COUNT(*) FROM " + TableName, cn)) count = Convert.ToInt32(cmd.ExecuteScalar());
+                using (var cmd = new SQLiteCommand("SELECT * FROM " + TableName + " ORDER BY Name_sPDF", cn))
+                using (var reader = cmd.ExecuteReader())
                 {
                     while (reader.Read())
                     {
@@ -505,9 +508,9 @@ namespace SPDFViewer
         {
             string[] reals = { "EAST1", "EAST2", "NORTH1", "NORTH2", "EL1", "EL2" };
             string columns = string.Join(", ", ValueColumns.Select(c => c + (c.StartsWith("Date_") ? " INTEGER" : reals.Contains(c) ? " REAL" : " TEXT")));
-            new SQLiteCommand("CREATE TABLE IF NOT EXISTS " + TableName + " (Name_sPDF TEXT NOT NULL, IsLatest INTEGER NOT NULL, IsStressed INTEGER NOT NULL, "
-                + columns + ", PRIMARY KEY (Name_sPDF, IsLatest, IsStressed))", cn).ExecuteNonQuery();
-            new SQLiteCommand("CREATE TABLE IF NOT EXISTS DB_INFO (KEY TEXT PRIMARY KEY, VALUE)", cn).ExecuteNonQuery();
+            using (var cmd = new SQLiteCommand("CREATE TABLE IF NOT EXISTS " + TableName + " (Name_sPDF TEXT NOT NULL, IsLatest INTEGER NOT NULL, IsStressed INTEGER NOT NULL, "
+                + columns + ", PRIMARY KEY (Name_sPDF, IsLatest, IsStressed))", cn)) cmd.ExecuteNonQuery();
+            using (var cmd = new SQLiteCommand("CREATE TABLE IF NOT EXISTS DB_INFO (KEY TEXT PRIMARY KEY, VALUE)", cn)) cmd.ExecuteNonQuery();
         }
 
         private static object WriteInfo(SQLiteConnection cn, string key, object value)

@@ -708,10 +708,6 @@ namespace SPDFViewer
                     {
                         sPDFListDB.CloseDB();
 
-                        SQLiteConnection.ClearAllPools();
-                        GC.Collect();
-                        GC.WaitForPendingFinalizers();
-
                         File.Delete(sPDFListDB.DBFilePath);
                     }
                 }
