@@ -22,10 +22,12 @@ namespace S_Gen
 		private void mnuCreatesPDFsforOpendISOSources_Click(object sender, RoutedEventArgs e)
         {
             string folder_sPDF = Config_SGen.DFOLDER;
+            // The sPDF is named after the current sketch when there is one, else after FILE_NAME2.
+            string SPDFName(REF_FILES_TBL r) => (r.SKETCH_CURRENT_PATH != "" ? Path.GetFileNameWithoutExtension(r.SKETCH_CURRENT_NAME) : r.FILE_NAME2) + ".sPDF";
             // Files that another program still holds open would fail to be overwritten. The whole
             // run stops before any file is written if any of them is locked.
             var cfps  = from r in sGen_3D.REF_FILES_TBLs
-                        let nm = (r.SKETCH_CURRENT_PATH != "" ? Path.GetFileNameWithoutExtension(r.SKETCH_CURRENT_NAME) : r.FILE_NAME2) + ".sPDF"
+                        let nm = SPDFName(r)
                         where MyFunctions.IsFileExistsAndInUsebyOther(Path.Combine(folder_sPDF, nm))
                         select nm;
 			if (cfps.Count() > 0)
@@ -88,11 +90,7 @@ namespace S_Gen
 			foreach (REF_FILES_TBL rEF_FILES_TBL in sGen_3D.REF_FILES_TBLs)
             {
                 string src = Path.Combine(folder_sPDF, rEF_FILES_TBL.FILE_NAME);
-                string ftnm = "";
-                if (rEF_FILES_TBL.SKETCH_CURRENT_PATH != "") 
-                    ftnm = Path.GetFileNameWithoutExtension(rEF_FILES_TBL.SKETCH_CURRENT_NAME) + ".sPDF";
-                else 
-                    ftnm = rEF_FILES_TBL.FILE_NAME2 + ".sPDF";
+                string ftnm = SPDFName(rEF_FILES_TBL);
                 string trg = Path.Combine(folder_sPDF, ftnm);
                 SPDF spdf = new SPDF(rEF_FILES_TBL.SKETCH_CURRENT_PATH);
                 spdf.FILE_ID = rEF_FILES_TBL.FILE_ID;
