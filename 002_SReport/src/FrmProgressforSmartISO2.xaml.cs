@@ -68,14 +68,15 @@ namespace S_Report
             SortViewPort = _SortViewPort;
             masterSReport = _masterSReport;
             sReport = _sReport;
-            nODE_3Ds = _nODE_3Ds;
-            contText_3Ds = _contText_3Ds;
-            sLOADS_3Ds = _sLOADS_3Ds;
-            cOOR_3Ds = _cOOR_3Ds;
-            dISPL_3Ds = _dISPL_3Ds;
-            rESTNOTE_3Ds = _rESTNOTE_3Ds;
-            eLNOTE_3Ds = _eLNOTE_3Ds;
-            dIM_3Ds = _dIM_3Ds;
+            // A list not handed in is taken as empty.
+            nODE_3Ds = _nODE_3Ds ?? new List<NODE_3D>();
+            contText_3Ds = _contText_3Ds ?? new List<TextVisual3D_JS>();
+            sLOADS_3Ds = _sLOADS_3Ds ?? new List<SLOADS_3D>();
+            cOOR_3Ds = _cOOR_3Ds ?? new List<COOR_3D>();
+            dISPL_3Ds = _dISPL_3Ds ?? new List<DISPL_3D>();
+            rESTNOTE_3Ds = _rESTNOTE_3Ds ?? new List<RESTNOTE_3D>();
+            eLNOTE_3Ds = _eLNOTE_3Ds ?? new List<ELNOTE_3D>();
+            dIM_3Ds = _dIM_3Ds ?? new List<DIM_3D>();
 
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
@@ -184,7 +185,7 @@ namespace S_Report
             var textsList = new List<TextVisual3D_JS>();
 
             // ---- NODES ----
-            foreach (var r in nODE_3Ds ?? Enumerable.Empty<NODE_3D>())
+            foreach (var r in nODE_3Ds)
             {
                 token.ThrowIfCancellationRequested();
 
@@ -212,7 +213,7 @@ namespace S_Report
             }
 
             // ---- CONTED ----
-            foreach (var c in contText_3Ds ?? Enumerable.Empty<TextVisual3D_JS>())
+            foreach (var c in contText_3Ds)
             {
                 token.ThrowIfCancellationRequested();
 
@@ -232,7 +233,7 @@ namespace S_Report
             }
 
             // ---- SLOADS ----
-            foreach (var s in sLOADS_3Ds ?? Enumerable.Empty<SLOADS_3D>())
+            foreach (var s in sLOADS_3Ds)
             {
                 token.ThrowIfCancellationRequested();
 
@@ -252,7 +253,7 @@ namespace S_Report
             }
 
             // ---- COOR ----
-            foreach (var c in cOOR_3Ds ?? Enumerable.Empty<COOR_3D>())
+            foreach (var c in cOOR_3Ds)
             {
                 token.ThrowIfCancellationRequested();
 
@@ -272,7 +273,7 @@ namespace S_Report
             }
 
             // ---- DISPL ----
-            foreach (var d in dISPL_3Ds ?? Enumerable.Empty<DISPL_3D>())
+            foreach (var d in dISPL_3Ds)
             {
                 foreach (var t in d.T_V3Ds)
                 {
@@ -328,7 +329,7 @@ namespace S_Report
             }
 
             // ---- RESTNOTE ----
-            foreach (var rst in rESTNOTE_3Ds ?? Enumerable.Empty<RESTNOTE_3D>())
+            foreach (var rst in rESTNOTE_3Ds)
             {
                 token.ThrowIfCancellationRequested();
 
@@ -348,7 +349,7 @@ namespace S_Report
             }
 
             // ---- ELNOTE ----
-            foreach (var el in eLNOTE_3Ds ?? Enumerable.Empty<ELNOTE_3D>())
+            foreach (var el in eLNOTE_3Ds)
             {
                 token.ThrowIfCancellationRequested();
 
@@ -368,7 +369,7 @@ namespace S_Report
             }
 
             // ---- DIM ----
-            foreach (var d in dIM_3Ds ?? Enumerable.Empty<DIM_3D>())
+            foreach (var d in dIM_3Ds)
             {
                 foreach (var t in d.T_V3Ds)
                 {
