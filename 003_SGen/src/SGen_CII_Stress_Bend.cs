@@ -35,14 +35,14 @@ namespace S_Gen
                     // runs 1..n in file order.
                     // Each bend spans 3 source lines, or 2 for version 5.2 and earlier.
                     var bendRows = SOURCE_TBLs.Where(r => r.SOUR_CATE == cATE && !r.SOUR_CONTENTS.EndsWith(cATE)).OrderBy(r => r.SOUR_LN).ToList();
-                    foreach (var row in bendRows.Where((r, k) => k % (CII_SOURCE_VER <= 5.2 ? 2 : 3) == 0))
+                    for (int k = 0; k < bendRows.Count; k += CII_SOURCE_VER <= 5.2 ? 2 : 3)
                     {
                         nr++;
                         CII_BEND_TBLs.Add(new CII_BEND_TBL());
                         var rowB = CII_BEND_TBLs[CII_BEND_TBLs.Count - 1];
                         for (var i = 1; i <= 2; i++)
                         {
-                            unit = bendRows[bendRows.IndexOf(row) + i - 1].SOUR_CONTENTS;
+                            unit = bendRows[k + i - 1].SOUR_CONTENTS;
                             rowB.BEND_ID = nr;
                             SGen_Functions.Get6Val(unit, ref dataValue, ref dataType, ref dataAngle1, ref dataNode1, ref dataAngle2, ref dataNode2);
                             switch (i)
