@@ -125,14 +125,15 @@ namespace S_Report
         {
             // Nothing to shift unless at least one PDF has a generated model.
             if (this.sPDFs.Where(r => r.sGenM != null).Count() == 0) return;
-            if (this.sPDF != null && sPDF.sGenM != null)
+            // Takes the lines of these elements and supports out of both views.
+            void RemoveFromViews(List<EL_PRITERO> eLs, List<SUPP_PRITERO> sUPPs)
             {
-                foreach (EL_PRITERO sselEL in this.sPDF.sGenM.EL_3DMs)
+                foreach (EL_PRITERO sselEL in eLs)
                 {
                     this.MainViewPort.Children.Remove(sselEL.L3D);
                     this.SortViewPort.Children.Remove(sselEL.L3D);
                 }
-                foreach (SUPP_PRITERO ssel in sPDF.sGenM.SUPP_3DMs)
+                foreach (SUPP_PRITERO ssel in sUPPs)
                 {
                     foreach(LinesVisual3D grp in ssel.L3Ds)
                     {
@@ -141,26 +142,9 @@ namespace S_Report
                     }
                 }
             }
-            
-            if (this.eL_3DMs_sGenMs != null)
-            {
-                foreach (EL_PRITERO sselEL in this.eL_3DMs_sGenMs)
-                {
-                    this.MainViewPort.Children.Remove(sselEL.L3D);
-                    this.SortViewPort.Children.Remove(sselEL.L3D);
-                }
-            }
-            if (this.sUPP_3DMs_sGenMs != null)
-            {
-                foreach (SUPP_PRITERO ssel in this.sUPP_3DMs_sGenMs)
-                {
-                    foreach (LinesVisual3D grp in ssel.L3Ds)
-                    {
-                        this.MainViewPort.Children.Remove(grp);
-                        this.SortViewPort.Children.Remove(grp);
-                    }
-                }
-            }
+            if (this.sPDF != null && sPDF.sGenM != null) RemoveFromViews(this.sPDF.sGenM.EL_3DMs, sPDF.sGenM.SUPP_3DMs);
+            // The models of an earlier click leave the views too; both lists are set together.
+            if (this.eL_3DMs_sGenMs != null) RemoveFromViews(this.eL_3DMs_sGenMs, this.sUPP_3DMs_sGenMs);
 
             // Lists are rebuilt from scratch on each click so models from an earlier click are not
             // added twice.
