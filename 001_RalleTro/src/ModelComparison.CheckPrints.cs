@@ -36,7 +36,7 @@ namespace RalleTro
 			// The icons ship beside the program (a Debug run reads the project's images), so they
 			// are found whatever the current folder is.
 			string dirImage = "";
-			string dirApp = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\').Replace('\\', '/');
+			string dirApp = MyFunctions.Root.TrimEnd('\\').Replace('\\', '/');
 			if (Et.StringExtensions.InStr(dirApp, "bin/Debug") > 0)
 				dirImage = dirApp + "/../../images";
 			else
