@@ -1,8 +1,0 @@
-using System.Windows;
-
-namespace S_Report
-{
-    public partial class FrmSReportPlotView : Window
-    {
-    }
-}
