@@ -7,7 +7,7 @@ using System.Windows;
 namespace S_Report
 {
     /// <summary>
-    /// Interaction logic for frmSReport.xaml
+    /// Interaction logic for FrmSReport.xaml
     /// </summary>
     public partial class FrmSReport : Window
     {

@@ -15,7 +15,7 @@ using System.Xml.Linq;
 namespace S_Report
 {
 	/// <summary>
-	/// MainWindow.xaml에 대한 상호 작용 논리
+	/// FrmSReport.xaml에 대한 상호 작용 논리
 	/// </summary>
 	public partial class FrmSReport : Window
 	{

@@ -10,7 +10,7 @@ using System.Windows.Media;
 namespace S_Report
 {
     /// <summary>
-    /// Interaction logic for WnMain_SReport.Review.Supports.xaml
+    /// Interaction logic for FrmSReportReview.xaml
     /// </summary>
     public partial class FrmSReportReview : Window
     {

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace S_Report
 {
     /// <summary>
-    /// Interaction logic for FrmTest.xaml
+    /// Interaction logic for frmTest.xaml
     /// </summary>
     public partial class frmTest : Window
     {
