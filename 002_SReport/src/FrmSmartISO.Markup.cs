@@ -423,7 +423,7 @@ namespace S_Report
             Mouse.OverrideCursor = null;
 
             donesPDFs.Add(wsPDF);
-            if (wsPDFs.Any(adr))
+            if (wsPDFs.Any(IsNotDone))
             {
                 ResetDetail();
                 Show_NextsPDF();

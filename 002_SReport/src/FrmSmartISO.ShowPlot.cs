@@ -93,14 +93,14 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Shows the first chosen drawing not yet done (adr): on opening, and after each drawing
+        /// Shows the first chosen drawing not yet done (IsNotDone): on opening, and after each drawing
         /// is saved into its sPDF.
         /// </summary>
         private void Show_NextsPDF()
         {
             // At least one chosen drawing must be left, since First throws otherwise. The drawing
             // gets a fresh SReport filled from the master report before it is plotted.
-            wsPDF = wsPDFs.Where(adr).First();
+            wsPDF = wsPDFs.Where(IsNotDone).First();
             wsPDF.sReport = new RalleTro.Tools.SReport(wsPDF.NorthDir);
             masterSReport.AssignDataTosPDFsReport(wsPDF.FILE_ID, wsPDF.sReport, wsPDF.NODES_Continued);
             ShowPlot(wsPDF);

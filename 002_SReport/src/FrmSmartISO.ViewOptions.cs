@@ -79,7 +79,7 @@ namespace S_Report
         /// True only while r is absent from donesPDFs. The Contains check of that collection
         /// decides what counts as the same report, so adding r there makes this false from then on.
         /// </summary>
-        private bool adr(RalleTro.SPDF r) => !donesPDFs.Contains(r);
+        private bool IsNotDone(RalleTro.SPDF r) => !donesPDFs.Contains(r);
 
     }
 }
