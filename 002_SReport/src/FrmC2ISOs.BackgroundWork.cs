@@ -97,7 +97,7 @@ namespace S_Report
                                 // empty catch and the loop polls again. The wait is max(1000,
                                 // pcf_millisecond * 4) ms. For example, 300 gives 1200 ms and 200
                                 // gives the 1000 ms floor.
-                                string text = File.ReadAllText(this.C2PCFs[this.C2PCFs.Count - 1].Path_PCF);
+                                string txt1 = File.ReadAllText(this.C2PCFs[this.C2PCFs.Count - 1].Path_PCF);
                                 Thread.Sleep(Math.Max(1000, this.pcf_millisecond * 4));
                                 // If a new PCF was listed during the wait, the status stays
                                 // InProgress and the settle starts over on the newer file.
@@ -118,23 +118,23 @@ namespace S_Report
                     int cts = this.sReport.PCF_SEGM_TBLs.Select((REF_SEGM_TBL r) => r.SEGM_PART).Distinct().Count<int>();
                     if (cts > this.C2PCFs.Count)
                     {
-                        string text2 = "";
+                        string errMsg2 = "";
                         // When sPDFs are selected, there is no attempt at repair; only the message
                         // is built.
                         if (this.sPDFs.Count > 0)
                         {
                             if (this.wsPDFIDs.Count == 1)
                             {
-                                text2 = string.Format("Selected sPDF is disconnected.");
+                                errMsg2 = string.Format("Selected sPDF is disconnected.");
                                 if (!this.config_SReport.ISC2ISO_NSNPSINCLUDE.ToBool())
                                 {
-                                    text2 += "\r\n\r\nNote: Exclusion of Non-Standard NPS elements might have caused this issue.";
-                                    text2 += "\r\nThe option can be changed at Main Menu >> Opption >> C2 ISOs >> Non-Standard Pipe Size";
+                                    errMsg2 += "\r\n\r\nNote: Exclusion of Non-Standard NPS elements might have caused this issue.";
+                                    errMsg2 += "\r\nThe option can be changed at Main Menu >> Opption >> C2 ISOs >> Non-Standard Pipe Size";
                                 }
                             }
                             else
                             {
-                                text2 = string.Format("Selected sPDFs are disconnected [{0}] which more than the number of C2 PCF files, [{1}].\r\nTry one by one or by smaller groups.", cts, this.C2PCFs.Count);
+                                errMsg2 = string.Format("Selected sPDFs are disconnected [{0}] which more than the number of C2 PCF files, [{1}].\r\nTry one by one or by smaller groups.", cts, this.C2PCFs.Count);
                             }
                         }
                         else
@@ -144,16 +144,16 @@ namespace S_Report
                             // current largest SOUR_COMP_NO. SOURCE_TBLs must not be empty here,
                             // because Max throws on an empty sequence.
                             int maxsourcecomp = this.sReport.SOURCE_TBLs.Max((SOURCE_TBL r) => r.SOUR_COMP_NO);
-                            int num = 0;
+                            int cntTry = 0;
                             // These are segment start nodes of type 0 and segment end nodes of
                             // type 0. Union drops any node that appears in both.
-                            List<int> list2 = this.sReport.PCF_SEGM_TBLs.Where((REF_SEGM_TBL r) => r.SEGM_STYPE == 0).Select((REF_SEGM_TBL r) => r.SEGM_SNODE).Union(
+                            List<int> segmNodeNos = this.sReport.PCF_SEGM_TBLs.Where((REF_SEGM_TBL r) => r.SEGM_STYPE == 0).Select((REF_SEGM_TBL r) => r.SEGM_SNODE).Union(
                                 this.sReport.PCF_SEGM_TBLs.Where((REF_SEGM_TBL r) => r.SEGM_ETYPE == 0).Select((REF_SEGM_TBL r) => r.SEGM_ENODE)
                             ).ToList<int>();
                             List<int> triedParts = new List<int>();
                             do
                             {
-                                num++;
+                                cntTry++;
                                 // Picks the untried part with the fewest referenced elements. The
                                 // part is added to triedParts whether or not it joins, so no part
                                 // is tried twice.
@@ -168,26 +168,26 @@ namespace S_Report
                                 {
                                     int segm_PART = group.Key;
                                     maxsourcecomp++;
-                                    if (this.sReport.PreparePCF_Subpart_for_FicticiousElementforConnection(maxsourcecomp, segm_PART, list2))
+                                    if (this.sReport.PreparePCF_Subpart_for_FicticiousElementforConnection(maxsourcecomp, segm_PART, segmNodeNos))
                                     {
                                         cts--;
                                     }
                                     triedParts.Add(segm_PART);
                                 }
-                            } while (num < 10 && cts > this.C2PCFs.Count);
+                            } while (cntTry < 10 && cts > this.C2PCFs.Count);
                             if (cts > this.C2PCFs.Count)
                             {
-                                text2 = string.Format("Model is disconnected [{0}] which more than the number of C2 PCF files, [{1}].\rContact stress lead or Admin for details.", cts, this.C2PCFs.Count);
+                                errMsg2 = string.Format("Model is disconnected [{0}] which more than the number of C2 PCF files, [{1}].\rContact stress lead or Admin for details.", cts, this.C2PCFs.Count);
                                 if (!this.config_SReport.ISC2ISO_NSNPSINCLUDE.ToBool())
                                 {
-                                    text2 += "\r\n\r\nNote: Exclusion of Non-Standard NPS elements might have caused this issue.";
-                                    text2 += "\r\nThe option can be changed at Main Menu >> Opption >> C2 ISOs >> Non-Standard Pipe Size";
+                                    errMsg2 += "\r\n\r\nNote: Exclusion of Non-Standard NPS elements might have caused this issue.";
+                                    errMsg2 += "\r\nThe option can be changed at Main Menu >> Opption >> C2 ISOs >> Non-Standard Pipe Size";
                                 }
                             }
                         }
-                        if (text2 != "")
+                        if (errMsg2 != "")
                         {
-                            this.ShowMessage(text2, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                            this.ShowMessage(errMsg2, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                             e.Cancel = true;
                             return;
                         }
@@ -199,8 +199,8 @@ namespace S_Report
                         var gp = this.sReport.PCF_EL_TBLs.GroupBy((CII_EL_TBL r) => r.EL_ISJACKET).Select(gr => new { gr.Key, CNT = gr.Count<CII_EL_TBL>() });
                         if (gp.Count() == 2)
                         {
-                            string text3 = "C2 ISO(s) of jacket and core piping cannot be created together.\r\nSelect the sPDFs of core or jacket separately.";
-                            this.ShowMessage(text3, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                            string errMsg3 = "C2 ISO(s) of jacket and core piping cannot be created together.\r\nSelect the sPDFs of core or jacket separately.";
+                            this.ShowMessage(errMsg3, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                             e.Cancel = true;
                             return;
                         }
@@ -248,10 +248,10 @@ namespace S_Report
                     // the template setting, and the run ends.
                     if (this.isDWGCreated && this.C2ISOs.Count == 0)
                     {
-                        string text4 = "Ensure template file in I-Configure";
-                        text4 += "\r\nDWG for V2019 and later.";
-                        text4 += "\r\nDXF for previous V2019.";
-                        MessageBoxResult r = this.ShowMessage(text4, "Confirmation", MessageBoxButton.OK, MessageBoxImage.Question);
+                        string txtMsg2 = "Ensure template file in I-Configure";
+                        txtMsg2 += "\r\nDWG for V2019 and later.";
+                        txtMsg2 += "\r\nDXF for previous V2019.";
+                        MessageBoxResult r = this.ShowMessage(txtMsg2, "Confirmation", MessageBoxButton.OK, MessageBoxImage.Question);
                         e.Cancel = true;
                         return;
                     }
@@ -286,7 +286,7 @@ namespace S_Report
                             // failure goes to the catch and is retried on the next poll.
                             if (this.C2ISOs.Count > x)
                             {
-                                string text5 = File.ReadAllText(this.C2ISOs.Last<C2ISO>().Path_ISO_Source);
+                                string txt1 = File.ReadAllText(this.C2ISOs.Last<C2ISO>().Path_ISO_Source);
                                 x = this.C2ISOs.Count;
                                 Thread.Sleep(1000);
                             }
@@ -320,18 +320,18 @@ namespace S_Report
             if (this.C2ISOs.Count > 0 && this.isogenStatus == IsogenStatus.C2ISO_Created)
             {
                 this.isogenStatus = IsogenStatus.C2ISO_UpgradeInProgress;
-                int num2 = 0;
+                int cnt = 0;
                 string iso_NO = "";
                 string lINE_NO = "_";
                 int fileid = -1;
                 if (this.isPDFfromC2)
                 {
-                    int percentage2 = num2 * 100 / this.C2ISOs.Count;
-                    (sender as BackgroundWorker).ReportProgress(percentage2, $"{num2} of {this.C2ISOs.Count<C2ISO>()} went through by S-Report#");
+                    int percentage2 = cnt * 100 / this.C2ISOs.Count;
+                    (sender as BackgroundWorker).ReportProgress(percentage2, $"{cnt} of {this.C2ISOs.Count<C2ISO>()} went through by S-Report#");
                     foreach (C2ISO c2ISO in this.C2ISOs)
                     {
                         List<string> iSO_Nos;
-                        num2++;
+                        cnt++;
                         List<string> cADFiles_Continue_Org;
                         List<int> nodes_C2PCF_B;
                         List<string> lINE_NOs;
@@ -360,8 +360,8 @@ namespace S_Report
                             // "_005".
                             c2ISO.ISO_NO = "SYSTEM# " + this.sReport.JOBNAME2 + "_" + (c2ISO.C2ISO_ID + this.startSheetNoforAutoBreak).ToString("000");
                         }
-                        percentage2 = num2 * 100 / this.C2ISOs.Count;
-                        (sender as BackgroundWorker).ReportProgress(percentage2, $"{num2} of {this.C2ISOs.Count<C2ISO>()} went through by S-Report#");
+                        percentage2 = cnt * 100 / this.C2ISOs.Count;
+                        (sender as BackgroundWorker).ReportProgress(percentage2, $"{cnt} of {this.C2ISOs.Count<C2ISO>()} went through by S-Report#");
                     }
                     // This is a separate pass that runs after the first loop has filled every ISO,
                     // because each call receives the whole list.
@@ -375,24 +375,24 @@ namespace S_Report
                     // Drawings are processed in C2ISO_ID order, so progress follows the ID order.
                     foreach (C2ISO c2ISO3 in from r in this.C2ISOs orderby r.C2ISO_ID select r)
                     {
-                        num2++;
+                        cnt++;
                         if (this.bworker.CancellationPending)
                         {
                             e.Cancel = true;
                             return;
                         }
-                        int percentage3 = num2 * 100 / this.C2ISOs.Count;
-                        (sender as BackgroundWorker).ReportProgress(percentage3, $"{num2} of {this.C2ISOs.Count<C2ISO>()} went through by S-Report#");
+                        int percentage3 = cnt * 100 / this.C2ISOs.Count;
+                        (sender as BackgroundWorker).ReportProgress(percentage3, $"{cnt} of {this.C2ISOs.Count<C2ISO>()} went through by S-Report#");
                         if (this.sReport.C2ISOGenCase == 6)
                         {
                             // "ISO NO#: " lines give candidate ISO numbers with "?" removed. Lines
                             // where InStr finds "_key_" at 1 are kept as continuation CAD files.
-                            List<string> list3 = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
-                            foreach (string text8 in list3.Where((string r) => r.Contains("ISO NO#: ") || r.InStr("_" + this.File_Name_Key + "_") == 1))
+                            List<string> _lines = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
+                            foreach (string line in _lines.Where((string r) => r.Contains("ISO NO#: ") || r.InStr("_" + this.File_Name_Key + "_") == 1))
                             {
-                                if (text8.Contains("ISO NO#: "))
+                                if (line.Contains("ISO NO#: "))
                                 {
-                                    iso_NO = text8.Replace("ISO NO#: ", "").Replace("?", "").Trim();
+                                    iso_NO = line.Replace("ISO NO#: ", "").Replace("?", "").Trim();
                                     c2ISO3.ISO_NOs.Add(iso_NO);
                                     SPDF sPDF2 = this.sPDFs.Where((SPDF r) => r.Name_sPDF2 == iso_NO).FirstOrDefault<SPDF>();
                                     if (sPDF2 != null)
@@ -402,7 +402,7 @@ namespace S_Report
                                 }
                                 else
                                 {
-                                    c2ISO3.CADFiles_Continue_Org.Add(text8);
+                                    c2ISO3.CADFiles_Continue_Org.Add(line);
                                 }
                             }
                             // The same number can appear on several lines. ISO_NO is set only when
@@ -415,18 +415,18 @@ namespace S_Report
                         }
                         else if (this.sReport.C2ISOGenCase == 5)
                         {
-                            List<string> list4 = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
-                            foreach (string text10 in list4.Where(r => r.Contains("LINE NO#: ") || r.Contains("ISO NO#: ") || r.Contains("[NODE==")))
+                            List<string> _lines = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
+                            foreach (string line in _lines.Where(r => r.Contains("LINE NO#: ") || r.Contains("ISO NO#: ") || r.Contains("[NODE==")))
                             {
-                                if (text10.Contains("LINE NO#: "))
+                                if (line.Contains("LINE NO#: "))
                                 {
-                                    lINE_NO = text10.Replace("LINE NO#: ", "").Replace("?", "").Trim();
+                                    lINE_NO = line.Replace("LINE NO#: ", "").Replace("?", "").Trim();
                                     c2ISO3.LINE_NOs.Add(lINE_NO);
                                     continue;
                                 }
-                                if (text10.Contains("ISO NO#: "))
+                                if (line.Contains("ISO NO#: "))
                                 {
-                                    iso_NO = text10.Replace("ISO NO#: ", "").Replace("?", "").Trim();
+                                    iso_NO = line.Replace("ISO NO#: ", "").Replace("?", "").Trim();
                                     c2ISO3.ISO_NOs.Add(iso_NO);
                                     SPDF sPDF3 = this.sPDFs.Where((SPDF r) => r.Name_sPDF2 == iso_NO).FirstOrDefault<SPDF>();
                                     if (sPDF3 != null)
@@ -438,7 +438,7 @@ namespace S_Report
                                 }
                                 // The node is the text between "[NODE==" and "]". For example,
                                 // "[NODE==120]" gives 120.
-                                c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(text10.EXTBETWEEN("[NODE==", "]")));
+                                c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(line.EXTBETWEEN("[NODE==", "]")));
                             }
                             // Case 5 uses startSheetNoforAutoBreak here. The branches below add 1
                             // instead.
@@ -447,17 +447,17 @@ namespace S_Report
                         else if ((this.sReport.C2ISOGenCase == 3 || this.sReport.C2ISOGenCase == 4)
                                  && !(this.config_SReport.ISPRJSPECDB.ToBool() && this.prjSpecDB_SReport != null))
                         {
-                            List<string> list5 = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
-                            foreach (string text12 in list5.Where(r => r.Contains("LINE NO#: ") || r.Contains("[NODE==")))
+                            List<string> _lines = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
+                            foreach (string line in _lines.Where(r => r.Contains("LINE NO#: ") || r.Contains("[NODE==")))
                             {
-                                if (text12.Contains("LINE NO#: "))
+                                if (line.Contains("LINE NO#: "))
                                 {
-                                    lINE_NO = text12.Replace("LINE NO#: ", "").Replace("?", "").Trim();
+                                    lINE_NO = line.Replace("LINE NO#: ", "").Replace("?", "").Trim();
                                     c2ISO3.LINE_NOs.Add(lINE_NO);
                                 }
                                 else
                                 {
-                                    c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(text12.EXTBETWEEN("[NODE==", "]")));
+                                    c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(line.EXTBETWEEN("[NODE==", "]")));
                                 }
                             }
                             // lINE_NO carries over between drawings. A drawing with no "LINE NO#:
@@ -476,17 +476,17 @@ namespace S_Report
                                  && this.config_SReport.ISPRJSPECDB.ToBool()
                                  && this.prjSpecDB_SReport != null)
                         {
-                            List<string> list6 = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
-                            foreach (string text13 in list6.Where(r => r.Contains("LINE NO#: ") || r.Contains("[NODE==")))
+                            List<string> _lines = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
+                            foreach (string line in _lines.Where(r => r.Contains("LINE NO#: ") || r.Contains("[NODE==")))
                             {
-                                if (text13.Contains("LINE NO#: "))
+                                if (line.Contains("LINE NO#: "))
                                 {
-                                    lINE_NO = text13.Replace("LINE NO#: ", "").Replace("?", "").Trim();
+                                    lINE_NO = line.Replace("LINE NO#: ", "").Replace("?", "").Trim();
                                     c2ISO3.LINE_NOs.Add(lINE_NO);
                                 }
                                 else
                                 {
-                                    c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(text13.EXTBETWEEN("[NODE==", "]")));
+                                    c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(line.EXTBETWEEN("[NODE==", "]")));
                                 }
                             }
                             if (this.sReport.C2ISOGenCase == 4)
@@ -500,17 +500,17 @@ namespace S_Report
                         }
                         else
                         {
-                            List<string> list7 = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
-                            foreach (string text14 in list7.Where(r => r.Contains("LINE NO#: ") || r.Contains("[NODE==")))
+                            List<string> _lines = File.ReadAllLines(c2ISO3.Path_ISO_Source).ToList<string>();
+                            foreach (string line in _lines.Where(r => r.Contains("LINE NO#: ") || r.Contains("[NODE==")))
                             {
-                                if (text14.Contains("LINE NO#: "))
+                                if (line.Contains("LINE NO#: "))
                                 {
-                                    lINE_NO = text14.Replace("LINE NO#: ", "").Replace("?", "").Trim();
+                                    lINE_NO = line.Replace("LINE NO#: ", "").Replace("?", "").Trim();
                                     c2ISO3.LINE_NOs.Add(lINE_NO);
                                 }
                                 else
                                 {
-                                    c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(text14.EXTBETWEEN("[NODE==", "]")));
+                                    c2ISO3.Nodes_C2PCF_B.Add(StringExtensions.ToInt32(line.EXTBETWEEN("[NODE==", "]")));
                                 }
                             }
                             c2ISO3.ISO_NO = "SYSTEM# " + this.sReport.JOBNAME2 + "_" + (c2ISO3.C2ISO_ID + 1).ToString("000");
@@ -525,8 +525,8 @@ namespace S_Report
                     // numbers from the loop above.
                     foreach (C2ISO c2ISO4 in this.C2ISOs)
                     {
-                        List<string> list8 = File.ReadAllLines(c2ISO4.Path_ISO_Source).ToList<string>();
-                        c2ISO4.CONT_ISO_NOs = C2ISO.GetCont_ISO_NOs_DXF(c2ISO4, this.C2ISOs, list8, this.File_Name_Key);
+                        List<string> iso_lines = File.ReadAllLines(c2ISO4.Path_ISO_Source).ToList<string>();
+                        c2ISO4.CONT_ISO_NOs = C2ISO.GetCont_ISO_NOs_DXF(c2ISO4, this.C2ISOs, iso_lines, this.File_Name_Key);
                     }
                 }
 
@@ -538,10 +538,10 @@ namespace S_Report
                 // Whatever is still unresolved ends up as UNKNOWN_n.
                 if (this.sReport.C2ISOGenCase == 6 && this.C2ISOs.Where((C2ISO r) => r.ISO_NOs.Count != 1).Count<C2ISO>() > 0)
                 {
-                    bool flag = false;
+                    bool need_iso_nos = false;
                     do
                     {
-                        flag = false;
+                        need_iso_nos = false;
                         foreach (C2ISO c2ISO5 in from r in this.C2ISOs
                                                   where r.ISO_NOs.Count > 1 && r.ISO_NO == null
                                                   select r)
@@ -570,20 +570,20 @@ namespace S_Report
                             {
                                 continue;
                             }
-                            List<int> list9 = (
+                            List<int> last_f_id = (
                                 from r in this.sReport.SOURCE_TBLs
                                 where r.SOUR_NODE.HasValue && nodes_continue.Contains(r.SOUR_NODE.Value)
                                 select r.SOUR_FID
                             ).Distinct<int>().ToList<int>();
-                            if (list9.Count == 0)
+                            if (last_f_id.Count == 0)
                             {
                                 continue;
                             }
                             List<string> confirmed_ISO_NOs = (from r in this.C2ISOs
                                                               where r.ISO_NO != null
                                                               select r.ISO_NO).ToList<string>();
-                            var k = (
-                                from r1 in list9
+                            var spdf = (
+                                from r1 in last_f_id
                                 join r2 in this.sPDFs
                                 on r1 equals r2.FILE_ID
                                 where !confirmed_ISO_NOs.Contains(r2.Name_sPDF2)
@@ -592,12 +592,12 @@ namespace S_Report
 
                             // A drawing with several candidate numbers only accepts a free name
                             // that is one of its own candidates.
-                            if (k != null && c2ISO5.ISO_NOs.Contains(k.Name_sPDF2))
+                            if (spdf != null && c2ISO5.ISO_NOs.Contains(spdf.Name_sPDF2))
                             {
-                                c2ISO5.ISO_NO = k.Name_sPDF2;
+                                c2ISO5.ISO_NO = spdf.Name_sPDF2;
                                 c2ISO5.FILE_IDs.Clear();
-                                c2ISO5.FILE_IDs.Add(k.F_ID);
-                                flag = true;
+                                c2ISO5.FILE_IDs.Add(spdf.F_ID);
+                                need_iso_nos = true;
                             }
                         }
                         // A drawing with no candidate number at all takes the first free name,
@@ -631,66 +631,66 @@ namespace S_Report
                                 {
                                     continue;
                                 }
-                                List<int> list11 = (
+                                List<int> last_f_id = (
                                     from r in this.sReport.SOURCE_TBLs
                                     where r.SOUR_NODE.HasValue && nodes_continue.Contains(r.SOUR_NODE.Value)
                                     select r.SOUR_FID
                                 ).Distinct<int>().ToList<int>();
-                                if (list11.Count == 0)
+                                if (last_f_id.Count == 0)
                                 {
                                     continue;
                                 }
-                                List<string> list12 = (from r in this.C2ISOs
+                                List<string> confirmed_ISO_NOs = (from r in this.C2ISOs
                                                        where r.ISO_NO != null
                                                        select r.ISO_NO).ToList<string>();
-                                var k2 = (
-                                    from r1 in list11
+                                var spdf = (
+                                    from r1 in last_f_id
                                     join r2 in this.sPDFs
                                     on r1 equals r2.FILE_ID
-                                    where !list12.Contains(r2.Name_sPDF2)
+                                    where !confirmed_ISO_NOs.Contains(r2.Name_sPDF2)
                                     select new { F_ID = r1, r2.Name_sPDF2 }
                                 ).FirstOrDefault();
 
-                                if (k2 != null)
+                                if (spdf != null)
                                 {
-                                    c2ISO7.ISO_NO = k2.Name_sPDF2;
+                                    c2ISO7.ISO_NO = spdf.Name_sPDF2;
                                     c2ISO7.FILE_IDs.Clear();
-                                    c2ISO7.FILE_IDs.Add(k2.F_ID);
-                                    flag = true;
+                                    c2ISO7.FILE_IDs.Add(spdf.F_ID);
+                                    need_iso_nos = true;
                                 }
                             }
                         }
-                        List<C2ISO> list13 = (from r in this.C2ISOs
+                        List<C2ISO> unknown_c2ISOs = (from r in this.C2ISOs
                                               where r.ISO_NO == null
                                               select r).ToList<C2ISO>();
                         // When exactly one drawing and exactly one sPDF are left unmatched, they
                         // are paired. This does not set flag, so on its own it does not cause
                         // another pass.
-                        if (list13.Count<C2ISO>() == 1)
+                        if (unknown_c2ISOs.Count<C2ISO>() == 1)
                         {
-                            List<string> list14 = (from r in this.C2ISOs
+                            List<string> confirmed_ISO_NOs = (from r in this.C2ISOs
                                                    where r.ISO_NO != null
                                                    select r.ISO_NO).ToList<string>();
-                            var gp2 = from r in this.sPDFs
-                                      where !list14.Contains(r.Name_sPDF2)
+                            var file2 = from r in this.sPDFs
+                                      where !confirmed_ISO_NOs.Contains(r.Name_sPDF2)
                                       select new { r.FILE_ID, r.Name_sPDF2 };
-                            if (gp2.Count() == 1)
+                            if (file2.Count() == 1)
                             {
-                                list13.First<C2ISO>().ISO_NO = gp2.First().Name_sPDF2;
-                                list13.First<C2ISO>().FILE_IDs.Add(gp2.First().FILE_ID);
+                                unknown_c2ISOs.First<C2ISO>().ISO_NO = file2.First().Name_sPDF2;
+                                unknown_c2ISOs.First<C2ISO>().FILE_IDs.Add(file2.First().FILE_ID);
                             }
                         }
-                        if (flag)
+                        if (need_iso_nos)
                         {
                             continue;
                         }
                         // Fallback names are numbered from 1 in list order. For example, three
                         // unresolved drawings become UNKNOWN_1, UNKNOWN_2 and UNKNOWN_3.
-                        int num3 = 0;
+                        int unknownCNT = 0;
                         foreach (C2ISO c2ISO8 in this.C2ISOs.Where((C2ISO r) => r.ISO_NO == null))
                         {
-                            num3++;
-                            c2ISO8.ISO_NO = "UNKNOWN_" + num3.ToString();
+                            unknownCNT++;
+                            c2ISO8.ISO_NO = "UNKNOWN_" + unknownCNT.ToString();
                         }
                         break;
                     }
@@ -702,11 +702,11 @@ namespace S_Report
                 // is preferred. Only one copy happens per pass, so a drawing filled in one pass
                 // can feed its own neighbours in the next. The loop ends when no empty drawing has
                 // a filled neighbour.
-                bool flag2 = false;
+                bool need_group = false;
                 do
                 {
-                    flag2 = false;
-                    var n = (
+                    need_group = false;
+                    var parent = (
                         from a in this.C2ISOs.Where((C2ISO r) => r.LINE_NOs.Count<string>() == 0).SelectMany((C2ISO r1) =>
                             this.C2ISOs.Where((C2ISO r) => r.LINE_NOs.Count<string>() > 0).Select((C2ISO r) => new { r.ISO_NO, r.LINE_NOs, LINE_NO_COUNT = r.LINE_NOs.Count<string>() }),
                             (r1, r2) => new { r1, r2 }
@@ -715,12 +715,12 @@ namespace S_Report
                         orderby a.r2.LINE_NO_COUNT
                         select new { c2ISO = a.r1, a.r2.ISO_NO, a.r2.LINE_NOs }
                     ).FirstOrDefault();
-                    if (n != null)
+                    if (parent != null)
                     {
-                        flag2 = true;
-                        n.c2ISO.LINE_NOs.AddRange(n.LINE_NOs);
+                        need_group = true;
+                        parent.c2ISO.LINE_NOs.AddRange(parent.LINE_NOs);
                     }
-                } while (flag2);
+                } while (need_group);
                 // Sorting here gives every drawing with more than one line number a stable order.
                 foreach (C2ISO c2ISO9 in this.C2ISOs.Where((C2ISO r) => r.LINE_NOs.Count<string>() > 1))
                 {
@@ -732,28 +732,28 @@ namespace S_Report
             // FILE_IDs, or whose first FILE_ID matches no sPDF, keeps its old ID.
             if (this.sReport.C2ISOGenCase == 6)
             {
-                var x3 = (from c2ISO10 in this.C2ISOs
+                var c2isopdf_list = (from c2ISO10 in this.C2ISOs
                           where c2ISO10.FILE_IDs.Count > 0
                           select new { c2ISO = c2ISO10, c2ISO10.C2ISO_ID, FILE_ID = c2ISO10.FILE_IDs.First<int>() }
                           into r1
                           join r2 in this.sPDFs
                           on r1.FILE_ID equals r2.FILE_ID
                           select new { r1.c2ISO, r2.Name_sPDF2, r2.MinNodeNo }).AsEnumerable();
-                int num4 = -1;
+                int continueC2ISO_ID = -1;
                 // This branch orders by the lowest node number, for one licensed company or when
                 // IsSortPerNode is set. Otherwise the order is by sPDF name.
                 if (MyLicense.Company == Companies.Privalor_Welrano || this.IsSortPerNode)
                 {
-                    x3 = x3.OrderBy(r => r.MinNodeNo);
+                    c2isopdf_list = c2isopdf_list.OrderBy(r => r.MinNodeNo);
                 }
                 else
                 {
-                    x3 = x3.OrderBy(r => r.Name_sPDF2);
+                    c2isopdf_list = c2isopdf_list.OrderBy(r => r.Name_sPDF2);
                 }
-                foreach (var p in x3)
+                foreach (var p in c2isopdf_list)
                 {
-                    num4++;
-                    p.c2ISO.C2ISO_ID = num4;
+                    continueC2ISO_ID++;
+                    p.c2ISO.C2ISO_ID = continueC2ISO_ID;
                 }
             }
 
