@@ -664,7 +664,7 @@ namespace S_Report
                                               where r.ISO_NO == null
                                               select r).ToList<C2ISO>();
                         // When exactly one drawing and exactly one sPDF are left unmatched, they
-                        // are paired. This does not set flag, so on its own it does not cause
+                        // are paired. This does not set need_iso_nos, so on its own it does not cause
                         // another pass.
                         if (unknown_c2ISOs.Count<C2ISO>() == 1)
                         {
