@@ -86,10 +86,10 @@ namespace S_Gen
                 // With no coordinate lines, the lowest-numbered node (the list was built in
                 // ascending order) is seeded near the origin so the loop below has a starting
                 // point.
-                var iiiii = CII_COOR_TBLs.FirstOrDefault();
-                if (iiiii != null)
+                var firstCoor = CII_COOR_TBLs.FirstOrDefault();
+                if (firstCoor != null)
                 {
-                    iiiii.COOR_X = 0.0000000001;
+                    firstCoor.COOR_X = 0.0000000001;
                 }
             }
             #region First 
@@ -225,10 +225,10 @@ namespace S_Gen
             } while (bMK_true == true);
 
             //Rotation ##{VERSION NORTH="+Y" E=0MM N=253MM EL=750MM;NODE=28#}
-            var caesCII = CII_VERS_TBLs.Where(r => r.VERS_CONTENTS.Contains("NORTH=") && r.VERS_CONTENTS.Contains("NODE=") && r.VERS_CONTENTS.Contains("E=") && r.VERS_CONTENTS.Contains("N=") && r.VERS_CONTENTS.Contains("EL=")).FirstOrDefault();
-            if (caesCII != null)
+            var northRecord = CII_VERS_TBLs.Where(r => r.VERS_CONTENTS.Contains("NORTH=") && r.VERS_CONTENTS.Contains("NODE=") && r.VERS_CONTENTS.Contains("E=") && r.VERS_CONTENTS.Contains("N=") && r.VERS_CONTENTS.Contains("EL=")).FirstOrDefault();
+            if (northRecord != null)
             {
-                var qq = caesCII.VERS_CONTENTS.ToUpper();
+                var qq = northRecord.VERS_CONTENTS.ToUpper();
 
                 string direction = qq.EXTBETWEEN("NORTH=", ";");
                 int centerNode = qq.EXTBETWEEN("NODE=", ";").ToInt32();

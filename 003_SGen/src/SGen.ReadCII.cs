@@ -22,7 +22,7 @@ namespace S_Gen
         private void Segment_Reverse_C2PCF(int sEGM_ID, bool dummyProcess)
         {
             string[] n;
-            string imsi, tStr;
+            string memo, tStr;
             int i;
             int idx;
 
@@ -30,17 +30,17 @@ namespace S_Gen
 
             if (lastSegm != null)
             {
-                imsi = lastSegm.SEGM_MEMO;
+                memo = lastSegm.SEGM_MEMO;
                 // The memo has the form "-a-b-c-", so Split gives empty first and last entries.
                 // The loop walks the inner entries backwards, turning "-10-20-30-" into
                 // "-30-20-10-".
-                n = imsi.Split('-');
-                imsi = "-";
+                n = memo.Split('-');
+                memo = "-";
                 for (i = n.Length - 2; i >= 1; i--)
                 {
-                    imsi = imsi + n[i] + "-";
+                    memo = memo + n[i] + "-";
                 }
-                lastSegm.SEGM_MEMO = imsi;
+                lastSegm.SEGM_MEMO = memo;
                 idx = lastSegm.SEGM_SNODE;
                 lastSegm.SEGM_SNODE = lastSegm.SEGM_ENODE;
                 lastSegm.SEGM_ENODE = idx;

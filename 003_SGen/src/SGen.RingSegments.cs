@@ -32,33 +32,33 @@ namespace S_Gen
             // Each unassigned element appears twice: once as stored (DIR 0) and once read
             // backwards (DIR 1) with its vector negated, so either end can be the start node. DIR
             // keeps the two rows distinct under Union.
-            var abc1 = CII_EL_TBLs.Where(r1 => r1.EL_REF_SEGNO == 0).Select(r1 => new { r1.EL_ID, NODE = r1.EL_FROM, NODE2 = r1.EL_TO, DIR = 0, r1.EL_REF_PSIZE, VX = r1.EL_REF_VX, VY = r1.EL_REF_VY, VZ = r1.EL_REF_VZ, r1.EL_REF_SEGNO })
+            var unassignedEnds = CII_EL_TBLs.Where(r1 => r1.EL_REF_SEGNO == 0).Select(r1 => new { r1.EL_ID, NODE = r1.EL_FROM, NODE2 = r1.EL_TO, DIR = 0, r1.EL_REF_PSIZE, VX = r1.EL_REF_VX, VY = r1.EL_REF_VY, VZ = r1.EL_REF_VZ, r1.EL_REF_SEGNO })
                         .Union(CII_EL_TBLs.Where(r2 => r2.EL_REF_SEGNO == 0).Select(r2 => new { r2.EL_ID, NODE = r2.EL_TO, NODE2 = r2.EL_FROM, DIR = 1, r2.EL_REF_PSIZE, VX = r2.EL_REF_VX * -1, VY = r2.EL_REF_VY * -1, VZ = r2.EL_REF_VZ * -1, r2.EL_REF_SEGNO }));
 
 
-            var abc2 = CII_SIFS_TBLs.Where(r => r.SIFS_REF_TYPECODE == 3).Select(r => new { r.SIFS_REF_NODE }).Distinct();
+            var weldingTeeNodes = CII_SIFS_TBLs.Where(r => r.SIFS_REF_TYPECODE == 3).Select(r => new { r.SIFS_REF_NODE }).Distinct();
 
             // The lowest COOR_Y wins, and ties go to the lower node number, so the choice is
             // repeatable.
-            var abc3 = abc1.Join(abc2, r1 => r1.NODE, r2 => r2.SIFS_REF_NODE, (r1, r2) => new { r1, r2 })
+            var startRow = unassignedEnds.Join(weldingTeeNodes, r1 => r1.NODE, r2 => r2.SIFS_REF_NODE, (r1, r2) => new { r1, r2 })
                             .Join(CII_COOR_TBLs, a => a.r1.NODE, r3 => r3.COOR_NODE, (a, r3) => new { a, r3 })
                             .OrderBy(a => a.r3.COOR_Y).ThenBy(a => a.a.r1.NODE)
                             .Select(a => a.a.r1).FirstOrDefault();
 
-            if (abc3 != null)
+            if (startRow != null)
             {
-                eL_ID = abc3.EL_ID;
-                eL_REF_PSIZE = abc3.EL_REF_PSIZE;
-                eL_REF_VX = abc3.VX;
-                eL_REF_VY = abc3.VY;
-                eL_REF_VZ = abc3.VZ;
-                eL_FROM = abc3.NODE;
-                eL_TO = abc3.NODE2;
+                eL_ID = startRow.EL_ID;
+                eL_REF_PSIZE = startRow.EL_REF_PSIZE;
+                eL_REF_VX = startRow.VX;
+                eL_REF_VY = startRow.VY;
+                eL_REF_VZ = startRow.VZ;
+                eL_FROM = startRow.NODE;
+                eL_TO = startRow.NODE2;
                 // A start that was read backwards is reversed in the table so the stored element
                 // runs away from the chosen node.
-                if (abc3.DIR == 1)
+                if (startRow.DIR == 1)
                 {
-                    ReverseElement(abc3.EL_ID, 0);
+                    ReverseElement(startRow.EL_ID, 0);
                 }
             }
             else
@@ -140,10 +140,10 @@ namespace S_Gen
                 // Elements already walked carry sEGM_ID and drop out here. The start element is
                 // also excluded by its ID.
                 var r1 = CII_EL_TBLs.Where(r => r.EL_REF_SEGNO == 0 && (r.EL_FROM == sNODE || r.EL_TO == sNODE) && (r.EL_ID != eL_ID));
-                var aaa = r1.FirstOrDefault();
+                var nextEl = r1.FirstOrDefault();
                 if (r1.Count() == 1)
                 {
-                    eL_REF_PSIZE = aaa.EL_REF_PSIZE;
+                    eL_REF_PSIZE = nextEl.EL_REF_PSIZE;
                     // Sizes are strings compared as integers, so each must parse as a whole
                     // number. Here "8" ranks below "10", though not as text.
                     if (Convert.ToInt32(eL_REF_PSIZE) < Convert.ToInt32(nMinPSIZE))
@@ -157,15 +157,15 @@ namespace S_Gen
 
                     // The next element is turned, if needed, so it runs away from sNODE, and its
                     // far end becomes the new sNODE.
-                    if (aaa.EL_TO != sNODE)
+                    if (nextEl.EL_TO != sNODE)
                     {
-                        mEMO = mEMO + aaa.EL_TO.ToString() + "-";
-                        sNODE = aaa.EL_TO;
-                        nVX = aaa.EL_REF_VX;
-                        nVY = aaa.EL_REF_VY;
-                        nVZ = aaa.EL_REF_VZ;
+                        mEMO = mEMO + nextEl.EL_TO.ToString() + "-";
+                        sNODE = nextEl.EL_TO;
+                        nVX = nextEl.EL_REF_VX;
+                        nVY = nextEl.EL_REF_VY;
+                        nVZ = nextEl.EL_REF_VZ;
 
-                        aaa.EL_REF_SEGNO = sEGM_ID;
+                        nextEl.EL_REF_SEGNO = sEGM_ID;
                         //check segment
                         eNODE = sNODE;
                     }
@@ -173,13 +173,13 @@ namespace S_Gen
                     {
                         // The far node and the negated vector are taken before ReverseElement
                         // runs.
-                        mEMO = mEMO + aaa.EL_FROM.ToString() + "-";
-                        sNODE = aaa.EL_FROM;
-                        nVX = aaa.EL_REF_VX * -1;
-                        nVY = aaa.EL_REF_VY * -1;
-                        nVZ = aaa.EL_REF_VZ * -1;
-                        ReverseElement(aaa.EL_ID);
-                        aaa.EL_REF_SEGNO = sEGM_ID;
+                        mEMO = mEMO + nextEl.EL_FROM.ToString() + "-";
+                        sNODE = nextEl.EL_FROM;
+                        nVX = nextEl.EL_REF_VX * -1;
+                        nVY = nextEl.EL_REF_VY * -1;
+                        nVZ = nextEl.EL_REF_VZ * -1;
+                        ReverseElement(nextEl.EL_ID);
+                        nextEl.EL_REF_SEGNO = sEGM_ID;
                         //check segment
                         eNODE = sNODE;
                     }
@@ -190,9 +190,9 @@ namespace S_Gen
                     // dot product above 0.99 means within about 8.1 degrees of the current
                     // direction, and one below -0.99 means the element is stored pointing back. In
                     // either case the walk takes it and stops.
-                    if (nVX * aaa.EL_REF_VX + nVY * aaa.EL_REF_VY + nVZ * aaa.EL_REF_VZ > 0.99)
+                    if (nVX * nextEl.EL_REF_VX + nVY * nextEl.EL_REF_VY + nVZ * nextEl.EL_REF_VZ > 0.99)
                     {
-                        eL_REF_PSIZE = aaa.EL_REF_PSIZE;
+                        eL_REF_PSIZE = nextEl.EL_REF_PSIZE;
                         if (Convert.ToInt32(eL_REF_PSIZE) < Convert.ToInt32(nMinPSIZE))
                         {
                             nMinPSIZE = eL_REF_PSIZE;
@@ -202,19 +202,19 @@ namespace S_Gen
                             nMaxPSIZE = eL_REF_PSIZE;
                         }
 
-                        mEMO = mEMO + aaa.EL_TO.ToString() + "-";
-                        eNODE = aaa.EL_TO;
-                        sNODE = aaa.EL_TO;
-                        nVX = aaa.EL_REF_VX;
-                        nVY = aaa.EL_REF_VY;
-                        nVZ = aaa.EL_REF_VZ;
-                        var aaatt = CII_EL_TBLs.Where(r => r.EL_ID == aaa.EL_ID).FirstOrDefault();
-                        if (aaatt != null) { aaatt.EL_REF_SEGNO = sEGM_ID; }
+                        mEMO = mEMO + nextEl.EL_TO.ToString() + "-";
+                        eNODE = nextEl.EL_TO;
+                        sNODE = nextEl.EL_TO;
+                        nVX = nextEl.EL_REF_VX;
+                        nVY = nextEl.EL_REF_VY;
+                        nVZ = nextEl.EL_REF_VZ;
+                        var walkedEl = CII_EL_TBLs.Where(r => r.EL_ID == nextEl.EL_ID).FirstOrDefault();
+                        if (walkedEl != null) { walkedEl.EL_REF_SEGNO = sEGM_ID; }
                         break;
                     }
-                    else if (nVX * aaa.EL_REF_VX + nVY * aaa.EL_REF_VY + nVZ * aaa.EL_REF_VZ < -0.99)
+                    else if (nVX * nextEl.EL_REF_VX + nVY * nextEl.EL_REF_VY + nVZ * nextEl.EL_REF_VZ < -0.99)
                     {
-                        eL_REF_PSIZE = aaa.EL_REF_PSIZE;
+                        eL_REF_PSIZE = nextEl.EL_REF_PSIZE;
                         if (Convert.ToInt32(eL_REF_PSIZE) < Convert.ToInt32(nMinPSIZE))
                         {
                             nMinPSIZE = eL_REF_PSIZE;
@@ -224,14 +224,14 @@ namespace S_Gen
                             nMaxPSIZE = eL_REF_PSIZE;
                         }
 
-                        mEMO = mEMO + aaa.EL_FROM.ToString() + "-";
-                        eNODE = aaa.EL_FROM;
-                        sNODE = aaa.EL_FROM;
-                        nVX = aaa.EL_REF_VX * -1;
-                        nVY = aaa.EL_REF_VY * -1;
-                        nVZ = aaa.EL_REF_VZ * -1;
-                        ReverseElement(aaa.EL_ID);
-                        aaa.EL_REF_SEGNO = sEGM_ID;
+                        mEMO = mEMO + nextEl.EL_FROM.ToString() + "-";
+                        eNODE = nextEl.EL_FROM;
+                        sNODE = nextEl.EL_FROM;
+                        nVX = nextEl.EL_REF_VX * -1;
+                        nVY = nextEl.EL_REF_VY * -1;
+                        nVZ = nextEl.EL_REF_VZ * -1;
+                        ReverseElement(nextEl.EL_ID);
+                        nextEl.EL_REF_SEGNO = sEGM_ID;
                         break;
                     }
                     else

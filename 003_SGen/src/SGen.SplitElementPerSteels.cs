@@ -128,31 +128,31 @@ namespace S_Gen
                                 m_CompNo = m_CompNo - 1;
 
                                 CII_EL_TBLs.Add(new CII_EL_TBL());
-                                var lll = CII_EL_TBLs.Last();
+                                var newEl = CII_EL_TBLs.Last();
                                 // The first half copies the original and runs from EL_FROM to the
                                 // new node over length d along the element's direction.
-                                CII_EL_TBL.CopyFieldValues(r, lll);
-                                lll.EL_ID = M_ELNO;
-                                lll.EL_FROM = rr;
-                                lll.EL_TO = M_NODE;
-                                lll.EL_DX = d * r.EL_REF_VX;
-                                lll.EL_DY = d * r.EL_REF_VY;
-                                lll.EL_DZ = d * r.EL_REF_VZ;
-                                lll.EL_REF_CLASS = "PIPE";
+                                CII_EL_TBL.CopyFieldValues(r, newEl);
+                                newEl.EL_ID = M_ELNO;
+                                newEl.EL_FROM = rr;
+                                newEl.EL_TO = M_NODE;
+                                newEl.EL_DX = d * r.EL_REF_VX;
+                                newEl.EL_DY = d * r.EL_REF_VY;
+                                newEl.EL_DZ = d * r.EL_REF_VZ;
+                                newEl.EL_REF_CLASS = "PIPE";
                                 
-                                lll.EL_REF_COMP_NO = m_CompNo;
-                                lll.EL_REF_BRAN = 0;
+                                newEl.EL_REF_COMP_NO = m_CompNo;
+                                newEl.EL_REF_BRAN = 0;
                                 // Branch status is only rechecked when the original element was a
                                 // branch. The first half keeps the original from node, so the
                                 // recheck is made at that node.
-                                if (r.EL_REF_BRAN == 1 && lll.EL_FROM == r.EL_FROM)
+                                if (r.EL_REF_BRAN == 1 && newEl.EL_FROM == r.EL_FROM)
                                 {
-                                    lll.EL_REF_BRAN = CII_EL_TBL.CheckIfBranch(CII_EL_TBLs, lll.EL_FROM, lll.EL_REF_VX, lll.EL_REF_VY, lll.EL_REF_VZ);
+                                    newEl.EL_REF_BRAN = CII_EL_TBL.CheckIfBranch(CII_EL_TBLs, newEl.EL_FROM, newEl.EL_REF_VX, newEl.EL_REF_VY, newEl.EL_REF_VZ);
                                 }
-                                lll.EL_BENDAUX = 0;
-                                lll.EL_REF_SORT = m_ELSort;
-                                new_Els.Add(lll);
-                                m_FromMemo += String.Format("{0}-", lll.EL_TO);
+                                newEl.EL_BENDAUX = 0;
+                                newEl.EL_REF_SORT = m_ELSort;
+                                new_Els.Add(newEl);
+                                m_FromMemo += String.Format("{0}-", newEl.EL_TO);
                                 m_ELSort = m_ELSort + 1;
 
                                 //support node add
@@ -162,11 +162,11 @@ namespace S_Gen
                                     COOR_NODE = M_NODE,
                                     COOR_FID = lcoor.COOR_FID,
                                 });
-                                var yyy = CII_COOR_TBLs.Last();
-                                yyy.COOR_X = lcoor.COOR_X + d * r.EL_REF_VX;
-                                yyy.COOR_Y = lcoor.COOR_Y + d * r.EL_REF_VY;
-                                yyy.COOR_Z = lcoor.COOR_Z + d * r.EL_REF_VZ;
-                                yyy.COOR_REF_PSIZEN = lcoor.COOR_REF_PSIZEN;
+                                var newCoor = CII_COOR_TBLs.Last();
+                                newCoor.COOR_X = lcoor.COOR_X + d * r.EL_REF_VX;
+                                newCoor.COOR_Y = lcoor.COOR_Y + d * r.EL_REF_VY;
+                                newCoor.COOR_Z = lcoor.COOR_Z + d * r.EL_REF_VZ;
+                                newCoor.COOR_REF_PSIZEN = lcoor.COOR_REF_PSIZEN;
                                 // The original element is reused as the second half. It now starts
                                 // at the new node and keeps length len - d, so the element count
                                 // grows by one.

@@ -20,8 +20,8 @@ namespace S_Gen
             double objScale = (sGenRunMode == SGenRunModes.Highlight) ? 1 : 1.2;
             var iNodes = CII_REST_TBLs.Where(r => r.REST_NODE > 0).Select(r => r.REST_NODE).Distinct().
                 ToList();
-            var ddsd = CII_HGRD_TBLs.Select(r => r.HGRD_NODE).Distinct().ToList();
-            iNodes.AddRange(ddsd);
+            var hangerNodes = CII_HGRD_TBLs.Select(r => r.HGRD_NODE).Distinct().ToList();
+            iNodes.AddRange(hangerNodes);
             iNodes = iNodes.Distinct().OrderBy(r => r).ToList();
             bool bFlag = false;
             foreach(var r1 in CII_REST_TBLs.Where(r => r.REST_NODE > 0).Select(r => r.REST_NODE).Distinct())
@@ -95,15 +95,15 @@ namespace S_Gen
                 // of a bend that contains the node.
                 if (rEST_IDs.Count == 0)
                 {
-                    var dda = CII_EL_TBLs.Where(r => r.EL_FROM == SUPPNode || r.EL_TO == SUPPNode).FirstOrDefault();
-                    if (dda == null)
+                    var touchingEl = CII_EL_TBLs.Where(r => r.EL_FROM == SUPPNode || r.EL_TO == SUPPNode).FirstOrDefault();
+                    if (touchingEl == null)
                     {
-                        var dds = CII_BEND_TBLs.Where(r => r.BEND_NODE1 == SUPPNode || r.BEND_NODE2 == SUPPNode || r.BEND_NODE3 == SUPPNode).FirstOrDefault();
-                        if (dds!=null)
-                            dd = CII_EL_TBLs.Where(r =>  r.EL_TO == dds.BEND_REF_NODE).FirstOrDefault();
+                        var nodeBend = CII_BEND_TBLs.Where(r => r.BEND_NODE1 == SUPPNode || r.BEND_NODE2 == SUPPNode || r.BEND_NODE3 == SUPPNode).FirstOrDefault();
+                        if (nodeBend!=null)
+                            dd = CII_EL_TBLs.Where(r =>  r.EL_TO == nodeBend.BEND_REF_NODE).FirstOrDefault();
                     }
                     else
-                        dd = dda;
+                        dd = touchingEl;
                     
                 }
                 else if (rEST_IDs.Count == 1)
@@ -115,10 +115,10 @@ namespace S_Gen
                     
                     // When a node has several restraints, the one with REST_TYPE 8 is preferred.
                     // Otherwise the first matching restraint is used.
-                    var ddds = CII_REST_TBLs.Where(r => rEST_IDs.Contains(r.REST_ID) && ((r.REST_TYPE == 8))).FirstOrDefault();
-                    if(ddds==null)
-                        ddds = CII_REST_TBLs.Where(r => rEST_IDs.Contains(r.REST_ID) ).FirstOrDefault();
-                    dd = CII_EL_TBLs.Where(r => r.EL_RESAUX==ddds.REST_ID).FirstOrDefault();
+                    var nodeRest = CII_REST_TBLs.Where(r => rEST_IDs.Contains(r.REST_ID) && ((r.REST_TYPE == 8))).FirstOrDefault();
+                    if(nodeRest==null)
+                        nodeRest = CII_REST_TBLs.Where(r => rEST_IDs.Contains(r.REST_ID) ).FirstOrDefault();
+                    dd = CII_EL_TBLs.Where(r => r.EL_RESAUX==nodeRest.REST_ID).FirstOrDefault();
                 }
                 if (dd == null) continue;
                 
@@ -153,7 +153,7 @@ namespace S_Gen
                 bFlag = false;
                                 rEST_TYPEs = CII_REST_TBLs.Where(r => r.REST_NODE == SUPPNode).Select(r => r.REST_TYPE).Distinct().ToList();
                 bFlag = false;
-                if (ddsd.Contains(SUPPNode))
+                if (hangerNodes.Contains(SUPPNode))
                 {
                     bFlag = CII_HGRD_TBLs.Where(r => r.HGRD_NODE == SUPPNode).First().HGRD_MXSPACE<0;
                     // Adds -1000 as a hanger marker to the restraint types. bFlag is true when

@@ -94,8 +94,8 @@ namespace S_Gen
         {
             // Candidates are kept only when their end node starts an element already kept for
             // export.
-            var las = GetDummyConnectRigidElements().Where(r => PCF_EL_TBLs.Select(x => x.EL_FROM).Contains(r.EL_TO)).ToList();
-            foreach (var r in las)
+            var connectors = GetDummyConnectRigidElements().Where(r => PCF_EL_TBLs.Select(x => x.EL_FROM).Contains(r.EL_TO)).ToList();
+            foreach (var r in connectors)
             {
                 var el = new CII_EL_TBL();
                 CII_EL_TBL.CopyFieldValues(r, el);
@@ -111,9 +111,9 @@ namespace S_Gen
         {
             var list = new List<CII_EL_TBL>();
 
-            var las1 = CII_EL_TBLs.Join(CII_RIGID_TBLs.Where(r=> r.RIGI_WGT == 0), r1 => r1.EL_RBAUX, r2 => r2.RIGI_ID, (r1, r2) => r1);
+            var weightlessRigids = CII_EL_TBLs.Join(CII_RIGID_TBLs.Where(r=> r.RIGI_WGT == 0), r1 => r1.EL_RBAUX, r2 => r2.RIGI_ID, (r1, r2) => r1);
 
-            foreach (var r1 in las1)
+            foreach (var r1 in weightlessRigids)
             {
                 // A weightless rigid counts as a connector when at least two other non-rigid
                 // elements touch its start node and exactly one non-rigid element starts at its
@@ -134,9 +134,9 @@ namespace S_Gen
 
             // A second case covers weightless rigids starting at a bend node that feed exactly one
             // non-rigid element.
-            var las2 = BendNodes.Join(CII_EL_TBLs, r1 => r1, r2 => r2.EL_FROM, (r1, r2) => new { r1, r2 }).Join(CII_RIGID_TBLs.Where(r=> r.RIGI_WGT == 0), a => a.r2.EL_RBAUX, r3 => r3.RIGI_ID, (a, r3) => a.r2);
+            var bendRigids = BendNodes.Join(CII_EL_TBLs, r1 => r1, r2 => r2.EL_FROM, (r1, r2) => new { r1, r2 }).Join(CII_RIGID_TBLs.Where(r=> r.RIGI_WGT == 0), a => a.r2.EL_RBAUX, r3 => r3.RIGI_ID, (a, r3) => a.r2);
 
-            foreach (var r2 in las2)
+            foreach (var r2 in bendRigids)
             {
 
                 var lts1 = CII_EL_TBLs.Where(r => r.EL_ID != r2.EL_ID && r.EL_RBAUX == 0 && r.EL_FROM == r2.EL_TO);
