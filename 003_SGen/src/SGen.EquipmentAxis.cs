@@ -17,8 +17,8 @@ namespace S_Gen
     public partial class SGen
     {
         /// <summary>
-        /// Maps a seismic load-case code and north orientation to a signed global axis, such as
-        /// "+Z".
+        /// Maps an equipment type number and north orientation to the signed global axis the
+        /// equipment lies along, such as "+Z".
         /// </summary>
         public string EQ_XYZ(string north_Dir, int eQ_TYPE_NO) {
 
