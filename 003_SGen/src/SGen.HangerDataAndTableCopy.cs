@@ -61,7 +61,7 @@ namespace S_Gen
                   in SOURCE_TBLs
                   where (r.SOUR_CATE == cATE) && (!r.SOUR_CONTENTS.Contains(cATE))
                   orderby r.SOUR_LN
-                  select r).Skip((int)(nLines1 + nLines2 + nLines3)).Take((int)nLines4);
+                  select r).Skip(nLines1 + nLines2 + nLines3).Take(nLines4);
 
             CII_HGRD_TBL cii_HGRD_TBL = new CII_HGRD_TBL();
             foreach (SOURCE_TBL source_TBL in q1)
@@ -131,7 +131,7 @@ namespace S_Gen
                                           in SOURCE_TBLs
                                           where (r.SOUR_CATE == cATE) && (!r.SOUR_CONTENTS.Contains(cATE))
                                           orderby r.SOUR_LN
-                                          select r).Skip((int)(nLines1 + nLines2 + nLines3 + nLines4)).Take(nHgui);
+                                          select r).Skip(nLines1 + nLines2 + nLines3 + nLines4).Take(nHgui);
 
             lineNum = 0;
             // Starts at -1 so the first record line moves it to row 0.
@@ -186,7 +186,7 @@ namespace S_Gen
                                           in SOURCE_TBLs
                                           where (r.SOUR_CATE == cATE) && (!r.SOUR_CONTENTS.Contains(cATE))
                                           orderby r.SOUR_LN
-                                          select r).Skip((int)(nLines1 + nLines2 + nLines3 + nLines4 + nHgui)).Take((int)igrs);
+                                          select r).Skip(nLines1 + nLines2 + nLines3 + nLines4 + nHgui).Take(igrs);
             // The pre-increment in the loop makes the first line write row 0.
             lineNum = -1;
             foreach (SOURCE_TBL source_TBL3 in q3)
@@ -206,7 +206,7 @@ namespace S_Gen
                                           in SOURCE_TBLs
                                           where (r.SOUR_CATE == cATE) && (!r.SOUR_CONTENTS.Contains(cATE))
                                           orderby r.SOUR_LN
-                                          select r).Skip((int)(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs)).Take((int)nLines4);
+                                          select r).Skip(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs).Take(nLines4);
 
             lineNum = -1;
             foreach (SOURCE_TBL source_TBL4 in q4)
@@ -233,7 +233,7 @@ namespace S_Gen
                                           in SOURCE_TBLs
                                           where (r.SOUR_CATE == cATE) && (!r.SOUR_CONTENTS.Contains(cATE))
                                           orderby r.SOUR_LN
-                                          select r).Skip((int)(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs + nLines4)).Take((int)nLines4);
+                                          select r).Skip(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs + nLines4).Take(nLines4);
 
             lineNum = -1;
             foreach (SOURCE_TBL source_TBL5 in q5)
@@ -259,7 +259,7 @@ namespace S_Gen
                                           in SOURCE_TBLs
                                           where (r.SOUR_CATE == cATE) && (!r.SOUR_CONTENTS.Contains(cATE))
                                           orderby r.SOUR_LN
-                                          select r).Skip((int)(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs + nLines4 + nLines4)).Take((int)nLines4);
+                                          select r).Skip(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs + nLines4 + nLines4).Take(nLines4);
 
             lineNum = -1;
             foreach (SOURCE_TBL source_TBL3 in q6)
@@ -285,7 +285,7 @@ namespace S_Gen
                                           in SOURCE_TBLs
                                           where (r.SOUR_CATE == cATE) && (!r.SOUR_CONTENTS.Contains(cATE))
                                           orderby r.SOUR_LN
-                                          select r).Skip((int)(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs + nLines4 + nLines4 + nLines4)).Take((int)nLines4);
+                                          select r).Skip(nLines1 + nLines2 + nLines3 + nLines4 + nHgui + igrs + nLines4 + nLines4 + nLines4).Take(nLines4);
 
             lineNum = -1;
             foreach (SOURCE_TBL source_TBL3 in q7)

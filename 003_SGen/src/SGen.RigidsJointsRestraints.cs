@@ -209,7 +209,7 @@ namespace S_Gen
                         // REST_NODE holds the renumbered node, not the original node.
                         ORI_REST_TBLs.Add(new ORI_REST_TBL
                         {
-                            REST_NODE = (int)n,
+                            REST_NODE = n,
                             REST_FID = Fid,
                             REST_TAGs = StringNames,
                             REST_TYPEs = RSTTypes,

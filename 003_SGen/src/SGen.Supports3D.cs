@@ -130,7 +130,7 @@ namespace S_Gen
                 
                 // -1 marks an element with no auxiliary restraint.
                 if (dd.EL_RESAUX!=0)
-                    sUPP_3D.REST_ID = (int)dd.EL_RESAUX;
+                    sUPP_3D.REST_ID = dd.EL_RESAUX;
                 else
                     sUPP_3D.REST_ID = -1;
 
