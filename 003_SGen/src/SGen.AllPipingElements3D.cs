@@ -19,7 +19,7 @@ namespace S_Gen
         public void Create_Elements3D_For_Piping(SGenRunModes sGenRunMode)
         {
             // Order follows REF_SEGM_TBLs; an empty table gives an empty list.
-            List<int> SEGM_IDs = (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE != 100 select r.SEGM_ID).ToList();
+            List<int> SEGM_IDs = (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART select r.SEGM_ID).ToList();
 
             Create_Elements3D_For_Piping(SEGM_IDs, sGenRunMode);
         }

@@ -48,7 +48,7 @@ namespace S_Gen
             List<FilewithError> colErr = new List<FilewithError>();
 
             //Verification
-            foreach (var rs in REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100))
+            foreach (var rs in REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART))
             {
                 // Two equal neighbouring nodes in a memo mean a zero-length element.
                 List<int> snodes = rs.SEGM_MEMO.Split2("-").Select(r => r.ToInt32()).ToList();
@@ -133,7 +133,7 @@ namespace S_Gen
             }
             // Equipment (100) and bend types are left out here. They are numbered after the runs
             // so they can reuse run node numbers.
-            var query_SEGMs = from r in REF_SEGM_TBLs where r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 
+            var query_SEGMs = from r in REF_SEGM_TBLs where r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART 
                               && r.SEGM_HEADERTYPE != 9 && r.SEGM_HEADERTYPE != 10
                               && r.SEGM_HEADERTYPE != 11 && r.SEGM_HEADERTYPE != 19 && r.SEGM_HEADERTYPE != 20 
                               && r.SEGM_HEADERTYPE != 21
@@ -370,7 +370,7 @@ namespace S_Gen
             // Pairs each equipment segment (type 100) with nozzle-0 equipment records whose node
             // sits between dashes in its memo.
             var j_SEGM_EQ_REFUncon = from r1 in REF_SEGM_TBLs
-                                     where r1.SEGM_HEADERTYPE == 100
+                                     where r1.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART
                                      from r2 in REF_EQ_TBLs.Where(r => r.EQ_NOZ_NO == 0)
                                      where r1.SEGM_MEMO.Contains("-" + r2.EQ_NOZ_NODE.ToString() + "-")
                                      select new { SEGM_ID = r1.SEGM_ID, r2.EQ_NAME };
@@ -411,7 +411,7 @@ namespace S_Gen
             i = -1;
             lNode = 0;
             var query_BENDs = from r in REF_SEGM_TBLs
-                              where r.SEGM_HEADERTYPE == 100
+                              where r.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART
                               orderby r.SEGM_SORT
                               select r;
             foreach (var row in query_BENDs)

@@ -184,7 +184,7 @@ namespace S_Gen
             //pPSize - size of the pipe (1/2, 3/4, 1, 1.5, 2, 2.5, 3, 3.5, 4, 5, 6, 8, 10, 12, 14, 16, 18, 20, 24, 26, 28, 30, 32, 34, 36, 38...)  
 
             var Segm = from r in REF_SEGM_TBLs
-                       where (Convert.ToInt32(r.SEGM_MAXPSIZE) <= Convert.ToInt32(pPSize) && r.SEGM_HEADERTYPE != 100)
+                       where (Convert.ToInt32(r.SEGM_MAXPSIZE) <= Convert.ToInt32(pPSize) && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART)
                        select r;
 
             foreach (var r in Segm)
