@@ -90,7 +90,7 @@
     }
 
     /// <summary>
-    /// Segment end types (REF_SEGM_TBL.SEGM_STYPE/SEGM_ETYPE) as SGen.11 writes them: 0 a free
+    /// Segment end types (REF_SEGM_TBL.SEGM_STYPE/SEGM_ETYPE) as SGen.NewSegments writes them: 0 a free
     /// end (SHOE), 1 an end at a branch junction (SEAM); the same codes SGenM's segment sort reads.
     /// </summary>
     public enum SegmEndTypes
