@@ -143,7 +143,7 @@ namespace S_Gen
                         {
                             qRBTBLs = from rb in qRBTBLs
                                       // The catalogue's length is RB_REF2, in mm; the rigid's
-                                      // length may differ by rounding, as SGen.70 allows 1.5.
+                                      // length may differ by rounding, as SGen.ElementFilterClosures allows 1.5.
                                       where rb.RB_REF2.HasValue && Math.Abs(rb.RB_REF2.Value - r1.RIGI_REF_RBL) < 1.5
                                       select rb;
                             break;

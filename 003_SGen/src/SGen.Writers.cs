@@ -6,7 +6,7 @@ using RalleTro.Tools;
 namespace S_Gen
 {
     /// <summary>
-    /// The members the CAESAR II input writers (SGen.60-64, SGen_CaesarII) and table fills call:
+    /// The members the CAESAR II input writers (SaveCII and its Write_* pieces) and table fills call:
     /// the CONTROL section, the six-per-line value writer, the restraint table of a 3D model and
     /// the node helpers of the restraint writer.
     /// </summary>
