@@ -1395,7 +1395,7 @@ namespace S_Gen
             // on every row as the small-bore typecode. Then only the largest-OD row, with the
             // lowest id on ties, is kept.
             var n = from g in CII_SIFS_TBLs
-                    group g by (int)g.SIFS_REF_NODE into g
+                    group g by g.SIFS_REF_NODE into g
                     where g.Count() > 1
                     select new
                     {
@@ -1566,7 +1566,7 @@ namespace S_Gen
             foreach (var r3 in qry7_3)
             {
 
-                eL_OD = (double)r3.r1.EL_OD;
+                eL_OD = r3.r1.EL_OD;
                 doc = eL_OD.NPSFROMOD(config_SGen.UNITS_IDF_BORE);
                 eL_PSCH = r3.r1.EL_REF_PSCH;
                 THICK = MyFunctions.PipeThk(doc, eL_PSCH);

@@ -40,9 +40,9 @@ namespace S_Gen
                 return 0;// empty
             }
 
-            xTemp = xTemp + (double)base_EW; //add for translation
-            yTemp = yTemp + (double)base_NS;
-            zTemp = zTemp + (double)base_EL;
+            xTemp = xTemp + base_EW; //add for translation
+            yTemp = yTemp + base_NS;
+            zTemp = zTemp + base_EL;
 
             // An unlisted flag leaves x1, y1 and z1 as passed in but still returns 1. For "150
             // -200 300" with a zero base, flag 0 gives (2, 3, -1.5).

@@ -434,7 +434,7 @@ namespace S_Gen
 									join r3_2 in rs3BD on new { r3_1.SOUR_FID, r3_1.SOUR_PSIZEN, r3_1.SOUR_LINENO } equals new { r3_2.SOUR_FID, SOUR_PSIZEN = r3_2.SOUR_PSIZEN2, r3_2.SOUR_LINENO }
 									select new { r3_1, r3_2 }).Join(CII_COOR_TBLs, (a) => new { a.r3_1.REST_NODE }, (r3) => new { REST_NODE = r3.COOR_NODE }, (a, r3) => new { a, r3 }).Join(CII_COOR_TBLs, (a) => new { a.a.r3_2.BEND_REF_NODE }, (r4) => new { BEND_REF_NODE = r4.COOR_NODE }, (a, r4) => new { a, r4 })
 						where a.a.a.r3_1.REST_NODE != a.a.a.r3_2.BEND_REF_NODE
-						&& MyFunctions.Dis((double)a.a.r3.COOR_X, (double)a.a.r3.COOR_Y, (double)a.a.r3.COOR_Z, (double)a.r4.COOR_X, (double)a.r4.COOR_Y, (double)a.r4.COOR_Z) < a.a.a.r3_2.BEND_R * Math.Sin(Math.PI * (double)a.a.a.r3_2.BEND_DEG / 180.0)
+						&& MyFunctions.Dis(a.a.r3.COOR_X, a.a.r3.COOR_Y, a.a.r3.COOR_Z, a.r4.COOR_X, a.r4.COOR_Y, a.r4.COOR_Z) < a.a.a.r3_2.BEND_R * Math.Sin(Math.PI * a.a.a.r3_2.BEND_DEG / 180.0)
 						select new { a.a.a.r3_1.REST_NODE, a.a.a.r3_2.BEND_REF_NODE, a.a.a.r3_2.MCOMP_TYPE };
 
 			foreach (var r4_9 in r3_1sS)

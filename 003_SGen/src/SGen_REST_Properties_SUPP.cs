@@ -769,7 +769,7 @@ namespace S_Gen
                 string sSQL = "Select * From USER_REST_TBL Where JOBNO = ? Order By REST_TAG";
                 var adapter_SUPL = new OleDbDataAdapter();
                 adapter_SUPL.SelectCommand = new OleDbCommand(sSQL, ConnDB_User);
-                adapter_SUPL.SelectCommand.Parameters.AddWithValue("@JOBNO", (object)config_SGen.JOBNO ?? "");
+                adapter_SUPL.SelectCommand.Parameters.AddWithValue("@JOBNO", config_SGen.JOBNO ?? "");
                 // The command builder derives the update and delete commands from this SELECT *.
                 // That needs a primary key or unique column in USER_REST_TBL.
                 var builder = new OleDbCommandBuilder(adapter_SUPL);
