@@ -88,7 +88,7 @@ namespace S_Gen
                     // means the current part is complete, so a new part is seeded.
                     if (COUNT == 0)
                     {
-                        REF_SEGM_TBL first = REF_SEGM_TBLs1.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 && r.SEGM_PART == 0)
+                        REF_SEGM_TBL first = REF_SEGM_TBLs1.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_PART == 0)
                             .OrderBy(r => r.SEGM_SORT).FirstOrDefault();
 
                         if (first != null)
@@ -102,7 +102,7 @@ namespace S_Gen
                         }
                     }
 
-                    foreach (REF_SEGM_TBL r1 in REF_SEGM_TBLs1.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 && r.SEGM_PART == SEGM_PART)
+                    foreach (REF_SEGM_TBL r1 in REF_SEGM_TBLs1.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_PART == SEGM_PART)
                         .OrderBy(r => r.SEGM_SORT))
                     {
                         COUNT = 0;
@@ -134,7 +134,7 @@ namespace S_Gen
                         }
                     }
 
-                } while (REF_SEGM_TBLs1.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 && r.SEGM_PART == 0).Count() > 0);
+                } while (REF_SEGM_TBLs1.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_PART == 0).Count() > 0);
             }
 
             if (SourceFileType == FileTypes.DataBase)
