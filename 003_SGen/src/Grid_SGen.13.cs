@@ -1,6 +1,0 @@
-namespace S_Gen
-{
-    public static partial class Grid_SGen
-    {
-    }
-}
