@@ -7,9 +7,9 @@ using HelixToolkit.Wpf;
 namespace S_Gen
 {
     /// <summary>
-    /// The plot window's view, built in code in the style of FrmSGen's (S-Gen_Main.xaml.cs):
+    /// The plot window's view, built in code in the style of FrmSGen's (FrmSGen.Layout.cs):
     /// named elements, InitializeComponent, CreateElements, BuildLayout; ConnectLayoutEvents
-    /// (FrmSGen3DPlot.xaml.cs) wires them.
+    /// (FrmSGenPlot.EventWiring.cs) wires them.
     /// </summary>
     public partial class FrmSGenPlot : Window
     {
@@ -80,7 +80,7 @@ namespace S_Gen
             CreateElements();
             BuildLayout();
             ConnectLayoutEvents();
-            // The break-element item has its own handler (FrmSGenPlot.9), which ConnectLayoutEvents
+            // The break-element item has its own handler (FrmSGenPlot.SegmentManagement.cs), which ConnectLayoutEvents
             // does not wire.
             cmforMainViewPort_BreakElement.Click += cmforMainViewPort_BreakElement_Click;
         }

@@ -80,7 +80,7 @@
     /// <summary>
     /// Segment header types (REF_SEGM_TBL.SEGM_HEADERTYPE) of the parts S-Gen's plot groups: the
     /// piping between nozzles is header types 0 and 1 (the types the group summary of
-    /// FrmSGen.3 takes), an equipment part is 100, as Equipment.3 writes its segments.
+    /// FrmSGen.ForcedConnection.cs takes), an equipment part is 100, as Equipment.ElementCreation.cs writes its segments.
     /// </summary>
     public static class SEGM_HTYPES
     {
