@@ -540,7 +540,7 @@ namespace S_Gen
             // Header segments from an earlier run for this equipment are removed first, so
             // repeated runs leave exactly one header segment. The maximum ID is read only after
             // the removal.
-            sGen.REF_SEGM_TBLs.RemoveAll(r => r.SEGM_HEADERTYPE == 100 && r.SEGM_EQ_NAME == EQ_NAME);
+            sGen.REF_SEGM_TBLs.RemoveAll(r => r.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_EQ_NAME == EQ_NAME);
 
             // Max throws if no segment rows remain.
             MaxSeNo = sGen.REF_SEGM_TBLs.Max(r => r.SEGM_ID);
@@ -656,7 +656,7 @@ namespace S_Gen
             plipeno = SEGM_MEMO.Split('-');
             // The new header segment ID is ten above the largest remaining ID.
             MaxSeNo += 10;
-            sGen.REF_SEGM_TBLs.Add(new REF_SEGM_TBL() { SEGM_ID = MaxSeNo, SEGM_MEMO = SEGM_MEMO, SEGM_HEADERTYPE = 100, SEGM_EQ_NAME = EQ_NAME, SEGM_REF_AVAIL = true, SEGM_SNODE = plipeno[1].ToInt32() });
+            sGen.REF_SEGM_TBLs.Add(new REF_SEGM_TBL() { SEGM_ID = MaxSeNo, SEGM_MEMO = SEGM_MEMO, SEGM_HEADERTYPE = SEGM_HTYPES.EQUIPMENT_PART, SEGM_EQ_NAME = EQ_NAME, SEGM_REF_AVAIL = true, SEGM_SNODE = plipeno[1].ToInt32() });
 
             // FIDs -100, -101 and -10 mark generated equipment elements, and -10 is the one set on
             // nozzle elements above. Only those whose class equals this equipment name take its

@@ -34,7 +34,7 @@ namespace S_Gen
                     r1 => sGen.CII_EL_TBLs.Where(r => r.EL_REF_CLASS == EQ_NAME && r.EL_REF_FID == -10)
                     .Select(r => r.EL_REF_SEGNO).Distinct(),
                     (r1, r2) => new { r1, r2 })
-                .Join(sGen.REF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE != 100), r => r.r2, r3 => r3.SEGM_ID,
+                .Join(sGen.REF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART), r => r.r2, r3 => r3.SEGM_ID,
                 (a, r3) => new { a.r1.EQ_NOZ_NODE1, a.r1.EQ_NOZ_NODE2, a.r1.EQ_NOZ_NODE5, r3.SEGM_ID, r3.SEGM_MEMO });
 
 

@@ -90,7 +90,7 @@ namespace S_Gen
             i = sGen.REF_SEGM_TBLs.Max(r => r.SEGM_SORT);
             string rIGI_UNIT_WEIGHT = CII_RIGID_TBL.Get_RIGI_UNIT_WEIGHT(sGen.CII_RIGID_TBLs, sGen.config_SGen.UNITS_CII);
             // If there is no header-100 segment for EQ_NAME, nothing is added.
-            REF_SEGM_TBL rEF_SEGM_TBL = sGen.REF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == 100 && r.SEGM_EQ_NAME == EQ_NAME).OrderBy(r => r.SEGM_SORT).FirstOrDefault();
+            REF_SEGM_TBL rEF_SEGM_TBL = sGen.REF_SEGM_TBLs.Where(r => r.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_EQ_NAME == EQ_NAME).OrderBy(r => r.SEGM_SORT).FirstOrDefault();
             if (rEF_SEGM_TBL != null)
             {
                 b = rEF_SEGM_TBL.SEGM_MEMO.Split(new char[] { ';' });

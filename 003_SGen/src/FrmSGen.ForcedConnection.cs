@@ -141,7 +141,7 @@ namespace S_Gen
                 {
                     if (xxx == 0)
                     {
-                        var P1 = sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 && r.SEGM_PART == 0)
+                        var P1 = sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_PART == 0)
                             .OrderBy(r => r.SEGM_SORT).FirstOrDefault();
                         if (P1 != null)
                         {
@@ -156,7 +156,7 @@ namespace S_Gen
                     }
 
 
-                    var kk = sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 && r.SEGM_PART == sEGM_PART)
+                    var kk = sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_PART == sEGM_PART)
                         .OrderBy(r => r.SEGM_SORT);
                     foreach (var r0 in kk)
                     {
@@ -194,9 +194,9 @@ namespace S_Gen
                         if (xxx > 0) break;
                     }
 
-                } while (sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 && r.SEGM_PART == 0).Count() > 0);
+                } while (sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_PART == 0).Count() > 0);
 
-                var P2 = sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != 100 && r.SEGM_PART != 0).Select(r => r.SEGM_PART).Distinct().Count();
+                var P2 = sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE != SEGM_HTYPES.EQUIPMENT_PART && r.SEGM_PART != 0).Select(r => r.SEGM_PART).Distinct().Count();
 
                 // Only header types 0 and 1 feed the group summary. Both joins are left joins, so
                 // a node with no name row gives an empty nozzle string. Ordering by part then sort
@@ -296,7 +296,7 @@ namespace S_Gen
                 // header type 100. It takes the next GROUP and SORT after the current maximum.
                 r7 = sGen_3D.SegGroups.Where(r => r.Group_Name == "Group-Equipment").FirstOrDefault();
 
-                if (r7 == null && sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE == 100).Count() > 0)
+                if (r7 == null && sGen_3D.REF_SEGM_TBLs.Where(r => r.SEGM_REF_AVAIL && r.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART).Count() > 0)
                 {
                     sGen_3D.SegGroups.Add(new SegGroup(sGen_3D));
                     r7 = sGen_3D.SegGroups.Last();
@@ -312,7 +312,7 @@ namespace S_Gen
                 {
                     // Header type 100 segments go to the last group in the list. That is the
                     // equipment group only when it was just added or was already last.
-                    if (r6.SEGM_TBL.SEGM_HEADERTYPE == 100) r6.SEGM_TBL.SEGM_PART = sGen_3D.SegGroups[sGen_3D.SegGroups.Count - 1].GROUP;
+                    if (r6.SEGM_TBL.SEGM_HEADERTYPE == SEGM_HTYPES.EQUIPMENT_PART) r6.SEGM_TBL.SEGM_PART = sGen_3D.SegGroups[sGen_3D.SegGroups.Count - 1].GROUP;
                 }
                 frmSGenPlot.Show_Flows();
 
