@@ -508,7 +508,7 @@ namespace S_Gen
                     cII_COOR_TBL_N.COOR_Y = nozzle.NOZ_TBL.EQ_NOZ_Y3;
                     cII_COOR_TBL_N.COOR_Z = nozzle.NOZ_TBL.EQ_NOZ_Z3;
                     cII_COOR_TBL_N.COOR_REF_PSIZEN = StringExtensions.PSize_NPS_INCH(nozzle.NOZ_TBL.EQ_NOZ_PSIZE);
-                    cII_COOR_TBL_N.COOR_UNIT_L = EL_PRITERO.UNIT_L.ToString().ToString();
+                    cII_COOR_TBL_N.COOR_UNIT_L = EL_PRITERO.UNIT_L.ToString();
 
                     if (nozzle.NOZ_TBL.EQ_NOZ_ELBOW)
                     {
@@ -519,7 +519,7 @@ namespace S_Gen
                         cII_COOR_TBL.COOR_Y = nozzle.NOZ_TBL.EQ_NOZ_Y5;
                         cII_COOR_TBL.COOR_Z = nozzle.NOZ_TBL.EQ_NOZ_Z5;
                         cII_COOR_TBL.COOR_REF_PSIZEN = StringExtensions.PSize_NPS_INCH(nozzle.NOZ_TBL.EQ_NOZ_PSIZE);
-                        cII_COOR_TBL.COOR_UNIT_L = EL_PRITERO.UNIT_L.ToString().ToString();
+                        cII_COOR_TBL.COOR_UNIT_L = EL_PRITERO.UNIT_L.ToString();
                     }
 
 
