@@ -372,7 +372,7 @@ namespace S_Gen
                 // the loop.
                 var dlg = new FrmSegment_Split(sGen_3D, sEGM_ID) { frmSGenPLOT = frmSGenPlot };
                 dlg.ShowDialog();
-                if ((bool)dlg.IsYes == false)
+                if (dlg.IsYes == false)
                 {
                     break;
                 }               

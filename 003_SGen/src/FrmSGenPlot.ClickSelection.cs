@@ -232,8 +232,8 @@ namespace S_Gen
 							// The mesh points are divided by GPS and the global shift is taken
 							// off. This puts them back in the coordinates of the reference table,
 							// so they can be compared with sGen_3D nodes.
-							System.Windows.Media.Media3D.Point3D ptFrom = new System.Windows.Media.Media3D.Point3D(eL_3DMr.PT_FROM.X / (double)RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_X, eL_3DMr.PT_FROM.Y / (double)RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Y, eL_3DMr.PT_FROM.Z / (double)RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Z);
-							System.Windows.Media.Media3D.Point3D ptTo = new System.Windows.Media.Media3D.Point3D(eL_3DMr.PT_TO.X / (double)RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_X, eL_3DMr.PT_TO.Y / (double)RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Y, eL_3DMr.PT_TO.Z / (double)RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Z);
+							System.Windows.Media.Media3D.Point3D ptFrom = new System.Windows.Media.Media3D.Point3D(eL_3DMr.PT_FROM.X / RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_X, eL_3DMr.PT_FROM.Y / RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Y, eL_3DMr.PT_FROM.Z / RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Z);
+							System.Windows.Media.Media3D.Point3D ptTo = new System.Windows.Media.Media3D.Point3D(eL_3DMr.PT_TO.X / RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_X, eL_3DMr.PT_TO.Y / RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Y, eL_3DMr.PT_TO.Z / RalleTro.Tools.EL_PRITERO.GPS - RalleTro.Tools.CII_COOR_TBL.Shift_Z);
 							System.Windows.Media.Media3D.Vector3D vRef = System.Windows.Media.Media3D.Point3D.Subtract(ptFrom, ptTo);
 							vRef.Normalize();
 							// Keeps generated elements that are parallel or anti-parallel to the
