@@ -42,41 +42,37 @@ namespace SPDFViewer
 		/// </summary>
 		private void mnuExportAllTheLoads_Click(object sender, RoutedEventArgs e)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
-			string text = "";
+			int sortNo = 0;
+			string path_file = "";
 			SaveFileDialog saveFileDialog = new SaveFileDialog();
-			SaveFileDialog saveFileDialog2 = saveFileDialog;
-			saveFileDialog2.Filter = "Excel File (*.xlsx)|*.xlsx";
-			string text2 = "PROJECT NAME";
+			saveFileDialog.Filter = "Excel File (*.xlsx)|*.xlsx";
+			string suggestedPrjName = "PROJECT NAME";
 			// The project name in the suggested file name is the most frequent non-empty PRJ_NAME.
 			// If every name is empty, the placeholder text is kept.
 			if (sPDFs.Where((SPDF r) => r.PRJ_NAME != "").Count() > 0)
 			{
-				text2 = (from gr in sPDFs.Where((SPDF r) => r.PRJ_NAME != "").GroupBy((SPDF r) => r.PRJ_NAME)
+				suggestedPrjName = (from gr in sPDFs.Where((SPDF r) => r.PRJ_NAME != "").GroupBy((SPDF r) => r.PRJ_NAME)
 						 orderby gr.Count() descending
 						 select gr.Key).First();
 			}
-			saveFileDialog.FileName = $"Support Load Table ({text2}).xlsx";
+			saveFileDialog.FileName = $"Support Load Table ({suggestedPrjName}).xlsx";
 			if (saveFileDialog.ShowDialog() == true)
 			{
-				text = saveFileDialog.FileNames[0];
+				path_file = saveFileDialog.FileNames[0];
 			}
 			// An empty path means the dialog was cancelled.
-			if (text == "")
+			if (path_file == "")
 			{
 				return;
 			}
 			// This covers latest documents above level 2 whose reports are already parsed. Their
 			// loads are refreshed against column steel only, and horizontal beams are not applied.
-			List<SPDF> list = (from r in sPDFs
+			List<SPDF> latestsPDFs = (from r in sPDFs
 							   where r.IsLatest && StringExtensions.ToInt32(r.LEVEL) > 2 && r.sReport != null
 							   select r).ToList();
-			if (list.Count > 0 && strSteels.Where((StrSteel r) => r.IsColumn).Count() > 0)
+			if (latestsPDFs.Count > 0 && strSteels.Where((StrSteel r) => r.IsColumn).Count() > 0)
 			{
-				foreach (SPDF item in list)
+				foreach (SPDF item in latestsPDFs)
 				{
 					StrSteel.UpdateSteelDataforLoadTable(item.sReport.LOADS_TBLs, item.sReport.CII_COOR_TBLs, strSteels.Where((StrSteel r) => r.IsColumn).ToList(), strSteels.Where((StrSteel r) => r.IsHoriBeam).ToList(), apply_horibeams: false);
 				}
@@ -84,18 +80,18 @@ namespace SPDFViewer
 			// The list is reused for latest documents above level 2 that have no report yet. After
 			// the export, their reports are set back to null so the parsed data is not kept in
 			// memory.
-			list = (from r in sPDFs
+			latestsPDFs = (from r in sPDFs
 					where r.IsLatest && StringExtensions.ToInt32(r.LEVEL) > 2 && r.sReport == null
 					select r).ToList();
-			if (list.Count > 0)
+			if (latestsPDFs.Count > 0)
 			{
-				FrmProcessingsPDFs frmProcessingsPDFs = new FrmProcessingsPDFs(list, strSteels, 100.0);
+				FrmProcessingsPDFs frmProcessingsPDFs = new FrmProcessingsPDFs(latestsPDFs, strSteels, 100.0);
 				frmProcessingsPDFs.ShowDialog();
 				// On cancel, every report in this batch is cleared, including any the dialog had
 				// already parsed, and the export stops.
 				if (!frmProcessingsPDFs.IsOK)
 				{
-					foreach (SPDF item2 in list)
+					foreach (SPDF item2 in latestsPDFs)
 					{
 						item2.sReport = null;
 					}
@@ -105,49 +101,48 @@ namespace SPDFViewer
 			Companies companies = Companies.Default;
 			// The most frequent company picks the layout. A key that matches none of the listed
 			// values leaves Companies.Default, which falls through to the default layout.
-			var enumerable = (from gr in sPDFs.GroupBy((SPDF r) => r.Company)
+			var companyGroups = (from gr in sPDFs.GroupBy((SPDF r) => r.Company)
 												  orderby gr.Count() descending
 												  select new { Key = gr.Key }).ToList();
-			if (Enumerable.Count(enumerable) > 0)
+			if (Enumerable.Count(companyGroups) > 0)
 			{
-				var ci = enumerable.First();
-				if (ci.Key == Companies.HRSTG.ToString())
+				var topCompany = companyGroups.First();
+				if (topCompany.Key == Companies.HRSTG.ToString())
 				{
 					companies = Companies.HRSTG;
 				}
-				else if (ci.Key == Companies.GARNEMEX.ToString())
+				else if (topCompany.Key == Companies.GARNEMEX.ToString())
 				{
 					companies = Companies.GARNEMEX;
 				}
-				else if (ci.Key == Companies.SGC.ToString())
+				else if (topCompany.Key == Companies.SGC.ToString())
 				{
 					companies = Companies.SGC;
 				}
-				else if (ci.Key == Companies.HTE.ToString())
+				else if (topCompany.Key == Companies.HTE.ToString())
 				{
 					companies = Companies.HTE;
 				}
-				else if (ci.Key == Companies.HWENC.ToString())
+				else if (topCompany.Key == Companies.HWENC.ToString())
 				{
 					companies = Companies.HWENC;
 				}
-				else if (ci.Key == Companies.SP3D.ToString())
+				else if (topCompany.Key == Companies.SP3D.ToString())
 				{
 					companies = Companies.SP3D;
 				}
 			}
-			List<LOADS_TBL> list2 = new List<LOADS_TBL>();
-			List<REST_NOTE_TBL> list3 = new List<REST_NOTE_TBL>();
+			List<LOADS_TBL> loads = new List<LOADS_TBL>();
+			List<REST_NOTE_TBL> restNotes = new List<REST_NOTE_TBL>();
 			foreach (SPDF item3 in from r in sPDFs
 								   where r.sReport != null
 								   select r)
 			{
-				List<int> list4 = new List<int>();
 				// This finds elements with both a bend and a restraint aux whose reference Y
 				// direction is near ±1 (|VY| > 0.99). They are joined to their type 2, 4 or 9
 				// restraint, to the next element (EL_ID + 1), and to the loads at the restraint
 				// node.
-				var enumerable2 = from r1 in item3.sReport.CII_EL_TBLs.Where(delegate (CII_EL_TBL r)
+				var bendRestraints = from r1 in item3.sReport.CII_EL_TBLs.Where(delegate (CII_EL_TBL r)
 																													{
 																														if (r.EL_BENDAUX > 0 && r.EL_RESAUX > 0)
 																														{
@@ -163,7 +158,7 @@ namespace SPDFViewer
 																						 select new { r1r2, r3 } into r1r2r3
 																						 join r4 in item3.sReport.LOADS_TBLs on r1r2r3.r1r2.r2.REST_NODE equals r4.NODE
 																						 select new { r1r2r3.r1r2.r2.REST_NODE, r1r2r3.r1r2.r2.REST_TYPE, r1r2r3.r3.EL_REF_VX, r1r2r3.r3.EL_REF_VY, r1r2r3.r3.EL_REF_VZ, lOAD_TBL = r4 };
-				foreach (var item4 in enumerable2)
+				foreach (var item4 in bendRestraints)
 				{
 					// A support gets flagged when the next element runs along X (type 2 or 9) or
 					// along Z (type 4 or 9) but the load in that direction is exactly zero. Only
@@ -185,93 +180,93 @@ namespace SPDFViewer
 						item4.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
 					}
 				}
-				list2.AddRange(item3.sReport.LOADS_TBLs);
-				list3.AddRange(item3.sReport.REST_NOTE_TBLs);
+				loads.AddRange(item3.sReport.LOADS_TBLs);
+				restNotes.AddRange(item3.sReport.REST_NOTE_TBLs);
 			}
-			if (list2.Count() > 0)
+			if (loads.Count() > 0)
 			{
-				num = 0;
+				sortNo = 0;
 				// SORT is numbered from 1 in the order calc, iso, node, load case. The duplicate
 				// test below depends on these numbers being unique.
-				foreach (LOADS_TBL item5 in list2.OrderBy((LOADS_TBL r) => r.CALCNAME).ThenBy((LOADS_TBL r) => r.ISONAME).ThenBy((LOADS_TBL r) => r.NODE)
+				foreach (LOADS_TBL item5 in loads.OrderBy((LOADS_TBL r) => r.CALCNAME).ThenBy((LOADS_TBL r) => r.ISONAME).ThenBy((LOADS_TBL r) => r.NODE)
 					.ThenBy((LOADS_TBL r) => r.LCASE_NUM))
 				{
-					num++;
-					item5.SORT = num;
+					sortNo++;
+					item5.SORT = sortNo;
 				}
 				// Rows that share calc, node and load case with an earlier row are dropped, so
 				// only the lowest SORT survives. For example, with three copies numbered 4, 9 and
 				// 12, rows 9 and 12 are removed. ISONAME is not part of the key.
-				IEnumerable<int> enumerable3 = from hqv in list2.Join(list2, (LOADS_TBL r1) => new { r1.CALCNAME, r1.NODE, r1.LCASE_NUM }, (LOADS_TBL r2) => new { r2.CALCNAME, r2.NODE, r2.LCASE_NUM }, (LOADS_TBL r1, LOADS_TBL r2) => new { r1, r2 })
-											   where hqv.r1.SORT < hqv.r2.SORT
-											   select hqv.r2.SORT;
-				if (enumerable3.Count() > 0)
+				IEnumerable<int> duplicateSorts = from pair in loads.Join(loads, (LOADS_TBL r1) => new { r1.CALCNAME, r1.NODE, r1.LCASE_NUM }, (LOADS_TBL r2) => new { r2.CALCNAME, r2.NODE, r2.LCASE_NUM }, (LOADS_TBL r1, LOADS_TBL r2) => new { r1, r2 })
+											   where pair.r1.SORT < pair.r2.SORT
+											   select pair.r2.SORT;
+				if (duplicateSorts.Count() > 0)
 				{
-					list2.RemoveAll((LOADS_TBL r) => enumerable3.Contains(r.SORT));
+					loads.RemoveAll((LOADS_TBL r) => duplicateSorts.Contains(r.SORT));
 				}
-				string text3 = System.IO.Path.GetDirectoryName(text);
+				string exportFolder = System.IO.Path.GetDirectoryName(path_file);
 				// A trailing backslash is added so it gets stripped along with the folder when
 				// paths are made relative below.
-				if (StringExtensions.Right(text3, 1) != "\\")
+				if (StringExtensions.Right(exportFolder, 1) != "\\")
 				{
-					text3 += "\\";
+					exportFolder += "\\";
 				}
 				// Only the first sPDF's folder decides whether relative links are offered. Other
 				// documents whose paths don't start with the export folder keep their full path.
 				string directoryName = System.IO.Path.GetDirectoryName(sPDFs.First().Path_sPDF);
-				bool flag = false;
-				if (directoryName.StartsWith(text3) && System.Windows.MessageBox.Show("Do you want to use relative hyperlink path for sPDFs?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+				bool useRelativePaths = false;
+				if (directoryName.StartsWith(exportFolder) && System.Windows.MessageBox.Show("Do you want to use relative hyperlink path for sPDFs?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 				{
-					flag = true;
+					useRelativePaths = true;
 				}
-				Dictionary<string, string> dictionary = new Dictionary<string, string>();
+				Dictionary<string, string> sPDFPaths = new Dictionary<string, string>();
 				// Duplicate name/path pairs are removed first. The same name with two different
 				// paths keeps the last path.
 				foreach (var item6 in (from r in sPDFs.Where((SPDF r) => r.IsStressed && r.IsLatest)
 													  select new { r.Name_sPDF2, r.Path_sPDF }).Distinct())
 				{
-					dictionary[item6.Name_sPDF2] = flag ? item6.Path_sPDF.Replace(text3, "") : item6.Path_sPDF;
+					sPDFPaths[item6.Name_sPDF2] = useRelativePaths ? item6.Path_sPDF.Replace(exportFolder, "") : item6.Path_sPDF;
 				}
 				// Both joins are identical: restraint notes paired with MAX load rows on file id
 				// and node. They are self-joined on calc and node to find notes repeated across
 				// files.
-				var enumerable4 = list3.Join(from r in list2
+				var notesWithLoads = restNotes.Join(from r in loads
 																		   where r.CASE == "MAX"
 																		   select r, (REST_NOTE_TBL r1) => new { FID = r1.REST_FID, NODE = r1.REST_NODE }, (LOADS_TBL r2) => new { FID = r2.ISO_FID, r2.NODE }, (REST_NOTE_TBL r1, LOADS_TBL r2) => new { r1.REST_NODE, r1.REST_FID, r2.CALCNAME });
-				var enumerable5 = list3.Join(from r in list2
+				var notesWithLoads2 = restNotes.Join(from r in loads
 																		   where r.CASE == "MAX"
 																		   select r, (REST_NOTE_TBL r1) => new { FID = r1.REST_FID, NODE = r1.REST_NODE }, (LOADS_TBL r2) => new { FID = r2.ISO_FID, r2.NODE }, (REST_NOTE_TBL r1, LOADS_TBL r2) => new { r1.REST_NODE, r1.REST_FID, r2.CALCNAME });
 				// For each calc and node, only the note from the lowest REST_FID is kept; notes
 				// from higher file ids are removed.
-				var enumerable6 = from hra in enumerable4.Join(enumerable5, r1 => new { r1.CALCNAME, r1.REST_NODE }, r2 => new { r2.CALCNAME, r2.REST_NODE }, (r1, r2) => new { r1, r2 })
-														where hra.r1.REST_FID < hra.r2.REST_FID
-														select new { hra.r2.REST_FID, hra.r2.REST_NODE };
-				if (Enumerable.Count(enumerable6) > 0)
+				var repeatedNotes = from pair in notesWithLoads.Join(notesWithLoads2, r1 => new { r1.CALCNAME, r1.REST_NODE }, r2 => new { r2.CALCNAME, r2.REST_NODE }, (r1, r2) => new { r1, r2 })
+														where pair.r1.REST_FID < pair.r2.REST_FID
+														select new { pair.r2.REST_FID, pair.r2.REST_NODE };
+				if (Enumerable.Count(repeatedNotes) > 0)
 				{
-					foreach (var item7 in enumerable6.ToList())
+					foreach (var item7 in repeatedNotes.ToList())
 					{
-						list3.RemoveAll((REST_NOTE_TBL r) => r.REST_FID == item7.REST_FID && r.REST_NODE == item7.REST_NODE);
+						restNotes.RemoveAll((REST_NOTE_TBL r) => r.REST_FID == item7.REST_FID && r.REST_NODE == item7.REST_NODE);
 					}
 				}
 				bool isENF = true;
 				// All stressed latest reports must share a single length unit, and all loads a
 				// single force unit. A mix stops the export before any file is written.
-				IEnumerable<Unit_Ls> enumerable7 = from gr in sPDFs.Where((SPDF r) => r.sReport != null && r.IsStressed && r.IsLatest).GroupBy((SPDF gr) => gr.sReport.COOR_UNIT_L)
+				IEnumerable<Unit_Ls> lengthUnits = from gr in sPDFs.Where((SPDF r) => r.sReport != null && r.IsStressed && r.IsLatest).GroupBy((SPDF gr) => gr.sReport.COOR_UNIT_L)
 												   select gr.Key;
-				if (enumerable7.Count() > 1)
+				if (lengthUnits.Count() > 1)
 				{
-					System.Windows.MessageBox.Show("There are various length units for digital stress ISOs.\r\n" + string.Join(", ", enumerable7), "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+					System.Windows.MessageBox.Show("There are various length units for digital stress ISOs.\r\n" + string.Join(", ", lengthUnits), "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
 					return;
 				}
 				// First() is used when at least one stressed latest document has a report. If
 				// there is none, the unit of the first document with a report is used.
-				Unit_Ls title = enumerable7.Any() ? enumerable7.First() : sPDFs.Where((SPDF r) => r.sReport != null).First().sReport.COOR_UNIT_L;
-				string title2 = PRJ_NAME;
-				List<string> list5 = (from gr in list2.GroupBy((LOADS_TBL r) => r.FUNITS)
+				Unit_Ls lengthUnit = lengthUnits.Any() ? lengthUnits.First() : sPDFs.Where((SPDF r) => r.sReport != null).First().sReport.COOR_UNIT_L;
+				string prjName = PRJ_NAME;
+				List<string> forceUnits = (from gr in loads.GroupBy((LOADS_TBL r) => r.FUNITS)
 									  select gr.Key).ToList();
-				if (list5.Count() > 1)
+				if (forceUnits.Count() > 1)
 				{
-					System.Windows.MessageBox.Show("There are various load units for digital stress ISOs.\r\n" + string.Join(", ", list5), "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+					System.Windows.MessageBox.Show("There are various load units for digital stress ISOs.\r\n" + string.Join(", ", forceUnits), "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
 					return;
 				}
 				// Unit, north direction and display options come from the first document that has
@@ -279,29 +274,29 @@ namespace SPDFViewer
 				SReport sReport = sPDFs.Where((SPDF r) => r.sReport != null).First().sReport;
 				if (companies == Companies.GARNEMEX)
 				{
-					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_GARNEMEX(text, list2, list3, dictionary, sReport.COOR_UNIT_L, invokesOpen: true, isENF, NorthDir);
+					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_GARNEMEX(path_file, loads, restNotes, sPDFPaths, sReport.COOR_UNIT_L, invokesOpen: true, isENF, NorthDir);
 				}
 				else if (companies == Companies.HWENC)
 				{
-					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_HWENC(text, list2, list3, dictionary, sReport.COOR_UNIT_L, sReport.NorthDir, true, isENF, false);
+					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_HWENC(path_file, loads, restNotes, sPDFPaths, sReport.COOR_UNIT_L, sReport.NorthDir, true, isENF, false);
 				}
 				else if (companies == Companies.SGC)
 				{
-					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_SGC(text, list2, list3, dictionary, sReport.COOR_UNIT_L, isENF, NorthDir, ts: false, ModuleDefineTables);
+					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_SGC(path_file, loads, restNotes, sPDFPaths, sReport.COOR_UNIT_L, isENF, NorthDir, ts: false, ModuleDefineTables);
 				}
 				else if (companies == Companies.HTE)
 				{
-					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_HTE(text, list2, list3, dictionary, sReport.COOR_UNIT_L, sReport.DisplayOpt, isENF, false);
+					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_HTE(path_file, loads, restNotes, sPDFPaths, sReport.COOR_UNIT_L, sReport.DisplayOpt, isENF, false);
 				}
 				else if (companies == Companies.SP3D)
 				{
-					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_Annexure_1(text, title2, NorthDir, list2, list3, dictionary, title, isENF);
+					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_Annexure_1(path_file, prjName, NorthDir, loads, restNotes, sPDFPaths, lengthUnit, isENF);
 				}
 				else
 				{
-					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_Default(text, list2, list3, dictionary, sReport.COOR_UNIT_L, sReport.DisplayOpt, isENF, ts: false);
+					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_Default(path_file, loads, restNotes, sPDFPaths, sReport.COOR_UNIT_L, sReport.DisplayOpt, isENF, ts: false);
 				}
-				foreach (SPDF item8 in list)
+				foreach (SPDF item8 in latestsPDFs)
 				{
 					item8.sReport = null;
 				}
