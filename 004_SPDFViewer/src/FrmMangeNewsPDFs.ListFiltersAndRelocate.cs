@@ -16,7 +16,7 @@ using OxyPlot;
 namespace SPDFViewer
 {
     /// <summary>
-    /// Interaction logic for frmMangeNewsPDFs.xaml
+    /// Interaction logic for FrmMangeNewsPDFs.xaml
     /// </summary>
     public partial class FrmMangeNewsPDFs : Window
     {

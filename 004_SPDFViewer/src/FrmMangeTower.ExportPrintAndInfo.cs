@@ -24,7 +24,7 @@ using PdfSharp.Drawing;
 namespace SPDFViewer
 {
     /// <summary>
-    /// Interaction logic for frmMangeTower.xaml
+    /// Interaction logic for FrmMangeTower.xaml
     /// </summary>
     public partial class FrmMangeTower : Window
     {        

@@ -16,7 +16,7 @@ using System.Windows.Media;
 namespace SPDFViewer
 {
     /// <summary>
-    /// Interaction logic for frmMergedPlotView.xaml
+    /// Interaction logic for FrmMergedPlotView.xaml
     /// </summary>
     public partial class FrmMergedPlotView : Window
     {

@@ -23,7 +23,7 @@ using OpenSTAAD = RalleTro.OpenSTAAD;
 namespace SPDFViewer
 {
     /// <summary>
-    /// Interaction logic for frmMergedPlotView.xaml
+    /// Interaction logic for FrmMergedPlotView.xaml
     /// </summary>
     public partial class FrmMergedPlotView : Window
     {

@@ -17,7 +17,7 @@ using RalleTro.Tools;
 namespace SPDFViewer
 {
     /// <summary>
-    /// Interaction logic for frmReadingsPDFs.xaml
+    /// Interaction logic for FrmReadingsPDFs.xaml
     /// </summary>
     public partial class FrmReadingsPDFs : Window
     {
