@@ -118,9 +118,9 @@ namespace SPDFViewer
                     Vector3D VDir = new Vector3D(0, 0, 0);
                     SLOADS_3D R_3D_ = new SLOADS_3D(
                            item.COOR_TBL.COOR_NODE,
-                           (double)item.COOR_TBL.COOR_X9 * EL_PRITERO.GPS,
-                           (double)item.COOR_TBL.COOR_Y9 * EL_PRITERO.GPS,
-                           (double)item.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS,
+                           item.COOR_TBL.COOR_X9 * EL_PRITERO.GPS,
+                           item.COOR_TBL.COOR_Y9 * EL_PRITERO.GPS,
+                           item.COOR_TBL.COOR_Z9 * EL_PRITERO.GPS,
                            oo,
                            item.COOR_TBL.COOR_VH,
                            VDir,
@@ -166,9 +166,9 @@ namespace SPDFViewer
                         else ODV = ODKinNPS.ToDouble() ;
                     Vector3D VDir = new Vector3D(0, 0, 0);
                     NODE_3D R_3D_ = new NODE_3D(item.NorthDir,item2.COOR_NODE,
-                           (double)item2.COOR_X9 * EL_PRITERO.GPS,
-                           (double)item2.COOR_Y9 * EL_PRITERO.GPS,
-                           (double)item2.COOR_Z9 * EL_PRITERO.GPS,
+                           item2.COOR_X9 * EL_PRITERO.GPS,
+                           item2.COOR_Y9 * EL_PRITERO.GPS,
+                           item2.COOR_Z9 * EL_PRITERO.GPS,
                            ODV * EL_PRITERO.GPS,
                            item2.COOR_VH,
                            VDir,
@@ -205,9 +205,9 @@ namespace SPDFViewer
                         VDir = new Vector3D(item2.VX1, 0, item2.VZ1);
                     }
                     NODE_3D R_3D_ = new NODE_3D(this.NorthDir, item2.NODE,
-                            (double)item2.COOR_X9 * EL_PRITERO.GPS,
-                            (double)item2.COOR_Y9 * EL_PRITERO.GPS,
-                            (double)item2.COOR_Z9 * EL_PRITERO.GPS,
+                            item2.COOR_X9 * EL_PRITERO.GPS,
+                            item2.COOR_Y9 * EL_PRITERO.GPS,
+                            item2.COOR_Z9 * EL_PRITERO.GPS,
                             ODV * EL_PRITERO.GPS,
                             VDir,
                             new Vector3D(0, 0, 0),
@@ -255,9 +255,9 @@ namespace SPDFViewer
                     if (NoteV != "")
                     {
                         RESTNOTE_3D R_3D_ = new RESTNOTE_3D(NoteV,
-                               (double)item2.COOR_X9  * EL_PRITERO.GPS,
-                               (double)item2.COOR_Y9  * EL_PRITERO.GPS,
-                               (double)item2.COOR_Z9  * EL_PRITERO.GPS,
+                               item2.COOR_X9  * EL_PRITERO.GPS,
+                               item2.COOR_Y9  * EL_PRITERO.GPS,
+                               item2.COOR_Z9  * EL_PRITERO.GPS,
                                ODV    * EL_PRITERO.GPS,
                                item2.COOR_VH,
                                item.BendNodes.Contains(item2.REST_NODE), 1, item2.REST_NODE, item);

@@ -224,7 +224,7 @@ namespace SPDFViewer
         private void ReportProgress(object sender, ProgressReportModel e)
         {
             //Showing progress  
-            pbProgress.Value = (double)e.PercentageComplete;
+            pbProgress.Value = e.PercentageComplete;
         }
 
         private void Show_Displacements_Data()

@@ -41,17 +41,17 @@ namespace SPDFViewer
             switch ((sender as Button).Name)
             {
                 case "cmdColor1":
-                    tmpColor = ((SolidColorBrush)(object)txtColor1.Background).Color;
+                    tmpColor = ((SolidColorBrush)txtColor1.Background).Color;
                     break;
                 case "cmdColor2":
-                    tmpColor = ((SolidColorBrush)(object)txtColor2.Background).Color;
+                    tmpColor = ((SolidColorBrush)txtColor2.Background).Color;
                     break;
                 case "cmdColor3":
-                    tmpColor = ((SolidColorBrush)(object)txtColor3.Background).Color;
+                    tmpColor = ((SolidColorBrush)txtColor3.Background).Color;
                     break;
                 case "cmdColor4":
                 default:
-                    tmpColor = ((SolidColorBrush)(object)txtColor4.Background).Color;
+                    tmpColor = ((SolidColorBrush)txtColor4.Background).Color;
                     break;
             }
             ColorPickerDialog colorPickerDialog = new ColorPickerDialog(tmpColor);
@@ -122,30 +122,30 @@ namespace SPDFViewer
                     // one handler.
                     if (tmptxt.Name == txtColor1_TPer.Name)
                     {
-                        tmpColor = ((SolidColorBrush)(object)txtColor1.Background).Color;
+                        tmpColor = ((SolidColorBrush)txtColor1.Background).Color;
                         // Alpha is the inverse of the transparency percentage: 0% gives 255
                         // (opaque) and 100% gives 0. For example, 50% gives 255 - 127.5 = 127.5,
                         // which the cast truncates to 127. Only the alpha changes; the RGB of the
                         // current swatch is kept.
-                        tmpColor = Color.FromArgb((byte)((double)255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
+                        tmpColor = Color.FromArgb((byte)(255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
                         txtColor1.Background = new SolidColorBrush(tmpColor);
                     }
                     else if (tmptxt.Name == txtColor2_TPer.Name)
                     {
-                        tmpColor = ((SolidColorBrush)(object)txtColor2.Background).Color;
-                        tmpColor = Color.FromArgb((byte)((double)255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
+                        tmpColor = ((SolidColorBrush)txtColor2.Background).Color;
+                        tmpColor = Color.FromArgb((byte)(255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
                         txtColor2.Background = new SolidColorBrush(tmpColor);
                     }
                     else if (tmptxt.Name == txtColor3_TPer.Name)
                     {
-                        tmpColor = ((SolidColorBrush)(object)txtColor3.Background).Color;
-                        tmpColor = Color.FromArgb((byte)((double)255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
+                        tmpColor = ((SolidColorBrush)txtColor3.Background).Color;
+                        tmpColor = Color.FromArgb((byte)(255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
                         txtColor3.Background = new SolidColorBrush(tmpColor);
                     }
                     else if (tmptxt.Name == txtColor4_TPer.Name)
                     {
-                        tmpColor = ((SolidColorBrush)(object)txtColor4.Background).Color;
-                        tmpColor = Color.FromArgb((byte)((double)255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
+                        tmpColor = ((SolidColorBrush)txtColor4.Background).Color;
+                        tmpColor = Color.FromArgb((byte)(255 - trans / 100 * 255), tmpColor.R, tmpColor.G, tmpColor.B);
                         txtColor4.Background = new SolidColorBrush(tmpColor);
                     }
                 }
@@ -274,19 +274,19 @@ namespace SPDFViewer
             Color tmpColor;
             // Each colour is applied to the options and also saved as a hex string, and the load
             // step parses that string back with GetColorFromHexString.
-            tmpColor = ((SolidColorBrush)(object)txtColor1.Background).Color;
+            tmpColor = ((SolidColorBrush)txtColor1.Background).Color;
             Options_IFC.SetColor1(tmpColor);
             result = Options_IFC.GetHexStringFromColor(tmpColor);
             frmSPDFViewer.ConfigSave("IFC_COLOR1", result);
-            tmpColor = ((SolidColorBrush)(object)txtColor2.Background).Color;
+            tmpColor = ((SolidColorBrush)txtColor2.Background).Color;
             Options_IFC.SetColor2(tmpColor);
             result = Options_IFC.GetHexStringFromColor(tmpColor);
             frmSPDFViewer.ConfigSave("IFC_COLOR2", result);
-            tmpColor = ((SolidColorBrush)(object)txtColor3.Background).Color;
+            tmpColor = ((SolidColorBrush)txtColor3.Background).Color;
             Options_IFC.SetColor3(tmpColor);
             result = Options_IFC.GetHexStringFromColor(tmpColor);
             frmSPDFViewer.ConfigSave("IFC_COLOR3", result);
-            tmpColor = ((SolidColorBrush)(object)txtColor4.Background).Color;
+            tmpColor = ((SolidColorBrush)txtColor4.Background).Color;
             Options_IFC.SetColor4(tmpColor);
             result = Options_IFC.GetHexStringFromColor(tmpColor);
             frmSPDFViewer.ConfigSave("IFC_COLOR4", result);

@@ -140,7 +140,7 @@ namespace SPDFViewer
                         sPDF.sReport.PUNITS = sPDF.Unit_P;
 
                         bool IsProcessed = false;
-                        sPDF.sReport.Process(NSSREPORT, sPDF.Name_sPDF2, (int)sPDF.FILE_ID, ref IsProcessed, false);
+                        sPDF.sReport.Process(NSSREPORT, sPDF.Name_sPDF2, sPDF.FILE_ID, ref IsProcessed, false);
                         sPDF.sReport.NODES_Continued = sPDF.NODES_Continued;
 
                         // A report that fails to parse downgrades the file, and it still counts
@@ -173,7 +173,7 @@ namespace SPDFViewer
                                     sPDF.sGenM.ISOTYPE = ISOTYPE;
                                     sPDF.sGenM.FILE_ID = sPDF.FILE_ID;
 
-                                    sPDF.sGenM.Process(sPDF.ORIREST, (int)sPDF.FILE_ID);
+                                    sPDF.sGenM.Process(sPDF.ORIREST, sPDF.FILE_ID);
 
                                     sPDF.IsNozzle = sPDF.sGenM.REF_NODENAME_TBLs.Count() > 0;
                                     sPDF.sGenM = null;
@@ -195,7 +195,7 @@ namespace SPDFViewer
                         sPDF.sGenM.REST_MAPP_TBLs = rEST_MAPP_TBLs;
                         sPDF.sGenM.USER_REST_TBLs = uSER_REST_TBLs;
 
-                        sPDF.sGenM.Process(sPDF.ORIREST, (int)sPDF.FILE_ID);
+                        sPDF.sGenM.Process(sPDF.ORIREST, sPDF.FILE_ID);
 
                         ii++;
                     }

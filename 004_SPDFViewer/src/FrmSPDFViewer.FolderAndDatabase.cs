@@ -350,7 +350,7 @@ namespace SPDFViewer
                 {
                     // Removing 4 characters strips "\NEW" or "\OLD", so "C:\R\NEW" becomes "C:\R".
                     // The redirect happens only when the parent folder holds sPDFList.db.
-                    if (File.Exists(Path.Combine(fldName.Left(fldName.Length-4), "sPDFList.db"))) // this is to remove hidden NEW/OLD folder issue.
+                    if (File.Exists(Path.Combine(fldName.Left(fldName.Length-4), SPDFListDB.DBFileName))) // this is to remove hidden NEW/OLD folder issue.
                     {
                         fldName = fldName.Left(fldName.Length - 4);
                         MessageBox.Show("The path has been redirectected to the main folder, [" + fldName.Split('\\').Last() + "]", "Information", MessageBoxButton.OK, MessageBoxImage.Information);

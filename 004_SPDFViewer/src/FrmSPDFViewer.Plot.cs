@@ -740,7 +740,7 @@ namespace SPDFViewer
                 // The camera stands back at least 20000 model units in millimetres. The factor
                 // 0.03937007874015748 is inches per millimetre, which converts that distance for
                 // imperial models, and the result is scaled by GPS.
-                var dis = Math.Max(diagonalDis_3D, (double)20000 * (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * EL_PRITERO.GPS);
+                var dis = Math.Max(diagonalDis_3D, 20000 * (EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * EL_PRITERO.GPS);
 
                 cameraPosition.X = llPoint.X - CameraLookDirectionN.X * dis;
                 cameraPosition.Y = llPoint.Y - CameraLookDirectionN.Y * dis;
