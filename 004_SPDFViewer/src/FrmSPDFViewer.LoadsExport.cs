@@ -72,9 +72,9 @@ namespace SPDFViewer
 							   select r).ToList();
 			if (latestsPDFs.Count > 0 && strSteels.Where((StrSteel r) => r.IsColumn).Count() > 0)
 			{
-				foreach (SPDF item in latestsPDFs)
+				foreach (SPDF reportedsPDF in latestsPDFs)
 				{
-					StrSteel.UpdateSteelDataforLoadTable(item.sReport.LOADS_TBLs, item.sReport.CII_COOR_TBLs, strSteels.Where((StrSteel r) => r.IsColumn).ToList(), strSteels.Where((StrSteel r) => r.IsHoriBeam).ToList(), apply_horibeams: false);
+					StrSteel.UpdateSteelDataforLoadTable(reportedsPDF.sReport.LOADS_TBLs, reportedsPDF.sReport.CII_COOR_TBLs, strSteels.Where((StrSteel r) => r.IsColumn).ToList(), strSteels.Where((StrSteel r) => r.IsHoriBeam).ToList(), apply_horibeams: false);
 				}
 			}
 			// The list is reused for latest documents above level 2 that have no report yet. After
@@ -91,9 +91,9 @@ namespace SPDFViewer
 				// already parsed, and the export stops.
 				if (!frmProcessingsPDFs.IsOK)
 				{
-					foreach (SPDF item2 in latestsPDFs)
+					foreach (SPDF cancelledsPDF in latestsPDFs)
 					{
-						item2.sReport = null;
+						cancelledsPDF.sReport = null;
 					}
 					return;
 				}
@@ -134,7 +134,7 @@ namespace SPDFViewer
 			}
 			List<LOADS_TBL> loads = new List<LOADS_TBL>();
 			List<REST_NOTE_TBL> restNotes = new List<REST_NOTE_TBL>();
-			foreach (SPDF item3 in from r in sPDFs
+			foreach (SPDF sPDF_WithReport in from r in sPDFs
 								   where r.sReport != null
 								   select r)
 			{
@@ -142,7 +142,7 @@ namespace SPDFViewer
 				// direction is near ±1 (|VY| > 0.99). They are joined to their type 2, 4 or 9
 				// restraint, to the next element (EL_ID + 1), and to the loads at the restraint
 				// node.
-				var bendRestraints = from r1 in item3.sReport.CII_EL_TBLs.Where(delegate (CII_EL_TBL r)
+				var bendRestraints = from r1 in sPDF_WithReport.sReport.CII_EL_TBLs.Where(delegate (CII_EL_TBL r)
 																													{
 																														if (r.EL_BENDAUX > 0 && r.EL_RESAUX > 0)
 																														{
@@ -150,49 +150,49 @@ namespace SPDFViewer
 																														}
 																														return false;
 																													})
-																						 join r2 in from r in item3.sReport.CII_REST_TBLs
+																						 join r2 in from r in sPDF_WithReport.sReport.CII_REST_TBLs
 																										where new int[3] { 2, 4, 9 }.Contains(r.REST_TYPE)
 																										select r on r1.EL_RESAUX equals r2.REST_ID
 																						 select new { r1, r2 } into r1r2
-																						 join r3 in item3.sReport.CII_EL_TBLs on r1r2.r1.EL_ID equals r3.EL_ID - 1
+																						 join r3 in sPDF_WithReport.sReport.CII_EL_TBLs on r1r2.r1.EL_ID equals r3.EL_ID - 1
 																						 select new { r1r2, r3 } into r1r2r3
-																						 join r4 in item3.sReport.LOADS_TBLs on r1r2r3.r1r2.r2.REST_NODE equals r4.NODE
+																						 join r4 in sPDF_WithReport.sReport.LOADS_TBLs on r1r2r3.r1r2.r2.REST_NODE equals r4.NODE
 																						 select new { r1r2r3.r1r2.r2.REST_NODE, r1r2r3.r1r2.r2.REST_TYPE, r1r2r3.r3.EL_REF_VX, r1r2r3.r3.EL_REF_VY, r1r2r3.r3.EL_REF_VZ, lOAD_TBL = r4 };
-				foreach (var item4 in bendRestraints)
+				foreach (var bendRestraint in bendRestraints)
 				{
 					// A support gets flagged when the next element runs along X (type 2 or 9) or
 					// along Z (type 4 or 9) but the load in that direction is exactly zero. Only
 					// the note is set; the load values stay as they are.
-					if (item4.REST_TYPE == 2 && DoubleExtensions.Abs(item4.EL_REF_VX) > 0.99 && DoubleExtensions.Abs(item4.lOAD_TBL.FX) == 0.0)
+					if (bendRestraint.REST_TYPE == 2 && DoubleExtensions.Abs(bendRestraint.EL_REF_VX) > 0.99 && DoubleExtensions.Abs(bendRestraint.lOAD_TBL.FX) == 0.0)
 					{
-						item4.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
+						bendRestraint.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
 					}
-					else if (item4.REST_TYPE == 4 && DoubleExtensions.Abs(item4.EL_REF_VZ) > 0.99 && DoubleExtensions.Abs(item4.lOAD_TBL.FZ) == 0.0)
+					else if (bendRestraint.REST_TYPE == 4 && DoubleExtensions.Abs(bendRestraint.EL_REF_VZ) > 0.99 && DoubleExtensions.Abs(bendRestraint.lOAD_TBL.FZ) == 0.0)
 					{
-						item4.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
+						bendRestraint.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
 					}
-					else if (item4.REST_TYPE == 9 && DoubleExtensions.Abs(item4.EL_REF_VX) > 0.99 && DoubleExtensions.Abs(item4.lOAD_TBL.FX) == 0.0)
+					else if (bendRestraint.REST_TYPE == 9 && DoubleExtensions.Abs(bendRestraint.EL_REF_VX) > 0.99 && DoubleExtensions.Abs(bendRestraint.lOAD_TBL.FX) == 0.0)
 					{
-						item4.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
+						bendRestraint.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
 					}
-					else if (item4.REST_TYPE == 9 && DoubleExtensions.Abs(item4.EL_REF_VZ) > 0.99 && DoubleExtensions.Abs(item4.lOAD_TBL.FZ) == 0.0)
+					else if (bendRestraint.REST_TYPE == 9 && DoubleExtensions.Abs(bendRestraint.EL_REF_VZ) > 0.99 && DoubleExtensions.Abs(bendRestraint.lOAD_TBL.FZ) == 0.0)
 					{
-						item4.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
+						bendRestraint.lOAD_TBL.IMSI_NOTE = "**Check Support Loads & Symbol**";
 					}
 				}
-				loads.AddRange(item3.sReport.LOADS_TBLs);
-				restNotes.AddRange(item3.sReport.REST_NOTE_TBLs);
+				loads.AddRange(sPDF_WithReport.sReport.LOADS_TBLs);
+				restNotes.AddRange(sPDF_WithReport.sReport.REST_NOTE_TBLs);
 			}
 			if (loads.Count() > 0)
 			{
 				sortNo = 0;
 				// SORT is numbered from 1 in the order calc, iso, node, load case. The duplicate
 				// test below depends on these numbers being unique.
-				foreach (LOADS_TBL item5 in loads.OrderBy((LOADS_TBL r) => r.CALCNAME).ThenBy((LOADS_TBL r) => r.ISONAME).ThenBy((LOADS_TBL r) => r.NODE)
+				foreach (LOADS_TBL load in loads.OrderBy((LOADS_TBL r) => r.CALCNAME).ThenBy((LOADS_TBL r) => r.ISONAME).ThenBy((LOADS_TBL r) => r.NODE)
 					.ThenBy((LOADS_TBL r) => r.LCASE_NUM))
 				{
 					sortNo++;
-					item5.SORT = sortNo;
+					load.SORT = sortNo;
 				}
 				// Rows that share calc, node and load case with an earlier row are dropped, so
 				// only the lowest SORT survives. For example, with three copies numbered 4, 9 and
@@ -222,10 +222,10 @@ namespace SPDFViewer
 				Dictionary<string, string> sPDFPaths = new Dictionary<string, string>();
 				// Duplicate name/path pairs are removed first. The same name with two different
 				// paths keeps the last path.
-				foreach (var item6 in (from r in sPDFs.Where((SPDF r) => r.IsStressed && r.IsLatest)
+				foreach (var namePath in (from r in sPDFs.Where((SPDF r) => r.IsStressed && r.IsLatest)
 													  select new { r.Name_sPDF2, r.Path_sPDF }).Distinct())
 				{
-					sPDFPaths[item6.Name_sPDF2] = useRelativePaths ? item6.Path_sPDF.Replace(exportFolder, "") : item6.Path_sPDF;
+					sPDFPaths[namePath.Name_sPDF2] = useRelativePaths ? namePath.Path_sPDF.Replace(exportFolder, "") : namePath.Path_sPDF;
 				}
 				// Both joins are identical: restraint notes paired with MAX load rows on file id
 				// and node. They are self-joined on calc and node to find notes repeated across
@@ -243,9 +243,9 @@ namespace SPDFViewer
 														select new { pair.r2.REST_FID, pair.r2.REST_NODE };
 				if (Enumerable.Count(repeatedNotes) > 0)
 				{
-					foreach (var item7 in repeatedNotes.ToList())
+					foreach (var repeatedNote in repeatedNotes.ToList())
 					{
-						restNotes.RemoveAll((REST_NOTE_TBL r) => r.REST_FID == item7.REST_FID && r.REST_NODE == item7.REST_NODE);
+						restNotes.RemoveAll((REST_NOTE_TBL r) => r.REST_FID == repeatedNote.REST_FID && r.REST_NODE == repeatedNote.REST_NODE);
 					}
 				}
 				bool isENF = true;
@@ -296,9 +296,9 @@ namespace SPDFViewer
 				{
 					RalleTro.Tools.Report_Support_Loads.CreateLoadInformExcel_Default(path_file, loads, restNotes, sPDFPaths, sReport.COOR_UNIT_L, sReport.DisplayOpt, isENF, ts: false);
 				}
-				foreach (SPDF item8 in latestsPDFs)
+				foreach (SPDF parsedsPDF in latestsPDFs)
 				{
-					item8.sReport = null;
+					parsedsPDF.sReport = null;
 				}
 			}
 			else
