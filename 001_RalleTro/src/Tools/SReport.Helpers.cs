@@ -40,19 +40,19 @@ namespace RalleTro.Tools
         public static string DFolder_Config { get; set; } = "";
         public static string C2Input_Echo { get; set; } = "";
         public static System.Collections.Generic.List<int> MinNodeNos { get; set; } = new System.Collections.Generic.List<int>();
-        private bool hoo(LOADS_TBL r)
+        private bool IsRigidNodeAnchorLoad(LOADS_TBL r)
         {
             return RBNodes.Contains(r.NODE) && r.TYPE == "ANC";
         }
 
-        private bool hop(CII_REST_TBL r)
+        private bool IsRigidNodeAnchor(CII_REST_TBL r)
         {
             return RBNodes.Contains(r.REST_NODE) && r.REST_TYPE == 1;
         }
 
-        private bool hoq(CII_REST_TBL r)
+        private bool IsZeroWeightRigidCNodeAnchor(CII_REST_TBL r)
         {
-            // Matches on REST_CNODE against RBwithZeroWgtNodes, whereas hop matches REST_NODE
+            // Matches on REST_CNODE against RBwithZeroWgtNodes, whereas IsRigidNodeAnchor matches REST_NODE
             // against RBNodes.
             return RBwithZeroWgtNodes.Contains(r.REST_CNODE) && r.REST_TYPE == 1;
         }
