@@ -199,7 +199,7 @@ namespace RalleTro.Tools
                         string str3 = str2;
                         // Falls back to the first area when there are fewer areas than line
                         // numbers. For example, "A1,_,B2" with "10|20" gives "10-A1,10-B2".
-                        string str4 = num < ((IEnumerable<string>)strArray2).Count<string>() ? strArray2[num] : ((IEnumerable<string>)strArray2).First<string>();
+                        string str4 = num < strArray2.Count() ? strArray2[num] : strArray2.First();
                         if (str4 == "" || str4 == "_")
                             str4 = "N/A";
                         if (str == "")

@@ -82,7 +82,7 @@ namespace RalleTro.Tools
             }
 
             var r33 = from r in LOADS_VG_TBLs
-                      where ((string)r.CASE != "MAX")
+                      where (r.CASE != "MAX")
                       select r;
 
             foreach (var r3i in r33)
@@ -90,16 +90,16 @@ namespace RalleTro.Tools
                 // Radial force is the absolute projection of the horizontal force (FX, 0, FZ) onto
                 // the guide direction VRD; FY is left out here. The result equals the force size
                 // only when VRD has unit length.
-                r3i.FRD = ((Vector3D.DotProduct((Vector3D)r3i.VRD, new Vector3D((double)r3i.FX, 0.0, (double)r3i.FZ))).Abs()); //berekening van RD kracht
+                r3i.FRD = ((Vector3D.DotProduct(r3i.VRD, new Vector3D(r3i.FX, 0.0, r3i.FZ))).Abs()); //berekening van RD kracht
                 // Circumferential part is the rest of the horizontal force, sqrt(FX² + FZ² -
                 // FRD²). Example: FX=3, FZ=4 and FRD=3 give sqrt(9+16-9)=4. A radicand that
                 // rounding pushes just below zero is taken as zero.
-                r3i.FCD = Math.Pow(Math.Max(0.0, Math.Pow((double)r3i.FX, 2.0) + Math.Pow((double)r3i.FZ, 2.0) - Math.Pow((double)r3i.FRD, 2.0)), 0.5); //berekening van CD kracht
+                r3i.FCD = Math.Pow(Math.Max(0.0, Math.Pow(r3i.FX, 2.0) + Math.Pow(r3i.FZ, 2.0) - Math.Pow(r3i.FRD, 2.0)), 0.5); //berekening van CD kracht
                 r3i.FLD = r3i.FY; //berekening van LD kracht
             }
 
             var r34 = from r in LOADS_VG_TBLs
-                      where ((string)r.CASE == "MAX")
+                      where (r.CASE == "MAX")
                       select r;
 
             foreach (var r3i4 in r34)
@@ -108,18 +108,18 @@ namespace RalleTro.Tools
                 // cases of the same node. These rows must already be filled by the loop above, so
                 // the two loops cannot swap order.
                 r3i4.FRD = (from r in LOADS_VG_TBLs
-                          where ((string)r.CASE != "MAX" && r.NODE == r3i4.NODE)
+                          where (r.CASE != "MAX" && r.NODE == r3i4.NODE)
                           select r.FRD).Max();
                 r3i4.FCD = (from r in LOADS_VG_TBLs
-                          where ((string)r.CASE != "MAX" && r.NODE == r3i4.NODE)
+                          where (r.CASE != "MAX" && r.NODE == r3i4.NODE)
                           select r.FCD).Max();
                 // Longitudinal force is combined from the highest and lowest signed FY over the
                 // node's cases through BigABS. Max and Min throw on an empty sequence, so every
                 // MAX row needs at least one other case at its node.
                 r3i4.FLD = MyFunctions.BigABS((from r in LOADS_VG_TBLs
-                          where ((string)r.CASE != "MAX" && r.NODE == r3i4.NODE)
+                          where (r.CASE != "MAX" && r.NODE == r3i4.NODE)
                           select r.FLD).Max(), (from r in LOADS_VG_TBLs
-                                                  where ((string)r.CASE != "MAX" && r.NODE == r3i4.NODE)
+                                                  where (r.CASE != "MAX" && r.NODE == r3i4.NODE)
                                                   select r.FLD).Min());
             }
         }

@@ -259,7 +259,7 @@ namespace RalleTro.Tools
             // For reducer elements the higher-numbered end is labelled. For example, an element
             // from 30 to 40 gives 40.
             nODEs_Show.AddRange((from r in PCF_EL_TBLs where r.EL_REDAUX > 0 select r.EL_FROM > r.EL_TO ? r.EL_FROM : r.EL_TO));
-            nODEs_Show.AddRange((from r in L_HANGERS_TBLs select (int)r.NODE).ToList());
+            nODEs_Show.AddRange((from r in L_HANGERS_TBLs select r.NODE).ToList());
 
             //here we are trying to add little components between pipes to the PCF.
             //like small gap nodes
@@ -506,16 +506,16 @@ namespace RalleTro.Tools
 
                     // The gap message names the node itself, because the neighbouring drawing
                     // holds it.
-                    if (smallGaps.Contains((int)r5_1.NODE))
+                    if (smallGaps.Contains(r5_1.NODE))
                     {
                         tempInfo.Add("MESSAGE");
                         tempInfo.Add(new string(' ', 4) +
                                     "CO-ORDS" + new string(' ', 8) + PCF_COOR(r5_1.X, r5_1.Y, r5_1.Z));
-                        tempInfo.Add(new string(' ', 4) + "TEXT CONTINUE ON: $[NODE==" + (int)r5_1.NODE + "]");
+                        tempInfo.Add(new string(' ', 4) + "TEXT CONTINUE ON: $[NODE==" + r5_1.NODE + "]");
                         tempInfo.Add(new string(' ', 4) + "UNDIMENSIONED");
                     }
 
-                    if (nODEs_ISO_End.Select(r => r.NODE).Contains((int)r5_1.NODE))
+                    if (nODEs_ISO_End.Select(r => r.NODE).Contains(r5_1.NODE))
                     {
                         // Only lines starting with "CONTINUE-ON" count, and they may come from
                         // this drawing's source lines. The "TEXT CONTINUE ON" lines written above
