@@ -321,7 +321,7 @@ namespace S_Gen
             TableFill_IDF_ELEMENTS(sOURCE_VER, ref CII_EL_TAB, UNITS_IDF_BORE, UNITS_IDF_CO_ORDS, sender);
             if (MyLicense.Company == Companies.VELRIVEX)
             {
-                // The same rule SGenM runs for this company (SGenM.16).
+                // The same rule SGenM runs for this company (SGenM.ReadIDF.cs).
                 Manuplate_IDF_SGC_PipeExtendedToTEE();
             }
             ShowProgress(50, sender);
