@@ -1,6 +1,0 @@
-using System.Xml.Serialization;
-using RalleTro.Tools;
-
-namespace RalleTro.OpenSTAAD
-{
-}

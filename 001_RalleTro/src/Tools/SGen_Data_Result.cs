@@ -1,6 +1,0 @@
-using System.Xml.Serialization;
-using Xbim.Ifc4;
-
-namespace RalleTro.Tools
-{
-}

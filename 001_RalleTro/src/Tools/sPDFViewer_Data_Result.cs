@@ -1,4 +1,0 @@
-
-namespace RalleTro.Tools
-{
-}
