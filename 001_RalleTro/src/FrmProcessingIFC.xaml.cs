@@ -17,7 +17,7 @@ using System.Drawing;
 namespace RalleTro
 {
     /// <summary>
-    /// frmProcessingIFC.xaml에 대한 상호 작용 논리
+    /// FrmProcessingIFC.xaml에 대한 상호 작용 논리
     /// </summary>
     public partial class FrmProcessingIFC : Window
     {

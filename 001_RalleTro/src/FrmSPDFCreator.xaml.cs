@@ -23,7 +23,7 @@ using RalleTro.Extensions;
 namespace RalleTro 
 {
     /// <summary>
-    /// frmSPDFCreator.xaml에 대한 상호 작용 논리
+    /// FrmSPDFCreator.xaml에 대한 상호 작용 논리
     /// </summary>
     public partial class FrmSPDFCreator : Window
     {

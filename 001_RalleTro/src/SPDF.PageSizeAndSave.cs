@@ -267,17 +267,17 @@ namespace RalleTro
                 // The first match wins, so ANSI sizes take priority over Legal and the ISO A
                 // series. Any reordering changes the result for sizes that fall close to each
                 // other.
-                if (hll(8.5, 11, ref width, ref height)) return PaperSizes.AnsiA_Letter;
-                else if (hll(11, 17, ref width, ref height)) return PaperSizes.AnsiB_11x17;
-                else if (hll(17, 22, ref width, ref height)) return PaperSizes.AnsiC_17x22;
-                else if (hll(22, 34, ref width, ref height)) return PaperSizes.AnsiD_22x34;
-                else if (hll(34, 44, ref width, ref height)) return PaperSizes.AnsiE_34x44;
-                else if (hll(8.5, 14, ref width, ref height)) return PaperSizes.Legal;
-                else if (hll(8.27, 11.69, ref width, ref height)) return PaperSizes.A4;
-                else if (hll(11.69, 16.54, ref width, ref height)) return PaperSizes.A3;
-                else if (hll(16.54, 23.39, ref width, ref height)) return PaperSizes.A2;
-                else if (hll(23.39, 33.11, ref width, ref height)) return PaperSizes.A1;
-                else if (hll(33.11, 46.81, ref width, ref height)) return PaperSizes.A0;
+                if (IsPaperSize(8.5, 11, ref width, ref height)) return PaperSizes.AnsiA_Letter;
+                else if (IsPaperSize(11, 17, ref width, ref height)) return PaperSizes.AnsiB_11x17;
+                else if (IsPaperSize(17, 22, ref width, ref height)) return PaperSizes.AnsiC_17x22;
+                else if (IsPaperSize(22, 34, ref width, ref height)) return PaperSizes.AnsiD_22x34;
+                else if (IsPaperSize(34, 44, ref width, ref height)) return PaperSizes.AnsiE_34x44;
+                else if (IsPaperSize(8.5, 14, ref width, ref height)) return PaperSizes.Legal;
+                else if (IsPaperSize(8.27, 11.69, ref width, ref height)) return PaperSizes.A4;
+                else if (IsPaperSize(11.69, 16.54, ref width, ref height)) return PaperSizes.A3;
+                else if (IsPaperSize(16.54, 23.39, ref width, ref height)) return PaperSizes.A2;
+                else if (IsPaperSize(23.39, 33.11, ref width, ref height)) return PaperSizes.A1;
+                else if (IsPaperSize(33.11, 46.81, ref width, ref height)) return PaperSizes.A0;
 
                 else return PaperSizes.Custom;
             }
@@ -287,7 +287,7 @@ namespace RalleTro
         /// True when the page (width the long side, height the short side, in inches) is the paper
         /// shortSide x longSide within a quarter inch; the page size is then set to the exact paper size.
         /// </summary>
-        private static bool hll(double shortSide, double longSide, ref double width, ref double height)
+        private static bool IsPaperSize(double shortSide, double longSide, ref double width, ref double height)
         {
             if (Math.Abs(height - shortSide) > 0.25 || Math.Abs(width - longSide) > 0.25) return false;
             width = longSide;
