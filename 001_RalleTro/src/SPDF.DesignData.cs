@@ -29,7 +29,7 @@ public partial class SPDF
     this.Unit_P = uNIT_P;
     this.Unit_T = uNIT_T;
     this.Unit_D = uNIT_D;
-    bool flag1 = false;
+    bool isLineSpecFound = false;
     if (s_LINE_SPEC_TBLs != null && s_LINE_SPEC_TBLs.Count > 0)
     {
       // Returns before the save block, so nothing is written to the PDF when the drawing has no
@@ -40,16 +40,16 @@ public partial class SPDF
       // LINE_NO5 holds '|'-separated entries of the form AREA-FLUID-LINE-CLASS-NPS. A '-' inside
       // the line or class is stored as '^', so each entry splits into exactly five parts; an entry
       // with fewer parts throws here.
-      List<string> list1 = StringExtensions.Split2(this.LINE_NO5, "|").ToList<string>();
-      int count = list1.Count;
+      List<string> lineNo5s = StringExtensions.Split2(this.LINE_NO5, "|").ToList<string>();
+      int count = lineNo5s.Count;
       for (index1 = 0; index1 < count; ++index1)
       {
-        string[] strArray1 = StringExtensions.Split2(list1[index1], "-");
-        string newAREA = strArray1[0];
-        string newFLUID = strArray1[1];
-        string newLINE = strArray1[2].Replace('^', '-');
-        string newCLASS = strArray1[3];
-        string newNPS = strArray1[4];
+        string[] entryFields = StringExtensions.Split2(lineNo5s[index1], "-");
+        string newAREA = entryFields[0];
+        string newFLUID = entryFields[1];
+        string newLINE = entryFields[2].Replace('^', '-');
+        string newCLASS = entryFields[3];
+        string newNPS = entryFields[4];
         // Fills in a placeholder class ("N/A" or "_") only when pipe specs are not used. The entry
         // is rewritten only if the table gives exactly one distinct answer. Ambiguous or unknown
         // lines are left as they are.
@@ -57,60 +57,60 @@ public partial class SPDF
         {
           if (isAreaUsed)
           {
-            List<string> list2 = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.UNIT == newAREA && r.FLUID == newFLUID && r.LINE == newLINE)).Select<S_LINE_SPEC_TBL, string>((Func<S_LINE_SPEC_TBL, string>) (r => r.CLASS)).Distinct<string>().ToList<string>();
-            if (list2.Count<string>() == 1)
-              list1[index1] = $"{newAREA}-{newFLUID}-{newLINE.Replace('-', '^')}-{list2.First<string>().Replace('-', '^')}-{newNPS}";
+            List<string> lineClasses = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.UNIT == newAREA && r.FLUID == newFLUID && r.LINE == newLINE)).Select<S_LINE_SPEC_TBL, string>((Func<S_LINE_SPEC_TBL, string>) (r => r.CLASS)).Distinct<string>().ToList<string>();
+            if (lineClasses.Count<string>() == 1)
+              lineNo5s[index1] = $"{newAREA}-{newFLUID}-{newLINE.Replace('-', '^')}-{lineClasses.First<string>().Replace('-', '^')}-{newNPS}";
           }
           else
           {
             // Without area matching, the class and unit are taken as a pair. The area is then
             // filled in too, but only when it was itself a placeholder.
-            var list3 = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.FLUID == newFLUID && r.LINE == newLINE)).Select(r => new { r.CLASS, r.UNIT }).Distinct().ToList();
-            if (list3.Count() == 1)
+            var classAreaPairs = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.FLUID == newFLUID && r.LINE == newLINE)).Select(r => new { r.CLASS, r.UNIT }).Distinct().ToList();
+            if (classAreaPairs.Count() == 1)
             {
               if (newAREA == "_" || newAREA == "N/A")
-                newAREA = list3.First().UNIT;
-              list1[index1] = $"{newAREA}-{newFLUID}-{newLINE.Replace('-', '^')}-{list3.First().CLASS.Replace('-', '^')}-{newNPS}";
+                newAREA = classAreaPairs.First().UNIT;
+              lineNo5s[index1] = $"{newAREA}-{newFLUID}-{newLINE.Replace('-', '^')}-{classAreaPairs.First().CLASS.Replace('-', '^')}-{newNPS}";
             }
           }
         }
       }
       // Normalising to upper case, de-duplicating and sorting here means two spellings of the same
       // line collapse to one entry before the lookup pass.
-      this.LINE_NO5 = string.Join("|", list1.Select<string, string>((Func<string, string>) (r => r.Trim().ToUpper())).Distinct<string>().OrderBy<string, string>((Func<string, string>) (r => r)));
-      string str1 = "";
+      this.LINE_NO5 = string.Join("|", lineNo5s.Select<string, string>((Func<string, string>) (r => r.Trim().ToUpper())).Distinct<string>().OrderBy<string, string>((Func<string, string>) (r => r)));
+      string newLineNo5 = "";
       index1 = 0;
-      foreach (string str2 in StringExtensions.Split2(this.LINE_NO5, "|").OrderBy<string, string>((Func<string, string>) (r => r)))
+      foreach (string lineNo5 in StringExtensions.Split2(this.LINE_NO5, "|").OrderBy<string, string>((Func<string, string>) (r => r)))
       {
-        S_LINE_SPEC_TBL s_lineSpecTbl = (S_LINE_SPEC_TBL) null;
+        S_LINE_SPEC_TBL s_lineSpecTbl = null;
         ++index1;
-        string[] strArray2 = StringExtensions.Split2(str2, "-");
-        string lineAreaNo = strArray2[0];
-        string newFLUID = strArray2[1];
-        string newLINE = strArray2[2].Replace('^', '-');
-        string lineClass = strArray2[3].Replace('^', '-');
-        string newNPS = strArray2[4];
+        string[] lineFields = StringExtensions.Split2(lineNo5, "-");
+        string lineAreaNo = lineFields[0];
+        string newFLUID = lineFields[1];
+        string newLINE = lineFields[2].Replace('^', '-');
+        string lineClass = lineFields[3].Replace('^', '-');
+        string newNPS = lineFields[4];
         // Several table rows can match one line, one per pipe size. The row with the largest PSIZE
         // (compared as an integer) supplies the design data.
-        List<S_LINE_SPEC_TBL> list5 = !isAreaUsed ? s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.FLUID == newFLUID && r.LINE == newLINE)).ToList<S_LINE_SPEC_TBL>() : s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.UNIT == lineAreaNo && r.FLUID == newFLUID && r.LINE == newLINE)).ToList<S_LINE_SPEC_TBL>();
+        List<S_LINE_SPEC_TBL> lineSpecRows = !isAreaUsed ? s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.FLUID == newFLUID && r.LINE == newLINE)).ToList<S_LINE_SPEC_TBL>() : s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.UNIT == lineAreaNo && r.FLUID == newFLUID && r.LINE == newLINE)).ToList<S_LINE_SPEC_TBL>();
         if (isPipeSpecUsed)
-          s_lineSpecTbl = list5.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.CLASS == lineClass)).OrderByDescending<S_LINE_SPEC_TBL, int>((Func<S_LINE_SPEC_TBL, int>) (r => r.PSIZE.ToInt32())).FirstOrDefault<S_LINE_SPEC_TBL>();
+          s_lineSpecTbl = lineSpecRows.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.CLASS == lineClass)).OrderByDescending<S_LINE_SPEC_TBL, int>((Func<S_LINE_SPEC_TBL, int>) (r => r.PSIZE.ToInt32())).FirstOrDefault<S_LINE_SPEC_TBL>();
         else
-          s_lineSpecTbl = list5.OrderByDescending<S_LINE_SPEC_TBL, int>((Func<S_LINE_SPEC_TBL, int>) (r => r.PSIZE.ToInt32())).FirstOrDefault<S_LINE_SPEC_TBL>();
+          s_lineSpecTbl = lineSpecRows.OrderByDescending<S_LINE_SPEC_TBL, int>((Func<S_LINE_SPEC_TBL, int>) (r => r.PSIZE.ToInt32())).FirstOrDefault<S_LINE_SPEC_TBL>();
         if (s_lineSpecTbl != null)
         {
-          if (str1 != "")
-            str1 += "|";
+          if (newLineNo5 != "")
+            newLineNo5 += "|";
           // Rebuilds the entry from the table row, with empty or "_" unit and class shown as
           // "N/A". For example, unit "_", fluid "P", line "A-1", class "B1", NPS "6" gives
           // "N/A-P-A^1-B1-6".
-          str1 = $"{str1}{(!(s_lineSpecTbl.UNIT == "" || s_lineSpecTbl.UNIT == "_") ? s_lineSpecTbl.UNIT : "N/A")}-{s_lineSpecTbl.FLUID}-{s_lineSpecTbl.LINE.Replace('-', '^')}-{(!(s_lineSpecTbl.CLASS == "" || s_lineSpecTbl.CLASS == "_") ? s_lineSpecTbl.CLASS.Replace('-', '^') : "N/A")}-{(s_lineSpecTbl.NPS != "" ? s_lineSpecTbl.NPS : "N/A")}";
+          newLineNo5 = $"{newLineNo5}{(!(s_lineSpecTbl.UNIT == "" || s_lineSpecTbl.UNIT == "_") ? s_lineSpecTbl.UNIT : "N/A")}-{s_lineSpecTbl.FLUID}-{s_lineSpecTbl.LINE.Replace('-', '^')}-{(!(s_lineSpecTbl.CLASS == "" || s_lineSpecTbl.CLASS == "_") ? s_lineSpecTbl.CLASS.Replace('-', '^') : "N/A")}-{(s_lineSpecTbl.NPS != "" ? s_lineSpecTbl.NPS : "N/A")}";
         }
         else
         {
-          if (str1 != "")
-            str1 += "|";
-          str1 += str2;
+          if (newLineNo5 != "")
+            newLineNo5 += "|";
+          newLineNo5 += lineNo5;
         }
         if (s_lineSpecTbl != null)
         {
@@ -132,33 +132,33 @@ public partial class SPDF
           this.TEST_PRESS = (index1 == 1 ? "" : this.TEST_PRESS + "|") + s_lineSpecTbl.TEST_HYD;
           this.TEST_FLAG = (index1 == 1 ? "" : this.TEST_FLAG + "|") + s_lineSpecTbl.TEST_FLAG;
           // "TBD" remains when no pipe spec row matches the class and size.
-          string str3 = "TBD";
-          string str4 = "TBD";
-          string str5 = "TBD";
+          string pipeMatl = "TBD";
+          string pipeSch = "TBD";
+          string pipeCA = "TBD";
           S_PIPE_SPEC_TBL eq = s_PIPE_SPEC_TBLs.Where<S_PIPE_SPEC_TBL>((Func<S_PIPE_SPEC_TBL, bool>) (r => r.PIPE_PIPESPEC == s_lineSpecTbl.CLASS && r.PIPE_PSIZE == s_lineSpecTbl.PSIZE)).FirstOrDefault<S_PIPE_SPEC_TBL>();
           if (eq != null)
           {
             int pipeMatcode = eq.PIPE_MATCODE;
-            str4 = eq.PIPE_PSCH;
+            pipeSch = eq.PIPE_PSCH;
             // The material description has its own code in brackets removed. For example, with
             // code 12, "CS A106 (12)" becomes "CS A106 ".
-            str5 = eq.PIPE_CA.ToString();
+            pipeCA = eq.PIPE_CA.ToString();
             DB_MATL_TBL dbMatlTbl = dB_MATL_TBLs.Where<DB_MATL_TBL>((Func<DB_MATL_TBL, bool>) (r => r.MATL_ID == pipeMatcode)).FirstOrDefault<DB_MATL_TBL>();
             if (dbMatlTbl != null)
-              str3 = dbMatlTbl.MATL_C2_DESC.Replace("(" + pipeMatcode.ToString() + ")", "");
+              pipeMatl = dbMatlTbl.MATL_C2_DESC.Replace("(" + pipeMatcode.ToString() + ")", "");
           }
-          this.PIPE_MATL = (index1 == 1 ? "" : this.PIPE_MATL + "|") + str3;
-          this.PIPE_SCH = (index1 == 1 ? "" : this.PIPE_SCH + "|") + str4;
-          this.PIPE_CA = (index1 == 1 ? "" : this.PIPE_CA + "|") + str5;
+          this.PIPE_MATL = (index1 == 1 ? "" : this.PIPE_MATL + "|") + pipeMatl;
+          this.PIPE_SCH = (index1 == 1 ? "" : this.PIPE_SCH + "|") + pipeSch;
+          this.PIPE_CA = (index1 == 1 ? "" : this.PIPE_CA + "|") + pipeCA;
           string itthk = "";
-          double num1 = 0.0;
+          double insulThk = 0.0;
           double den = 0.0;
           // The insulation thickness and density come back through the ref arguments. The itthk
           // value is not used afterwards.
-          S_INSUL_SPEC_TBL.ReturnInsulMatlnThk(s_INSUL_SPEC_TBLs, s_lineSpecTbl.PSIZE, s_lineSpecTbl.ITCODE, s_lineSpecTbl.OPER_TEMP_MAX, s_lineSpecTbl.OPER_TEMP_MIN, s_lineSpecTbl.HOLD_TEMP, ref itthk, ref num1, ref den);
-          this.INSUL_THK = (index1 == 1 ? "" : this.INSUL_THK + "|") + num1.ToString();
+          S_INSUL_SPEC_TBL.ReturnInsulMatlnThk(s_INSUL_SPEC_TBLs, s_lineSpecTbl.PSIZE, s_lineSpecTbl.ITCODE, s_lineSpecTbl.OPER_TEMP_MAX, s_lineSpecTbl.OPER_TEMP_MIN, s_lineSpecTbl.HOLD_TEMP, ref itthk, ref insulThk, ref den);
+          this.INSUL_THK = (index1 == 1 ? "" : this.INSUL_THK + "|") + insulThk.ToString();
           this.INSUL_DEN = (index1 == 1 ? "" : this.INSUL_DEN + "|") + den.ToString();
-          flag1 = true;
+          isLineSpecFound = true;
         }
         else
         {
@@ -181,14 +181,14 @@ public partial class SPDF
           this.INSUL_DEN = (index1 == 1 ? "" : this.INSUL_DEN + "|") + "N/A";
           this.TEST_PRESS = (index1 == 1 ? "" : this.TEST_PRESS + "|") + "N/A";
           this.TEST_FLAG = (index1 == 1 ? "" : this.TEST_FLAG + "|") + "N/A";
-          // flag1 is overwritten on every entry, so the result reports only whether the last entry
+          // isLineSpecFound is overwritten on every entry, so the result reports only whether the last entry
           // in sorted order found a line spec row.
-          flag1 = false;
+          isLineSpecFound = false;
         }
       }
       // Sorts and de-duplicates again because the rebuilt entries can differ from the names that
       // were looked up.
-      this.LINE_NO5 = string.Join("|", StringExtensions.Split2(str1, "|").Select<string, string>((Func<string, string>) (r => r.Trim().ToUpper())).Distinct<string>().OrderBy<string, string>((Func<string, string>) (r => r)));
+      this.LINE_NO5 = string.Join("|", StringExtensions.Split2(newLineNo5, "|").Select<string, string>((Func<string, string>) (r => r.Trim().ToUpper())).Distinct<string>().OrderBy<string, string>((Func<string, string>) (r => r)));
       this.IsTobeUpdated = true;
     }
     // Saving does not depend on the lookup. Current property values are written even when no line
@@ -228,7 +228,7 @@ public partial class SPDF
       if (isDone)
         this.IsTobeUpdated = false;
     }
-    return flag1;
+    return isLineSpecFound;
   }
 
   /// <summary>
