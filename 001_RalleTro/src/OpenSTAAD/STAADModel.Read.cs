@@ -36,7 +36,7 @@ namespace RalleTro.OpenSTAAD
             // 🔒 Force invariant parsing for decimals (critical)
             var inv = System.Globalization.CultureInfo.InvariantCulture;
 
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(0) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 0 });
             // An empty or whitespace-only input returns a model that has its north direction set
             // but no nodes, members or loads.
             if (string.IsNullOrWhiteSpace(text)) return model;
@@ -89,7 +89,7 @@ namespace RalleTro.OpenSTAAD
             while (cont_hasChange);
             #endregion
 
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(10) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 10 });
 
 
             #region Sorting CateGory of lines
@@ -138,7 +138,7 @@ namespace RalleTro.OpenSTAAD
 
             #endregion
 
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(20) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 20 });
 
             #region TASK get Reference LoadCase for SOV Operation case
             var refLoadsHeader = model.STAAD_SOURCE_TBLs
@@ -209,7 +209,7 @@ namespace RalleTro.OpenSTAAD
 
             // Nodes
             #region Nodes
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(30) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 30 });
             foreach (var row in model.STAAD_SOURCE_TBLs.Where(r => r.Cate == "JOINT COORDINATES" && !string.IsNullOrWhiteSpace(r.Content)))
             {
                 // A single row may hold several joints separated by ';'. Commas are treated as
@@ -252,7 +252,7 @@ namespace RalleTro.OpenSTAAD
 
             // Members
             #region Members
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(40) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 40 });
             var memberBlocks = model.STAAD_SOURCE_TBLs
                 .Where(r => r.Cate == "MEMBER INCIDENCES" && !string.IsNullOrWhiteSpace(r.Content));
             foreach (var row in memberBlocks)
@@ -291,7 +291,7 @@ namespace RalleTro.OpenSTAAD
 
             // Shells
             #region Shells
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(50) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 50 });
             var shellBlocks = model.STAAD_SOURCE_TBLs
                 .Where(r => r.Cate == "ELEMENT INCIDENCES SHELL" && !string.IsNullOrWhiteSpace(r.Content));
             foreach (var row in shellBlocks)
@@ -327,7 +327,7 @@ namespace RalleTro.OpenSTAAD
             #endregion
 
             #region 截面参数
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(60) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 60 });
             var propertyBlocks = model.STAAD_SOURCE_TBLs.Where(r =>
                                                         (r.Cate == "MEMBER PROPERTY AMERICAN" || r.Cate == "MEMBER PROPERTY CANADIAN" || r.Cate == "MEMBER PROPERTY KOREAN")
                                                         && !string.IsNullOrWhiteSpace(r.Content));
@@ -475,7 +475,7 @@ namespace RalleTro.OpenSTAAD
             #endregion
 
             #region Task Load from open STAAD File
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(70) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 70 });
             model.SteelLoad3Ds.Clear();
             List<int> linesforLoadComments = new List<int>();
 
@@ -622,7 +622,7 @@ namespace RalleTro.OpenSTAAD
             #endregion
 
             #region Sort out load points for PIPE
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(80) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 80 });
             // Set 1st Coordpoints for each row of load
             var regroup = from r1 in model.SteelLoad3Ds
                           join r2 in model.Members on r1.BeamID equals r2.ID
@@ -667,7 +667,7 @@ namespace RalleTro.OpenSTAAD
             #endregion
 
             #region GET RefNode
-            progress.Report(new ProgressReportModel { PercentageComplete = (int)(90) });
+            progress.Report(new ProgressReportModel { PercentageComplete = 90 });
             var refNodeLine = model.STAAD_SOURCE_TBLs.FirstOrDefault(r => r.Cate == "COMMENT" && r.Content.StartsWith("*REF NODE="));
             if (refNodeLine != null)
             {
