@@ -20,13 +20,13 @@ namespace RalleTro
         {
             // Cleared first so repeated calls never pile up supports from an earlier model.
             sUPP_3DMs.Clear();
-            List<int> list;
-            List<int> list2;
+            List<int> weightlessRigidNodes;
+            List<int> pipeEndNodes;
             List<int> heavyHGRDs;
-            List<int> list4;
+            List<int> supportNodes;
             List<int> nodesBy;
-            List<int> list6;
-            List<int> list7;
+            List<int> zeroVHNodes;
+            List<int> freeEndNodes;
             List<int> nODEs;
             List<int> col = new List<int>();
 
@@ -47,48 +47,48 @@ namespace RalleTro
                     col.Add(bend.BEND_NODE3);
                 }
             }
-            // Rigid elements with zero weight; their end nodes go into list and are later used to
+            // Rigid elements with zero weight; their end nodes go into weightlessRigidNodes and are later used to
             // flag equipment supports.
             List<int> rIGI_IDs = (from r in cII_RIGID_TBLs
                 where r.RIGI_WGT == 0.0
                 select r.RIGI_ID).ToList();
-            list = (from r in cII_EL_TBLs
+            weightlessRigidNodes = (from r in cII_EL_TBLs
                 where rIGI_IDs.Contains(r.EL_RBAUX)
                 select r.EL_FROM).Union(from r in cII_EL_TBLs
                 where rIGI_IDs.Contains(r.EL_RBAUX)
                 select r.EL_TO).Distinct().ToList<int>();
             // Ends of elements with a pipe size that are neither rigid nor expansion joints; an
             // equipment check looks for element ends missing from this set.
-            list2 = (from r in cII_EL_TBLs
+            pipeEndNodes = (from r in cII_EL_TBLs
                 where r.EL_REF_PSIZE != "-1" && r.EL_RBAUX == 0 && r.EL_EJAUX == 0
                 select r.EL_FROM).Union(from r in cII_EL_TBLs
                 where r.EL_REF_PSIZE != "-1" && r.EL_RBAUX == 0 && r.EL_EJAUX == 0
                 select r.EL_TO).Distinct().ToList<int>();
-            List<int> list3 = (from r in cII_COOR_TBLs
+            List<int> coordNodes = (from r in cII_COOR_TBLs
                 select r.COOR_NODE).ToList<int>();
             // Only restraints and hangers on nodes that have coordinates are kept, so the First()
             // lookup of the coordinate row further down finds a match for every support node.
-            list4 = (from r in cII_REST_TBLs
-                where list3.Contains(r.REST_NODE)
+            supportNodes = (from r in cII_REST_TBLs
+                where coordNodes.Contains(r.REST_NODE)
                 select r.REST_NODE).ToList<int>();
             // A node can have several hanger rows, so Distinct keeps it once here before it is
             // merged with the restraint nodes.
             heavyHGRDs = (from r in cII_HGRD_TBLs
-                where list3.Contains(r.HGRD_NODE)
+                where coordNodes.Contains(r.HGRD_NODE)
                 select r.HGRD_NODE).Distinct<int>().ToList<int>();
-            list4.AddRange(heavyHGRDs);
+            supportNodes.AddRange(heavyHGRDs);
             // Every support node appears once and in ascending order, so supports are added to the
             // output by node number.
-            nodesBy = (from r in list4.Distinct<int>()
+            nodesBy = (from r in supportNodes.Distinct<int>()
                 orderby r
                 select r).ToList<int>();
             // Support nodes whose coordinate row has a COOR_VH of zero length; only these are
             // tested for being free ends below.
-            list6 = nodesBy.Join(from r in cII_COOR_TBLs
+            zeroVHNodes = nodesBy.Join(from r in cII_COOR_TBLs
                 where r.COOR_VH.Length == 0.0
                 select r, r1 => r1, r2 => r2.COOR_NODE, (r1, r2) => r1).ToList<int>();
-            list7 = new List<int>();
-            foreach (int node in list6)
+            freeEndNodes = new List<int>();
+            foreach (int node in zeroVHNodes)
             {
                 // A node touched by exactly one element is an open end of the line, and that fact
                 // is passed to the mesh.
@@ -96,7 +96,7 @@ namespace RalleTro
                     where (r.EL_FROM == node) || (r.EL_TO == node)
                     select r).Count<CII_EL_TBL>() == 1)
                 {
-                    list7.Add(node);
+                    freeEndNodes.Add(node);
                 }
             }
             nODEs = new List<int>();
@@ -208,7 +208,7 @@ namespace RalleTro
                     // larger than MaxPipeOD.
                     if (fOREL.EL_REF_PSIZE == "-1")
                     {
-                        if (list.Contains(fOREL.EL_FROM) && list.Contains(supportNode))
+                        if (weightlessRigidNodes.Contains(fOREL.EL_FROM) && weightlessRigidNodes.Contains(supportNode))
                         {
                             isEquipment = true;
                         }
@@ -217,15 +217,15 @@ namespace RalleTro
                             isEquipment = true;
                         }
                     }
-                    else if (list.Contains(supportNode))
+                    else if (weightlessRigidNodes.Contains(supportNode))
                     {
                         // At a weightless-rigid node on a sized element, the support counts as
                         // equipment when the element's far end is not a plain pipe node.
-                        if ((fOREL.EL_FROM != supportNode) && !list2.Contains(fOREL.EL_FROM))
+                        if ((fOREL.EL_FROM != supportNode) && !pipeEndNodes.Contains(fOREL.EL_FROM))
                         {
                             isEquipment = true;
                         }
-                        else if ((fOREL.EL_TO != supportNode) && !list2.Contains(fOREL.EL_TO))
+                        else if ((fOREL.EL_TO != supportNode) && !pipeEndNodes.Contains(fOREL.EL_TO))
                         {
                             isEquipment = true;
                         }
@@ -275,7 +275,7 @@ namespace RalleTro
                     {
                         item.IsJacketSupport = FirstREST.REST_ISJACKET;
                     }
-                    MeshSupport3D newSupport3D = new MeshSupport3D(fOREL, currentCOOR, nODEs, list7.Contains(supportNode), col.Contains(supportNode), isEquipment, isHGRD, rESTDIRs, item.IsJacketSupport, item.CNODE > 0) {
+                    MeshSupport3D newSupport3D = new MeshSupport3D(fOREL, currentCOOR, nODEs, freeEndNodes.Contains(supportNode), col.Contains(supportNode), isEquipment, isHGRD, rESTDIRs, item.IsJacketSupport, item.CNODE > 0) {
                         IsLatest = fOREL.EL_REF_AVAIL,
                         IsStressed = true,
                         IsforSGen = isforSGen,

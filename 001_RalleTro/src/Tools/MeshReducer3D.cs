@@ -71,12 +71,12 @@ namespace RalleTro.Tools
                 Vector3DCollection vector3DCollection = new Vector3DCollection();
                 for (int i = 0; i < this.pointCs.Count; i++)
                 {
-                    IList<Point3D> list = new Point3DCollection();
-                    IList<Point> list2 = new PointCollection();
-                    double num7 = this.diameters[i] / 2.0;
+                    IList<Point3D> ring = new Point3DCollection();
+                    IList<Point> ringTexture = new PointCollection();
+                    double radius = this.diameters[i] / 2.0;
                     for (int j = 0; j < (MeshReducer3D.ThetaDiv * this.ThetaDivFactor).ToInt32(); j++)
                     {
-                        Point3D tempXyz = new Point3D(circle[j].X * num7, circle[j].Y * num7, 0.0);
+                        Point3D tempXyz = new Point3D(circle[j].X * radius, circle[j].Y * radius, 0.0);
                         // The circle is built in the XY plane, so it is tilted only when NVector
                         // is more than about 8 degrees off Z. Otherwise the ring stays flat and is
                         // only translated.
@@ -84,10 +84,10 @@ namespace RalleTro.Tools
                         {
                             // The rotation axis is Z × NVector and the angle is acos(Z·NVector),
                             // which turns the circle's plane to face NVector.
-                            Vector3D vector3D2 = Vector3D.CrossProduct(new Vector3D(0.0, 0.0, 1.0), this.NVector);
-                            double num8 = System.Math.Acos(Vector3D.DotProduct(new Vector3D(0.0, 0.0, 1.0), this.NVector));
+                            Vector3D tiltAxis = Vector3D.CrossProduct(new Vector3D(0.0, 0.0, 1.0), this.NVector);
+                            double tiltAngle = System.Math.Acos(Vector3D.DotProduct(new Vector3D(0.0, 0.0, 1.0), this.NVector));
                             double[,] rotationMatrix = new double[3, 3];
-                            MyFunctions.ReturnRoationMatrix(vector3D2, num8, ref rotationMatrix);
+                            MyFunctions.ReturnRoationMatrix(tiltAxis, tiltAngle, ref rotationMatrix);
                             double x = rotationMatrix[0, 0] * tempXyz.X + rotationMatrix[0, 1] * tempXyz.Y + rotationMatrix[0, 2] * tempXyz.Z;
                             double y = rotationMatrix[1, 0] * tempXyz.X + rotationMatrix[1, 1] * tempXyz.Y + rotationMatrix[1, 2] * tempXyz.Z;
                             double z = rotationMatrix[2, 0] * tempXyz.X + rotationMatrix[2, 1] * tempXyz.Y + rotationMatrix[2, 2] * tempXyz.Z;
@@ -96,23 +96,23 @@ namespace RalleTro.Tools
                         {
                             tempXyz = new Point3D(tempXyz.X + this.pointCs[i].X, tempXyz.Y + this.pointCs[i].Y, tempXyz.Z + this.pointCs[i].Z);
                         }
-                        list.Add(tempXyz);
-                        list2.Add(new Point(1.0, 0.0));
+                        ring.Add(tempXyz);
+                        ringTexture.Add(new Point(1.0, 0.0));
                         // Radial directions are taken from the first ring only and shared by every
                         // section, since each ring has the same orientation.
                         if (i == 0)
                         {
-                            Vector3D vector3D3 = Point3D.Subtract(tempXyz, this.pointCs[i]);
-                            vector3D3.Normalize();
-                            vector3DCollection.Add(vector3D3);
+                            Vector3D radial = Point3D.Subtract(tempXyz, this.pointCs[i]);
+                            radial.Normalize();
+                            vector3DCollection.Add(radial);
                         }
                     }
                     // Repeating the first point closes the ring, so each section has ThetaDiv+1
                     // points while the normals keep ThetaDiv.
-                    list.Add(list.First<Point3D>());
-                    list2.Add(new Point(1.0, 0.0));
-                    this.sections.Add(list);
-                    this.textureCoordinates.Add(list2);
+                    ring.Add(ring.First<Point3D>());
+                    ringTexture.Add(new Point(1.0, 0.0));
+                    this.sections.Add(ring);
+                    this.textureCoordinates.Add(ringTexture);
                 }
                 // Each radial direction is rotated about (radial × generator) by (angle − 90°),
                 // which leaves it perpendicular to the line joining the matching points of the end
