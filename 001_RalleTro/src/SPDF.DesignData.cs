@@ -57,7 +57,7 @@ public partial class SPDF
         {
           if (isAreaUsed)
           {
-            List<string> lineClasses = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.UNIT == newAREA && r.FLUID == newFLUID && r.LINE == newLINE)).Select<S_LINE_SPEC_TBL, string>((Func<S_LINE_SPEC_TBL, string>) (r => r.CLASS)).Distinct<string>().ToList<string>();
+            List<string> lineClasses = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>(r => r.UNIT == newAREA && r.FLUID == newFLUID && r.LINE == newLINE).Select<S_LINE_SPEC_TBL, string>(r => r.CLASS).Distinct<string>().ToList<string>();
             if (lineClasses.Count<string>() == 1)
               lineNo5s[index1] = $"{newAREA}-{newFLUID}-{newLINE.Replace('-', '^')}-{lineClasses.First<string>().Replace('-', '^')}-{newNPS}";
           }
@@ -65,7 +65,7 @@ public partial class SPDF
           {
             // Without area matching, the class and unit are taken as a pair. The area is then
             // filled in too, but only when it was itself a placeholder.
-            var classAreaPairs = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.FLUID == newFLUID && r.LINE == newLINE)).Select(r => new { r.CLASS, r.UNIT }).Distinct().ToList();
+            var classAreaPairs = s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>(r => r.FLUID == newFLUID && r.LINE == newLINE).Select(r => new { r.CLASS, r.UNIT }).Distinct().ToList();
             if (classAreaPairs.Count() == 1)
             {
               if (newAREA == "_" || newAREA == "N/A")
@@ -77,10 +77,10 @@ public partial class SPDF
       }
       // Normalising to upper case, de-duplicating and sorting here means two spellings of the same
       // line collapse to one entry before the lookup pass.
-      this.LINE_NO5 = string.Join("|", lineNo5s.Select<string, string>((Func<string, string>) (r => r.Trim().ToUpper())).Distinct<string>().OrderBy<string, string>((Func<string, string>) (r => r)));
+      this.LINE_NO5 = string.Join("|", lineNo5s.Select<string, string>(r => r.Trim().ToUpper()).Distinct<string>().OrderBy<string, string>(r => r));
       string newLineNo5 = "";
       index1 = 0;
-      foreach (string lineNo5 in StringExtensions.Split2(this.LINE_NO5, "|").OrderBy<string, string>((Func<string, string>) (r => r)))
+      foreach (string lineNo5 in StringExtensions.Split2(this.LINE_NO5, "|").OrderBy<string, string>(r => r))
       {
         S_LINE_SPEC_TBL s_lineSpecTbl = null;
         ++index1;
@@ -92,11 +92,11 @@ public partial class SPDF
         string newNPS = lineFields[4];
         // Several table rows can match one line, one per pipe size. The row with the largest PSIZE
         // (compared as an integer) supplies the design data.
-        List<S_LINE_SPEC_TBL> lineSpecRows = !isAreaUsed ? s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.FLUID == newFLUID && r.LINE == newLINE)).ToList<S_LINE_SPEC_TBL>() : s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.UNIT == lineAreaNo && r.FLUID == newFLUID && r.LINE == newLINE)).ToList<S_LINE_SPEC_TBL>();
+        List<S_LINE_SPEC_TBL> lineSpecRows = !isAreaUsed ? s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>(r => r.FLUID == newFLUID && r.LINE == newLINE).ToList<S_LINE_SPEC_TBL>() : s_LINE_SPEC_TBLs.Where<S_LINE_SPEC_TBL>(r => r.UNIT == lineAreaNo && r.FLUID == newFLUID && r.LINE == newLINE).ToList<S_LINE_SPEC_TBL>();
         if (isPipeSpecUsed)
-          s_lineSpecTbl = lineSpecRows.Where<S_LINE_SPEC_TBL>((Func<S_LINE_SPEC_TBL, bool>) (r => r.CLASS == lineClass)).OrderByDescending<S_LINE_SPEC_TBL, int>((Func<S_LINE_SPEC_TBL, int>) (r => r.PSIZE.ToInt32())).FirstOrDefault<S_LINE_SPEC_TBL>();
+          s_lineSpecTbl = lineSpecRows.Where<S_LINE_SPEC_TBL>(r => r.CLASS == lineClass).OrderByDescending<S_LINE_SPEC_TBL, int>(r => r.PSIZE.ToInt32()).FirstOrDefault<S_LINE_SPEC_TBL>();
         else
-          s_lineSpecTbl = lineSpecRows.OrderByDescending<S_LINE_SPEC_TBL, int>((Func<S_LINE_SPEC_TBL, int>) (r => r.PSIZE.ToInt32())).FirstOrDefault<S_LINE_SPEC_TBL>();
+          s_lineSpecTbl = lineSpecRows.OrderByDescending<S_LINE_SPEC_TBL, int>(r => r.PSIZE.ToInt32()).FirstOrDefault<S_LINE_SPEC_TBL>();
         if (s_lineSpecTbl != null)
         {
           if (newLineNo5 != "")
@@ -135,7 +135,7 @@ public partial class SPDF
           string pipeMatl = "TBD";
           string pipeSch = "TBD";
           string pipeCA = "TBD";
-          S_PIPE_SPEC_TBL eq = s_PIPE_SPEC_TBLs.Where<S_PIPE_SPEC_TBL>((Func<S_PIPE_SPEC_TBL, bool>) (r => r.PIPE_PIPESPEC == s_lineSpecTbl.CLASS && r.PIPE_PSIZE == s_lineSpecTbl.PSIZE)).FirstOrDefault<S_PIPE_SPEC_TBL>();
+          S_PIPE_SPEC_TBL eq = s_PIPE_SPEC_TBLs.Where<S_PIPE_SPEC_TBL>(r => r.PIPE_PIPESPEC == s_lineSpecTbl.CLASS && r.PIPE_PSIZE == s_lineSpecTbl.PSIZE).FirstOrDefault<S_PIPE_SPEC_TBL>();
           if (eq != null)
           {
             int pipeMatcode = eq.PIPE_MATCODE;
@@ -143,7 +143,7 @@ public partial class SPDF
             // The material description has its own code in brackets removed. For example, with
             // code 12, "CS A106 (12)" becomes "CS A106 ".
             pipeCA = eq.PIPE_CA.ToString();
-            DB_MATL_TBL dbMatlTbl = dB_MATL_TBLs.Where<DB_MATL_TBL>((Func<DB_MATL_TBL, bool>) (r => r.MATL_ID == pipeMatcode)).FirstOrDefault<DB_MATL_TBL>();
+            DB_MATL_TBL dbMatlTbl = dB_MATL_TBLs.Where<DB_MATL_TBL>(r => r.MATL_ID == pipeMatcode).FirstOrDefault<DB_MATL_TBL>();
             if (dbMatlTbl != null)
               pipeMatl = dbMatlTbl.MATL_C2_DESC.Replace("(" + pipeMatcode.ToString() + ")", "");
           }
@@ -188,7 +188,7 @@ public partial class SPDF
       }
       // Sorts and de-duplicates again because the rebuilt entries can differ from the names that
       // were looked up.
-      this.LINE_NO5 = string.Join("|", StringExtensions.Split2(newLineNo5, "|").Select<string, string>((Func<string, string>) (r => r.Trim().ToUpper())).Distinct<string>().OrderBy<string, string>((Func<string, string>) (r => r)));
+      this.LINE_NO5 = string.Join("|", StringExtensions.Split2(newLineNo5, "|").Select<string, string>(r => r.Trim().ToUpper()).Distinct<string>().OrderBy<string, string>(r => r));
       this.IsTobeUpdated = true;
     }
     // Saving does not depend on the lookup. Current property values are written even when no line
@@ -267,7 +267,7 @@ public partial class SPDF
     // never checked and stay in the result.
     var anonymousTypes = bendNodes
       .Join(cII_COOR_TBLs, r1 => r1, r2 => r2.COOR_NODE, (r1, r2) => new { r1, r2 })
-      .Join(cII_EL_TBLs.Where<CII_EL_TBL>((Func<CII_EL_TBL, bool>) (r => r.EL_BENDAUX > 0)), a => a.r2.COOR_NODE, r3 => r3.EL_TO, (a, r3) => new { a, r3 })
+      .Join(cII_EL_TBLs.Where<CII_EL_TBL>(r => r.EL_BENDAUX > 0), a => a.r2.COOR_NODE, r3 => r3.EL_TO, (a, r3) => new { a, r3 })
       .Join(cII_EL_TBLs, a => a.r3.EL_ID + 1, r4 => r4.EL_ID, (a, r4) => new
       {
         b = a.a.r2,
@@ -277,7 +277,7 @@ public partial class SPDF
     foreach (var data2 in anonymousTypes)
     {
       // Drawings without an ISO source cannot confirm a bend.
-      foreach (SPDF sPdf in sPDFs.Where<SPDF>((Func<SPDF, bool>) (r => r.IsWithISOSource)))
+      foreach (SPDF sPdf in sPDFs.Where<SPDF>(r => r.IsWithISOSource))
       {
         // The generated model is built once per drawing and cached on it, so later calls reuse it.
         if (sPdf.sGenM == null)
@@ -324,7 +324,7 @@ public partial class SPDF
     });
     foreach (var data2 in anonymousTypes)
     {
-      foreach (SPDF sPdf in sPDFs.Where<SPDF>((Func<SPDF, bool>) (r => r.IsWithISOSource)))
+      foreach (SPDF sPdf in sPDFs.Where<SPDF>(r => r.IsWithISOSource))
       {
         if (sPdf.sGenM == null)
         {
