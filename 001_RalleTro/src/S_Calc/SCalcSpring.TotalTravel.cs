@@ -19,7 +19,7 @@ namespace RalleTro.S_Calc
 			do
 			{
 				// Entry n is 1.5 + 0.5*(n-1): index 1 gives 1.5, index 38 gives 20.0.
-				num2 = 1.5 + 0.5 * unchecked((double)(num - 1));
+				num2 = 1.5 + 0.5 * (num - 1);
 				tTravel[num] = num2;
 				num++;
 			}
