@@ -27,7 +27,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 namespace S_Report
 {
     /// <summary>
-    /// Interaction logic for FrmC2ISOs.xaml
+    /// Interaction logic for FrmC2ISO.xaml
     /// </summary>
     /// 
     public class ProgressReportModelforC2ISO

@@ -15,7 +15,7 @@ namespace S_Report
 
 {
     /// <summary>
-    /// FrmSReportPlotView.xaml에 대한 상호 작용 논리
+    /// FrmSReportPlot.xaml에 대한 상호 작용 논리
     /// </summary>
     public partial class FrmSReportPlotView : Window
     {
