@@ -108,10 +108,10 @@ namespace S_Gen
                 r.SEGM_HEADERTYPE = (int)SegmHeaderTypes.SEGM;
             }
 
-            var headerSegmStarts = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == 0 join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE select new { r1 = r, r2 = c }) select new { r.r1.SEGM_SNODE, r.r1.SEGM_SPSIZE, r.r1.SEGM_VOL, X = r.r2.COOR_X, Y = r.r2.COOR_Y, Z = r.r2.COOR_Z };
+            var freeSegmStarts = from r in (from r in REF_SEGM_TBLs where r.SEGM_HEADERTYPE == 0 join c in CII_COOR_TBLs on r.SEGM_SNODE equals c.COOR_NODE select new { r1 = r, r2 = c }) select new { r.r1.SEGM_SNODE, r.r1.SEGM_SPSIZE, r.r1.SEGM_VOL, X = r.r2.COOR_X, Y = r.r2.COOR_Y, Z = r.r2.COOR_Z };
             // Population standard deviation is computed as sqrt(E[x²] − E[x]²). For x = 0 and 10:
             // sqrt(50 − 25) = 5. Only the group with the largest start size is used.
-            var rsq = (from g in (from r in headerSegmStarts group r by r.SEGM_SPSIZE).OrderByDescending(r => r.Key) select new { g.Key, Number = g.Count(), Stdev_X = Math.Pow((g.Average(r => Math.Pow(r.X, 2)) - (Math.Pow(g.Average(r => r.X), 2))), 0.5), Stdev_Z = Math.Pow((g.Average(r => Math.Pow(r.Z, 2)) - (Math.Pow(g.Average(r => r.Z), 2))), 0.5), MaxVol = g.Max(r => r.SEGM_VOL), MinVol = g.Min(r => r.SEGM_VOL) }).FirstOrDefault();
+            var rsq = (from g in (from r in freeSegmStarts group r by r.SEGM_SPSIZE).OrderByDescending(r => r.Key) select new { g.Key, Number = g.Count(), Stdev_X = Math.Pow((g.Average(r => Math.Pow(r.X, 2)) - (Math.Pow(g.Average(r => r.X), 2))), 0.5), Stdev_Z = Math.Pow((g.Average(r => Math.Pow(r.Z, 2)) - (Math.Pow(g.Average(r => r.Z), 2))), 0.5), MaxVol = g.Max(r => r.SEGM_VOL), MinVol = g.Min(r => r.SEGM_VOL) }).FirstOrDefault();
             // Axis detection runs only when the largest-size group has at least 4 segments and
             // their volumes are within 5% of the maximum. For example, a max of 100 and a min of
             // 96 gives 0.04. MaxVol > 0 guards the division. The axis with the larger spread is

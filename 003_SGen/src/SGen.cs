@@ -134,9 +134,9 @@ namespace S_Gen
 
             // A second case covers weightless rigids starting at a bend node that feed exactly one
             // non-rigid element.
-            var bendRigids = BendNodes.Join(CII_EL_TBLs, r1 => r1, r2 => r2.EL_FROM, (r1, r2) => new { r1, r2 }).Join(CII_RIGID_TBLs.Where(r=> r.RIGI_WGT == 0), a => a.r2.EL_RBAUX, r3 => r3.RIGI_ID, (a, r3) => a.r2);
+            var weightlessBendRigids = BendNodes.Join(CII_EL_TBLs, r1 => r1, r2 => r2.EL_FROM, (r1, r2) => new { r1, r2 }).Join(CII_RIGID_TBLs.Where(r=> r.RIGI_WGT == 0), a => a.r2.EL_RBAUX, r3 => r3.RIGI_ID, (a, r3) => a.r2);
 
-            foreach (var r2 in bendRigids)
+            foreach (var r2 in weightlessBendRigids)
             {
 
                 var lts1 = CII_EL_TBLs.Where(r => r.EL_ID != r2.EL_ID && r.EL_RBAUX == 0 && r.EL_FROM == r2.EL_TO);
