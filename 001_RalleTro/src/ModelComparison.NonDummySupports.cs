@@ -101,7 +101,12 @@ namespace RalleTro
                         {
                             if (vHeaderH.Length == 0)
                             {
-                                liResType.Add(3);
+                                if (vElbRef.X.Abs() > 0.99)
+                                  liResType.Add(2);
+                                else if (vElbRef.Z.Abs() > 0.99)
+                                  liResType.Add(4);
+                                else
+                                  liResType.Add(type);
                             }
                             else
                             {
