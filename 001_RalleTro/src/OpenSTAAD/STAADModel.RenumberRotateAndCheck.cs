@@ -47,16 +47,16 @@ namespace RalleTro.OpenSTAAD
             // order before numbering starts.
             steelNode_Column = steelNode_Column.OrderBy(r => ((r.CoordPoint.X - refX).Abs() / tolV).ToInt32())
                         .ThenBy(r => ((r.CoordPoint.Z - refZ).Abs() / tolV).ToInt32())
-                        .ThenBy(r => ((r.CoordPoint.Y - refZ).Abs() / tolV).ToInt32()).ToList();
+                        .ThenBy(r => ((r.CoordPoint.Y - refY).Abs() / tolV).ToInt32()).ToList();
             steelNode_Other = steelNode_Other.OrderBy(r => ((r.CoordPoint.X - refX).Abs() / tolV).ToInt32())
                         .ThenBy(r => ((r.CoordPoint.Z - refZ).Abs() / tolV).ToInt32())
-                        .ThenBy(r => ((r.CoordPoint.Y - refZ).Abs() / tolV).ToInt32()).ToList();
+                        .ThenBy(r => ((r.CoordPoint.Y - refY).Abs() / tolV).ToInt32()).ToList();
 
             // Members are ordered by their first node only, so the end node does not affect a
             // member's new ID.
             steelMembers = steelMembers.OrderBy(r => ((r.SteelNode1.CoordPoint.X - refX).Abs() / tolV).ToInt32())
                         .ThenBy(r => ((r.SteelNode1.CoordPoint.Z - refZ).Abs() / tolV).ToInt32())
-                        .ThenBy(r => ((r.SteelNode1.CoordPoint.Y - refZ).Abs() / tolV).ToInt32()).ToList();
+                        .ThenBy(r => ((r.SteelNode1.CoordPoint.Y - refY).Abs() / tolV).ToInt32()).ToList();
             #endregion
 
             #region 4-1. Renumber Nodes including column
