@@ -179,10 +179,10 @@ namespace RalleTro
                 foreach (StrSteel strS in columns)
                 {
                     SteelNode ndFrm = null, ndTo = null;
+                    double betaDeg = strS.BetaDeg;
 
-                    // The From node is always the lower end. When the ends are swapped, the sign
-                    // of BetaDeg is flipped on the input StrSteel itself, so each call that swaps
-                    // negates it again.
+                    // The From node is always the lower end. When the ends are swapped, the
+                    // member takes the negated BetaDeg; the input StrSteel keeps its own.
                     if(strS.Y2 > strS.Y1)
                     {
                         No += 1;
@@ -197,12 +197,12 @@ namespace RalleTro
                         No += 1;
                         ndFrm = new SteelNode() { No = No, CoordPoint = new System.Windows.Media.Media3D.Point3D(strS.X2, strS.Y2, strS.Z2) };
 
-                        strS.BetaDeg = -strS.BetaDeg;
+                        betaDeg = -strS.BetaDeg;
                     }
                        
                     bool isbyStaad = mdTbl.ModuleOrgin == ModuleOrigins.PerSTAAD;
 
-                    SteelMember3D steelMember3D = new SteelMember3D(mdTbl.NorthDir, strS.ID, strS.Name, strS.Size, ndFrm, ndTo, BeamTypes.Column, strS.BetaDeg, isforRef, isbyStaad, isTransparent);
+                    SteelMember3D steelMember3D = new SteelMember3D(mdTbl.NorthDir, strS.ID, strS.Name, strS.Size, ndFrm, ndTo, BeamTypes.Column, betaDeg, isforRef, isbyStaad, isTransparent);
                     steelMember3Ds.Add(steelMember3D);
                 }
 
@@ -232,12 +232,13 @@ namespace RalleTro
                 foreach (StrSteel strS in beams)
                 {
                     SteelNode ndFrm = null, ndTo = null;
+                    double betaDeg = strS.BetaDeg;
 
                     double dp_x = System.Windows.Media.Media3D.Vector3D.DotProduct(strS.VDir, new System.Windows.Media.Media3D.Vector3D(1, 0, 0));
                     double dp_z = System.Windows.Media.Media3D.Vector3D.DotProduct(strS.VDir, new System.Windows.Media.Media3D.Vector3D(0, 0, 1));
                     // The From node is the end with the smaller X, or the smaller Z when the
-                    // member is parallel to Z. Swapping flips BetaDeg in place, the same as for
-                    // columns.
+                    // member is parallel to Z. Swapping negates the member's BetaDeg, the same
+                    // as for columns.
                     if ((dp_x > 0) || (dp_x == 0 && dp_z > 0))
                     {
                         No += 1;
@@ -251,7 +252,7 @@ namespace RalleTro
                         ndTo = new SteelNode() { No = No, CoordPoint = new System.Windows.Media.Media3D.Point3D(strS.X1, strS.Y1, strS.Z1) };
                         No += 1;
                         ndFrm = new SteelNode() { No = No, CoordPoint = new System.Windows.Media.Media3D.Point3D(strS.X2, strS.Y2, strS.Z2) };
-                        strS.BetaDeg = -strS.BetaDeg;
+                        betaDeg = -strS.BetaDeg;
                     }
 
                     BeamTypes bType = BeamTypes.TBD;
@@ -264,7 +265,7 @@ namespace RalleTro
 
 
                     bool isbyStaad = mdTbl.ModuleOrgin == ModuleOrigins.PerSTAAD;
-                    SteelMember3D steelMember3D = new SteelMember3D(mdTbl.NorthDir, strS.ID, strS.Name, strS.Size, ndFrm, ndTo, bType, strS.BetaDeg, isforRef, isbyStaad, isTransparent);
+                    SteelMember3D steelMember3D = new SteelMember3D(mdTbl.NorthDir, strS.ID, strS.Name, strS.Size, ndFrm, ndTo, bType, betaDeg, isforRef, isbyStaad, isTransparent);
                     steelMember3Ds.Add(steelMember3D);
                 }
             }
