@@ -110,7 +110,7 @@ namespace RalleTro.S_GenM
                         List<int> sUPP_NODEs = new List<int>();
                         if (ISOTYPE == "IDF")
                         {
-                            sUPP_NODEs = SOURCE_TBLs.Where(r => LIB_IDF_CATES.SUPP_CATES.Contains(r.SOUR_CATE)).Select(r => r.SOUR_NODE.Value).Distinct().ToList();
+                            sUPP_NODEs = SOURCE_TBLs.Where(r => LIB_IDF_CATES.SUPP_CATES.Contains(r.SOUR_CATE) && r.SOUR_NODE.HasValue).Select(r => r.SOUR_NODE.Value).Distinct().ToList();
                         }
                         else
                         {
