@@ -321,7 +321,12 @@ namespace SPDFViewer
 						{
 							if (vHeaderH.Length == 0)
 							{
-								retVal.Add(3);
+								if (vDirH.X.Abs() > 0.99)
+									retVal.Add(2);
+								else if (vDirH.Z.Abs() > 0.99)
+									retVal.Add(4);
+								else
+									retVal.Add(item);
 							}
 							else
 							{
