@@ -180,11 +180,11 @@ namespace RalleTro.Steel
         /// </summary>
         public List<System.Windows.Point> ReturnPoly(double betaDeg, bool isForRef, BeamStatuses beamStatus)
         {
-            // The scale factor is built in steps. First the catalogue unit: 1 when unit_Ls is m,
+            // The scale factor is built in steps. First the catalogue unit: 1 when unit_Ls is mm,
             // otherwise 25.4.
-            var _continFac = this.unit_Ls == Tools.Unit_Ls.m ? 1 : 25.4; //unitLs- B
+            var _continFac = this.unit_Ls == Tools.Unit_Ls.mm ? 1 : 25.4; //unitLs- B
             // Next the model length unit: 1 when UNIT_L is mm, otherwise 1/25.4. When neither unit
-            // is mm (section m, model inch), the two steps cancel to 1.
+            // is mm (section inch, model inch), the two steps cancel to 1.
             _continFac *= Tools.EL_PRITERO.UNIT_L == Tools.Unit_Ls.mm ? 1 : 0.03937007874015748; // Ls local to L unit- A
 
             // The GPS scale applies last. A reference outline of a preliminary beam is drawn 10%

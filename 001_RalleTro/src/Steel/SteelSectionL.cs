@@ -403,11 +403,11 @@ namespace RalleTro.Steel
         /// </summary>
         public List<Point> ReturnPoly(double betaDeg,bool isForRef,BeamStatuses beamStatus)
         {
-            // Starting factor: 1 for inch data, 25.4 for everything else. Every catalogue entry is
-            // mm, so catalogue sections start at 25.4.
-            double unit_L = unit_Ls == Unit_Ls.inch ? 1.0 : 25.4; //STAAD Data
-            // Worked number: when the 3D model unit is not mm, 25.4 × 0.03937007874015748 is
-            // 1.0, so a mm section keeps its mm values before the GPS scale.
+            // Starting factor: 1 for mm data, 25.4 for everything else. Every catalogue entry is
+            // mm, so catalogue sections start at 1.
+            double unit_L = unit_Ls == Unit_Ls.mm ? 1.0 : 25.4; //STAAD Data
+            // Worked number: when the 3D model unit is not mm, 1 × 0.03937007874015748 turns a
+            // 100 mm leg into 3.94 before the GPS scale.
             unit_L *= EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748; //PRITERO Data
             // Candidate beams drawn for reference are enlarged by 10%, so a 100 mm leg becomes 110
             // mm before the GPS scale.
