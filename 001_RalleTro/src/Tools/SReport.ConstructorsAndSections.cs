@@ -375,9 +375,9 @@ namespace RalleTro.Tools
         /// </summary>
         private void _ReturnGEFNodes(System.Collections.Generic.List<int> gEFNodes)
         {
-            gEFNodes = CII_RIGID_TBLs.Where(r => r.RIGI_REF_NODE != 0).Select(r => r.RIGI_REF_NODE)
+            gEFNodes.AddRange(CII_RIGID_TBLs.Where(r => r.RIGI_REF_NODE != 0).Select(r => r.RIGI_REF_NODE)
                 .Union(CII_REST_TBLs.Where(r => r.REST_TYPE_S2 == "LIM").Select(r => r.REST_NODE))
-                .Distinct().ToList();
+                .Distinct());
         }
 
         /// <summary>
@@ -387,11 +387,11 @@ namespace RalleTro.Tools
         /// </summary>
         private void _ReturnDISNodes(System.Collections.Generic.List<int> dISNodes)
         {
-            dISNodes = CII_BEND_TBLs.Where(r => r.BEND_NODE1 > 0).Select(r => r.BEND_NODE1)
+            dISNodes.AddRange(CII_BEND_TBLs.Where(r => r.BEND_NODE1 > 0).Select(r => r.BEND_NODE1)
                     .Union(CII_BEND_TBLs.Where(r => r.BEND_NODE2 > 0).Select(r => r.BEND_NODE2))
                     .Union(CII_BEND_TBLs.Where(r => r.BEND_NODE3 > 0).Select(r => r.BEND_NODE3))
                     .Union(CII_REST_TBLs.Where(r => r.REST_NODE > 0).Select(r => r.REST_NODE))
-                    .Distinct().ToList();
+                    .Distinct());
 
             // A node is added as an end node when no other element starts at it. After the
             // Distinct above, these additions can repeat nodes already in the list.
