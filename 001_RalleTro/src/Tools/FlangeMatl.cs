@@ -401,8 +401,8 @@ namespace RalleTro.Tools
                 FlangeMatl FMatl = new FlangeMatl()
                 {
                     ID = -175,
-                    FMatlDesc = FMatlDescs.A182_F91,
-                    FMatlDescYS = FMatlDescs.A182_F91,
+                    FMatlDesc = FMatlDescs.A350_LF3,
+                    FMatlDescYS = FMatlDescs.A350_LF3,
                     SNo = "A350",
                     Grade = "LF3",
                     Class = "",
