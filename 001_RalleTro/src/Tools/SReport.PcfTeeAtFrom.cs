@@ -404,7 +404,7 @@ namespace RalleTro.Tools
                     {
                         nn_1 = eL_TBL1.EL_FROM;
                         CII_COOR_TBL cOOR_TBL = (from r in PCF_COOR_TBLs
-                                                 where r.COOR_NODE == eL_TBL1.EL_TO
+                                                 where r.COOR_NODE == eL_TBL1.EL_FROM
                                                  select r).First();
                         p1 = new Point3D(cOOR_TBL.COOR_X, cOOR_TBL.COOR_Y, cOOR_TBL.COOR_Z);
                     }
@@ -412,7 +412,7 @@ namespace RalleTro.Tools
                     {
                         nn_1 = eL_TBL1.EL_TO;
                         CII_COOR_TBL cOOR_TBL = (from r in PCF_COOR_TBLs
-                                                 where r.COOR_NODE == eL_TBL1.EL_FROM
+                                                 where r.COOR_NODE == eL_TBL1.EL_TO
                                                  select r).First();
                         p1 = new Point3D(cOOR_TBL.COOR_X, cOOR_TBL.COOR_Y, cOOR_TBL.COOR_Z);
                     }
