@@ -1437,10 +1437,10 @@ select new
 
 
             // Each gasket element not yet absorbed is merged into its neighbours. The first pass
-            // considers any shared end; the second pass below considers every case except to-to.
-            // Absorbed neighbours are marked with EL_REF_GASKET = 1.
+            // considers any shared end with a later element; the second pass below considers
+            // every case except to-to. Merged gaskets are marked with EL_REF_GASKET = 1.
             var R12 = (from a in (from a in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "GASK" && r.EL_REF_GASKET == 0)
-                                  from b in CII_EL_TBLs.Where(b => (a.EL_FROM == b.EL_FROM || a.EL_FROM == b.EL_TO || a.EL_TO == b.EL_FROM || a.EL_TO == b.EL_TO)
+                                  from b in CII_EL_TBLs.Where(b => a.EL_ID < b.EL_ID && (a.EL_FROM == b.EL_FROM || a.EL_FROM == b.EL_TO || a.EL_TO == b.EL_FROM || a.EL_TO == b.EL_TO)
                                  && !(a.EL_FROM == b.EL_FROM && a.EL_FROM == b.EL_TO && a.EL_TO == b.EL_FROM && a.EL_TO == b.EL_TO))
                                   orderby a.EL_ID
                                   select new
@@ -1486,8 +1486,8 @@ select new
 
                     eL_ID = r1_4.r1;
 
-                    // When the neighbour ends where the gasket starts, the gasket is extended back
-                    // to the neighbour's start and the deltas are added. When the neighbour shares
+                    // When the neighbour ends where the gasket starts, the neighbour is extended
+                    // over the gasket to its end and the deltas are added. When the neighbour shares
                     // the same end node, it runs opposite, so its delta is subtracted.
                     if (r1_4.r2T == r1_4.r1F)
                     {
@@ -1528,7 +1528,7 @@ select new
 
                     }
 
-                    var q1 = CII_EL_TBLs.Where(r => r.EL_ID == r1_4.r1);
+                    var q1 = CII_EL_TBLs.Where(r => r.EL_ID == r1_4.r2);
 
                     foreach (var r in q1)
                     {
@@ -1540,7 +1540,7 @@ select new
                     }
 
                     var tbl1 = (from r in CII_EL_TBLs
-                                where r.EL_ID == r1_4.r2
+                                where r.EL_ID == r1_4.r1
                                 select r).FirstOrDefault();
 
                     if (tbl1 != null)
@@ -1638,7 +1638,7 @@ select new
 
                     }
 
-                    var tbk4 = CII_EL_TBLs.Where(r => r.EL_ID == r1_4.r1);
+                    var tbk4 = CII_EL_TBLs.Where(r => r.EL_ID == r1_4.r2);
 
                     foreach (var r in tbk4)
                     {
@@ -1649,7 +1649,7 @@ select new
                         r.EL_DZ = dz;
                     }
 
-                    var tbl1 = CII_EL_TBLs.Where(r => r.EL_ID == r1_4.r2).FirstOrDefault();
+                    var tbl1 = CII_EL_TBLs.Where(r => r.EL_ID == r1_4.r1).FirstOrDefault();
 
                     if (tbl1 != null)
                     {
