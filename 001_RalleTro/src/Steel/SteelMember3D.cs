@@ -210,7 +210,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -223,7 +223,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -236,7 +236,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.a * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                            beams.SecHeight = S.a * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -249,7 +249,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                            beams.SecHeight = S.H * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -283,7 +283,7 @@ namespace RalleTro.Steel
                         beams.IsSecDB = isInDB;
                         if (S != null)
                         {
-                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * (isWT?0.5:1);
+                            beams.SecHeight = S.d * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * (isWT?0.5:1);
                             beams.MemberStandard = S.MemberStandard;
                         }
                     }
@@ -320,14 +320,14 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
+                    hight = S.d * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
                     // This W branch halves depth from the IsWT property. The H branch derives
                     // tee-ness from the name instead.
                     if (this.IsWT)
                         hight *= 0.5;
                     // Here length is the larger of depth and flange width, in scene units (times
                     // GPS). It only sets how far the label sits from the member (0.6 * length).
-                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
+                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsWT, this.IsForRef, this.BeamStatus );
                     memberStandard = S.MemberStandard;
                 }
@@ -338,8 +338,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
-                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.d * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
+                    length = Math.Max(S.d, S.bf) * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -350,8 +350,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.a * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
-                    length = Math.Max(S.a, S.b) * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.a * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
+                    length = Math.Max(S.a, S.b) * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -362,8 +362,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748);
-                    length = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.H * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748);
+                    length = S.H * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -391,8 +391,8 @@ namespace RalleTro.Steel
                 this.IsSecDB = isInDB;
                 if (S != null)
                 {
-                    hight = S.d * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * (isWT ? 0.5 : 1);
-                    length = S.bf * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
+                    hight = S.d * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * (isWT ? 0.5 : 1);
+                    length = S.bf * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                     outline2D = S.ReturnPoly(this.BetaDeg, isWT, this.IsForRef, this.BeamStatus);
                     memberStandard = S.MemberStandard;
                 }
@@ -415,7 +415,7 @@ namespace RalleTro.Steel
             {
                 var S = SteelSectionHSS.Lookup("HSST152X152X6.4", out bool isInDB);
                 hight = S.H;
-                length = S.H * (S.unit_Ls == Unit_Ls.inch ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.inch ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
+                length = S.H * (S.unit_Ls == Unit_Ls.mm ? 1 : 25.4) * (RalleTro.Tools.EL_PRITERO.UNIT_L == Unit_Ls.mm ? 1 : 0.03937007874015748) * RalleTro.Tools.EL_PRITERO.GPS;
                 outline2D = S.ReturnPoly(this.BetaDeg, this.IsForRef, this.BeamStatus);
                 this.IsSecDB = false;
             }
