@@ -138,10 +138,9 @@ namespace S_Report
                     }
                     foreach (ORI_REST_TBL ORIsupport in newSupports)
                     {
-                        // Each drawing support takes the nearest model node below 300 that has no
-                        // restraint in the model. If there are no coordinate rows at all,
-                        // REST_NODE is set to 0.
-                        var res_1 = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE < 300 && !sReport.CII_REST_TBLs.Select(g => g.REST_NODE).Contains(r.COOR_NODE))
+                        // Each drawing support takes the nearest model node below 300. If there
+                        // are no coordinate rows at all, REST_NODE is set to 0.
+                        var res_1 = sReport.CII_COOR_TBLs.Where(r => r.COOR_NODE < 300)
                             .OrderBy(r => r.Distance_To(ORIsupport.REST_X, ORIsupport.REST_Y, ORIsupport.REST_Z)).FirstOrDefault();
                         if (res_1 != null) ORIsupport.REST_NODE = res_1.COOR_NODE; else ORIsupport.REST_NODE = 0;
                     }
@@ -324,7 +323,7 @@ namespace S_Report
                     //Finding Removed Supports;
                     var removedSupports = sPDF.sGenM.ORI_REST_TBLs.Where(r => !r.REST_TYPEs.Contains(1));
                     // Each drawing support without type 1 is reported under its nearest node below
-                    // 300. Here, unlike the earlier match, restrained nodes are included.
+                    // 300.
                     foreach (ORI_REST_TBL ORIsupport in removedSupports)
                     {
                         int nodeID = 0;
