@@ -102,11 +102,9 @@ namespace S_Report {
                 }
             }
             lblStressedBy.Text = sPDF.StressedBy;
-            // This overwrites Date_Stress on the passed object with the current time. Showing the
-            // title block therefore changes sPDF, and the printed date is always the day it was
-            // shown.
-            sPDF.Date_Stress = System.DateTime.Now;
-            lblStressedDate.Text = sPDF.Date_Stress.ToString("yyyy-MM-dd");
+            // The printed date is the day the title block is shown; Date_Stress on the passed
+            // object is left as recorded.
+            lblStressedDate.Text = System.DateTime.Now.ToString("yyyy-MM-dd");
             lblStressFile.Text = sPDF.STRESSFILE;
         }
 
