@@ -329,9 +329,9 @@ namespace S_Gen
                         if (nozzle.NOZ_TBL.EQ_NOZ_SHELL_JUNCTION)
                         {
                             Segment RefSegment = sGen.Segments.Where(r => r.SEGM_ID == EXIST_SEGM_ID).FirstOrDefault();
-                            SEGM_MEMO = RefSegment.SEGM_TBL.SEGM_MEMO;
                             if (RefSegment != null)
                             {
+                                SEGM_MEMO = RefSegment.SEGM_TBL.SEGM_MEMO;
                                 // IN nodes are appended to the end of the existing memo, and OUT
                                 // nodes are prepended with a leading dash. This keeps the memo
                                 // ordered along the flow direction.
