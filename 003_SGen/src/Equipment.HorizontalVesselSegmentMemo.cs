@@ -38,10 +38,10 @@ namespace S_Gen
 
 
             // Tolerance for treating two positions as the same node, compared with a strict "<"
-            // throughout. Lengths in mm use 0 and other units use 3.20.
-            if (UNIT_L == Unit_Ls.mm)
+            // throughout: 32/254 ≈ 0.126 (3.2 mm) in inch models and 3.20 otherwise.
+            if (UNIT_L == Unit_Ls.inch)
             {
-                sAME_RECON_VAL = 0;
+                sAME_RECON_VAL = 32.0 / 254.0;
             }
             else
             {
