@@ -21,7 +21,7 @@ namespace S_Gen
             List<string> NodeList = new List<string>();
 
             double TOLE = 0;
-            if (EL_PRITERO.UNIT_L == Unit_Ls.m) TOLE = 0.12598425196850396; else TOLE = 3.2;
+            if (EL_PRITERO.UNIT_L == Unit_Ls.inch) TOLE = 0.12598425196850396; else TOLE = 3.2;
             double dX = 0;     //X 방향 낙차
             double dY = 0;    //Y 방향 낙차
             double dZ = 0;     //Z 방향 낙차
