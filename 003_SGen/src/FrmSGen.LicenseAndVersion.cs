@@ -68,9 +68,13 @@ namespace S_Gen
                 {
                     strFolder = dlg.FileName;
                 }
+                else
+                {
+                    // A cancelled dialog ends the command and leaves the text box and the config
+                    // as they were.
+                    return;
+                }
 
-                // When the dialog is cancelled, strFolder keeps the previous value, which comes
-                // from the text box on the first pass, and that folder is tested instead.
                 if (strFolder != "")
                 {
                     // we have the folder.
