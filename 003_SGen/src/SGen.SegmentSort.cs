@@ -465,9 +465,9 @@ namespace S_Gen
                     {
                         Len = Len + 1;
                         var rrsg1 = (from r1 in REF_SEGM_TBLs where r1.SEGM_ID == r.SGMID1 select r1).FirstOrDefault();
-                        if (rrsg1 != null) { rrsg1.SEGM_SORT = r.SEGMSORT1; }
+                        if (rrsg1 != null) { rrsg1.SEGM_SORT = r.SEGMSORT2; }
                         var rrsg2 = (from r1 in REF_SEGM_TBLs where r1.SEGM_ID == r.SGMID2 select r1).FirstOrDefault();
-                        if (rrsg2 != null) { rrsg2.SEGM_SORT = r.SEGMSORT2; }
+                        if (rrsg2 != null) { rrsg2.SEGM_SORT = r.SEGMSORT1; }
                         j = 0;
                         break;
                     }
