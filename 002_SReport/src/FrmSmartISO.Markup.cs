@@ -35,9 +35,8 @@ namespace S_Report
                 {
                     // See what kind of hit we've got.
                     MouseHitType = SetHitType(SelectedImageDetail, Mouse.GetPosition(canvasDetail));
-                    // SelectedBorderDetail is only filled in by SetBordernTextLocation or the
-                    // add/edit/delete handlers. It may still point at the last image handled, or
-                    // be null, when the mouse is over a different image.
+                    // GetHitImageDetail has just set SelectedBorderDetail to the border of the
+                    // image under the mouse.
                     SelectedBorderDetail.BorderBrush = Brushes.Yellow;
                 }
                 else
