@@ -1477,8 +1477,8 @@ public partial class FrmOptions
         var boolFindOk = false;
         var iTest = 0;
         tmpPath = txtDFolder_MDB.Text.Trim();
-        // Repeats until a writable folder is confirmed. If the picker is cancelled, the previous
-        // path is tested again, so a writable previous folder ends the loop.
+        // Repeats until a writable folder is confirmed. A cancelled picker ends the command and
+        // leaves the text box and the config as they were.
         do
         {
             var fldDlg = new CommonOpenFileDialog();
@@ -1497,6 +1497,8 @@ public partial class FrmOptions
 
             if (fldDlg.ShowDialog() == CommonFileDialogResult.Ok)
                 tmpPath = fldDlg.FileName;
+            else
+                return;
 
 
             if (tmpPath != "")
