@@ -435,10 +435,13 @@ namespace S_Gen
                 {
                     fname = FileOpenDlg.FileName;
                 }
+                else
+                {
+                    // A cancelled dialog ends the command and leaves the text box and the config
+                    // as they were.
+                    return;
+                }
 
-                // A cancelled dialog keeps the previous fname. If that is a non-empty, writable
-                // path the loop ends with it; if it is empty the loop shows the dialog again, so
-                // the user has no way to back out.
                 if (fname != "")
                 {
                     if (fname.Right(1) == "\\") { fname = fname.Left(fname.Length - 1); }
