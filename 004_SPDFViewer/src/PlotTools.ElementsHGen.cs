@@ -139,8 +139,8 @@ namespace SPDFViewer
                                 {
                                     _r1.RIGI_REF_CONN,
                                     _r1.RIGI_REF_NODE,
-                                    FThk = (double)_r2.RB_REF1 * conv_to_mm,
-                                    DIA3 = (double)_r2.RB_REF3 * conv_to_mm
+                                    FThk = (double)_r2.RB_REF3 * conv_to_mm,
+                                    DIA3 = (double)_r2.RB_REF1 * conv_to_mm
                                 }).FirstOrDefault();
                             if (anon != null)
                             {
