@@ -857,7 +857,6 @@ namespace RalleTro
             var fName = (Path.GetFileName(path_ModuleTable).ToUpper());
             switch (Path.GetExtension(path_ModuleTable).ToUpper())
             {
-                case ".XLS":
                 case ".XLSM":
                 case ".XLSX":
                     ReadModuleDefineTable_Default(path_ModuleTable, moduleDefineTables);
