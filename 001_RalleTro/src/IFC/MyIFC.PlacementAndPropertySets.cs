@@ -39,11 +39,12 @@ namespace RalleTro.IFC
         //vertical body
         public static IfcLocalPlacement CreateLocalPlacement(this IfcStore model, XYZ point, IfcObjectPlacement relTo, XYZ direction, XYZ northDir, bool isSupport)
         {
-            // The placement always sits at the local origin; the point argument is not read here,
-            // and relTo and northDir are not read either.
-            var localPoint = model.Instances.New<IfcCartesianPoint>(c => c.SetXYZ(0, 0, 0));
+            // The placement sits at point, relative to relTo; direction and northDir are not read.
+            var localPoint = model.Instances.New<IfcCartesianPoint>(c => c.SetXYZ(point.X, point.Y, point.Z));
 
             var localPlacement = model.Instances.New<IfcLocalPlacement>(m =>
+            {
+                m.PlacementRelTo = relTo;
                 m.RelativePlacement = model.Instances.New<IfcAxis2Placement3D>(p =>
                 {
                     p.Location = localPoint;
@@ -51,8 +52,8 @@ namespace RalleTro.IFC
                     // bodies take +Y, which turns the body a quarter turn about Z.
                     p.Axis = model.Instances.New<IfcDirection>(d => d.SetXYZ(0, 0, 1));
                     p.RefDirection = isSupport ? model.Instances.New<IfcDirection>(d => d.SetXYZ(1, 0, 0)) : model.Instances.New<IfcDirection>(d => d.SetXYZ(0, 1, 0));
-                })
-            );
+                });
+            });
 
             return localPlacement;
 
