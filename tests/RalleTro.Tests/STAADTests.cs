@@ -38,6 +38,8 @@ namespace RalleTro.Tests
         [InlineData("LOAD 5", false)]
         [InlineData("*REF NODE 12", true)]
         [InlineData("END DEFINE REFERENCE LOADS", true)]
+        [InlineData("LOAD COMB 101 DEAD + WIND", true)]
+        [InlineData("PERFORM ANALYSIS", true)]
         public void NewLoadCaseStartsAtANumberedTitledLoadOrAReferenceMark(string line, bool isStart)
         {
             Assert.Equal(isStart, STAAD_SOURCE_TBL.IsNewLoadCaseStart(line));

@@ -21,11 +21,13 @@ namespace RalleTro.OpenSTAAD {
         static readonly Regex newLoadCasetarter = new Regex(@"^LOAD\s+(?:R?\d+)\s+\S(?:.*\S)?$",RegexOptions.Compiled | RegexOptions.CultureInvariant);
 
         /// <summary>
-        /// Upper-casing first makes the pattern and the prefix checks case-insensitive.
+        /// Upper-casing first makes the pattern and the prefix checks case-insensitive. A load
+        /// combination or an analysis command also ends the case before it.
         /// </summary>
         public static bool IsNewLoadCaseStart(string input) {
             input = input.ToUpper();
             return newLoadCasetarter.IsMatch(input)
+                    || input.StartsWith("LOAD COMB") || input.StartsWith("PERFORM") || input.StartsWith("PDELTA")
                     || input.StartsWith("END DEFINE REFERENCE LOADS")
                     || input.StartsWith("*REF NODE");
         }
