@@ -706,10 +706,11 @@ namespace RalleTro.OpenSTAAD
             if (model.RefNode == null)
             {
                 // The fallback uses the joint nearest the minimum X, Y and Z corner of all column
-                // ends. Min() throws if no member is a column.
+                // ends, or of all joints when no member is a column.
                 var minNode = model.Members.Where(r => r.BeamType == BeamTypes.Column).Select(r => r.SteelNode1).Union(model.Members.Where(r => r.BeamType == BeamTypes.Column).Select(r => r.SteelNode2));
+                if (!minNode.Any()) minNode = model.Nodes;
                 
-                Point3D pointRef = new Point3D(minNode.Min(r => r.CoordPoint.X), minNode.Min(r => r.CoordPoint.Y), minNode.Min(r => r.CoordPoint.Z)); //all columns
+                Point3D pointRef = new Point3D(minNode.Min(r => r.CoordPoint.X), minNode.Min(r => r.CoordPoint.Y), minNode.Min(r => r.CoordPoint.Z)); //all columns, or all joints
 
                 model.RefNode = model.Nodes.OrderBy(r => r.CoordPoint.DistanceTo(pointRef)).First();
             }
