@@ -68,7 +68,8 @@ namespace RalleTro
 			{
 
 				BitmapImage bitmap = new BitmapImage();
-				_img = await PageToBitmapAsync(page);
+				// The page is decoded into the caller's image so the result is visible to it.
+				await PageToBitmapAsync(page, _img);
 				
 				
 			}
@@ -90,9 +91,10 @@ namespace RalleTro
 
 		}
 
-		public static async Task<BitmapImage> PageToBitmapAsync(PdfPage page)
+		// Decodes into bitmapImage when one is given, otherwise into a new image.
+		public static async Task<BitmapImage> PageToBitmapAsync(PdfPage page, BitmapImage bitmapImage = null)
 		{
-			BitmapImage bitmapImage = new BitmapImage();
+			bitmapImage = bitmapImage ?? new BitmapImage();
 			using (var stream = new InMemoryRandomAccessStream())
 			{
 				PdfPageRenderOptions options = new PdfPageRenderOptions();
