@@ -270,10 +270,9 @@ namespace RalleTro.S_GenM
                 }
             }
 
-            // Supports still without a member number are examined here. The pipe query depends
-            // only on whether a type 1 support sits at the node, not on the node's own
-            // coordinates. So one or two matches means there are at most two pipe elements in
-            // total.
+            // Supports still without a member number are examined here. The pipe query takes the
+            // pipe elements that start at the support's node and have coordinates at both ends.
+            // One or two such pipes attach the support to the first one.
             var eL2 = REF_REST_TBLs.Where(r => r.REST_MCOMP_NO == 0)
                 .Select(r => new { r.REST_NODE, r.REST_REF_FID }).Distinct()
             ;
@@ -289,7 +288,7 @@ namespace RalleTro.S_GenM
                  from r1 in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "PIPE")
                  join r2_1 in CII_COOR_TBLs on r1.EL_FROM equals r2_1.COOR_NODE
                  join r3 in CII_COOR_TBLs on r1.EL_TO equals r3.COOR_NODE
-                 where REF_REST_TBLs.Any(rr4 => rr4.REST_NODE == r2.REST_NODE && rr4.REST_MCOMP_TYPE == 1)
+                 where r1.EL_FROM == r2.REST_NODE
                  select new { r1.EL_REF_COMP_NO };
 
                 if (cc3.Count() == 1 || cc3.Count() == 2)
@@ -324,10 +323,10 @@ namespace RalleTro.S_GenM
                  from r1 in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "PIPE")
                  join r2_1 in CII_COOR_TBLs on r1.EL_FROM equals r2_1.COOR_NODE
                  join r3 in CII_COOR_TBLs on r1.EL_TO equals r3.COOR_NODE
-                 where REF_REST_TBLs.Any(rr5 => rr5.REST_NODE == r4.REST_NODE && rr5.REST_MCOMP_TYPE == 11)
+                 where r1.EL_FROM == r4.REST_NODE
                  select new { r1.EL_REF_COMP_NO, r1.EL_ID, r1.EL_FROM, r1.EL_TO };
 
-                // Same element-count rule as above, applied to type 11 nodes. The neighbours at
+                // Same element-count rule as above, for supports still unattached. The neighbours at
                 // each end of the first pipe decide where the support goes. It moves to the FROM
                 // node when that end's neighbour diameter is larger, and to the TO node otherwise.
                 // Both values start at -1, so a missing neighbour never wins.
