@@ -69,8 +69,8 @@ namespace RalleTro.Tools
             {
                 // Elements ending at the node that are perpendicular (|cos| < 0.1) to some element
                 // with a lower EL_REF_SORT. The cross join can list an id more than once. The
-                // first id becomes leg 1, the element itself leg 3, and the first id other than
-                // eL_ID leg 2.
+                // first id becomes leg 1, the first id that differs from it leg 2, and the element
+                // itself leg 3.
                 rs1_1 = from r1 in PCF_EL_TBLs
                         where r1.EL_REF_PSIZE > 0.01 && r1.EL_TO == tEENode
                         from r2 in PCF_EL_TBLs
@@ -86,7 +86,7 @@ namespace RalleTro.Tools
                            select r).First();
                 eL_TBL2 = (from r in PCF_EL_TBLs
                            where r.EL_ID == (from r1 in rs1_1
-                                             where r1 != eL_TBL3.EL_ID
+                                             where r1 != eL_TBL1.EL_ID
                                              select r1).First()
                            select r).First();
             }
