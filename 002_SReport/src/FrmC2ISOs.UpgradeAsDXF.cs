@@ -458,12 +458,13 @@ namespace S_Report
 							}
 						}
 					}
-					// Tags for slots that were never filled are blanked. The loop starts at nn,
-					// which re-blanks the last filled slot's already-replaced tags and has no
-					// effect on them. It stops at 4 because four slots are the most used.
-					if (nn < 4)
+					// Tags still left in slots 1 to 4 are blanked: those of slots that were never
+					// filled, and an empty NPS or schedule that a filled slot left in place. The
+					// replaced tags of filled slots are gone, so this has no effect on them. It
+					// stops at 4 because four slots are the most used.
+					if (nn <= 4)
 					{
-						for (var mm = nn; mm <= 4; mm++)
+						for (var mm = 1; mm <= 4; mm++)
 						{
 							lString = lString.Replace("[NPS" + mm + "]", "");
 

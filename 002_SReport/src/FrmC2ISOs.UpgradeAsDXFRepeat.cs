@@ -262,7 +262,7 @@ namespace S_Report
                                     full_Line_nos.Add(ans.LINE_NOs[jj]);
                                     tmpStr = _s_LINE_SPEC_TBL.NPS;
                                     // Skipped when the NPS is empty. The tag then stays for the
-                                    // trailing clear, which only reaches slots from ii upward.
+                                    // trailing clear.
                                     if (tmpStr != "") lString = lString.Replace("[NPS" + ii.ToString() + "]", tmpStr);
 
                                     lString = lString.Replace("[LINE_AREA" + ii.ToString() + "]", _s_LINE_SPEC_TBL.UNIT);
@@ -458,13 +458,13 @@ namespace S_Report
                             lString = lString.Replace("[TEST_FL" + ii.ToString() + "]", "");
                         }
                     }
-                    // Clears the tags of every slot from ii up to 4 that no line filled. Slot ii
-                    // itself was already filled, so replacing it again changes nothing. For
-                    // example, two filled lines leave slots 3 and 4 blank. With no lines, ii is 0
-                    // and the "0" tags are cleared as well.
-                    if (ii < 4)
+                    // Clears the tags still left in slots 1 to 4: every tag of a slot that no line
+                    // filled, and an empty NPS or schedule that a filled slot left in place. The
+                    // replaced tags of filled slots are gone, so clearing them changes nothing. For
+                    // example, two filled lines leave slots 3 and 4 blank.
+                    if (ii <= 4)
                     {
-                        for (jj = ii; jj <= 4; jj++)
+                        for (jj = 1; jj <= 4; jj++)
                         {
                             lString = lString.Replace("[NPS" + jj.ToString() + "]", "");
 

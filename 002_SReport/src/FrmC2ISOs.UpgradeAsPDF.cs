@@ -326,9 +326,9 @@ namespace S_Report
                                                                      
 
                                     l_Value = line.NPS;
-                                    // NPS is added only when the spec row has a value; otherwise
-                                    // that slot's NPS placeholder is not in the dictionary.
-                                    if (l_Value != "") tagglvalues.Add("[NPS" + CounterRsw.ToString() + "]", l_Value);
+                                    // An empty NPS in the spec row blanks that slot's NPS
+                                    // placeholder.
+                                    tagglvalues.Add("[NPS" + CounterRsw.ToString() + "]", l_Value);
 
                                     tagglvalues.Add("[L_AREA" + CounterRsw.ToString() + "]", line.UNIT);
 

@@ -268,9 +268,9 @@ namespace S_Report
                                 countNODRAG++;
                                 checkDuplicatedString.Add(c2ISO.LINE_NOs[i]);
                                 s = dt.NPS;
-                                // An empty NPS from the spec table adds no key, so that
-                                // placeholder is left as it is in the drawing.
-                                if (s != "") dic_Upgrade.Add("[NPS" + countNODRAG.ToString() + "]", s);
+                                // An empty NPS from the spec table blanks that placeholder in
+                                // the drawing.
+                                dic_Upgrade.Add("[NPS" + countNODRAG.ToString() + "]", s);
                                 dic_Upgrade.Add("[L_AREA" + countNODRAG.ToString() + "]", dt.UNIT);
                                 dic_Upgrade.Add("[L_NO" + countNODRAG.ToString() + "]", c2ISO.LINE_NOs[i].Replace('^', '-'));
                                 dic_Upgrade.Add("[L_CLASS" + countNODRAG.ToString() + "]", dt.CLASS);
