@@ -322,14 +322,14 @@ namespace S_Report
                     }
                     //Finding Removed Supports;
                     var removedSupports = sPDF.sGenM.ORI_REST_TBLs.Where(r => !r.REST_TYPEs.Contains(1));
-                    // Each drawing support without type 1 is reported under its nearest node below
-                    // 300.
+                    // A drawing support without type 1 is reported as removed under its nearest
+                    // node below 300 when the model has no support at that node (sNODEs).
                     foreach (ORI_REST_TBL ORIsupport in removedSupports)
                     {
                         int nodeID = 0;
                         var res_1 = sReport.CII_COOR_TBLs.Where(r=>r.COOR_NODE < 300)
                             .OrderBy(r => r.Distance_To(ORIsupport.REST_X, ORIsupport.REST_Y, ORIsupport.REST_Z)).FirstOrDefault();
-                        if (res_1 != null)
+                        if (res_1 != null && !sNODEs.Contains(res_1.COOR_NODE))
                         {
                             nodeID = res_1.COOR_NODE;
                             msgs.Add(string.Format("● Node[{0}]: support removed.", nodeID));
