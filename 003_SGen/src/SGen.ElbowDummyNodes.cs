@@ -120,9 +120,9 @@ namespace S_Gen
                 eL_ID = 0; dUM_NODE_REF = eLBOW_NODE;
                 vx = qres.vx; vz = qres.vz  ; tOWARD = true;eL_ID= qres.eL_ID;
                 // Tangent offset (R + l)·tan(θ/2) along the incoming direction. Example: R = 300,
-                // θ = 90, l = 1 gives 301·tan 45° = 301. dy stays 0, so only the X and Z parts are
-                // set.
+                // θ = 90, l = 1 gives 301·tan 45° = 301, split into its X, Y and Z parts.
                 dx = (qres.bEND_R + l) * Math.Tan(qres.bEND_DEG / 2 * pi / 180) * vx;
+                dy = (qres.bEND_R + l) * Math.Tan(qres.bEND_DEG / 2 * pi / 180) * qres.vy;
                 dz = (qres.bEND_R + l) * Math.Tan(qres.bEND_DEG / 2 * pi / 180) * vz;              
                 if (eL_ID > 0)
                 {
