@@ -159,9 +159,9 @@ namespace S_Gen
               r5.REDU_REF_DIA1 = psize1.PSize_NPS().OD(EL_PRITERO.UNIT_L).Val();
             }
 
-            // When several elements share these end nodes, the one with the thinnest wall gives
-            // the second-end diameter, thickness and schedule.
-            var a = CII_EL_TBLs.Where(r => r.EL_FROM == r2_1.EL_FROM && r.EL_TO == r2_1.EL_TO).OrderBy(r => r.EL_THK).Select(r => new { r.EL_REF_PSIZE, r.EL_OD, r.EL_REF_PSCH, r.EL_THK }).FirstOrDefault();
+            // The pipe leaving the reducer's to-node gives the second-end diameter, thickness and
+            // schedule; when several leave it, the one with the thinnest wall.
+            var a = CII_EL_TBLs.Where(r => r.EL_FROM == r2_1.EL_TO).OrderBy(r => r.EL_THK).Select(r => new { r.EL_REF_PSIZE, r.EL_OD, r.EL_REF_PSCH, r.EL_THK }).FirstOrDefault();
 
             if (a != null)
             {
