@@ -152,14 +152,14 @@ namespace S_Gen
                             if (sPDF != null)
                             {
                                 sPDF.ReNameTo(txtSketchDes);
-                                // FILE_NAME must be refreshed before the lookup below, because the
-                                // reference row is matched by the new name.
-                                this.FILE_NAME = sPDF.Name_sPDF;
+                                // The reference row still carries the old name, so it is looked
+                                // up before FILE_NAME is refreshed.
                                 var currentSPDF = sGen.REF_FILES_TBLs.Where(r => r.FILE_NAME.ToUpper() == FILE_NAME.ToUpper()).FirstOrDefault();
                                 if (currentSPDF != null)
                                 {
                                     currentSPDF.FILE_PATH = txtSketchDes;
                                 }
+                                this.FILE_NAME = sPDF.Name_sPDF;
                             }
                             // Reached only after a successful move. On failure the path keeps
                             // pointing at the old file.
