@@ -107,7 +107,7 @@ namespace SPDFViewer
                         // The from-list is reversed without re-adding its first entry, so [a,b,c]
                         // becomes [c,b,a] and index 0 holds the last match.
                         if (_CII_COOR_TBLs_from != null) { _CII_COOR_TBLs_from.Reverse(); } else { _CII_COOR_TBLs_from = new List<CII_COOR_TBL>(); }
-                        if (EL_PRITERO_from == null && _CII_COOR_TBLs_from != null)
+                        if (EL_PRITERO_from == null && _CII_COOR_TBLs_from != null && _CII_COOR_TBLs_from.Count > 0)
                         {
                             EL_PRITERO_from = new EL_PRITERO(sCalc.SPDF, _CII_COOR_TBLs_from[0], 1);
                         }
@@ -129,7 +129,7 @@ namespace SPDFViewer
                         if (_CII_COOR_TBLs_to != null && _CII_COOR_TBLs_from != null && EL_PRITERO_to != null && EL_PRITERO_from != null)
                         {
                             //from connected to start node of this element.
-                            if (_CII_COOR_TBLs_from[0].p2 != null) EL_PRITERO_to.CII.p1 = _CII_COOR_TBLs_from[0].p2;
+                            if (_CII_COOR_TBLs_from.Count > 0 && _CII_COOR_TBLs_from[0].p2 != null) EL_PRITERO_to.CII.p1 = _CII_COOR_TBLs_from[0].p2;
                             EL_PRITERO_to.CII.p2 = r1.CII_COOR_TBLs[0].p2;
                             if (sCalc.forceEnvelopB31_1 != null)
                             {
