@@ -68,7 +68,7 @@ namespace SPDFViewer
                     // Appending the first entry and then reversing keeps that entry at index 0 and
                     // walks the rest backwards. For example, [a,b,c] becomes [a,b,c,a], then
                     // [a,c,b,a].
-                    if (_CII_COOR_TBLs_to != null)
+                    if (_CII_COOR_TBLs_to != null && _CII_COOR_TBLs_to.Count > 0)
                     {
                         _CII_COOR_TBLs_to.Add(_CII_COOR_TBLs_to[0]);
                         _CII_COOR_TBLs_to.Reverse();
@@ -82,7 +82,7 @@ namespace SPDFViewer
                         }
                     }
 
-                    if (EL_PRITERO_to == null && _CII_COOR_TBLs_to != null)
+                    if (EL_PRITERO_to == null && _CII_COOR_TBLs_to != null && _CII_COOR_TBLs_to.Count > 0)
                     {
                         EL_PRITERO_to = new EL_PRITERO(r1.SPDF, _CII_COOR_TBLs_to[0], 1);
                     }
