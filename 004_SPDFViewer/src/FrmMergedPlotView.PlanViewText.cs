@@ -192,9 +192,9 @@ namespace SPDFViewer
                     MainViewPort.Children.Add(L.T_V3D);
                 }
 
-                // The check looks for Beam members, but the labels below are made only for
-                // Main_Beam members whose two end nodes both lie inside the work box.
-                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.TransBeam).Count() > 0)
+                // The labels are made only for main (LongiBeam) members whose two end nodes both
+                // lie inside the work box.
+                if (SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam).Count() > 0)
                 {
                     var SelBs = SteelMember3Ds.Where(r => r.BeamType == BeamTypes.LongiBeam && mdTbl.WorkVBox.IsIncludes(r.SteelNode1.CoordPoint) && mdTbl.WorkVBox.IsIncludes(r.SteelNode2.CoordPoint)).ToList();
 
