@@ -349,8 +349,8 @@ namespace RalleTro.IFC
                 // cross product is zero and Normalize yields NaN.
                 Vector3D rotationAxis = Vector3D.CrossProduct(pntA - pntC, pnt2 - pntC);
                 rotationAxis.Normalize();
-                // The start direction from the centre to pntA, which is also used as the
-                // placement's RefDirection below.
+                // The start direction from the centre to pntA; reversed, it is the profile
+                // position's RefDirection below.
                 Vector3D refDirection = pntA - pntC; refDirection.Normalize();
                 IFCSections isection = isVisualCheck ? IFCSections.Rectangle : IFCSection;
                 IfcSolidModel body;
@@ -382,19 +382,21 @@ namespace RalleTro.IFC
                     {
                         solid.Axis = i.New<IfcAxis1Placement>(a =>
                         {
-                            a.Axis = i.New<IfcDirection>(d => d.SetXYZ(rotationAxis.X, rotationAxis.Y, rotationAxis.Z));
-                            a.Location = i.New<IfcCartesianPoint>(p => p.SetXYZ(pntC.X, pntC.Y, pntC.Z));
+                            a.Axis = i.New<IfcDirection>(d => d.SetXYZ(0, 1, 0));
+                            a.Location = i.New<IfcCartesianPoint>(p => p.SetXYZ(bendR, 0, 0));
 
                         });
                         // The revolution angle is bendD converted from degrees to radians, the
                         // plane angle unit of the SI-UK units set on the project.
                         solid.Angle = bendD * Math.PI / 180;
                         solid.SweptArea = profile;
+                        // The profile lies at pntA across the tangent, with X toward pntC, so in
+                        // this position pntC is bendR along X and the bend-plane normal is Y.
                         solid.Position = i.New<IfcAxis2Placement3D>(a3 =>
                         {
-                            a3.Location = i.New<IfcCartesianPoint>(p => p.SetXYZ(0, 0, 0));
-                            a3.RefDirection = i.New<IfcDirection>(d => d.SetXYZ(vTan.X, vTan.Y, vTan.Z));
-                            a3.Axis = i.New<IfcDirection>(d => d.SetXYZ(rotationAxis.X, rotationAxis.Y, rotationAxis.Z));
+                            a3.Location = i.New<IfcCartesianPoint>(p => p.SetXYZ(pntA.X, pntA.Y, pntA.Z));
+                            a3.RefDirection = i.New<IfcDirection>(d => d.SetXYZ(-refDirection.X, -refDirection.Y, -refDirection.Z));
+                            a3.Axis = i.New<IfcDirection>(d => d.SetXYZ(vTan.X, vTan.Y, vTan.Z));
 
                         });
                     });

@@ -471,15 +471,23 @@ namespace RalleTro.IFC
                     body = instances.New<IfcRevolvedAreaSolid>(rd =>
                     {
                         rd.SweptArea = profile;
+                        // The profile lies at pntA across the tangent, with X toward pntC, so in
+                        // this position pntC is bendR along X and the bend-plane normal is Y.
+                        rd.Position = instances.New<Xbim.Ifc4.GeometryResource.IfcAxis2Placement3D>(ap =>
+                        {
+                            ap.Location = instances.New<Xbim.Ifc4.GeometryResource.IfcCartesianPoint>(p => p.SetXYZ(pntA.X, pntA.Y, pntA.Z));
+                            ap.Axis = instances.New<Xbim.Ifc4.GeometryResource.IfcDirection>(d => d.SetXYZ(vTan.X, vTan.Y, vTan.Z));
+                            ap.RefDirection = instances.New<Xbim.Ifc4.GeometryResource.IfcDirection>(d => d.SetXYZ(-refDirection.X, -refDirection.Y, -refDirection.Z));
+                        });
                         rd.Axis = instances.New<Xbim.Ifc4.GeometryResource.IfcAxis1Placement>(ax =>
                         {
                             ax.Location = instances.New<Xbim.Ifc4.GeometryResource.IfcCartesianPoint>(p =>
                             {
-                                p.SetXYZ(pntC.X, pntC.Y, pntC.Z);
+                                p.SetXYZ(bendR, 0, 0);
                             });
                             ax.Axis = instances.New<Xbim.Ifc4.GeometryResource.IfcDirection>(d =>
                             {
-                                d.SetXYZ(vTan.X, vTan.Y, vTan.Z);
+                                d.SetXYZ(0, 1, 0);
                             });
                         });
                         // bendD is in degrees and is converted to radians here, so 90 gives about
