@@ -389,7 +389,7 @@ namespace RalleTro.S_GenM
 
                                 if (rating > 0)
                                 {
-                                    foreach (var r14 in REF_MATL_TBLs.Where(r => r.MATL_FID == r20.MATL_FID && r.MATL_ID == r20.MATL_ID))
+                                    foreach (var r14 in REF_MATL_TBLs.Where(r => r.MATL_FID == r20.MATL_FID && r.MATL_ID == r20.MATL_ID && r.MATL_ITEM_CODE == r20.MATL_ITEM_CODE))
                                     {
                                         r14.MATL_CATE = r20.SOUR_CATE;
                                         r14.MATL_RATI = rating;
