@@ -281,10 +281,9 @@ namespace RalleTro.S_GenM
                         var r1_3 = CII_EL_TBLs.Where(r => r.EL_ID == r1_1.EL_ID).FirstOrDefault();
                         if (r1_3 != null) r1_3.EL_REF_SEGNO = sEGM_ID;
 
-                        // This branch leaves the loop at once after taking the element. It does
-                        // not continue along the next elements, unlike the single-candidate
+                        // The walk goes on from the element's far end, as in the single-candidate
                         // branch.
-                        break;
+                        continue;
                     }
                     else if (((REF_VX * r1_1.EL_REF_VX) + (REF_VY * r1_1.EL_REF_VY) + (REF_VZ * r1_1.EL_REF_VZ)) < -0.99)
                     {
@@ -315,7 +314,7 @@ namespace RalleTro.S_GenM
                         r1_1.EL_REF_SEGNO = sEGM_ID;
                         ReverseElement_M(r1_1.EL_ID, sEGM_ID);
 
-                        break;
+                        continue;
                     }
                     else
                     {
