@@ -474,12 +474,11 @@ namespace RalleTro.S_GenM
             }
             var uNI_qNIT = uNITS_CO_ORDS;
             // Pairs every coordinate with every other in the same file within distance 2, measured
-            // by MyFunctions.Dis in the co-ordinate unit. The pairs include each point with itself and
-            // both orders of each pair. Each pair becomes a merge row with FROM1 kept and FROM2 to
-            // be removed.
+            // by MyFunctions.Dis in the co-ordinate unit, lower node first. Each pair becomes a
+            // merge row with FROM1 kept and FROM2 to be removed.
             var qqq3 = from r11 in CII_COOR_TBLs
                        join r12 in CII_COOR_TBLs on r11.COOR_FID equals r12.COOR_FID
-                       where (Tools.MyFunctions.Dis(r11.COOR_X, r11.COOR_Y, r11.COOR_Z, r12.COOR_X, r12.COOR_Y, r12.COOR_Z) <= 2)
+                       where r11.COOR_NODE < r12.COOR_NODE && (Tools.MyFunctions.Dis(r11.COOR_X, r11.COOR_Y, r11.COOR_Z, r12.COOR_X, r12.COOR_Y, r12.COOR_Z) <= 2)
                        select new
                        {
                            NODE1 = r11.COOR_NODE,
