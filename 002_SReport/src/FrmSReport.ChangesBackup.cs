@@ -175,10 +175,9 @@ namespace S_Report
                     && r.HNG_NODE < sReport.ModelLimit).Select(r => r.HNG_NODE).Distinct();
                     if (sNODE_HNGSs.Count() > 0) sNODEs.AddRange(sNODE_HNGSs);
 
-                    // Unlike sNODE_RESTs, this list has no limit of 300, so every restrained node
-                    // is checked against the drawing.
-                    var sNODE_RESTs_1 = sReport.CII_REST_TBLs.Where(r => r.REST_TYPE != 2 && r.REST_TYPE != 14 && r.REST_TYPE != 7 && r.REST_TYPE != 13 && r.REST_TYPE != 19)
-                        .Select(r => r.REST_NODE).Distinct();
+                    // Each model support node in sNODEs, restrained below 300 as the drawing
+                    // supports are matched, or a type 2 hanger, is checked against the drawing once.
+                    var sNODE_RESTs_1 = sNODEs.Distinct();
                     foreach (int sNODE in sNODE_RESTs_1)
                     {
                         var sCII_RESTs = sReport.CII_REST_TBLs.Where(r => r.REST_NODE == sNODE);
