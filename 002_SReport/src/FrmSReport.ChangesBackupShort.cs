@@ -118,15 +118,16 @@ namespace S_Report
                     }
 
                     // Each kept original restraint snaps to the nearest model node with a zero
-                    // COOR_VH, with no distance limit. It gets 0 only when no such node exists.
-                    // Restraints dropped by the box filter keep whatever REST_NODE they already
-                    // had.
+                    // COOR_VH, with no distance limit. It gets 0 when no such node exists or when
+                    // the model has no restraint or hanger at that node, so the deletion check
+                    // below can report it. Restraints dropped by the box filter keep whatever
+                    // REST_NODE they already had.
                     foreach (var orTBL in originalRestraints)
                     {
                         // updated for when there are 2 coors within tolerance, to just pick which is nearest
                         var nearCOORs = sReport.CII_COOR_TBLs.Where(coorl => coorl.COOR_VH.IsZero()).OrderBy(coorl => RalleTro.Tools.MyFunctions.Dis(coorl.COOR_X, coorl.COOR_Y, coorl.COOR_Z, orTBL.REST_X, orTBL.REST_Y, orTBL.REST_Z));
                         var nearCOOR = nearCOORs.FirstOrDefault();
-                        if (nearCOOR != null) orTBL.REST_NODE = nearCOOR.COOR_NODE;
+                        if (nearCOOR != null && (sReport.CII_REST_TBLs.Any(rstl => rstl.REST_NODE == nearCOOR.COOR_NODE) || sReport.L_HANGERS_TBLs.Any(hngl => hngl.NODE == nearCOOR.COOR_NODE))) orTBL.REST_NODE = nearCOOR.COOR_NODE;
                         else orTBL.REST_NODE = 0;
                     }
 
