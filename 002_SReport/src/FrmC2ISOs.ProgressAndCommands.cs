@@ -114,7 +114,13 @@ namespace S_Report
                 }
             }
 
-            if (!e.Cancelled)
+            // A run that threw shows its error and offers neither the deletion nor the merge.
+            if (e.Error != null)
+            {
+                this.Activate();
+                System.Windows.MessageBox.Show(e.Error.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            else if (!e.Cancelled)
             {
                 if (sReport.IsControlled_C2ISOBreak
                     && (Path.GetExtension(C2ISOs[0].Path_ISO_Target).ToUpper() == ".DXF" || Path.GetExtension(C2ISOs[0].Path_ISO_Target).ToUpper() == ".PDF")
