@@ -334,6 +334,8 @@ namespace S_Report
                     string[] clipRow1 = arrayClipboardData[ires];
                     for (j = jstart; j < Math.Min(grdLineID.Columns.Count, Math.Max(jstart + jrescount, jstart + jcols)); j++)
                     {
+                        // A read-only column, such as the file name, is not pasted into.
+                        if (grdLineID.Columns[j].IsReadOnly) continue;
                         if (jcols == 1) jres = 0;
                         else jres = j - jstart < jcols ? j - jstart : (j - jstart) % jcols;
                         if (clipRow1[jres].Trim() == "")
@@ -365,7 +367,7 @@ namespace S_Report
         }
 
         /// <summary>
-        /// Clears the selected cells by setting their values to "_".
+        /// Clears the selected cells of editable columns by setting their values to "_".
         /// </summary>
         /// <param name="grdLineID"></param>
         public static void GrdLineID_Clear(DataGrid grdLineID)
@@ -381,7 +383,8 @@ namespace S_Report
                 istart = FrmLINEIDTabularEdit.sPDFvsLINENos.IndexOf(grdLineID.SelectedCells[j].Item as SPDFvsLINENo);
                 jstart = grdLineID.SelectedCells[j].Column.DisplayIndex;
                 string PropPath = GetBindingPath(grdLineID, jstart);
-                sPDFvsLINENos[istart].SetValuebyName(PropPath, "_");
+                // A cell of a read-only column, such as the file name, keeps its value.
+                if (!grdLineID.SelectedCells[j].Column.IsReadOnly) sPDFvsLINENos[istart].SetValuebyName(PropPath, "_");
 
                 // The first selected cell is recorded so the caller can select it again, because
                 // Items.Refresh drops the visual selection.
