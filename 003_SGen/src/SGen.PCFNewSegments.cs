@@ -486,7 +486,7 @@ namespace S_Gen
 					else
 					{
 						_od = Convert.ToDouble(_.COOR_REF_PSIZEN.ToString("0.0000").ODfromNPS());
-						_nps = _od.NPSFROMOD(Unit_Ls.inch.ToString());
+						_nps = _od.NPSFROMOD(Unit_Ls.mm.ToString());
 						nps = _nps.PSize();
 					}
 					if (_.SEGM_SPSIZE != nps)
