@@ -22,10 +22,10 @@ namespace S_Gen
     {
         public void TableUpdate_to_Split_ElementnAddSupportPerSteels(List<StrSteel> strSteels, List<CII_EL_TBL> new_Els)
         {
-            // This is the snapping tolerance. With UNIT_L set to m it is 0.3/2.54, about 0.118;
-            // otherwise it is 3. A crossing closer than this to an element end reuses that end
-            // node instead of splitting.
-            double d_lim = EL_PRITERO.UNIT_L == Unit_Ls.m? 0.3d/2.54d: 3;
+            // This is the snapping tolerance, 3 mm: with UNIT_L set to inch it is 0.3/2.54, about
+            // 0.118; otherwise it is 3. A crossing closer than this to an element end reuses that
+            // end node instead of splitting.
+            double d_lim = EL_PRITERO.UNIT_L == Unit_Ls.inch? 0.3d/2.54d: 3;
             var result = strSteels.Where(r => r.IsHoriBeam);
 
             // This is a deferred query over REF_REST_TBLs. Supports added below are therefore seen
