@@ -1228,12 +1228,13 @@ namespace S_Gen
 
             #region CORR GASK
             // Second pass for gaskets the first pass missed, for example when only a lower-id
-            // neighbour exists or directions are not parallel. No collinearity test is applied
-            // here. The node test lists r1.EL_FROM == r2.EL_TO twice and omits EL_TO == EL_TO, and
-            // r2 can be the gasket itself.
+            // neighbour exists. As in the first pass, the gasket is paired with each other
+            // collinear element sharing a node.
             var qry7 = from r1 in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "GASK" && r.EL_REF_GASKET == 0)
                        from r2 in CII_EL_TBLs
-                       where r1.EL_FROM == r2.EL_FROM || r1.EL_FROM == r2.EL_TO || r1.EL_TO == r2.EL_FROM || r1.EL_FROM == r2.EL_TO
+                       where r1.EL_ID != r2.EL_ID
+                          && Math.Abs(r1.EL_REF_VX * r2.EL_REF_VX + r1.EL_REF_VY * r2.EL_REF_VY + r1.EL_REF_VZ * r2.EL_REF_VZ) > 0.99
+                          && (r1.EL_FROM == r2.EL_FROM || r1.EL_FROM == r2.EL_TO || r1.EL_TO == r2.EL_FROM || r1.EL_TO == r2.EL_TO)
                        select new
                        {
                            F_ID = r1.EL_ID,
