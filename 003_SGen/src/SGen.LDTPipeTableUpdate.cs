@@ -94,7 +94,7 @@ namespace S_Gen
                 foreach (var rd in q_DUM_PIPE_SPECs)
                 {
                     var q_DUM_PIPESPEC_TBLs = this.OPT_PIPE_TBLs
-                      .Where(r => r.PIPE_PIPESPEC == rd.PIPE_PIPESPEC && r.PIPE_PSIZE == rd.PIPE_PSIZE).ToList();
+                      .Where(r => r.PIPE_LINENO == "_DUM-DUM" && r.PIPE_PIPESPEC == rd.PIPE_PIPESPEC && r.PIPE_PSIZE == rd.PIPE_PSIZE).ToList();
 
                     foreach (var r in q_DUM_PIPESPEC_TBLs)
                     {
