@@ -448,11 +448,11 @@ namespace S_Gen
 
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_ID = sEGM_ID;
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SNODE = eL_FROM;
-                // The start and end vectors both take the final element's direction. The start
-                // size is the first element's size and the end size is the last one read.
-                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVX = refVX;
-                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVY = refVY;
-                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVZ = refVZ;
+                // The start vector and size are the first element's, and the end vector and size
+                // the final element's.
+                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVX = tmpVX;
+                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVY = tmpVY;
+                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SVZ = tmpVZ;
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_STYPE = 0;
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count - 1].SEGM_SPSIZE = tmpPSIZE;
 

@@ -256,13 +256,14 @@ namespace S_Gen
             //New Segment
             if (eNODE == eL_FROM)
             {
-                // Start and end vectors both take the last direction walked.
+                // The start vector is the start element's direction and the end vector the last
+                // direction walked.
                 REF_SEGM_TBLs.Add(new REF_SEGM_TBL());
                 REF_SEGM_TBLs.Last().SEGM_ID = sEGM_ID;
                 REF_SEGM_TBLs.Last().SEGM_SNODE = eL_FROM;
-                REF_SEGM_TBLs.Last().SEGM_SVX = nVX;
-                REF_SEGM_TBLs.Last().SEGM_SVY = nVY;
-                REF_SEGM_TBLs.Last().SEGM_SVZ = nVZ;
+                REF_SEGM_TBLs.Last().SEGM_SVX = sVX;
+                REF_SEGM_TBLs.Last().SEGM_SVY = sVY;
+                REF_SEGM_TBLs.Last().SEGM_SVZ = sVZ;
                 REF_SEGM_TBLs.Last().SEGM_STYPE = 0;
                 REF_SEGM_TBLs.Last().SEGM_SPSIZE = sPSIZE;
                 REF_SEGM_TBLs.Last().SEGM_ENODE = eNODE;
