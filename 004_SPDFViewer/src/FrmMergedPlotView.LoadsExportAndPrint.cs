@@ -199,12 +199,10 @@ namespace SPDFViewer {
                 Report_Support_Loads.CreateLoadInformExcel_GARNEMEX(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, true, remove, NorthDir);
             }
             else if (comp == Companies.SNCML) {
-                // moduleDefineTable is dereferenced without a null test in this branch and the SGC
-                // one.
-                Report_Support_Loads.CreateLoadInformExcel_HWENC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.NorthDir, true, remove, moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable);
+                Report_Support_Loads.CreateLoadInformExcel_HWENC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.NorthDir, true, remove, moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable);
             }
             else if (comp == Companies.SGC) {
-                Report_Support_Loads.CreateLoadInformExcel_SGC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, remove, NorthDir, moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable, ModuleDefineTables);
+                Report_Support_Loads.CreateLoadInformExcel_SGC(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, remove, NorthDir, moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable, ModuleDefineTables);
             }
             else if (comp == Companies.HTE) {
                 Report_Support_Loads.CreateLoadInformExcel_HTE(path, loadsTbls, restNoteTbls, sPDFs, rptRef_L.COOR_UNIT_L, rptRef_L.DisplayOpt, remove, moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSteelTable);
