@@ -155,7 +155,7 @@ namespace SPDFViewer
                 if (moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD) strSel = strSteels.Where(r => (r.Module == moduleDefineTable.Name)).ToList();
                 else strSel = strSteels.Where(r => (!r.Module.EndsWith("(STAAD)"))).ToList();
 
-                if (moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD)
+                if (moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD && STAAD != null)
                 {
                     SteelMember3Ds.Clear();
                     MemberStandards strSection = default;

@@ -136,7 +136,7 @@ namespace SPDFViewer
         }
         private void mnuSTAADUpdate_SubmenuOpened(object sender, RoutedEventArgs e)
         {
-            if (moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD)
+            if (moduleDefineTable != null && moduleDefineTable.ModuleOrgin == ModuleOrigins.PerSTAAD && STAAD != null)
             {
                 mnuRotateAndTranslateSTAAD.IsEnabled = true;
             }

@@ -290,7 +290,7 @@ namespace SPDFViewer
             // memberStandard is passed by ref through the loop, so each member stores the value
             // left by its own CreateVisual3D call.
             MemberStandards memberStandard = default;
-            if (moduleDefineTable.ModuleOrgin.Equals(ModuleOrigins.PerSTAAD))
+            if (moduleDefineTable.ModuleOrgin.Equals(ModuleOrigins.PerSTAAD) && this.STAAD != null)
             {
                 SteelMember3Ds.Clear();
                 foreach (var rSM in this.STAAD.Members)
