@@ -27,7 +27,7 @@ namespace SPDFViewer {
 
         private void mnuExportLoads_Click(object sender, RoutedEventArgs e) {
             if (SelsPDFs.Count() == 0) {
-                MessageBox.Show($"There is no sPDFs relevant to this module ({moduleDefineTable.Name})", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show($"There is no sPDFs relevant to this module ({moduleDefineTable?.Name})", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
