@@ -189,7 +189,7 @@ namespace S_Gen
                     // At a branch only the first matching element is tested. For unit vectors, a
                     // dot product above 0.99 means within about 8.1 degrees of the current
                     // direction, and one below -0.99 means the element is stored pointing back. In
-                    // either case the walk takes it and stops.
+                    // either case the walk takes it and goes on from its far end.
                     if (nVX * nextEl.EL_REF_VX + nVY * nextEl.EL_REF_VY + nVZ * nextEl.EL_REF_VZ > 0.99)
                     {
                         eL_REF_PSIZE = nextEl.EL_REF_PSIZE;
@@ -210,7 +210,7 @@ namespace S_Gen
                         nVZ = nextEl.EL_REF_VZ;
                         var walkedEl = CII_EL_TBLs.Where(r => r.EL_ID == nextEl.EL_ID).FirstOrDefault();
                         if (walkedEl != null) { walkedEl.EL_REF_SEGNO = sEGM_ID; }
-                        break;
+                        continue;
                     }
                     else if (nVX * nextEl.EL_REF_VX + nVY * nextEl.EL_REF_VY + nVZ * nextEl.EL_REF_VZ < -0.99)
                     {
@@ -232,7 +232,7 @@ namespace S_Gen
                         nVZ = nextEl.EL_REF_VZ * -1;
                         ReverseElement(nextEl.EL_ID);
                         nextEl.EL_REF_SEGNO = sEGM_ID;
-                        break;
+                        continue;
                     }
                     else
                     {
