@@ -342,11 +342,11 @@ namespace RalleTro.S_GenM
                 REF_SEGM_TBLs.Add(new REF_SEGM_TBL());
                 REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_ID = sEGM_ID;
                 REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SNODE = eL_FROM;
-                // The start and end directions are both written from the last traversed element's
-                // direction, not the start element's.
-                REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SVX = REF_VX;
-                REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SVY = REF_VY;
-                REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SVZ = REF_VZ;
+                // The start direction is the start element's, and the end direction the last
+                // traversed element's.
+                REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SVX = sREF_VX;
+                REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SVY = sREF_VY;
+                REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SVZ = sREF_VZ;
                 REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_STYPE = 0;
                 REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_SPSIZE = sE_REF_PSIZE;
                 REF_SEGM_TBLs[REF_SEGM_TBLs.Count - 1].SEGM_ENODE = nENODE;

@@ -310,15 +310,16 @@ namespace RalleTro.Tools
             }
 
             // Reaching eL_FROM again means the ring closed, so the segment starts and ends at the
-            // same node. The start and end vectors are both the last direction walked.
+            // same node. The start vector is the start element's and the end vector the last
+            // direction walked.
             if (nxtNode == eL_FROM)
             {
                 PCF_SEGM_TBLs.Add(new REF_SEGM_TBL());
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_ID = sEGM_ID;
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SNODE = eL_FROM;
-                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SVX = sVX;
-                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SVY = sVY;
-                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SVZ = sVZ;
+                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SVX = SEGM_SVX;
+                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SVY = SEGM_SVY;
+                PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SVZ = SEGM_SVZ;
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_STYPE = 0;
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_SPSIZE = SEGM_SPSIZE;
                 PCF_SEGM_TBLs[PCF_SEGM_TBLs.Count() - 1].SEGM_ENODE = nxtNode;
