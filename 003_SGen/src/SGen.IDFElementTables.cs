@@ -1228,11 +1228,11 @@ namespace S_Gen
 
             #region CORR GASK
             // Second pass for gaskets the first pass missed, for example when only a lower-id
-            // neighbour exists. As in the first pass, the gasket is paired with each other
-            // collinear element sharing a node.
+            // neighbour exists. The gasket is merged into the first other collinear element
+            // sharing a node; once it is marked absorbed, it pairs with no further element.
             var qry7 = from r1 in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "GASK" && r.EL_REF_GASKET == 0)
                        from r2 in CII_EL_TBLs
-                       where r1.EL_ID != r2.EL_ID
+                       where r1.EL_REF_GASKET == 0 && r1.EL_ID != r2.EL_ID
                           && Math.Abs(r1.EL_REF_VX * r2.EL_REF_VX + r1.EL_REF_VY * r2.EL_REF_VY + r1.EL_REF_VZ * r2.EL_REF_VZ) > 0.99
                           && (r1.EL_FROM == r2.EL_FROM || r1.EL_FROM == r2.EL_TO || r1.EL_TO == r2.EL_FROM || r1.EL_TO == r2.EL_TO)
                        select new

@@ -1438,7 +1438,8 @@ select new
 
             // Each gasket element not yet absorbed is merged into its neighbours. The first pass
             // considers any shared end with a later element; the second pass below considers any
-            // shared end with another element. Merged gaskets are marked with EL_REF_GASKET = 1.
+            // shared end with another element until the gasket is merged. Merged gaskets are marked
+            // with EL_REF_GASKET = 1.
             var R12 = (from a in (from a in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "GASK" && r.EL_REF_GASKET == 0)
                                   from b in CII_EL_TBLs.Where(b => a.EL_ID < b.EL_ID && (a.EL_FROM == b.EL_FROM || a.EL_FROM == b.EL_TO || a.EL_TO == b.EL_FROM || a.EL_TO == b.EL_TO)
                                  && !(a.EL_FROM == b.EL_FROM && a.EL_FROM == b.EL_TO && a.EL_TO == b.EL_FROM && a.EL_TO == b.EL_TO))
@@ -1555,7 +1556,7 @@ select new
             }
 
             var R11 = from a in (from a in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "GASK" && r.EL_REF_GASKET == 0)
-                                  from b in CII_EL_TBLs.Where(b => a.EL_ID != b.EL_ID && (a.EL_FROM == b.EL_FROM || a.EL_FROM == b.EL_TO || a.EL_TO == b.EL_FROM || a.EL_TO == b.EL_TO)
+                                  from b in CII_EL_TBLs.Where(b => a.EL_REF_GASKET == 0 && a.EL_ID != b.EL_ID && (a.EL_FROM == b.EL_FROM || a.EL_FROM == b.EL_TO || a.EL_TO == b.EL_FROM || a.EL_TO == b.EL_TO)
                                  && !(a.EL_FROM == b.EL_FROM && a.EL_FROM == b.EL_TO && a.EL_TO == b.EL_FROM && a.EL_TO == b.EL_TO))
                                   select new
                                   {
