@@ -233,9 +233,9 @@ namespace S_Gen
             {
                 cmforMainViewPort.Visibility = Visibility.Visible;
 
-                // The shift commands need a CII reference model and are not offered in report
-                // mode.
-                if (frmSGen.SGenRunMode != SGenRunModes.NEDF_REPORT && frmSGen.sGen_CII != null)
+                // The shift commands need the main window's CII reference model, which this plot
+                // gets only once the reference is read; they are not offered in report mode.
+                if (frmSGen.SGenRunMode != SGenRunModes.NEDF_REPORT && frmSGen.sGen_CII != null && sGen_CII == frmSGen.sGen_CII)
                 {
                     cmforMainViewPort_CoordinatesShift.IsEnabled = true;
                     cmforMainViewPort_BendsShift.IsEnabled = true;
