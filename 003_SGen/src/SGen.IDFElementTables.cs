@@ -1129,7 +1129,7 @@ namespace S_Gen
 
             #region GASK TO GASK
             // A gasket not yet absorbed (EL_REF_GASKET 0) is paired with each later-id collinear
-            // element sharing a node. The gasket's length is then added to that neighbour, so the
+            // element sharing a node. The gasket's length is then added to one of them, so the
             // gasket can be removed without opening a gap.
             var qry6 =
                 (from r1 in CII_EL_TBLs.Where(r => r.EL_REF_CLASS == "GASK" && r.EL_REF_GASKET == 0)
@@ -1163,8 +1163,8 @@ namespace S_Gen
                 z = r4_1.G_ID;
                 // Rows are sorted by gasket then neighbour. This check skips a repeat of the same
                 // neighbour only when rows are consecutive, so a neighbour of two gaskets is
-                // extended twice.
-                if (z != idx)
+                // extended twice. A gasket already merged is not merged again.
+                if (z != idx && CII_EL_TBLs.First(r => r.EL_ID == r4_1.F_ID).EL_REF_GASKET == 0)
                 {
                     fROMNODE = r4_1.F_FROM;
                     tONODE = r4_1.F_TO;

@@ -1436,7 +1436,7 @@ select new
             }
 
 
-            // Each gasket element not yet absorbed is merged into its neighbours. The first pass
+            // Each gasket element not yet absorbed is merged into one neighbour. The first pass
             // considers any shared end with a later element; the second pass below considers any
             // shared end with another element until the gasket is merged. Merged gaskets are marked
             // with EL_REF_GASKET = 1.
@@ -1475,8 +1475,8 @@ select new
                 eT = eT + 1;
 
                 // A neighbour that appears in consecutive rows is processed only once, for the
-                // first gasket it pairs with.
-                if (r1_4.r2 != prevElId)
+                // first gasket it pairs with. A gasket already merged is not merged again.
+                if (r1_4.r2 != prevElId && CII_EL_TBLs.First(r => r.EL_ID == r1_4.r1).EL_REF_GASKET == 0)
                 {
                     cseg1Node1 = r1_4.r1F;
                     cseg1Node2 = r1_4.r1T;
