@@ -980,7 +980,7 @@ namespace RalleTro.S_GenM
             #region L270 Connect singlen PIPE and consecutive PIPE SEAM TRACING
             // For pipe component numbers shared by several rows, the shortest segment is removed
             // when no other component touches its ends. The join repeats the key once per row, so
-            // a component can be processed more than once.
+            // the keys are taken distinct and each component is processed once.
             var q23 = from a in (from b in SOURCE_TBLs.Where(x => x.SOUR_CATE == "PIPE")
                                  group b by b.SOUR_COMP_NO into g
                                  where g.Count() > 1
@@ -988,7 +988,7 @@ namespace RalleTro.S_GenM
                       join c in SOURCE_TBLs.Where(x => x.SOUR_CATE == "PIPE") on a equals c.SOUR_COMP_NO
                       select a;
 
-            foreach (var r23 in q23)
+            foreach (var r23 in q23.Distinct())
             {
                 // First throws if none of the component's rows have both ends in CII_COOR_TBLs.
                 var r23A = (from a in SOURCE_TBLs.Where(x => x.SOUR_COMP_NO == r23)
