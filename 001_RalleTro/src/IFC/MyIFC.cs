@@ -384,8 +384,8 @@ namespace RalleTro.IFC
             }
             // Caps the tube diameter just below twice the bend radius, so the tube radius stays
             // smaller than the bend radius and the swept body does not fold through the bend
-            // centre. Example: bendR 100 and oD 250 give oD 198. The Size and Center to End
-            // properties report this capped value.
+            // centre. Example: bendR 100 and oD 250 give oD 198. The Size property reports this
+            // capped value.
             if (oD >= bendR * 2) oD = bendR * 2 * 0.99;
             if (northDir == "-Z")
             {
@@ -605,10 +605,10 @@ namespace RalleTro.IFC
                     {
                         ps.Name = "Center to End";
                         ps.Description = "Center to End";
-                        // (bendR + oD / 2) / tan(bendD / 2), using the capped oD. Example: bendR
-                        // 150, oD 100 and 90° give 200 / tan 45° = 200. A bend angle of 0 divides
-                        // by zero.
-                        ps.NominalValue = new Xbim.Ifc4.MeasureResource.IfcLabel(((bendR + oD / 2) / Math.Tan(bendD * Math.PI / 180 / 2)).ToString("#.0#"));
+                        // bendR · tan(bendD / 2), along the centreline from an end to where the
+                        // two end tangents meet. Example: bendR 150 gives 150 at 90° and 62.13 at
+                        // 45°.
+                        ps.NominalValue = new Xbim.Ifc4.MeasureResource.IfcLabel((bendR * Math.Tan(bendD * Math.PI / 180 / 2)).ToString("#.0#"));
                     }));
                     props.Add(instances.New<Xbim.Ifc4.PropertyResource.IfcPropertySingleValue>(ps =>
                     {
