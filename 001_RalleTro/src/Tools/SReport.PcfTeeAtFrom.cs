@@ -48,7 +48,7 @@ namespace RalleTro.Tools
             int tEENode = eL_TBL.EL_FROM;
             int eL_ID_Bran = 0;
             List<int> eL_IDs = (from r in PCF_EL_TBLs
-                                where r.EL_REF_PSIZE > 0.01 && r.EL_FROM == tEENode
+                                where r.EL_REF_PSIZE > 0.01 && (r.EL_FROM == tEENode || r.EL_TO == tEENode)
                                 select r.EL_ID).ToList();
             // Direction vectors are used as unit vectors, so the dot product is the cosine. |cos|
             // > 0.99 means parallel or opposite within about 8 degrees. The partner r2 may be any
@@ -92,8 +92,8 @@ namespace RalleTro.Tools
             }
             else
             {
-                // FirstOrDefault returns 0 when eL_ID is the only element leaving the node.
-                // eL_ID_Bran then stays 0, which also blocks the SIF type codes below.
+                // The legs are the sized elements that start or end at the node. FirstOrDefault
+                // returns 0 only when eL_ID is the only one, and the First() for leg 2 below throws then.
                 id = (from r1 in eL_IDs
                       where r1 != eL_ID
                       select r1).FirstOrDefault();
@@ -113,8 +113,8 @@ namespace RalleTro.Tools
             }
             CII_COOR_TBL cOOR_TBL_Bran;
             CII_COOR_TBL cOOR_TBL1_Bran;
-            // The branch far-end point is preloaded into pp2 for the reducing path, which writes
-            // the branch pipe up to it.
+            // Leg 2's EL_TO point (its far end when the leg leaves the node) is preloaded into pp2
+            // for the reducing path, which writes the branch pipe up to it.
             if (eL_ID_Bran == eL_ID)
             {
                 cOOR_TBL_Bran = (from r in PCF_COOR_TBLs
