@@ -1047,7 +1047,7 @@ namespace RalleTro.Steel
 
         public bool IsInside(VBOX vBox1, string mainDir)
         {
-            double xMin = 0, yMin = 0, zMin = 0, xMax = 0, yMax = 0, zMax = 0;
+            double xMin = Math.Min(X1, X2), yMin = Math.Min(Y1, Y2), zMin = Math.Min(Z1, Z2), xMax = Math.Max(X1, X2), yMax = Math.Max(Y1, Y2), zMax = Math.Max(Z1, Z2);
             // The column footprint uses the full section dimensions as half-widths. The larger one
             // lies along Z when mainDir is "X" and along X otherwise. Height runs from Elev1 to
             // Elev2.
@@ -1072,8 +1072,9 @@ namespace RalleTro.Steel
             }
             else
             {
-                // For a beam, an extent is set only on the axes where both ends agree. Overlap
-                // must be strictly positive, so a box that only touches does not count.
+                // For a beam, the axes where both ends agree take the section around the member,
+                // and the others keep the span between the ends. Overlap must be strictly
+                // positive, so a box that only touches does not count.
                 if (X1 == X2)
                 {
                     xMin = X1 - Math.Min(eastLen, northLen);
