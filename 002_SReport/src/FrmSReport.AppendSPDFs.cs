@@ -129,16 +129,16 @@ namespace S_Report
                 bool isAreaUsedInconsistent = _sPDFs.Where(r => r.IsAreaUsed).Count() > 0 && _sPDFs.Where(r => !r.IsAreaUsed).Count() > 0;
 
                 //RuleA
-                if ((hasLine_No && (_sPDFs.Where(r => r.LINE_NO == "N/A").Count() > 0 || isAreaUsedInconsistent)) || (hasNoLine_No && _sPDFs.Count == _sPDFs.Where(r => r.LINE_NO == "N/A").Count()))
+                if ((hasLine_No && (_sPDFs.Where(r => !r.IsLineNumberValid).Count() > 0 || isAreaUsedInconsistent)) || (hasNoLine_No && _sPDFs.Count == _sPDFs.Where(r => !r.IsLineNumberValid).Count()))
                 {
                     // The missing line number message takes priority. The Unit(Area) message is
                     // shown only when every file has a line number and the rule was met because
                     // IsAreaUsed is mixed.
-                    if (_sPDFs.Count > 0 && _sPDFs.Where(r => r.LINE_NO == "N/A").Count() > 0)
+                    if (_sPDFs.Count > 0 && _sPDFs.Where(r => !r.IsLineNumberValid).Count() > 0)
                     {
                         warning = "Following sPDFs don't include line number in them.";
 
-                        foreach (SPDF sPDF in _sPDFs.Where(r => r.LINE_NO == "N/A"))
+                        foreach (SPDF sPDF in _sPDFs.Where(r => !r.IsLineNumberValid))
                         {
                             warning += "\r" + Path.GetFileName(sPDF.Path_sPDF);
                         }
@@ -154,6 +154,10 @@ namespace S_Report
 
                     if (result1 == MessageBoxResult.OK)
                     {
+                        // The line ID windows and the walks below take the loaded files' rows
+                        // together with rows for the new files, which join sReport.REF_FILES_TBLs
+                        // only once every check has passed.
+                        List<REF_FILES_TBL> rEF_FILES_TBLs = sReport.REF_FILES_TBLs.Concat(_sPDFs.Select(r => new REF_FILES_TBL() { FILE_ID = r.FILE_ID, FILE_PATH = r.Path_sPDF, sPDF = r })).ToList();
                         bool isReviewed = false;
 
                         // The loop repeats the line ID window until the user either skips review
@@ -212,7 +216,7 @@ namespace S_Report
          COMP_PCF_AREA = config_SReport.COMP_PCF_AREA,
          COMP_PCF_FLUID = config_SReport.COMP_PCF_FLUID,
          COMP_PCF_LINE = config_SReport.COMP_PCF_LINE,
-         REF_FILES_TBLs = sReport.REF_FILES_TBLs,
+         REF_FILES_TBLs = rEF_FILES_TBLs,
          IsWithISOSourceforAll = hasLine_No,
      }; 
      // The config is written back before Result is checked, so the choices made in the window are
@@ -266,7 +270,7 @@ namespace S_Report
      //------------------------------------
      //      'Confirm and Review' Prompt
      //------------------------------------
-     FrmLINEIDReview.rEF_FILES_TBLs = sReport.REF_FILES_TBLs;
+     FrmLINEIDReview.rEF_FILES_TBLs = rEF_FILES_TBLs;
      // The review window is set up through static members, so these must be assigned before it is
      // constructed.
      FrmLINEIDReview.IsUseAreaAsKey = config_SReport.CHKAREAUSED.ToBool();
@@ -286,10 +290,9 @@ namespace S_Report
      //------------------------------------
      if (isReviewed)
      {
-         // After review, each file with no iso source takes its line number from its reviewed
-         // REF_FILES_TBL row. This row list holds the loaded files only, because the new ones are
-         // added to it later.
-         foreach (REF_FILES_TBL r in sReport.REF_FILES_TBLs)
+         // After review, each file with no iso source, loaded or new, takes its line number from
+         // its reviewed REF_FILES_TBL row.
+         foreach (REF_FILES_TBL r in rEF_FILES_TBLs)
          {
              SPDF sPDF = r.sPDF as SPDF;
 
@@ -313,7 +316,7 @@ namespace S_Report
 
                             if (sPDF.ISOTYPE == "IDF")
                             {
-                                SPDF.ReturnLineClassnNumberfrom_IDF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, sReport.REF_FILES_TBLs, config_SReport.OPT_IDF_LINEID
+                                SPDF.ReturnLineClassnNumberfrom_IDF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, rEF_FILES_TBLs, config_SReport.OPT_IDF_LINEID
                                     , config_SReport.CHKAREAUSED.ToBool(), config_SReport.LINE_ID_DELIMITER, config_SReport.LINE_ID_FLUID_IDF, config_SReport.LINE_ID_SERIAL_IDF, config_SReport.LINE_ID_AREA_IDF
                                     , config_SReport.LINE_ID_SPLIT, config_SReport.CMBLINE_ID_ORDER
                                     , config_SReport.LINE_ID_START, config_SReport.LINE_ID_LENGTH, config_SReport.LINE_ID_LENGTH2
@@ -321,7 +324,7 @@ namespace S_Report
                             }
                             else if (sPDF.ISOTYPE == "PCF")
                             {
-                                SPDF.ReturnLineClassnNumberfrom_PCF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, sReport.REF_FILES_TBLs, config_SReport.OPT_PCF_LINEID, config_SReport.ATT_PCF_LINEID
+                                SPDF.ReturnLineClassnNumberfrom_PCF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, rEF_FILES_TBLs, config_SReport.OPT_PCF_LINEID, config_SReport.ATT_PCF_LINEID
                                     , config_SReport.CHKAREAUSED.ToBool(), config_SReport.LINE_ID_DELIMITER, config_SReport.LINE_ID_FLUID_PCF, config_SReport.LINE_ID_SERIAL_PCF, config_SReport.LINE_ID_AREA_PCF
                                     , config_SReport.LINE_ID_SPLIT, config_SReport.CMBLINE_ID_ORDER
                                     , config_SReport.LINE_ID_START, config_SReport.LINE_ID_LENGTH, config_SReport.LINE_ID_LENGTH2

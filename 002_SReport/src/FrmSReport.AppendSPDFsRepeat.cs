@@ -82,16 +82,16 @@ namespace S_Report
             // second is when no file has an ISO source and every one lacks a line number. A
             // selection that mixes files with and without an ISO source skips this prompt. For
             // example, three ISO files with one line number "N/A" will prompt.
-            if ((isALLwith3DISO && (sPDFsToAppend.Where(r => r.LINE_NO == "N/A").Count() > 0 || isALLAreausedAndNotUsed)) ||
-                (isALLwithout3DISO && sPDFsToAppend.Count == sPDFsToAppend.Where(r => r.LINE_NO == "N/A").Count()))
+            if ((isALLwith3DISO && (sPDFsToAppend.Where(r => !r.IsLineNumberValid).Count() > 0 || isALLAreausedAndNotUsed)) ||
+                (isALLwithout3DISO && sPDFsToAppend.Count == sPDFsToAppend.Where(r => !r.IsLineNumberValid).Count()))
             {
                 MessageBoxResult messageBoxResult;
                 // The missing line number message takes priority; otherwise the prompt was raised
                 // by mixed area use.
-                if (sPDFsToAppend.Count > 0 && sPDFsToAppend.Where(r => r.LINE_NO == "N/A").Count() > 0)
+                if (sPDFsToAppend.Count > 0 && sPDFsToAppend.Where(r => !r.IsLineNumberValid).Count() > 0)
                 {
                     msg = "Following sPDFs don't include line number in them.";
-                    foreach (var sPDFnow in sPDFsToAppend.Where(r => r.LINE_NO == "N/A"))
+                    foreach (var sPDFnow in sPDFsToAppend.Where(r => !r.IsLineNumberValid))
                     {
                         msg += "\r" + Path.GetFileName(sPDFnow.Path_sPDF);
                     }
@@ -104,6 +104,10 @@ namespace S_Report
                 messageBoxResult = MessageBox.Show(msg, "Warning", MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 if (messageBoxResult == MessageBoxResult.OK)
                 {
+                    // The line ID dialogs and the walks below take the loaded files' rows together
+                    // with rows for the appended files, which join sReport.REF_FILES_TBLs only
+                    // after every check.
+                    var rEF_FILES_TBLs = sReport.REF_FILES_TBLs.Concat(sPDFsToAppend.Select(r => new REF_FILES_TBL { FILE_ID = r.FILE_ID, FILE_PATH = r.Path_sPDF, sPDF = r })).ToList();
                     var JOBNOs = new List<string>();
                     var JOBNO = "_";
                     // Job numbers come from the existing spec DB instance only when it is enabled
@@ -139,7 +143,7 @@ namespace S_Report
                         CHK_PCF_AREA = config_SReport.CHKAREAUSED,
                         CHK_IDF_PIPESPEC = config_SReport.CHKPIPESPECUSED,
                         CHK_PCF_PIPESPEC = config_SReport.CHKPIPESPECUSED,
-                        REF_FILES_TBLs = sReport.REF_FILES_TBLs
+                        REF_FILES_TBLs = rEF_FILES_TBLs
                     };
                     frmLINEIDx.ShowDialog();
                     // The dialog settings are written back to the config before Result is checked,
@@ -176,7 +180,7 @@ namespace S_Report
                     frmLINEIDx = null;
                     if (IsReviewRequired)
                     {
-                        FrmLINEIDReview.rEF_FILES_TBLs = sReport.REF_FILES_TBLs;
+                        FrmLINEIDReview.rEF_FILES_TBLs = rEF_FILES_TBLs;
                         FrmLINEIDReview.IsUseAreaAsKey = config_SReport.CHKAREAUSED.ToBool();
                         FrmLINEIDReview.IsUsePipeSpecAsKey = config_SReport.CHKPIPESPECUSED.ToBool();
                         var frmLINEIDxReview = new FrmLINEIDReview();
@@ -191,7 +195,7 @@ namespace S_Report
                     }
                     // Files without an ISO source take area, line number and pipe spec from their
                     // table rows as edited in the dialogs, with the last part set to "N/A".
-                    foreach (REF_FILES_TBL rEF_FILES_TBL in sReport.REF_FILES_TBLs)
+                    foreach (REF_FILES_TBL rEF_FILES_TBL in rEF_FILES_TBLs)
                     {
                         var sPDF = rEF_FILES_TBL.sPDF as SPDF ?? sPDFs.FirstOrDefault(r => r.Path_sPDF == rEF_FILES_TBL.FILE_PATH);
                         if (sPDF != null && !sPDF.IsWithISOSource)
@@ -210,14 +214,14 @@ namespace S_Report
                         string LINE_PIPESPEC = "_";
                         if (sPDF.ISOTYPE == "IDF")
                         {
-                            SPDF.ReturnLineClassnNumberfrom_IDF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, sReport.REF_FILES_TBLs, config_SReport.OPT_IDF_LINEID,
+                            SPDF.ReturnLineClassnNumberfrom_IDF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, rEF_FILES_TBLs, config_SReport.OPT_IDF_LINEID,
                             config_SReport.CHKAREAUSED.ToBool(), config_SReport.LINE_ID_DELIMITER, config_SReport.LINE_ID_FLUID_IDF,
                             config_SReport.LINE_ID_SERIAL_IDF, config_SReport.LINE_ID_AREA_IDF, config_SReport.LINE_ID_SPLIT, config_SReport.CMBLINE_ID_ORDER,
                             config_SReport.LINE_ID_START, config_SReport.LINE_ID_LENGTH, config_SReport.LINE_ID_LENGTH2, ref LINE_AREA, ref LINE_NO, ref LINE_PIPESPEC);
                         }
                         else if (sPDF.ISOTYPE == "PCF")
                         {
-                            SPDF.ReturnLineClassnNumberfrom_PCF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, sReport.REF_FILES_TBLs, config_SReport.OPT_PCF_LINEID, config_SReport.ATT_PCF_LINEID,
+                            SPDF.ReturnLineClassnNumberfrom_PCF(sPDF.ISOSource_LStrings.ToList(), sPDF.Name_sPDF, rEF_FILES_TBLs, config_SReport.OPT_PCF_LINEID, config_SReport.ATT_PCF_LINEID,
                             config_SReport.CHKAREAUSED.ToBool(), config_SReport.LINE_ID_DELIMITER, config_SReport.LINE_ID_FLUID_PCF,
                             config_SReport.LINE_ID_SERIAL_PCF, config_SReport.LINE_ID_AREA_PCF, config_SReport.LINE_ID_SPLIT, config_SReport.CMBLINE_ID_ORDER,
                             config_SReport.LINE_ID_START, config_SReport.LINE_ID_LENGTH, config_SReport.LINE_ID_LENGTH2, config_SReport.COMP_PCF_AREA, config_SReport.COMP_PCF_FLUID,
