@@ -287,9 +287,10 @@ namespace S_Report
                     string strTemp = arrayClipboardData[i][0].Trim();
                     if (strTemp != "")
                     {
-                        // An entry with exactly two dash-separated parts goes to
-                        // AreaFluidSerialList. Every other entry goes to PipeSpecList.
-                        if (strTemp.Split2("-").Count() == 2)
+                        // An entry with two or more dash-separated parts (with area or pipe spec,
+                        // three or four) goes to AreaFluidSerialList. An entry without a dash goes
+                        // to PipeSpecList.
+                        if (strTemp.Split2("-").Count() >= 2)
                             AreaFluidSerialList.Add(strTemp.ToUpper());
                         else
                             PipeSpecList.Add(strTemp.ToUpper());
@@ -299,7 +300,7 @@ namespace S_Report
                 // gives "P-1,P-2".
                 AreaFluidSerialList = AreaFluidSerialList.Distinct().OrderBy(r => r).ToList();
                 PipeSpecList = PipeSpecList.Distinct().OrderBy(r => r).ToList();
-                // If no entry had two parts, the row gets "N/A".
+                // If no entry had two or more parts, the row gets "N/A".
                 string newLineNo = "N/A";
                 if (AreaFluidSerialList.Count > 0)
                     newLineNo = string.Join(",", AreaFluidSerialList);
