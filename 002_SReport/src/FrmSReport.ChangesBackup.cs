@@ -47,11 +47,11 @@ namespace S_Report
                              on el.CII_NO1 equals rig.RIGID_NODE
                          select el;
             // For each CII_TYPE 7 element whose start node has a RIGID_TYPE 1 rigid, the first
-            // matching restraint row adds its node to the exclusions.
+            // matching restraint row at that node adds its node to the exclusions.
             foreach (CII_EL_TBL el in rigids)
             {
                 var r0 = el;
-                CII_REST_TBL rest = sReport.CII_REST_TBLs.Where(r => r.REST_TYPE == 1 || ((r.REST_TYPE == 2 || r.REST_TYPE == 4) && r.REST_NODE == r0.CII_NO1) && ModelComparison.GetGuideOrLineStopfromXorZ(r, new XYZ(0)) == 0).FirstOrDefault();
+                CII_REST_TBL rest = sReport.CII_REST_TBLs.Where(r => r.REST_NODE == r0.CII_NO1 && (r.REST_TYPE == 1 || (r.REST_TYPE == 2 || r.REST_TYPE == 4) && ModelComparison.GetGuideOrLineStopfromXorZ(r, new XYZ(0)) == 0)).FirstOrDefault();
                 if (rest != null) nodesExcluded.Add(rest.REST_NODE);
             }
 
