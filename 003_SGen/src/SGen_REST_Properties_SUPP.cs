@@ -734,12 +734,12 @@ namespace S_Gen
                 }
             }
 
-            // A tag goes back to a plain vertical rest with default friction and no dummy in two
-            // cases: it sits on two or more rows, or exactly one of its rows carries a dummy. Tags
-            // renamed with the suffix above are grouped under their new names.
+            // A tag goes back to a plain vertical rest with default friction and no dummy when it
+            // sits on two or more rows and exactly one of its rows carries a dummy. Tags renamed
+            // with the suffix above are grouped under their new names.
             var Query_RestDup = from t in REF_REST_TBLs
                                 group t by t.REST_TAG into g
-                                where g.Count() >= 2 || g.Count(p => p.REST_D_BYUSER >= 1) == 1
+                                where g.Count() >= 2 && g.Count(p => p.REST_D_BYUSER >= 1) == 1
                                 select new { Tag = g.Key, cnt = g.Count(),
                                     cntDum = g.Count(p => p.REST_D_BYUSER >= 1),
                                     REST_R_PSIZE = g.Min(p => p.REST_R_PSIZE) };
