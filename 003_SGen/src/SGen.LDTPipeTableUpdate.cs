@@ -72,56 +72,56 @@ namespace S_Gen
                     }
 
                 }
+            }
 
-                // Rows on the "_DUM-DUM" line get the same material, schedule and thickness rules,
-                // but corrosion allowance 0.
-                var q_DUM_PIPE_SPECs = this.OPT_PIPE_TBLs.Where(r => r.PIPE_LINENO =="_DUM-DUM")
-                    .Select(r => new { r.PIPE_PIPESPEC, r.PIPE_PSIZE })
-                    .Distinct()
-                    .Join(this.S_PIPE_SPEC_TBLs.Where(r => r.JOBNO == jOBNO), d1 => new { d1.PIPE_PIPESPEC, d1.PIPE_PSIZE },
-                    d2 => new { d2.PIPE_PIPESPEC, d2.PIPE_PSIZE },
-                    (d1, d2) => new
-                    {
-                        d1.PIPE_PIPESPEC,
-                        d1.PIPE_PSIZE,
-                        d2.PIPE_MATCODE,
-                        d2.PIPE_CA,
-                        d2.PIPE_PSCH,
-                        d2.PIPE_CLAD,
-                        d2.PIPE_PTHK,
-                    });
-
-                foreach (var rd in q_DUM_PIPE_SPECs)
+            // Rows on the "_DUM-DUM" line get the same material, schedule and thickness rules,
+            // but corrosion allowance 0.
+            var q_DUM_PIPE_SPECs = this.OPT_PIPE_TBLs.Where(r => r.PIPE_LINENO =="_DUM-DUM")
+                .Select(r => new { r.PIPE_PIPESPEC, r.PIPE_PSIZE })
+                .Distinct()
+                .Join(this.S_PIPE_SPEC_TBLs.Where(r => r.JOBNO == jOBNO), d1 => new { d1.PIPE_PIPESPEC, d1.PIPE_PSIZE },
+                d2 => new { d2.PIPE_PIPESPEC, d2.PIPE_PSIZE },
+                (d1, d2) => new
                 {
-                    var q_DUM_PIPESPEC_TBLs = this.OPT_PIPE_TBLs
-                      .Where(r => r.PIPE_LINENO == "_DUM-DUM" && r.PIPE_PIPESPEC == rd.PIPE_PIPESPEC && r.PIPE_PSIZE == rd.PIPE_PSIZE).ToList();
+                    d1.PIPE_PIPESPEC,
+                    d1.PIPE_PSIZE,
+                    d2.PIPE_MATCODE,
+                    d2.PIPE_CA,
+                    d2.PIPE_PSCH,
+                    d2.PIPE_CLAD,
+                    d2.PIPE_PTHK,
+                });
 
-                    foreach (var r in q_DUM_PIPESPEC_TBLs)
+            foreach (var rd in q_DUM_PIPE_SPECs)
+            {
+                var q_DUM_PIPESPEC_TBLs = this.OPT_PIPE_TBLs
+                  .Where(r => r.PIPE_LINENO == "_DUM-DUM" && r.PIPE_PIPESPEC == rd.PIPE_PIPESPEC && r.PIPE_PSIZE == rd.PIPE_PSIZE).ToList();
+
+                foreach (var r in q_DUM_PIPESPEC_TBLs)
+                {
+                    r.PIPE_MATCODE = rd.PIPE_MATCODE;
+                    r.PIPE_CA = 0;
+                    if (rd.PIPE_CLAD == 0)
                     {
-                        r.PIPE_MATCODE = rd.PIPE_MATCODE;
-                        r.PIPE_CA = 0;
-                        if (rd.PIPE_CLAD == 0)
+                        if (rd.PIPE_PSCH.ToUpper().Contains("MM") || rd.PIPE_PSCH.ToUpper().Contains("IN") || rd.PIPE_PSCH.Contains("\""))
                         {
-                            if (rd.PIPE_PSCH.ToUpper().Contains("MM") || rd.PIPE_PSCH.ToUpper().Contains("IN") || rd.PIPE_PSCH.Contains("\""))
-                            {
-                                r.PIPE_PSCH = "NS";
-                            }
-                            else
-                            {
-                                r.PIPE_PSCH = rd.PIPE_PSCH;
-                            }
-                            r.PIPE_PTHK = rd.PIPE_PTHK;
+                            r.PIPE_PSCH = "NS";
                         }
                         else
                         {
-                            r.PIPE_PSCH = "NS";
-                            r.PIPE_PTHK = rd.PIPE_PTHK + rd.PIPE_CLAD;
+                            r.PIPE_PSCH = rd.PIPE_PSCH;
                         }
-
+                        r.PIPE_PTHK = rd.PIPE_PTHK;
+                    }
+                    else
+                    {
+                        r.PIPE_PSCH = "NS";
+                        r.PIPE_PTHK = rd.PIPE_PTHK + rd.PIPE_CLAD;
                     }
 
-
                 }
+
+
             }
         }
 
