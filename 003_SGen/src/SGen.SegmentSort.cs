@@ -279,11 +279,13 @@ namespace S_Gen
                                         {
                                             m = memoObjects[k].InStr("-" + nodeS[j].ToString() + "-");
                                             string SGSTY1 = segmSorts[j] + "_" + (m + 1).ToString("0000");
-                                            for (n = 1; n < (from r in id select r).Count(); n++)
+                                            // j's part moves under k at j's start node, and k
+                                            // takes over the part's root key.
+                                            for (n = 0; n < (from r in id select r).Count(); n++)
                                             {
-                                                if ((memoObjects[n].InStr(segmSorts[j])) == 1)
+                                                if ((segmSorts[n].InStr(segmSorts[j].Left(4))) == 1)
                                                 {
-                                                    memoObjects[n] = SGSTY1 + "_" + memoObjects[n].Right(memoObjects[n].Length - 4);
+                                                    segmSorts[n] = SGSTY1 + segmSorts[n].Right(segmSorts[n].Length - 4);
                                                 }
                                             }
                                             segmSorts[k] = segmSorts[j].Left(4) + "";
