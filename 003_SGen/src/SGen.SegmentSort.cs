@@ -364,11 +364,11 @@ namespace S_Gen
                                         {
                                             m = memoObjects[j].InStr("-" + nodeS[k].ToString() + "-");
                                             string SGSTY1 = segmSorts[k] + "_" + (m + 1).ToString("0000");
-                                            for (n = 1; n < (from r in id select r).Count(); n++)
+                                            for (n = 0; n < (from r in id select r).Count(); n++)
                                             {
-                                                if (memoObjects[n].InStr(segmSorts[k]) == 1)
+                                                if (segmSorts[n].InStr(segmSorts[k].Left(4)) == 1)
                                                 {
-                                                    memoObjects[n] = SGSTY1 + "_" + memoObjects[n].Right(memoObjects[n].Length - 4);
+                                                    segmSorts[n] = SGSTY1 + segmSorts[n].Right(segmSorts[n].Length - 4);
                                                 }
                                             }
                                             segmSorts[j] = segmSorts[k].Left(4) + "";
