@@ -47,6 +47,7 @@ namespace SPDFViewer
 
             await Task.Run(() =>
             {
+                HashSet<CII_COOR_TBL> dIM_Shifted = new HashSet<CII_COOR_TBL>();
                 // Only line numbers whose VBox_Z lies above the top of their box take part.
                 lINENO_3Ds.Where(r => r.SPDF != null && r.VBox_Z > r.VBox.Z2).ToList().ForEach(r1 =>
                 {
@@ -162,12 +163,12 @@ namespace SPDFViewer
                                                 cosvalue = +1;
                                                 break;
                                         }
-                                        this.dIM_CII_COOR_TBLs.ForEach(rr =>
+                                        this.dIM_CII_COOR_TBLs.Where(rr => dIM_Shifted.Add(rr)).ToList().ForEach(rr =>
                                         {
                                             // The unshifted ends are kept in X7/Y7/Z7 and X8/Y8/Z8
-                                            // before X1..Z2 are overwritten. Running this block
-                                            // twice on the same rows would shift and rotate them
-                                            // again.
+                                            // before X1..Z2 are overwritten. Each row is shifted
+                                            // and rotated once, by the first line number and
+                                            // calculation that reach this block.
                                             rr.X7 = rr.X1; rr.Y7 = rr.Y1; rr.Z7 = rr.Z1;
                                             {
                                                 double dX = Math.Round(rr.X1 + distance.X, 0);
