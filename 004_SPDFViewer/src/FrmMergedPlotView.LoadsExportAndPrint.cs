@@ -182,6 +182,10 @@ namespace SPDFViewer {
                 MessageBox.Show("There are various length units for digital stress ISOs.\r\n" + String.Join(", ", Unit_Ls), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
+            if (Unit_Ls.Count() == 0) {
+                MessageBox.Show("There is no digital stress ISO loaded for the selected sPDFs.", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
             var Unit_L = Unit_Ls.First();
             string PRJ_NAME = frmSPDFViewer.PRJ_NAME;
 
