@@ -278,7 +278,7 @@ namespace SPDFViewer
                                         }
                                     }
                                 }
-                                cNG_POINT_TBLs_NEWvsStress.Add(r1.CNG_POINT_TBL.Clone());
+                                if (r1.CNG_POINT_TBL != null) cNG_POINT_TBLs_NEWvsStress.Add(r1.CNG_POINT_TBL.Clone());
                                 // Only new drawings that have no change point yet and exactly one
                                 // coordinate row are linked here.
                                 sPDFs_NEW.Where(r => r.CNG_POINT_TBL == null && (r.CII_COOR_TBLs != null && r.CII_COOR_TBLs.Count() == 1)).ToList().ForEach(sPDFsNEW =>
