@@ -258,7 +258,7 @@ namespace S_Report
             List<string> PropPaths = new List<string>();
             string[][] arrayClipboardData;
             //---------------------------------------
-            arrayClipboardData = (((string)Clipboard.GetData(DataFormats.Text)).Split(new[] { '\n' }))
+            arrayClipboardData = (((string)Clipboard.GetData(DataFormats.Text) ?? "").Split(new[] { '\n' }))
                     .Select(row => row.Split(new[] { '\t' }).Select(cell => cell.Length > 0 && cell[cell.Length - 1] == '\r' ? cell.Substring(0, cell.Length - 1) : cell).ToArray())
                     .Where(a => a.Any(b => b.Length > 0))
                     .ToArray();
@@ -275,6 +275,8 @@ namespace S_Report
             // after the grid refreshes.
             FrmLINEIDTabularEdit.RowN_LineID = iTemp1;
             FrmLINEIDTabularEdit.ColN_LineID = iTemp2;
+            // A clipboard with no text or no non-blank rows pastes nothing.
+            if (irows == 0) return;
             if (grdLineID.SelectedCells.Count == 1 && irows > 1)
             //Paste multi-line only to the leftmost column.
             {
