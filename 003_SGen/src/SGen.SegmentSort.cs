@@ -311,7 +311,7 @@ namespace S_Gen
                                 n = memoObjects[k].InStr("-" + nodeE[j].ToString() + "-");
                                 mm = 0;
                                 string sn = (from r in memoObjects[j].Split2('-') where memoObjects[k].Split2('-').Contains(r) select r).FirstOrDefault();
-                                if (sn != null) mm = RalleTro.Extensions.StringExtensions.InStr(memoObjects[j], "-" + sn + "-");
+                                if (sn != null) mm = RalleTro.Extensions.StringExtensions.InStr(memoObjects[k], "-" + sn + "-");
                                 if (m != 0)
                                 {
                                     segmSorts[j] = segmSorts[k] + "_" + (m + 1).ToString("0000");
