@@ -848,15 +848,15 @@ namespace RalleTro
                 }
 
                 // This groups every row, special supports included, by the suffixed tag. Any tag held
-                // by exactly one row is then sent back to the vertical rest type (15 when Z is up,
-                // 14 otherwise) with zero gap and no dummy data, whatever a rule gave it.
+                // by exactly one row that carries no dummy is then sent back to the vertical rest
+                // type (15 when Z is up, 14 otherwise) with zero gap, whatever type a rule gave it.
                 // REST_MAPRULE_ID is left as the rule set it.
                 var resttag = from rest_map in REF_REST_TBLs
 
 
                               group rest_map by rest_map.REST_TAG into g
 
-                              where g.Count() == 1
+                              where g.Count() == 1 && g.Count(rmp => rmp.REST_D_BYUSER >= 1) == 0
 
                               select new
                               {
